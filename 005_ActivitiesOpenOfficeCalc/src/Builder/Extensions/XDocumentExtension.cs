@@ -1,0 +1,119 @@
+using System.Xml.Linq;
+using Activities.OpenOffice.Calc.Builder.Executors.Methods;
+
+namespace Activities.OpenOffice.Calc.Builder.Extensions;
+
+/// <summary>
+/// XML document extension to change elements.
+/// </summary>
+public static class XDocumentExtension
+{
+    /// <summary>
+    /// Gets cell from specified document.
+    /// </summary>
+    /// <param name="documentToChange">Document to change.</param>
+    /// <param name="cellRowNumber">Cell row number.</param>
+    /// <param name="cellColumnNumber">Cell column number.</param>
+    /// <param name="sheetName">Sheet name.</param>
+    /// <returns>Cell element.</returns>
+    public static XElement GetCell(this XDocument documentToChange, int cellRowNumber, int cellColumnNumber, string? sheetName)
+    {
+        // Indexes are 0-based positions among the sheet's and row's child elements, so repeated
+        // rows or cells must already be expanded or the index points to the wrong cell.
+        return
+            documentToChange.GetSheet(sheetName) //Table
+            .GetElements()[cellRowNumber] //Row
+            .GetElements()[cellColumnNumber]; //Column
+    }
+
+    /// <summary>
+    /// Gets row from specified document.
+    /// </summary>
+    /// <param name="documentToChange">Document to change.</param>
+    /// <param name="rowNumber">Row number.</param>
+    /// <param name="sheetName">Sheet name.</param>
+    /// <returns>Row element.</returns>
+    public static XElement GetRow(this XDocument documentToChange, int rowNumber, string? sheetName)
+    {
+        return
+            documentToChange.GetSheet(sheetName) //Table
+            .GetElements()[rowNumber]; //Row
+    }
+
+    /// <summary>
+    /// Adds new rows and columns to document if they don't exist.
+    /// </summary>
+    /// <param name="documentToChange">Document to change.</param>
+    /// <param name="rangeRowsCount">Number of rows.</param>
+    /// <param name="rangeColumnCount">Number of columns.</param>
+    /// <param name="sheetName">Sheet name to search.</param>
+    public static void CreateAdditionalRowsAndCells(this XDocument documentToChange, int rangeRowsCount, int rangeColumnCount, string? sheetName)
+    {
+        XElement sheet = documentToChange.GetSheet(sheetName);
+
+        // The counts are 1-based upper bounds, so the loop covers indexes 0 up to count minus 1.
+        for (int row = 0; row < rangeRowsCount; row++)
+        {
+            if (!documentToChange.RowExists(row, sheetName))
+            {
+                sheet.AddNewRow();
+            }
+            else
+            {
+                var currentRow = documentToChange.GetRow(row, sheetName);
+                var repeatedRows = currentRow.GetRepeats();
+                if (repeatedRows > 0)
+                {
+                    var finalRowCount = repeatedRows;
+                    // A large repeat block at the end of the sheet is expanded only to the needed
+                    // row count, so a block of empty trailing rows does not become that many real
+                    // rows.
+                    if ((repeatedRows > rangeRowsCount) && (!sheet.SheetHasDataAfterRow(currentRow)))
+                    {
+                        finalRowCount = rangeRowsCount;
+                    }
+
+                    currentRow.RemoveRepeatAttribute();
+
+                    for (int i = 0; i < finalRowCount; i++)
+                    {
+                        // Copies are added before the original is removed, so each repeated row
+                        // becomes a separate element that indexing can reach.
+                        sheet.AddNewRow(currentRow);
+                    }
+
+                    currentRow.Remove();
+                }
+            }
+
+            for (int col = 0; col < rangeColumnCount; col++)
+            {
+                if (!documentToChange.CellExists(row, col, sheetName))
+                {
+                    row.AddNewCell(sheet);
+                }
+                else
+                {
+                    var currentCell = documentToChange.GetCell(row, col, sheetName);
+                    // Each existing cell in the range has its value type changed to string before
+                    // being written to.
+                    currentCell.ReplaceCellValueTypeToString();
+
+                    var repeatedCells = currentCell.GetRepeats();
+                    if (repeatedCells > 0)
+                    {
+                        currentCell.RemoveRepeatAttribute();
+
+                        // Unlike rows, repeated cells are always expanded to their full count.
+                        for (int i = 0; i < repeatedCells; i++)
+                        {
+                            row.AddNewCell(sheet, currentCell);
+                        }
+
+                        currentCell.Remove();
+                    }
+                }
+            }
+        }
+    }
+}

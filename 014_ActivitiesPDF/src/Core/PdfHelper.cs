@@ -1,0 +1,12 @@
+using System;
+
+namespace Activities.PDF.Core
+{
+    class PdfHelper
+    {
+        internal static int BytesPerPixel(ReadOnlySpan<byte> bytes, int width, int height)
+        {
+            return (bytes.Length * 8) / (width * height);
+        }
+    }
+}

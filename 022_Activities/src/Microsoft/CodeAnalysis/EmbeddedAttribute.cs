@@ -1,0 +1,9 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marker attribute with no members; only its presence on a type matters.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Runner.Core.Statuses
+{
+    /// <summary>
+    /// Connected is member zero, so an unset or default value reads as Connected.
+    /// </summary>
+    public enum ConnectionStatus
+    {
+        Connected,
+        Disconnected,
+        Connecting,
+        Inactive
+    }
+}

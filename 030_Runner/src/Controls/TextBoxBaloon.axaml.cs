@@ -1,0 +1,29 @@
+using Avalonia;
+using Avalonia.Controls;
+#pragma warning disable CS0618 // Type or member is obsolete
+
+namespace Runner.Controls;
+
+public class TextBoxBaloon : TextBox
+{
+    private const string DefaultStyle = "TexBoxBaloonStyle";
+
+    public TextBoxBaloon()
+    {
+        // Adds the style class so matching styles apply to every instance.
+        Classes.Add(DefaultStyle);
+    }
+
+    public new string Text
+    {
+        get { return GetValue(TextProperty); }
+        set { SetValue(TextProperty, value); }
+    }
+
+    /// <summary>
+    /// This new property hides TextBox.TextProperty, so the value set here is stored separately and
+    /// is not what the base text box edits or displays.
+    /// </summary>
+    public static readonly new StyledProperty<string> TextProperty =
+            AvaloniaProperty.Register<TextBoxBaloon, string>(nameof(Text));
+}

@@ -1,0 +1,25 @@
+using VALVINOR.Core;
+using VALVINOR.Core.Attributes;
+using VALVINOR.Extensions;
+using Splat;
+
+namespace Activities.Image
+{
+    /// <summary>
+    /// ImageActivityBase
+    /// </summary>
+    [LocalizablePath(nameof(Properties.Resources.ImageActivityBase_Path), typeof(Properties.Resources))]
+    public abstract class ImageActivityBase : Activity
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        protected ImageActivityBase()
+        {
+        }
+
+        #endregion
+    }
+}

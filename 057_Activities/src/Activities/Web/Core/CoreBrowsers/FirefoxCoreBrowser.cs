@@ -1,0 +1,55 @@
+using System.Diagnostics;
+using System;
+using System.Text;
+using System.Text.Json;
+using ObsaNex.Helpers;
+using Web.Core;
+
+namespace Activities.Web.Core.CoreBrowsers
+{
+    /// <summary>
+    ///     Firefox core browser
+    /// </summary>
+    public sealed class FirefoxCoreBrowser : ChromeCoreBrowser
+    {
+        private const string BrowserNameConst = "Firefox";
+        private const string IncognitoArgFirefox = "-private-window";
+        public new string BrowserName { get { return BrowserNameConst; } }
+        public static new string ProcessName => OperatingSystem.IsWindows() ? "firefox.exe" : "firefox";
+        /// <summary>
+        /// The launch info is serialized from the arguments as passed in, before the private-window
+        /// or new-window flag is added below.
+        /// </summary>
+        public override Process RunCoreBrowser(string launchArguments, string incognitoArg)
+        {
+            var launchInfo1 = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
+            var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
+            var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
+
+            // The private flag is appended only when the caller supplied arguments that lack it;
+            // with null arguments the flag is not added and the new-window branch runs.
+            if (incognitoArg != null && launchArguments != null && !launchArguments.Contains(incognitoArg))
+            {
+                launchArguments = launchArguments + " " + incognitoArg;
+            }
+            else if (launchArguments != null && launchArguments.Contains(IncognitoArgFirefox))
+            {
+                launchArguments = (launchArguments) ?? "";
+            }
+            else
+            {
+                // When launchArguments is null this yields " -new-window" with a leading space.
+                launchArguments = launchArguments + " -new-window";
+            }
+
+            // The JSON launch info travels Base64-encoded after a '#' on the spinner argument, so
+            // quotes and spaces in it cannot split the command line.
+            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo1}";
+            return ProcessHelper.Start(ProcessName, launchArguments);
+        }
+        public override void CloseBrowser()
+        {
+            CloseCoreBrowser(ProcessName);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System.Diagnostics;
+using System;
+using System.Text;
+using System.Text.Json;
+using Web.Core;
+using ObsaNex.Helpers;
+
+namespace Activities.Web.Core.CoreBrowsers
+{
+    /// <summary>
+    ///     Yandex core browser
+    /// </summary>
+    public sealed class YandexCoreBrowser : ChromeCoreBrowser
+    {
+        private const string IncognitoArg = "--incognito";
+        private const string BrowserNameConst = "Yandex";
+
+        public new string BrowserName { get { return BrowserNameConst; } }
+
+        public static new string ProcessName => OperatingSystem.IsWindows() ? "browser.exe" : "yandex-browser-stable";
+        /// <summary>
+        /// Launch info is built from the caller's arguments before the incognito or new-window
+        /// switch is appended.
+        /// </summary>
+        public override Process RunCoreBrowser(string launchArguments, string incognitoArg)
+        {
+            var launchInfo1 = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
+            var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
+            var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
+
+            // Incognito is appended only to non-null arguments that lack it; null arguments fall
+            // through to the new-window branch.
+            if (incognitoArg != null && launchArguments != null && !launchArguments.Contains(incognitoArg))
+            {
+                launchArguments = launchArguments + " " + incognitoArg;
+            }
+            else if (launchArguments != null && launchArguments.Contains(IncognitoArg))
+            {
+                launchArguments = (launchArguments) ?? "";
+            }
+            else {
+                // With null launchArguments this produces " --new-window".
+                launchArguments = launchArguments + " --new-window";
+            }
+
+            // The Base64 JSON after '#' keeps spaces and quotes in the launch info from breaking
+            // the argument list.
+            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo1}";
+            return ProcessHelper.Start(ProcessName, launchArguments);
+        }
+        public override void CloseBrowser()
+        {
+            CloseCoreBrowser(ProcessName);
+        }
+    }
+}

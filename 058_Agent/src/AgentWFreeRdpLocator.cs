@@ -1,0 +1,22 @@
+namespace Agent
+{
+    using System;
+    using System.IO;
+
+    using Rdp.FreeRdp;
+
+    internal sealed class AgentWFreeRdpLocator : IWFreeRdpLocator
+    {
+        public string GetRdpClientExecutablePath()
+        {
+            // Same rule for wfreerdp: it must be in a wfreerdp folder under the base directory or
+            // this throws.
+            string target = Path.Join(AppContext.BaseDirectory, "wfreerdp", "wfreerdp.exe");
+
+            if (!File.Exists(target))
+                throw new FileNotFoundException("Unable to find wfreerdp executable.", target);
+
+            return target;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace VALVINOR.Enums
+{
+    /// <summary>
+    /// NotSet is the default value, so an unassigned field reads as neither file nor directory.
+    /// </summary>
+    public enum FileType
+    {
+        NotSet,
+
+        File,
+
+        Directory
+    }
+}

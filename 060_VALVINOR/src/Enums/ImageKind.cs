@@ -1,0 +1,14 @@
+namespace VALVINOR.Enums
+{
+    /// <summary>
+    /// Unknown is the default value, used when the image kind has not been determined.
+    /// </summary>
+    public enum ImageKind
+    {
+        Unknown,
+
+        Bitmap,
+
+        Svg
+    }
+}

@@ -1,0 +1,12 @@
+namespace VALVINOR.Enums
+{
+    /// <summary>
+    /// PartiallyLinux comes after Linux, so adding members before it renumbers the stored values.
+    /// </summary>
+    public enum PlatformCompatibilityTypes
+    {
+        Windows,
+        Linux,
+        PartiallyLinux,
+    }
+}

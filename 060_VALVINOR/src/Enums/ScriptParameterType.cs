@@ -1,0 +1,26 @@
+using System;
+
+namespace VALVINOR.Enums
+{
+    /// <summary>
+    /// A bit-flag set. Each member is a distinct power of two, so a parameter can carry several
+    /// kinds at once.
+    /// </summary>
+    [Flags]
+    public enum ScriptParameterType
+    {
+        None = 0,
+
+        File = 0x0001,
+
+        Bool = 0x0002,
+
+        Freeze = 0x0004,
+
+        Directory = 0x0008,
+
+        Hidden = 0x0010,
+
+        DateTime = 0x0020
+    }
+}

@@ -1,0 +1,11 @@
+namespace VALVINOR.Logic
+{
+    /// <summary>
+    /// Selects the language used to compile script expressions.
+    /// </summary>
+    public enum ExpressionCompilationType
+    {
+        CSharp,
+        VisualBasic
+    }
+}

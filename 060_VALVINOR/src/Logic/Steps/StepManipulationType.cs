@@ -1,0 +1,18 @@
+namespace VALVINOR.Logic.Steps
+{
+    /// <summary>
+    /// Describes which kind of change was made to a step.
+    /// </summary>
+    public enum StepManipulationType
+    {
+        Add,
+
+        Delete,
+
+        OptionChanged,
+
+        PropertyValueChanged,
+
+        SettingPropertyChanged,
+    }
+}

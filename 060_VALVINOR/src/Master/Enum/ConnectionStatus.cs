@@ -1,0 +1,16 @@
+namespace VALVINOR.Master.Enum
+{
+    /// <summary>
+    /// Inactive is separate from Disconnected.
+    /// </summary>
+    public enum ConnectionStatus
+    {
+        Connected,
+
+        Connecting,
+
+        Disconnected,
+
+        Inactive
+    }
+}

@@ -1,0 +1,11 @@
+using VALVINOR.IO;
+using EVVIVIO.RPA.Contracts.SignalR.Contracts.Connections;
+using EVVIVIO.RPA.Contracts.SignalR.Model;
+
+namespace VALVINOR.Master
+{
+	public static class MasterConnection
+	{
+		public static IMasterConnection GlobalConnection { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace EVVIVIO.Recorder.Mvvm;
+
+/// <summary>
+/// Whether the action listener is currently running.
+/// </summary>
+internal enum ActionListenerState
+{
+	Inactive, Active,
+}

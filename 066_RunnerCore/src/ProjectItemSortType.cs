@@ -1,0 +1,13 @@
+namespace Runner.Core
+{
+    /// <summary>
+    /// Orders for listing project items.
+    /// </summary>
+    public enum ProjectItemSortType
+    {
+        MasterId,
+        ProjectName,
+        DownloadedFirst,
+        UpdateRequiredFirst
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using ReactiveUI;
+using Runner.Core.Builders;
+using Runner.Core.Models.Messages;
+using Runner.Core.Models.Messages.Content;
+using Runner.Core.Models.OpenPropertiesWindow;
+using Runner.Core.Paths.Properties;
+using Splat;
+
+namespace Runner.Core.ViewModels.Messages;
+
+/// <summary>
+/// Message offering a command that opens the properties window for the contact it was created with.
+/// </summary>
+public class OpenWindowViewModel : MessageViewModel
+{
+    private const int LargeMessageCharCount = 300;
+    private const string ShortMessageEnd = "...";
+
+    private readonly Guid _contactGuid;
+
+    public OpenWindowViewModel(IMessage model, Guid contactGuid) : base(model)
+    {
+        OpenPropertiesWindowCommand = ReactiveCommand.CreateFromTask(OpenPropertiesWindowCommandImpl);
+        _contactGuid = contactGuid;
+    }
+
+    /// <summary>
+    /// Always cuts to 297 characters plus "..."; a text shorter than 297 characters makes Substring
+    /// throw.
+    /// </summary>
+    public string ShortMessage => TextMessage.Substring(0, LargeMessageCharCount - ShortMessageEnd.Length) + ShortMessageEnd;
+
+    public ReactiveCommand<Unit, Unit> OpenPropertiesWindowCommand { get; }
+
+    private async Task OpenPropertiesWindowCommandImpl()
+    {
+        _ = await ShowParameterWindow.Handle(_contactGuid);
+    }
+}

@@ -1,0 +1,33 @@
+using Studio.ViewModels.Creation;
+using Studio.ViewModels.Project;
+using ReactiveUI;
+using Studio.Core.Extensions;
+using Studio.UI.Controls;
+using Studio.UI;
+using System.Reactive.Disposables;
+
+namespace Studio.Views.Creation
+{
+    /// <summary>
+    /// Interaction logic for CreationIntroPageView.xaml
+    /// </summary>
+    [SingleInstanceView]
+    public partial class CreationIntroPageView: ReactiveUserControl<CreationIntroPageViewModel>
+    {
+        public CreationIntroPageView()
+        {
+            this.InitializeComponent();
+            // Activation waits until the view is loaded and has a ViewModel, so cdi never binds
+            // too early.
+            this.WhenActivated(cdi);
+        }
+
+        private void cdi(CompositeDisposable d)
+        {
+            // Bindings are created on each activation and disposed with d on deactivation, so a
+            // re-shown view never keeps a stale or duplicate binding to its view model.
+            this.BindCommand(ViewModel, vm => vm.NavigateToProjectPageCommand, v => v.createProjectButton).DisposeWith(d);
+            this.BindCommand(ViewModel, vm => vm.NavigateToScriptPageCommand, v => v.createScriptButton).DisposeWith(d);
+        }
+    }
+}
