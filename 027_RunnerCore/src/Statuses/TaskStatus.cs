@@ -14,6 +14,7 @@ namespace Runner.Core.Statuses
         Waiting,
         Complete,
         Failed,
-        Canceled
+        Canceled,
+        Expected
     }
 }

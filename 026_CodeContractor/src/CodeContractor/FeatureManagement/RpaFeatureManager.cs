@@ -43,7 +43,7 @@ namespace CodeContractor.FeatureManagement
 
                 // Outside tests the file-based manager is built and its flags loaded only on first
                 // use.
-                return _testManager ?? _manager.Value;
+                return (IRpaFeatureManager?)_testManager ?? _manager.Value;
             }
         }
 
