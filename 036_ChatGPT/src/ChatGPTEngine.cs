@@ -1,12 +1,10 @@
 using Embeddings;
 using GPT.Core;
-using GPT.Core.AbstractClasses;
 using GPT.Core.Models;
-using OpenAI.GPT3;
-using OpenAI.GPT3.Extensions;
-using OpenAI.GPT3.Managers;
-using OpenAI.GPT3.ObjectModels;
-using OpenAI.GPT3.ObjectModels.RequestModels;
+using Betalgo.Ranul.OpenAI;
+using Betalgo.Ranul.OpenAI.Managers;
+using Betalgo.Ranul.OpenAI.ObjectModels;
+using Betalgo.Ranul.OpenAI.ObjectModels.RequestModels;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Security;
@@ -28,17 +26,24 @@ public class ChatGPTEngine : IGPTEngine, IEmbeddingEngine, ISmartEngine
     private OpenAIService _openAIService;
 
     public Model Model { get; set; }
+
+    /// <summary>
+    /// Address of the OpenAI API (e.g. a local stand-in); null keeps the client's default. Read at
+    /// construction; defaults to the OPENAI_BASE_URL environment variable.
+    /// </summary>
+    public static string? BaseDomain { get; set; } = Environment.GetEnvironmentVariable("OPENAI_BASE_URL");
     
     public ChatGPTEngine(SecureString apiKeySecureString, Model model)
     {
         _apiKeySecureString = apiKeySecureString;
         Model = model;
         
-        var openAIOptions = new OpenAiOptions
+        var openAIOptions = new OpenAIOptions
         {
             ApiKey = new NetworkCredential("", _apiKeySecureString).Password,
             DefaultModelId = Model.EnumToString()
         };
+        if (!string.IsNullOrEmpty(BaseDomain)) openAIOptions.BaseDomain = BaseDomain;
 
         // Validate runs before the service is built, so bad options stop construction rather than
         // surfacing on the first request.
