@@ -2,7 +2,8 @@ using System.ComponentModel.DataAnnotations;
 using ExcelCellProperties.Properties;
 using Properties = ExcelCellProperties.Properties;
 
-namespace XLEnums
+namespace ExcelCellProperties;
+public static partial class XLEnums
 {
     /// <summary>
     /// Horizontal text placement within a cell. Members take implicit values in declaration order,

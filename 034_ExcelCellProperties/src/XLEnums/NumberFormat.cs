@@ -2,7 +2,8 @@ using System.ComponentModel.DataAnnotations;
 using ExcelCellProperties.Properties;
 using Properties = ExcelCellProperties.Properties;
 
-namespace XLEnums
+namespace ExcelCellProperties;
+public static partial class XLEnums
 {
     /// <summary>
     /// Number format category for a cell. Values follow declaration order: General 0, Number 1,

@@ -2,7 +2,8 @@ using System.ComponentModel.DataAnnotations;
 using ExcelCellProperties.Properties;
 using Properties = ExcelCellProperties.Properties;
 
-namespace XLEnums
+namespace ExcelCellProperties;
+public static partial class XLEnums
 {
     /// <summary>
     /// Specifies where text is vertically position within a cell.

@@ -1,7 +1,8 @@
 using ExcelCellProperties.Properties;
 using System.ComponentModel.DataAnnotations;
 
-namespace XLEnums
+namespace ExcelCellProperties;
+public static partial class XLEnums
 {
     public enum BoolWithUnchange
     {

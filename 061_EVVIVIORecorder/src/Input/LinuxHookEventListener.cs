@@ -70,15 +70,15 @@ namespace EVVIVIO.Recorder.Input
             }
 
             /// <summary>
-            /// Only these three keys are mapped. Any other code reports Zero, so consumers can tell
+            /// Only these three keys are mapped. Any other code reports NONE, so consumers can tell
             /// apart only Ctrl and Esc.
             /// </summary>
             public EmulatedKeyCode KeyCode => _eventCode.Code switch
             {
-                EventCode.LeftCtrl => EmulatedKeyCode.Control,
-                EventCode.RightCtrl => EmulatedKeyCode.RightControl,
-                EventCode.Esc => EmulatedKeyCode.Escape,
-                _ => EmulatedKeyCode.Zero
+                EventCode.LeftCtrl => EmulatedKeyCode.CONTROL,
+                EventCode.RightCtrl => EmulatedKeyCode.RCONTROL,
+                EventCode.Esc => EmulatedKeyCode.ESCAPE,
+                _ => EmulatedKeyCode.NONE
             };
         }
 

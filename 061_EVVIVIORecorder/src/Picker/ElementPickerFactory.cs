@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using BR.Recorder;
+using VALVINOR.Recorder;
 
 namespace EVVIVIO.Recorder.Picker
 {

@@ -1,10 +1,10 @@
-using BR.Recorder;
+using VALVINOR.Recorder;
 
 namespace EVVIVIO.Recorder.Picker
 {
     /// <summary>
     /// The registration of an <see cref="IElementPicker"/> that can be selected via a given
-    /// <see cref="BR.Recorder.RecorderOrPickerMode"/>.
+    /// <see cref="VALVINOR.Recorder.RecorderOrPickerMode"/>.
     /// </summary>
     /// <param name="PickerMode">The mode.</param>
     /// <param name="Factory">The element picker factory.</param>
