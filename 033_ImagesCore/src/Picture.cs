@@ -61,6 +61,18 @@ public sealed class Picture : IPicture, IDisposable
     } 
 
     /// <summary>
+    /// The encoded bytes; null when the picture was built from a bitmap.
+    /// </summary>
+    public byte[] RawImageData
+    {
+        get
+        {
+            ThrowIfDisposed();
+            return _rawImageData!;
+        }
+    }
+
+    /// <summary>
     /// Сохранение в длительное хранилище.
     /// </summary>
     public void Save(string filePath)

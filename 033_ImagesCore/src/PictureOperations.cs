@@ -213,15 +213,16 @@ public static class PictureOperations
         }
     }
 
-    public static List<BarcodeScannerResult> FindAllBarcodes(this Picture source, BarcodeFormat formats, bool autoRotate)
+    /// <param name="imageScale">Scale, in percent, at which the image is read.</param>
+    public static List<BarcodeScannerResult> FindAllBarcodes(this Picture source, BarcodeFormat formats, bool autoRotate, int imageScale = 100)
     {
         try
         {
             using (PictureHelper helper = new(source.Bitmap))
             {
                 // The helper's grayscale copy goes unused here; the barcode reader reads the
-                // original bitmap.
-                return helper.FindAllBarcodes(source.Bitmap, formats, autoRotate);
+                // original bitmap, copied at imageScale.
+                return helper.FindAllBarcodes(source.Bitmap, formats, autoRotate, imageScale);
             }
         }
         catch (Exception ex)

@@ -194,7 +194,7 @@ internal sealed class PictureHelper : IDisposable
     }
 
     [System.Runtime.Versioning.SupportedOSPlatform("windows")]
-    internal List<BarcodeScannerResult> FindAllBarcodes(Bitmap target, BarcodeFormat formats, bool autoRotate)
+    internal List<BarcodeScannerResult> FindAllBarcodes(Bitmap target, BarcodeFormat formats, bool autoRotate, int imageScale)
     {
         // Every flag set in the library's own enum is cast to the ZXing format with the same
         // value, so the two enums must stay numerically aligned.
@@ -211,7 +211,10 @@ internal sealed class PictureHelper : IDisposable
             TryInverted = autoRotate
         };
 
-        var results = reader.DecodeMultiple(target);
+        // The image is read at imageScale percent; result points are mapped back to the original size.
+        double scale = imageScale / 100d;
+        using var scaled = new Bitmap(target, (int)(target.Width * scale), (int)(target.Height * scale));
+        var results = reader.DecodeMultiple(scaled);
         var resultsList = new List<BarcodeScannerResult>();
         if (results != null)
         {
@@ -219,7 +222,7 @@ internal sealed class PictureHelper : IDisposable
             {
                 // Each barcode is reported by its top-most, then left-most, result point.
                 var point = item.ResultPoints.OrderBy(p => p.Y).ThenBy(p => p.X).First();
-                Point scaledPoint = new Point((int)point.X, (int)point.Y);
+                Point scaledPoint = new Point((int)(point.X / scale), (int)(point.Y / scale));
                 resultsList.Add(new BarcodeScannerResult()
                 {
                     Text = item.Text,
