@@ -3,6 +3,7 @@ using ObsaNex.Paths.Helpers;
 using PluginInstaller.Resources;
 using WebDriverManager;
 using WebDriverManager.Services;
+using WebDriverManager.Services.Impl;
 
 namespace PluginInstaller.InstallableExtension.SeleniumExtensionProvider;
 
@@ -39,7 +40,7 @@ public abstract partial class SeleniumExtensionProviderBase : ExtensionProvider
             var binaryService = new BinaryService();
             var variableService = new WebDriverManager.Services.Impl.VariableService();
             var driverManager = new DriverManager(binaryService, variableService);
-            driverManager.SetUpDriver(downloadUrl, executablePath);
+            driverManager.SetUpDriver(DriverDownloadMirror.Resolve(downloadUrl), executablePath);
             // The note stores GetLatestVersion(), not the version substituted into the download
             // URL.
             WriteDriverVersionToFile();

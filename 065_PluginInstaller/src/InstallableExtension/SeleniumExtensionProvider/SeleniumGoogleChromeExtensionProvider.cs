@@ -103,7 +103,7 @@ public sealed class SeleniumGoogleChromeExtensionProvider: SeleniumExtensionProv
     private async Task<string> GetContentFromUrlAsync(string url)
     {
         using var client = new HttpClient();
-        using var response = await client.GetAsync(url);
+        using var response = await client.GetAsync(DriverDownloadMirror.Resolve(url));
         response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
         return content;

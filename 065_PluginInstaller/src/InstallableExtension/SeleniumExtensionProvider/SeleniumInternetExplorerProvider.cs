@@ -31,7 +31,7 @@ public class SeleniumInternetExplorerProvider : SeleniumExtensionProviderBase
             {
                 wc.Headers.Add(HttpRequestHeader.Accept, "application/vnd.github.v3+json");
                 wc.Headers.Add(HttpRequestHeader.UserAgent, _assemblyUserAgent);
-                json = await wc.DownloadStringTaskAsync("https://api.github.com/repos/SeleniumHQ/selenium/releases");
+                json = await wc.DownloadStringTaskAsync(DriverDownloadMirror.Resolve("https://api.github.com/repos/SeleniumHQ/selenium/releases"));
             }
 
             return JsonConvert.DeserializeObject<List<GithubRelease>>(json);

@@ -31,7 +31,7 @@ public class SeleniumMozillaFirefoxExtensionProvider : SeleniumExtensionProvider
             {
                 wc.Headers.Add(HttpRequestHeader.Accept, "application/vnd.github.v3+json");
                 wc.Headers.Add(HttpRequestHeader.UserAgent, _assemblyUserAgent);
-                json = await wc.DownloadStringTaskAsync("https://api.github.com/repos/mozilla/geckodriver/releases");
+                json = await wc.DownloadStringTaskAsync(DriverDownloadMirror.Resolve("https://api.github.com/repos/mozilla/geckodriver/releases"));
             }
 
             return JsonConvert.DeserializeObject<List<GithubRelease>>(json);

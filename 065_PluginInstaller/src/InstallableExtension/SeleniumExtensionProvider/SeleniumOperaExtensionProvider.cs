@@ -35,7 +35,7 @@ namespace PluginInstaller.InstallableExtension.SeleniumExtensionProvider
                         client.Headers.Add(HttpRequestHeader.Accept, "application/vnd.github.v3+json");
                         client.Headers.Add(HttpRequestHeader.UserAgent, _assemblyUserAgent);
                         string responseGithub = await client.DownloadStringTaskAsync(
-                            "https://api.github.com/repos/operasoftware/operachromiumdriver/releases");
+                            DriverDownloadMirror.Resolve("https://api.github.com/repos/operasoftware/operachromiumdriver/releases"));
 
                         return JsonConvert.DeserializeObject<List<GithubRelease>>(responseGithub);
                     }

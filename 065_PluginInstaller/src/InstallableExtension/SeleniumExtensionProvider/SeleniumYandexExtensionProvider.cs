@@ -36,7 +36,7 @@ namespace PluginInstaller.InstallableExtension.SeleniumExtensionProvider
                         client.Headers.Add(HttpRequestHeader.Accept, "application/vnd.github.v3+json");
                         client.Headers.Add(HttpRequestHeader.UserAgent, _assemblyUserAgent);
                         responseGithub = await client.DownloadStringTaskAsync(
-                            "https://api.github.com/repos/yandex/YandexDriver/releases");
+                            DriverDownloadMirror.Resolve("https://api.github.com/repos/yandex/YandexDriver/releases"));
                     }
 
                     return JsonConvert.DeserializeObject<List<GithubRelease>>(responseGithub);
