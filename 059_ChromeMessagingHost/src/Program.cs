@@ -64,7 +64,7 @@ internal class Program
         // A missing NLog.config is generated first, so the load below always finds a file.
         if ( !File.Exists( nlogConfigFilePath ) )
         {
-            _ = CreateNLogFile.CreateFile( nlogConfigFilePath );
+            CreateNLogFile.CreateFile( nlogConfigFilePath );
         }
         _ = LogManager.Setup().LoadConfigurationFromFile( nlogConfigFilePath );
         try

@@ -569,7 +569,7 @@ namespace WebMessagingHost.Services
                 }
                 else
                 {
-                    _broadcastManager.StartHandling(instanceId, socketIds.ToArray());
+                    _broadcastManager.StartHandling(instanceId, socketIds.ToArray(), broadcastFunction);
                 }
             }
 

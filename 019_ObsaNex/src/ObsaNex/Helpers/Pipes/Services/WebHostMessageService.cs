@@ -254,7 +254,7 @@ public class WebHostMessageService : IWebHostMessageService
 
     private void OnMessageReceived(object? sender, PipeDataEventArgs e)
     {
-        PipeData? pipeData = e?.PipeData;
+        object? pipeData = e?.PipeData;
 
         // Any payload other than a DataMessage, including a null one, throws from the event
         // handler.

@@ -1,0 +1,63 @@
+using CodeContractor.FeatureManagement;
+using ObsaNex.Helpers.Pipes.Managers;
+using ObsaNex.Helpers.Pipes.Managers.Builders;
+using ObsaNex.Helpers.Pipes.Messages.DataContract;
+using ObsaNex.Helpers.Pipes.Options;
+using ObsaNex.Helpers.Pipes.Services;
+using ObsaNex.Helpers.Pipes.Utils;
+using ObsaNex.Helpers.StreamManagers;
+using Xunit;
+
+namespace Messaging.Tests;
+
+/// <summary>
+/// 019's robot-side client against a host made of 019's own echo server and pipe manager.
+/// </summary>
+public sealed class WebHostMessageServiceTests
+{
+    [Fact]
+    public async Task HandshakesOnTheEchoPipeThenGetsTheHostsReplyOnTheInstancePipes()
+    {
+        RpaFeatureManager.SetTestManager(Features.PointToPointChannel);
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        var echoServer = new PipeManager(new PipeManagerOptions
+        {
+            ManagerMode = PipeManagerMode.Second,
+            IsEchoServer = true,
+            EchoServerPipeName = PipeNameHelper.GetEchoServerPipeName(),
+        }, null, new DataContractStreamManager(PipeManager.DefaultTypes));
+        var handshake = new TaskCompletionSource<string>();
+        echoServer.MessageReceived += (_, e) => handshake.TrySetResult((string)e.PipeData);
+        _ = echoServer.ConnectAsync(cts.Token);
+        string instanceId = "none";
+        try
+        {
+            var service = new WebHostMessageService();
+            var reply = service.SendMessageAndWaitSourceAsync("{\"function\":\"getURL\"}", cts.Token);
+
+            instanceId = await handshake.Task.WaitAsync(cts.Token);
+            Assert.Equal(service.GetInstanceId(), instanceId);
+            var (first, second) = PipeNameHelper.GetPipeNames(instanceId);
+            IPipeManager host = new PipeManagerBuilder(PipeManagerMode.Second).WithNames(second, first).WithoutTimeout().WithoutPings().Build();
+            host.MessageReceived += (_, e) =>
+            {
+                if (e.PipeData is DataMessage request)
+                {
+                    _ = host.SendAsync(new DataMessage($"{{\"message\":{request.PipeData}}}"));
+                }
+            };
+            await host.ConnectAsync(cts.Token);
+
+            Assert.Equal("{\"message\":{\"function\":\"getURL\"}}", await reply);
+        }
+        finally
+        {
+            cts.Cancel();
+            // The managers keep their Unix sockets open for the process's life.
+            foreach (string socket in Directory.GetFiles(Path.GetTempPath(), $"CoreFxPipe_*{instanceId}"))
+            {
+                File.Delete(socket);
+            }
+        }
+    }
+}
