@@ -97,7 +97,7 @@ namespace MiraLia.ViewModels
             ErrorText = string.Empty;
             try
             {
-                var uiPathParsingSettings = new UIPathParsingSettings(_logger, UIPathConverter.UIPathStructure.Enums.ExpressionLanguage.Csharp, AddCommentStep);
+                var uiPathParsingSettings = new UIPathParsingSettings(_logger, UIPathConverter.UIPathStructure.Enums.ExpressionLanguage.CSharp, AddCommentStep);
                 var result = await UIPathParser.ParseFromFileAsync(FilePath, uiPathParsingSettings);
                 return result;
             }

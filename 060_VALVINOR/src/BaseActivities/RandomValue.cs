@@ -118,7 +118,7 @@ namespace VALVINOR.BaseActivities
                     case 2:
                         // GetRandomFileName returns a random name of the form name.ext, so this
                         // yields random letters and digits without touching disk.
-                        string fileName = Path.GetRandomFileName();
+                        string fileName = System.IO.Path.GetRandomFileName();
                         // Drops the dot and extension, keeping only the part before it.
                         ValueS = fileName.Remove(fileName.IndexOf("."));
                         return;

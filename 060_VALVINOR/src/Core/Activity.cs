@@ -267,7 +267,7 @@ namespace VALVINOR.Core
                 Description = de.Value ?? string.Empty;
             }
 
-            if (TryGetCustomAttribute<Path>(out var pa))
+            if (TryGetCustomAttribute<PathAttribute>(out var pa))
             {
                 Path = pa.Value ?? string.Empty;
             }

@@ -9,6 +9,13 @@ namespace VALVINOR.Enums
 
         File,
 
-        Directory
+        Directory,
+
+        /// <summary>
+        /// Either a file or a directory; the chooser offers both.
+        /// </summary>
+        All,
+
+        Other
     }
 }

@@ -8,5 +8,9 @@ namespace VALVINOR.Enums
         Windows,
         Linux,
         PartiallyLinux,
+        BotAgentOnWindows,
+        BotAgentOnLinux,
+        Server,
+        Development,
     }
 }

@@ -9,6 +9,11 @@ namespace VALVINOR.Enums
 
         Expression,
 
-        XPath
+        XPath,
+
+        /// <summary>
+        /// The value can only be edited in the full editor, not inline.
+        /// </summary>
+        Blocked
     }
 }

@@ -729,6 +729,15 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
     }
 
     /// <summary>
+    ///     Устанавливает XPath параметра шага по имени
+    /// </summary>
+    public void SetPropertyXPathSettings(string propertyName, VALVINOR.XPath.XPathSettings xpathSettings)
+    {
+        GetPropertyValue(GetProperty(propertyName)).XPathSettings = xpathSettings;
+        RaisePropertyChanged("Representation");
+    }
+
+    /// <summary>
     ///     Устанавливает опцию шага
     /// </summary>
     /// <param name="optionId">ID опции в StepOptions</param>
@@ -845,6 +854,11 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 
         UnSafeAdd(steps, withEvent);
     }
+
+    /// <summary>
+    ///     Вставляет шаг к детям на конкретный номер
+    /// </summary>
+    public void Insert(int index, AbstractStep step, bool withEvent = true) => Insert(index, new[] { step }, withEvent);
 
     /// <summary>
     ///     Вставляет шаг к детям на конкретный номер
@@ -1240,4 +1254,84 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
     {
         RaisePropertyChanged("Representation");
     }
+
+    #region Flowchart
+
+    [DataMember]
+    private float? _flowchartX;
+
+    [DataMember]
+    private float? _flowchartY;
+
+    [DataMember]
+    private float? _flowchartWidth;
+
+    [DataMember]
+    private float? _flowchartHeight;
+
+    /// <summary>
+    ///     Положение шага на блок-схеме (null, пока шаг там не размещён).
+    /// </summary>
+    public System.Numerics.Vector2? PositionOnFlowchart =>
+        _flowchartX.HasValue && _flowchartY.HasValue ? new System.Numerics.Vector2(_flowchartX.Value, _flowchartY.Value) : null;
+
+    public float? WidthOnFlowchart => _flowchartWidth;
+
+    public float? HeightOnFlowchart => _flowchartHeight;
+
+    /// <summary>
+    /// Stores the position; with notifyScript the change is raised at the root (undo). Returns
+    /// false when the position is unchanged.
+    /// </summary>
+    public bool SetFlowchartStepPosition(System.Numerics.Vector2? position, bool notifyScript)
+    {
+        var oldPosition = PositionOnFlowchart;
+        if (oldPosition == position)
+        {
+            return false;
+        }
+
+        _flowchartX = position?.X;
+        _flowchartY = position?.Y;
+        RaisePropertyChanged(nameof(PositionOnFlowchart));
+
+        if (notifyScript)
+        {
+            RaiseRootStepManipulationEvent(this, new FlowchartStepPositionChangedEventArgs(this, oldPosition, position));
+        }
+
+        return true;
+    }
+
+    public void SetFlowchartStepSize(float width, float height, bool notifyScript)
+    {
+        var oldWidth = _flowchartWidth;
+        var oldHeight = _flowchartHeight;
+        if (oldWidth == width && oldHeight == height)
+        {
+            return;
+        }
+
+        _flowchartWidth = width;
+        _flowchartHeight = height;
+        RaisePropertyChanged(nameof(WidthOnFlowchart));
+        RaisePropertyChanged(nameof(HeightOnFlowchart));
+
+        if (notifyScript)
+        {
+            RaiseRootStepManipulationEvent(this, new FlowchartStepSizeChangedEventArgs(this, oldWidth, oldHeight, width, height));
+        }
+    }
+
+    public void RaiseFlowchartStepsDragged(IEnumerable<FlowchartStepDragData> stepsDragData)
+    {
+        RaiseRootStepManipulationEvent(this, new FlowchartStepsDragEventArgs(stepsDragData));
+    }
+
+    public void RaiseComplexStepManipulationEvent(ComplexStepManipulationEventArgs args)
+    {
+        RaiseRootStepManipulationEvent(this, args);
+    }
+
+    #endregion
 }

@@ -1,5 +1,4 @@
 using VALVINOR.IO;
-using EVVIVIO.RPA.Contracts.SignalR.Contracts.Connections;
 using EVVIVIO.RPA.Contracts.SignalR.Model;
 
 namespace VALVINOR.Master

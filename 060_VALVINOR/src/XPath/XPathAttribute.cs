@@ -178,7 +178,7 @@ namespace VALVINOR.XPath
             }
         }
 
-        string IScriptExpression.Expression => this.Value;
+        string IScriptExpression.Expression { get => this.Value; set => this.Value = value; }
 
         /// <summary>
         /// Создает в памяти новый объект <see cref="XPathAttribute"/>.

@@ -93,11 +93,11 @@ namespace UIPathConverter.UIPathStructure
             script.Arguments.AddRange(await UIPathArgument.ParseScriptArgumentsAsync(arguments, namespaceManager, parsingResult));
             logger?.Info($"Script arguments parsed: {script.Arguments.Count} items");
 
-            // The translator must know the references and arguments before any container is
+            // The translator must know the imported namespaces and arguments before any container is
             // parsed, because the container parsers translate expressions as they go.
             if (expressionLanguage == ExpressionLanguage.VisualBasic)
             {
-                VisualBasicToCSharpExpressionTranslator.Initialize(script.ReferencesForImplementation, script.Arguments);
+                VisualBasicToCSharpExpressionTranslator.Initialize(script.NamespacesForImplementation, script.Arguments);
             }
 
             // All three lookups run, but only the first match wins, in this order: Sequence,

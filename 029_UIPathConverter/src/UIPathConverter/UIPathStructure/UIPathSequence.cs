@@ -73,7 +73,7 @@ namespace UIPathConverter.UIPathStructure
                         if ((innerActivities[0] as UIPathActivity) != null)
                         {
                             if (!((innerActivities[0] as UIPathActivity)?.Parameters.ContainsKey(attr2.Name)).GetValueOrDefault())
-                                ((innerActivities[0] as UIPathActivity)?.Parameters.Add(attr2.Name, attr2.Value));
+                                (innerActivities[0] as UIPathActivity)?.Parameters.Add(attr2.Name, attr2.Value);
                         }
                     }
                 }

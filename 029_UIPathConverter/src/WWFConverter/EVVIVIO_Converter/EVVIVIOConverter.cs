@@ -78,8 +78,8 @@ namespace WWFConverter.EVVIVIO_Converter
             foreach (var resource in uipathProject.Resources)
             {
                 // The relative path is found by removing the source root text and the leading
-                // backslash. For example, C:\src\Data\a.xlsx under C:\src becomes Data\a.xlsx.
-                var resourceRelativePath = resource.FullName.Replace(baseDirInfo.FullName, "").TrimStart('\\');
+                // separator (\ or /). For example, C:\src\Data\a.xlsx under C:\src becomes Data\a.xlsx.
+                var resourceRelativePath = resource.FullName.Replace(baseDirInfo.FullName, "").TrimStart('\\', '/');
                 var resourceTargetPath = System.IO.Path.Combine(projectFile.Directory.FullName, resourceRelativePath);
                 System.IO.Directory.CreateDirectory(new System.IO.FileInfo(resourceTargetPath).Directory.FullName);
                 System.IO.File.Copy(resource.FullName, resourceTargetPath, true);
@@ -90,7 +90,7 @@ namespace WWFConverter.EVVIVIO_Converter
                 var script = ConvertScript(uipathScript, settings);
                 // Scripts keep their folder layout relative to the project root, the same way
                 // resources do.
-                var scriptRelativePath = uipathScript.FilePath.Replace(baseDirInfo.FullName, "").TrimStart('\\');
+                var scriptRelativePath = uipathScript.FilePath.Replace(baseDirInfo.FullName, "").TrimStart('\\', '/');
                 var scriptTargetPath = System.IO.Path.Combine(targetDirectory, scriptRelativePath);
                 // Every ".xaml" occurrence in the path is replaced, including one inside a folder
                 // name, not only the extension.

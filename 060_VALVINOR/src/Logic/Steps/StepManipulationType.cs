@@ -14,5 +14,13 @@ namespace VALVINOR.Logic.Steps
         PropertyValueChanged,
 
         SettingPropertyChanged,
+
+        Complex,
+
+        FlowchartStepPositionChanged,
+
+        FlowchartStepsDragged,
+
+        FlowchartStepSizeChanged,
     }
 }

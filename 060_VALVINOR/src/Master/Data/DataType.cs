@@ -14,5 +14,7 @@ namespace VALVINOR.Master.Data
         SecureData = 3,
 
         AuthCredential = 4,
+
+        Credential2Step = 5,
     }
 }

@@ -1,0 +1,9 @@
+namespace UIPathConverter.UIPathStructure.Enums
+{
+    public enum FlowNodeType
+    {
+        Step,
+        Decision,
+        Switch
+    }
+}

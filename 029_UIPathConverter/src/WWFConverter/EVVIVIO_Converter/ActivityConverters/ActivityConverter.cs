@@ -1,0 +1,39 @@
+using VALVINOR;
+using UIPathConverter.UIPathStructure;
+
+namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
+{
+    /// <summary>
+    /// Converts the activities of one element name (UIPathKeyword) into EVVIVIO steps.
+    /// </summary>
+    internal abstract class ActivityConverter
+    {
+        /// <summary>
+        /// The converters in lookup order; an activity none of them takes becomes a comment step.
+        /// </summary>
+        internal static IReadOnlyList<ActivityConverter> AvailableConverters { get; } = new ActivityConverter[]
+        {
+            new AssignConverter(),
+            new IfConverter()
+        };
+
+        internal abstract string UIPathKeyword { get; }
+
+        internal abstract ScriptBuilder AddEvvivioActivityStep(ScriptBuilder scriptBuilder, UIPathActivity activity, ConverterSettings settings);
+
+        /// <summary>
+        /// A property of the activity (argument or attribute) as a C# expression: "[x + 1]" becomes
+        /// "x + 1"; plain text of a String argument becomes a verbatim string literal.
+        /// </summary>
+        protected static string GetExpression(UIPathActivity activity, string propertyName)
+        {
+            var argument = activity.InArguments.Concat(activity.OutArguments).FirstOrDefault(a => a.Name == propertyName);
+            var value = argument?.DefaultValue ?? (activity.Parameters.TryGetValue(propertyName, out var parameter) ? parameter : null);
+            if (value == null)
+                return "";
+            if (value.StartsWith("[") && value.EndsWith("]"))
+                return value.Substring(1, value.Length - 2);
+            return argument?.XAMLTypeName == "x:String" ? "@\"" + value.Replace("\"", "\"\"") + "\"" : value;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WWFConverter.UIPathParser.ParsingResult
+{
+    public enum ParsingType
+    {
+        Project,
+        Script
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace VALVINOR.Master.Queues
+{
+    /// <summary>
+    /// Request body for pushing a draft element into a queue. InputData and Table are JSON text.
+    /// </summary>
+    public class PushDraftElementToQueueRequest
+    {
+        public string QueueName { get; set; }
+
+        public string Data { get; set; }
+
+        public int Priority { get; set; }
+
+        public DateTime? PostponeDate { get; set; }
+
+        public DateTime? DeadlineDate { get; set; }
+
+        public string Comment { get; set; }
+
+        public string Reference { get; set; }
+
+        public bool IsReferenceUnique { get; set; }
+
+        public string InputData { get; set; }
+
+        public string Table { get; set; }
+
+        public int? SlaTotal { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the licence base type of the in-house QLicense library (not served by any registry).
+namespace QLicense.Base
+{
+    /// <summary>
+    /// Base of the licence types a licence string is parsed into.
+    /// </summary>
+    public abstract class LicenseEntity
+    {
+    }
+}

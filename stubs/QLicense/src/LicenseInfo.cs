@@ -1,0 +1,13 @@
+// Stand-in for QLicense.LicenseInfo from the in-house QLicense library (not served by any registry).
+namespace QLicense
+{
+    /// <summary>
+    /// Result of a licence check: its status and a message explaining it.
+    /// </summary>
+    public class LicenseInfo
+    {
+        public LicenseStatus Status { get; set; } = LicenseStatus.INVALID;
+
+        public string ValidationMsg { get; set; }
+    }
+}
