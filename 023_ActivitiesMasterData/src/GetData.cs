@@ -19,7 +19,7 @@ namespace Activities.Master.Data
 		/// </summary>
 		[LocalizableScreenName("GetData_Value_ScreenName", typeof(Properties.Resources))]
 		[LocalizableDescription("GetData_Value_Description", typeof(Properties.Resources))]
-		[IsOut(IsShownOnDesigner: true, IsGoneAfterFlowchart: false)]
+		[IsOut(true, false)]
 		public string? Value { get; set; }
 
 		/// <summary>
@@ -60,10 +60,10 @@ namespace Activities.Master.Data
 			switch (optionID)
 			{
 				case (int)DataActivityOptions.ById:
-					return Properties.Resources.GetData_Representation_Option0;
+					return Activities.Master.Data.Properties.Resources.GetData_Representation_Option0;
 
 				case (int)DataActivityOptions.ByKey:
-					return Properties.Resources.GetData_Representation_Option1;
+					return Activities.Master.Data.Properties.Resources.GetData_Representation_Option1;
 
 				default:
 					throw new ArgumentOutOfRangeException(nameof(optionID));

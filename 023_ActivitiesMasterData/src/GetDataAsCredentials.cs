@@ -42,7 +42,7 @@ namespace Activities.Master.Data
 		/// </summary>
 		[LocalizableScreenName("GetDataAsCredentials_Login_ScreenName", typeof(Properties.Resources))]
 		[LocalizableDescription("GetDataAsCredentials_Login_Description", typeof(Properties.Resources))]
-		[IsOut(IsShownOnDesigner: true, IsGoneAfterFlowchart: false)]
+		[IsOut(true, false)]
 		[Options((int) DataActivityOptions.ById, (int) DataActivityOptions.ByKey)]
 		public SecureString? Login { get; set; }
 
@@ -51,7 +51,7 @@ namespace Activities.Master.Data
 		/// </summary>
 		[LocalizableScreenName("GetDataAsCredentials_LoginNonSecure_ScreenName", typeof(Properties.Resources))]
 		[LocalizableDescription("GetDataAsCredentials_LoginNonSecure_Description", typeof(Properties.Resources))]
-		[IsOut(IsShownOnDesigner: true, IsGoneAfterFlowchart: false)]
+		[IsOut(true, false)]
 		[Options((int) DataActivityOptions.ById2, (int) DataActivityOptions.ByKey2)]
 		public string? LoginNonSecure { get; set; }
 
@@ -60,7 +60,7 @@ namespace Activities.Master.Data
 		/// </summary>
 		[LocalizableScreenName("GetDataAsCredentials_Password_ScreenName", typeof(Properties.Resources))]
 		[LocalizableDescription("GetDataAsCredentials_Password_Description", typeof(Properties.Resources))]
-		[IsOut(IsShownOnDesigner: true, IsGoneAfterFlowchart: false)]
+		[IsOut(true, false)]
 		public SecureString? Password { get; set; }
 
 		/// <summary>
@@ -130,12 +130,12 @@ namespace Activities.Master.Data
 		{
 			if (IsById(optionID))
 			{
-				return Properties.Resources.GetData_Representation_Option0;
+				return Activities.Master.Data.Properties.Resources.GetData_Representation_Option0;
 			}
 
 			if (IsByKey(optionID))
 			{
-				return Properties.Resources.GetData_Representation_Option1;
+				return Activities.Master.Data.Properties.Resources.GetData_Representation_Option1;
 			}
 
 			throw new ArgumentOutOfRangeException(nameof(optionID));

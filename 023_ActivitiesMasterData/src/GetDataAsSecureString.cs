@@ -21,7 +21,7 @@ namespace Activities.Master.Data
 		/// </summary>
 		[LocalizableScreenName("GetDataAsSecureString_Value_ScreenName", typeof(Properties.Resources))]
 		[LocalizableDescription("GetDataAsSecureString_Value_Description", typeof(Properties.Resources))]
-		[IsOut(IsShownOnDesigner: true, IsGoneAfterFlowchart: false)]
+		[IsOut(true, false)]
 		public SecureString? Value { get; set; }
 
 		/// <summary>
@@ -63,10 +63,10 @@ namespace Activities.Master.Data
 			switch (optionID)
 			{
 				case (int)DataActivityOptions.ById:
-					return Properties.Resources.GetData_Representation_Option0;
+					return Activities.Master.Data.Properties.Resources.GetData_Representation_Option0;
 
 				case (int)DataActivityOptions.ByKey:
-					return Properties.Resources.GetData_Representation_Option1;
+					return Activities.Master.Data.Properties.Resources.GetData_Representation_Option1;
 
 				default:
 					throw new ArgumentOutOfRangeException(nameof(optionID));

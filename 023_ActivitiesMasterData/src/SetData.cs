@@ -56,10 +56,10 @@ namespace Activities.Master.Data
 			switch (optionID)
 			{
 				case (int)DataActivityOptions.ById:
-					return Properties.Resources.SetData_Representation_Option0;
+					return Activities.Master.Data.Properties.Resources.SetData_Representation_Option0;
 
 				case (int)DataActivityOptions.ByKey:
-					return Properties.Resources.SetData_Representation_Option1;
+					return Activities.Master.Data.Properties.Resources.SetData_Representation_Option1;
 
 				default:
 					throw new ArgumentOutOfRangeException(nameof(optionID));

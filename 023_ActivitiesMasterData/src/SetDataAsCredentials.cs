@@ -102,10 +102,10 @@ namespace Activities.Master.Data
 		/// text.
 		/// </summary>
 		public override string GetRepresentation(int? optionID) => optionID switch {
-			(int) DataActivityOptions.ById => Properties.Resources.SetDataAsCredentials_Representation_Option0,
-			(int) DataActivityOptions.ByKey => Properties.Resources.SetDataAsCredentials_Representation_Option1,
-			(int) DataActivityOptions.ById2 => Properties.Resources.SetDataAsCredentials_Representation_Option2,
-			(int) DataActivityOptions.ByKey2 => Properties.Resources.SetDataAsCredentials_Representation_Option3,
+			(int) DataActivityOptions.ById => Activities.Master.Data.Properties.Resources.SetDataAsCredentials_Representation_Option0,
+			(int) DataActivityOptions.ByKey => Activities.Master.Data.Properties.Resources.SetDataAsCredentials_Representation_Option1,
+			(int) DataActivityOptions.ById2 => Activities.Master.Data.Properties.Resources.SetDataAsCredentials_Representation_Option2,
+			(int) DataActivityOptions.ByKey2 => Activities.Master.Data.Properties.Resources.SetDataAsCredentials_Representation_Option3,
 			_ => throw new ArgumentOutOfRangeException(nameof(optionID)),
 		};
 	}

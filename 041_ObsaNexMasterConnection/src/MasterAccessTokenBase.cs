@@ -31,7 +31,7 @@ internal abstract class MasterAccessTokenBase : IAccessToken, IDisposable
     }
 
     [MemberNotNullWhen(true, nameof(_value), nameof(_validFrom), nameof(_validTo))]
-    public bool IsInitialized { get; }
+    public bool IsInitialized => _value != null;
 
     /// <summary>
     /// These throw until a refresh succeeds, and again after Deinitialize.

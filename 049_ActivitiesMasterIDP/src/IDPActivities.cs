@@ -5,7 +5,6 @@ using VALVINOR.Enums;
 using VALVINOR.Master;
 using Images.Core;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Internal;
 using Activities.Master.IDP.Properties;
 using VALVINOR.Master.IDP;
 
@@ -98,7 +97,7 @@ public abstract class IDPActivityBase : Activity
 
                 // Only the file name, with its extension, is sent. The directory part never leaves
                 // this machine.
-                filename = Path.GetFileName(picturePath);
+                filename = System.IO.Path.GetFileName(picturePath);
                 break;
             case 2:
                 ArgumentNullException.ThrowIfNull(pictureBytes);

@@ -5,7 +5,6 @@ using VALVINOR.Core.Attributes;
 using VALVINOR.Master;
 using VALVINOR.Master.Exceptions;
 using VALVINOR.Master.Queues;
-using VALVINOR.Master.Storages;
 
 using JetBrains.Annotations;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VALVINOR;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
-using VALVINOR.Core.ConvertJson;
 using VALVINOR.Master;
 using VALVINOR.Master.Exceptions;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using VALVINOR.Core.Attributes;
-using VALVINOR.Core.ConvertJson;
 using VALVINOR.Master;
 using VALVINOR.Master.Enum;
 using VALVINOR.Master.Exceptions;
@@ -138,10 +137,10 @@ namespace Activities.Queues
             int? priority = null;
             if (Priority != QueueItemPriorityForGet.No)
                 priority = (int)Priority;
-            // The get-side error type maps onto the stored enum: Empty gives no filter, Technical
+            // The get-side error type maps onto the stored enum: No gives no filter, Technical
             // maps to Technical, and every other value maps to Business.
             Enums.QueueItemErrorType? queueItemErrorType = null;
-            if (QueueItemErrorType != QueueItemErrorTypeForGet.Empty)
+            if (QueueItemErrorType != QueueItemErrorTypeForGet.No)
                 queueItemErrorType = QueueItemErrorType == QueueItemErrorTypeForGet.Technical ? Enums.QueueItemErrorType.Technical : Enums.QueueItemErrorType.Business;
 			// A zero or negative MaxItems means no limit; the property itself is overwritten, so a
 			// later run of the same step also sees int.MaxValue.

@@ -4,6 +4,7 @@ using Activities.Queues.Properties;
 using VALVINOR;
 using VALVINOR.Master;
 using VALVINOR.Master.Exceptions;
+using VALVINOR.Core.Attributes;
 using VALVINOR.Master.FormModels;
 using VALVINOR.Master.Queues;
 using Newtonsoft.Json;

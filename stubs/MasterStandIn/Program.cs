@@ -1,0 +1,116 @@
+// Stand-in for the EVVIVIO Master orchestrator (not rebuilt). It issues JWTs for the users it holds,
+// serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects,
+// tasks, data and credentials, queues) from in-memory data that the calls change. It never lends a licence.
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.IdentityModel.Tokens;
+
+namespace MasterStandIn;
+
+public static class StandInServer
+{
+    public const string Version = "1.40.0";
+
+    public static Task Main(string[] args) => Build(args).RunAsync();
+
+    /// <summary>
+    /// Settings: --urls (default http://127.0.0.1:5080), --User and --Password (default admin/admin).
+    /// </summary>
+    public static WebApplication Build(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(args);
+        builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
+        var store = new Store(builder.Configuration["User"] ?? "admin", builder.Configuration["Password"] ?? "admin");
+        var key = new SymmetricSecurityKey(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
+        builder.Services.AddSingleton(store);
+        builder.Services.AddSignalR();
+        builder.Services.AddAuthorization();
+        builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
+        {
+            o.TokenValidationParameters = new TokenValidationParameters
+            {
+                ValidateIssuer = false, ValidateAudience = false, IssuerSigningKey = key
+            };
+            // Hub clients send the token in the query string.
+            o.Events = new JwtBearerEvents
+            {
+                OnMessageReceived = c =>
+                {
+                    var t = c.Request.Query["access_token"];
+                    if (!string.IsNullOrEmpty(t) && c.HttpContext.Request.Path.StartsWithSegments("/runnerHub"))
+                        c.Token = t;
+                    return Task.CompletedTask;
+                }
+            };
+        });
+
+        var app = builder.Build();
+        app.UseAuthentication();
+        app.UseAuthorization();
+
+        string Issue(string user) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
+            claims: new[] { new Claim(ClaimTypes.Name, user) }, notBefore: DateTime.UtcNow,
+            expires: DateTime.UtcNow.AddHours(1), signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256)));
+
+        app.MapPost("/api/token", (JsonElement body) =>
+        {
+            var login = Str(body, "username");
+            return store.CheckUser(login, Str(body, "password"))
+                ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(login!) })
+                : Results.Text("Invalid login or password.", statusCode: 401);
+        });
+        app.MapGet("/api/version", () => Results.Text(Version));
+        app.MapHub<RunnerHub>("/runnerHub").RequireAuthorization();
+
+        var api = app.MapGroup("/api").RequireAuthorization();
+        api.MapGet("/Projects", () => Results.Json(new { projects = store.Projects.Values }));
+        api.MapGet("/Projects/{id:int}", (int id) => store.Projects.TryGetValue(id, out var p) ? Results.Json(p) : Results.NotFound());
+        api.MapGet("/Projects/{id:int}/download", (int id, string version) =>
+            store.Projects.TryGetValue(id, out var p) && p.ProjectVersions.FirstOrDefault(v => v.Version == version) is { } v
+                ? Results.Json(new { name = p.Name, compressedContent = v.Content })
+                : Results.Text("Project version not found.", statusCode: 404));
+
+        api.MapGet("/Tasks", () => Results.Json(store.Tasks.Values.Select(t => new { t.Id, t.Name, t.Description, t.GroupNames, t.TaskQueueId })));
+        api.MapPost("/Tasks/{id:int}/start", (int id) => store.StartTask(id));
+        api.MapPost("/Tasks/{id:int}/stop", (int id) => store.StopTask(id));
+
+        api.MapGet("/Data/{id:int}", (int id) => Value(store.Data.Values.FirstOrDefault(d => d.Id == id && !d.IsCredential)));
+        api.MapGet("/Data/byKey/{key}", (string key) => Value(store.Data.GetValueOrDefault(key) is { IsCredential: false } d ? d : null));
+        api.MapGet("/Credentials/{id:int}", (int id) => Value(store.Data.Values.FirstOrDefault(d => d.Id == id && d.IsCredential)));
+        api.MapGet("/Credentials/byKey/{key}", (string key) => Value(store.Data.GetValueOrDefault(key) is { IsCredential: true } d ? d : null));
+        api.MapPut("/Data/{id:int}", (int id, string value) => Set(store.Data.Values.FirstOrDefault(d => d.Id == id && !d.IsCredential), value));
+        api.MapPut("/Data/byKey/{key}", (string key, string value) => Set(store.Data.GetValueOrDefault(key) is { IsCredential: false } d ? d : null, value));
+
+        api.MapPost("/Queues/PushElementExt", (JsonElement body) => Results.Json(store.Push(body)));
+        api.MapGet("/Queues/GetElementExt", (string queueName) => store.Take(queueName) is { } item ? Results.Json(item) : Results.NoContent());
+        api.MapPost("/Queues/ConfirmQueueItemProcessFinishExt", (JsonElement body) => store.Confirm(body));
+        api.MapGet("/Queues/GetQueueItemStatus", (int id) =>
+            store.QueueItems.TryGetValue(id, out var i) ? Results.Text(i.Status.ToString()) : Results.Text("Queue item not found.", statusCode: 404));
+        return app;
+    }
+
+    private static string? Str(JsonElement e, string name) => Store.Get(e, name);
+
+    private static IResult Value(DataEntry? d) => d == null ? Results.Text("Data not found.", statusCode: 404) : Results.Text(d.Value);
+
+    private static IResult Set(DataEntry? d, string value)
+    {
+        if (d == null) return Results.Text("Data not found.", statusCode: 404);
+        lock (d) d.Value = value;
+        return Results.Ok();
+    }
+}
+
+/// <summary>The runner hub: it records the runner's machine info and refuses to lend licences.</summary>
+public class RunnerHub(Store store) : Hub
+{
+    public void UpdateRunnerInfoExtAsync(JsonElement clientInfo) => store.RunnerInfo[Context.ConnectionId] = clientInfo;
+
+    public string GetLicense() => throw new HubException("No competitive licence is available on this server.");
+
+    public void UnlockLicense(string key) => throw new HubException("No licence with this key was lent.");
+}

@@ -1,0 +1,138 @@
+// Stand-in for the Master orchestrator's database: users, projects, tasks, data and queue items
+// held in memory.
+using System.Collections.Concurrent;
+using System.Text.Json;
+
+namespace MasterStandIn;
+
+public record ProjectVersion(int Id, string Version, int FileSize, bool IsActual, string Content);
+public record Project(int Id, string Name, int ActiveVersionId, List<ProjectVersion> ProjectVersions);
+public record TaskEntry(int Id, string Name, string Description, string[] GroupNames, int? TaskQueueId)
+{
+    public bool Running { get; set; }
+}
+public class DataEntry(int id, string key, string value, bool isCredential)
+{
+    public int Id { get; } = id;
+    public string Key { get; } = key;
+    public string Value { get; set; } = value;
+    public bool IsCredential { get; } = isCredential;
+}
+public class QueueEntry
+{
+    public int Id { get; set; }
+    public string QueueName { get; set; } = "";
+    public string? Data { get; set; }
+    public string? InputData { get; set; }
+    public string? OutputData { get; set; }
+    public string? Reference { get; set; }
+    public string? Comment { get; set; }
+    public int Priority { get; set; }
+    public int Status { get; set; }
+    public string? ErrorComment { get; set; }
+    public DateTime CreationTime { get; set; }
+}
+
+public class Store
+{
+    private readonly string _user;
+    private readonly string _password;
+    private int _nextItemId;
+
+    public Store(string user, string password)
+    {
+        _user = user;
+        _password = password;
+        var content = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("demo project"));
+        Projects[1] = new Project(1, "Demo", 2, new()
+        {
+            new(1, "1.0.0", 12, false, content),
+            new(2, "1.1.0", 12, true, content)
+        });
+        Tasks[1] = new TaskEntry(1, "Demo task", "Runs the demo project", new[] { "Default" }, null);
+        Data["greeting"] = new DataEntry(1, "greeting", "hello", false);
+        Data["mail"] = new DataEntry(2, "mail", "robot:secret", true);
+    }
+
+    public ConcurrentDictionary<int, Project> Projects { get; } = new();
+    public ConcurrentDictionary<int, TaskEntry> Tasks { get; } = new();
+    public ConcurrentDictionary<string, DataEntry> Data { get; } = new();
+    public ConcurrentDictionary<int, QueueEntry> QueueItems { get; } = new();
+    public ConcurrentDictionary<string, JsonElement> RunnerInfo { get; } = new();
+
+    public bool CheckUser(string? login, string? password) => login == _user && password == _password;
+
+    /// <summary>Status values follow VALVINOR.Master.Enum.StartTaskStatus (0 Success, 2 already in progress).</summary>
+    public IResult StartTask(int id)
+    {
+        if (!Tasks.TryGetValue(id, out var t)) return Results.Text("Task not found.", statusCode: 404);
+        lock (t)
+        {
+            if (t.Running) return Results.Json(new { status = 2, message = "Task is already in progress." });
+            t.Running = true;
+        }
+        return Results.Json(new { status = 0, message = "Task started." });
+    }
+
+    public IResult StopTask(int id)
+    {
+        if (!Tasks.TryGetValue(id, out var t)) return Results.Text("Task not found.", statusCode: 404);
+        lock (t)
+        {
+            if (!t.Running) return Results.Text("Task is not running.");
+            t.Running = false;
+        }
+        return Results.Text("Task stopped.");
+    }
+
+    public QueueEntry Push(JsonElement body)
+    {
+        var item = new QueueEntry
+        {
+            Id = Interlocked.Increment(ref _nextItemId),
+            QueueName = Get(body, "QueueName") ?? "",
+            Data = Get(body, "Data"),
+            InputData = Get(body, "InputData"),
+            Reference = Get(body, "Reference"),
+            Comment = Get(body, "Comment"),
+            Priority = Prop(body, "Priority") is { ValueKind: JsonValueKind.Number } p ? p.GetInt32() : 0,
+            CreationTime = DateTime.UtcNow
+        };
+        QueueItems[item.Id] = item;
+        return item;
+    }
+
+    /// <summary>Hands out the oldest new item of the queue, highest priority first, and marks it Processing.</summary>
+    public QueueEntry? Take(string queueName)
+    {
+        lock (QueueItems)
+        {
+            var item = QueueItems.Values.Where(i => i.QueueName == queueName && i.Status == 0)
+                .OrderByDescending(i => i.Priority).ThenBy(i => i.Id).FirstOrDefault();
+            if (item != null) item.Status = 1;
+            return item;
+        }
+    }
+
+    public IResult Confirm(JsonElement body)
+    {
+        if (Prop(body, "Id") is not { ValueKind: JsonValueKind.Number } id || !QueueItems.TryGetValue(id.GetInt32(), out var item))
+            return Results.Text("Queue item not found.", statusCode: 404);
+        if (item.Status != 1)
+            return Results.Text("Queue item is not being processed.", statusCode: 400);
+        var ok = Prop(body, "IsSuccess") is { ValueKind: JsonValueKind.True };
+        item.Status = ok ? 2 : 3;
+        item.ErrorComment = Get(body, "ErrorComment");
+        item.OutputData = Get(body, "OutputData");
+        return Results.Ok();
+    }
+
+    /// <summary>Clients send both camelCase (Refit) and PascalCase (plain System.Text.Json) names.</summary>
+    internal static JsonElement? Prop(JsonElement e, string name)
+        => e.ValueKind == JsonValueKind.Object
+            ? e.EnumerateObject().Where(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)).Select(p => (JsonElement?)p.Value).FirstOrDefault()
+            : null;
+
+    internal static string? Get(JsonElement e, string name)
+        => Prop(e, name) is { ValueKind: JsonValueKind.String } p ? p.GetString() : null;
+}
