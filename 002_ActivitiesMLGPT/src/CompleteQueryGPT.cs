@@ -49,7 +49,7 @@ namespace Activities.ML.GPT
         /// The answer to the query.
         /// </summary>
         [LocalizableScreenName("CompleteQueryGPT_Answer_ScreenName", typeof(Properties.Resources)), LocalizableDescription("CompleteQueryGPT_Answer_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public string Answer { get; set; }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Activities.ML.GPT
         /// A dictionary containing the found entities. The keys are the entity names, the values descriptions of the entities.
         /// </summary>
         [LocalizableScreenName("EntityExtractionGPT_Result_ScreenName", typeof(Properties.Resources)), LocalizableDescription("EntityExtractionGPT_Result_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public Dictionary<string, string> Result { get; set; }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Activities.ML.GPT
         /// The embedding vector.
         /// </summary>
 		[LocalizableScreenName("GetEmbeddings_Embeddings_ScreenName", typeof(Properties.Resources)), LocalizableDescription("GetEmbeddings_Embeddings_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public global::Embeddings.Models.VectorEmbeddings Embeddings { get; set; }
 
         /// <summary>

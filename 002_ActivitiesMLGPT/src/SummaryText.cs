@@ -29,7 +29,7 @@ namespace Activities.ML.GPT
         /// The resulting summary.
         /// </summary>
         [LocalizableScreenName("SummaryText_Summary_ScreenName", typeof(Properties.Resources)), LocalizableDescription("SummaryText_Summary_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public string Summary { get; set; }
 
         /// <summary>

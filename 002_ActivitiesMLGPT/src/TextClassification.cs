@@ -38,14 +38,14 @@ namespace Activities.ML.GPT
         /// The chosen label.
         /// </summary>
         [LocalizableScreenName("TextClassification_ResultClass_ScreenName", typeof(Properties.Resources)), LocalizableDescription("TextClassification_ResultClass_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public string ResultClass { get; set; }
 
         /// <summary>
         /// How sure is the engine about this choice. If below a certain threshold the result can be assumed to be incorrect.
         /// </summary>
         [LocalizableScreenName("TextClassification_Accuracy_ScreenName", typeof(Properties.Resources)), LocalizableDescription("TextClassification_Accuracy_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public int Accuracy { get; set; }
 
         /// <summary>

@@ -475,7 +475,7 @@ public class LocalDependencyService : ILocalDependencyService
 
         var fileSaver = new FileSaver(filePath);
         Exception? exception = null;
-        var project = fileSaver.ReadProject(ref exception);
+        var project = fileSaver.ReadProject(out exception);
         if (project == null || exception != null)
         {
             return false;

@@ -5,8 +5,8 @@ namespace Activities.ML.GPT.Actions
 {
     public abstract class BaseGPTDataTableActivity : BaseGPTActivityWithEngine
     {
-        [LocalizableScreenName(nameof(Properties.Resources.BaseGPTDataTableActivity_DataTable_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.BaseGPTDataTableActivity_DataTable_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.BaseGPTDataTableActivity_DataTable_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.BaseGPTDataTableActivity_DataTable_Description), typeof(Properties.Resources))]
         [IsRequired(true)]
         public DataTable DataTable { get; set; }
     }

@@ -1,6 +1,5 @@
 using VALVINOR.Core.Attributes;
 using VALVINOR.Engine;
-using VALVINOR.Engine.Core.EventArgs;
 using VALVINOR.Engine.Enums;
 using CodeContractor;
 using GPT.Core.Models;
@@ -9,19 +8,19 @@ using System;
 
 namespace Activities.ML.GPT.Actions
 {
-    [LocalizableScreenName(nameof(Properties.Resources.SmartCheck_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.SmartCheck_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.SmartCheck_Representation), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Representation), typeof(Properties.Resources))]
     [PathIndex(new[] { 140, 40, 60 })]
     public class SmartCheck : BaseGPTActivityWithEngine
     {
-        [LocalizableScreenName(nameof(Properties.Resources.SmartCheck_Condition_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.SmartCheck_Condition_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Condition_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Condition_Description), typeof(Properties.Resources))]
         [IsRequired(true)]
         public string Condition { get; set; }
 
-        [LocalizableScreenName(nameof(Properties.Resources.SmartCheck_Result_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.SmartCheck_Result_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Result_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Result_Description), typeof(Properties.Resources))]
         [IsOut(true, false)]
         public bool Result { get; set; }
 
@@ -32,7 +31,7 @@ namespace Activities.ML.GPT.Actions
                             $"### RESULT: \r\n" +
                             $"    bool resultOfUserCondition = ...";
             var gptAnswer = GPTEngine.CompleteQuery(textQuery, new GPTQueryOptions() { Temperature = 0.0F }, systemContext, CancellationToken).Result;
-            var message = string.Format(Properties.Resources.SmartCheck_Message_ResponseFromLLM, gptAnswer);
+            var message = string.Format(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Message_ResponseFromLLM, gptAnswer);
             Logger.Write(LogLevel.Debug, message);
 
             var code = SmartCodeHelper.GetCodeFromMarkdown(gptAnswer);
@@ -40,14 +39,14 @@ namespace Activities.ML.GPT.Actions
             code = GenerateVariableExpression(code);
             if (!string.IsNullOrWhiteSpace(code))
             {
-                message = string.Format(Properties.Resources.SmartCheck_Message_CodeExecutable, code);
+                message = string.Format(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Message_CodeExecutable, code);
                 Logger.Write(LogLevel.Debug, message);
 
                 Result = (bool)Coder.ExecuteExpression(code, Coder.DefaultNamespaces, Context, true.GetType());
             }
             else
             {
-                throw new Exception(Properties.Resources.SmartCheck_Error_FailedToGenerateCode);
+                throw new Exception(Activities.ML.GPT.Actions.Properties.Resources.SmartCheck_Error_FailedToGenerateCode);
             }
         }
 

@@ -38,7 +38,7 @@ namespace Activities.ML.GPT.Actions
                     var row = (DataRow)variable.Value;
                     foreach (DataColumn column in row.Table.Columns)
                     {
-                        sb.AppendLine($"\t{column.ColumnName} <{GetRepresentation(column.DataType, true)}>;");
+                        sb.AppendLine($"\t{column.ColumnName} <{CodeContractor.TypeHelper.GetRepresentation(column.DataType, true)}>;");
                     }
                     continue;
                 }
@@ -49,7 +49,7 @@ namespace Activities.ML.GPT.Actions
                     var table = (DataTable)variable.Value;
                     foreach(DataColumn column in table.Columns) 
                     {
-                        sb.AppendLine($"\t\t[{column.ColumnName}] <{GetRepresentation(column.DataType, true)}>;"); 
+                        sb.AppendLine($"\t\t[{column.ColumnName}] <{CodeContractor.TypeHelper.GetRepresentation(column.DataType, true)}>;"); 
                     }
                     continue;
                 }
@@ -64,7 +64,7 @@ namespace Activities.ML.GPT.Actions
                         sb.AppendLine("\tFields:");
                         foreach(var field in fields) 
                         {
-                            sb.AppendLine($"\t\t{field.Name} <{GetRepresentation(field.FieldType, true)};>");
+                            sb.AppendLine($"\t\t{field.Name} <{CodeContractor.TypeHelper.GetRepresentation(field.FieldType, true)};>");
                         }
                     }
                     if(properties.Any()) 
@@ -72,7 +72,7 @@ namespace Activities.ML.GPT.Actions
                         sb.AppendLine("\tProperties:");
                         foreach(var property in properties) 
                         {
-                            sb.AppendLine($"\t\t{property.Name} <{GetRepresentation(property.PropertyType, true)};>");
+                            sb.AppendLine($"\t\t{property.Name} <{CodeContractor.TypeHelper.GetRepresentation(property.PropertyType, true)};>");
                         }
                     }
                     if(methods.Any()) 
@@ -81,8 +81,8 @@ namespace Activities.ML.GPT.Actions
                         foreach(var method in methods) 
                         {
                             var parameters = method.GetParameters();
-                            var parameterTypes = string.Join(", ", parameters.Select(p => GetRepresentation(p.ParameterType, true) + " " + p.Name));
-                            sb.AppendLine($"\t\t{GetRepresentation(method.ReturnType, true)} {method.Name}({parameterTypes});");
+                            var parameterTypes = string.Join(", ", parameters.Select(p => CodeContractor.TypeHelper.GetRepresentation(p.ParameterType, true) + " " + p.Name));
+                            sb.AppendLine($"\t\t{CodeContractor.TypeHelper.GetRepresentation(method.ReturnType, true)} {method.Name}({parameterTypes});");
                         }
                     }
                 }
@@ -100,7 +100,7 @@ namespace Activities.ML.GPT.Actions
             sb.AppendLine("    Columns:");
             foreach(DataColumn column in dataTable.Columns) 
             {
-                sb.AppendLine($"     [{column.ColumnName}] <{GetRepresentation(column.DataType, true)}>;");
+                sb.AppendLine($"     [{column.ColumnName}] <{CodeContractor.TypeHelper.GetRepresentation(column.DataType, true)}>;");
             }
 
             sb.AppendLine(GetUsingContext());

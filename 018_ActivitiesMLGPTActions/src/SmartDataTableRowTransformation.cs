@@ -1,6 +1,5 @@
 using VALVINOR.Core.Attributes;
 using VALVINOR.Engine;
-using VALVINOR.Engine.Core.EventArgs;
 using VALVINOR.Engine.Enums;
 using CodeContractor;
 using GPT.Core.Models;
@@ -10,19 +9,19 @@ using System.Data;
 
 namespace Activities.ML.GPT.Actions
 {
-    [LocalizableScreenName(nameof(Properties.Resources.SmartDataTableRowTransformation_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.SmartDataTableRowTransformation_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.SmartDataTableRowTransformation_Representation), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Representation), typeof(Properties.Resources))]
     [PathIndex(new[] { 140, 40, 80 })]
     public class SmartDataTableRowTransformation : BaseGPTDataTableActivity
     {
-        [LocalizableScreenName(nameof(Properties.Resources.SmartDataTableRowTransformation_Description_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.SmartDataTableRowTransformation_Description_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Description_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Description_Description), typeof(Properties.Resources))]
         [IsRequired(true)]
         public string Description { get; set; }
 
-        [LocalizableScreenName(nameof(Properties.Resources.SmartDataTableRowTransformation_Result_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.SmartDataTableRowTransformation_Result_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Result_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Result_Description), typeof(Properties.Resources))]
         [IsOut(true, false)]
         public DataTable Result { get; set; }
 
@@ -35,7 +34,7 @@ namespace Activities.ML.GPT.Actions
                             $"Input parameter: DataTable dt" + "\r\n" +
                             $"Output type (create new): DataTable";
             var gptAnswer = GPTEngine.CompleteQuery(textQuery, new GPTQueryOptions() { Temperature = 0.0F }, systemContext, CancellationToken).Result;
-            var message = string.Format(Properties.Resources.SmartDataTableRowTransformation_Message_ResponseFromLLM, gptAnswer);
+            var message = string.Format(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Message_ResponseFromLLM, gptAnswer);
             Logger.Write(LogLevel.Debug, message);
 
             var code = SmartCodeHelper.GetCodeFromMarkdown(gptAnswer);
@@ -43,7 +42,7 @@ namespace Activities.ML.GPT.Actions
             code = GenerateVariableExpression(code);
             if (!string.IsNullOrWhiteSpace(code))
             {
-                message = string.Format(Properties.Resources.SmartDataTableRowTransformation_Message_CodeExecutable, code);
+                message = string.Format(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Message_CodeExecutable, code);
                 Logger.Write(LogLevel.Debug, message);
 
                 Context.Add("DataTable", VALVINOR.Properties.LocalizedStrings.VariableScope_ScriptName, DataElementType.Simple, DataTable.GetType(),
@@ -53,7 +52,7 @@ namespace Activities.ML.GPT.Actions
             }
             else
             {
-                throw new Exception(Properties.Resources.SmartDataTableRowTransformation_Error_FailedToGenerateCode);
+                throw new Exception(Activities.ML.GPT.Actions.Properties.Resources.SmartDataTableRowTransformation_Error_FailedToGenerateCode);
             }
         }
 

@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;

@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core.Attributes;
 using EVVIVIO.GPT.Engine.Core.Models.Functions;
 

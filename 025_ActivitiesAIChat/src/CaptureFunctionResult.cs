@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 using System;
@@ -30,14 +29,14 @@ namespace Activities.AIChat
         {
             if (ChatManager == null)
             {
-                throw new ArgumentNullException(nameof(ChatManager),Properties.Resources.CaptureFunctionResult_ErrorMessage_ChatManagerIsNull);
+                throw new ArgumentNullException(nameof(ChatManager),Activities.AIChat.Properties.Resources.CaptureFunctionResult_ErrorMessage_ChatManagerIsNull);
             }
 
             // A manager in the Base status has no function call pending, so there is nothing to
             // attach a result to.
             if (ChatManager.Status == Core.ChatManagerStatus.Base)
             {
-                throw new ArgumentException(Properties.Resources.CaptureFunctionResult_ErrorMessage_StatusNotBase, nameof(ChatManager.Status));
+                throw new ArgumentException(Activities.AIChat.Properties.Resources.CaptureFunctionResult_ErrorMessage_StatusNotBase, nameof(ChatManager.Status));
             }    
 
             // This call only stores the result and sets the status; nothing is sent to the model

@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core.Attributes;
 using Embeddings;
 using EVVIVIO.GPT.Engine;
@@ -51,7 +50,7 @@ namespace Activities.AIChat
         {
             if (GPTEngine == null)
             {
-                throw new InvalidOperationException(Properties.Resources.ConfigureAIChat_Message_GPTEngineIsNull);
+                throw new InvalidOperationException(Activities.AIChat.Properties.Resources.ConfigureAIChat_Message_GPTEngineIsNull);
             }
 
             // A blank or whitespace-only context adds no system message, and the history starts

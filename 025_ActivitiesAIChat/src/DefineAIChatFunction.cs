@@ -1,5 +1,5 @@
 using VALVINOR;
-using BR.Attributes;
+using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 using EVVIVIO.GPT.Engine.Core.Models.Chat;
@@ -57,7 +57,7 @@ namespace Activities.AIChat
             // empty strings.
             if (string.IsNullOrWhiteSpace(FunctionName))
             {
-                throw new PropertyException(nameof(FunctionName), Properties.Resources.DefineAIChatFunction_Message_FunctionNameIsEmpty);
+                throw new PropertyException(nameof(FunctionName), Activities.AIChat.Properties.Resources.DefineAIChatFunction_Message_FunctionNameIsEmpty);
             }
 
             List<FunctionArgument> functionArguments = new List<FunctionArgument>();

@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core.Attributes;
 using EVVIVIO.GPT.Engine.Core.Models.Functions;
 using System;
@@ -42,7 +41,7 @@ namespace Activities.AIChat
                 dataFromChatManager.SelectedFunction == null ||
                 string.IsNullOrEmpty(dataFromChatManager.SelectedFunction.Name))
             {
-                throw new Exception(Properties.Resources.OnFunctionCall_ErrorMessage_ErrorDataFromManager);
+                throw new Exception(Activities.AIChat.Properties.Resources.OnFunctionCall_ErrorMessage_ErrorDataFromManager);
             }
 
             Function = dataFromChatManager.SelectedFunction;

@@ -1,5 +1,4 @@
 using VALVINOR;
-using BR.Attributes;
 using VALVINOR.Core.Attributes;
 using System;
 
@@ -19,13 +18,13 @@ namespace Activities.AIChat
         {
             if (ChatManager == null)
             {
-                throw new InvalidOperationException(Properties.Resources.BaseSendToAIChat_Message_ChatManagerIsNull);
+                throw new InvalidOperationException(Activities.AIChat.Properties.Resources.BaseSendToAIChat_Message_ChatManagerIsNull);
             }
 
             // An empty message sends nothing and returns a localized notice as the answer instead.
             if (string.IsNullOrWhiteSpace(UserMessage))
             {
-                AssistantAnswer = Properties.Resources.BaseSendToAIChat_Message_UserMessageIsEmpty;
+                AssistantAnswer = Activities.AIChat.Properties.Resources.BaseSendToAIChat_Message_UserMessageIsEmpty;
                 return;
             }
 

@@ -1,5 +1,4 @@
 using Activities.AIChat.Core;
-using Activity.Core.Helpers;
 using VALVINOR.Core.Attributes;
 using System;
 using System.Collections.Generic;

@@ -17,6 +17,7 @@ namespace Robot.Core
     using Robot.Core.SerializationTypes;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
+    using ObsaNex.Assemblies;
     using ObsaNex.Nuget;
     using VALVINOR.Engine;
     using Splat;
@@ -119,7 +120,7 @@ namespace Robot.Core
             var fileInfo = new FileInfo(projectDirectory);
 
             Exception exception = null;
-            var script = new FileSaver(fileInfo.FullName).ReadScript(ref exception);
+            var script = new FileSaver(fileInfo.FullName).ReadScript(out exception);
             if (script == null)
             {
                 _isBusy = false;

@@ -2,6 +2,8 @@
 // Answers are computed from the request: classification and entity prompts are answered from the
 // document's words, other chats echo the user (or the document's first sentence); embeddings are
 // word-hash vectors, so texts sharing words are near. A key other than ApiKey gets 401 as the real API.
+// When tools are offered, the answer is a tool call (see ToolCall); a "### USER CONDITION:" prompt gets
+// the condition back as the C# code block asked for.
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -34,12 +36,19 @@ public static class StandIn
         {
             var messages = req["messages"]!.AsArray();
             var system = string.Join("\n", messages.Where(m => (string?)m!["role"] == "system").Select(m => (string?)m!["content"]));
-            var user = (string?)messages.Last(m => (string?)m!["role"] == "user")!["content"] ?? "";
+            var user = (string?)messages.Last(m => (string?)m!["role"] == "user" && !((string?)m["content"] ?? "").StartsWith("[RETRIEVED"))!["content"] ?? "";
             var answer = Answer(system, user);
+            // Retrieved passages in the history are the answer; a final assistant note (a function's
+            // result) is continued with the text after "result:".
+            var retrieved = messages.Select(m => Regex.Match((string?)m!["content"] ?? "", @"^\[RETRIEVED INFORMATION\] (.*) \[/RETRIEVED INFORMATION\]$", RegexOptions.Singleline)).FirstOrDefault(m => m.Success);
+            if (retrieved != null) answer = retrieved.Groups[1].Value;
+            if ((string?)messages.Last()!["role"] == "assistant")
+                answer = Regex.Match((string?)messages.Last()!["content"] ?? "", @"result:\s*(.*?)\)?\.?\s*Final answer:?\s*$", RegexOptions.Singleline) is { Success: true } r ? r.Groups[1].Value : answer;
+            var toolCalls = req["tools"] is JsonArray tools && tools.Count > 0 ? new[] { ToolCall(tools, user, answer) } : null;
             return new
             {
                 id = "chatcmpl-" + Guid.NewGuid().ToString("N"), @object = "chat.completion", created = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), model = (string?)req["model"],
-                choices = new[] { new { index = 0, message = new { role = "assistant", content = answer }, finish_reason = "stop" } },
+                choices = new[] { new { index = 0, message = new { role = "assistant", content = toolCalls == null ? answer : null, tool_calls = toolCalls }, finish_reason = toolCalls == null ? "stop" : "tool_calls" } },
                 usage = new { prompt_tokens = Words(system + user).Length, completion_tokens = Words(answer).Length, total_tokens = Words(system + user + " " + answer).Length }
             };
         });
@@ -63,6 +72,13 @@ public static class StandIn
     {
         var doc = Regex.Match(user, @"Document:\s*(.*?)\s*Result:\s*$", RegexOptions.Singleline) is { Success: true } m ? m.Groups[1].Value : user.Trim();
         var listed = Regex.Matches(system, @"^\d+\. ""(.+?)""\.(.*)$", RegexOptions.Multiline).Select(x => (Name: x.Groups[1].Value, Text: x.Groups[2].Value)).ToList();
+        if (Regex.Match(user, @"### USER CONDITION: (.*?)\r?\n") is { Success: true } condition)
+        {
+            // Code-writing prompts (018): the condition is taken as the C# of the asked method.
+            var head = user.Contains("resultOfUserCondition") ? "bool resultOfUserCondition = "
+                : user.Contains("TransformDataTable") ? "DataTable TransformDataTable(DataTable dt) => " : "bool DataTableCheck(DataTable dt) => ";
+            return $"```csharp\n{head}{condition.Groups[1].Value.Trim()};\n```";
+        }
         if (system.Contains("document classification"))
         {
             // The class whose name and description share the most words with the document.
@@ -79,6 +95,21 @@ public static class StandIn
             return string.Join("\n", listed.Select(e => $"{e.Name} | " + Regex.Match(doc, $@"{Regex.Escape(e.Name)}\s*:\s*(.*)", RegexOptions.IgnoreCase).Groups[1].Value.Trim()));
         }
         return user.Contains("Document:") ? doc.Split('.', 2)[0].Trim() + "." : user.Trim();
+    }
+
+    /// <summary>
+    /// Calls the offered tool the user's text names (each argument is the word after its name in
+    /// the text, else the whole text), or else the last tool offered with the answer as arguments.
+    /// </summary>
+    private static object ToolCall(JsonArray tools, string user, string answer)
+    {
+        var named = tools.Select(t => t!["function"]!).FirstOrDefault(f => user.Contains((string)f["name"]!, StringComparison.OrdinalIgnoreCase));
+        var function = named ?? tools.Last()!["function"]!;
+        var arguments = new JsonObject();
+        foreach (var name in (function["parameters"]?["properties"] as JsonObject ?? new JsonObject()).Select(p => p.Key))
+            arguments[name] = named == null ? answer
+                : Regex.Match(user, $@"\b{Regex.Escape(name)}\W+(\w+)", RegexOptions.IgnoreCase) is { Success: true } m ? m.Groups[1].Value : user.Trim();
+        return new { id = "call_" + Guid.NewGuid().ToString("N"), type = "function", function = new { name = (string?)function["name"], arguments = arguments.ToJsonString() } };
     }
 
     private static double[] Embed(string text)

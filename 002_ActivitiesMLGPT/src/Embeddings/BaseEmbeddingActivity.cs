@@ -1,6 +1,5 @@
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
-using VALVINOR.Core.Library;
 
 
 namespace Activities.ML.GPT.Embeddings
@@ -9,7 +8,7 @@ namespace Activities.ML.GPT.Embeddings
     /// General Activities for interctions with with embeddings for gpt. 
     /// </summary>
     [ImageAttribute(typeof(BaseGPTActivityWithEngine), "Activities.ML.GPT.Icons.Vector.png")]
-    [LocalizablePath(nameof(Properties.Resources.BaseEmbeddingActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.ML.GPT.Properties.Resources.BaseEmbeddingActivity_Path), typeof(Properties.Resources))]
     public abstract class BaseEmbeddingActivity : Activity
     {
         /// <summary>

@@ -24,7 +24,7 @@ namespace Activities.ML.GPT.VectorDB
         public string PathToFile { get; set; }
 
         [LocalizableScreenName("CreateInMemoryVectorDB_Instance_ScreenName", typeof(Properties.Resources)), LocalizableDescription("CreateInMemoryVectorDB_Instance_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public Vector.InMemoryVectorDB Instance { get; set; }
 
         /// <summary>
@@ -60,9 +60,9 @@ namespace Activities.ML.GPT.VectorDB
                     case 0:
                         // The representation text depends on the chosen option. A null or unknown
                         // option gives an empty string.
-                        return Properties.Resources.CreateInMemoryVectorDB_Representation_Option0;
+                        return Activities.ML.GPT.Properties.Resources.CreateInMemoryVectorDB_Representation_Option0;
                     case 1:
-                        return Properties.Resources.CreateInMemoryVectorDB_Representation_Option1;
+                        return Activities.ML.GPT.Properties.Resources.CreateInMemoryVectorDB_Representation_Option1;
                 }
             }
             return string.Empty;

@@ -26,7 +26,7 @@ namespace Activities.ML.GPT.VectorDB
         public int TopElements { get; set; } = 1;
 
         [LocalizableScreenName("QueryToVectorDB_Results_ScreenName", typeof(Properties.Resources)), LocalizableDescription("QueryToVectorDB_Results_Description", typeof(Properties.Resources))]
-        [IsOut(isVariable: false)]
+        [IsOut(false)]
         public List<VectorDBQueryResult> Results { get; set; }
 
         /// <summary>

@@ -5,7 +5,7 @@ using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 
-namespace Namespace_FTP2;
+namespace Activities.FTP2;
 
 [LocalizableScreenName(nameof(Resources.CloseConnection_ScreenName), typeof(Resources))]
 [LocalizableDescription(nameof(Resources.CloseConnection_Description), typeof(Resources))]

@@ -5,7 +5,7 @@ using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 
-namespace Namespace_FTP2
+namespace Activities.FTP2
 {
     [LocalizableScreenName("CreateConnection_ScreenName", typeof(Resources))]
     [LocalizableDescription("CreateConnection_Description", typeof(Resources))]

@@ -5,7 +5,7 @@ using VALVINOR;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 
-namespace Namespace_FTP2
+namespace Activities.FTP2
 {
     [LocalizableScreenName("RenameDirectory_ScreenName", typeof(Resources))]
     [LocalizableDescription("RenameDirectory_Description", typeof(Resources))]

@@ -6,7 +6,7 @@ using VALVINOR;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 
-namespace Namespace_FTP2
+namespace Activities.FTP2
 {
     [LocalizableScreenName("RenameFile_ScreenName", typeof(Resources))]
     [LocalizableDescription("RenameFile_Description", typeof(Resources))]

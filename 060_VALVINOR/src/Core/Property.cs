@@ -11,6 +11,8 @@ namespace VALVINOR.Core
     /// </summary>
     public class Property
     {
+        public Property(PropertyInfo propertyInfo) : this(propertyInfo, null) { }
+
         public Property(PropertyInfo propertyInfo, object defaultValue)
         {
             PropertyInfo = propertyInfo ?? throw new ArgumentNullException(nameof(propertyInfo));

@@ -346,7 +346,8 @@ namespace VALVINOR.Engine
                     tryFix.CurrentException = failure.Info;
                     tryFix.BranchRoots = roots;
                     tryFix.StepFixID = FindStep(roots, failure.LocalStep.Id) != null ? failure.LocalStep.Id : roots.FirstOrDefault()?.Id;
-                    tryFix.FixedContext = Snapshot();
+
+                    // FixedContext stays unset: the retry goes on with the variables as the Fix branch left them.
                 }
 
                 var (action, _) = ExecuteActivity(step, tryFix);
@@ -369,17 +370,6 @@ namespace VALVINOR.Engine
                     return flow;
                 }
             }
-        }
-
-        private Context Snapshot()
-        {
-            var copy = new Context();
-            foreach (var v in Context)
-            {
-                copy.Add(v.Name, v.ScopeName, v.ElementType, v.Type, v.Value, v.ScopeLevel, v.IsReadOnly);
-            }
-
-            return copy;
         }
 
         /// <summary>
@@ -447,7 +437,7 @@ namespace VALVINOR.Engine
         {
             foreach (var value in step.PropertyValues)
             {
-                var info = activity.GetType().GetProperty(value.PropertyName);
+                var info = value.Property?.PropertyInfo;
                 var property = value.Property;
                 if (info == null || property == null || property.IsOut || !IsVisible(step, property))
                 {
@@ -472,7 +462,7 @@ namespace VALVINOR.Engine
 
                 if (result is ExpressionArguments arguments)
                 {
-                    arguments.ExecutedValues = arguments.ToDictionary(a => a.ArgumentName, a => Evaluate(a.Expression, typeof(object)));
+                    arguments.ExecutedValues = arguments.ToDictionary(a => a.ArgumentName, a => string.IsNullOrWhiteSpace(a.Expression) ? null : Evaluate(a.Expression, typeof(object)));
                 }
 
                 info.SetValue(activity, Coder.ConvertTo(result, info.PropertyType));
@@ -490,7 +480,7 @@ namespace VALVINOR.Engine
         {
             foreach (var value in step.PropertyValues)
             {
-                var info = activity.GetType().GetProperty(value.PropertyName);
+                var info = value.Property?.PropertyInfo;
                 if (info == null || value.Property is not { IsOut: true } || !IsVisible(step, value.Property)
                     || value.DataType != StepPropertyValueDataType.Expression || string.IsNullOrWhiteSpace(value.Expression))
                 {

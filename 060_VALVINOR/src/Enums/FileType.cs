@@ -16,6 +16,14 @@ namespace VALVINOR.Enums
         /// </summary>
         All,
 
-        Other
+        Other,
+
+        Any,
+        None,
+        Folder,
+        XLSX,
+        SaveAndOpen,
+        Excel,
+        SaveFile,
     }
 }

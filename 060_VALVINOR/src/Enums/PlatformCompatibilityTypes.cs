@@ -12,5 +12,15 @@ namespace VALVINOR.Enums
         BotAgentOnLinux,
         Server,
         Development,
+        Javascript,
+        Studio,
+        Unattended,
+        MacOS,
+        BotVm,
+        ControlRoom,
+        Desktop,
+        NET_Core,
+        WindowsClassic,
+        WindowsModern,
     }
 }

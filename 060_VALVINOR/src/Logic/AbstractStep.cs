@@ -539,7 +539,7 @@ public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
 
     public virtual bool IsDragable { get; } = true;
 
-    public virtual bool IsExecutable { get; } = true;
+    public virtual bool IsExecutable => true;
 
     public virtual bool IsDisplayedAsTree { get; } = false;
 

@@ -67,6 +67,11 @@ namespace VALVINOR.Logic
             set { if (_enableStatus == value) return; _enableStatus = value; RaisePropertyChanged(nameof(EnableStatus)); }
         }
 
+        /// <summary>
+        /// Enabled itself and not inside a disabled step.
+        /// </summary>
+        public bool IsEffectivelyEnabled => EnableStatus && (Parent as ExecutableStep)?.IsEffectivelyEnabled != false;
+
         [DataMember]
         public ExceptionHandlingMode ExceptionHandlingMode
         {

@@ -347,8 +347,8 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
 
     private bool IsPathCalculationAllowed()
     {
-        var startParents = StartArrowConnector.AttachedNode?.EnumerateParents(includeSelf: false);
-        var endParents = EndArrowConnector.AttachedNode?.EnumerateParents(includeSelf: false);
+        var startParents = StartArrowConnector.AttachedNode?.EnumerateParents(includeInitialNode: false);
+        var endParents = EndArrowConnector.AttachedNode?.EnumerateParents(includeInitialNode: false);
 
         // Returns false only when both ends have a dragging ancestor; if either end is free or
         // none is dragging, it returns true.
@@ -365,7 +365,7 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
     {
         // LastOrDefault picks the outermost collapsed non-root container, assuming
         // EnumerateParents lists the node first and moves outward.
-        var container = startNode.EnumerateParents(includeSelf: true)
+        var container = startNode.EnumerateParents(includeInitialNode: true)
                                  .OfType<ContainerNodeViewModel>()
                                  .LastOrDefault(x => !x.IsRoot && !x.IsExpanded);
 

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Collections.Generic;
 using VALVINOR.Logic;
 using VALVINOR.Logic.Steps.Events;
+using UI.Flowchart.ViewModels.Common;
 using UI.Flowchart.ViewModels.Connectors;
 using UI.Flowchart.ViewModels.StepNodes;
 using UI.Flowchart.ViewModels.StepNodes.Containers;
@@ -277,13 +278,13 @@ namespace UI.Flowchart.ViewModels
                 .DisposeWith(d);
             
             _itemsObservable
-                .WhenAnyPropertyChanged(nameof(FlowchartItemViewModel.IsDragging))
+                .WhenAnyPropertyChanged(nameof(NodeViewModel.IsDragging))
                 .Select(x => x.Flowchart.Items.Any(a => a is NodeViewModel node && node.IsDragging))
                 .ToPropertyEx(this, x => x.IsAnyNodeDragging)
                 .DisposeWith(d);
             
             _itemsObservable
-                .WhenAnyPropertyChanged(nameof(FlowchartItemViewModel.IsDraggingOverContainer))
+                .WhenAnyPropertyChanged(nameof(NodeViewModel.IsDraggingOverContainer))
                 .Select(x => x.Flowchart.Items.Any(a => a is NodeViewModel node && node.IsDraggingOverContainer))
                 .ToPropertyEx(this, x => x.IsAnyNodeDraggingOverContainer)
                 .DisposeWith(d);

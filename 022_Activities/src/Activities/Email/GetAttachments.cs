@@ -105,14 +105,14 @@ namespace Activities.Email
                         // Invalid file-name characters are removed before the name is combined
                         // with Folder.
                         filename = RenameFileName(filename);
-                        var path = Path.Combine(Folder, filename);
+                        var path = System.IO.Path.Combine(Folder, filename);
                         // On a name clash, a GUID is put in front of the name, with no separator.
                         // For example, "report.pdf" becomes "<guid>report.pdf", and the file
                         // already there is not overwritten.
                         if (File.Exists(path))
                         {
                             var name = Guid.NewGuid().ToString();
-                            path = Path.Combine(Folder, name + filename);
+                            path = System.IO.Path.Combine(Folder, name + filename);
                         }
                         using (var stream = File.Create(path))
                             rfc822.Message.WriteTo(stream);
@@ -126,11 +126,11 @@ namespace Activities.Email
                         var filename = part.FileName;
                         filename = RenameFileName(filename);
 
-                        var path = Path.Combine(Folder, filename);
+                        var path = System.IO.Path.Combine(Folder, filename);
                         if (File.Exists(path))
                         {
                             var name = Guid.NewGuid().ToString();
-                            path = Path.Combine(Folder, name + filename);
+                            path = System.IO.Path.Combine(Folder, name + filename);
                         }
                         using (var stream = File.Create(path))
                             part.Content.DecodeTo(stream);
@@ -152,11 +152,11 @@ namespace Activities.Email
                 var buffer = new byte[attach.ContentStream.Length];
                 attach.ContentStream.Read(buffer, 0, (int)attach.ContentStream.Length);
                 var name = RenameFileName(attach.Name);
-                var path = Path.Combine(Folder, name);
+                var path = System.IO.Path.Combine(Folder, name);
                 if (File.Exists(path))
                 {
                     var nameGuid = Guid.NewGuid().ToString();
-                    path = Path.Combine(Folder, nameGuid + name);
+                    path = System.IO.Path.Combine(Folder, nameGuid + name);
                 }
                 // The path was checked against existing files just above, so in the normal case
                 // OpenOrCreate creates a new file.
@@ -183,7 +183,7 @@ namespace Activities.Email
             // Invalid characters are deleted, not replaced. For example, "a:b?.txt" becomes
             // "ab.txt" on Windows.
             StringBuilder sb = new StringBuilder(fileName);
-            foreach (var item in Path.GetInvalidFileNameChars())
+            foreach (var item in System.IO.Path.GetInvalidFileNameChars())
             {
                 sb.Replace(item.ToString(), null);
             }

@@ -212,11 +212,11 @@ namespace Activities.Email
                                 string fileName = Attachments[i];
                                 if (File.Exists(fileName))
                                 {
-                                    mail.Attachments.Add(new Attachment(fileName) { ContentId = Uri.EscapeUriString(Path.GetFileName(fileName)) });
+                                    mail.Attachments.Add(new Attachment(fileName) { ContentId = Uri.EscapeUriString(System.IO.Path.GetFileName(fileName)) });
                                 }
                                 else
                                 {
-                                    throw new ArgumentException(string.Format(Properties.Resources.SendSMTPMailMessage_Attachments_ArgumentException, Attachments[i]),
+                                    throw new ArgumentException(string.Format(Activities.Email.Properties.Resources.SendSMTPMailMessage_Attachments_ArgumentException, Attachments[i]),
                                      Resources.SendSMTPMailMessage_Attachments);
                                 }
                             }

@@ -6,6 +6,7 @@ using System.Numerics;
 using Roy_T.AStar.Graphs;
 using Roy_T.AStar.Paths;
 using Roy_T.AStar.Primitives;
+using Path = Roy_T.AStar.Paths.Path;
 using UI.Flowchart.ViewModels;
 using UI.Flowchart.ViewModels.Connectors;
 using UI.Flowchart.ViewModels.StepNodes;

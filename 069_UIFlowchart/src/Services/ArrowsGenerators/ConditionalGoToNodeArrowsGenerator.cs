@@ -47,7 +47,7 @@ internal sealed class ConditionalGoToNodeArrowsGenerator : NodeArrowsGenerator<C
     // WhenAnyValue emits the current value on subscription, so the jump arrow is built once at
     // activation and again on each target change. If Step is null nothing is subscribed.
     _node.Step?
-      .WhenAnyValue(x => x.GoToTargetId, _ => this)
+      .WhenAnyValue(x => x.GoToTargetId).Select(_ => this)
       .Subscribe(async x => await x.GenerateGoToConditionTrueArrowAsync())
       .DisposeWith(d);
 

@@ -10,7 +10,6 @@ using VALVINOR.Logic;
 using VALVINOR.Logic.Steps.Events;
 using DynamicData;
 using ReactiveUI;
-using UI.Flowchart.Extensions;
 using UI.Flowchart.Models;
 using UI.Flowchart.ViewModels;
 using UI.Flowchart.ViewModels.StepNodes;

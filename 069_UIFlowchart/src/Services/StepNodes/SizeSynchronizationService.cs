@@ -68,7 +68,7 @@ namespace UI.Flowchart.Services.StepNodes
 
                     x.Node.SetSize(x.Width.Value, x.Height.Value);
                     // The parent container may have to grow or shrink to fit the new child size.
-                    x.Node.ParentContainerNode?.UpdateSize(fromStepSizeChange: true);
+                    x.Node.ParentContainerNode?.UpdateSize();
                 }).DisposeWith(d);
         }
 

@@ -8,7 +8,6 @@ using System.Numerics;
 using System.Reactive;
 using System.Reactive.Disposables;
 
-using UI.Flowchart.Extensions;
 using UI.Flowchart.Models;
 using UI.Flowchart.ViewModels.StepNodes;
 

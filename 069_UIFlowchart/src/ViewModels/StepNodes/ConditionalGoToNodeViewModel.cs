@@ -32,8 +32,8 @@ public sealed class ConditionalGoToNodeViewModel : SingleNodeViewModel
 	/// </summary>
 	private protected override void InitConnectors()
 	{
-		base.BottomMiddleNodeConnector = new NodeConnectorViewModel(this, _flowchart, NodeSide.Bottom, 0, isInput: false);
-		base.RightMiddleNodeConnector = new GoToConditionTrueConnectorViewModel(this, _flowchart, NodeSide.Right, 0, isInput: false);
+		base.BottomMiddleNodeConnector = new NodeConnectorViewModel(this, _flowchart, NodeSide.Bottom, 0);
+		base.RightMiddleNodeConnector = new GoToConditionTrueConnectorViewModel(this, _flowchart, NodeSide.Right, 0);
 		_nodeConnectors.Add(base.BottomMiddleNodeConnector);
 		_nodeConnectors.Add(base.RightMiddleNodeConnector);
 	}

@@ -193,6 +193,11 @@ namespace UI.Flowchart.ViewModels.StepNodes
 
         public bool HasSize => Width > 0 && Height > 0;
 
+        /// <summary>
+        /// A node whose step stores a position keeps it when its container lays out its children.
+        /// </summary>
+        internal bool HasUserSetPosition => Step?.PositionOnFlowchart is not null;
+
         [Reactive]
         public bool AllowDrag { get; protected set; }
 
@@ -554,17 +559,13 @@ namespace UI.Flowchart.ViewModels.StepNodes
         private protected virtual void InitConnectors()
         {
             LeftMiddleNodeConnector = new NodeConnectorViewModel(this,
-                _flowchart, NodeSide.Left, dynamicConnectorsCnt: 0,
-                removeNotUsedDynamicConnectors: false);
+                _flowchart, NodeSide.Left);
             TopMiddleNodeConnector = new NodeConnectorViewModel(this,
-                _flowchart, NodeSide.Top, dynamicConnectorsCnt: 0,
-                removeNotUsedDynamicConnectors: false);
+                _flowchart, NodeSide.Top);
             RightMiddleNodeConnector = new NodeConnectorViewModel(this,
-                _flowchart, NodeSide.Right, dynamicConnectorsCnt: 0,
-                removeNotUsedDynamicConnectors: false);
+                _flowchart, NodeSide.Right);
             BottomMiddleNodeConnector = new NodeConnectorViewModel(this,
-                _flowchart, NodeSide.Bottom, dynamicConnectorsCnt: 0,
-                removeNotUsedDynamicConnectors: false);
+                _flowchart, NodeSide.Bottom);
 
             _nodeConnectors.Add(LeftMiddleNodeConnector);
             _nodeConnectors.Add(TopMiddleNodeConnector);

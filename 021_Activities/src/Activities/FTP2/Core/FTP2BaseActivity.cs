@@ -83,15 +83,15 @@ public abstract class FTP2BaseActivity : Activity
         }
 
         // Only one trailing slash is removed, so "a//" becomes "a/".
-        if (path.EndsWith(Path.AltDirectorySeparatorChar))
+        if (path.EndsWith(System.IO.Path.AltDirectorySeparatorChar))
         {
             var lastDivider = path.Length - 1;
             path = path.Remove(lastDivider);
         }
         
-        if (isServerPath && !path.StartsWith(Path.AltDirectorySeparatorChar))
+        if (isServerPath && !path.StartsWith(System.IO.Path.AltDirectorySeparatorChar))
         {
-           path = path.Insert(0, Path.AltDirectorySeparatorChar.ToString());
+           path = path.Insert(0, System.IO.Path.AltDirectorySeparatorChar.ToString());
         }
 
         return path;
@@ -103,12 +103,12 @@ public abstract class FTP2BaseActivity : Activity
     /// </summary>
     protected static string GetElementName(string path)
     {
-        if (path.EndsWith(Path.AltDirectorySeparatorChar) || path.Contains('\\'))
+        if (path.EndsWith(System.IO.Path.AltDirectorySeparatorChar) || path.Contains('\\'))
         {
             throw new InvalidOperationException();
         }
 
-        var lastDividerIndex = path.LastIndexOf(Path.AltDirectorySeparatorChar);
+        var lastDividerIndex = path.LastIndexOf(System.IO.Path.AltDirectorySeparatorChar);
         return path.Substring(lastDividerIndex + 1);
     }
 
@@ -129,7 +129,7 @@ public abstract class FTP2BaseActivity : Activity
             throw new InvalidOperationException(string.Format(Resources.FTP_Exception_NameEndsWithDot, name));
         }
 
-        if (name.Contains(Path.AltDirectorySeparatorChar) || name.Contains('\\'))
+        if (name.Contains(System.IO.Path.AltDirectorySeparatorChar) || name.Contains('\\'))
         {
             throw new InvalidOperationException(string.Format(Resources.FTP_Exception_PathSymbolsInName, name));
         }
@@ -147,10 +147,10 @@ public abstract class FTP2BaseActivity : Activity
         // At the root this avoids a double slash. Example: "/" with "x" gives "/x", not "//x".
         if (parentPath == "/")
         {
-            return Path.AltDirectorySeparatorChar + name;
+            return System.IO.Path.AltDirectorySeparatorChar + name;
         }
 
-        return parentPath + Path.AltDirectorySeparatorChar + name;
+        return parentPath + System.IO.Path.AltDirectorySeparatorChar + name;
     }
 
     /// <summary>
@@ -159,12 +159,12 @@ public abstract class FTP2BaseActivity : Activity
     /// </summary>
     protected static string RenameElement(string path, string newName)
     {
-        if (path.EndsWith(Path.AltDirectorySeparatorChar) || path.Contains('\\'))
+        if (path.EndsWith(System.IO.Path.AltDirectorySeparatorChar) || path.Contains('\\'))
         {
             throw new InvalidOperationException();
         }
 
-        var start = path.LastIndexOf(Path.AltDirectorySeparatorChar) + 1;
+        var start = path.LastIndexOf(System.IO.Path.AltDirectorySeparatorChar) + 1;
         return path.Remove(start).Insert(start, newName);
     }
 

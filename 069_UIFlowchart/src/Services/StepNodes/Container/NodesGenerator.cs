@@ -18,8 +18,6 @@ using UI.Flowchart.ViewModels.StepNodes.Containers.Conditional.IfElse;
 using UI.Flowchart.ViewModels.StepNodes.Containers.Conditional.Switch;
 using UI.Flowchart.ViewModels.StepNodes.Virtual;
 using ContainerNodeViewModel = UI.Flowchart.ViewModels.StepNodes.Containers.ContainerNodeViewModel;
-using UI.Flowchart.ViewModels.StepNodes.Containers.Loops;
-using UI.Flowchart.ViewModels.StepNodes.Containers.Try;
 
 namespace UI.Flowchart.Services.StepNodes.Container
 {

@@ -56,7 +56,7 @@ public class NodeConnectorViewModel : ConnectorViewModel
             ParentNode.BoundsChanged += HandleParentNodeBoundsChanged;
             UpdatePosition();
 
-            this.WhenAnyValue(x => x.ParentNode.ZIndex, _ => this)
+            this.WhenAnyValue(x => x.ParentNode.ZIndex).Select(_ => this)
                 .Subscribe(x => x.UpdateZIndex())
                 .DisposeWith(d);
 

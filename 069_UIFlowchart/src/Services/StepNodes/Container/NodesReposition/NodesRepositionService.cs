@@ -124,7 +124,7 @@ namespace UI.Flowchart.Services.StepNodes.Container.NodesReposition
 
         private void HandleContainerChildCollectionChanged(object sender, ChildCollectionChangedEventArgs e)
         {
-            if (ChildCollectionChangedAction.Add == e.ChildCollectionChangedAction)
+            if (ChildCollectionChangedAction.Added == e.ChildCollectionChangedAction)
             {
                 var addedNode = e.AffectedChildNode;
                 // False keeps a user-set position even for a node that has just been added.
