@@ -31,7 +31,8 @@ namespace Activities.Office.Word
         internal static void SafeQuit(this Application application)
         {
             application.Quit();
-            Marshal.ReleaseComObject(application);
+            if (Marshal.IsComObject(application))
+                Marshal.ReleaseComObject(application);
         }
 
         internal static void SaveAs(this Application app, string pathToWord, string newName, WordSaveFormat saveFormat)
@@ -59,7 +60,7 @@ namespace Activities.Office.Word
             {
                 // The content of the active document is cleared, and the text then goes in through
                 // the selection.
-                Range range = app.ActiveDocument.Content;
+                Microsoft.Office.Interop.Word.Range range = app.ActiveDocument.Content;
                 range.Delete();
                 app.Selection.Text = text;
             }

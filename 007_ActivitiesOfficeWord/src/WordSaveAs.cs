@@ -5,6 +5,7 @@ using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 using CodeContractor.FeatureManagement;
+using EVVIVIO.FeatureFlags;
 using Application = Microsoft.Office.Interop.Word.Application;
 
 namespace Activities.Office.Word
@@ -76,24 +77,24 @@ namespace Activities.Office.Word
         /// </summary>
         private string CreatePathToSave(string path)
         {
-            string oldName = Path.GetFileNameWithoutExtension(WordFilePath);
+            string oldName = System.IO.Path.GetFileNameWithoutExtension(WordFilePath);
             if (string.IsNullOrWhiteSpace(path))
-                return Path.ChangeExtension(WordFilePath, null);
+                return System.IO.Path.ChangeExtension(WordFilePath, null);
 
             // A path ending in a separator has no file name, so the source file name goes into
             // that folder.
-            if (string.IsNullOrWhiteSpace(Path.GetFileNameWithoutExtension(path)))
-                return Path.Combine(path, oldName);            //Если только директорию указали, сохраняем с тем же именем
+            if (string.IsNullOrWhiteSpace(System.IO.Path.GetFileNameWithoutExtension(path)))
+                return System.IO.Path.Combine(path, oldName);            //Если только директорию указали, сохраняем с тем же именем
 
             // A typed extension is removed. "out.pdf" becomes "out", and the format decides the
             // extension.
-            if (!string.IsNullOrEmpty(Path.GetExtension(path)))
-                return Path.ChangeExtension(path, null);       //если пользователь дал расширение файла - срезаем его            
+            if (!string.IsNullOrEmpty(System.IO.Path.GetExtension(path)))
+                return System.IO.Path.ChangeExtension(path, null);       //если пользователь дал расширение файла - срезаем его            
 
             // An extension-free path that names an existing folder is taken as a folder, and the
             // source name is used inside it.
             if (Directory.Exists(path))
-                return Path.Combine(path, oldName);            //Если не было расширения в имени (дот нет), смотрим на директорию есть ли она 
+                return System.IO.Path.Combine(path, oldName);            //Если не было расширения в имени (дот нет), смотрим на директорию есть ли она 
 
             return path;
         }

@@ -39,7 +39,8 @@ internal sealed class WordService : IDisposable
             return;
 
         WordApplication.Quit();
-        Marshal.ReleaseComObject(WordApplication);
+        if (Marshal.IsComObject(WordApplication))
+            Marshal.ReleaseComObject(WordApplication);
     }
 
     public void SaveAs(string newName, WordSaveFormat saveFormat)

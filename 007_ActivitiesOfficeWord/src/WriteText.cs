@@ -10,9 +10,9 @@ namespace Activities.Office.Word;
 /// <summary>
 /// Запись текста в конец файла или перезапись всего текста файла.
 /// </summary>
-[LocalizableScreenName(nameof(Properties.Resources.WriteText_ScreenName), typeof(Properties.Resources))]
-[LocalizableRepresentation(nameof(Properties.Resources.WriteText_Representation), typeof(Properties.Resources))]
-[LocalizableDescription(nameof(Properties.Resources.WriteText_Description), typeof(Properties.Resources))]
+[LocalizableScreenName(nameof(Activities.Office.Word.Properties.Resources.WriteText_ScreenName), typeof(Activities.Office.Word.Properties.Resources))]
+[LocalizableRepresentation(nameof(Activities.Office.Word.Properties.Resources.WriteText_Representation), typeof(Activities.Office.Word.Properties.Resources))]
+[LocalizableDescription(nameof(Activities.Office.Word.Properties.Resources.WriteText_Description), typeof(Activities.Office.Word.Properties.Resources))]
 [PathIndex(new[] { 60, 50, 60 })]
 [SupportedOSPlatform("windows")]
 public class WriteText : WordActivityBase
@@ -20,16 +20,16 @@ public class WriteText : WordActivityBase
     /// <summary>
     /// Текст, который требуется записать.
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.WriteText_Text_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.WriteText_Text_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.Office.Word.Properties.Resources.WriteText_Text_ScreenName), typeof(Activities.Office.Word.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.Office.Word.Properties.Resources.WriteText_Text_Description), typeof(Activities.Office.Word.Properties.Resources))]
     [IsRequired(true)]
     public string Text { get; set; }
 
     /// <summary>
     /// Переписать
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.WriteText_Rewrite_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.WriteText_Rewrite_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.Office.Word.Properties.Resources.WriteText_Rewrite_ScreenName), typeof(Activities.Office.Word.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.Office.Word.Properties.Resources.WriteText_Rewrite_Description), typeof(Activities.Office.Word.Properties.Resources))]
     public bool Rewrite { get; set; } = true;
 
     /// <summary>

@@ -29,7 +29,7 @@ internal sealed class AgentHostWFreeRdpLocator : IWFreeRdpLocator
     {
         // The client is matched on its "/u:" argument, so this text must stay identical to the
         // launch argument or the session's process is not found.
-        var args = $"/u:{session.UserName}";
+        var args = $"/u:{session.UserName.Name}";
         return ProcessHelper.GetByNameAndArgument(ClientExe, args);
     }
 }

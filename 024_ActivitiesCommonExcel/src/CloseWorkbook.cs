@@ -55,7 +55,7 @@ namespace Activities.CommonExcel
                 workbook.Expression.StartsWith('@') ||
                 workbook.Expression.StartsWith('"'))
             {
-                yield return new InvalidDataInfo(Properties.Resources.Workbook_Validate_Exception, workbook.PropertyName);
+                yield return new InvalidDataInfo(Activities.CommonExcel.Properties.Resources.Workbook_Validate_Exception, workbook.PropertyName);
             }
         }
     }

@@ -161,7 +161,7 @@ namespace Activities.CommonExcel
                         // default font.
                         int fontSize = GetFontSizeFromFontIndex(workbook, cell?.CellStyle?.FontIndex ?? 0);
 
-                        int columnWidth = sheet.GetColumnWidth(j);
+                        int columnWidth = (int)sheet.GetColumnWidth(j);
                         int width = GetColumnWidthInPixels(columnWidth, DefaultSizeFont);
                         // Hidden or zero-width columns are shown with a fixed 66 px so they remain
                         // visible.
@@ -284,7 +284,7 @@ namespace Activities.CommonExcel
 
             for (int i = 0; i < maxColumnIndex; i++)
             {
-                int columnWidth = sheet.GetColumnWidth(i);
+                int columnWidth = (int)sheet.GetColumnWidth(i);
                 int width = GetColumnWidthInPixels(columnWidth, DefaultSizeFont);
                 if (columnWidth == 0)
                 {
@@ -301,7 +301,7 @@ namespace Activities.CommonExcel
         {
             IFont font = workbook.GetFontAt(fontIndex);
             // NPOI reports whole points; one is added to the displayed size.
-            return font.FontHeightInPoints + 1;
+            return (int)font.FontHeightInPoints + 1;
         }
 
         private int GetRowHeightInPixels(IRow row)

@@ -139,7 +139,7 @@ public static class PictureOperations
     /// <summary>
     /// Создаёт экземпляр <see cref="Bitmap"/> из указанной области экрана. 
     /// </summary>
-    public static Bitmap GetBitmapFromScreenRegion(Rectangle region)
+    public static Bitmap GetBitmapFromScreenRegion(this Rectangle region)
     {
         // 24bpp matches the BGR conversion in PictureHelper and keeps alpha out of the capture.
         Bitmap bitmap = new Bitmap(region.Width, region.Height, PixelFormat.Format24bppRgb);
@@ -161,7 +161,7 @@ public static class PictureOperations
         }
     }
 
-    public static string ConvertBitmapToBase64(Bitmap bitmap)
+    public static string ConvertBitmapToBase64(this Bitmap bitmap)
     {
         var bytes = ConvertBitmapToBytes(bitmap);
         return Convert.ToBase64String(bytes);

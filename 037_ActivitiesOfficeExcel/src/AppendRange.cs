@@ -30,7 +30,7 @@ public class AppendRange : ExcelActivityWithListBase
     {
         // Unlike the other activities, the workbook may be created here and a missing sheet is
         // added, so appending works on a new file.
-        IWorkbook book = FileName.GetNpoiWorkbook(withOpenOrCreate: true);
+        IWorkbook book = FileName.GetNpoiWorkbook(withCreate: true);
         ISheet sheet = ExcelHelper.GetSheetByName(book, sheetName: SheetName, addSheetIfNotExist: true);
 
         ExcelHelper.AppendRange(sheet, AddHeaders, DataTable);

@@ -40,7 +40,7 @@ public class ClearSheet : ExcelActivityWithListBase
         var sheetsNames = ExcelHelper.GetSheets(book);
 
         // An empty SheetName means the first sheet, index 0.
-        var sheetName = string.IsNullOrEmpty(SheetName) ? sheetsNames[0] : SheetName;
+        var sheetName = string.IsNullOrEmpty(SheetName) ? sheetsNames[0] : (string)SheetName;
         var sheetIndex = string.IsNullOrEmpty(SheetName) ? 0 : sheetsNames.FindIndex(x => x == SheetName);
 
         // A name not found gives -1, in which case nothing is changed or saved.

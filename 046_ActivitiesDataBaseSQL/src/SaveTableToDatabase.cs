@@ -99,7 +99,7 @@ namespace Activities.DataBaseSQL
                                 int lastChunkIndex = i == chunkCount - 1 ? DataTable.Rows.Count - (i * OneChunkMaxRowsCount) : OneChunkMaxRowsCount;
                                 // Oracle has no multi-row VALUES list, so these connections get
                                 // the INSERT ALL form instead.
-                                bool oracleCondition = Connection.Connection is OracleConnection || Connection.Connection is System.Data.OracleClient.OracleConnection;
+                                bool oracleCondition = Connection.Connection is OracleConnection;
                                 cmd.CommandText = CreateNewQuery(oracleCondition, i * OneChunkMaxRowsCount, lastChunkIndex + (i * OneChunkMaxRowsCount), i == 0);
                                 AffectedRows += cmd.ExecuteNonQuery();
                             }

@@ -56,7 +56,6 @@ namespace Activities.DataBaseSQL
                 switch (InSqlConnection.Connection)
                 {
                     case OracleConnection _:
-                    case System.Data.OracleClient.OracleConnection _:
                         // Oracle, ODBC and Npgsql parameters take the key as given, and a null key
                         // becomes an empty name.
                         cmd.Parameters.AddRange(Params.ExecutedValues.Select(p => new OracleParameter(p.Key ?? "", p.Value)).ToArray());

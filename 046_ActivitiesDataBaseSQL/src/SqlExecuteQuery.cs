@@ -54,9 +54,6 @@ namespace Activities.DataBaseSQL
                 case OracleConnection _:
                     cmd = new MDAOracleCommand(SqlQuery, (OracleConnection)InSqlConnection.Connection);
                     break;
-                case System.Data.OracleClient.OracleConnection _:
-                    cmd = new DataOracleCommand(SqlQuery, (System.Data.OracleClient.OracleConnection)InSqlConnection.Connection);
-                    break;
                 case OdbcConnection _:
                     cmd = new DataOdbcCommand(SqlQuery, (OdbcConnection)InSqlConnection.Connection);
                     break;

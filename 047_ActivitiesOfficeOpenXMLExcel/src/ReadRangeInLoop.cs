@@ -71,12 +71,12 @@ namespace Activities.Office.OpenXMLExcel
         #region Output
         [LocalizableScreenName("ReadRangeInLoop_DataTable_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("ReadRangeInLoop_DataTable_Description", typeof(Properties.Resources))]
-        [IsOut(addVariable: true, isExpression: true)]
+        [IsOut(true, true)]
         public DataTable DataTable { get; set; }
 
         [LocalizableScreenName("ReadRangeInLoop_Counter_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("ReadRangeInLoop_Counter_Description", typeof(Properties.Resources))]
-        [IsOut(addVariable: true, isExpression: true)]
+        [IsOut(true, true)]
         public int Counter { get; set; }
         #endregion Output
 

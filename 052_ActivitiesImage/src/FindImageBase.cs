@@ -17,8 +17,8 @@ namespace Activities.Image
         /// <summary>
         /// Template image
         /// </summary>
-        [LocalizableScreenName(nameof(Properties.Resources.FindImageBase_Target_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.FindImageBase_Target_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Image.Properties.Resources.FindImageBase_Target_ScreenName), typeof(Activities.Image.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Image.Properties.Resources.FindImageBase_Target_Description), typeof(Activities.Image.Properties.Resources))]
         [IsImageChooser(true)]
         [IsRequired(true)]
         public Picture Target { get; set; }
@@ -26,8 +26,8 @@ namespace Activities.Image
         /// <summary>
         /// How accurately should the elements match
         /// </summary>
-        [LocalizableScreenName(nameof(Properties.Resources.FindImageBase_Accuracy_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.FindImageBase_Accuracy_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Image.Properties.Resources.FindImageBase_Accuracy_ScreenName), typeof(Activities.Image.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Image.Properties.Resources.FindImageBase_Accuracy_Description), typeof(Activities.Image.Properties.Resources))]
         public double Accuracy { get; set; } = 0.8;
 
         #region Dependencies
@@ -74,8 +74,8 @@ namespace Activities.Image
         /// With this setting set to True - we will divide main screenshot and template on segments and compare them separately.
         /// This gives opportunity for computer vision to find matching area based on different methods.
         /// </summary>
-        [LocalizableScreenName(nameof(Properties.Resources.FindImageBase_WithFragmentation_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.FindImageBase_WithFragmentation_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Image.Properties.Resources.FindImageBase_WithFragmentation_ScreenName), typeof(Activities.Image.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Image.Properties.Resources.FindImageBase_WithFragmentation_Description), typeof(Activities.Image.Properties.Resources))]
         public bool WithFragmentation { get; set; }
 
         /// <summary>

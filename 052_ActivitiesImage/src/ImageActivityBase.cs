@@ -8,7 +8,7 @@ namespace Activities.Image
     /// <summary>
     /// ImageActivityBase
     /// </summary>
-    [LocalizablePath(nameof(Properties.Resources.ImageActivityBase_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.Image.Properties.Resources.ImageActivityBase_Path), typeof(Activities.Image.Properties.Resources))]
     public abstract class ImageActivityBase : Activity
     {
         #region Constructors

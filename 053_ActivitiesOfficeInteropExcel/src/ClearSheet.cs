@@ -35,7 +35,7 @@ namespace Activities.Office.InteropExcel
 
             var sheetList = ExcelHelper.GetSheetsInWorbook(wkbook);
             // An empty NameList means the first sheet, at index 0.
-            var sheetName = string.IsNullOrEmpty(NameList) ? sheetList[0] : NameList;
+            var sheetName = string.IsNullOrEmpty(NameList) ? sheetList[0] : (string)NameList;
             // A name that is not in the workbook gives index -1, and then the sheet is left
             // untouched without an error.
             var index = string.IsNullOrEmpty(NameList) ? 0 : sheetList.FindIndex(x => x == NameList);

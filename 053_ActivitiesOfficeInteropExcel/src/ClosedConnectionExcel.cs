@@ -10,9 +10,9 @@ namespace Activities.Office.InteropExcel
     /// ExcelVariable.
     /// </summary>
     [ImageAttribute(typeof(ClosedConnectionExcel), "Activities.Office.InteropExcel.Icons.closed_connection_excel.svg")]
-    [LocalizableScreenName(resourceName: nameof(Resources.ClosedConnectionExcel_ScreenName), resourceType: typeof(Resources))]
-    [LocalizableDescription(resourceName: nameof(Resources.ClosedConnectionExcel_Description), resourceType: typeof(Resources))]
-    [LocalizableRepresentation(resourceName: nameof(Resources.ClosedConnectionExcel_Representation), resourceType: typeof(Resources))]
+    [LocalizableScreenName(nameof(Resources.ClosedConnectionExcel_ScreenName), resourceType: typeof(Resources))]
+    [LocalizableDescription(nameof(Resources.ClosedConnectionExcel_Description), resourceType: typeof(Resources))]
+    [LocalizableRepresentation(nameof(Resources.ClosedConnectionExcel_Representation), resourceType: typeof(Resources))]
     [PathIndex(60, 30, 120)]
     public class ClosedConnectionExcel : AbstractExcel
     {

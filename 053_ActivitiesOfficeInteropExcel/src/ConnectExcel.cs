@@ -15,9 +15,9 @@ namespace Activities.Office.InteropExcel
     /// activities.
     /// </summary>
     [ImageAttribute(typeof(ConnectExcel), "Activities.Office.InteropExcel.Icons.connect_excel.svg")]
-    [LocalizableScreenName(resourceName: nameof(Resources.ConnectExcel_ScreenName), resourceType: typeof(Resources))]
-    [LocalizableDescription(resourceName: nameof(Resources.ConnectExcel_Description), resourceType: typeof(Resources))]
-    [LocalizableRepresentation(resourceName: nameof(Resources.ConnectExcel_Representation), resourceType: typeof(Resources))]
+    [LocalizableScreenName(nameof(Resources.ConnectExcel_ScreenName), resourceType: typeof(Resources))]
+    [LocalizableDescription(nameof(Resources.ConnectExcel_Description), resourceType: typeof(Resources))]
+    [LocalizableRepresentation(nameof(Resources.ConnectExcel_Representation), resourceType: typeof(Resources))]
     [PathIndex(60, 30, 10)]
     [HaveObjectsToClose(hasObjects: true)]
     public class ConnectExcel : AbstractExcel
@@ -30,28 +30,28 @@ namespace Activities.Office.InteropExcel
         [IsFilePathChooser(FileType.Excel)]
         public string PathToFile { get; set; }
 
-        [LocalizableScreenName(resourceName: nameof(Resources.Visible_ScreenName), resourceType: typeof(Resources))]
-        [LocalizableDescription(resourceName: nameof(Resources.Visible_Description), resourceType: typeof(Resources))]
+        [LocalizableScreenName(nameof(Resources.Visible_ScreenName), resourceType: typeof(Resources))]
+        [LocalizableDescription(nameof(Resources.Visible_Description), resourceType: typeof(Resources))]
         public bool Visible { get; set; }
 
-        [LocalizableScreenName(resourceName: nameof(Resources.ReadOnly_ScreenName), resourceType: typeof(Resources))]
-        [LocalizableDescription(resourceName: nameof(Resources.ReadOnly_Description), resourceType: typeof(Resources))]
+        [LocalizableScreenName(nameof(Resources.ReadOnly_ScreenName), resourceType: typeof(Resources))]
+        [LocalizableDescription(nameof(Resources.ReadOnly_Description), resourceType: typeof(Resources))]
         public bool ReadOnly { get; set; }
 
         [LocalizableScreenName("Excel_Password_ScreenName", typeof(ExcelCellProperties.Properties.Resources))]
         [LocalizableDescription("Excel_Password_Description", typeof(ExcelCellProperties.Properties.Resources))]
         public string Password { get; set; }
 
-        [LocalizableScreenName(resourceName: nameof(Resources.ConnectExcel_SecurePassword_ScreenName), resourceType: typeof(Resources))]
-        [LocalizableDescription(resourceName: nameof(Resources.ConnectExcel_SecurePassword_Description), resourceType: typeof(Resources))]
+        [LocalizableScreenName(nameof(Resources.ConnectExcel_SecurePassword_ScreenName), resourceType: typeof(Resources))]
+        [LocalizableDescription(nameof(Resources.ConnectExcel_SecurePassword_Description), resourceType: typeof(Resources))]
         public SecureString SecurePassword { get; set; }
 
         /// <summary>
         /// Hides the base property so it can be marked as an output, and as something closed after
         /// the workflow has run.
         /// </summary>
-        [LocalizableScreenName(resourceName: nameof(Resources.ExcelVariable_ScreenName), resourceType: typeof(Resources))]
-        [LocalizableDescription(resourceName: nameof(Resources.ExcelVariable_Description), resourceType: typeof(Resources))]
+        [LocalizableScreenName(nameof(Resources.ExcelVariable_ScreenName), resourceType: typeof(Resources))]
+        [LocalizableDescription(nameof(Resources.ExcelVariable_Description), resourceType: typeof(Resources))]
         [IsClosableAfterWork]
         [IsRequired]
         [IsOut]

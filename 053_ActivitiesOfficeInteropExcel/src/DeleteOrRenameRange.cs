@@ -5,7 +5,7 @@ namespace Activities.Office.InteropExcel
     using Abstracts;
     using Helpers;
     using Properties;
-    using PropertyException = BR.PropertyException;
+    using PropertyException = VALVINOR.PropertyException;
     using Word = Properties.Resources;
 
     [LocalizableScreenName(nameof(Word.DeleteOrRenameRange_ScreenName), typeof(Properties.Resources))]

@@ -7,7 +7,7 @@ namespace Activities.Office.InteropExcel
     using VALVINOR.Core.CustomProperty;
     using Helpers;
     using Properties;
-    using PropertyException = BR.PropertyException;
+    using PropertyException = VALVINOR.PropertyException;
     using Word = Properties.Resources;
 
     [LocalizableScreenName(nameof(Word.DistinctTable_ScreenName), typeof(Properties.Resources))]

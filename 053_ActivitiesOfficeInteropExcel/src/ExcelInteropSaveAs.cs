@@ -45,25 +45,25 @@ namespace Activities.Office.InteropExcel
 
         private string CreatePathToSave(string path)
         {
-            var originalFileName = Path.GetFileNameWithoutExtension(ExcelVariable.PathToBook);
+            var originalFileName = System.IO.Path.GetFileNameWithoutExtension(ExcelVariable.PathToBook);
 
             // An empty target saves next to the source under the same name, e.g. C:\d\book.xlsx
             // becomes C:\d\book.
             if (string.IsNullOrWhiteSpace(path))
-                return Path.ChangeExtension(ExcelVariable.PathToBook, null);
+                return System.IO.Path.ChangeExtension(ExcelVariable.PathToBook, null);
 
             // A path ending in a separator has no file name, so the source name is appended:
             // C:\out\ gives C:\out\book.
-            if (string.IsNullOrWhiteSpace(Path.GetFileNameWithoutExtension(path)))
-                return Path.Combine(path, originalFileName);
+            if (string.IsNullOrWhiteSpace(System.IO.Path.GetFileNameWithoutExtension(path)))
+                return System.IO.Path.Combine(path, originalFileName);
 
             // A given extension is dropped: C:\out\report.xls gives C:\out\report.
-            if (!string.IsNullOrEmpty(Path.GetExtension(path)))
-                return Path.ChangeExtension(path, null);
+            if (!string.IsNullOrEmpty(System.IO.Path.GetExtension(path)))
+                return System.IO.Path.ChangeExtension(path, null);
 
             // A name without extension that matches an existing folder is treated as that folder.
             if (Directory.Exists(path))
-                return Path.Combine(path, originalFileName);
+                return System.IO.Path.Combine(path, originalFileName);
 
             return path;
         }

@@ -6,7 +6,7 @@ namespace Activities.Office.InteropExcel
     using VALVINOR.Core.Attributes;
     using VALVINOR.Core.CustomProperty;
     using Helpers;
-    using PropertyException = BR.PropertyException;
+    using PropertyException = VALVINOR.PropertyException;
     using System.Collections.Generic;
     using ExcelCellProperties;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;

@@ -9,7 +9,7 @@ namespace Activities.Office.InteropExcel
     using Helpers;
     using Properties;
     using System;
-    using PropertyException = BR.PropertyException;
+    using PropertyException = VALVINOR.PropertyException;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
     using Word = Properties.Resources;
 

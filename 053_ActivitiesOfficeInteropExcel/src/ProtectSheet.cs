@@ -8,7 +8,7 @@ namespace Activities.Office.InteropExcel
     using Enums;
     using Helpers;
     using Properties;
-    using PropertyException = BR.PropertyException;
+    using PropertyException = VALVINOR.PropertyException;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
     using Word = Properties.Resources;
 

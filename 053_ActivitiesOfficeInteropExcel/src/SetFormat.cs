@@ -17,7 +17,7 @@ namespace Activities.Office.InteropExcel
     /// </summary>
     [LocalizableScreenName(nameof(ExcelCellProperties.Properties.Resources.Excel_SetFormat_ScreenName), typeof(ExcelCellProperties.Properties.Resources))]
     [LocalizableDescription(nameof(ExcelCellProperties.Properties.Resources.Excel_SetFormat_Description), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.Excel_SetFormat_Representation), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.Office.InteropExcel.Properties.Resources.Excel_SetFormat_Representation), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [Image(typeof(SetFormat), "Activities.Office.InteropExcel.Icons.set_format.svg")]
     [PathIndex(60, 30, 40)]
     public class SetFormat : ExcelWithList

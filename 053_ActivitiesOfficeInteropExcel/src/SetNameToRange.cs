@@ -15,11 +15,11 @@ namespace Activities.Office.InteropExcel
     /// Activity that assigns RangeName to a range. Option 0 targets a range on a chosen sheet;
     /// option 1 is passed to the helper as a flag.
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.SetNameToRange_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.SetNameToRange_Description), typeof(Properties.Resources))]
-    [LocalizableOptionList(typeof(Properties.Resources), nameof(Properties.Resources.SetNameToRange_Option0), nameof(Properties.Resources.SetNameToRange_Option1))]
-    [LocalizableOptionsDescriptions(typeof(Properties.Resources), nameof(Properties.Resources.SetNameToRange_Option0_Description), nameof(Properties.Resources.SetNameToRange_Option1_Description))]
-    [LocalizablePath(nameof(Properties.Resources.InteropExcelRangesActivity_Path), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_ScreenName), typeof(Activities.Office.InteropExcel.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Description), typeof(Activities.Office.InteropExcel.Properties.Resources))]
+    [LocalizableOptionList(typeof(Activities.Office.InteropExcel.Properties.Resources), nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Option0), nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Option1))]
+    [LocalizableOptionsDescriptions(typeof(Activities.Office.InteropExcel.Properties.Resources), nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Option0_Description), nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Option1_Description))]
+    [LocalizablePath(nameof(Activities.Office.InteropExcel.Properties.Resources.InteropExcelRangesActivity_Path), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [Image(typeof(SetNameToRange), "Activities.Office.InteropExcel.Icons.range.svg")]
     [PathIndex(60, 30, 80, 60)]
     public class SetNameToRange : ExcelWithList
@@ -38,8 +38,8 @@ namespace Activities.Office.InteropExcel
         [Options(0)]
         public ExcelSheetSelector NameList { get; set; } = ExcelCellProperties.Properties.Resources.Excel_Sample_SheetName;
 
-        [LocalizableScreenName(nameof(Properties.Resources.SetNameToRange_RangeName_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.SetNameToRange_RangeName_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_RangeName_ScreenName), typeof(Activities.Office.InteropExcel.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_RangeName_Description), typeof(Activities.Office.InteropExcel.Properties.Resources))]
         public string RangeName { get; set; }
 
         public override void Execute(int? optionID)
@@ -60,8 +60,8 @@ namespace Activities.Office.InteropExcel
             if (optionID.HasValue)
                 return optionID switch
                 {
-                    (int)SetNameToRangeOptions.All => Properties.Resources.SetNameToRange_Representation_Option0,
-                    (int)SetNameToRangeOptions.Workbook => Properties.Resources.SetNameToRange_Representation_Option1,
+                    (int)SetNameToRangeOptions.All => Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Representation_Option0,
+                    (int)SetNameToRangeOptions.Workbook => Activities.Office.InteropExcel.Properties.Resources.SetNameToRange_Representation_Option1,
                     _ => string.Empty,
                 };
             return string.Empty;

@@ -21,7 +21,7 @@ namespace Activities.Office.InteropExcel
     public class UnprotectSheet : ExcelWithList
     {
         [LocalizableScreenName(nameof(ExcelCellProperties.Properties.Resources.Excel_Password_ScreenName), typeof(ExcelCellProperties.Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.UnprotectSheet_Password_Description), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Office.InteropExcel.Properties.Resources.UnprotectSheet_Password_Description), typeof(Activities.Office.InteropExcel.Properties.Resources))]
         [IsRequired(true)]
         public string Password { get; set; }
         public override void Execute(int? optionID)

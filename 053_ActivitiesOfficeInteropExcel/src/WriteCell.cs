@@ -18,7 +18,7 @@ namespace Activities.Office.InteropExcel
     /// </summary>
     [LocalizableScreenName(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteCell_ScreenName), typeof(ExcelCellProperties.Properties.Resources))]
     [LocalizableDescription(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteCell_Description), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.WriteCelL_Representation), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.Office.InteropExcel.Properties.Resources.WriteCelL_Representation), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [Image(typeof(WriteCell), "Activities.Office.InteropExcel.Icons.write_cell.svg")]
     [PathIndex(60, 30, 60)]
     public class WriteCell : ExcelWithList

@@ -17,9 +17,9 @@ namespace Activities.Office.InteropExcel
     /// header row.
     /// </summary>
     [LocalizableScreenName(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteRange_ScreenName), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.WriteRange_Representation), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.Office.InteropExcel.Properties.Resources.WriteRange_Representation), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [LocalizableDescription(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteRange_Description), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizablePath(nameof(Properties.Resources.InteropExcelRangesActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.Office.InteropExcel.Properties.Resources.InteropExcelRangesActivity_Path), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [Image(typeof(WriteRange), "Activities.Office.InteropExcel.Icons.range.svg")]
     [PathIndex(60, 30, 80, 30)]
     public class WriteRange : ExcelWithList

@@ -17,9 +17,9 @@ namespace Activities.Office.InteropExcel
     /// NameList.
     /// </summary>
     [LocalizableScreenName(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteRangeWithValue_ScreenName), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.WriteRangeWithValue_Representation), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.Office.InteropExcel.Properties.Resources.WriteRangeWithValue_Representation), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [LocalizableDescription(nameof(ExcelCellProperties.Properties.Resources.Excel_WriteRangeWithValue_Description), typeof(ExcelCellProperties.Properties.Resources))]
-    [LocalizablePath(nameof(Properties.Resources.InteropExcelRangesActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.Office.InteropExcel.Properties.Resources.InteropExcelRangesActivity_Path), typeof(Activities.Office.InteropExcel.Properties.Resources))]
     [Image(typeof(WriteRangeWithValue), "Activities.Office.InteropExcel.Icons.range.svg")]
     [PathIndex(60, 30, 80, 40)]
     public class WriteRangeWithValue : ExcelWithList
@@ -41,12 +41,12 @@ namespace Activities.Office.InteropExcel
             // localized ArgumentException rather than PropertyException.
             if (string.IsNullOrEmpty(Range))
             {
-                throw new ArgumentException(Properties.Resources.Exception_RangeEmpty);
+                throw new ArgumentException(Activities.Office.InteropExcel.Properties.Resources.Exception_RangeEmpty);
             }
             // An empty Value is refused, so this activity cannot be used to blank a range.
             if (string.IsNullOrEmpty(Value))
             {
-                throw new ArgumentException(Properties.Resources.Exception_ValueEmpty);
+                throw new ArgumentException(Activities.Office.InteropExcel.Properties.Resources.Exception_ValueEmpty);
             }
             ExcelHelper.WriteRangeWithValue(ExcelVariable.GetInteropWorkbook(), Range, Value, NameList);
         }

@@ -1,6 +1,7 @@
 // Stand-in for the EVVIVIO Master orchestrator (not rebuilt). It issues JWTs for the users it holds,
 // serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects,
 // tasks, data and credentials, queues) from in-memory data that the calls change. It never lends a licence.
+// Agent hosts sign in by machine id (/token) to the hostHub hub; /api/Agents/{id}/start|stop sends them commands.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -18,7 +19,8 @@ public static class StandInServer
     public static Task Main(string[] args) => Build(args).RunAsync();
 
     /// <summary>
-    /// Settings: --urls (default http://127.0.0.1:5080), --User and --Password (default admin/admin).
+    /// Settings: --urls (default http://127.0.0.1:5080), --User and --Password (default admin/admin),
+    /// --MachineId (default machine-1) and --AgentLogin (the account of agent-1, default robot).
     /// </summary>
     public static WebApplication Build(string[] args)
     {
@@ -26,7 +28,11 @@ public static class StandInServer
         builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
         var store = new Store(builder.Configuration["User"] ?? "admin", builder.Configuration["Password"] ?? "admin");
         var key = new SymmetricSecurityKey(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
+        store.Machines.Add(builder.Configuration["MachineId"] ?? "machine-1");
+        store.Agents["agent-1"] = new AgentEntry("agent-1", builder.Configuration["AgentLogin"] ?? "robot", "robot");
+        store.Agents["agent-2"] = new AgentEntry("agent-2", "rdp-robot", "robot");
         builder.Services.AddSingleton(store);
+        builder.Services.AddSingleton<HostState>();
         builder.Services.AddSignalR();
         builder.Services.AddAuthorization();
         builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
@@ -41,7 +47,7 @@ public static class StandInServer
                 OnMessageReceived = c =>
                 {
                     var t = c.Request.Query["access_token"];
-                    if (!string.IsNullOrEmpty(t) && c.HttpContext.Request.Path.StartsWithSegments("/runnerHub"))
+                    if (!string.IsNullOrEmpty(t) && (c.HttpContext.Request.Path.StartsWithSegments("/runnerHub") || c.HttpContext.Request.Path.StartsWithSegments("/hostHub")))
                         c.Token = t;
                     return Task.CompletedTask;
                 }
@@ -63,7 +69,11 @@ public static class StandInServer
                 ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(login!) })
                 : Results.Text("Invalid login or password.", statusCode: 401);
         });
+        app.MapPost("/token", (JsonElement body) => Str(body, "MachineId") is { } machine && store.Machines.Contains(machine)
+            ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(machine) })
+            : Results.Text("Unknown machine.", statusCode: 401));
         app.MapGet("/api/version", () => Results.Text(Version));
+        app.MapHub<HostHub>("/hostHub").RequireAuthorization();
         app.MapHub<RunnerHub>("/runnerHub").RequireAuthorization();
 
         var api = app.MapGroup("/api").RequireAuthorization();
@@ -73,6 +83,10 @@ public static class StandInServer
             store.Projects.TryGetValue(id, out var p) && p.ProjectVersions.FirstOrDefault(v => v.Version == version) is { } v
                 ? Results.Json(new { name = p.Name, compressedContent = v.Content })
                 : Results.Text("Project version not found.", statusCode: 404));
+
+        api.MapPost("/Agents/{id}/start", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StartAgent", id));
+        api.MapPost("/Agents/{id}/stop", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StopAgent", id));
+        api.MapPost("/Hosts/heartbeat", (IHubContext<HostHub> hosts) => hosts.Clients.All.SendAsync("HeartBeat"));
 
         api.MapGet("/Tasks", () => Results.Json(store.Tasks.Values.Select(t => new { t.Id, t.Name, t.Description, t.GroupNames, t.TaskQueueId })));
         api.MapPost("/Tasks/{id:int}/start", (int id) => store.StartTask(id));
@@ -94,6 +108,14 @@ public static class StandInServer
     }
 
     private static string? Str(JsonElement e, string name) => Store.Get(e, name);
+
+    private static async Task<IResult> SendToHosts(Store store, IHubContext<HostHub> hosts, string method, string agentId)
+    {
+        if (!store.Agents.ContainsKey(agentId))
+            return Results.Text("Agent not found.", statusCode: 404);
+        await hosts.Clients.All.SendAsync(method, agentId);
+        return Results.Ok();
+    }
 
     private static IResult Value(DataEntry? d) => d == null ? Results.Text("Data not found.", statusCode: 404) : Results.Text(d.Value);
 

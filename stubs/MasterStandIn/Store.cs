@@ -59,6 +59,8 @@ public class Store
     public ConcurrentDictionary<string, DataEntry> Data { get; } = new();
     public ConcurrentDictionary<int, QueueEntry> QueueItems { get; } = new();
     public ConcurrentDictionary<string, JsonElement> RunnerInfo { get; } = new();
+    public HashSet<string> Machines { get; } = new();
+    public ConcurrentDictionary<string, AgentEntry> Agents { get; } = new();
 
     public bool CheckUser(string? login, string? password) => login == _user && password == _password;
 

@@ -9,4 +9,10 @@ public static class MutableDependencyResolverExtensions
     /// </summary>
     public static IMutableDependencyResolver RegisterVirtualScreen(this IMutableDependencyResolver resolver)
         => resolver.RegisterLazySingletonAnd<IVirtualScreen>(() => OperatingSystem.IsWindows() ? new WindowsVirtualScreen() : new X11VirtualScreen());
+
+    /// <summary>
+    /// Registers <see cref="ImageMatcher"/> as <see cref="IImageMatcher"/>.
+    /// </summary>
+    public static IMutableDependencyResolver RegisterImageMatcher(this IMutableDependencyResolver resolver)
+        => resolver.RegisterLazySingletonAnd<IImageMatcher>(() => new ImageMatcher());
 }

@@ -28,6 +28,8 @@ public class HostHubConnection : HubConnectionWrapper, IHostHubConnection
         };
     }
 
+    public HubConnectionState State => Connection.State;
+
     public event EventHandler? Disconnected;
     public event EventHandler? HeartBeat;
     public event EventHandler<string>? StartAgent;

@@ -1,5 +1,6 @@
 using EVVIVIO.RPA.Contracts.Logon;
 using EVVIVIO.RPA.Contracts.SignalR.Model;
+using Microsoft.AspNetCore.SignalR.Client;
 
 namespace ObsaNex.MasterConnection.HostHub;
 
@@ -14,6 +15,7 @@ public interface IHostHubConnection : IAsyncDisposable
     event EventHandler<string>? StopAgent;
 
     Uri ServerUri { get; }
+    HubConnectionState State { get; }
 
     Task StartAsync(CancellationToken cancellationToken = default);
     Task StopAsync(CancellationToken cancellationToken = default);

@@ -175,7 +175,9 @@ namespace VALVINOR.Core
             Type[] types;
             try
             {
-                types = assembly.GetExportedTypes();
+                // Non-public activities too: parts declare panel activities internal (046's SQL
+                // steps), and saved steps are resolved through this list.
+                types = assembly.GetTypes();
             }
             catch (Exception ex) when (ex is ReflectionTypeLoadException || ex is FileNotFoundException || ex is FileLoadException)
             {

@@ -141,6 +141,13 @@ namespace VALVINOR.Engine
                 return converter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
             }
 
+            // A type's own implicit conversion (e.g. a path string to a workbook handle).
+            var implicitOperator = target.GetMethod("op_Implicit", BindingFlags.Public | BindingFlags.Static, new[] { value.GetType() });
+            if (implicitOperator != null && implicitOperator.ReturnType == target)
+            {
+                return implicitOperator.Invoke(null, new[] { value });
+            }
+
             throw new InvalidCastException($"{value.GetType()} -> {type}");
         }
 

@@ -10,6 +10,8 @@ namespace VALVINOR.Enums
     {
         None = 0,
 
-        RootElementOnly = 0x0001
+        RootElementOnly = 0x0001,
+
+        AppendWindowToXPath = 0x0002
     }
 }

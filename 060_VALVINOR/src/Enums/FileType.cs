@@ -25,5 +25,7 @@ namespace VALVINOR.Enums
         SaveAndOpen,
         Excel,
         SaveFile,
+        Source,
+        AllWord,
     }
 }

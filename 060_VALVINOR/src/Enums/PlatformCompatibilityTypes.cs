@@ -22,5 +22,9 @@ namespace VALVINOR.Enums
         NET_Core,
         WindowsClassic,
         WindowsModern,
+        Full,
+        FullParallel,
+        Wpf,
+        WindowsLegacy,
     }
 }

@@ -20,10 +20,17 @@ namespace Desktop.Core.Keyboard
 
 namespace Activities.Desktop.Core
 {
+    /// <summary>
+    /// Numbered member for member like 052's MouseClickType (Left, Right, Double, Middle, LeftDown, LeftUp),
+    /// which is cast to this one.
+    /// </summary>
     public enum MouseClickType
     {
         LeftClick,
         RightClick,
-        MiddleClick
+        DoubleClick,
+        MiddleClick,
+        MouseDown,
+        MouseUp
     }
 }

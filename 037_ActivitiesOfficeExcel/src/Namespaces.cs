@@ -1,0 +1,3 @@
+// Namespaces the files name in a using whose types are elsewhere now.
+namespace VALVINOR.Core.CustomProperty.Extended { }
+namespace VALVINOR.Core.Interfaces { }

@@ -1,0 +1,109 @@
+using System.Diagnostics;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using MasterStandIn;
+using Xunit;
+
+namespace AgentHost.Tests;
+
+/// <summary>`AgentHostService run` as a process against the stand-in orchestrator's host hub.</summary>
+public sealed class AgentHostServiceTests : IAsyncLifetime
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+    private readonly string _dir = Directory.CreateTempSubdirectory("agenthost").FullName;
+    private WebApplication _master = null!;
+    private Uri _uri = null!;
+    private HostState _state = null!;
+    private Process? _host;
+
+    public async Task InitializeAsync()
+    {
+        // agent-1 runs as the current user, who already has a session; agent-2's user has none.
+        _master = StandInServer.Build(new[] { "--urls=http://127.0.0.1:0", "--AgentLogin=" + Environment.UserName });
+        await _master.StartAsync();
+        _uri = new Uri(_master.Urls.First() + "/");
+        _state = _master.Services.GetRequiredService<HostState>();
+    }
+
+    public async Task DisposeAsync()
+    {
+        if (_host is { HasExited: false })
+            _host.Kill(entireProcessTree: true);
+        _host?.Dispose();
+        await _master.DisposeAsync();
+        Directory.Delete(_dir, recursive: true);
+    }
+
+    [Fact]
+    public async Task Run_StartsAndStopsAgent_ReportsFailedStart_AnswersHeartBeat()
+    {
+        // The agent program writes its pid and arguments, then stays up.
+        var script = Path.Combine(_dir, "agent.sh");
+        var output = Path.Combine(_dir, "agent.out");
+        File.WriteAllText(script, $"#!/bin/sh\necho $$ \"$@\" > {output}.tmp && mv {output}.tmp {output}\nsleep 60\n");
+        File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        _host = StartHost("machine-1", script);
+        await Until(() => !_state.ClientInfo.IsEmpty && !_state.Versions.IsEmpty);
+
+        using var api = await ApiClient();
+        (await api.PostAsync("api/Agents/agent-1/start", null)).EnsureSuccessStatusCode();
+        await Until(() => File.Exists(output));
+        var words = File.ReadAllText(output).Trim().Split(' ');
+        Assert.Equal(new[] { "connect", "-u", _uri.ToString(), "-a", "agent-1" }, words[1..]);
+        Assert.True(Directory.Exists($"/proc/{words[0]}"));
+
+        (await api.PostAsync("api/Agents/agent-1/stop", null)).EnsureSuccessStatusCode();
+        await Until(() => !Directory.Exists($"/proc/{words[0]}"));
+
+        // agent-2 needs an RDP logon; with no RDP server here xfreerdp fails and Master hears of it.
+        (await api.PostAsync("api/Agents/agent-2/start", null)).EnsureSuccessStatusCode();
+        await Until(() => _state.StartFailures.Contains("agent-2"));
+        Assert.DoesNotContain("agent-1", _state.StartFailures);
+
+        (await api.PostAsync("api/Hosts/heartbeat", null)).EnsureSuccessStatusCode();
+        await Until(() => _state.HeartBeats > 0);
+    }
+
+    [Fact]
+    public async Task Run_WithUnknownMachineId_ExitsWithCode1()
+    {
+        _host = StartHost("unknown-machine", "/bin/true");
+        using var timeout = new CancellationTokenSource(Wait);
+        await _host.WaitForExitAsync(timeout.Token);
+        Assert.Equal(1, _host.ExitCode);
+    }
+
+    private Process StartHost(string machineId, string agentPath)
+    {
+        var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
+        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "AgentHostService.dll"), "run",
+                     "--machine-id", machineId, "--master-url", _uri.ToString(), "--agent-path", agentPath })
+            start.ArgumentList.Add(a);
+        var process = Process.Start(start)!;
+        process.OutputDataReceived += (_, e) => Console.WriteLine(e.Data);
+        process.BeginOutputReadLine();
+        return process;
+    }
+
+    private async Task<HttpClient> ApiClient()
+    {
+        var client = new HttpClient { BaseAddress = _uri };
+        var token = await (await client.PostAsJsonAsync("api/token", new { username = "admin", password = "admin" }))
+            .Content.ReadFromJsonAsync<JsonElement>();
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.GetProperty("access_token").GetString());
+        return client;
+    }
+
+    private static async Task Until(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < Wait, "Timed out waiting for the agent host.");
+            await Task.Delay(100);
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using Activities.Image;
+using Activities.Image.Enums;
+using Images.Core;
+using Images.Core.Entities;
+using VALVINOR;
+using VALVINOR.Core.Base;
+using ZXing;
+using ZXing.Common;
+
+namespace DesktopActivities.Tests;
+
+/// <summary>Runs only with an X server (xvfb-run) and xdotool.</summary>
+public sealed class X11FactAttribute : FactAttribute
+{
+    public X11FactAttribute()
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+            Skip = "DISPLAY is unset: run under xvfb-run.";
+    }
+}
+
+public class ImageActivitiesTests
+{
+    /// <summary>Coloured blocks from a seed, so each seed gives a picture found nowhere else.</summary>
+    private static byte[] Blocks(int seed)
+    {
+        var random = new Random(seed);
+        using var bitmap = new Bitmap(120, 90, PixelFormat.Format24bppRgb);
+        using (var g = Graphics.FromImage(bitmap))
+            for (int y = 0; y < 90; y += 15)
+                for (int x = 0; x < 120; x += 15)
+                    using (var brush = new SolidBrush(Color.FromArgb(random.Next(256), random.Next(256), random.Next(256))))
+                        g.FillRectangle(brush, x, y, 15, 15);
+        return Png(bitmap);
+    }
+
+    private static byte[] Png(Bitmap bitmap)
+    {
+        using var stream = new MemoryStream();
+        bitmap.Save(stream, ImageFormat.Png);
+        return stream.ToArray();
+    }
+
+    private static string QrCodeFile(string text)
+    {
+        var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 200, Height = 200, Margin = 2 } }.Write(text);
+        using var bitmap = new Bitmap(pixels.Width, pixels.Height, PixelFormat.Format32bppArgb);
+        var data = bitmap.LockBits(new Rectangle(0, 0, pixels.Width, pixels.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+        Marshal.Copy(pixels.Pixels, 0, data.Scan0, pixels.Pixels.Length);
+        bitmap.UnlockBits(data);
+        var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".png");
+        File.WriteAllBytes(path, Png(bitmap));
+        return path;
+    }
+
+    /// <summary>Shows the picture at (x, y) in a Tk window (python3-tk) that prints each click on it.</summary>
+    private static Process Show(byte[] png, int x, int y)
+    {
+        var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".png");
+        File.WriteAllBytes(path, png);
+        var window = Process.Start(new ProcessStartInfo("python3") { ArgumentList = { System.IO.Path.Combine(AppContext.BaseDirectory, "show_picture.py"), path, $"{x}", $"{y}" }, RedirectStandardOutput = true })!;
+        Assert.Equal("shown", window.StandardOutput.ReadLine());
+        return window;
+    }
+
+    [X11Fact]
+    public async Task FindsAndClicksAPictureOnScreenAndReadsABarcode()
+    {
+        var picture = Blocks(1);
+        using var window = Show(picture, 300, 200);
+        try
+        {
+            var script = new ScriptBuilder()
+                .WithScriptVariables("found", typeof(Rectangle))
+                .WithScriptVariables("codes", typeof(List<BarcodeScannerResult>))
+                .WithScriptVariables("shot", typeof(Picture))
+                .WithScriptVariables("all", typeof(List<Rectangle>))
+                .WithScriptVariables("exists", typeof(bool))
+                .WithStep<FindImageOnScreen>().WithOption(0)
+                    .WithPropertyValue(nameof(FindImageOnScreen.Target), new Picture(picture))
+                    .WithPropertyExpression(nameof(FindImageOnScreen.Result), "found")
+                .WithStep<ClickImage>()
+                    .WithPropertyValue(nameof(ClickImage.Target), new Picture(picture))
+                    .WithPropertyValue(nameof(ClickImage.PercentX), 25)
+                // A picture taken from the screen, looked for as every match and as a yes/no.
+                .WithStep<GetImage>().WithOption(1)
+                    .WithPropertyExpression(nameof(GetImage.Coordinates), "new System.Drawing.Rectangle(300, 200, 120, 90)")
+                    .WithPropertyExpression(nameof(GetImage.Result), "shot")
+                .WithStep<FindImageOnScreen>().WithOption(1)
+                    .WithPropertyExpression(nameof(FindImageOnScreen.Target), "shot")
+                    .WithPropertyExpression(nameof(FindImageOnScreen.Rectangles), "all")
+                .WithStep<ImageExist>()
+                    .WithPropertyExpression(nameof(ImageExist.Target), "shot")
+                    .WithPropertyExpression(nameof(ImageExist.Result), "exists")
+                .WithStep<RecognizeBarcode>().WithOption(0)
+                    .WithPropertyValue(nameof(RecognizeBarcode.ImagePath), QrCodeFile("EVVIVIO-20"))
+                    .WithPropertyExpression(nameof(RecognizeBarcode.Result), "codes")
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "found.ToString()")
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "all.Count + \" \" + all[0].ToString() + \" \" + exists")
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "codes[0].Text")
+                .Build();
+
+            var run = await Robot.RunAsync(script);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            var shown = new Rectangle(300, 200, 120, 90).ToString();
+            Assert.Equal(new[] { shown, $"1 {shown} True", "EVVIVIO-20" }, run.Log);
+            // 25 % across and half way down the picture.
+            var click = window.StandardOutput.ReadLineAsync();
+            Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
+            Assert.Equal("click 30 45", click.Result);
+        }
+        finally
+        {
+            window.Kill();
+        }
+    }
+
+    [X11Fact]
+    public async Task WaitingForAPictureThatNeverShowsTimesOut()
+    {
+        var script = new ScriptBuilder()
+            .WithStep<WaitWhileImageOnScreen>().WithOption((int)ImageStates.ImageNotOnScreen)
+                .WithPropertyValue(nameof(WaitWhileImageOnScreen.Target), new Picture(Blocks(2)))
+                .WithPropertyValue(nameof(WaitWhileImageOnScreen.Timeout), 1)
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
+            .Build();
+
+        var run = await Robot.RunAsync(script);
+
+        Assert.Empty(run.Log);
+        Assert.StartsWith("The operation timed out.", Assert.Single(run.Errors));
+    }
+}

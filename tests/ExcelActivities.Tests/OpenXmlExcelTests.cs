@@ -1,0 +1,58 @@
+using System.Data;
+using Activities.Office.OpenXMLExcel;
+using VALVINOR;
+using VALVINOR.Core.Base;
+
+namespace ExcelActivities.Tests;
+
+/// <summary> 047 (ClosedXML) activities: a range read two rows at a time, each batch appended to another sheet. </summary>
+public class OpenXmlExcelTests
+{
+    [Fact]
+    public async Task LoopReadsRangeInBatchesAndAppendsEachToAnotherSheet()
+    {
+        var path = Book.Create();
+        var script = new ScriptBuilder()
+            .WithScriptVariables("table", typeof(DataTable))
+            .WithScriptVariables("n", typeof(int))
+            .WithStep<ReadRangeInLoop>()
+                .WithPropertyValue(nameof(ReadRangeInLoop.PathToFile), path)
+                .WithPropertyValue(nameof(ReadRangeInLoop.NameList), "Data")
+                .WithPropertyValue(nameof(ReadRangeInLoop.Range), "A1:B10")
+                .WithPropertyValue(nameof(ReadRangeInLoop.NumberRowsInOutput), 2)
+                .WithPropertyExpression(nameof(ReadRangeInLoop.DataTable), "table")
+                .WithPropertyExpression(nameof(ReadRangeInLoop.Counter), "n")
+                .Do(b => b
+                    .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
+                        "n + \": \" + string.Join(\";\", table.Rows.Cast<System.Data.DataRow>().Select(r => r[\"Name\"] + \"=\" + r[\"Qty\"]))")
+                    .WithStep<AppendRange>()
+                        .WithPropertyValue(nameof(AppendRange.PathToFile), path)
+                        .WithPropertyValue(nameof(AppendRange.NameList), "Out")
+                        .WithPropertyExpression(nameof(AppendRange.DataTable), "table")
+                        .WithPropertyExpression(nameof(AppendRange.AddHeaders), "n == 1"))
+            .Build();
+
+        var run = await Robot.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "1: apple=3;pear=5", "2: plum=7" }, run.Log);
+        using var book = Book.Open(path);
+        Assert.Equal(new[] { "Name|Qty", "apple|3", "pear|5", "plum|7" },
+            book.Worksheet("Out").RowsUsed().Select(r => r.Cell(1).GetString() + "|" + r.Cell(2).GetString()));
+    }
+
+    [Fact]
+    public async Task AppendToMissingSheetIsReported()
+    {
+        var script = new ScriptBuilder()
+            .WithStep<AppendRange>()
+                .WithPropertyValue(nameof(AppendRange.PathToFile), Book.Create())
+                .WithPropertyValue(nameof(AppendRange.NameList), "Missing")
+                .WithPropertyExpression(nameof(AppendRange.DataTable), "new System.Data.DataTable()")
+            .Build();
+
+        var run = await Robot.RunAsync(script);
+
+        Assert.StartsWith("Exception_SheetNotFound", Assert.Single(run.Errors));
+    }
+}
