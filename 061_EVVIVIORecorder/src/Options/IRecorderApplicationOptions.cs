@@ -8,6 +8,8 @@ namespace EVVIVIO.Recorder.Options
         VALVINOR.Recorder.RecorderOrPickerMode StartupRecorderPickerMode { get; }
 
         System.Collections.Generic.IReadOnlyList<string> ScriptVariableNames { get; }
+
+        bool ReverseXPathNodes { get; }
     }
 
     /// <summary>

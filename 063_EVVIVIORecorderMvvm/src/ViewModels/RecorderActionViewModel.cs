@@ -68,18 +68,18 @@ public class RecorderActionViewModel : ActivatableViewModel
 
         RemoveCommand = ReactiveCommand.Create(
             () => { },
-            canExecute: this.WhenAnyValue(x => x.CommandsEnabled, commandsEnabled => commandsEnabled));
+            canExecute: this.WhenAnyValue(x => x.CommandsEnabled, selector: commandsEnabled => commandsEnabled));
 
         // UpCommand and DownCommand execute nothing here, so callers subscribe to their results to
         // move the step. Unlike RemoveCommand, their availability does not depend on
         // CommandsEnabled.
         UpCommand = ReactiveCommand.Create(
             () => { },
-            canExecute: this.WhenAnyValue(x => x.IsFirst, commandsEnabled => commandsEnabled is not true));
+            canExecute: this.WhenAnyValue(x => x.IsFirst, selector: commandsEnabled => commandsEnabled is not true));
 
         DownCommand = ReactiveCommand.Create(
             () => { },
-            canExecute: this.WhenAnyValue(x => x.IsLast, commandsEnabled => commandsEnabled is not true));
+            canExecute: this.WhenAnyValue(x => x.IsLast, selector: commandsEnabled => commandsEnabled is not true));
 
         this.WhenActivated(Activate);
     }

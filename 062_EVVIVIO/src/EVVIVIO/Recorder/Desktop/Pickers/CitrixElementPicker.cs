@@ -56,7 +56,7 @@ public sealed class CitrixElementPicker<TProvider> : IElementPicker
 
     public async Task<ElementInformation> PickElementAsync(ElementPickOptions options, CancellationToken cancellationToken = default)
     {
-        var elementSelectorOptions = options.RootElementOnly ? ElementSelectorOptions.Root : ElementSelectorOptions.None;
+        var elementSelectorOptions = options.RootElementOnly ? ElementSelectorOptions.RootElementOnly : ElementSelectorOptions.None;
         var data = await _provider.SelectElementAsync(elementSelectorOptions, cancellationToken).ConfigureAwait(false);
         // The selection may finish after cancellation was requested, so the result is dropped
         // rather than returned.

@@ -61,10 +61,12 @@ public sealed class WebBrowserElementPicker : IElementPicker
         // throw and no count is returned.
         await Task.WhenAll(tasks).ConfigureAwait(false);        
 
-        var highlightResult = new HighlightResult();
-        highlightResult.ElementCount = elements.Count;
-        // Already complete after WhenAll, so this only reads the result.
-        highlightResult.ScreenshotBase64 = await screenshotTask.ConfigureAwait(false);
+        var highlightResult = new HighlightResult
+        {
+            ElementCount = elements.Count,
+            // Already complete after WhenAll, so this only reads the result.
+            ScreenshotBase64 = await screenshotTask.ConfigureAwait(false)
+        };
 
         return highlightResult;
     }
@@ -74,7 +76,7 @@ public sealed class WebBrowserElementPicker : IElementPicker
         // Forwards each IgnoreSelection change to the provider for the duration of the pick;
         // disposing stops forwarding but leaves the last value set.
         using var _ = options.IgnoreSelection.Subscribe(ignoreSelection => _provider.IgnoreSelection = ignoreSelection);
-        var elementSelectorOptions = options.RootElementOnly ? ElementSelectorOptions.Root : ElementSelectorOptions.None;
+        var elementSelectorOptions = options.RootElementOnly ? ElementSelectorOptions.RootElementOnly : ElementSelectorOptions.None;
         var data = await _provider.SelectElementAsync(elementSelectorOptions, cancellationToken).ConfigureAwait(false);
         cancellationToken.ThrowIfCancellationRequested();
 
