@@ -1,6 +1,8 @@
 using System.Buffers.Binary;
 using System.Diagnostics;
 using System.IO.Pipes;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using StreamJsonRpc;
@@ -57,8 +59,7 @@ public sealed class ChromeMessagingHostTests : IDisposable
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         try
         {
-            string pipeName = "chromeMessagingPipe_" + Environment.UserName.Replace("\\", "_").Replace("-", "_").Replace(".", "_");
-            using var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            using var pipe = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
             await pipe.ConnectAsync(cts.Token);
             using var rpc = JsonRpc.Attach(pipe);
 
@@ -95,6 +96,79 @@ public sealed class ChromeMessagingHostTests : IDisposable
             {
                 host.Kill();
             }
+        }
+    }
+
+    [Fact]
+    public async Task ChromiumWithTheExtensionAnswersThroughTheRegisteredHost()
+    {
+        // The extension's id comes from the "key" in its manifest.json.
+        Assert.Equal(0, Run(Install("chrome"), "--register", "klgmmohfjcjjmlgnnoebmbggmnnbpoef").ExitCode);
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        string page = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+        _ = ServePageAsync(listener, "<html><head><title>Test page</title></head><body><h1 id=\"h\">Hello robots</h1></body></html>");
+        // Chromium reads the hosts' manifests under its user-data folder. Its TMPDIR, which the host
+        // inherits, puts the host's pipe in a folder of this test's own.
+        string tmp = Directory.CreateDirectory(Path.Combine(_root, "tmp")).FullName;
+        var info = new ProcessStartInfo("/usr/lib/chromium/chromium") { RedirectStandardError = true, RedirectStandardOutput = true };
+        foreach (string arg in new[] { "--headless=new", "--no-sandbox", "--no-first-run", "--disable-background-networking", "--disable-component-update",
+            "--disable-sync", $"--user-data-dir={Path.Combine(Home, ".config", "chromium")}", $"--load-extension={Path.Combine(AppContext.BaseDirectory, "extension")}", page })
+        {
+            info.ArgumentList.Add(arg);
+        }
+
+        info.Environment["HOME"] = Home;
+        info.Environment["TMPDIR"] = tmp;
+        using var browser = Process.Start(info)!;
+        // Chromium's output is drained so it never blocks on a full pipe.
+        browser.BeginOutputReadLine();
+        browser.BeginErrorReadLine();
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        try
+        {
+            using var pipe = new NamedPipeClientStream(".", Path.Combine(tmp, "CoreFxPipe_" + PipeName), PipeDirection.InOut, PipeOptions.Asynchronous);
+            await pipe.ConnectAsync(cts.Token);
+            using var rpc = JsonRpc.Attach(pipe);
+            Task<string> Call(string function) => rpc.InvokeWithCancellationAsync<string>("ExecuteFunctionAsync", [function], cts.Token);
+
+            var load = JObject.Parse(await Call("{\"function\":\"waitLoad\",\"tabId\":0,\"frameId\":0}"));
+            Assert.Equal("complete", (string?)load["message"]!["response"]);
+            Assert.Equal(page, (string?)JObject.Parse(await Call("{\"function\":\"getURL\",\"tabId\":0}"))["message"]!["url"]);
+            var js = JObject.Parse(await Call("{\"function\":\"executeJSCode\",\"tabId\":0,\"frameId\":0,\"code\":\"function func(){ return document.title + ': ' + document.getElementById('h').textContent }; func();\"}"));
+            Assert.Equal("Test page: Hello robots", (string?)js["message"]!["response"]!["text"]);
+        }
+        finally
+        {
+            browser.Kill(true);
+            await browser.WaitForExitAsync();
+            listener.Stop();
+        }
+    }
+
+    private static string PipeName => "chromeMessagingPipe_" + Environment.UserName.Replace("\\", "_").Replace("-", "_").Replace(".", "_");
+
+    /// <summary>
+    /// Answers every request with the page, each connection on its own: Chromium also opens
+    /// connections it sends nothing on.
+    /// </summary>
+    private static async Task ServePageAsync(TcpListener listener, string html)
+    {
+        byte[] body = Encoding.UTF8.GetBytes(html);
+        byte[] head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
+        while (true)
+        {
+            var client = await listener.AcceptTcpClientAsync();
+            _ = Task.Run(async () =>
+            {
+                using (client)
+                {
+                    var stream = client.GetStream();
+                    await stream.ReadAsync(new byte[8192]);
+                    await stream.WriteAsync(head);
+                    await stream.WriteAsync(body);
+                }
+            });
         }
     }
 
