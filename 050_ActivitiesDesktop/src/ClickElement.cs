@@ -144,16 +144,16 @@ namespace Activities.Desktop
                     using (BlockInputProvider.UnblockAndCreateBlocker())
                         switch (ClickType)
                         {
-                            case MouseClickType.Left:
+                            case MouseClickType.LeftClick:
                                 FlaUI.Core.Input.Mouse.LeftClick(point);
                                 return;
-                            case MouseClickType.Right:
+                            case MouseClickType.RightClick:
                                 FlaUI.Core.Input.Mouse.RightClick(point);
                                 return;
-                            case MouseClickType.Double:
+                            case MouseClickType.DoubleClick:
                                 FlaUI.Core.Input.Mouse.LeftDoubleClick(point);
                                 return;
-                            case MouseClickType.Middle:
+                            case MouseClickType.MiddleClick:
                                 FlaUI.Core.Input.Mouse.Click(point, FlaUI.Core.Input.MouseButton.Middle);
                                 return;
                             // MouseDown and MouseUp move the pointer first and then press or
@@ -178,10 +178,10 @@ namespace Activities.Desktop
             // but an unlisted ClickType falls through to here.
             switch (VisualDesktopProvider)
             {
-                case VisualDesktopProvider.WindowsUIA3:
+                case VisualDesktopProvider.UIA3:
                     ExecuteUIA3(optionID);
                     return;
-                case VisualDesktopProvider.WindowsMSAA:
+                case VisualDesktopProvider.MSAA:
                     ExecuteMSAA(optionID);
                     return;
             }

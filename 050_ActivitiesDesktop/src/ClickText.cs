@@ -115,7 +115,7 @@ namespace Activities.Desktop
             {
                 // The automation object is disposed at the end of this block, so the bitmap and
                 // bounds must be taken from the element before leaving it.
-                case VisualDesktopProvider.FlaUIUIA3:
+                case VisualDesktopProvider.UIA3:
                     using (var automation = new UIA3Automation())
                     {
                         var element = GetUIElement(automation);
@@ -134,7 +134,7 @@ namespace Activities.Desktop
                         _rectangle = element.BoundingRectangle;
                     }
                 break;
-                case VisualDesktopProvider.DesktopProviderMSAA:
+                case VisualDesktopProvider.MSAA:
                     {
                         var element = GetUIElement();
 
@@ -166,7 +166,7 @@ namespace Activities.Desktop
             var element = automation.GetDesktop().FindFirstByXPath(XPath);
             if (element == null)
             {
-                throw new InvalidOperationException(Properties.Resources.DoScreenshot_ElementException);
+                throw new InvalidOperationException(Activities.Desktop.Properties.Resources.DoScreenshot_ElementException);
             }
 
             return element;
@@ -179,7 +179,7 @@ namespace Activities.Desktop
             var element = new WindowsDesktopProviderMSAA().GetElementByXPathAsync(XPath, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
             if (element == null)
             {
-                throw new InvalidOperationException(Properties.Resources.DoScreenshot_ElementException);
+                throw new InvalidOperationException(Activities.Desktop.Properties.Resources.DoScreenshot_ElementException);
             }
 
             return element;
@@ -235,7 +235,7 @@ namespace Activities.Desktop
 
             if (result == default)
             {
-                throw new InvalidOperationException(Properties.Resources.ClickText_NotFound);
+                throw new InvalidOperationException(Activities.Desktop.Properties.Resources.ClickText_NotFound);
             }
 
             // Example: text box at 10,20 sized 40x10 inside a capture at 100,200 with 50% gives
@@ -255,7 +255,7 @@ namespace Activities.Desktop
 
             switch (ClickType)
             {
-                case MouseClickType.SingleClick:
+                case MouseClickType.LeftClick:
                     Mouse.LeftClick(point);
                     break;
 
@@ -288,8 +288,8 @@ namespace Activities.Desktop
         public override string GetRepresentation(int? optionID)
         {
             return optionID == 0
-                ? Properties.Resources.ClickText_Representation_Option0
-                : Properties.Resources.ClickText_Representation_Option1;
+                ? Activities.Desktop.Properties.Resources.ClickText_Representation_Option0
+                : Activities.Desktop.Properties.Resources.ClickText_Representation_Option1;
         }
     }
 }

@@ -13,7 +13,7 @@ using Splat;
 
 namespace Activities.Desktop
 {
-    [LocalizablePath(nameof(Properties.Resources.DesktopBaseActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.Desktop.Properties.Resources.DesktopBaseActivity_Path), typeof(Activities.Desktop.Properties.Resources))]
     [Image(typeof(DesktopUIBaseActivity), "Activities.Desktop.Icons.desktop_base.png")]
     public abstract class DesktopUIBaseActivity : Activity
     {

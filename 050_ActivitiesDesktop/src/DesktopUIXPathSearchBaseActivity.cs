@@ -246,7 +246,7 @@ namespace Activities.Desktop
         {
             if (isCancel)
             {
-                return new TaskCanceledException(Properties.Resources.DesktopUI_TaskCanceledException);
+                return new TaskCanceledException(Activities.Desktop.Properties.Resources.DesktopUI_TaskCanceledException);
             }
 
             return exception;

@@ -65,7 +65,7 @@ namespace Activities.Desktop
         /// built through this constructor.
         /// </summary>
         public DoScreenshot(IFileSystem fileSystem)
-            : base(scriptEnvironment: null)
+            : base(runModeGetter: null)
         {
             _fileSystem = fileSystem 
                 ?? throw new ArgumentNullException(nameof(fileSystem));
@@ -136,7 +136,7 @@ namespace Activities.Desktop
                                 AutomationElement captureElement = uIA3Automation.GetDesktop().FindFirstByXPath(Element);
                                 if (captureElement == null)
                                 {
-                                    throw new InvalidOperationException(Properties.Resources.DoScreenshot_ElementException);
+                                    throw new InvalidOperationException(Activities.Desktop.Properties.Resources.DoScreenshot_ElementException);
                                 }
 
                                 // Highlighting happens only in a real Execute run with debug
@@ -203,7 +203,7 @@ namespace Activities.Desktop
                 }
                 else
                 {
-                    string directory = Path.GetDirectoryName(ImagePath);
+                    string directory = System.IO.Path.GetDirectoryName(ImagePath);
                     if (!string.IsNullOrEmpty(directory))
                     {
                         Directory.CreateDirectory(directory);
@@ -224,7 +224,7 @@ namespace Activities.Desktop
         private static ImageCodecInfo GetEncoderInfo(string path)
         {
             var codecs = ImageCodecInfo.GetImageEncoders();
-            var encoderExtension = Path.GetExtension(path).ToUpper();
+            var encoderExtension = System.IO.Path.GetExtension(path).ToUpper();
             if (!string.IsNullOrEmpty(encoderExtension))
             {
                 foreach (var codec in codecs)

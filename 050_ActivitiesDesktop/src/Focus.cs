@@ -26,8 +26,8 @@ namespace Activities.Desktop
         [IsRequired]
         public UIElement Element { get; set; }
 
-        [LocalizableScreenName(nameof(Desktop.Properties.Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(Desktop.Properties.Resources))]
-        [LocalizableDescription(nameof(Desktop.Properties.Resources.XPathSearchBaseActivity_XPath_Description), typeof(Desktop.Properties.Resources))]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_Description), typeof(global::Desktop.Core.Properties.Resources))]
         [Options(0)]
         [VisualProviderConverter(typeof(WindowsVisualProviderConverter))]
         [IsRequired]

@@ -53,7 +53,7 @@ namespace Activities.Desktop
         {
             switch (VisualDesktopProvider)
             {
-                case VisualDesktopProvider.Win32UIA3:
+                case VisualDesktopProvider.UIA3:
                     {
                         UIElement element = null;
                         if (optionID == 0)
@@ -118,7 +118,7 @@ namespace Activities.Desktop
                     }
                 // The same steps as the UIA3 branch, using the MSAA provider. Any other provider
                 // value does nothing and leaves Text unchanged.
-                case VisualDesktopProvider.Win32MSAA:
+                case VisualDesktopProvider.MSAA:
                     {
                         UIElement element = null;
                         if (optionID == 0)

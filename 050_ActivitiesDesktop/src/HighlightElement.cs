@@ -56,7 +56,7 @@ namespace Activities.Desktop
         {
             switch (VisualDesktopProvider)
             {
-                case VisualDesktopProvider.Win32UIA3:
+                case VisualDesktopProvider.UIA3:
 
                     {
                         UIElement element = null;
@@ -118,7 +118,7 @@ namespace Activities.Desktop
                     }
                 // The same steps using the MSAA provider. Provider values not listed here do
                 // nothing.
-                case VisualDesktopProvider.Win32MSAA:
+                case VisualDesktopProvider.MSAA:
                     {
                         UIElement element = null;
                         if (optionID == 0)

@@ -50,7 +50,7 @@ namespace Activities.Desktop
         {
             switch (VisualDesktopProvider)
             {
-                case VisualDesktopProvider.Win32UIA3:
+                case VisualDesktopProvider.UIA3:
                     {
                         UIElement element = null;
                         if (optionID == 0)
@@ -107,7 +107,7 @@ namespace Activities.Desktop
                     }
                 // The same steps using the MSAA provider. Other provider values skip the hover
                 // without any error.
-                case VisualDesktopProvider.Win32MSAA:
+                case VisualDesktopProvider.MSAA:
                     {
                         UIElement element = null;
 

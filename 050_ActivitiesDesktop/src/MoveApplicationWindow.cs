@@ -2,7 +2,7 @@ using Activities.Desktop.Core;
 using Activities.Desktop.Properties;
 using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
-using BR.Recorder;
+using VALVINOR.Recorder;
 using System;
 using System.Drawing;
 
@@ -20,8 +20,8 @@ namespace Activities.Desktop
     [Tags("Windows")]
     public class MoveApplicationWindow : DesktopUISearchWithTimeOutBaseActivity
     {
-        [LocalizableScreenName(nameof(Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(Resources))]
-        [LocalizableDescription(nameof(Resources.XPathSearchBaseActivity_XPath_Description), typeof(Resources))]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_Description), typeof(global::Desktop.Core.Properties.Resources))]
         [VisualProviderConverter(typeof(WindowsVisualProviderConverter), SelectorOptions = ElementSelectorOptions.StopAfterFirstRootFound)]
         [PickerMode(RecorderOrPickerMode.Picker, RootElementOnly = true)]
         [IsRequired(true)]
@@ -55,7 +55,7 @@ namespace Activities.Desktop
             IntPtr windowHandler = IntPtr.Zero;
             switch (VisualDesktopProvider)
             {
-                case VisualDesktopProvider.Win32UIA3:
+                case VisualDesktopProvider.UIA3:
                     {
                         var desktopProvider = new WindowsDesktopProvider();
 
@@ -74,7 +74,7 @@ namespace Activities.Desktop
                         rect = winElement.GetRectangle();
                         break;
                     }
-                case VisualDesktopProvider.Win32MSAA:
+                case VisualDesktopProvider.MSAA:
                     {
                         var desktopProvider = new WindowsDesktopProviderMSAA();
 

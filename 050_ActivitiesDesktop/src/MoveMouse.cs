@@ -146,15 +146,15 @@ namespace Activities.Desktop
         {
             if (optionID == 0)
             {
-                return Properties.Resources.MoveMouse_Representation_Option0;
+                return Activities.Desktop.Properties.Resources.MoveMouse_Representation_Option0;
             }
             else if (optionID == 1)
             {
-                return Properties.Resources.MoveMouse_Representation_Option1;
+                return Activities.Desktop.Properties.Resources.MoveMouse_Representation_Option1;
             }
             else
             {
-                return Properties.Resources.MoveMouse_Representation_Option2;
+                return Activities.Desktop.Properties.Resources.MoveMouse_Representation_Option2;
             }
         }
     }

@@ -59,7 +59,7 @@ namespace Activities.Desktop
         IRemoteRuntimer IRemoteActivity.GetRemoteRuntimer(int? selectedOption)
         {
             // Only the Citrix kind gets a remote runtimer; null means it runs locally.
-            return RuntimerKind == RuntimerKind.CitrixRuntimer ? this.GetCitrixRuntimer() : null;
+            return RuntimerKind == RuntimerKind.Citrix ? this.GetCitrixRuntimer() : null;
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Activities.Desktop
             if (ItemIndex < 0 && (optionID == 0 || optionID == 1))
             {
                 throw new ArgumentOutOfRangeException(nameof(ItemIndex),
-                                    ItemIndex, Properties.Resources.SelectItemComboBox_ItemIndex_ArgumentOutOfRangeException);
+                                    ItemIndex, Activities.Desktop.Properties.Resources.SelectItemComboBox_ItemIndex_ArgumentOutOfRangeException);
             }
 
             DesktopUIElementUIA3 element = null;
@@ -138,14 +138,14 @@ namespace Activities.Desktop
                 // platform; any other case is rethrown unchanged.
                 if (!Environment.Is64BitProcess && e.Message.Contains("Object reference not set to an instance of an object."))
                 {
-                    throw new PlatformNotSupportedException(Properties.Resources.SelectItemComboBox_PlatformNotSupportedException);
+                    throw new PlatformNotSupportedException(Activities.Desktop.Properties.Resources.SelectItemComboBox_PlatformNotSupportedException);
                 }
                 throw;
             }
 
             if (ok == false)
             {
-                throw new InvalidOperationException(Properties.Resources.SelectItemComboBox_Message_NotSelected);
+                throw new InvalidOperationException(Activities.Desktop.Properties.Resources.SelectItemComboBox_Message_NotSelected);
             }
 
             // Only an element this activity searched for by index is disposed; a given element
@@ -164,7 +164,7 @@ namespace Activities.Desktop
             if (ItemIndex < 0 && (optionID == 0 || optionID == 1))
             {
                 throw new ArgumentOutOfRangeException(nameof(ItemIndex),
-                                    ItemIndex, Properties.Resources.SelectItemComboBox_ItemIndex_ArgumentOutOfRangeException);
+                                    ItemIndex, Activities.Desktop.Properties.Resources.SelectItemComboBox_ItemIndex_ArgumentOutOfRangeException);
             }
 
             DesktopUIElementMSAA element = null;
@@ -208,7 +208,7 @@ namespace Activities.Desktop
 
             if (!outcome)
             {
-                throw new InvalidOperationException(Properties.Resources.SelectItemComboBox_Message_NotSelected);
+                throw new InvalidOperationException(Activities.Desktop.Properties.Resources.SelectItemComboBox_Message_NotSelected);
             }
 
             if (optionID == 0)
@@ -221,19 +221,19 @@ namespace Activities.Desktop
         {
             if (optionID == 0)
             {
-                return Properties.Resources.SelectItemComboBox_Representation_Option0;
+                return Activities.Desktop.Properties.Resources.SelectItemComboBox_Representation_Option0;
             }
             else if (optionID == 1)
             {
-                return Properties.Resources.SelectItemComboBox_Representation_Option1;
+                return Activities.Desktop.Properties.Resources.SelectItemComboBox_Representation_Option1;
             }
             else if (optionID == 2)
             {
-                return Properties.Resources.SelectItemComboBox_Representation_Option2;
+                return Activities.Desktop.Properties.Resources.SelectItemComboBox_Representation_Option2;
             }
             else if (optionID == 3)
             {
-                return Properties.Resources.SelectItemComboBox_Representation_Option3;
+                return Activities.Desktop.Properties.Resources.SelectItemComboBox_Representation_Option3;
             }
             // Options outside 0..3, including null, have no text.
             throw new System.NotImplementedException();
@@ -247,7 +247,7 @@ namespace Activities.Desktop
             {
                 return null;
             }
-            return RuntimerKind == RuntimerKind.CitrixRuntimer ? this.GetCitrixRuntimer() : null;
+            return RuntimerKind == RuntimerKind.Citrix ? this.GetCitrixRuntimer() : null;
         }
     }
 }

@@ -57,11 +57,11 @@ namespace Activities.Desktop
                 }
             }
             // Reached only when the loop ends without the wanted state being seen.
-            throw new Exception(Properties.Resources.WaitWhileUIElement_Exception_Timeout);
+            throw new Exception(Activities.Desktop.Properties.Resources.WaitWhileUIElement_Exception_Timeout);
         }
         public override string GetRepresentation(int? optionID)
         {
-            return optionID.Value == 0 ? Properties.Resources.WaitWhileUIElement_Option0_Representation : Properties.Resources.WaitWhileUIElement_Option1_Representation;
+            return optionID.Value == 0 ? Activities.Desktop.Properties.Resources.WaitWhileUIElement_Option0_Representation : Activities.Desktop.Properties.Resources.WaitWhileUIElement_Option1_Representation;
         }
     }
 }

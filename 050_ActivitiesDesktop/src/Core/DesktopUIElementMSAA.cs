@@ -125,7 +125,7 @@ namespace Activities.Desktop.Core
                     case MouseClickType.RightClick:
                         Mouse.RightClick(point);
                         break;
-                    case MouseClickType.DoubleLeftClick:
+                    case MouseClickType.DoubleClick:
                         Mouse.DoubleClick(point);
                         break;
                     case MouseClickType.MiddleClick:
@@ -177,7 +177,7 @@ namespace Activities.Desktop.Core
                 case MouseClickType.RightClick:
                     Mouse.RightClick(actualClickPoint);
                     break;
-                case MouseClickType.DoubleLeftClick:
+                case MouseClickType.DoubleClick:
                     Mouse.DoubleClick(actualClickPoint);
                     break;
                 case MouseClickType.MiddleClick:
@@ -287,6 +287,16 @@ namespace Activities.Desktop.Core
             }
 
             _keyboardEmulator.SendInput(text);
+        }
+
+        /// <summary>
+        /// Sets the value without keystrokes; false for null text or when the object takes no value.
+        /// </summary>
+        public bool DirectTextInput(string text)
+        {
+            Focus();
+
+            return text != null && _element!.TrySetValue(text);
         }
 
         public override void Highlight(int milliseconds = 0)

@@ -19,7 +19,7 @@ using FlaUI.Core.Conditions;
 
 namespace Activities.Desktop.Core
 {
-    public class DesktopUIElementUIA3 : UIElement, IDpiAwareVisualElementBounds, IVisualElement, IIdentifiable<DesktopUIElementUIA3>, VisualElement.IVisualElementGridPatternProperty, IVisualElementXPath
+    public class DesktopUIElementUIA3 : UIElement, IDpiAwareVisualElementBounds, IVisualElement, IIdentifiable<DesktopUIElementUIA3>, VisualProvider.VisualElement.IVisualElementGridPatternProperty, IVisualElementXPath
     {
         private AutomationElement _element;
 
@@ -49,12 +49,12 @@ namespace Activities.Desktop.Core
             _keyboardEmulator = new WindowsKeyboardEmulator(_blockInputProvider);
         }
 
-        public override void Click(MouseClickType clickType = MouseClickType.Click, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
+        public override void Click(MouseClickType clickType = MouseClickType.LeftClick, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
         {
             Click(clickType, focusBeforeClick, offsetX, offsetY, Enums.CoordinateType.ClickablePoint);
         }
 
-        public void Click(MouseClickType clickType = MouseClickType.Click, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50, Enums.CoordinateType coordinateType = Enums.CoordinateType.ClickablePoint)
+        public void Click(MouseClickType clickType = MouseClickType.LeftClick, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50, Enums.CoordinateType coordinateType = Enums.CoordinateType.ClickablePoint)
         {
             if (focusBeforeClick)
                 Focus();
@@ -84,7 +84,7 @@ namespace Activities.Desktop.Core
                 {
                     switch (clickType)
                     {
-                        case MouseClickType.Click:
+                        case MouseClickType.LeftClick:
                             _element.Click(false);
                             break;
                         case MouseClickType.RightClick:
@@ -93,7 +93,7 @@ namespace Activities.Desktop.Core
                         case MouseClickType.DoubleClick:
                             _element.DoubleClick(false);
                             break;
-                        case MouseClickType.MouseDownAndUp:
+                        case MouseClickType.MiddleClick:
                             Mouse.Click(clickablePoint, MouseButton.Middle);
                             break;
                         case MouseClickType.MouseDown:
@@ -121,7 +121,7 @@ namespace Activities.Desktop.Core
             {
                 switch (clickType)
                 {
-                    case MouseClickType.Click:
+                    case MouseClickType.LeftClick:
                         Mouse.LeftClick(point);
                         break;
                     case MouseClickType.RightClick:
@@ -130,7 +130,7 @@ namespace Activities.Desktop.Core
                     case MouseClickType.DoubleClick:
                         Mouse.LeftDoubleClick(point);
                         break;
-                    case MouseClickType.MouseDownAndUp:
+                    case MouseClickType.MiddleClick:
                         Mouse.Click(point, MouseButton.Middle);
                         break;
                     case MouseClickType.MouseDown:
@@ -359,10 +359,10 @@ namespace Activities.Desktop.Core
 
         public override void Scroll(Enums.ScrollDirection scrollDirection, double scrollPercent)
         {
-            bool isLeftScroll = scrollDirection == Enums.ScrollDirection.ScrollLeft;
-            bool isRightScroll = scrollDirection == Enums.ScrollDirection.ScrollRight;
-            bool isUpScroll = scrollDirection == Enums.ScrollDirection.ScrollUp;
-            bool isDownScroll = scrollDirection == Enums.ScrollDirection.ScrollDown;
+            bool isLeftScroll = scrollDirection == Enums.ScrollDirection.Left;
+            bool isRightScroll = scrollDirection == Enums.ScrollDirection.Right;
+            bool isUpScroll = scrollDirection == Enums.ScrollDirection.Up;
+            bool isDownScroll = scrollDirection == Enums.ScrollDirection.Down;
 
             var scrollPattern = _element.Patterns.Scroll.PatternOrDefault;
             if (scrollPattern is null)

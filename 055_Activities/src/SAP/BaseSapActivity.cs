@@ -48,11 +48,11 @@ namespace Activities.SAP
 
         #region Properties
 
-        [LocalizableScreenName(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(Desktop.Core.Properties.Resources))]
-        [LocalizableDescription(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_Description), typeof(Desktop.Core.Properties.Resources))]
-        [Attributes.Options((int)Sap_XpathPropertyVariant.First)]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_XPath_Description), typeof(global::Desktop.Core.Properties.Resources))]
+        [Options((int)Sap_XpathPropertyVariant.First)]
         [VisualProviderConverter(typeof(SapVisualProviderConverter))]
-        [Attributes.IsRequired]
+        [IsRequired]
         public string XPath { get; set; }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Activities.SAP
             // Highlighting only happens in an active Run-mode run with highlighting enabled; any
             // other state skips the drawing and the delay.
             if (RunModeGetter.IsRun &&
-                RunModeGetter.RunMode == RunMode.Run &&
+                RunModeGetter.RunMode == RunMode.Execute &&
                 DebugHighliteInfo != null &&
                 DebugHighliteInfo.EnableHighliteOnDebug)
             {

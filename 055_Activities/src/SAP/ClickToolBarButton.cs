@@ -13,8 +13,8 @@ namespace Activities.SAP
     /// Presses a toolbar button by tooltip text or by index on an element that is found by path
     /// (option 0) or passed in (option 1).
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.ClickToolBarButton_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.ClickToolBarButton_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_Description), typeof(Activities.SAP.Properties.Resources))]
     [LocalizableOptionList(typeof(Properties.Resources), "Sap_ClickElement_Option0", "Sap_ClickElement_Option1")]
     [LocalizableOptionsDescriptions(typeof(Properties.Resources), "Sap_ClickElement_Option0_Description", "Sap_ClickElement_Option1_Description")]
     [Deprecated]
@@ -23,23 +23,23 @@ namespace Activities.SAP
     {
         #region Properties
 
-        [LocalizableScreenName(nameof(Desktop.Core.Properties.Resources.ClickElement_Element_ScreenName), typeof(Desktop.Core.Properties.Resources))]
-        [LocalizableDescription(nameof(Desktop.Core.Properties.Resources.ClickElement_Element_Description), typeof(Desktop.Core.Properties.Resources))]
-        [Attributes.Options((int)Sap_ClickElement.Second)]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.ClickElement_Element_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.ClickElement_Element_Description), typeof(global::Desktop.Core.Properties.Resources))]
+        [Options((int)Sap_ClickElement.Second)]
         [IsRequired]
         public UIElement Element { get; set; }
         
-        [LocalizableScreenName(nameof(Properties.Resources.ClickToolBarButton_Text_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.ClickToolBarButton_Text_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_Text_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_Text_Description), typeof(Activities.SAP.Properties.Resources))]
         public string Text { get; set; }
 
-        [LocalizableScreenName(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_ScreenName), typeof(Desktop.Core.Properties.Resources))]
-        [LocalizableDescription(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_Description), typeof(Desktop.Core.Properties.Resources))]
-        [Attributes.Options((int)Sap_XpathPropertyVariant.First)]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_Description), typeof(global::Desktop.Core.Properties.Resources))]
+        [Options((int)Sap_XpathPropertyVariant.First)]
         public int SearchTimeout { get; set; } = 4;
 
-        [LocalizableScreenName(nameof(Properties.Resources.ClickToolBarButton_Index_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.ClickToolBarButton_Index_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_Index_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.ClickToolBarButton_Index_Description), typeof(Activities.SAP.Properties.Resources))]
         public int? Index { get; set; } = -1;
 
         #endregion
@@ -85,7 +85,7 @@ namespace Activities.SAP
             else
             {
                 DisposeElementThatWasFound(optionID, element);
-                throw new Exception(Properties.Resources.ClickToolBarButton_Error_DoesNotSupportedWorkWithToolbar);
+                throw new Exception(Activities.SAP.Properties.Resources.ClickToolBarButton_Error_DoesNotSupportedWorkWithToolbar);
             }
 
             DisposeElementThatWasFound(optionID, element);
@@ -108,17 +108,17 @@ namespace Activities.SAP
         internal void ValidateArguments(int? optionID)
         {
             if (Index == -1 && String.IsNullOrEmpty(Text))
-                throw new Exception(Properties.Resources.ClickToolBarButton_ErrorTextOrIndex);
+                throw new Exception(Activities.SAP.Properties.Resources.ClickToolBarButton_ErrorTextOrIndex);
 
             if (optionID == 1)
             {
                 if (Element == null)
-                    throw new Exception(Properties.Resources.ClickToolBarButton_ErrorElementNull);
+                    throw new Exception(Activities.SAP.Properties.Resources.ClickToolBarButton_ErrorElementNull);
             }
             else
             {
                 if (String.IsNullOrEmpty(XPath))
-                    throw new Exception(Properties.Resources.ClickToolBarButton_ErrorXpathNull);
+                    throw new Exception(Activities.SAP.Properties.Resources.ClickToolBarButton_ErrorXpathNull);
             }
         }
 
@@ -126,8 +126,8 @@ namespace Activities.SAP
         {
             return optionID switch
             {
-                0 => Properties.Resources.ClickToolBarButton_Representation_Option0,
-                _ => Properties.Resources.ClickToolBarButton_Representation_Option1
+                0 => Activities.SAP.Properties.Resources.ClickToolBarButton_Representation_Option0,
+                _ => Activities.SAP.Properties.Resources.ClickToolBarButton_Representation_Option1
             };
         }
     }

@@ -13,8 +13,8 @@ namespace Activities.SAP
     /// Opens a toolbar context menu by button text or index and presses the item named
     /// ContextMenuName.
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.ClicklToolbarContextMenu_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.ClicklToolbarContextMenu_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_Description), typeof(Activities.SAP.Properties.Resources))]
     [LocalizableOptionList(typeof(Properties.Resources), "Sap_ClickElement_Option0", "Sap_ClickElement_Option1")]
     [LocalizableOptionsDescriptions(typeof(Properties.Resources), "Sap_ClickElement_Option0_Description", "Sap_ClickElement_Option1_Description")]
     [Deprecated]
@@ -23,8 +23,8 @@ namespace Activities.SAP
     {
         #region Properties
 
-        [LocalizableScreenName(nameof(Properties.Resources.ClicklToolbarContextMenu_ContextMenuName_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.ClicklToolbarContextMenu_ContextMenuName_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_ContextMenuName_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_ContextMenuName_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsRequired]
         public string ContextMenuName { get; set; }
 
@@ -73,7 +73,7 @@ namespace Activities.SAP
                 // Disposed before throwing so an element found by path is not left open on the
                 // error path.
                 DisposeElementThatWasFound(optionID, element);
-                throw new Exception(Properties.Resources.ClicklToolbarContextMenu_ErrorNotGridView);
+                throw new Exception(Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_ErrorNotGridView);
             }
 
             DisposeElementThatWasFound(optionID, element);
@@ -83,8 +83,8 @@ namespace Activities.SAP
         {
             return optionID switch
             {
-                0 => Properties.Resources.ClicklToolbarContextMenu_Representation_Option0,
-                _ => Properties.Resources.ClicklToolbarContextMenu_Representation_Option1
+                0 => Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_Representation_Option0,
+                _ => Activities.SAP.Properties.Resources.ClicklToolbarContextMenu_Representation_Option1
             };
         }
     }

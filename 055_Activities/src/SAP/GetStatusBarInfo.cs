@@ -13,8 +13,8 @@ namespace Activities.SAP
     /// Reads type, text, id, number and data of the current status bar message into output
     /// properties.
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_Description), typeof(Activities.SAP.Properties.Resources))]
     [LocalizableOptionList(typeof(Properties.Resources), "GetStatusBarInfo_Option0", "GetStatusBarInfo_Option1")]
     [LocalizableOptionsDescriptions(typeof(Properties.Resources), "GetStatusBarInfo_Option0_Description", "GetStatusBarInfo_Option1_Description")]
     [Deprecated]
@@ -23,39 +23,39 @@ namespace Activities.SAP
     {
         #region Properties
 
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_Element_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_Element_Description), typeof(Properties.Resources))]
-        [Attributes.Options((int)GetStatusBarInfo_SelectOption.Second)]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_Element_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_Element_Description), typeof(Activities.SAP.Properties.Resources))]
+        [Options((int)GetStatusBarInfo_SelectOption.Second)]
         [IsRequired]
         public UIElement Element { get; set; }
         
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_MessageType_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_MessageType_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageType_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageType_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true, false)]
         public string MessageType { get; set; }
 
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_MessageText_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_MessageText_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageText_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageText_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true, false)]
         public string MessageText { get; set; }
         
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_MessageId_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_MessageId_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageId_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageId_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true, false)]
         public string MessageId { get; set; }
         
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_MessageNumber_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_MessageNumber_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageNumber_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageNumber_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true, false)]
         public string MessageNumber { get; set; }
         
-        [LocalizableScreenName(nameof(Properties.Resources.GetStatusBarInfo_MessageData_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.GetStatusBarInfo_MessageDatastopsap_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageData_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.GetStatusBarInfo_MessageDatastopsap_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true, false)]
         public IEnumerable<string> MessageData { get; set; }
         
-        [LocalizableScreenName(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_ScreenName), typeof(Desktop.Core.Properties.Resources))]
-        [LocalizableDescription(nameof(Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_Description), typeof(Desktop.Core.Properties.Resources))]
+        [LocalizableScreenName(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_ScreenName), typeof(global::Desktop.Core.Properties.Resources))]
+        [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.XPathSearchBaseActivity_SearchTimeout_Description), typeof(global::Desktop.Core.Properties.Resources))]
         public int SearchTimeout { get; set; } = 4;
         #endregion
 
@@ -101,7 +101,7 @@ namespace Activities.SAP
             }
             else
             {
-                throw new Exception(Properties.Resources.GetStatusBarInfo_Error_NotSapGuiStatusBarElement);
+                throw new Exception(Activities.SAP.Properties.Resources.GetStatusBarInfo_Error_NotSapGuiStatusBarElement);
             }
         }
         
@@ -109,8 +109,8 @@ namespace Activities.SAP
         {
             return optionID switch
             {
-                0 => Properties.Resources.GetStatusBarInfo_Representation_Option0,
-                _ => Properties.Resources.GetStatusBarInfo_Representation_Option1
+                0 => Activities.SAP.Properties.Resources.GetStatusBarInfo_Representation_Option0,
+                _ => Activities.SAP.Properties.Resources.GetStatusBarInfo_Representation_Option1
             };
         }
     }

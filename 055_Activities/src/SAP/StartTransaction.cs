@@ -12,10 +12,10 @@ namespace Activities.SAP
     /// <summary>
     /// Starts a SAP transaction by its code, without searching for any element.
     /// </summary>
-    [LocalizableScreenName(nameof(Properties.Resources.StartTransaction_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.StartTransaction_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.StartTransaction_Representation), typeof(Properties.Resources))]
-    [LocalizablePath(nameof(Properties.Resources.SapActivity_Path),typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.StartTransaction_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.StartTransaction_Description), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.SAP.Properties.Resources.StartTransaction_Representation), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizablePath(nameof(Activities.SAP.Properties.Resources.SapActivity_Path),typeof(Activities.SAP.Properties.Resources))]
     [Image(typeof(BaseSapActivity), "Activities.SAP.Icons.sap.png")]
     [Deprecated]
     [PathIndex(270, 160)]
@@ -23,8 +23,8 @@ namespace Activities.SAP
     {
         #region Properties
 
-        [LocalizableScreenName(nameof(Properties.Resources.StartTransaction_Transaction_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.StartTransaction_Transaction_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.StartTransaction_Transaction_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.StartTransaction_Transaction_Description), typeof(Activities.SAP.Properties.Resources))]
         public string Transaction { get; set; }
 
         #endregion

@@ -12,6 +12,7 @@ namespace VALVINOR.Enums
 
         RootElementOnly = 0x0001,
 
-        AppendWindowToXPath = 0x0002
+        AppendWindowToXPath = 0x0002,
+        StopAfterFirstRootFound = 0x0004
     }
 }

@@ -27,5 +27,7 @@ namespace VALVINOR.Enums
         SaveFile,
         Source,
         AllWord,
+        UnknownType,
+        Image,
     }
 }

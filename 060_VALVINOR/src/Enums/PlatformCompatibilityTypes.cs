@@ -26,5 +26,12 @@ namespace VALVINOR.Enums
         FullParallel,
         Wpf,
         WindowsLegacy,
+        WindowsApps,
+        Citrix,
+        WindowsCopy,
+        CitrixCopy,
+        CitrixWindows,
+        WindowsGeneral,
+        Simulator,
     }
 }

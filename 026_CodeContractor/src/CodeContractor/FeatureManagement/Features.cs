@@ -102,4 +102,11 @@ public enum Features
   XPathPositionAttribute = 87,
   legacy_create_user_template = 88,
   proj_detail_1 = 89,
+  UseWinCancellationToken = 90,
+  Action_Properties_3 = 91,
+  ClickOnceRun = 92,
+  CombineOpenParameterWindows = 93,
+  ExpressionsRewrite = 94,
+  MasterConnectionHandler = 95,
+  MasterProjectsFeature = 96,
 }

@@ -128,7 +128,7 @@ namespace Activities.Desktop.Java
 
             if (IsProgrammaticClick)
             {
-                element.Click(ClickType, automationOnly: true, pressDelay: 50, releaseDelay: 50);
+                element.Click(ClickType);
             }
             else
             {

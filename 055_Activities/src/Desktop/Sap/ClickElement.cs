@@ -14,10 +14,10 @@ namespace Activities.Desktop.Sap
 {
     using Properties = global::Activities.SAP.Properties;
 
-    [LocalizableScreenName(nameof(Properties.Resources.Sap_ClickElement_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.Sap_ClickElement_Description), typeof(Properties.Resources))]
-    [LocalizableOptionList(typeof(Properties.Resources), nameof(Properties.Resources.Sap_ClickElement_Option0), nameof(Properties.Resources.Sap_ClickElement_Option1))]
-    [LocalizableOptionsDescriptions(typeof(Properties.Resources), nameof(Properties.Resources.Sap_ClickElement_Option0_Description), nameof(Properties.Resources.Sap_ClickElement_Option1_Description))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_Description), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableOptionList(typeof(Activities.SAP.Properties.Resources), nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_Option0), nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_Option1))]
+    [LocalizableOptionsDescriptions(typeof(Activities.SAP.Properties.Resources), nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_Option0_Description), nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_Option1_Description))]
     [PathIndex(270, 60)]
     public class ClickElement : BaseSapActivity
     {
@@ -59,8 +59,8 @@ namespace Activities.Desktop.Sap
         [Options(0)]
         public int SearchTimeout { get; set; } = 4;
 
-        [LocalizableScreenName(nameof(Properties.Resources.Sap_ClickElement_IsProgrammaticClick_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.Sap_ClickElement_IsProgrammaticClick_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_IsProgrammaticClick_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_ClickElement_IsProgrammaticClick_Description), typeof(Activities.SAP.Properties.Resources))]
         [Options(0, 1)]
         public bool IsProgrammaticClick { get; set; } = true;
 
@@ -140,7 +140,7 @@ namespace Activities.Desktop.Sap
                         Mouse.RightClick(point);
                         break;
 
-                    case MouseClickType.LeftDoubleClick:
+                    case MouseClickType.DoubleClick:
                         Mouse.LeftDoubleClick(point);
                         break;
 
@@ -153,12 +153,12 @@ namespace Activities.Desktop.Sap
 
                     // Button down and up are separate steps so that a workflow can compose a drag
                     // out of them.
-                    case MouseClickType.LeftButtonDown:
+                    case MouseClickType.MouseDown:
                         Mouse.Position = point;
                         Mouse.Down(MouseButton.Left);
                         break;
 
-                    case MouseClickType.LeftButtonUp:
+                    case MouseClickType.MouseUp:
                         Mouse.Position = point;
                         Mouse.Up(MouseButton.Left);
                         break;
@@ -178,9 +178,9 @@ namespace Activities.Desktop.Sap
         public override string GetRepresentation(int? optionID)
         {
             if (optionID == 0)
-                return Properties.Resources.Sap_ClickElement_Representation_Option0;
+                return Activities.SAP.Properties.Resources.Sap_ClickElement_Representation_Option0;
 
-            return Properties.Resources.Sap_ClickElement_Representation_Option1;
+            return Activities.SAP.Properties.Resources.Sap_ClickElement_Representation_Option1;
         }
     }
 }

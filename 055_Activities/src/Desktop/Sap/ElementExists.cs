@@ -10,14 +10,14 @@ namespace Activities.Desktop.Sap
 {
     using Properties = global::Activities.SAP.Properties;
 
-    [LocalizableScreenName(nameof(Properties.Resources.Sap_ElementExists_ScreenName), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.Sap_ElementExists_Representation), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.Sap_ElementExists_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_ElementExists_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.SAP.Properties.Resources.Sap_ElementExists_Representation), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_ElementExists_Description), typeof(Activities.SAP.Properties.Resources))]
     [PathIndex(270, 30)]
     public class ElementExists : BaseSapActivity
     {
-        [LocalizableScreenName(nameof(Properties.Resources.Sap_ElementExists_Result_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.Sap_ElementExists_Result_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_ElementExists_Result_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_ElementExists_Result_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true)]
         public bool Result { get; set; }
 
@@ -41,13 +41,13 @@ namespace Activities.Desktop.Sap
             {
                 // A timeout surfaces as TimeoutException with the cancellation message instead of
                 // producing a false result.
-                throw new TimeoutException(Properties.Resources.SapUI_TaskCanceledException, ex);
+                throw new TimeoutException(Activities.SAP.Properties.Resources.SapUI_TaskCanceledException, ex);
             }
             catch(Exception ex) when (CancellationToken.IsCancellationRequested)
             {
                 // Any failure after cancellation has been requested is reported the same way as a
                 // timeout.
-                throw new TimeoutException(Properties.Resources.SapUI_TaskCanceledException, ex);
+                throw new TimeoutException(Activities.SAP.Properties.Resources.SapUI_TaskCanceledException, ex);
             }
             catch
             {

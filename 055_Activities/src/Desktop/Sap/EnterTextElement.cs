@@ -10,10 +10,10 @@ namespace Activities.Desktop.Sap
 {
     using Properties = global::Activities.SAP.Properties;
 
-    [LocalizableScreenName(nameof(Properties.Resources.Sap_EnterTextElement_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.Sap_EnterTextElement_Description), typeof(Properties.Resources))]
-    [LocalizableOptionList(typeof(Properties.Resources), nameof(Properties.Resources.Sap_EnterTextElement_Option0), nameof(Properties.Resources.Sap_EnterTextElement_Option1))]
-    [LocalizableOptionsDescriptions(typeof(Properties.Resources), nameof(Properties.Resources.Sap_EnterTextElement_Option0_Description), nameof(Properties.Resources.Sap_EnterTextElement_Option1_Description))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_Description), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableOptionList(typeof(Activities.SAP.Properties.Resources), nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option0), nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option1))]
+    [LocalizableOptionsDescriptions(typeof(Activities.SAP.Properties.Resources), nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option0_Description), nameof(Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option1_Description))]
     [PathIndex(270, 90)]
     [Tags("Input", "Keyboard")]
     public class EnterTextElement : BaseSapActivity
@@ -74,9 +74,9 @@ namespace Activities.Desktop.Sap
         public override string GetRepresentation(int? optionID)
         {
             if (optionID == 0)
-                return Properties.Resources.Sap_EnterTextElement_Option0_Representation;
+                return Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option0_Representation;
 
-            return Properties.Resources.Sap_EnterTextElement_Option1_Representation;
+            return Activities.SAP.Properties.Resources.Sap_EnterTextElement_Option1_Representation;
         }
     }
 }

@@ -12,16 +12,16 @@ namespace Activities.Desktop.Sap
 {
     using Properties = global::Activities.SAP.Properties;
 
-    [LocalizablePath(nameof(Properties.Resources.SapActivity_Path),typeof(Properties.Resources))]
+    [LocalizablePath(nameof(Activities.SAP.Properties.Resources.SapActivity_Path),typeof(Activities.SAP.Properties.Resources))]
     [Image(typeof(FindElement), @"Activities.SAP.Icons.sap.svg")]
-    [LocalizableScreenName(nameof(Properties.Resources.Sap_FindElement_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Properties.Resources.Sap_FindElement_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Properties.Resources.Sap_FindElement_Representation), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_FindElement_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_FindElement_Description), typeof(Activities.SAP.Properties.Resources))]
+    [LocalizableRepresentation(nameof(Activities.SAP.Properties.Resources.Sap_FindElement_Representation), typeof(Activities.SAP.Properties.Resources))]
     [PathIndex(270, 20)]
     public class FindElement : BaseSapActivity
     {
-        [LocalizableScreenName(nameof(Properties.Resources.Sap_FindElement_Element_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.Sap_FindElement_Element_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.SAP.Properties.Resources.Sap_FindElement_Element_ScreenName), typeof(Activities.SAP.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.SAP.Properties.Resources.Sap_FindElement_Element_Description), typeof(Activities.SAP.Properties.Resources))]
         [IsOut(true)]
         public UIElement Element { get; set; }
 

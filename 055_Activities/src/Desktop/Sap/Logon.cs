@@ -26,7 +26,7 @@ namespace Activities.Desktop.Sap
     [Image(typeof(Logon), "Activities.SAP.Icons.sap.svg")]
     [PathIndex(270, 10)]
     public class Logon
-        : Activity
+        : VALVINOR.Core.Activity
     {
         #region Fields
 
@@ -306,7 +306,7 @@ namespace Activities.Desktop.Sap
                 {
                     var message = "";
                     var type = "";
-                    var getStatusBarInfoAct = new GetStatusBarInfo
+                    var getStatusBarInfoAct = new Activities.Desktop.SAP.GetStatusBarInfo
                     {
                         XPath = XpathToSbar,
                         MessageType = type,

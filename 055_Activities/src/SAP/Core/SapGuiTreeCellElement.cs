@@ -42,7 +42,7 @@ namespace Activities.SAP.Core
         /// Only left and double clicks do anything; other click types, and the offsets, are
         /// ignored.
         /// </summary>
-        public override void Click(MouseClickType clickType = MouseClickType.Left, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
+        public override void Click(MouseClickType clickType = MouseClickType.LeftClick, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
         {
             if (focusBeforeClick)
             {
@@ -51,10 +51,10 @@ namespace Activities.SAP.Core
 
             switch (clickType)
             {
-                case MouseClickType.Left:
+                case MouseClickType.LeftClick:
                     _guiTree.SelectItem(Key, ColumnName);
                     break;
-                case MouseClickType.Double:
+                case MouseClickType.DoubleClick:
                     _guiTree.DoubleClickItem(Key, ColumnName);
                     break;
             }

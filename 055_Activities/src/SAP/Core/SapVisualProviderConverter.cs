@@ -26,8 +26,8 @@ namespace Activities.SAP.Core
                 {
                     return kind switch
                     {
-                        RuntimerKind.Desktop => typeof(SapGuiProvider),
-                        RuntimerKind.CitrixRuntimer => typeof(CitrixVisualProvider<Desktop.Core.Sap.SapGuiProvider>),
+                        RuntimerKind.Windows => typeof(SapGuiProvider),
+                        RuntimerKind.Citrix => typeof(CitrixVisualProvider<>).MakeGenericType(typeof(Desktop.Core.Sap.SapGuiProvider)),
                         _ => throw new ArgumentException($"There is no provider for {kind}."),
                     };
                 }

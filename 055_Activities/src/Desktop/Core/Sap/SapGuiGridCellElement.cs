@@ -48,10 +48,10 @@ public class SapGuiGridCellElement : SapGuiElement
     /// Every click type first makes this cell current; only a double click triggers a further grid
     /// action, and other click types end after focusing.
     /// </summary>
-    public override void Click(MouseClickType clickType = MouseClickType.Left, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
+    public override void Click(MouseClickType clickType = MouseClickType.LeftClick, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
     {
         Focus();
-        if (clickType == MouseClickType.Double)
+        if (clickType == MouseClickType.DoubleClick)
         {
             _guiGridView.DoubleClickCurrentCell();
         }

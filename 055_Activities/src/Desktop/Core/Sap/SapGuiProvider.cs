@@ -465,6 +465,15 @@ public class SapGuiProvider : Win32VisualProviderBase<SapGuiElement>
         }
     }
 
+    /// <summary>
+    /// Every session of every connection of the SAP GUI scripting engine behind <paramref name="sapGuiRot"/>.
+    /// </summary>
+    private static IEnumerable<GuiSession> GetAllSession(object sapGuiRot)
+    {
+        var application = (GuiApplication)sapGuiRot.GetType().InvokeMember("GetScriptingEngine", System.Reflection.BindingFlags.InvokeMethod, null, sapGuiRot, null);
+        return application.Connections.Cast<GuiConnection>().SelectMany(connection => connection.Sessions.Cast<GuiSession>());
+    }
+
     private static object GetSapGuiROT()
     {
         try

@@ -52,7 +52,7 @@ namespace Activities.Desktop.Core.Sap
                     _guiTree.SelectNode(Key);
                     break;
 
-                case MouseClickType.LeftDoubleClick:
+                case MouseClickType.DoubleClick:
                     _guiTree.DoubleClickNode(Key);
                     break;
             }

@@ -1,0 +1,2 @@
+// Namespaces the files import for nothing they still use.
+namespace BR.PerformanceProvider { }
