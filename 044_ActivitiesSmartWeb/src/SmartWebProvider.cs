@@ -22,7 +22,7 @@ namespace Activities.SmartWeb
 
 
         /// <inheritdoc cref="VisualProviderBase.SelectElementAsync(ElementSelectorOptions, CancellationToken)"/>
-        public override async Task<WebElementData> SelectElementAsync(ElementSelectorOptions? options, CancellationToken cancellationToken = default)
+        public override async Task<WebElementData> SelectElementAsync(ElementSelectorOptions options, CancellationToken cancellationToken = default)
         {
             var gptEngineProvider = Locator.Current.GetService<IGptEngineProvider>();
             // The "as" cast yields null when the registered engine is not a PIXGPTEngine, and the

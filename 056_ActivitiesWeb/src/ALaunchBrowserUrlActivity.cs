@@ -7,15 +7,15 @@ namespace Activities.Web
     /// </summary>
     public abstract class ALaunchBrowserUrlActivity : ASimpleLaunchBrowserActivity
     {
-        [LocalizableScreenName(nameof(Properties.Resources.ALaunchBrowserActivity_URL_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.ALaunchBrowserActivity_URL_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Web.Properties.Resources.ALaunchBrowserActivity_URL_ScreenName), typeof(Activities.Web.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Web.Properties.Resources.ALaunchBrowserActivity_URL_Description), typeof(Activities.Web.Properties.Resources))]
         public string URL { get; set; }
 
         /// <summary>
         /// In seconds, default 10.
         /// </summary>
-        [LocalizableScreenName(nameof(Properties.Resources.ALaunchBrowserActivity_Timeout_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Properties.Resources.ALaunchBrowserActivity_Timeout_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(Activities.Web.Properties.Resources.ALaunchBrowserActivity_Timeout_ScreenName), typeof(Activities.Web.Properties.Resources))]
+        [LocalizableDescription(nameof(Activities.Web.Properties.Resources.ALaunchBrowserActivity_Timeout_Description), typeof(Activities.Web.Properties.Resources))]
         public int Timeout { get; set; } = 10;
     }
 }

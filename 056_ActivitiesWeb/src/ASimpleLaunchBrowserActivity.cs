@@ -23,7 +23,7 @@ namespace Activities.Web
         [LocalizableDescription(nameof(Resources.ALaunchBrowserActivity_Browser_Description), typeof(Resources))]
         [IsClosableAfterWork]
         [IsRequired]
-        [IsOut(isOut: true, isVariableOnly: false)]
+        [IsOut(true, false)]
         public WebBrowser Browser { get; set; }
     }
 }

@@ -89,7 +89,7 @@ namespace Activities.Web
             }
             else
             {
-                throw new Exception(Properties.Resources.Message_ElementNotFound);
+                throw new Exception(Activities.Web.Properties.Resources.Message_ElementNotFound);
             }
         }
 
@@ -152,9 +152,9 @@ namespace Activities.Web
                 switch (optionID)
                 {
                     case 0:
-                        return Properties.Resources.ClickElement_Representation_Option0;
+                        return Activities.Web.Properties.Resources.ClickElement_Representation_Option0;
                     case 1:
-                        return Properties.Resources.ClickElement_Representation_Option1;
+                        return Activities.Web.Properties.Resources.ClickElement_Representation_Option1;
                 }
             }
 

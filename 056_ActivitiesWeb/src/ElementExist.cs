@@ -18,7 +18,7 @@ namespace Activities.Web
     {
         [LocalizableScreenName(nameof(Resources.ElementExist_Result_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(Resources.ElementExist_Result_Description), typeof(Resources))]
-        [IsOut(isOut: true, isVariableOnly: false)]
+        [IsOut(true, false)]
         public bool Result { get; set; }
 
         /// <summary>

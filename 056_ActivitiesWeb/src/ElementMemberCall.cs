@@ -46,7 +46,7 @@ namespace Activities.Web
 
         [LocalizableScreenName(nameof(Resources.ElementMemberCall_Result_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(Resources.ElementMemberCall_Result_Description), typeof(Resources))]
-        [IsOut(isOut: true, isVariableOnly: false)]
+        [IsOut(true, false)]
         public string Result { get; set; }
 
         public override void Execute(int? optionID)
@@ -84,7 +84,7 @@ namespace Activities.Web
             }
             else
             {
-                throw new Exception(Properties.Resources.Message_ElementNotFound);
+                throw new Exception(Activities.Web.Properties.Resources.Message_ElementNotFound);
             }
         }
 

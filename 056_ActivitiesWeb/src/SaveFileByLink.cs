@@ -58,7 +58,7 @@ namespace Activities.Web
             OutputFilePath = FilePath;
             // When the parent folder is missing, FilePath itself is created as a directory; a path
             // with no extension is then treated as a folder to save into.
-            if (!Directory.Exists(Path.GetDirectoryName(FilePath)))
+            if (!Directory.Exists(System.IO.Path.GetDirectoryName(FilePath)))
             {
                 Directory.CreateDirectory(FilePath);
             }
@@ -70,19 +70,19 @@ namespace Activities.Web
                     response.EnsureSuccessStatusCode();
                     // An extensionless FilePath is used as a folder, and the file name comes from
                     // the last URL segment, e.g. "/docs/a.pdf" gives "a.pdf".
-                    if (string.IsNullOrEmpty(Path.GetExtension(FilePath)))
+                    if (string.IsNullOrEmpty(System.IO.Path.GetExtension(FilePath)))
                     {
                         var uri = new Uri(Link);
                         // Try to get extension from link before redirect
                         var fileName = uri.Segments[uri.Segments.Length - 1];
                         // Try to get extension from link after redirect
-                        if (String.IsNullOrEmpty(Path.GetExtension(fileName)))
+                        if (String.IsNullOrEmpty(System.IO.Path.GetExtension(fileName)))
                         {
                             // Falls back to the final request URI after any redirects followed by
                             // the handler.
                             fileName = response.RequestMessage.RequestUri.Segments[response.RequestMessage.RequestUri.Segments.Length - 1];
                         }
-                        OutputFilePath = Path.Combine(FilePath, fileName);
+                        OutputFilePath = System.IO.Path.Combine(FilePath, fileName);
                     }
                     // File.Create overwrites an existing file at that path.
                     using (var fs = File.Create(OutputFilePath))

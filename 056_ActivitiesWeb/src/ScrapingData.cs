@@ -20,7 +20,7 @@ namespace Activities.Web
     [LocalizableOptionsDescriptions(typeof(ActivityResources), nameof(ScrapingData_Option0_Description), nameof(ScrapingData_Option1_Description))]
     [Image(typeof(ScrapingData), Resources.ImagesPath + "scraping_data.svg")]
     [PathIndex(40, 160)]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class ScrapingData : ABrowserActivity
     {
         /// <summary>

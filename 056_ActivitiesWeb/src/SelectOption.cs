@@ -13,7 +13,7 @@ namespace Activities.Web
     [LocalizableDescription(nameof(SelectOption_Description), typeof(ActivityResources))]
     [Image(typeof(SelectOption), Resources.ImagesPath + "select_option.svg")]
     [PathIndex(40, 130)]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class SelectOption : AWebElementActivity
     {
         public override void Execute(int? optionID)

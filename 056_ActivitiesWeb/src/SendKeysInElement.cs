@@ -14,7 +14,7 @@ namespace Activities.Web
     [Image(typeof(SendKeysInElement), Resources.ImagesPath + "send_keys_in_element.svg")]
     [PathIndex(40, 110)]
     [Tags("Input", "Keyboard")]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class SendKeysInElement : SendKeysInElementBace
     {
         [LocalizableScreenName(nameof(SendKeysInElement_Keys_ScreenName), typeof(ActivityResources))]

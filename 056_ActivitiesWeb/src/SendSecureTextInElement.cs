@@ -14,7 +14,7 @@ namespace Activities.Web
     [Image(typeof(SendKeysInElement), Resources.ImagesPath + "send_secure_text_element.svg")]
     [PathIndex(40, 120)]
     [Tags("Input", "Keyboard")]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class SendSecureTextInElement : SendKeysInElementBace
     {
         [LocalizableScreenName(nameof(SendSecureTextInElement_SecureString_ScreenName), typeof(ActivityResources))]

@@ -13,7 +13,7 @@ namespace Activities.Web
     [LocalizablePath(nameof(WebTabsActivity_Path), typeof(Properties.Resources))]
     [Image(typeof(SwitchToTab), Resources.ImagesPath + "switch_to_tab.svg")]
     [PathIndex(40, 30, 20)]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class SwitchToTab : ABrowserActivity
     {
         [LocalizableScreenName(nameof(SwitchToTab_TabName_ScreenName), typeof(ActivityResources))]

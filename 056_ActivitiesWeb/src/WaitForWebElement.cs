@@ -16,7 +16,7 @@ namespace Activities.Web
     [LocalizableOptionsDescriptions(typeof(ActivityResources), nameof(WaitForWebElement_Option0_Description), nameof(WaitForWebElement_Option1_Description))]
     [Image(typeof(WaitForWebElement), Resources.ImagesPath + "wait_for_web_element.svg")]
     [PathIndex(40, 60)]
-    [PlatformCompatibility(Enums.PlatformCompatibilityTypes.Windows, Enums.PlatformCompatibilityTypes.CitrixWindows)]
+    [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Windows, VALVINOR.Enums.PlatformCompatibilityTypes.CitrixWindows)]
     public class WaitForWebElement : ASearchElementActivity
     {
         [LocalizableScreenName(nameof(ASearchElementActivity_SearchBy_ScreenName), typeof(ActivityResources))]

@@ -1,6 +1,6 @@
 using VALVINOR.Core;
 using VALVINOR.Logic;
-using BR.Recorder;
+using VALVINOR.Recorder;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace Web.Core
@@ -48,5 +49,21 @@ namespace Web.Core
         public abstract void SwitchToTab(string tabTitle);
 
         public abstract IReadOnlyList<string> GetOpenedTabs();
+
+        /// <summary>
+        /// Adds "http://" to an address typed without a scheme ("example.com/a" becomes "http://example.com/a").
+        /// </summary>
+        protected static string GuardUrl(string url)
+        {
+            if (string.IsNullOrWhiteSpace(url))
+            {
+                return url;
+            }
+            if (url.IndexOf(":") <= url.IndexOf(".") && !Regex.IsMatch(url, @"^http[s]?:|file:"))
+            {
+                return "http://" + url;
+            }
+            return url;
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace CodeContractor.JsonServices
             _element = element;
         }
 
+        public bool HasValue => _element.HasValue;
+
         public int GetInt32()
         {
             return _element.Value.GetInt32();

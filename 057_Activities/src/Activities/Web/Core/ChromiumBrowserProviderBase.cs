@@ -55,7 +55,7 @@ public abstract class ChromiumBrowserProviderBase : WebVisualProviderBase
         string xpath,
         CancellationToken cancellationToken = default)
     {
-        return Task.Run(() => AttachToBrowser().FindElements(xpath, ElementSearchBy.XPath, 0, () => { }, cancellationToken), cancellationToken);
+        return Task.Run<IReadOnlyCollection<WebElement>>(() => AttachToBrowser().FindElements(xpath, ElementSearchBy.XPath, 0, () => { }, cancellationToken), cancellationToken);
     }
 
     /// <summary>

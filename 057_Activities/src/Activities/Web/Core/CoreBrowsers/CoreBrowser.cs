@@ -19,12 +19,17 @@ public class CoreBrowser : global::Web.Core.Browsers.Chromium.ChromiumBrowser
 {
     protected static readonly IWebHostMessageService webHostMessageService = Locator.Current.GetRequiredService<IWebHostMessageService>();
 
-    protected static string DefaultPipeName { get; } = $"chromeMessagingPipe_{global::Web.Core.Browsers.Chromium.ChromiumBrowser.UserName}";
+    protected static string DefaultPipeName { get; } = $"chromeMessagingPipe_{(global::Web.Core.Browsers.Chromium.ChromiumBrowser.UserName)}";
 
     private const int BrowserStartDelay = 5000;
     private const int ForceCloseBrowserDelay = 1000;
 
     public bool IsBrowserReady { get; set; }
+
+    /// <summary>
+    /// Timeout of each request to the web host, 15 s.
+    /// </summary>
+    protected int Timeout_ms { get; set; } = 15000;
 
     public override string URL =>
         GetUrlAsync()

@@ -180,7 +180,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		KeyValuePair<string, JObject> keyValuePair = values.FirstOrDefault((KeyValuePair<string, JObject> x) => !string.IsNullOrWhiteSpace(x.Key) && int.TryParse(x.Value["message"].ToString(), out var result) && result != -1);
 		if (string.IsNullOrWhiteSpace(keyValuePair.Key))
 		{
-			throw new Exception(string.Format(Resources.Error_TabIsNotFound, browserName));
+			throw new Exception(string.Format(global::Web.Core.Properties.Resources.Error_TabIsNotFound, browserName));
 		}
 		return (TabId: int.Parse(keyValuePair.Value["message"].ToString()), PipeName: keyValuePair.Key);
 	}
@@ -247,7 +247,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		KeyValuePair<string, JObject> keyValuePair = values.FirstOrDefault((KeyValuePair<string, JObject> x) => !string.IsNullOrWhiteSpace(x.Key) && int.TryParse(x.Value["tabId"].ToString(), out var result) && result != -1);
 		if (string.IsNullOrWhiteSpace(keyValuePair.Key))
 		{
-			throw new Exception(string.Format(Resources.Error_TabIsNotFound, browserName));
+			throw new Exception(string.Format(global::Web.Core.Properties.Resources.Error_TabIsNotFound, browserName));
 		}
 		return (TabId: int.Parse(keyValuePair.Value["tabId"].ToString()), PipeName: keyValuePair.Key);
 	}
@@ -646,7 +646,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		})["message"].ToString());
 		if (result == -1)
 		{
-			throw new Exception(string.Format(Resources.Error_TabIsNotFound, CurrentPipeName));
+			throw new Exception(string.Format(global::Web.Core.Properties.Resources.Error_TabIsNotFound, CurrentPipeName));
 		}
 		TabId = result;
 	}

@@ -1,0 +1,101 @@
+using System.Data;
+using Activities.Web;
+using VALVINOR.Core.Base;
+using VALVINOR;
+using Web.Core;
+
+namespace WebActivities.Tests;
+
+/// <summary>
+/// Scripts with the web activities run through the robot executor against Debian's Chromium, which
+/// 057 starts and reaches through 059 and the EVVIVIO extension.
+/// </summary>
+public sealed class WebActivitiesTests : IDisposable
+{
+    private const string Page = """
+        <!DOCTYPE html>
+        <html><head><title>Orders</title></head><body>
+        <input id="name"><button id="go" onclick="document.getElementById('out').textContent = 'Hello, ' + document.getElementById('name').value">Go</button>
+        <p id="out">waiting</p>
+        <table id="orders"><tr><th>Item</th><th>Qty</th></tr><tr><td>Apple</td><td>3</td></tr><tr><td>Pear</td><td>5</td></tr></table>
+        </body></html>
+        """;
+
+    private readonly Chromium _chromium = new(Page);
+
+    public void Dispose() => _chromium.Dispose();
+
+    [Fact]
+    public async Task LaunchesChromiumTypesClicksReadsTextAttributeScriptAndTableAndCloses()
+    {
+        var script = new ScriptBuilder()
+            .WithScriptVariables("browser", typeof(WebBrowser))
+            .WithScriptVariables("text", typeof(string))
+            .WithScriptVariables("table", typeof(DataTable))
+            .WithScriptVariables("value", typeof(string))
+            .WithScriptVariables("js", typeof(string))
+            .WithStep<LaunchChrome>().WithOption(0)
+                .WithPropertyValue(nameof(LaunchChrome.URL), _chromium.Url)
+                .WithPropertyExpression(nameof(LaunchChrome.Browser), "browser")
+            .WithStep<SendKeysInElement>().WithOption(0)
+                .WithPropertyExpression(nameof(SendKeysInElement.Browser), "browser")
+                .WithPropertyValue(nameof(SendKeysInElement.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(SendKeysInElement.SearchString), "//input[@id='name']")
+                .WithPropertyValue(nameof(SendKeysInElement.Keys), "Alice")
+            .WithStep<ClickElement>().WithOption(0)
+                .WithPropertyExpression(nameof(ClickElement.Browser), "browser")
+                .WithPropertyValue(nameof(ClickElement.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(ClickElement.SearchString), "//button[@id='go']")
+            .WithStep<GetText>().WithOption(0)
+                .WithPropertyExpression(nameof(GetText.Browser), "browser")
+                .WithPropertyValue(nameof(GetText.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(GetText.SearchString), "//p[@id='out']")
+                .WithPropertyExpression(nameof(GetText.Value), "text")
+            .WithStep<ScrapingData>().WithOption(0)
+                .WithPropertyExpression(nameof(ScrapingData.Browser), "browser")
+                .WithPropertyValue(nameof(ScrapingData.XPath), "//table[@id='orders']")
+                .WithPropertyExpression(nameof(ScrapingData.Result), "table")
+            .WithStep<GetAttribute>().WithOption(0)
+                .WithPropertyExpression(nameof(GetAttribute.Browser), "browser")
+                .WithPropertyValue(nameof(GetAttribute.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(GetAttribute.SearchString), "//input[@id='name']")
+                .WithPropertyValue(nameof(GetAttribute.PropertyName), "value")
+                .WithPropertyExpression(nameof(GetAttribute.ResultValue), "value")
+            .WithStep<ExecuteJSCode>()
+                .WithPropertyExpression(nameof(ExecuteJSCode.Browser), "browser")
+                .WithPropertyValue(nameof(ExecuteJSCode.JSCode), "return document.title + ' ' + document.querySelectorAll('td').length;")
+                .WithPropertyExpression(nameof(ExecuteJSCode.Result), "js")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "text + \"|\" + value + \"|\" + js")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
+                "string.Join(\";\", table.Columns[0].ColumnName, table.Columns[1].ColumnName, table.Rows[0][0], table.Rows[0][1], table.Rows[1][0], table.Rows[1][1], table.Rows.Count)")
+            .WithStep<CloseBrowser>().WithOption(0).WithPropertyExpression(nameof(CloseBrowser.Browser), "browser")
+            .Build();
+
+        var run = await Robot.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "Hello, Alice|Alice|Orders 4", "Item;Qty;Apple;3;Pear;5;2" }, run.Log);
+    }
+
+    [Fact]
+    public async Task ClickOnMissingElementEndsInElementNotFound()
+    {
+        var script = new ScriptBuilder()
+            .WithScriptVariables("browser", typeof(WebBrowser))
+            .WithStep<LaunchChrome>().WithOption(0)
+                .WithPropertyValue(nameof(LaunchChrome.URL), _chromium.Url)
+                .WithPropertyExpression(nameof(LaunchChrome.Browser), "browser")
+            .WithStep<ClickElement>().WithOption(0)
+                .WithPropertyExpression(nameof(ClickElement.Browser), "browser")
+                .WithPropertyValue(nameof(ClickElement.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(ClickElement.SearchString), "//button[@id='absent']")
+                .WithPropertyValue(nameof(ClickElement.Timeout), 1)
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
+            .Build();
+
+        var run = await Robot.RunAsync(script);
+
+        Assert.Empty(run.Log);
+        Assert.StartsWith("Element with given selector not found.: ", Assert.Single(run.Errors));
+    }
+}
