@@ -31,6 +31,8 @@ namespace Windows.Win32.Foundation
         public bool IsNull => Value == 0;
 
         public static explicit operator nint(HWND value) => value.Value;
+
+        public static explicit operator HWND(nint value) => new(value);
     }
 }
 

@@ -21,6 +21,10 @@ public static class ScrollViewerAttachedProperties
         DependencyProperty.RegisterAttached("VerticalOffsetWrapper", typeof(double), typeof(ScrollViewerAttachedProperties),
             new UIPropertyMetadata(0.0, HandleVerticalOffsetChanged));
 
+    public static readonly DependencyProperty HorizontalOffsetWrapperProperty =
+        DependencyProperty.RegisterAttached("HorizontalOffsetWrapper", typeof(double), typeof(ScrollViewerAttachedProperties),
+            new UIPropertyMetadata(0.0, (d, e) => (d as ScrollViewer)?.ScrollToHorizontalOffset((double)e.NewValue)));
+
     public static bool GetOverlayVerticalScrollBar(UIElement target) => (bool)target.GetValue(OverlayVerticalScrollBarProperty);
 
     public static void SetOverlayVerticalScrollBar(UIElement target, bool value) =>

@@ -98,7 +98,7 @@ namespace UI.Behaviors
             nameof(IsDragging),
             typeof(bool),
             typeof(RepositionBehavior),
-            new PropertyMetadata(false));
+            new PropertyMetadata(false, (d, _) => ((RepositionBehavior)d).DragStateChanged?.Invoke(d, EventArgs.Empty)));
 
         /// <summary>
         /// Changing this moves the mouse handlers from the old handle to the new one.
@@ -125,6 +125,10 @@ namespace UI.Behaviors
             new PropertyMetadata(KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(300.0)), HandleAnimationKeyTimePropertyChanged));
 
         private Point _clickPosition;
+        /// <summary>
+        /// Becomes true once the pointer has moved DetachOffset away from where the drag began.
+        /// </summary>
+        private bool _isDetached;
         /// <summary>
         /// While set, coercion skips clamping and SetXOffset ignores incoming values, so the
         /// animation's intermediate frames feed XOffset without fighting the animation.
@@ -219,6 +223,29 @@ namespace UI.Behaviors
             get => (KeyTime)GetValue(AnimationKeyTimeProperty);
             set => SetValue(AnimationKeyTimeProperty, value);
         }
+
+        /// <summary>
+        /// Whether the grab and drag cursors are set on the handle.
+        /// </summary>
+        public bool ChangeCursor { get; set; } = true;
+
+        /// <summary>
+        /// How far the pointer must move after the press before the element follows it.
+        /// </summary>
+        public double DetachOffset { get; set; }
+
+        /// <summary>
+        /// Whether the handle's mouse handlers are attached, so the user can drag the element.
+        /// Set before the behavior is attached.
+        /// </summary>
+        public bool IsAttached { get; set; } = true;
+
+        /// <summary>
+        /// Raised after XOffset or YOffset changed.
+        /// </summary>
+        public event EventHandler PositionChanged;
+
+        public event EventHandler DragStateChanged;
 
         public RepositionBehavior()
         {
@@ -339,7 +366,7 @@ namespace UI.Behaviors
 
         private void AttachEventHandlersToElementForDragging()
         {
-            if (ElementForDragging is null)
+            if (ElementForDragging is null || !IsAttached)
             {
                 return;
             }
@@ -364,6 +391,7 @@ namespace UI.Behaviors
         {
             var behavior = (RepositionBehavior)d;
             behavior.SetXOffset((double)e.NewValue);
+            behavior.PositionChanged?.Invoke(behavior, EventArgs.Empty);
         }
 
         private static object CoerceXOffset(DependencyObject d, object value)
@@ -393,6 +421,7 @@ namespace UI.Behaviors
         {
             var behavior = (RepositionBehavior)d;
             behavior.SetYOffset((double)e.NewValue);
+            behavior.PositionChanged?.Invoke(behavior, EventArgs.Empty);
         }
 
         private static object CoerceYOffset(DependencyObject d, object value)
@@ -435,7 +464,12 @@ namespace UI.Behaviors
 
         private void ElementForDragging_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.GrabCursor);
+            if (ChangeCursor)
+            {
+                ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.GrabCursor);
+            }
+
+            _isDetached = DetachOffset <= 0;
             IsDragging = true;
 
             // Remembers the grab point inside the element so it stays under the cursor rather than
@@ -448,7 +482,11 @@ namespace UI.Behaviors
 
         private void ElementForDragging_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.DragCursor);
+            if (ChangeCursor)
+            {
+                ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.DragCursor);
+            }
+
             IsDragging = false;
 
             ElementForDragging.ReleaseMouseCapture();
@@ -456,12 +494,18 @@ namespace UI.Behaviors
 
         private void ElementForDragging_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.DragCursor);
+            if (ChangeCursor)
+                ElementForDragging.Cursor = (System.Windows.Input.Cursor)ElementForDragging.FindResource(Cursors.DragCursor);
         }
 
         private void AssociatedObject_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (IsDragging)
+            if (IsDragging && !_isDetached)
+            {
+                _isDetached = (e.GetPosition(AssociatedObject) - _clickPosition).Length >= DetachOffset;
+            }
+
+            if (IsDragging && _isDetached)
             {
                 // Position is taken relative to the parent, so the offset equals pointer position
                 // minus the grab point.

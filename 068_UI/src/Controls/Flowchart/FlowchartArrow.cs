@@ -65,7 +65,7 @@ class FlowchartArrow : FlowchartItem<ArrowViewModel> {
         // yield no zero-length segments.
         List<Vector2> path = arrowPath.Distinct().ToList();
         
-        _arrow.Points = path;
+        _arrow.Points = path.Select(p => p.ToWpfPoint()).ToList();
         _arrow.Update();
     }
 }

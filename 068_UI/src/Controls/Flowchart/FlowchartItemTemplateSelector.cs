@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using UI.ComponentModel;
 using VALVINOR.Core.Base;
+using VALVINOR.Logic;
 using UI.Controls.Flowchart.Virtualization;
 using UI.Flowchart.ViewModels;
 using UI.Flowchart.ViewModels.Connectors;

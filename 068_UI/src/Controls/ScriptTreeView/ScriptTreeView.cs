@@ -237,7 +237,7 @@ public sealed class ScriptTreeView : MultiSelectTreeView
             .Subscribe()
             .DisposeWith(_bindingDisposables);
 
-        this.WhenAnyValue(x => x.CurrentExecutingStepId, _ => this)
+        this.WhenAnyValue(x => x.CurrentExecutingStepId, (Func<string?, ScriptTreeView>)(_ => this))
             .Subscribe(x => x.UpdateExecutingStep())
             .DisposeWith(_bindingDisposables);
         

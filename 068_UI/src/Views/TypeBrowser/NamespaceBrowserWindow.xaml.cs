@@ -41,7 +41,7 @@ public partial class NamespaceBrowserWindow : ReactiveWindow<NamespaceBrowserVie
         });
     }
 
-    private Task SetSelectedNamespaces(InteractionContext<Unit, Unit> interaction)
+    private Task SetSelectedNamespaces(IInteractionContext<Unit, Unit> interaction)
     {
         // Items are cast to string, so the Namespaces source must hold strings or the cast throws;
         // an empty selection yields an empty array.

@@ -331,6 +331,15 @@ internal sealed class GoToArrow : DependencyObject
     internal void AddToCanvas(Canvas canvas) => UIElements.ForEach(x => canvas.Children.Add(x));
 
     /// <summary>
+    /// Takes the elements off the canvas and ends their bindings; the arrow is not used again.
+    /// </summary>
+    internal void RemoveFromCanvas(Canvas canvas)
+    {
+        UIElements.ForEach(x => canvas.Children.Remove(x));
+        _disposables.Dispose();
+    }
+
+    /// <summary>
     /// Scrolls to the step with the target id under TargetTreeItem; does nothing if the id is unset
     /// or not found.
     /// </summary>
