@@ -3,6 +3,7 @@ namespace Agent
     using System;
     using System.IO;
 
+    using Rdp;
     using Rdp.FreeRdp;
 
     internal sealed class AgentWFreeRdpLocator : IWFreeRdpLocator
@@ -18,5 +19,12 @@ namespace Agent
 
             return target;
         }
+
+        /// <summary>
+        /// The running client is found by the user argument it was started with (see 028's
+        /// ProcessFreeRdpClientFactory).
+        /// </summary>
+        public System.Diagnostics.Process? GetClientProcess(IUserSession session)
+            => ObsaNex.Helpers.ProcessHelper.GetByNameAndArgument("wfreerdp.exe", $"/u:{session.UserName.Name}");
     }
 }

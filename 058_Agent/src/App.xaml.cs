@@ -23,7 +23,7 @@ using Core.Diagnostics;
 
 using Desktop.Core.Extensions;
 
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 using Helpers;
 
@@ -196,6 +196,9 @@ public partial class App : Application
 
         // NotifyIcon must be defined as an application resource, or FindResource throws.
         _notifyIcon = (TaskbarIcon)FindResource("NotifyIcon");
+        // H.NotifyIcon (the served successor of Hardcodet's tray icon) shows an icon kept in resources
+        // only once it is created explicitly.
+        _notifyIcon.ForceCreate();
 
         AppViewModel appViewModel = _host.Services.GetRequiredService<AppViewModel>();
         _notifyIcon.DataContext = appViewModel;
@@ -235,7 +238,7 @@ public partial class App : Application
                 // A new MainWindow is created when none exists or when the current main window is
                 // some other type.
                 if (Current.MainWindow == null
-                    || Current.MainWindow is not MainWindow)
+                    || Current.MainWindow is not UI.MainWindow)
                 {
                     var window = new MainWindow()
                     {

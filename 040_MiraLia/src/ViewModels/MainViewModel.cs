@@ -91,6 +91,57 @@ namespace MiraLia.ViewModels
 
         public Interaction<Unit, Unit> NotifyAboutLanguageChangeInteraction { get; }
 
+        public MainViewModel(IConverterApplicationSettings applicationSettings)
+        {
+            _applicationSettings = applicationSettings ?? throw new ArgumentNullException(nameof(applicationSettings));
+            _initialLanguage = applicationSettings.Language;
+            _logger = LogManager.GetCurrentClassLogger();
+
+            ShowFilePickerInteraction = new Interaction<Unit, string>();
+            GetPathInteraction = new Interaction<Unit, string>();
+            ShowProjectConversionSuccess = new Interaction<Unit, Unit>();
+            NotifyAboutLanguageChangeInteraction = new Interaction<Unit, Unit>();
+
+            LanguageViewModels = Enum.GetValues<Language>().Select(l => new LanguageViewModel(l)).ToList().AsReadOnly();
+            SelectedLanguageViewModel = LanguageViewModels.FirstOrDefault(LanguageIsCurrent);
+
+            // A picked file becomes the path, and every new path is parsed at once.
+            SelectFile = ReactiveCommand.CreateFromObservable(ShowFilePickerImpl);
+            _filePathHelper = SelectFile.ToProperty(this, vm => vm.FilePath);
+
+            ParseProjectScript = ReactiveCommand.CreateFromTask(ParseProjectCommandImplAsync);
+            _parsingResultHelper = ParseProjectScript.ToProperty(this, vm => vm.ParsingResult);
+            this.WhenAnyValue(vm => vm.FilePath)
+                .Where(path => !string.IsNullOrEmpty(path))
+                .Select(_ => Unit.Default)
+                .InvokeCommand(ParseProjectScript);
+
+            ConvertProject = ReactiveCommand.CreateFromTask(
+                ConvertProjectCommandImplAsync,
+                this.WhenAnyValue(vm => vm.ParsingResult).Select(result => result != null));
+
+            OpenLogFolder = ReactiveCommand.Create(() =>
+            {
+                Directory.CreateDirectory(App.AppDataConverterPath);
+                VALVINOR.Engine.Helper.ProcessHelper.StartAndDispose(App.AppDataConverterPath);
+            });
+
+            _errorIsVisibleHelper = this.WhenAnyValue(vm => vm.ErrorText)
+                .Select(text => !string.IsNullOrEmpty(text))
+                .ToProperty(this, vm => vm.ErrorIsVisible);
+
+            // A language picked in the window is stored and saved; the user is told once it differs
+            // from the language the program started with.
+            this.WhenAnyValue(vm => vm.SelectedLanguageViewModel)
+                .Skip(1)
+                .WhereNotNull()
+                .Do(UpdateLanguageSetting)
+                .SelectMany(vm => SaveLanguage(vm).Select(_ => vm))
+                .Where(LanguageWasChanged)
+                .SelectMany(_ => NotifyAboutLanguageChangeInteraction.Handle(Unit.Default))
+                .Subscribe();
+        }
+
         private async Task<AbstractParsingResult> ParseProjectCommandImplAsync()
         {
             // The previous error is cleared first so a successful parse hides the old message.

@@ -77,7 +77,7 @@ namespace MiraLia.Views
 
                 // One observable drives two visibilities: the Convert button and the statistics
                 // appear only once a parsing result exists.
-                var statsAreAvailableObservable = this.WhenAnyValue(v => v.ViewModel.ParsingResult, stat => stat != null);
+                var statsAreAvailableObservable = this.WhenAnyValue(v => v.ViewModel.ParsingResult, (AbstractParsingResult stat) => stat != null);
 
 
                 statsAreAvailableObservable
@@ -397,7 +397,7 @@ namespace MiraLia.Views
             }
         }
 
-        private IObservable<Unit> HandleNotifyAboutLanguageChangeInteraction(InteractionContext<Unit, Unit> context)
+        private IObservable<Unit> HandleNotifyAboutLanguageChangeInteraction(IInteractionContext<Unit, Unit> context)
         {
             MessageBox.Show(this, Properties.Resources.MessageBox_LanguageChanged, Title, MessageBoxButton.OK, MessageBoxImage.Information);
 

@@ -247,7 +247,7 @@ namespace Agent.UI
             });
         }
 
-        private IObservable<Unit> OpenSettings(InteractionContext<Unit,Unit> interaction)
+        private IObservable<Unit> OpenSettings(IInteractionContext<Unit,Unit> interaction)
         {
             // Without a view model there are no settings to edit, so the interaction completes
             // without opening a window.
@@ -282,7 +282,7 @@ namespace Agent.UI
             }, RxApp.MainThreadScheduler);
         }
 
-        public IObservable<Unit> CloseApplicationHandle(InteractionContext<Unit, bool> interaction)
+        public IObservable<Unit> CloseApplicationHandle(IInteractionContext<Unit, bool> interaction)
         {
             return Observable.Start(() =>
             {

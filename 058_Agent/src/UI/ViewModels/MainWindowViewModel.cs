@@ -19,7 +19,7 @@ using Agent.UI.Views;
 using VALVINOR.Extensions;
 using Connector.Communication.MasterApi.Extensions;
 using DynamicData.Binding;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.AspNetCore.SignalR.Client;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

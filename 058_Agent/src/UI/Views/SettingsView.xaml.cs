@@ -45,7 +45,7 @@ namespace Agent.UI.Views
             });
         }
 
-        private IObservable<Unit> CloseWindowInteraction(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> CloseWindowInteraction(IInteractionContext<Unit, Unit> interaction)
         {
             // The output is set before Close so the awaiting command completes even though the
             // window is being torn down; both run on the UI thread.
@@ -58,7 +58,7 @@ namespace Agent.UI.Views
                 RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowSaveFileDialog(InteractionContext<string, string> interaction)
+        private IObservable<Unit> ShowSaveFileDialog(IInteractionContext<string, string> interaction)
         {
             var initialPath = interaction.Input;      
             var directory = System.IO.Path.GetDirectoryName(initialPath);

@@ -18,4 +18,10 @@ public sealed class GetTaskListResponse
 
 	[JsonProperty("taskQueueId")]
 	public int? TaskQueueId { get; set; }
+
+	[JsonProperty("folder")]
+	public string? Folder { get; set; }
+
+	[JsonProperty("taskQueueItemId")]
+	public int? TaskQueueItemId { get; set; }
 }

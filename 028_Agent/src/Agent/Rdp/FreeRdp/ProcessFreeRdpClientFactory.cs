@@ -16,10 +16,18 @@ public sealed class ProcessFreeRdpClientFactory : IRdpClientFactory
     private readonly IWFreeRdpLocator _wFreeRdpLocator;
     private readonly ISessionWaiter _sessionWaiter;
     private readonly ILoggerFactory _loggerFactory;
+    private readonly WFreerdpConnectionOptions _options;
     private RdpClientKind _kind = RdpClientKind.Modern;
 
     public ProcessFreeRdpClientFactory(IFreeRdpClientLocator freeRdpClientLocator, IWFreeRdpLocator wFreeRdpLocator, ISessionWaiter sessionWaiter, ILoggerFactory loggerFactory)
+        : this(freeRdpClientLocator, wFreeRdpLocator, sessionWaiter, null, loggerFactory)
     {
+    }
+
+    /// <summary>The Agent (058) passes its wfreerdp options; without them wfreerdp gets only the connection's arguments.</summary>
+    public ProcessFreeRdpClientFactory(IFreeRdpClientLocator freeRdpClientLocator, IWFreeRdpLocator wFreeRdpLocator, ISessionWaiter sessionWaiter, WFreerdpConnectionOptions? options, ILoggerFactory loggerFactory)
+    {
+        _options = options ?? new WFreerdpConnectionOptions();
         _freeRdpClientLocator = freeRdpClientLocator ?? throw new ArgumentNullException(nameof(freeRdpClientLocator));
         _wFreeRdpLocator = wFreeRdpLocator ?? throw new ArgumentNullException(nameof(wFreeRdpLocator));
         _sessionWaiter = sessionWaiter ?? throw new ArgumentNullException(nameof(sessionWaiter));
@@ -66,7 +74,15 @@ public sealed class ProcessFreeRdpClientFactory : IRdpClientFactory
     }
 
     private (ProcessStartInfo, Action<Process>) PrepareWFreeRdp(RdpConnectionOptions options)
-        => FreeRdpArguments.Prepare(_wFreeRdpLocator.GetRdpClientExecutablePath(), options);
+    {
+        var prepared = FreeRdpArguments.Prepare(_wFreeRdpLocator.GetRdpClientExecutablePath(), options);
+        foreach (var argument in _options.Arguments ?? new List<string>())
+        {
+            prepared.Item1.ArgumentList.Add(argument);
+        }
+
+        return prepared;
+    }
 }
 
 /// <summary>FreeRDP's own command line (wfreerdp, xfreerdp), the password read from standard input.</summary>

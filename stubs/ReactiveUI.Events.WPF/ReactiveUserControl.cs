@@ -1,0 +1,96 @@
+// Stands in for ReactiveUI.WPF's ReactiveUserControl<TViewModel>, RoutedViewHost and ViewModelViewHost.
+// They belong with stubs/ReactiveUI.WPF (ReactiveWindow, the activation fetcher), which another helper owns; they are
+// here until that stand-in takes them. "http://reactiveui.net" maps to them from this assembly too.
+using System.Reactive.Linq;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using ReactiveUI;
+
+[assembly: XmlnsDefinition("http://reactiveui.net", "ReactiveUI")]
+
+namespace ReactiveUI
+{
+    public class ReactiveUserControl<TViewModel> : UserControl, IViewFor<TViewModel>
+        where TViewModel : class
+    {
+        public static readonly System.Windows.DependencyProperty ViewModelProperty =
+            System.Windows.DependencyProperty.Register(nameof(ViewModel), typeof(TViewModel), typeof(ReactiveUserControl<TViewModel>), new System.Windows.PropertyMetadata(null));
+
+        public TViewModel? BindingRoot => ViewModel;
+
+        public TViewModel? ViewModel
+        {
+            get => (TViewModel?)GetValue(ViewModelProperty);
+            set => SetValue(ViewModelProperty, value);
+        }
+
+        object? IViewFor.ViewModel
+        {
+            get => ViewModel;
+            set => ViewModel = (TViewModel?)value;
+        }
+    }
+
+    /// <summary>Shows the view the view locator finds for a view model (DefaultContent when there is none).</summary>
+    public class ViewModelViewHost : ContentControl, IViewFor
+    {
+        public static readonly System.Windows.DependencyProperty ViewModelProperty = System.Windows.DependencyProperty.Register(
+            nameof(ViewModel), typeof(object), typeof(ViewModelViewHost), new System.Windows.PropertyMetadata(null, (d, _) => ((ViewModelViewHost)d).Resolve()));
+
+        public static readonly System.Windows.DependencyProperty DefaultContentProperty = System.Windows.DependencyProperty.Register(
+            nameof(DefaultContent), typeof(object), typeof(ViewModelViewHost), new System.Windows.PropertyMetadata(null, (d, _) => ((ViewModelViewHost)d).Resolve()));
+
+        public static readonly System.Windows.DependencyProperty ViewContractProperty = System.Windows.DependencyProperty.Register(
+            nameof(ViewContract), typeof(string), typeof(ViewModelViewHost), new System.Windows.PropertyMetadata(null, (d, _) => ((ViewModelViewHost)d).Resolve()));
+
+        public object? ViewModel { get => GetValue(ViewModelProperty); set => SetValue(ViewModelProperty, value); }
+
+        public object? DefaultContent { get => GetValue(DefaultContentProperty); set => SetValue(DefaultContentProperty, value); }
+
+        public string? ViewContract { get => (string?)GetValue(ViewContractProperty); set => SetValue(ViewContractProperty, value); }
+
+        public IViewLocator? ViewLocator { get; set; }
+
+        private void Resolve() => Content = ResolveView(ViewModel, ViewContract, ViewLocator) ?? DefaultContent;
+
+        internal static object? ResolveView(object? viewModel, string? contract, IViewLocator? locator)
+        {
+            if (viewModel is null) return null;
+            var view = (locator ?? ReactiveUI.ViewLocator.Current).ResolveView(viewModel, contract)
+                       ?? throw new Exception($"Couldn't find view for '{viewModel}'.");
+            view.ViewModel = viewModel;
+            return view;
+        }
+    }
+
+    /// <summary>Shows the view of the router's current view model.</summary>
+    public class RoutedViewHost : ContentControl
+    {
+        private IDisposable? _subscription;
+
+        public static readonly System.Windows.DependencyProperty RouterProperty = System.Windows.DependencyProperty.Register(
+            nameof(Router), typeof(RoutingState), typeof(RoutedViewHost), new System.Windows.PropertyMetadata(null, (d, _) => ((RoutedViewHost)d).Subscribe()));
+
+        public static readonly System.Windows.DependencyProperty DefaultContentProperty = System.Windows.DependencyProperty.Register(
+            nameof(DefaultContent), typeof(object), typeof(RoutedViewHost));
+
+        public static readonly System.Windows.DependencyProperty ViewContractProperty = System.Windows.DependencyProperty.Register(
+            nameof(ViewContract), typeof(string), typeof(RoutedViewHost));
+
+        public RoutingState? Router { get => (RoutingState?)GetValue(RouterProperty); set => SetValue(RouterProperty, value); }
+
+        public object? DefaultContent { get => GetValue(DefaultContentProperty); set => SetValue(DefaultContentProperty, value); }
+
+        public string? ViewContract { get => (string?)GetValue(ViewContractProperty); set => SetValue(ViewContractProperty, value); }
+
+        public IViewLocator? ViewLocator { get; set; }
+
+        private void Subscribe()
+        {
+            _subscription?.Dispose();
+            _subscription = Router?.CurrentViewModel
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(vm => Content = ViewModelViewHost.ResolveView(vm, ViewContract, ViewLocator) ?? DefaultContent);
+        }
+    }
+}
