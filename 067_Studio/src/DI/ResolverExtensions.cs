@@ -8,7 +8,7 @@ namespace Studio.DI
         /// <summary>
         /// Replaces Splat's global Locator, so later Locator lookups go through this resolver.
         /// </summary>
-        public static void UseJalviVanMicrosoftDependencyResolver(this IServiceCollection serviceCollection)
+        public static void UseEvvivioStudioMicrosoftDependencyResolver(this IServiceCollection serviceCollection)
             => Locator.SetLocator(new MicrosoftResolver(serviceCollection));
     }
 }

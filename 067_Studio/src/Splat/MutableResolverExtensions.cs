@@ -189,5 +189,15 @@ namespace Splat
         {
             return resolver.RegisterLazySingletonAnd<ISolutionGenerator>(() => new SolutionGenerator());
         }
+
+        internal static IMutableDependencyResolver RegisterFileSystem(this IMutableDependencyResolver resolver)
+        {
+            return resolver.RegisterLazySingletonAnd<System.IO.Abstractions.IFileSystem>(() => new System.IO.Abstractions.FileSystem());
+        }
+
+        internal static IMutableDependencyResolver RegisterProcessFunctions(this IMutableDependencyResolver resolver)
+        {
+            return resolver.RegisterLazySingletonAnd<ObsaNex.Helpers.IProcessFunctions>(() => new ObsaNex.Helpers.WindowsProcessFunctions());
+        }
     }
 }

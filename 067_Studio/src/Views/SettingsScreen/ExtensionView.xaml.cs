@@ -19,7 +19,7 @@ using UI.Windows;
 
 namespace Studio.Views.SettingsScreen
 {
-  public sealed partial class ExtensionView : ReactiveUserControl<ViewModels.SettingsScreen.ExtensionViewModel>
+  public sealed partial class ExtensionView : ReactiveUserControl<PluginInstaller.ViewModels.ExtensionViewModel>
   {
     public ExtensionView ()
     {
