@@ -6,6 +6,8 @@ namespace Runner.Core.Util {
         Cancel,
         None,
         YesWithOption,
+        Connection,
+        StopChecked
     }
 
     /// <summary>
@@ -20,6 +22,15 @@ namespace Runner.Core.Util {
         TheHighest,
         ConnectionsPrority,
         CustomContactsPriority,
-        AlwaysFirst
+        AlwaysFirst,
+        Busy,
+        Connection,
+        CustomContact,
+        Default,
+        Disabled,
+        Free,
+        NetworkError,
+        Runner,
+        UpdateNeededOrUnloaded
     }
 }

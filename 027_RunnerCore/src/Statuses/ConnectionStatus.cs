@@ -8,6 +8,14 @@ namespace Runner.Core.Statuses
         Connected,
         Disconnected,
         Connecting,
-        Inactive
+        Inactive,
+        Accept,
+        Error,
+        Established,
+        NotConnected,
+        Online,
+        RequestSent,
+        UnavailableForConnection,
+        WaitingForConnection
     }
 }

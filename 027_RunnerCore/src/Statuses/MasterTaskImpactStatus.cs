@@ -21,6 +21,19 @@ namespace Runner.Core.Statuses
         Failed =        4,
         Canceled =      5,
         InQueue =       6,
-        TimedOut =      7
+        TimedOut =      7,
+        Accepted,
+        Active,
+        Cancel,
+        ConditionallyAccepted,
+        Error,
+        InProcess,
+        InProcessing,
+        InProgress,
+        Pending,
+        Queued,
+        Rejected,
+        Unknown,
+        Waiting
     }
 }

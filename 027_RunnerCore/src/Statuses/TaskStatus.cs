@@ -15,6 +15,24 @@ namespace Runner.Core.Statuses
         Complete,
         Failed,
         Canceled,
-        Expected
+        Expected,
+        Busy,
+        Created,
+        Disabled,
+        Element,
+        Empty,
+        Error,
+        Executing,
+        Faulted,
+        Free,
+        InProgress,
+        InQueue,
+        NetworkError,
+        New,
+        NotStarted,
+        Stopped,
+        StopRequestWaiting,
+        Unloaded,
+        UpdateRequired
     }
 }

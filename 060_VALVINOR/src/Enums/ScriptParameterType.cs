@@ -21,6 +21,22 @@ namespace VALVINOR.Enums
 
         Hidden = 0x0010,
 
-        DateTime = 0x0020
+        DateTime = 0x0020,
+
+        ReadOnlyValue = 0x0040,
+
+        TimeSpan = 0x0080,
+
+        Switch = 0x0100,
+
+        OpenFileDialog = 0x0200,
+
+        OpenFolderDialog = 0x0400,
+
+        StorageValue = 0x0800,
+
+        Capture = 0x1000,
+
+        Text = 0x2000
     }
 }

@@ -1,23 +1,12 @@
 using System;
-using ObsaNex.Extensions;
 using Runner.Core.Arguments;
 using Runner.Core.Contacts;
-using Runner.Core.ContactStatuses;
 using Runner.Core.History;
-using Runner.Core.History.Messages.HistoryContents;
-using Runner.Core.History.Plain;
-using Runner.Core.History.StylizedText;
 using Runner.Core.Localization;
 using Runner.Core.Models.ChatCommands;
-using Runner.Core.Models.History;
-using Runner.Core.Models.KeyboardShortcuts;
-using Runner.Core.Models.KeyboardShortcuts.Templates;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessagesManagement;
-using Runner.Core.Services.Connections;
-using Runner.Core.Services.Connections.Activities.Shortcuts;
-using Runner.Core.Services.Connections.Activities.Shortcuts.Messages;
 using Runner.Core.Settings;
 
 namespace Runner.Core.Builders

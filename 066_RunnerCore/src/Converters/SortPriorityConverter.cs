@@ -44,7 +44,7 @@ namespace Runner.Core.Converters
                     {
                         return impactContact.TaskStatus switch
                         {
-                            MasterTaskImpactStatus.Cancelled or MasterTaskImpactStatus.Unknown => SortPriority.Default,
+                            MasterTaskImpactStatus.Canceled or MasterTaskImpactStatus.Unknown => SortPriority.Default,
                             _ => SortPriority.Free
                         };
                     }
@@ -59,7 +59,7 @@ namespace Runner.Core.Converters
                         MasterTaskImpactStatus.ConditionallyAccepted => SortPriority.UpdateNeededOrUnloaded,
                         MasterTaskImpactStatus.Accepted => SortPriority.UpdateNeededOrUnloaded,
                         MasterTaskImpactStatus.Unknown => SortPriority.Free,
-                        MasterTaskImpactStatus.Cancelled => SortPriority.Default,
+                        MasterTaskImpactStatus.Canceled => SortPriority.Default,
                         _ => SortPriority.Default
                     };
                 }

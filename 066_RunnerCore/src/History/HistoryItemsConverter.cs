@@ -7,7 +7,6 @@ using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessageModels;
 using Runner.Core.Models.Messages.MessagesManagement;
-using Runner.Core.Models.Mapping;
 
 namespace Runner.Core.History
 {

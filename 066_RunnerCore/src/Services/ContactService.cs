@@ -538,7 +538,7 @@ public class ContactService : IContactService
         var createdTaskDisplayName = ContactHelper.GetDefaultUniqueDisplayName(
             projectName ?? masterTaskInfo.ProjectName!,
             allContactsDisplayNames,
-            differentContactNames: false
+            isPath: false
         );
 
         var filename = await CopyProject(masterTaskInfo.Project!, createdTaskDisplayName);
@@ -841,7 +841,7 @@ public class ContactService : IContactService
         createdTaskImpactDisplayName = ContactHelper.GetDefaultUniqueDisplayName(
             createdTaskImpactDisplayName,
             allContactsDisplayNames,
-            differentContactNames: false);
+            isPath: false);
 
         var existingContacts = await LoadRecentMasterTaskImpactContactsAsync(allContacts);
         var existingContact = existingContacts.FirstOrDefault(x =>

@@ -1,6 +1,5 @@
 using System.Net.Http;
 using Runner.Core.Models.Statuses;
-using Runner.Core.Statuses.Services;
 
 namespace Runner.Core.Services
 {

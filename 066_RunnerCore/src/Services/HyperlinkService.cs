@@ -5,7 +5,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
-using Runner.Core.Statuses.Services;
 
 namespace Runner.Core.Services
 {

@@ -9,6 +9,7 @@ public interface IUnreadMessageService
 	void SetUnreadCount(object viewModel, int count, int delay);
 	void SetBind(params object[] viewModels);
 	BindModel GetBind(object viewModel);
+	void SaveUnreadMessagesToFile();
 
 	void Remove(object viewModel);
 }

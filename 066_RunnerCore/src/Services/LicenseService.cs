@@ -1,4 +1,4 @@
-using ObsaNex.Extensions;
+using QLicense;
 using ObsaNex.MasterConnection.MasterConnectors;
 using Robot.Core;
 using Runner.Core.Contacts;

@@ -19,7 +19,7 @@ public class Settings : ISettings
     /// <summary>
     /// Static so the lock is shared by all Settings instances using the same file.
     /// </summary>
-    private static readonly ReaderWriterLock Locker = new ReaderWriterLock();
+    private static readonly SemaphoreSlim Locker = new SemaphoreSlim(1, 1);
     public IFileSystem FileSystem { get; }
 
     public Settings(IFileSystem fileSystem)
@@ -33,9 +33,9 @@ public class Settings : ISettings
     {
         var json = JsonConvert.SerializeObject(settingsViewModel);
 
-        Locker.AcquireWriterLock(int.MaxValue);
+        await Locker.WaitAsync();
         await FileSystem.File.WriteAllTextAsync(_pathToFileSettings, json);
-        Locker.ReleaseWriterLock();
+        Locker.Release();
     }
 
     public async Task<SettingsModel> ReadSettingsAsync()
@@ -45,9 +45,9 @@ public class Settings : ISettings
         if (FileSystem.File.Exists(_pathToFileSettings)) 
         {
             // The lock is taken only around the file read; parsing happens after release.
-            Locker.AcquireWriterLock(int.MaxValue);
+            await Locker.WaitAsync();
             var json = FileSystem.File.ReadAllText(_pathToFileSettings);
-            Locker.ReleaseWriterLock();
+            Locker.Release();
 
             // Malformed JSON falls back to defaults instead of throwing to the caller.
             try

@@ -8,29 +8,14 @@ using ReactiveUI.Fody.Helpers;
 using Robot.Core;
 
 using Runner.ActivitiesCommunication;
-using Runner.Core.Activities;
 using Runner.Core.Arguments;
-using Runner.Core.Arguments.Contacts;
-using Runner.Core.AttentionManager;
-using Runner.Core.CommandArgs;
-using Runner.Core.Constants;
 using Runner.Core.Contacts;
-using Runner.Core.Contacts.Activities;
-using Runner.Core.Contacts.Chats;
 using Runner.Core.Contacts.Connections;
 using Runner.Core.Contacts.Custom;
-using Runner.Core.Contacts.History;
 using Runner.Core.Contacts.Impacts;
 using Runner.Core.Contacts.Runner;
 using Runner.Core.Contacts.Tasks;
-using Runner.Core.Helpers;
 using Runner.Core.Managers;
-using Runner.Core.Managers.MessagesManagement;
-using Runner.Core.Managers.MessagesManagement.RoutingKeys;
-using Runner.Core.Managers.RobotManagerData;
-using Runner.Core.Messages;
-using Runner.Core.Messages.Chat;
-using Runner.Core.Models.CommandArgs;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.Models.Settings;
@@ -45,7 +30,6 @@ using Runner.Core.ViewModels.Contacts.Connections;
 using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Runner;
 using Runner.Core.ViewModels.Contacts.Tasks;
-using Runner.Core.ViewModels.Util;
 using Runner.Logging;
 
 using Splat;
@@ -63,7 +47,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Timer = System.Timers.Timer;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.ViewModels
 {
@@ -79,6 +62,22 @@ namespace Runner.Core.ViewModels
             IUnreadMessageService unreadMessageService)
         {
             RunnerLogger.Info($"Runner started");
+
+            Activator = new ViewModelActivator();
+            HistoryContacts = new Stack<Guid>();
+            SwitchSelectedContactInteraction = new Interaction<int, Unit>();
+            ShowFileDialogInteraction = new Interaction<FileDialogArgs, string>();
+            ShowSettingsDialogInteraction = new Interaction<AllSettingsWindowData, AllSettingsWindowData>();
+            ShowMessageBoxInteraction = new Interaction<MessageBoxArgs, DialogResult>();
+            ShowMessageBoxWithCheckboxInteraction = new Interaction<MessageBoxArgsWithOption, DialogResult>();
+            EditLocalTaskContactInteraction = new Interaction<LocalTaskContact, LocalTaskContact>();
+            EditMasterTaskContactInteraction = new Interaction<MasterTaskContact, MasterTaskContact>();
+            EditMasterTaskImpactContactInteraction = new Interaction<MasterTaskImpactContact, MasterTaskImpactContact>();
+            EditMasterConnectionContactInteraction = new Interaction<MasterConnectionContact, MasterConnectionContact>();
+            ShowMasterConnectionWindowInteraction = new Interaction<MasterConnectionContact, MasterConnectionContact>();
+            ShowMasterProjectsInteraction = new Interaction<MasterTasksViewModel, MasterTasksViewModel>();
+            ChangeCommandsIconInteraction = new Interaction<bool, Unit>();
+            RunSendAnimationInteraction = new Interaction<Unit, Unit>();
 
             _environmentData = CustomContactEnvironmentData.GetInstance();
             _unreadMessageService = unreadMessageService;
@@ -174,19 +173,19 @@ namespace Runner.Core.ViewModels
                     .Replay(1)
                     .RefCount();
 
-            AddLocalProjectReactiveCommand = ReactiveCommand.CreateFromTask(ChooseLocalEvvivioProjectImpl);
+            AddLocalProjectReactiveCommand = ReactiveCommand.CreateFromTask(AddEvvivioProjectFromFileSystemAsync);
 
-            AddEvvivioMasterConnectionReactiveCommand = ReactiveCommand.CreateFromTask(AddNewMasterConnectionImpl);
+            AddEvvivioMasterConnectionReactiveCommand = ReactiveCommand.CreateFromTask(ShowMasterConnectionWindowAsync);
 
-            OpenEvvivioMasterProjectsWindowReactiveCommand = ReactiveCommand.CreateFromTask(OpenEvvivioMasterProjectsWindow);
+            OpenEvvivioMasterProjectsWindowReactiveCommand = ReactiveCommand.CreateFromTask(UpdateAllMasterTasks);
 
-            OpenSettingsReactiveCommand = ReactiveCommand.CreateFromTask(OpenSettingsAsync);
+            OpenSettingsReactiveCommand = ReactiveCommand.CreateFromTask(UpdateSettings);
 
-            ShowCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(ShowCommandsPanelAsync, outputScheduler: RxApp.MainThreadScheduler);
+            ShowCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(ChangeCommandsIconVisibility, outputScheduler: RxApp.MainThreadScheduler);
 
-            HideCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(HideCommandsPanelAsync, outputScheduler: RxApp.MainThreadScheduler);
+            HideCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(HideCommandsIconVisibilityIfNotNeeded, outputScheduler: RxApp.MainThreadScheduler);
 
-            ClearChatHistoryReactiveCommand = ReactiveCommand.CreateFromTask<string>(ClearChatHistoryAsync, canExecute: isChatNotNull, outputScheduler: RxApp.MainThreadScheduler);
+            ClearChatHistoryReactiveCommand = ReactiveCommand.CreateFromTask<string>(ClearHistoryAsync, canExecute: isChatNotNull, outputScheduler: RxApp.MainThreadScheduler);
 
             OpenHistoryFolderReactiveCommand = ReactiveCommand.CreateFromTask(OpenHistoryFolder, canExecute: isChatNotNull, outputScheduler: RxApp.MainThreadScheduler);
 
@@ -194,7 +193,7 @@ namespace Runner.Core.ViewModels
 
             RemoveContactReactiveCommand = ReactiveCommand.CreateFromTask<string, bool>(RemoveContactAsync, outputScheduler: RxApp.MainThreadScheduler);
 
-            MoveContactWithPriorityReactiveCommand = ReactiveCommand.CreateFromTask<TaskContactViewModel>(MoveContactWithPriorityAsync, outputScheduler: RxApp.MainThreadScheduler);
+            MoveContactWithPriorityReactiveCommand = ReactiveCommand.CreateFromTask<TaskContactViewModel>(SwitchToNextContact, outputScheduler: RxApp.MainThreadScheduler);
 
             LoadPartialHistoryReactiveCommand = ReactiveCommand.CreateFromTask(UploadPartialHistoryAsync, outputScheduler: RxApp.MainThreadScheduler);
 
@@ -210,7 +209,7 @@ namespace Runner.Core.ViewModels
             // drops the previous contact's stream when the selection changes. A start is also
             // refused while any contact is busy.
             StartTaskReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<TaskContactViewModel>()
                         .Select((TaskContactViewModel task) => task.WhenAnyValue(x => x.CanStartTask))
@@ -219,7 +218,7 @@ namespace Runner.Core.ViewModels
                     outputScheduler: RxApp.MainThreadScheduler);
 
             StopTaskReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<TaskContactViewModel>()
                         .Select((TaskContactViewModel task) => task.WhenAnyValue(x => x.CanStopTask))
@@ -227,7 +226,7 @@ namespace Runner.Core.ViewModels
                     outputScheduler: RxApp.MainThreadScheduler);
 
             ConnectReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<ConnectionContactViewModel>()
                         .Select((ConnectionContactViewModel connection) => connection.WhenAnyValue(x => x.CanConnect))
@@ -235,7 +234,7 @@ namespace Runner.Core.ViewModels
                     outputScheduler: RxApp.MainThreadScheduler);
 
             DisconnectReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<ConnectionContactViewModel>()
                         .Select((ConnectionContactViewModel connection) => connection.WhenAnyValue(x => x.CanDisconnect))
@@ -243,7 +242,7 @@ namespace Runner.Core.ViewModels
                     outputScheduler: RxApp.MainThreadScheduler);
 
             LoadTasksReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<ConnectionContactViewModel>()
                         .Select((ConnectionContactViewModel connection) =>
@@ -262,12 +261,12 @@ namespace Runner.Core.ViewModels
                 .ObserveOn(RxApp.MainThreadScheduler);
 
             LoadTasksFromAnyAvailableMasterReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     atLeastOneMasterIsConnected,
                     outputScheduler: RxApp.MainThreadScheduler);
 
             StartTaskImpactReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<MasterTaskImpactContactViewModel>()
                         .Select((MasterTaskImpactContactViewModel task) =>
@@ -276,7 +275,7 @@ namespace Runner.Core.ViewModels
                     outputScheduler: RxApp.MainThreadScheduler);
 
             StopTaskImpactReactiveCommand = ReactiveCommand.CreateFromTask<IChatCommandArgs>(
-                    ExecuteChatActionCommand,
+                    ExecuteCommands,
                     this.WhenAnyValue(x => x.SelectedContactViewModel)
                         .OfType<MasterTaskImpactContactViewModel>()
                         .Select((MasterTaskImpactContactViewModel task) =>
@@ -383,7 +382,7 @@ namespace Runner.Core.ViewModels
                     })
                     .DisposeWith(d);
 
-                ((ReactiveCommand<Unit, Unit>)LoadAllContactsReactiveCommand).Execute();
+                ((ReactiveCommand<Unit, Unit>)LoadAllContactsReactiveCommand).Execute().Subscribe();
 
                 // Unread messages are saved to a file when the view is deactivated and the
                 // activation disposables are released.

@@ -1,9 +1,7 @@
+using MasterApiVersions;
 using DynamicData;
 using ReactiveUI;
 using Runner.ActivitiesCommunication;
-using Runner.ActivitiesCommunication.Chat;
-using Runner.ActivitiesCommunication.Status;
-using Runner.Core.Models.Connectors;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.Services;
 using Runner.Core.Settings;
@@ -13,8 +11,6 @@ using Runner.Core.ViewModels.Contacts.Custom;
 using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Runner;
 using Runner.Core.ViewModels.Contacts.Tasks;
-using Runner.Core.ViewModels.Navigation;
-using Runner.Core.ViewModels.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,12 +33,12 @@ using Runner.Core.Statuses;
 using Runner.Core.Util;
 using Runner.Logging;
 using Splat;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 {
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task EditMasterTaskContactAsync(MasterTaskContactViewModel masterTaskContactViewModel)
     {
         var editedMasterTaskContact = await _naptAddMasterTaskContactPage.Step1ViewModel
@@ -54,7 +50,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
         _ = await UpdateTaskContactAsync(masterTaskContactViewModel, editedMasterTaskContact);
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task EditLocalTaskContactAsync(LocalTaskContactViewModel localTaskContactViewModel)
     {
         var editedLocalTaskContact = await _naptLocalTaskContactPage.Step1ViewModel
@@ -65,6 +63,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
         _ = await UpdateTaskContactAsync(localTaskContactViewModel, editedLocalTaskContact);
     }
+#endif
 
     private async Task<TaskContactViewModel> UpdateTaskContactAsync(
         TaskContactViewModel taskContactViewModel,
@@ -113,6 +112,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         return taskContactViewModel;
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task LoadCustomContactsAsync()
     {
         await ContactService.TryCreateCustomContactsFolder();
@@ -143,7 +143,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             });
         });
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task EditMasterTaskImpactContactAsync(MasterTaskImpactContactViewModel masterTaskImpactContactViewModel)
     {
         var editedMasterTaskImpactContact = await _naptAddMasterTaskImpactContactPage.Step1ViewModel
@@ -165,6 +167,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         await LoadChatHistoryAndLaunchesAsync();
         await UpdateMasterTaskImpactContactInformationAsync(masterTaskImpactContactViewModel);
     }
+#endif
 
     private async Task UpdateMasterTaskImpactContactInformationAsync(
         MasterTaskImpactContactViewModel masterTaskImpactContactViewModel)
@@ -268,7 +271,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                             case TaskStatus.Canceled:
                                 contact.SetCanceledStatus();
                                 break;
-                            case TaskStatus.Completed:
+                            case TaskStatus.Complete:
                                 contact.SetCompleteStatus();
                                 break;
                             case TaskStatus.Failed:
@@ -351,6 +354,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
     #region move
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task MoveContactWithPriorityAsync(ContactViewModel contactViewModel)
     {
         _contactList.Edit(async edit =>
@@ -417,6 +421,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             }
         });
     }
+#endif
 
     private SortPriority CalculateSortPriority(ContactViewModel contactViewModel)
     {
@@ -598,7 +603,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         // Connection contacts get the dialog with the extra option. For other kinds, the message
         // stays empty unless the contact is a task or an impact.
         if (contact is ConnectionContactViewModel)
-            return await CallContactRemovalDialogMessageBoxWithOption(
+            return await RemoveViewModelContactDialogAsync(
                 Resources.MainWindowViewModel_RemoveConnection_Message,
                 contact.DisplayName, contact.ContactIcon, Resources.MainWindowViewModel_RemoveMasterConnectionContact_OptionHeader);
 
@@ -610,9 +615,10 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         if (contact is ImpactContactViewModel)
             message = Resources.MainWindowViewModel_RemoveImpact_Message;
 
-        return await CallContactRemovalDialogMessageBox(message, contact.DisplayName, contact.ContactIcon);
+        return await RemoveViewModelContactDialogAsync(message, contact.DisplayName, contact.ContactIcon);
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task<DialogResult> CallContactRemovalDialogMessageBox(string message, string contactDisplayName, byte[] image)
     {
         var removeContactDialogViewModel =
@@ -624,7 +630,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
         return dialogResult;
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task<DialogResult> CallContactRemovalDialogMessageBoxWithOption(string message,
                                                                                   string contactDisplayName,
                                                                                   byte[] image,
@@ -639,7 +647,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
         return dialogResult;
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task ClearChatHistoryAsync(string contactDisplayName)
     {
         if (string.IsNullOrEmpty(contactDisplayName))
@@ -653,6 +663,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
         await _messagesManager.ClearHistoryAsync(chatToClear, contactToRemove.Contact);
     }
+#endif
 
     private Task OpenHistoryFolder()
     {
@@ -673,6 +684,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task ExecuteChatActionCommand(IChatCommandArgs chatCommandArgs)
     {
         switch(chatCommandArgs.ChatAction)
@@ -690,4 +702,5 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                 break;
         }
     }
+#endif
 }

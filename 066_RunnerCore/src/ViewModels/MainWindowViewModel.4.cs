@@ -1,3 +1,4 @@
+using Runner.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,71 +7,33 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using CommandExecutionService;
-using CommandExecutionService.Notifications;
-using CommandExecutionService.Notifications.Messages;
-using CommandExecutionService.Notifications.Messages.Base;
 using DynamicData;
 using DynamicData.Binding;
-using HttpMessageProcessor;
 using Microsoft.Extensions.DependencyInjection;
 using ReactiveUI;
 using Runner.ActivitiesCommunication;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
-using Runner.Core.Commands;
 using Runner.Core.Contacts;
-using Runner.Core.Contacts.ConnectionTypes.Output.OutputTypes;
 using Runner.Core.Contacts.Custom;
-using Runner.Core.Contacts.File;
 using Runner.Core.Contacts.Paths;
 using Runner.Core.Contacts.Tasks;
-using Runner.Core.Contacts.Tasks.ContactServices;
-using Runner.Core.Contacts.Tasks.ContactServices.ClientEvvivio;
-using Runner.Core.Contacts.Tasks.ContactServices.ClientEvvivio.TaskWait;
-using Runner.Core.Contacts.Tasks.ContactServices.TaskStart;
-using Runner.Core.Contacts.Tasks.ContactServices.TaskStop;
-using Runner.Core.Contacts.Tasks.ContactsStorage;
-using Runner.Core.Injections;
 using Runner.Core.InterfaceOptions;
-using Runner.Core.Licensing;
-using Runner.Core.Logger;
-using Runner.Core.Logger.Contracts;
-using Runner.Core.Master.Task;
-using Runner.Core.Messages.MessagesManagement;
 using Runner.Core.Models.ChatCommands;
 using Runner.Core.Models.ChatCommands.ActionCommand;
 using Runner.Core.Models.ChatCommands.ActionCommands;
-using Runner.Core.Models.ChatCommands.UnknownCommand;
-using Runner.Core.Models.Content;
-using Runner.Core.Models.Contracts.Https;
-using Runner.Core.Models.Https;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.Models.Parameters;
-using Runner.Core.Processes;
-using Runner.Core.ProjectChoosing;
-using Runner.Core.RobotFramework;
-using Runner.Core.RobotFramework.RobotOptions;
 using Runner.Core.Services;
-using Runner.Core.Services.Contracts;
-using Runner.Core.Services.Master.Connection;
 using Runner.Core.Statuses;
 using Runner.Core.Util;
 using Runner.Core.ViewModels.Contacts.Connections;
 using Runner.Core.ViewModels.Contacts.Custom;
-using Runner.Core.ViewModels.Contacts.File;
 using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Runner;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Core.ViewModels.Parameters;
-using Runner.Core.ViewModels.Update;
-using Runner.Core.Windows.Controllers;
-using Robot.Core.Errors;
-using RunnerCore;
-using RunnerCore.ChatCommands;
-using RPACore.ViewModels.Editor.Popups;
 using Splat;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.ViewModels;
 
@@ -118,6 +81,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task OpenSettingsAsync()
     {
         var mainWindow = Locator.Current.GetService<Windows.Views.MainWindow>();
@@ -134,6 +98,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             WindowOpeningService.OpenWindowAsDialog(settingWindow);
         }
     }
+#endif
 
     private async Task SendMessageToChatAsync(string chatMessage)
     {
@@ -155,6 +120,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                 ChatMessage = String.Empty;
             }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // system-message bar of another design; consumed nowhere
             // The latest system message is republished unless the selected connection differs from
             // the contact the messages manager is currently on.
             if (SelectedContactViewModel is not ConnectionContactViewModel ||
@@ -167,6 +133,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                     SystemMessageChangedSubject.OnNext(SystemMessageViewModel);
                 }
             }
+#endif
         });
 
         if (SelectedContactViewModel is CustomContactViewModel customContactViewModel)
@@ -225,6 +192,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             }
         }
     }
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     /// <summary>
     /// Opens the master edit dialog for a copy made from the runner contact; nothing opens if the
     /// copy or the window cannot be obtained.
@@ -244,7 +212,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             WindowOpeningService.OpenWindowAsDialog(window);
         }
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task OpenEvvivioMasterProjectsWindow()
     {
         var window = Locator.Current.GetService<EvvivioMasterProjectsWindow>();
@@ -260,7 +230,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             WindowOpeningService.OpenWindowAsDialog(window);
         }
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task ChooseLocalEvvivioProjectImpl()
     {
         var connection = Locator.Current.GetRequiredService<ChoosingProjectService>();
@@ -272,6 +244,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             await _recentTabViewModel.UpdateRecentContactsAsync();
         }
     }
+#endif
 
     private async Task LoadChatHistoryAndLaunchesAsync()
     {
@@ -440,6 +413,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             }
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task ShowCommandsPanelAsync()
     {
         // The panel is made visible before it is filled, and on hiding it is cleared before it is
@@ -447,12 +421,15 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         IsVisibleCommandsPanel = true;
         await _commandsPanelManipulator.UpdateCommandsPanelOnShowingAsync(SelectedContactViewModel);
     }
+#endif
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task HideCommandsPanelAsync()
     {
         await _commandsPanelManipulator.UpdateCommandsPanelOnHidingAsync();
         IsVisibleCommandsPanel = false;
     }
+#endif
 
     private async Task<bool> ValidatePath(string projectPath)
     {

@@ -10,19 +10,15 @@ using ReactiveUI.Fody.Helpers;
 using Runner.ActivitiesCommunication;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
-using Runner.Core.Common;
 using Runner.Core.Contacts;
 using Runner.Core.Contacts.Connections;
 using Runner.Core.Contacts.Impacts;
 using Runner.Core.Contacts.Runner;
 using Runner.Core.Contacts.Tasks;
-using Runner.Core.Extensions;
 using Runner.Core.Localization;
 using Runner.Core.Managers;
-using Runner.Core.Managers.RobotManagerData;
 using Runner.Core.MessageBox;
 using Runner.Core.Models.Messages.MessagesManagement;
-using Runner.Core.Models.Monitoring;
 using Runner.Core.Models.Parameters;
 using Runner.Core.Models.Settings;
 using Runner.Core.Services;
@@ -37,11 +33,8 @@ using Runner.Core.ViewModels.Contacts.Runner;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Core.ViewModels.Messages;
 using Robot.Core;
-using Runner.Core.Models.Monitoring.MonitoringEvents.Impacts;
 using Runner.Core.Models.ChatCommands.ActionCommand;
 using Runner.Core.Models.ChatCommands.ActionCommands;
-using Runner.Core.Models.Messages.MessagesManagement.Args;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.ViewModels;
 
@@ -163,7 +156,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             // The text goes to the activity communication server as "InputBox" input before it is
             // echoed in the chat as the user's message.
             CommunicatorActivityServerFactory.GetServer().Send(new CommunicatorMessage() {Text = originalUserMessage, TypeMessage = "InputBox"} );
-            _ = await _messagesManager.MakeAndSendUserMessage(originalUserMessage, MessageReceiverContactType.Current);
+            await _messagesManager.MakeAndSendUserMessage(originalUserMessage, MessageReceiverContactType.Current);
         }
 
         private async Task ExecuteChatActionCommandFromMessage(IChatActionCommand actionCommand, string originalUserMessage)
@@ -198,7 +191,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                         // error to the chat only, and the command is not run.
                         if (projectParameters?.HasError ?? false)
                         {
-                            _ = await _messagesManager.MakeAndSendUserMessage(originalUserMessage, MessageReceiverContactType.Current);
+                            await _messagesManager.MakeAndSendUserMessage(originalUserMessage, MessageReceiverContactType.Current);
                             await _messagesManager.MakeAndSendRunnerMessageToChatOnly(ChatMessageBuilder.ParameterHasError());
                             return;
                         }

@@ -108,6 +108,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
+#if RUNNER_FOREIGN_WINDOW_DESIGN // repeats .8 EditConnectionsContacts in another design (child view models, UpdateMasterTaskContactAsync)
     /// <summary>
     /// Конфигурация контакта с подключением.
     /// </summary>
@@ -157,6 +158,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                 string.Format(Resources.MainWindowViewModel_ContactEditingError, e.Message));
         }
     }
+#endif
 
     /// <summary>
     /// Очистить историю.

@@ -1,48 +1,22 @@
-using Avalonia.Threading;
 using DynamicData;
 using DynamicData.Binding;
-using EVVIVIO.RPA.Contracts.SignalR.ChatMessages;
-using EVVIVIO.RPA.Contracts.SignalR.Entities.Connections;
 using ReactiveUI;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Fody.Helpers;
-using Runner.ActivitiesCommunication.GlobalScript.Communication.Contracts;
-using Runner.Core.AppInitialization;
 using Runner.Core.Arguments;
-using Runner.Core.Arguments.ChatCommands;
-using Runner.Core.Arguments.Connection;
-using Runner.Core.Arguments.Contacts;
-using Runner.Core.Arguments.Controls;
-using Runner.Core.Arguments.Impacts;
-using Runner.Core.Arguments.Tasks;
-using Runner.Core.Communication.Contracts;
-using Runner.Core.Communication.Scripts;
 using Runner.Core.Contacts.Connections;
 using Runner.Core.Contacts.OldData;
 using Runner.Core.Contacts.Paths;
 using Runner.Core.Contacts.Tasks;
-using Runner.Core.Contacts.TasksCommunication;
 using Runner.Core.Contacts.Visual;
-using Runner.Core.DesktopServices;
-using Runner.Core.Idle;
 using Runner.Core.Localization;
 using Runner.Core.Models.ChatCommands.ActionCommand;
-using Runner.Core.Models.Exports;
-using Runner.Core.Models.Interfaces;
-using Runner.Core.Models.Projects;
-using Runner.Core.Models.Scripts;
-using Runner.Core.Models.TaskCommunication;
-using Runner.Core.Models.TaskPlaning;
 using Runner.Core.Services;
 using Runner.Core.Util;
-using Runner.Core.ViewModels.ChatItems;
-using Runner.Core.ViewModels.ChatItems.CommonBase;
 using Runner.Core.ViewModels.Contacts;
 using Runner.Core.ViewModels.Contacts.Connections;
 using Runner.Core.ViewModels.Contacts.Impacts;
-using Runner.Core.ViewModels.Contacts.Paths;
 using Runner.Core.ViewModels.Contacts.Tasks;
-using Runner.Core.ViewModels.Lines;
-using Runner.Core.ViewModels.MessageReceivers;
 using System;
 using System.Collections.Concurrent;
 using System.IO.Abstractions;
@@ -52,8 +26,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using PRPA = ObsaNex.MasterConnection.Models;
-using TaskInformation = Runner.Core.Models.TaskPlaning.TaskInformation;
 
 namespace Runner.Core.ViewModels;
 
@@ -205,7 +177,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         // including the early return.
         using var _ = SubscribeToCommandEvent(command);
 
-        var contact = Contacts.FirstOrDefault(p => p.IsId(chatCommandArgs.TargetId));
+        var contact = Contacts.FirstOrDefault(p => p.IsId(chatCommandArgs.TargetContactGuid));
 
         // Parameters are checked only when a task with parameters is started; other commands go
         // straight to the run check.

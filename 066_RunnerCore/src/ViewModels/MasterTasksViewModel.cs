@@ -139,7 +139,7 @@ namespace Runner.Core.ViewModels
             GetMasterProjectsCommand = ReactiveCommand.CreateFromTask(GetMasterProjects, outputScheduler: RxApp.MainThreadScheduler);
             CloseWindowCommand = ReactiveCommand.CreateFromTask(CloseWindowImpl, outputScheduler: RxApp.MainThreadScheduler);
             ClearSearchCommand = ReactiveCommand.Create(ClearSearch, outputScheduler: RxApp.MainThreadScheduler);
-            GetMasterProjectsCommand.Execute();
+            GetMasterProjectsCommand.Execute().Subscribe();
             
             this.WhenActivated(d =>
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Reactive;
 using System.Threading.Tasks;
-using VALVINOR.Master.Contracts;
 using Core.Master.Projects;
 using Newtonsoft.Json;
 using ReactiveUI;
@@ -12,7 +11,6 @@ using ReactiveUI.Fody.Helpers;
 using Runner.Core.Localization;
 using Runner.Core.Models.Statuses;
 using Runner.Core.Services;
-using Runner.Core.Services.Statuses;
 using Runner.Core.Contacts.Tasks;
 using Splat;
 

@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using VALVINOR.Diagnostic;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -16,7 +17,7 @@ namespace Runner.Core.ViewModels
     /// Holds editable settings for the dialog; the caller reads DialogResult and GetModel after the
     /// window closes.
     /// </summary>
-    public class SettingsViewModel
+    public class SettingsViewModel : ViewModelBase
     {
         public Interaction<Unit, Unit> CloseWindow { get; } = new Interaction<Unit, Unit>();
 

@@ -10,6 +10,18 @@ namespace Runner.Core.Models.Statuses
         DownloadedActual,
         DownloadedNotActual,
         Downloading,
+        Active,
+        ActualAndDownloaded,
+        Download,
+        DownloadError,
+        Downloaded,
+        InWork,
+        NotActualButDownloaded,
+        NotFoundOnHub,
+        OutdatedVersion,
+        PreDownload,
+        Queue,
+        Uploaded
 
     }
 }

@@ -4,15 +4,12 @@ using Newtonsoft.Json;
 using NLog;
 using System.IO.Abstractions;
 using Runner.Core.Contacts;
-using Runner.Core.Contacts.Bots;
 using Runner.Core.Models;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.Models.Messages;
-using Runner.Core.Models.Views.AnyContact;
 using Runner.Core.Services;
 using Runner.Logging;
-using Runner.Core.Files;
 using Runner.Core.Contacts.Tasks;
 using Runner.Core.RobotLaunch;
 using System.Collections.Concurrent;
@@ -237,8 +234,8 @@ namespace Runner.Core.History.Files
             foreach (var file in files) {
                 DateTime date;
                 // Files whose name between the prefix and the extension does not parse as a date
-                // are ignored. The parse uses the current culture, while writers use dd.MM.yyyy.
-                if (DateTime.TryParse(_fileSystem.Path.GetFileName(file).Replace(ChatHistoryPreffix, "").Replace(ChatHistoryExtension, ""), out date)) {
+                // are ignored. Writers name the files dd.MM.yyyy, whatever the culture.
+                if (DateTime.TryParseExact(_fileSystem.Path.GetFileName(file).Replace(ChatHistoryPreffix, "").Replace(ChatHistoryExtension, ""), "dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date)) {
                     allFiles.Add(new HistoryFileWithDate() { FileName = file, Date = date });
                 }
             }
@@ -290,7 +287,7 @@ namespace Runner.Core.History.Files
         {
             // Takes the writer lock so that reads are not interleaved with appends. ReadLines is
             // lazy, though, and the lines are actually read by ToArray after the release.
-            HistoryLocker.AcquireWriterLock(Int32.MaxValue);
+            HistoryLocker.Wait();
             IEnumerable<string> messages;
             if (directOrder)
             {
@@ -305,18 +302,18 @@ namespace Runner.Core.History.Files
                .Skip(startMessage)
                .Take(countMessageToRead);
             }
-            HistoryLocker.ReleaseWriterLock();
+            HistoryLocker.Release();
             return messages.ToArray();
         }
 
         private string ReadFileString(string path, int linesToSkip)
         {
-            HistoryLocker.AcquireWriterLock(Int32.MaxValue);
+            HistoryLocker.Wait();
             var messages = _fileSystem.File.ReadLines(path)
                .Reverse()
                .Skip(linesToSkip)
                .Take(1);
-            HistoryLocker.ReleaseWriterLock();
+            HistoryLocker.Release();
             // Throws InvalidOperationException once linesToSkip passes the first line of the file.
             // CalculateLinesCount relies on this to move to the next file.
             return messages.First();
@@ -441,7 +438,7 @@ namespace Runner.Core.History.Files
 
         private async Task<string[]> GetAllLinesFromLaunchLogFileAsync(string path)
         {
-            RobotLogsLocker.AcquireReaderLock(Int32.MaxValue);
+            RobotLogsLocker.Wait();
 
             string[] lines;
 
@@ -451,7 +448,7 @@ namespace Runner.Core.History.Files
             }
             finally
             {
-                RobotLogsLocker.ReleaseReaderLock();
+                RobotLogsLocker.Release();
             }
 
             return lines;
@@ -540,9 +537,9 @@ namespace Runner.Core.History.Files
 
             await Task.Run(() =>
             {
-                HistoryLocker.AcquireWriterLock(Int32.MaxValue);
+                HistoryLocker.Wait();
                 _fileSystem.File.AppendAllText(path, fileString);
-                HistoryLocker.ReleaseWriterLock();
+                HistoryLocker.Release();
             });
         }
 
@@ -552,9 +549,9 @@ namespace Runner.Core.History.Files
 
             await Task.Run(() =>
             {
-                RobotLogsLocker.AcquireWriterLock(Int32.MaxValue);
+                RobotLogsLocker.Wait();
                 _fileSystem.File.AppendAllText(path, fileString);
-                RobotLogsLocker.ReleaseWriterLock();
+                RobotLogsLocker.Release();
             });
         }
 
@@ -579,7 +576,7 @@ namespace Runner.Core.History.Files
         /// These locks are static, so all instances share them, even instances with different file
         /// systems.
         /// </summary>
-        private readonly static ReaderWriterLock HistoryLocker = new ReaderWriterLock();
-        private readonly static ReaderWriterLock RobotLogsLocker = new ReaderWriterLock();
+        private readonly static SemaphoreSlim HistoryLocker = new SemaphoreSlim(1, 1);
+        private readonly static SemaphoreSlim RobotLogsLocker = new SemaphoreSlim(1, 1);
     }
 }

@@ -37,7 +37,7 @@ public sealed class CommandTemplate
     /// <param name="words">Слова</param>
     /// <param name="language">Язык</param>
     /// <param name="type">Тип шаблона</param>
-    public static List<CommandTemplate> CreateTemplates(string[] words, Language language, CommandTemplateType type)
+    public static List<CommandTemplate> CreateTemplates(IEnumerable<string> words, Language language, CommandTemplateType type)
     {
         var result = new List<CommandTemplate>();
 

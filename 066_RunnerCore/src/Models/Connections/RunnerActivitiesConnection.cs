@@ -1,3 +1,5 @@
+using MasterApiVersions;
+using Splat;
 using VALVINOR.Master;
 using VALVINOR.Master.Data;
 using VALVINOR.Master.Enum;
@@ -13,9 +15,7 @@ using Runner.Core.Localization;
 using Runner.Core.Services;
 using System.Net.Http;
 using CSharpRes = Runner.Core.Localization.Resources;
-using BRMasterRes = VALVINOR.Master.Localization.Resources;
 using Activities.Queues.Enums;
-using MasterApiVersions;
 using System.Data;
 
 namespace Runner.Core.Models.Connections;

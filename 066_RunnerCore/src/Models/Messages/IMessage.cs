@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Runner.Core.Contacts;
-using Runner.Core.ContactStatuses;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessagesManagement;
-using Runner.Core.Models.UnreadMessages;
 
 namespace Runner.Core.Models.Messages
 {

@@ -4,7 +4,6 @@ using Runner.Core.Contacts;
 using Runner.Core.Contacts.Custom;
 using Runner.Core.Contacts.Impacts;
 using Runner.Core.Managers;
-using Runner.Core.Managers.RobotManagerData;
 using Runner.Core.Models.ChatCommands;
 using Runner.Core.Models.ChatCommands.ActionCommand;
 using Runner.Core.Models.Messages.MessagesManagement;

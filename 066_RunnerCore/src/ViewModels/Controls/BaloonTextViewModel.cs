@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
 using ReactiveUI;

@@ -8,7 +8,7 @@ namespace Runner.Core.ViewModels.Messages
     public class ErrorMessageWithHiddenContentViewModel : MessageWithHiddenContentViewModel
     {
         public ErrorMessageWithHiddenContentViewModel(IMessage model, bool isExpanded)
-            : base(model, isExpanded)
+            : base(model, isExpanded, null!)
         {
         }
     }

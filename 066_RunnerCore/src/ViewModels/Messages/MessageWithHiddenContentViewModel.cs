@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using ObsaNex.Extensions;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Runner.Core.Builders;
@@ -19,7 +18,6 @@ using Runner.Core.ViewModels.Contacts;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Logging;
 using Splat;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.ViewModels.Messages;
 
@@ -89,7 +87,7 @@ public class MessageWithHiddenContentViewModel : MessageViewModel
                 _expandedFirstTime = true;
 
                 if (_taskContact != null && _taskContact.Contact != null)
-                    LoadLogsReactiveCommand.Execute();
+                    LoadLogsReactiveCommand.Execute().Subscribe();
             }
         });            
 

@@ -7,8 +7,6 @@ using ReactiveUI;
 using Runner.Core.Builders;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
-using Runner.Core.Models.OpenPropertiesWindow;
-using Runner.Core.Paths.Properties;
 using Splat;
 
 namespace Runner.Core.ViewModels.Messages;

@@ -1,6 +1,5 @@
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
-using Runner.Core.Paths.Properties;
 using Runner.Logging;
 using Runner.Core.Services;
 using Runner.Core.Builders;

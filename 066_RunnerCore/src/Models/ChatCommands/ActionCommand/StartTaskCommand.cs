@@ -1,4 +1,3 @@
-using ObsaNex.MasterApi.Contracts.Tasks;
 using ObsaNex.Nuget;
 using Robot.Core;
 using Robot.Core.EventArgs;
@@ -8,10 +7,8 @@ using Runner.Core.Arguments;
 using Runner.Core.Builders;
 using Runner.Core.Contacts;
 using Runner.Core.Contacts.Tasks;
-using Runner.Core.Exceptions;
 using Runner.Core.InterfaceOptions;
 using Runner.Core.Localization;
-using Runner.Core.Models.AppLogic.OpenScript;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.RobotLaunch;
@@ -169,7 +166,7 @@ namespace Runner.Core.Models.ChatCommands.ActionCommand
                         MessageReceiverContactType.Task);
 
                     var connectionService = Locator.Current.GetService<IRunnerConnectionsService>();
-                    var httpClientService = Locator.Current.GetService<IHttpClientService>();
+                    var httpClientService = Locator.Current.GetService<ObsaNex.Nuget.IHttpClientService>();
 
                     // Credentials for the central server are copied into the HTTP client only when
                     // both a connection and a client service exist; otherwise the client keeps its

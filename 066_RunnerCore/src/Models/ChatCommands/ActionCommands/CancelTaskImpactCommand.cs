@@ -1,4 +1,3 @@
-using ObsaNex.MasterConnection.Connectors.MasterServer.MasterApiServices.Contracts;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
 using Runner.Core.Contacts;

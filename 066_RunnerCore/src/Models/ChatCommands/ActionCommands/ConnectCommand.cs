@@ -1,8 +1,7 @@
-using VALVINOR.Master;
 using MasterApiVersions;
+using VALVINOR.Master;
 using Microsoft.AspNetCore.SignalR.Client;
 using ObsaNex.MasterConnection.MasterConnectors;
-using Runner.ActivitiesCommunication.Messages.Consumers;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
 using Runner.Core.Contacts.Connections;

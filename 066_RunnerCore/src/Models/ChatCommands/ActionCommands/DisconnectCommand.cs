@@ -1,4 +1,3 @@
-using Runner.ActivitiesCommunication.Messages.Consumers;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
 using Runner.Core.Contacts.Connections;
@@ -17,7 +16,6 @@ using Splat;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Core.Models.ChatCommands.ActionCommands;
 

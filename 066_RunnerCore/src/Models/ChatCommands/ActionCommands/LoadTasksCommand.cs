@@ -1,5 +1,4 @@
 using MasterApiVersions;
-using Runner.ActivitiesCommunication.Messages.Consumers;
 using Splat;
 using System;
 using System.Collections.Generic;

@@ -1,50 +1,30 @@
+using MasterApiVersions;
 using VALVINOR;
 using VALVINOR.Master.Enum;
 using VALVINOR.Master.Tasks;
 using DynamicData;
-using MasterApiVersions;
 using EVVIVIO.RPA.Contracts.SignalR;
 using ReactiveUI;
 using Runner.Core.Arguments;
 using Runner.Core.Builders;
-using Runner.Core.CommonComparers;
 using Runner.Core.Contacts;
-using Runner.Core.ElementLaunch;
-using Runner.Core.ElementLaunch.Executor;
-using Runner.Core.InterfaceControllers;
 using Runner.Core.InterfaceOptions;
 using Runner.Core.Localization;
-using Runner.Core.SchedulerExtentions;
 using Runner.Core.Services;
 using Runner.Core.Services.CommandExecutionService;
 using Runner.Core.Settings;
-using Runner.Core.UserRoleServices;
 using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts;
 using Runner.Core.ViewModels.Contacts.Impacts;
-using Runner.Core.Models.Masters;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.MessagesManagement;
-using Runner.Core.Routes;
-using Runner.Core.Scripts;
-using Runner.Core.Transitions;
-using Runner.Core.Updates;
-using Runner.Core.ViewModels.Masters;
-using Runner.Core.ViewModels.Modals;
-using Runner.Core.ViewModels.ModalViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
-using ResponseHub;
-using Runner.Core.InterfaceOptions.DataDisplayStateOptions;
-using Runner.Core.InterfaceOptions.TilesGrid;
-using Runner.Core.Models.Masters.Commands;
-using Runner.Core.ViewModels.Masters.WizardSteps;
 using Runner.Core.Models.ChatCommands.ActionCommand;
 using Runner.Core.ViewModels.Contacts.Tasks;
-using Runner.Core.ViewModels.TaskListTabViewModel;
 using Runner.Logging;
 using Runner.Core.Statuses;
 using Splat;
@@ -130,7 +110,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
             await serviceForCommands.Managers.MessagesManager.MakeAndSendErrorMessage(
                 Resources.ChatMessageBuilder_NotFoundScriptMessage,
                 MessageReceiverContactType.Current,
-                isGeneratedInProgramm: true
+                isUnread: true
             );
             return;
         }
@@ -179,7 +159,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
          {
              await serviceForCommands.Managers.MessagesManager.MakeAndSendErrorMessage(ChatMessageBuilder.NoActviveEvvivioMasterConnection(),
                  MessageReceiverContactType.Current,
-                 isGeneratedInProgramm: true);
+                 isUnread: true);
              return;
          }
          
@@ -190,7 +170,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
              await serviceForCommands.Managers.MessagesManager.MakeAndSendErrorMessage(
                  ChatMessageBuilder.OutOfDateVersionOfMasterToExecuteCommand(ApiVersions.RemoteTask),
                  MessageReceiverContactType.Current,
-                 isGeneratedInProgramm: true);
+                 isUnread: true);
              return;
          }
          
@@ -218,7 +198,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
             await serviceForCommands.Managers.MessagesManager.MakeAndSendErrorMessage(
                 ChatMessageBuilder.TaskNotAssignedQueueExecuteCommand(masterTaskImpactContactViewModel.DisplayName),
                 MessageReceiverContactType.Current,
-                isGeneratedInProgramm: true);
+                isUnread: true);
             // Resetting to Waiting here marks the contact as no longer queued, so its status stops
             // showing a start that the orchestrator has dropped.
             masterTaskImpactContactViewModel.Contact.MasterTaskImpactStatus = MasterTaskImpactStatus.Waiting;
@@ -233,7 +213,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
             await serviceForCommands.Managers.MessagesManager.MakeAndSendErrorMessage(
                 ChatMessageBuilder.TaskStatusNotAllowToExecuteCommand(masterTaskImpactContactViewModel.DisplayName),
                 MessageReceiverContactType.Current,
-                isGeneratedInProgramm: true);
+                isUnread: true);
             return;
         }
         
@@ -258,7 +238,7 @@ public sealed class StartTaskImpactCommand : IChatActionCommand
             return;
         }
         
-        if (response.StartTaskStatus != StartTaskStatus.Ok)
+        if (response.StartTaskStatus != StartTaskStatus.Success)
         {
             // Each non-Ok status is reported through its own description text, so the user sees
             // the orchestrator's reason.

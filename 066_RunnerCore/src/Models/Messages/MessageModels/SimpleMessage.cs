@@ -75,6 +75,16 @@ namespace Runner.Core.Models.Messages.MessageModels
         }
 
         /// <summary>
+        /// One text item; stamped with DateTime.Now unless a time is given.
+        /// </summary>
+        public SimpleMessage(
+            MessageSenderType senderType, string message, Guid id = new(), Guid robotLaunchGuid = new(),
+            DateTime? dateTime = null, string senderAlias = null)
+            : this(senderType, message, dateTime ?? DateTime.Now, id, robotLaunchGuid, senderAlias: senderAlias)
+        {
+        }
+
+        /// <summary>
         /// Both strings become error text items, the runner text first. SenderAlias, Timeout and
         /// SourceMessage keep their defaults.
         /// </summary>

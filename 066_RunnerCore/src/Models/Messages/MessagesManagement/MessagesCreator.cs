@@ -1,6 +1,6 @@
+using Runner.Core.Extensions;
 using Newtonsoft.Json.Linq;
 using EVVIVIO.RPA.Contracts.SignalR;
-using ObsaNex.Extensions;
 using Runner.Core.Builders;
 using Runner.Core.Contacts.Impacts;
 using Runner.Core.Contacts.Visual;
@@ -89,8 +89,8 @@ namespace Runner.Core.Models.Messages.MessagesManagement
             return new SimpleMessage(
                 senderType,
                 messages,
-                id: Guid.NewGuid(),
-                robotLaunchGuid: launchId,
+                messageId: Guid.NewGuid(),
+                launchId: launchId,
                 isSelectFile: isSelectFile);
         }
 
@@ -103,8 +103,8 @@ namespace Runner.Core.Models.Messages.MessagesManagement
             return new SimpleMessage(
                 senderType,
                 messages,
-                id: Guid.NewGuid(),
-                robotLaunchGuid: launchId,
+                messageId: Guid.NewGuid(),
+                launchId: launchId,
                 isSelectFile: isSelectFile);
         }
 

@@ -1,24 +1,16 @@
-using ObsaNex.Extensions;
 using Runner.Core.Builders;
 using Runner.Core.Contacts;
 using Runner.Core.Contacts.Custom;
 using Runner.Core.Contacts.Impacts;
-using Runner.Core.ConvertersMasterTask.ConverterServices;
-using Runner.Core.FileViewer;
-using Runner.Core.FileViewer.Tasks;
 using Runner.Core.Localization;
-using Runner.Core.Models.MasterTasks.Statuses;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessageModels;
 using Runner.Core.Models.Messages.MessagesManagement.MessagesQueue;
-using Runner.Core.RobotLaunch.RobotBackgroundLaunch.LocalRobotLauncherPublisher;
 using Runner.Core.Services;
-using Runner.Core.Services.MasterServices;
 using Runner.Core.Util;
 using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts;
 using Runner.Core.ViewModels.Contacts.Runner;
-using Runner.Core.Views.ExtensionForms;
 using Runner.Logging;
 using Splat;
 using System;
@@ -241,7 +233,7 @@ namespace Runner.Core.Models.Messages.MessagesManagement
 			await MessagesSender.SendMessageForChatAndHistory(message, receivers, true);
 		}
 
-		public async Task MakeAndSendUserMessage(string messageText, MessageReceiverContactType receiverType)
+		public async Task MakeAndSendUserMessage(string messageText, MessageReceiverContactType receiverType = MessageReceiverContactType.Current)
 		{
 			// A user's own message is never marked unread.
 			var message = MessagesCreator.CreateSimpleMessage(MessageSenderType.User, messageText);
@@ -339,7 +331,7 @@ namespace Runner.Core.Models.Messages.MessagesManagement
 			await MessagesSender.SendMessageForChatAndHistory(message, customContactGuid, true);
 		}
 
-		public async Task MakeAndSendErrorMessage(string messageText, MessageReceiverContactType receiverType, bool isUnread = true)
+		public async Task MakeAndSendErrorMessage(string messageText, MessageReceiverContactType receiverType = MessageReceiverContactType.Current, bool isUnread = true)
 		{
 			// The error text is used directly, with no exception details attached; isUnread
 			// decides whether it counts as unread.

@@ -1,3 +1,4 @@
+using Splat;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,8 +11,6 @@ using Runner.Core.Contacts.Tasks;
 using Runner.Core.Contacts.Visual;
 using Runner.Core.Services;
 using Runner.Core.Statuses;
-using Robot.Core.Data;
-using Runner.Core.Extensions;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
@@ -113,19 +111,19 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
 
             // Created is allowed here and for delete, but not for start (see CanStartTask), so a
             // new task can be edited before it is ever run.
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Completed)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanEditContact, true, false, RxApp.MainThreadScheduler);
 
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Completed)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanDeleteContact, true, false, RxApp.MainThreadScheduler);
 
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Completed)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanStartTask, true, false, RxApp.MainThreadScheduler);
 
             // Fires for running, stopping and finished states. Ready and Created are left out, so
             // this moves a task only once it has started at least once.
             this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Running || status == TaskStatus.StopRequestWaiting ||
-                                                           status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Completed)
+                                                           status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
                 .Subscribe(MoveContactInList);
 
             this.WhenAnyValue(x => x.LastMessageDateTime, time => time > DateTime.MinValue)
@@ -178,7 +176,7 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
                     this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready ||
                                                              status == TaskStatus.Stopped ||
                                                              status == TaskStatus.Faulted ||
-                                                             status == TaskStatus.Completed),
+                                                             status == TaskStatus.Complete),
                     (a, b) => a && b)
                 .ToPropertyEx(this, x => x.CanClearHistory, true, false, RxApp.MainThreadScheduler);
 
@@ -236,7 +234,7 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
         {
             if (_moveContactInListCommand != null && activeStatus)
             {
-                _moveContactInListCommand.Execute(this);
+                _moveContactInListCommand.Execute(this).Subscribe();
             }
         }
     }
