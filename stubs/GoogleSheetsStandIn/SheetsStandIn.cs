@@ -19,6 +19,7 @@ namespace GoogleSheetsStandIn
     public sealed class SheetsStandIn : IAsyncDisposable
     {
         private WebApplication _app;
+        private readonly HashSet<string> _tokens = new();
 
         /// <summary> The spreadsheets by id. </summary>
         public Dictionary<string, XLWorkbook> Spreadsheets { get; } = new();
@@ -46,14 +47,20 @@ namespace GoogleSheetsStandIn
             var request = context.Request;
             if (request.Path == "/token")
             {
-                await context.Response.WriteAsJsonAsync(new { access_token = "stand-in-token", token_type = "Bearer", expires_in = 3600 });
+                // A token is issued for each signed assertion the credential sends; only issued tokens are accepted.
+                var assertion = request.HasFormContentType ? (string)(await request.ReadFormAsync())["assertion"] : null;
+                var token = string.IsNullOrEmpty(assertion) ? null : Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(assertion)));
+                if (token != null) lock (_tokens) _tokens.Add(token);
+                context.Response.StatusCode = token == null ? 400 : 200;
+                await context.Response.WriteAsJsonAsync<object>(token == null ? new { error = "invalid_grant" } : new { access_token = token, token_type = "Bearer", expires_in = 3600 });
                 return;
             }
 
             var call = Regex.Match(request.Path.Value, @"^/v4/spreadsheets/(?<id>[^/:]+)(?<batch>:batchUpdate)?(/values/(?<range>.+?)(?<clear>:clear)?)?$");
             try
             {
-                if (request.Headers.Authorization.ToString() != "Bearer stand-in-token")
+                var bearer = request.Headers.Authorization.ToString().Replace("Bearer ", "");
+                lock (_tokens) if (!_tokens.Contains(bearer))
                     throw new ApiError(401, "Request is missing required authentication credential.", "UNAUTHENTICATED");
                 if (!call.Success || !Spreadsheets.TryGetValue(call.Groups["id"].Value, out var workbook))
                     throw new ApiError(404, "Requested entity was not found.", "NOT_FOUND");

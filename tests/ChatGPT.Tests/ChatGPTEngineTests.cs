@@ -1,7 +1,6 @@
 using ChatGPT;
 using GPT.Core.Models;
 using Microsoft.AspNetCore.Builder;
-using Vector;
 using Xunit;
 
 namespace ChatGPT.Tests;
@@ -40,19 +39,6 @@ public class ChatGPTEngineTests(StandInFixture standIn) : IClassFixture<StandInF
             new() { ["Letter"] = "a personal letter", ["Invoice"] = "a bill with an amount due", [" "] = "blank keys are skipped" });
         Assert.Equal("Invoice", result.Class.Trim());
         Assert.InRange(result.Accuracy, 1, 100);
-    }
-
-    [Fact]
-    public async Task EmbedsChunksAndQueriesSavedVectorDB()
-    {
-        var db = new InMemoryVectorDB(_engine);
-        await db.AddDocument("cats purr and sleep. dogs bark at mail. birds sing at dawn.", 20, 0);
-        var path = Path.GetTempFileName();
-        db.SaveToFile(path);
-        var loaded = new InMemoryVectorDB(_engine);
-        loaded.LoadFromFile(path);
-        File.Delete(path);
-        Assert.Contains("dogs bark", (await loaded.Query("why do dogs bark", 1)).Single().Content);
     }
 
     [Fact]

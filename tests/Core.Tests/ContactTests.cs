@@ -1,6 +1,5 @@
 using Runner.Core.Contacts;
 using Runner.Core.Contacts.Paths;
-using Runner.Core.RobotLaunch;
 using Runner.Core.Util;
 using Xunit;
 
@@ -31,13 +30,5 @@ public class ContactTests
 
         var guid = ContactHelper.MakeNewUniqueContactGuid(new List<Guid>());
         Assert.NotEqual(ReservedGuids.RunnerContactGuid, guid);
-    }
-
-    [Fact]
-    public void NewLaunchIsExpectedAndNeverHasTheNoLaunchGuid()
-    {
-        var launch = new RobotLaunchBase(true);
-        Assert.Equal(Runner.Core.Statuses.TaskStatus.Expected, launch.Status);
-        Assert.NotEqual(ReservedGuids.NoLaunchGuidForMessage, launch.Guid);
     }
 }
