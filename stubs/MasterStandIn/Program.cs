@@ -1,6 +1,6 @@
 // Stand-in for the EVVIVIO Master orchestrator (not rebuilt). It issues JWTs for the users it holds,
 // serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects,
-// tasks, data and credentials, queues) from in-memory data that the calls change. It never lends a licence.
+// tasks, data and credentials, queues, IDP) and the attachmentFileHub hub from in-memory data that the calls change. It never lends a licence.
 // Agent hosts sign in by machine id (/token) to the hostHub hub; /api/Agents/{id}/start|stop sends them commands.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
@@ -47,7 +47,8 @@ public static class StandInServer
                 OnMessageReceived = c =>
                 {
                     var t = c.Request.Query["access_token"];
-                    if (!string.IsNullOrEmpty(t) && (c.HttpContext.Request.Path.StartsWithSegments("/runnerHub") || c.HttpContext.Request.Path.StartsWithSegments("/hostHub")))
+                    if (!string.IsNullOrEmpty(t) && (c.HttpContext.Request.Path.StartsWithSegments("/runnerHub") || c.HttpContext.Request.Path.StartsWithSegments("/hostHub")
+                        || c.HttpContext.Request.Path.StartsWithSegments("/attachmentFileHub")))
                         c.Token = t;
                     return Task.CompletedTask;
                 }
@@ -69,12 +70,16 @@ public static class StandInServer
                 ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(login!) })
                 : Results.Text("Invalid login or password.", statusCode: 401);
         });
+        app.MapPost("/api/tokenByBodyData", (JsonElement body) => store.CheckUser(Str(body, "Login"), Str(body, "Password"))
+            ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(Str(body, "Login")!) })
+            : Results.Text("Invalid login or password.", statusCode: 401));
         app.MapPost("/token", (JsonElement body) => Str(body, "MachineId") is { } machine && store.Machines.Contains(machine)
             ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(machine) })
             : Results.Text("Unknown machine.", statusCode: 401));
         app.MapGet("/api/version", () => Results.Text(Version));
         app.MapHub<HostHub>("/hostHub").RequireAuthorization();
         app.MapHub<RunnerHub>("/runnerHub").RequireAuthorization();
+        app.MapHub<AttachmentFileHub>("/attachmentFileHub").RequireAuthorization();
 
         var api = app.MapGroup("/api").RequireAuthorization();
         api.MapGet("/Projects", () => Results.Json(new { projects = store.Projects.Values }));
@@ -99,12 +104,47 @@ public static class StandInServer
         api.MapPut("/Data/{id:int}", (int id, string value) => Set(store.Data.Values.FirstOrDefault(d => d.Id == id && !d.IsCredential), value));
         api.MapPut("/Data/byKey/{key}", (string key, string value) => Set(store.Data.GetValueOrDefault(key) is { IsCredential: false } d ? d : null, value));
 
+        api.MapPost("/Data/{id:int}", (int id, string value, string? type) => store.UpdateOrCreate(null, id, value, type));
+        api.MapPost("/Data/byKey/{key}", (string key, string value, string? type) => store.UpdateOrCreate(key, null, value, type));
+
         api.MapPost("/Queues/PushElementExt", (JsonElement body) => Results.Json(store.Push(body)));
         api.MapGet("/Queues/GetElementExt", (string queueName) => store.Take(queueName) is { } item ? Results.Json(item) : Results.NoContent());
         api.MapPost("/Queues/ConfirmQueueItemProcessFinishExt", (JsonElement body) => store.Confirm(body));
+        api.MapPost("/Queues/SetComment", (string itemId, string comment) => store.Change(itemId, i => i.Comment = comment));
+        api.MapPost("/Queues/CancelQueueItem", (string id, string? comment) => store.Change(id, i => (i.Status, i.Comment) = (4, comment ?? i.Comment)));
+        api.MapPost("/Queues/Postpone", (string itemId, DateTime postponeDate, int? priority) =>
+            store.Change(itemId, i => (i.Status, i.PostponeDate, i.Priority) = (0, postponeDate.ToUniversalTime(), priority ?? i.Priority)));
         api.MapGet("/Queues/GetQueueItemStatus", (int id) =>
             store.QueueItems.TryGetValue(id, out var i) ? Results.Text(i.Status.ToString()) : Results.Text("Queue item not found.", statusCode: 404));
+
+        // IDP: a document sent to a process is read at once; its result and a template recognition
+        // both describe the file received (name, size, SHA-256, and "name: value" text lines as fields).
+        api.MapPost("/IDP/files/{processName}", async (string processName, HttpRequest request) =>
+        {
+            var id = Guid.NewGuid().ToString();
+            store.IdpResults[id] = await Recognize("process", processName, request);
+            return Results.Text(id);
+        });
+        api.MapGet("/IDP/result/{id}", (string id) =>
+            store.IdpResults.TryGetValue(id, out var r) ? Results.Text(r, "application/json") : Results.Text("IDP item not found.", statusCode: 404));
+        api.MapPost("/IDP/recognize/{templateName}", async (string templateName, HttpRequest request) =>
+            Results.Text(await Recognize("template", templateName, request), "application/json"));
         return app;
+    }
+
+    private static async Task<string> Recognize(string kind, string name, HttpRequest request)
+    {
+        var file = (await request.ReadFormAsync()).Files["file"] ?? throw new BadHttpRequestException("No file sent.");
+        using var buffer = new MemoryStream();
+        await file.CopyToAsync(buffer);
+        var bytes = buffer.ToArray();
+        var fields = Encoding.UTF8.GetString(bytes).Split('\n').Select(l => l.Split(':', 2)).Where(p => p.Length == 2)
+            .GroupBy(p => p[0].Trim()).ToDictionary(g => g.Key, g => g.First()[1].Trim());
+        return JsonSerializer.Serialize(new Dictionary<string, object>
+        {
+            [kind] = name, ["fileName"] = file.FileName, ["size"] = bytes.Length,
+            ["sha256"] = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(bytes)), ["fields"] = fields
+        });
     }
 
     private static string? Str(JsonElement e, string name) => Store.Get(e, name);

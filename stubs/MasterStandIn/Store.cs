@@ -28,6 +28,7 @@ public class QueueEntry
     public string? Reference { get; set; }
     public string? Comment { get; set; }
     public int Priority { get; set; }
+    public DateTime? PostponeDate { get; set; }
     public int Status { get; set; }
     public string? ErrorComment { get; set; }
     public DateTime CreationTime { get; set; }
@@ -38,6 +39,7 @@ public class Store
     private readonly string _user;
     private readonly string _password;
     private int _nextItemId;
+    private int _nextAttachmentId;
 
     public Store(string user, string password)
     {
@@ -58,6 +60,8 @@ public class Store
     public ConcurrentDictionary<int, TaskEntry> Tasks { get; } = new();
     public ConcurrentDictionary<string, DataEntry> Data { get; } = new();
     public ConcurrentDictionary<int, QueueEntry> QueueItems { get; } = new();
+    public ConcurrentDictionary<int, AttachmentEntry> Attachments { get; } = new();
+    public ConcurrentDictionary<string, string> IdpResults { get; } = new();
     public ConcurrentDictionary<string, JsonElement> RunnerInfo { get; } = new();
     public HashSet<string> Machines { get; } = new();
     public ConcurrentDictionary<string, AgentEntry> Agents { get; } = new();
@@ -98,6 +102,7 @@ public class Store
             Reference = Get(body, "Reference"),
             Comment = Get(body, "Comment"),
             Priority = Prop(body, "Priority") is { ValueKind: JsonValueKind.Number } p ? p.GetInt32() : 0,
+            PostponeDate = Prop(body, "PostponeDate") is { ValueKind: JsonValueKind.String } d ? d.GetDateTime().ToUniversalTime() : null,
             CreationTime = DateTime.UtcNow
         };
         QueueItems[item.Id] = item;
@@ -109,7 +114,7 @@ public class Store
     {
         lock (QueueItems)
         {
-            var item = QueueItems.Values.Where(i => i.QueueName == queueName && i.Status == 0)
+            var item = QueueItems.Values.Where(i => i.QueueName == queueName && i.Status == 0 && !(i.PostponeDate > DateTime.UtcNow))
                 .OrderByDescending(i => i.Priority).ThenBy(i => i.Id).FirstOrDefault();
             if (item != null) item.Status = 1;
             return item;
@@ -126,6 +131,39 @@ public class Store
         item.Status = ok ? 2 : 3;
         item.ErrorComment = Get(body, "ErrorComment");
         item.OutputData = Get(body, "OutputData");
+        return Results.Ok();
+    }
+
+    /// <summary>Changes a queue item under the queue lock (comment, cancel, postpone).</summary>
+    public IResult Change(string itemId, Action<QueueEntry> change)
+    {
+        if (!int.TryParse(itemId, out var id) || !QueueItems.TryGetValue(id, out var item))
+            return Results.Text("Queue item not found.", statusCode: 404);
+        lock (QueueItems) change(item);
+        return Results.Ok();
+    }
+
+    public AttachmentEntry AddAttachment(int itemId, string name, byte[] content)
+    {
+        var attachment = new AttachmentEntry(Interlocked.Increment(ref _nextAttachmentId), itemId, name, content);
+        Attachments[attachment.Id] = attachment;
+        return attachment;
+    }
+
+    /// <summary>
+    /// Writes a value with its type (VALVINOR.Master.Data.DataType, by name or number): by key the
+    /// entry is created when missing, by id only updated. AuthCredential and Credential2Step are credentials.
+    /// </summary>
+    public IResult UpdateOrCreate(string? key, int? id, string value, string? type)
+    {
+        var isCredential = type is "AuthCredential" or "Credential2Step" or "4" or "5";
+        lock (Data)
+        {
+            var entry = key != null ? Data.GetValueOrDefault(key) : Data.Values.FirstOrDefault(d => d.Id == id);
+            if (entry == null && key == null)
+                return Results.Text("Data not found.", statusCode: 404);
+            Data[entry?.Key ?? key!] = new DataEntry(entry?.Id ?? Data.Values.Max(d => d.Id) + 1, entry?.Key ?? key!, value, isCredential);
+        }
         return Results.Ok();
     }
 

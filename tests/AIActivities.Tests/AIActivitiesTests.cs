@@ -102,7 +102,7 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
             branch.SetPropertyExpression(nameof(OnFunctionCall.Arguments), "args");
         }
 
-        var run = await Robot.RunAsync(built);
+        var run = await RobotRun.RunAsync(built);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "What is two plus two?|Invoice|True|64", "Selected function: 'get_weather' With Arguments: 'city: Paris'", "get_weather Paris", "Sunny in Paris" }, run.Log);
@@ -132,7 +132,7 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
             .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "ok + \"|\" + three + \"|\" + big.Rows[0][\"n\"]")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal("True|False|5", run.Log.Last());
@@ -141,7 +141,7 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
     [Fact]
     public async Task WrongKeyEndsTheScriptWithTheServiceError()
     {
-        var run = await Robot.RunAsync(Configure("sk-wrong").WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after").Build());
+        var run = await RobotRun.RunAsync(Configure("sk-wrong").WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after").Build());
 
         Assert.Empty(run.Log);
         Assert.Contains("invalid_api_key: Incorrect API key provided: sk-wrong.", Assert.Single(run.Errors));

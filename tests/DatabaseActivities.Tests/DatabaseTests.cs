@@ -13,8 +13,8 @@ namespace DatabaseActivities.Tests;
 /// </summary>
 internal static class RoundTrip
 {
-    public static Task<Robot> RunAsync(string provider, string connectionString, int saveOption, string query) =>
-        Robot.RunAsync(new ScriptBuilder()
+    public static Task<RobotRun> RunAsync(string provider, string connectionString, int saveOption, string query) =>
+        RobotRun.RunAsync(new ScriptBuilder()
             .WithScriptVariables("db", typeof(DataBaseShareMethodConnection))
             .WithScriptVariables("rows", typeof(DataTable))
             .WithScriptVariables("result", typeof(DataTable))
@@ -68,7 +68,7 @@ public sealed class PostgresTests : IClassFixture<PostgresServer>
     [Fact]
     public async Task WrongPasswordIsRefused()
     {
-        var run = await Robot.RunAsync(new ScriptBuilder()
+        var run = await RobotRun.RunAsync(new ScriptBuilder()
             .WithStep<CreateConnection>().WithOption(0)
                 .WithPropertyValue(nameof(CreateConnection.DataBaseConnectionString), _server.ConnectionString("wrong"))
                 .WithPropertyValue(nameof(CreateConnection.DataBaseProvider), "Npgsql")

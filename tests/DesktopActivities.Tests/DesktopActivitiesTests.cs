@@ -24,7 +24,7 @@ public class DesktopActivitiesTests
                 .WithPropertyValue(nameof(DoScreenshot.ImagePath), file)
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Contains("X=340\nY=180\n", new XdoTool().Run("getmouselocation", "--shell"));
@@ -43,7 +43,7 @@ public class DesktopActivitiesTests
             .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.Empty(run.Log);
         Assert.StartsWith("Message_ElementNotFound", Assert.Single(run.Errors));

@@ -104,7 +104,7 @@ public class ImageActivitiesTests
                 .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "codes[0].Text")
                 .Build();
 
-            var run = await Robot.RunAsync(script);
+            var run = await RobotRun.RunAsync(script);
 
             Assert.True(run.Errors.Count == 0, run.ToString());
             var shown = new Rectangle(300, 200, 120, 90).ToString();
@@ -130,7 +130,7 @@ public class ImageActivitiesTests
             .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.Empty(run.Log);
         Assert.StartsWith("The operation timed out.", Assert.Single(run.Errors));

@@ -60,7 +60,7 @@ public class InteropExcelTests
             .WithStep<ClosedConnectionExcel>().WithPropertyExpression(nameof(ClosedConnectionExcel.ExcelVariable), "excel")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "5", "Cannot run the macro 'Hello'. VBA macros need Microsoft Excel." }, run.Log);
@@ -82,7 +82,7 @@ public class InteropExcelTests
                 .WithPropertyExpression(nameof(ReadRangeNew.DataTable), "table")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.StartsWith("Exception from HRESULT: 0x800A03EC", Assert.Single(run.Errors));
     }

@@ -54,7 +54,7 @@ public class NpoiExcelTests
             .WithStep<CloseWorkbook>().WithPropertyExpression(nameof(CloseWorkbook.Workbook), "wb")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "6", "apple|3|6;plum|7|", "Data,Out,Extra" }, run.Log);
@@ -76,7 +76,7 @@ public class NpoiExcelTests
                 .WithPropertyExpression(nameof(ReadCell.Result), "cell")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.StartsWith("Exception_SheetNotFound", Assert.Single(run.Errors));
     }

@@ -32,7 +32,7 @@ public class OpenXmlExcelTests
                         .WithPropertyExpression(nameof(AppendRange.AddHeaders), "n == 1"))
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "1: apple=3;pear=5", "2: plum=7" }, run.Log);
@@ -51,7 +51,7 @@ public class OpenXmlExcelTests
                 .WithPropertyExpression(nameof(AppendRange.DataTable), "new System.Data.DataTable()")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.StartsWith("Exception_SheetNotFound", Assert.Single(run.Errors));
     }

@@ -63,7 +63,7 @@ public sealed class FtpTests : IDisposable
             .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "string.Join(\",\", names) + \" \" + exists + \" \" + ftp.IsConnected")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "report.txt True False" }, run.Log);
@@ -79,7 +79,7 @@ public sealed class FtpTests : IDisposable
                 .WithPropertyValue(nameof(DeleteFile.ServerFilePath), "/nothing.txt")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         // The designer keeps no text for this message, so its key is the text.
         Assert.StartsWith("FTP_Exception_FileNotFound: ", Assert.Single(run.Errors));

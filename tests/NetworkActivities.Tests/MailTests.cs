@@ -163,7 +163,7 @@ public sealed class MailTests : IDisposable
             .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "archived.Count + \" \" + archived[0].Subject")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "1 Report See the numbers. 1", "1 Report " + Address, "numbers.csv a;b\n1;2", "1 Report" }, run.Log);
@@ -172,7 +172,7 @@ public sealed class MailTests : IDisposable
     [Fact]
     public async Task MissingAttachmentStopsTheSending()
     {
-        var run = await Robot.RunAsync(Send(new ScriptBuilder(), "/nothing/here.csv").Build());
+        var run = await RobotRun.RunAsync(Send(new ScriptBuilder(), "/nothing/here.csv").Build());
 
         Assert.StartsWith("Paths or Files names are invalid (Parameter 'Files to sending'): ", Assert.Single(run.Errors));
     }

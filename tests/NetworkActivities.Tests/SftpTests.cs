@@ -74,7 +74,7 @@ public sealed class SftpTests : IDisposable
             .WithStep<SFTPDisconnect>().WithPropertyExpression(nameof(SFTPDisconnect.Connection), "client")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { ".,..,report.txt" }, run.Log);
@@ -92,7 +92,7 @@ public sealed class SftpTests : IDisposable
                 .WithPropertyValue(nameof(SFTPConnect.Password), "wrong")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.StartsWith("Permission denied (password).", Assert.Single(run.Errors));
     }

@@ -79,7 +79,7 @@ public sealed class GoogleSheetsTests : IAsyncLifetime
                 "string.Join(\",\", names) + \" \" + total + \" \" + table.Rows.Count + \" \" + table.Rows[1][\"Name\"] + \"|\" + table.Rows[1][\"Qty\"]")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal("Sales,Notes 9 2 |6", Assert.Single(run.Log));
@@ -98,7 +98,7 @@ public sealed class GoogleSheetsTests : IAsyncLifetime
                 .WithPropertyValue(nameof(ReadCell.SheetName), "Sales").WithPropertyValue(nameof(ReadCell.Cell), "ZZ")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.Contains("Unable to parse range: 'Sales'!ZZ", Assert.Single(run.Errors));
     }

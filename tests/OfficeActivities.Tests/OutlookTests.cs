@@ -34,7 +34,7 @@ public class OutlookTests
                 .WithPropertyValue(nameof(SetCategoryOnMailMessage.AddCategoryColor), CategoryColorEnum.CategoryColorTeal)
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         var drafts = new Application().Session.GetDefaultFolder(OlDefaultFolders.olFolderDrafts);
@@ -56,7 +56,7 @@ public class OutlookTests
                 .WithPropertyValue(nameof(SetCategoryOnMailMessage.Category), "No such category")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         // Resources.SetCategoryOnMailMessage_CategoryNotExistsError.
         Assert.StartsWith("CategoryNotExists Error", Assert.Single(run.Errors));

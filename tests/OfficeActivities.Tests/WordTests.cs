@@ -45,7 +45,7 @@ public class WordTests
             .WithScriptVariables("text", typeof(string))
             .WithScriptVariables("tables", typeof(List<DataTable>))
             .WithStep<ReplaceText>().WithPropertyValue(nameof(ReplaceText.WordFilePath), path)
-                .WithPropertyValue(nameof(ReplaceText.OldValue), "World").WithPropertyValue(nameof(ReplaceText.NewValue), "Robot")
+                .WithPropertyValue(nameof(ReplaceText.OldValue), "World").WithPropertyValue(nameof(ReplaceText.NewValue), "RobotRun")
             .WithStep<WriteText>().WithPropertyValue(nameof(WriteText.WordFilePath), path)
                 .WithPropertyValue(nameof(WriteText.Text), " Bye").WithPropertyValue(nameof(WriteText.Rewrite), false)
             .WithStep<ReadText>().WithPropertyValue(nameof(ReadText.WordFilePath), path)
@@ -60,15 +60,15 @@ public class WordTests
             .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "tables[0].Rows.Count + \" \" + tables[0].Rows[2][0] + \" \" + tables[0].Rows[2][1]")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         var nl = Environment.NewLine;
-        Assert.Equal($"Hello Robot{nl}Name{nl}Qty{nl}Apple{nl}3{nl}End Bye{nl}", run.Variables["text"]);
+        Assert.Equal($"Hello RobotRun{nl}Name{nl}Qty{nl}Apple{nl}3{nl}End Bye{nl}", run.Variables["text"]);
         Assert.Equal("3 Plum 7", Assert.Single(run.Log));
-        Assert.StartsWith("Hello Robot\r\n", File.ReadAllText(Path.Combine(Path.GetDirectoryName(path)!, "copy.txt")));
+        Assert.StartsWith("Hello RobotRun\r\n", File.ReadAllText(Path.Combine(Path.GetDirectoryName(path)!, "copy.txt")));
         using var saved = WordprocessingDocument.Open(path, false);
-        Assert.Equal("Robot header", saved.MainDocumentPart!.HeaderParts.Single().Header.InnerText);
+        Assert.Equal("RobotRun header", saved.MainDocumentPart!.HeaderParts.Single().Header.InnerText);
     }
 
     [Fact]
@@ -78,7 +78,7 @@ public class WordTests
             .WithStep<ReadText>().WithPropertyValue(nameof(ReadText.WordFilePath), Path.Combine(Path.GetTempPath(), "no-such-letter.docx"))
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         // Resources.FileNotFoundException: the designer's Russian text "Файл не найден" (File not found).
         Assert.StartsWith("Файл не найден", Assert.Single(run.Errors));

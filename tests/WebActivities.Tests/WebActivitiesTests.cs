@@ -71,7 +71,7 @@ public sealed class WebActivitiesTests : IDisposable
             .WithStep<CloseBrowser>().WithOption(0).WithPropertyExpression(nameof(CloseBrowser.Browser), "browser")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "Hello, Alice|Alice|Orders 4", "Item;Qty;Apple;3;Pear;5;2" }, run.Log);
@@ -93,7 +93,7 @@ public sealed class WebActivitiesTests : IDisposable
             .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
             .Build();
 
-        var run = await Robot.RunAsync(script);
+        var run = await RobotRun.RunAsync(script);
 
         Assert.Empty(run.Log);
         Assert.StartsWith("Element with given selector not found.: ", Assert.Single(run.Errors));

@@ -34,8 +34,9 @@ public class IdpApi
     {
         await using var stream = file.OpenReadStream();
         var fileContent = new StreamContent(stream);
+        // Sent unvalidated: 049's activities give a bare "image", which MediaTypeHeaderValue rejects.
         if (!string.IsNullOrEmpty(file.ContentType))
-            fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse(file.ContentType);
+            fileContent.Headers.TryAddWithoutValidation("Content-Type", file.ContentType);
         using var content = new MultipartFormDataContent { { fileContent, "file", file.FileName } };
         using var response = await _httpClient.PostAsync(url, content, cancellationToken);
         return await ReadAsync(response, cancellationToken);

@@ -70,6 +70,20 @@ namespace VALVINOR.Engine
 
         public void SetCompetitiveLicense(string licString) => _competitiveLicense = licString;
 
+        /// <summary> A debug run pauses before a step with a breakpoint, and before every step while StepByStep. </summary>
+        public bool IsDebug { get; set; }
+
+        public bool StepByStep { get; set; }
+
+        internal void BreakIfNeeded(AbstractStep step)
+        {
+            if (IsDebug && (StepByStep || step.HaveBreakPoint))
+            {
+                CurrentStep = step;
+                Pause();
+            }
+        }
+
         /// <summary>
         /// Runs <paramref name="script"/> to its end. Values in <paramref name="arguments"/> replace
         /// those of the script parameters with the same names; a <paramref name="startStep"/> makes

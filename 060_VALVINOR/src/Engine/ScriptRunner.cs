@@ -379,6 +379,7 @@ namespace VALVINOR.Engine
         private (ControlAction Action, Flow Flow) ExecuteActivity(ExecutableStep step, Activity activity)
         {
             var attempts = 0;
+            _manager.BreakIfNeeded(step);
             while (true)
             {
                 _manager.PauseToken.WaitWhilePausedAsync().Wait(_token);

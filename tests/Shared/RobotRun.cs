@@ -7,15 +7,15 @@ using Splat;
 using VALVINOR.Logic;
 using VALVINOR.Logic.Savers;
 
-namespace ExcelActivities.Tests;
+namespace Tests.Shared;
 
 /// <summary>
 /// Saves a script as a project and runs it through RobotCoreExecutor the way the Runner starts a
 /// task; collects the log, the errors and the script's variables at the end.
 /// </summary>
-internal sealed class Robot
+public sealed class RobotRun
 {
-    static Robot()
+    static RobotRun()
     {
         // The robot unpacks projects under LocalApplicationData; the host registers the file system.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("robot-appdata").FullName);
@@ -31,9 +31,9 @@ internal sealed class Robot
 
     public Dictionary<string, string?> Variables { get; private set; } = new();
 
-    public static async Task<Robot> RunAsync(Script script)
+    public static async Task<RobotRun> RunAsync(Script script)
     {
-        var robot = new Robot();
+        var robot = new RobotRun();
         var executor = new RobotCoreExecutor();
         executor.ConnectionLog += (_, e) => robot.Log.Add(e.Message);
         executor.OutputDataReceived += (_, line) => robot.Output.Add(line);

@@ -1,0 +1,14 @@
+using System.Runtime.CompilerServices;
+using Splat;
+using VALVINOR.Core.ScriptEnvironment;
+using VALVINOR.Engine;
+
+namespace WebActivities.Tests;
+
+internal static class Registrations
+{
+    /// <summary>The run mode the search activities read: a plain run, as the Runner sets it.</summary>
+    [ModuleInitializer]
+    internal static void Register() =>
+        Locator.CurrentMutable.RegisterConstant<IRunModeGetter>(new ScriptVariantEnvironment { IsRun = true, RunMode = RunMode.Execute });
+}
