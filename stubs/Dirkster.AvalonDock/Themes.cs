@@ -1,4 +1,4 @@
-// Stands in for AvalonDock's theme base (AvalonDock.Themes.Theme) and the layout model's root type.
+// Stands in for AvalonDock's theme base (AvalonDock.Themes.Theme) and its AvalonDock.Controls namespace.
 using System.Windows;
 
 namespace AvalonDock.Themes
@@ -10,10 +10,9 @@ namespace AvalonDock.Themes
     }
 }
 
-namespace AvalonDock.Layout
+namespace AvalonDock.Controls
 {
-    /// <summary>Base of the docked panes' and documents' content.</summary>
-    public abstract class LayoutContent : DependencyObject
-    {
-    }
+    // AvalonDock's control classes (LayoutItem, pane controls, ...); the dock manager here draws its panes itself. A
+    // namespace exists for other assemblies only if it holds a type, hence this internal anchor.
+    internal static class NamespaceAnchor { }
 }

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
 
 namespace UI.Controls
 {
@@ -8,6 +9,7 @@ namespace UI.Controls
     /// Shows either the primary or the secondary content and template, exposed through the
     /// read-only ActiveContent and ActiveContentTemplate properties.
     /// </summary>
+    [ContentProperty(nameof(PrimaryContent))]
     public class ToggleableContentControl : Control
     {
         public static readonly DependencyProperty PrimaryContentProperty = DependencyProperty.Register(
@@ -43,6 +45,12 @@ namespace UI.Controls
                 new FrameworkPropertyMetadata(null));
         
         public static readonly DependencyProperty ActiveContentTemplateProperty = ActiveContentTemplatePropertyKey.DependencyProperty;
+
+        static ToggleableContentControl()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ToggleableContentControl),
+                new FrameworkPropertyMetadata(typeof(ToggleableContentControl)));
+        }
 
         public ToggleableContentControl()
         {

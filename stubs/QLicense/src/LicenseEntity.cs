@@ -6,5 +6,10 @@ namespace QLicense.Base
     /// </summary>
     public abstract class LicenseEntity
     {
+        public LicenseTypes LicenseType { get; set; }
+
+        public DateTime StartDate { get; set; }
+
+        public DateTime StopDate { get; set; }
     }
 }

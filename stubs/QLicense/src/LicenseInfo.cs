@@ -1,4 +1,6 @@
 // Stand-in for QLicense.LicenseInfo from the in-house QLicense library (not served by any registry).
+using QLicense.Base;
+
 namespace QLicense
 {
     /// <summary>
@@ -9,5 +11,8 @@ namespace QLicense
         public LicenseStatus Status { get; set; } = LicenseStatus.INVALID;
 
         public string ValidationMsg { get; set; }
+
+        /// <summary>The licence parsed from the file; null while no licence was accepted.</summary>
+        public LicenseEntity Entity { get; set; }
     }
 }

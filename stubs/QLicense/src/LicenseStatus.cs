@@ -9,6 +9,8 @@ namespace QLicense
         INVALID = 0,
         INCOMPLETE,
         SUCCESS,
-        VALID
+        VALID,
+        Ok,
+        Licensed
     }
 }

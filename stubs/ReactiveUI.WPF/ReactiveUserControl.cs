@@ -1,12 +1,7 @@
 // Stands in for ReactiveUI.WPF's ReactiveUserControl<TViewModel>, RoutedViewHost and ViewModelViewHost.
-// They belong with stubs/ReactiveUI.WPF (ReactiveWindow, the activation fetcher), which another helper owns; they are
-// here until that stand-in takes them. "http://reactiveui.net" maps to them from this assembly too.
 using System.Reactive.Linq;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using ReactiveUI;
-
-[assembly: XmlnsDefinition("http://reactiveui.net", "ReactiveUI")]
 
 namespace ReactiveUI
 {

@@ -1,0 +1,41 @@
+using System.Collections.ObjectModel;
+using System.Windows.Markup;
+
+namespace UI.Assistive;
+
+/// <summary>
+/// The types offered in type pickers: the placeholder row that opens the type browser, and the types
+/// the user added through it.
+/// </summary>
+public static class TypesManager
+{
+    /// <summary>The placeholder row first, then the user's types in the order they were added.</summary>
+    public static ObservableCollection<TypeItem> Items { get; } = new() { Placeholders.NewItem };
+
+    public static class Placeholders
+    {
+        /// <summary>The row that opens the type browser.</summary>
+        public static readonly TypeItem NewItem = new(null);
+    }
+
+    public static TypeItem? FindType(Type? type) => Items.FirstOrDefault(t => t != Placeholders.NewItem && t.Type == type);
+
+    public static TypeItem AddUserType(Type type)
+    {
+        var item = new TypeItem(type);
+        Items.Add(item);
+        return item;
+    }
+}
+
+/// <summary>A type picker row: the type (null for the placeholder) and the name shown.</summary>
+public sealed record TypeItem(Type? Type)
+{
+    public string? Title => Type?.Name;
+}
+
+/// <summary>XAML source of a type picker's rows: {assistive:TypesManagerBindable} gives TypesManager.Items.</summary>
+public class TypesManagerBindable : MarkupExtension
+{
+    public override object ProvideValue(IServiceProvider serviceProvider) => TypesManager.Items;
+}
