@@ -34,7 +34,7 @@ namespace Activities.OpenOffice.Writer
 
         [LocalizableScreenName(nameof(Resources.ConnectWriter_Result_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(Resources.ConnectWriter_Result_Description), typeof(Resources))]
-        [IsOut(isSendingToCapture: true, isEncrypted: false)]
+        [IsOut(true, false)]
         public WriterDocument Result { get; set; }
 
         /// <summary>

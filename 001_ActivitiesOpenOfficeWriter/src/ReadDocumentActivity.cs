@@ -16,7 +16,7 @@ namespace Activities.OpenOffice.Writer
     {
         [LocalizableScreenName(nameof(Resources.WriterReadDocument_Result_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(Resources.WriterReadDocument_Result_Description), typeof(Resources))]
-        [IsOut(isSendingToCapture: true, isEncrypted: false)]
+        [IsOut(true, false)]
         public string Result { get; set; }
 
         public override void Execute(int? optionID)

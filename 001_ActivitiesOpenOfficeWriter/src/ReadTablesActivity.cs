@@ -18,7 +18,7 @@ namespace Activities.OpenOffice.Writer
     {
         [LocalizableScreenName(nameof(Resources.ReadWriterTables_Result_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(Resources.ReadWriterTables_Result_Description), typeof(Resources))]
-        [IsOut(isSendingToCapture: true, isEncrypted: false)]
+        [IsOut(true, false)]
         public List<DataTable> Result { get; set; }
 
         public override void Execute(int? optionID)

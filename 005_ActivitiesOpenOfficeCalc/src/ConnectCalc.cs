@@ -35,7 +35,7 @@ namespace Activities.OpenOffice.Calc {
         /// </summary>
         [LocalizableScreenName(nameof(ConnectCalc_FileName_ScreenName), typeof(Resources))]
         [LocalizableDescription(nameof(ConnectCalc_FileName_Description), typeof(Resources))]
-        [IsFilePathChooser(FileType.EXCEL, isFile: true)]
+        [IsFilePathChooser(FileType.Excel, true)]
         [IsRequired(true)]
         public string? FileName { get; set; }
 

@@ -132,7 +132,7 @@ namespace Activities.OpenOffice.Calc {
                     StringValue = value,
                 },
                 CalcCellType.DateTime => new CalcCell<DateTime>() {
-                    Type = "DateTime",
+                    Type = "date",
                     Value = !string.IsNullOrEmpty(value) && DateTime.TryParse(value, out var d) ? d : default,
                     StringValue = value,
                 },

@@ -34,13 +34,13 @@ namespace Activities.PDF
         [LocalizableScreenName("ConvertPDFasImage_Path_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("ConvertPDFasImage_Path_Description", typeof(Properties.Resources))]
         [IsRequired(true)]
-        [IsFilePathChooser(FileType.file, true)]
+        [IsFilePathChooser(FileType.File, true)]
         public string Path { get; set; }
 
         [LocalizableScreenName("ConvertPDFasImage_PathTo_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("ConvertPDFasImage_PathTo_Description", typeof(Properties.Resources))]
         [IsRequired(true)]
-        [IsFilePathChooser(FileType.folder, true)]
+        [IsFilePathChooser(FileType.Folder, true)]
         public string PathTo { get; set; }
 
         [LocalizableScreenName("PDF_PageIndex_ScreenName", typeof(Properties.Resources))]
@@ -53,7 +53,7 @@ namespace Activities.PDF
             // shifted to 0-based further down.
             var index = PageIndex > 0 ? PageIndex : 0;
             // Rejects zero and negative values before any folder is touched or the file is read.
-            if (Dpi <= 0) throw new ArgumentException(Properties.Resources.ConvertPDFasImage_Dpi_ArgumentException);
+            if (Dpi <= 0) throw new ArgumentException(global::Activities.PDF.Properties.Resources.ConvertPDFasImage_Dpi_ArgumentException);
 
             // If PathTo names an existing file, its parent folder becomes the output folder. This
             // overwrites the PathTo property itself.

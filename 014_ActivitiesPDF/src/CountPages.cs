@@ -18,7 +18,7 @@ namespace Activities.PDF
         [LocalizableScreenName("CountPages_Path_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("CountPages_Path_Description", typeof(Properties.Resources))]
         [IsRequired(true)]
-        [IsFilePathChooser(FileType.file, true)]
+        [IsFilePathChooser(FileType.File, true)]
         public string Path { get; set; }
 
         [LocalizableScreenName("CountPages_Result_ScreenName", typeof(Properties.Resources))]

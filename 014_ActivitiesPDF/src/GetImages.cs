@@ -29,13 +29,13 @@ namespace Activities.PDF
         [LocalizableScreenName("GetImages_PDFPath_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("GetImages_PDFPath_Description", typeof(Properties.Resources))]
         [IsRequired(true)]
-        [IsFilePathChooser(FileType.file, true)]
+        [IsFilePathChooser(FileType.File, true)]
         public string PDFPath { get; set; }
 
         [LocalizableScreenName("GetImages_PathTo_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("GetImages_PathTo_Description", typeof(Properties.Resources))]
         [IsRequired(true)]
-        [IsFilePathChooser(FileType.folder, true)]
+        [IsFilePathChooser(FileType.Folder, true)]
         public string PathTo { get; set; }
 
         [LocalizableScreenName("PDF_PageIndex_ScreenName", typeof(Properties.Resources))]

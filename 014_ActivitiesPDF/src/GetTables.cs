@@ -60,7 +60,6 @@ namespace Activities.PDF
             // ClipPaths is enabled when the document is opened so that ruling lines hidden by
             // clipping are not handed to the table detector.
             using var document = PdfDocument.Open(PDFPath, new ParsingOptions() { ClipPaths = true });
-            var objectExtractor = new ObjectExtractor(document);
             var extractionAlgorithm = new SpreadsheetExtractionAlgorithm();
 
             List<Table> resultTables = new();
@@ -69,7 +68,7 @@ namespace Activities.PDF
                 // With no page list, every page is scanned; PdfPig and Tabula number pages from 1.
                 for (int i = 1; i <= document.NumberOfPages; i++)
                 {
-                    resultTables.AddRange(this.ExtractTables(objectExtractor, extractionAlgorithm, i));
+                    resultTables.AddRange(this.ExtractTables(document, extractionAlgorithm, i));
                 }
             }
             else
@@ -86,7 +85,7 @@ namespace Activities.PDF
                     {
                         // The +1 converts the zero-based user index to Tabula's one-based page
                         // number, so index 0 reads page 1.
-                        resultTables.AddRange(this.ExtractTables(objectExtractor, extractionAlgorithm, pageIndex+1));
+                        resultTables.AddRange(this.ExtractTables(document, extractionAlgorithm, pageIndex+1));
                     }
                 }
             }
@@ -114,10 +113,10 @@ namespace Activities.PDF
             return Resources.GetTables_Representation_Option1;
         }
 
-        private List<Table> ExtractTables(ObjectExtractor objectExtractor,  IExtractionAlgorithm extractionAlgorithm, int pageIndex)
+        private List<Table> ExtractTables(PdfDocument document, IExtractionAlgorithm extractionAlgorithm, int pageIndex)
         {
-            var page = objectExtractor.Extract(pageIndex);
-            return extractionAlgorithm.Extract(page);
+            var page = ObjectExtractor.Extract(document, pageIndex);
+            return extractionAlgorithm.Extract(page).ToList();
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.parser;
 using ExtractionStrategy = Activities.PDF.Enums.ExtractionStrategy;
 using Path = System.IO.Path;
+using PdfReader = iTextSharp.text.pdf.PdfReader;
 using VALVINOR.Core;
 using Activities.ProviderOCR;
 using Activities.PDF.Properties;

@@ -2,6 +2,8 @@ using VALVINOR.Core.Attributes;
 using VALVINOR.Enums;
 using PdfSharp.Pdf.IO;
 using PdfSharp.Pdf;
+using PdfDocument = PdfSharp.Pdf.PdfDocument;
+using PdfReader = PdfSharp.Pdf.IO.PdfReader;
 using Activities.PDF.Core;
 using Activities.PDF.Properties;
 using System.IO;
@@ -122,7 +124,7 @@ namespace Activities.PDF
             // проверка пути
             if (!File.Exists(fullPath))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fullPath));
             }
 
             firstDoc.Save(fullPath);
@@ -137,7 +139,7 @@ namespace Activities.PDF
         {
             // A path with an extension is taken as the target file; any other path is treated as
             // an existing folder.
-            if (Path.HasExtension(path))
+            if (System.IO.Path.HasExtension(path))
             {
                 return new FileInfo(path).FullName;
             }
@@ -154,7 +156,7 @@ namespace Activities.PDF
                 resultFileIndex = unionFilenameRegexMatches.Select(match => Convert.ToInt32(match.Value)).Max() + 1;
             }
 
-            return Path.Combine(path, "Union" + resultFileIndex.ToString() + ".pdf");
+            return System.IO.Path.Combine(path, "Union" + resultFileIndex.ToString() + ".pdf");
         }
     }
 }

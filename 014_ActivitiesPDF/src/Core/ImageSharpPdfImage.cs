@@ -69,7 +69,7 @@ internal sealed class ImageSharpPdfImage : IPdfImage
         // outside the switch throws.
         var depth = PdfHelper.BytesPerPixel(bytes, width, height);
 
-        var image = depth switch
+        Image image = depth switch
         {
             1 => Image.LoadPixelData<A8>(bytes, width, height),
             8 => Image.LoadPixelData<L8>(bytes, width, height),

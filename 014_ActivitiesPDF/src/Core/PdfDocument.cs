@@ -283,16 +283,16 @@ namespace Activities.PDF.Core
                     continue;
 
                 var stream = (iTextSharp.text.pdf.PdfDictionary)obj;
-                if (!stream.Contains(iTextSharp.text.pdf.PdfName.SUBTYPE) || stream.Get(iTextSharp.text.pdf.PdfName.SUBTYPE).ToString() != "/Image")
+                if (!stream.Contains(iTextSharp.text.pdf.PdfName.Subtype) || stream.Get(iTextSharp.text.pdf.PdfName.Subtype).ToString() != "/Image")
                     continue;
 
-                var filter = stream.Get(iTextSharp.text.pdf.PdfName.FILTER).ToString();
-                var width = stream.Get(iTextSharp.text.pdf.PdfName.WIDTH).ToString();
-                var height = stream.Get(iTextSharp.text.pdf.PdfName.HEIGHT).ToString();
+                var filter = stream.Get(iTextSharp.text.pdf.PdfName.Filter).ToString();
+                var width = stream.Get(iTextSharp.text.pdf.PdfName.Width).ToString();
+                var height = stream.Get(iTextSharp.text.pdf.PdfName.Height).ToString();
 
                 if (filter == "/FlateDecode")
                 {
-                    var bytes = iTextSharp.text.pdf.PdfReader.FlateDecode(iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((iTextSharp.text.pdf.PRStream)obj), true);
+                    var bytes = iTextSharp.text.pdf.PdfReader.FlateDecode(iTextSharp.text.pdf.PdfReader.GetStreamBytesRaw((iTextSharp.text.pdf.PrStream)obj), true);
                     var widthValue = int.Parse(width);
                     var heightValue = int.Parse(height);
 

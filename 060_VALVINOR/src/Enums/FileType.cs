@@ -29,5 +29,8 @@ namespace VALVINOR.Enums
         AllWord,
         UnknownType,
         Image,
+        pdf,
+        Script,
+        Open,
     }
 }

@@ -33,5 +33,7 @@ namespace VALVINOR.Enums
         CitrixWindows,
         WindowsGeneral,
         Simulator,
+        WindowsLibre,
+        Web,
     }
 }

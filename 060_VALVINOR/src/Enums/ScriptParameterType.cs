@@ -37,6 +37,20 @@ namespace VALVINOR.Enums
 
         Capture = 0x1000,
 
-        Text = 0x2000
+        Text = 0x2000,
+
+        ReadOnly = 0x4000,
+
+        Result = 0x8000,
+
+        Lock = 0x10000,
+
+        Locked = 0x20000,
+
+        Disable = 0x40000,
+
+        Invisible = 0x80000,
+
+        Folder = 0x100000
     }
 }

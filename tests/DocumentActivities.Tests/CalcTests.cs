@@ -1,0 +1,71 @@
+using System.Data;
+using Activities.OpenOffice.Calc;
+using Activities.OpenOffice.Calc.Builder.Types;
+using VALVINOR;
+using VALVINOR.Core.Base;
+
+namespace DocumentActivities.Tests;
+
+public class CalcTests
+{
+    private static ScriptBuilder Connect() => new ScriptBuilder()
+        .WithScriptVariables("doc", typeof(CalcDocument))
+        .WithScriptVariables("cell", typeof(CalcCell))
+        .WithScriptVariables("table", typeof(DataTable))
+        .WithStep<ConnectCalc>()
+            .WithPropertyValue(nameof(ConnectCalc.FileName), OdfFile.Create(".ods", "application/vnd.oasis.opendocument.spreadsheet",
+                "<office:spreadsheet><table:table table:name=\"Sheet1\"><table:table-column table:number-columns-repeated=\"1024\"/>" +
+                "<table:table-row><table:table-cell office:value-type=\"string\"><text:p>Name</text:p></table:table-cell>" +
+                "<table:table-cell office:value-type=\"float\" office:value=\"5\"><text:p>5</text:p></table:table-cell><table:table-cell table:number-columns-repeated=\"1022\"/></table:table-row>" +
+                "<table:table-row table:number-rows-repeated=\"1048575\"><table:table-cell table:number-columns-repeated=\"1024\"/></table:table-row>" +
+                "</table:table></office:spreadsheet>"))
+            .WithPropertyExpression(nameof(ConnectCalc.Result), "doc");
+
+    private static ScriptBuilder ReadRange(ScriptBuilder builder, string range) => builder
+        .WithStep<ReadRange>()
+            .WithPropertyExpression(nameof(Activities.OpenOffice.Calc.ReadRange.Document), "doc")
+            .WithPropertyValue(nameof(Activities.OpenOffice.Calc.ReadRange.Range), range)
+            .WithPropertyExpression(nameof(Activities.OpenOffice.Calc.ReadRange.ResultAsTable), "table");
+
+    [Fact]
+    public async Task ReadsAndWritesCellsAndRangesThenSaves()
+    {
+        var builder = Connect()
+            .WithStep<ReadCell>().WithOption(0)
+                .WithPropertyExpression(nameof(ReadCell.Document), "doc")
+                .WithPropertyValue(nameof(ReadCell.Cell), "B1")
+                .WithPropertyExpression(nameof(ReadCell.Result), "cell")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "cell.Type + \" \" + cell.GetValue()")
+            .WithStep<WriteCell>().WithOption(0)
+                .WithPropertyExpression(nameof(WriteCell.Document), "doc")
+                .WithPropertyValue(nameof(WriteCell.CellName), "C2")
+                .WithPropertyValue(nameof(WriteCell.TypeOfCell), CalcCellType.Float)
+                .WithPropertyValue(nameof(WriteCell.Value), "2.5");
+        builder = ReadRange(builder, "A1:B1")
+            .WithStep<WriteRange>().WithOption(0)
+                .WithPropertyExpression(nameof(WriteRange.Document), "doc")
+                .WithPropertyExpression(nameof(WriteRange.Range), "table")
+                .WithPropertyValue(nameof(WriteRange.StartCell), "A3")
+            .WithStep<SaveCalc>().WithPropertyExpression(nameof(SaveCalc.Document), "doc")
+            .WithStep<ConnectCalc>()
+                .WithPropertyExpression(nameof(ConnectCalc.FileName), "doc.FilePath")
+                .WithPropertyExpression(nameof(ConnectCalc.Result), "doc");
+        var script = ReadRange(builder, "A1:C3")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
+                "string.Join(\";\", table.Rows.Cast<System.Data.DataRow>().Select(r => string.Join(\"|\", r.ItemArray)))")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "float 5", "Name|5|;||2.5;Name|5|" }, run.Log);
+    }
+
+    [Fact]
+    public async Task BadRangeIsReported()
+    {
+        var run = await RobotRun.RunAsync(ReadRange(Connect(), "A1:").Build());
+
+        Assert.StartsWith("Range is not found error", Assert.Single(run.Errors));
+    }
+}

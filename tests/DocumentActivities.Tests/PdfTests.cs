@@ -1,0 +1,75 @@
+using Activities.PDF;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using VALVINOR;
+
+namespace DocumentActivities.Tests;
+
+public class PdfTests
+{
+    /// <summary>Writes a PDF with one line of text per page.</summary>
+    private static string WritePdf(params string[] pages)
+    {
+        var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".pdf");
+        using var stream = new FileStream(path, FileMode.Create);
+        var document = new Document();
+        PdfWriter.GetInstance(document, stream);
+        document.Open();
+        foreach (var text in pages)
+        {
+            document.NewPage();
+            document.Add(new Paragraph(text));
+        }
+        document.Close();
+        return path;
+    }
+
+    private static ScriptBuilder ReadPage(ScriptBuilder builder, string path, int pageIndex, string result) => builder
+        .WithStep<ReadPDF>().WithOption(0)
+            .WithPropertyValue(nameof(ReadPDF.Path), path)
+            .WithPropertyValue(nameof(ReadPDF.PageIndex), pageIndex)
+            .WithPropertyValue(nameof(ReadPDF.AddnewLine), true)
+            .WithPropertyExpression(nameof(ReadPDF.Result), result);
+
+    [Fact]
+    public async Task ReadsSplitsCountsAndRendersPages()
+    {
+        var path = WritePdf("Page one", "Page two", "Page three");
+        var splitPath = System.IO.Path.ChangeExtension(path, ".part.pdf");
+        var imageFolder = Directory.CreateTempSubdirectory().FullName;
+
+        var builder = new ScriptBuilder()
+            .WithScriptVariables("page", typeof(string))
+            .WithScriptVariables("all", typeof(string))
+            .WithScriptVariables("count", typeof(int));
+        builder = ReadPage(builder, path, 2, "page")
+            .WithStep<SplitPDF>()
+                .WithPropertyValue(nameof(SplitPDF.FromPdfPath), path)
+                .WithPropertyValue(nameof(SplitPDF.ToPdfPath), splitPath)
+                .WithPropertyValue(nameof(SplitPDF.Range), "3:2")
+            .WithStep<CountPages>()
+                .WithPropertyValue(nameof(CountPages.Path), splitPath)
+                .WithPropertyExpression(nameof(CountPages.Result), "count")
+            .WithStep<ConvertPDFasImage>()
+                .WithPropertyValue(nameof(ConvertPDFasImage.Path), splitPath)
+                .WithPropertyValue(nameof(ConvertPDFasImage.PathTo), imageFolder);
+        var script = ReadPage(builder, splitPath, 0, "all").Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal("Page two", run.Variables["page"]);
+        Assert.Equal("2", run.Variables["count"]);
+        Assert.Equal($"Page two{Environment.NewLine}Page three{Environment.NewLine}", run.Variables["all"]);
+        Assert.Equal(new[] { "EVVIVIO PageImage1.png", "EVVIVIO PageImage2.png" },
+            Directory.GetFiles(imageFolder).Select(System.IO.Path.GetFileName).Order());
+    }
+
+    [Fact]
+    public async Task PageIndexPastTheEndIsReported()
+    {
+        var run = await RobotRun.RunAsync(ReadPage(new ScriptBuilder().WithScriptVariables("page", typeof(string)), WritePdf("Only page"), 2, "page").Build());
+
+        Assert.Contains("Error! The received page index is out of the pages index array", Assert.Single(run.Errors));
+    }
+}
