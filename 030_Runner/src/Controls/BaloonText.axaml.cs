@@ -418,7 +418,7 @@ public partial class BaloonText : ReactiveUserControl<BaloonTextViewModel>
         }
     }
 
-    private IObservable<Unit> SetClipboardSelectedTextInteraction(InteractionContext<Unit, Unit> context)
+    private IObservable<Unit> SetClipboardSelectedTextInteraction(IInteractionContext<Unit, Unit> context)
     {
         return Observable.StartAsync(async () =>
         {

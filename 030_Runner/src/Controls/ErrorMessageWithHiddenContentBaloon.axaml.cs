@@ -105,7 +105,7 @@ namespace Runner.Controls
         /// because flyouts may only be touched there, and completes with Unit so the view model's
         /// Handle call can finish.
         /// </summary>
-        private IObservable<Unit> CloseAllFlayoutMenuHandler(InteractionContext<Unit, Unit> context)
+        private IObservable<Unit> CloseAllFlayoutMenuHandler(IInteractionContext<Unit, Unit> context)
         {
             return Observable.Start(() =>
                {

@@ -25,7 +25,7 @@ public class ErrorSimpleMessageBaloon : ReactiveUserControl<ErrorSimpleMessageVi
     internal TextBlock messageSenderTextBlock;
     internal Button expandButton;
     internal HyperlinkList hyperlinkList;
-    internal Path baloonTail;
+    internal Avalonia.Controls.Shapes.Path baloonTail;
 
     public ErrorSimpleMessageBaloon()
     {
@@ -74,7 +74,7 @@ public class ErrorSimpleMessageBaloon : ReactiveUserControl<ErrorSimpleMessageVi
         });
     }
 
-    private IObservable<System.Reactive.Unit> CloseAllFlayoutMenuHandler(InteractionContext<System.Reactive.Unit, System.Reactive.Unit> context)
+    private IObservable<System.Reactive.Unit> CloseAllFlayoutMenuHandler(IInteractionContext<System.Reactive.Unit, System.Reactive.Unit> context)
     {
         // Hiding a flyout must happen on the UI thread, hence the main thread scheduler; SetOutput
         // is called even when no flyout is open so the interaction always completes.
@@ -129,6 +129,6 @@ public class ErrorSimpleMessageBaloon : ReactiveUserControl<ErrorSimpleMessageVi
         messageSenderTextBlock = this.FindNameScope()?.Find<TextBlock>("messageSenderTextBlock");
         expandButton = this.FindNameScope()?.Find<Button>("expandButton");
         hyperlinkList = this.FindNameScope()?.Find<HyperlinkList>("hyperlinkList");
-        baloonTail = this.FindNameScope()?.Find<Path>("baloonTail");
+        baloonTail = this.FindNameScope()?.Find<Avalonia.Controls.Shapes.Path>("baloonTail");
     }
 }

@@ -15,6 +15,7 @@ using ReactiveUI;
 using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.Content;
 using Runner.Core.Statuses;
+using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Controls
 {
@@ -146,7 +147,7 @@ namespace Runner.Controls
         /// be touched there. It sets the output only after both flyouts are handled, so the view
         /// model's interaction completes after they close.
         /// </summary>
-        private IObservable<Unit> CloseAllFlayoutMenuHandler(InteractionContext<Unit, Unit> context)
+        private IObservable<Unit> CloseAllFlayoutMenuHandler(IInteractionContext<Unit, Unit> context)
         {
             return Observable.Start(() =>
             {
@@ -172,7 +173,7 @@ namespace Runner.Controls
         {
             // Copying is never offered once the task has completed or errored, even if CopyEnabled
             // is true. A null ViewModel leaves the copy layout in whatever state it had.
-            if(ViewModel == null || ViewModel.ContactTaskStatus is TaskStatus.Completed or TaskStatus.Error)
+            if(ViewModel == null || ViewModel.ContactTaskStatus is TaskStatus.Complete or TaskStatus.Error)
                 return;
             
             CopyMessageLayout.IsVisible = ViewModel.CopyEnabled;

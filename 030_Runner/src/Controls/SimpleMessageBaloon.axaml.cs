@@ -88,7 +88,7 @@ namespace Runner.Controls
             });
         }
 
-        private IObservable<Unit> CloseAllFlayoutMenuHandler(InteractionContext<Unit, Unit> context)
+        private IObservable<Unit> CloseAllFlayoutMenuHandler(IInteractionContext<Unit, Unit> context)
         {
             // Running on the main-thread scheduler lets the handler touch the flyout even when the
             // interaction is raised from another thread. The output is set whether or not a flyout

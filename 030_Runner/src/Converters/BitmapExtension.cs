@@ -6,7 +6,7 @@ namespace Runner.Converters;
 
 public static class BitmapExtension
 {
-    public static Bitmap ConvertByteArrayToBitmap(byte[] array)
+    public static Bitmap ConvertByteArrayToBitmap(this byte[] array)
     {
         return new Bitmap(new MemoryStream(array));
     }
@@ -30,6 +30,6 @@ public static class BitmapExtension
             newPixelSize = new PixelSize((int)(newSize.Height * imgToResize.Size.AspectRatio), newSize.Height);
         }
         
-        return imgToResize.CreateScaledBitmap(pixelSize: newPixelSize);
+        return imgToResize.CreateScaledBitmap(newPixelSize);
     }
 }

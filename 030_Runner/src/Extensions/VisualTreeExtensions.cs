@@ -29,7 +29,7 @@ public static class VisualTreeExtensions
     /// Depth-first search that returns the first T found, either among the listed children or
     /// inside earlier siblings' subtrees.
     /// </summary>
-    public static T? GetChild<T>(IAvaloniaList<Avalonia.Visual> childs) where T : Control
+    public static T? GetChild<T>(this IAvaloniaList<Avalonia.Visual> childs) where T : Control
     {
         T? searchedControl = null;
 

@@ -81,7 +81,7 @@ public partial class EditLocalTaskContactView : ReactiveWindow<EditLocalTaskCont
             });
     }
 
-    private IObservable<Rxn.Unit> CloseWindowInteraction(InteractionContext<Rxn.Unit, Rxn.Unit> interaction)
+    private IObservable<Rxn.Unit> CloseWindowInteraction(IInteractionContext<Rxn.Unit, Rxn.Unit> interaction)
     {
         return Observable.Start(() =>
         {
@@ -92,7 +92,7 @@ public partial class EditLocalTaskContactView : ReactiveWindow<EditLocalTaskCont
         }, RxApp.MainThreadScheduler);
     }
 
-    private async Task<IObservable<Rxn.Unit>> ShowFileDialogInteraction(InteractionContext<FileDialogArgs, string> interaction)
+    private async Task<IObservable<Rxn.Unit>> ShowFileDialogInteraction(IInteractionContext<FileDialogArgs, string> interaction)
     {
         var args = interaction.Input;
         var topLevel = TopLevel.GetTopLevel(this);

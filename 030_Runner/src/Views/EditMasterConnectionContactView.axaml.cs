@@ -152,7 +152,7 @@ namespace Runner.Views
 
             CheckData();
         }
-        private IObservable<Unit> CloseWindowInteraction(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> CloseWindowInteraction(IInteractionContext<Unit, Unit> interaction)
         {
             // Runs on the UI thread because Close must be called there. The output is set before
             // closing so the awaiting caller of the interaction completes.

@@ -135,7 +135,7 @@ public class EditMasterTaskContactView : ReactiveWindow<EditMasterTaskContactVie
         }
     }
 
-    private IObservable<Unit> CloseWindowInteraction(InteractionContext<Unit, Unit> interaction)
+    private IObservable<Unit> CloseWindowInteraction(IInteractionContext<Unit, Unit> interaction)
     {
         return System.Reactive.Linq.Observable.Start(() =>
         {
@@ -147,7 +147,7 @@ public class EditMasterTaskContactView : ReactiveWindow<EditMasterTaskContactVie
     }
 
     private async System.Threading.Tasks.Task<IObservable<Unit>> ShowFileDialogInteraction(
-        InteractionContext<FileDialogArgs, string> interaction)
+        IInteractionContext<FileDialogArgs, string> interaction)
     {
         var args = interaction.Input;
         var storageProvider = TopLevel.GetTopLevel(this);

@@ -150,7 +150,7 @@ public partial class EditMasterTaskImpactContactView : ReactiveWindow<EditMaster
 
     #region EventHandlers
 
-    private IObservable<Unit> CloseWindowInteraction(InteractionContext<Unit, Unit> interaction)
+    private IObservable<Unit> CloseWindowInteraction(IInteractionContext<Unit, Unit> interaction)
     {
         // The output is set before Close so the awaiting interaction completes. Both steps run on
         // the UI scheduler because closing a window must happen on the UI thread.
@@ -161,7 +161,7 @@ public partial class EditMasterTaskImpactContactView : ReactiveWindow<EditMaster
         }, RxApp.MainThreadScheduler);
     }
 
-    private async Task<IObservable<Unit>> ShowFileDialogInteraction(InteractionContext<FileDialogArgs, string> interaction)
+    private async Task<IObservable<Unit>> ShowFileDialogInteraction(IInteractionContext<FileDialogArgs, string> interaction)
     {
         var fileDialogArgs = interaction.Input;
         var topLevel = GetTopLevel(this);

@@ -17,6 +17,7 @@ using Avalonia.Media.Immutable;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Reactive;
+using ReactiveUI;
 using Runner.Core.Statuses;
 using Runner.Core.Contacts;
 using Runner.Views.Contacts.Connections;
@@ -41,7 +42,7 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
     /// gets its output through the finally block, even when a step throws, so the caller awaiting
     /// the interaction never hangs.
     /// </summary>
-    async Task DoSendButtonAnimateAsync(InteractionContext<Unit, Unit> interaction)
+    async Task DoSendButtonAnimateAsync(IInteractionContext<Unit, Unit> interaction)
     {
         try
         {

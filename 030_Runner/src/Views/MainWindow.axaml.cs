@@ -29,7 +29,6 @@ using Runner.Core.Arguments;
 using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using Avalonia.Controls.Presenters;
-using AlternTexts = Runner.Core.ViewModels.Contacts.AlternTextsContactViewModelBase;
 using Runner.Core.ViewModels.Contacts.Custom;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Core.ViewModels.Contacts.Impacts;
@@ -39,7 +38,6 @@ using Runner.Views.Contacts.Custom;
 using Runner.Views.Contacts.Impacts;
 using Runner.Views.Contacts.Tasks;
 using Runner.Views.Contacts.Connections;
-using AlternTextListBox = Runner.Controls.AlternTextListBox;
 using ReactiveUI.Validation.Extensions;
 using ReactiveUI.Validation.Contexts;
 using Runner.Controls;
@@ -509,7 +507,7 @@ namespace Runner.Views
         {
             if (e.GetCurrentPoint(this).Properties.PointerUpdateKind == PointerUpdateKind.LeftButtonReleased)
             {
-                ProcessHelper.StartAndDispose(Resources.MainWindow_KnowledgeBase_Url.ToString(), null);
+                ProcessHelper.StartAndDispose(LocalizationUI.Resources.MainWindow_KnowledgeBase_Url.ToString(), null);
             }
         }
 
@@ -524,7 +522,7 @@ namespace Runner.Views
         /// lowered after it closes. Cancel returns the input unchanged, so the caller always gets
         /// an output.
         /// </summary>
-        private IObservable<Unit> ShowSettingsDialog(InteractionContext<AllSettingsWindowData, AllSettingsWindowData> interaction)
+        private IObservable<Unit> ShowSettingsDialog(IInteractionContext<AllSettingsWindowData, AllSettingsWindowData> interaction)
         {
             return Observable
                 .FromAsync(async () =>
@@ -539,7 +537,7 @@ namespace Runner.Views
                         };
                     await settingsWindow.ShowDialog(this);
 
-                    if (settingsWindow.ViewModel.DialogResult == DialogResult.OK)
+                    if (settingsWindow.ViewModel.DialogResult == DialogResult.Ok)
                     {
                         // Only the settings model comes from the dialog. DisplayedData is passed
                         // through from the input.
@@ -560,7 +558,7 @@ namespace Runner.Views
                     return Unit.Default;
                 }, RxApp.MainThreadScheduler);
         }
-        private IObservable<Unit> ShowMessageBox(InteractionContext<MessageBoxArgs, DialogResult> interaction)
+        private IObservable<Unit> ShowMessageBox(IInteractionContext<MessageBoxArgs, DialogResult> interaction)
         {
             // The view is created when the handler runs, before subscription. The dialog itself
             // opens only when the returned observable is subscribed.
@@ -583,7 +581,7 @@ namespace Runner.Views
                 }
                 , RxApp.MainThreadScheduler);
         }
-        private IObservable<Unit> ShowMessageBoxWithCheckbox(InteractionContext<MessageBoxArgsWithOption, DialogResult> interaction)
+        private IObservable<Unit> ShowMessageBoxWithCheckbox(IInteractionContext<MessageBoxArgsWithOption, DialogResult> interaction)
         {
             var settingsWindow = new MessageBoxWithCheckboxView
             {
@@ -608,7 +606,7 @@ namespace Runner.Views
         /// Setting SelectedIndex raises the list's selection change, so the usual contact-switch
         /// handling runs. Input is a list index, not a guid.
         /// </summary>
-        private IObservable<Unit> SwitchSelectedContact(InteractionContext<int, Unit> interaction)
+        private IObservable<Unit> SwitchSelectedContact(IInteractionContext<int, Unit> interaction)
         {
             this.contactItemsControl.SelectedIndex = interaction.Input;
             interaction.SetOutput(Unit.Default);
@@ -620,7 +618,7 @@ namespace Runner.Views
         /// "json" become "*.xml" and "*.json". If there is no top level or the picker is cancelled,
         /// the input file name is returned unchanged.
         /// </summary>
-        private async Task<IObservable<Unit>> ShowFileDialog(InteractionContext<FileDialogArgs, string> interaction)
+        private async Task<IObservable<Unit>> ShowFileDialog(IInteractionContext<FileDialogArgs, string> interaction)
         {
             var input = interaction.Input;
             var topLevel = TopLevel.GetTopLevel(this);
@@ -644,7 +642,7 @@ namespace Runner.Views
 
                 var pickerOptions = new FilePickerOpenOptions
                 {
-                    Title = Resources.FileDialog_ChooseFile,
+                    Title = LocalizationUI.Resources.FileDialog_ChooseFile,
                     AllowMultiple = false,
                     FileTypeFilter = filters,
                 };
@@ -663,7 +661,7 @@ namespace Runner.Views
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowMasterTasksWindow(InteractionContext<MasterTasksViewModel, MasterTasksViewModel> interaction)
+        private IObservable<Unit> ShowMasterTasksWindow(IInteractionContext<MasterTasksViewModel, MasterTasksViewModel> interaction)
         {
             return Observable
                 .FromAsync(async () =>

@@ -1,6 +1,9 @@
 using Runner.Core.Contacts.Connections;
 using Runner.Core.Contacts.Impacts;
+using Runner.Core.Contacts;
 using Runner.Core.Contacts.Tasks;
+using Runner.Core.Util;
+using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts;
 using Runner.Core.ViewModels.Contacts.Runner;
@@ -23,135 +26,72 @@ namespace Runner.Views
     public partial class MainWindow
         : ReactiveWindow<MainWindowViewModel>
     {        
+        // The four edit handlers open the Edit*ContactView windows with their Edit*ViewModels (as in MainWindow.5):
+        // the ConnectionView/MasterTaskView/MasterTaskImpactView/LocalTaskView variant these methods first named
+        // exists nowhere, and the contact fields it copied are not on the contact classes.
         private System.IObservable<System.Reactive.Unit>
-        ShowMasterConnectionWindow(InteractionContext<MasterConnectionContact, MasterConnectionContact> interaction)
+        ShowMasterConnectionWindow(IInteractionContext<MasterConnectionContact, MasterConnectionContact> interaction)
+        {
+            var vm = new EditMasterConnectionViewModel(interaction.Input, ContactNames());
+            return ShowEditContactDialog(interaction, vm, new EditMasterConnectionContactView { ViewModel = vm });
+        }
+
+        private System.IObservable<System.Reactive.Unit>
+        EditMasterTaskContact(IInteractionContext<MasterTaskContact, MasterTaskContact> interaction)
+        {
+            // Also passes the project file names of existing master task contacts.
+            var vm = new EditMasterTaskContactViewModel(interaction.Input, ContactNames(), ProjectFileNames<MasterTaskContactViewModel>());
+            return ShowEditContactDialog(interaction, vm, new EditMasterTaskContactView { ViewModel = vm });
+        }
+
+        private System.IObservable<System.Reactive.Unit>
+        EditMasterTaskImpactContact(IInteractionContext<MasterTaskImpactContact, MasterTaskImpactContact> interaction)
+        {
+            var vm = new EditMasterTaskImpactContactViewModel(interaction.Input, ContactNames());
+            return ShowEditContactDialog(interaction, vm, new EditMasterTaskImpactContactView { ViewModel = vm });
+        }
+
+        private System.IObservable<System.Reactive.Unit>
+        EditLocalTaskContact(IInteractionContext<LocalTaskContact, LocalTaskContact> interaction)
+        {
+            var vm = new EditLocalTaskContactViewModel(interaction.Input, ContactNames(), ProjectFileNames<LocalTaskContactViewModel>());
+            return ShowEditContactDialog(interaction, vm, new EditLocalTaskContactView { ViewModel = vm });
+        }
+
+        /// <summary>
+        /// Shades the window while the modal edit dialog is open. Any result but Yes hands the unchanged input back,
+        /// so the caller always gets an output and keeps the original contact on cancel.
+        /// </summary>
+        private System.IObservable<System.Reactive.Unit> ShowEditContactDialog<TContact>(
+            IInteractionContext<TContact, TContact> interaction, EditContactViewModelBase<TContact> vm, Window view)
+            where TContact : IContact
         => Observable
             .FromAsync(async () =>
             {
-                var dialog = new ConnectionView
+                blackOut.Background = new SolidColorBrush(ColorGetter.GetColor("Blackout", ColorType.Background));
+                blackOut.ZIndex = _zIndexShadow;
+                try
                 {
-                    ViewModel = new ConnectionViewModel(interaction.Input)
-                };
-                // The dialog result string is ignored: the output is built from the input model
-                // whatever way the dialog was closed, so edits made through the view model are
-                // kept even on cancel.
-                var result = await dialog.ShowDialog<string>(this);
-                var model = interaction.Input;
-                // A new contact is returned rather than the input instance, so the caller receives
-                // a distinct object; collections such as MasterStatuses are assigned by reference
-                // and stay shared with the input.
-                interaction.SetOutput(new MasterConnectionContact
+                    view.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    await view.ShowDialog(this);
+                }
+                catch
                 {
-                    Guid = model.Guid,
-                    Name = model.Name,
-                    Address = model.Address,
-                    Login = model.Login,
-                    Password = model.Password,
-                    Token = model.Token,
-                    Description = model.Description,
-                    MasterStatuses = model.MasterStatuses
-                });
-                return System.Reactive.Unit.Default;
-            }, RxApp.MainThreadScheduler);        
-        
-        private System.IObservable<System.Reactive.Unit>
-        EditMasterTaskContact(InteractionContext<MasterTaskContact, MasterTaskContact> interaction)
-        => Observable
-            .FromAsync(async () =>
-            {
-                var dialog = new MasterTaskView
-                {
-                    ViewModel = new MasterTaskViewModel(interaction.Input)
-                };
-                var result = await dialog.ShowDialog<string>(this);
-                var model = interaction.Input;
-                // Same pattern as the connection dialog: the dialog result is ignored and a new
-                // contact is copied from the edited input, with statuses, statistics and
-                // parameters shared by reference.
-                interaction.SetOutput(new MasterTaskContact
-                {
-                    Guid = model.Guid,
-                    Name = model.Name,
-                    TaskName = model.TaskName,
-                    ConnectionGuid = model.ConnectionGuid,
-                    TaskGuid = model.TaskGuid,
-                    ExecutionLockerType = model.ExecutionLockerType,
-                    ExecutionCallNumber = model.ExecutionCallNumber,
-                    ExecutionCallTime = model.ExecutionCallTime,
-                    ExecutionRunningType = model.ExecutionRunningType,
-                    Description = model.Description,
-                    TaskStatuses = model.TaskStatuses,
-                    TaskDurationStatistic = model.TaskDurationStatistic,
-                    TaskParameters = model.TaskParameters
-                });
+                }
+                interaction.SetOutput(vm.DialogResult is DialogResult.Yes ? vm.Contact : interaction.Input);
+                blackOut.Background = new SolidColorBrush(ColorGetter.GetColor("Transparent", ColorType.Background));
+                blackOut.ZIndex = _zIndexTransparent;
                 return System.Reactive.Unit.Default;
             }, RxApp.MainThreadScheduler);
-        
+
+        private System.Collections.Generic.List<string> ContactNames()
+            => ViewModel?.Contacts.Select(x => x.DisplayName).ToList();
+
+        private System.Collections.Generic.List<string> ProjectFileNames<TViewModel>()
+            => ViewModel?.Contacts.OfType<TViewModel>().Select(x => (x as ContactViewModel)?.Contact as ITaskContact).Select(x => x?.ProjectFilename).ToList();
+
         private System.IObservable<System.Reactive.Unit>
-        EditMasterTaskImpactContact(InteractionContext<MasterTaskImpactContact, MasterTaskImpactContact> interaction)
-        => Observable
-            .FromAsync(async () =>
-            {
-                var dialog = new MasterTaskImpactView
-                {
-                    ViewModel = new MasterTaskImpactViewModel(interaction.Input)
-                };
-                var result = await dialog.ShowDialog<string>(this);
-                var model = interaction.Input;                
-                // Copies every impact field from the edited input into a new contact regardless of
-                // how the dialog closed; statuses and parameters remain the same references as in
-                // the input.
-                interaction.SetOutput(new MasterTaskImpactContact
-                {
-                    Guid = model.Guid,
-                    Name = model.Name,
-                    LocalApplicationName = model.LocalApplicationName,
-                    LocalApplicationWindowEventType = model.LocalApplicationWindowEventType,
-                    LocalApplicationNameImpactCondition = model.LocalApplicationNameImpactCondition,
-                    LocalApplicationNameImpactType = model.LocalApplicationNameImpactType,
-                    LocalApplicationWindowCloseEventType = model.LocalApplicationWindowCloseEventType,
-                    LocalImpactConnectionGuid = model.LocalImpactConnectionGuid,
-                    LocalApplicationWindowClosePid = model.LocalApplicationWindowClosePid,
-                    LocalApplicationWindowEventPid = model.LocalApplicationWindowEventPid,
-                    LocalParentTaskGuid = model.LocalParentTaskGuid,
-                    LocalParentTaskConditionResult = model.LocalParentTaskConditionResult,
-                    Description = model.Description,
-                    ImpactStatuses = model.ImpactStatuses,
-                    ImpactParameters = model.ImpactParameters
-                });
-                return System.Reactive.Unit.Default;
-            }, RxApp.MainThreadScheduler);
-        
-        private System.IObservable<System.Reactive.Unit>
-        EditLocalTaskContact(InteractionContext<LocalTaskContact, LocalTaskContact> interaction)
-        => Observable
-            .FromAsync(async () =>
-            {
-                var vm = interaction.Input;
-                // Unlike the other editors, the view receives the contact directly rather than a
-                // view model wrapping it.
-                var dialog = new LocalTaskView(vm);
-                var result = await dialog.ShowDialog<string>(this);
-                interaction.SetOutput(new LocalTaskContact
-                {
-                    Guid = vm.Guid,
-                    Name = vm.Name,
-                    TaskName = vm.TaskName,
-                    TaskGuid = vm.TaskGuid,
-                    ExecutionLockerType = vm.ExecutionLockerType,
-                    ExecutionCallNumber = vm.ExecutionCallNumber,
-                    ExecutionCallTime = vm.ExecutionCallTime,
-                    ExecutionRunningType = vm.ExecutionRunningType,
-                    Description = vm.Description,
-                    TaskStatuses = vm.TaskStatuses,
-                    TaskDurationStatistic = vm.TaskDurationStatistic,
-                    TaskParameters = vm.TaskParameters
-                });
-                return System.Reactive.Unit.Default;
-            }, RxApp.MainThreadScheduler);
-        
-        private System.IObservable<System.Reactive.Unit>
-        RunSendAnimationHandler(InteractionContext<System.Reactive.Unit, System.Reactive.Unit> interaction)
+        RunSendAnimationHandler(IInteractionContext<System.Reactive.Unit, System.Reactive.Unit> interaction)
         {
             // A previous animation that is still running is cancelled first, so at most one border
             // animation is driven by the current token; the old source is replaced without being
@@ -180,7 +120,7 @@ namespace Runner.Views
         }
         
         private System.IObservable<System.Reactive.Unit>
-        ChangeCommandsIcon(InteractionContext<bool, System.Reactive.Unit> interaction)
+        ChangeCommandsIcon(IInteractionContext<bool, System.Reactive.Unit> interaction)
         => Observable
             .Start(() =>
             {

@@ -98,7 +98,7 @@ namespace Runner.Views
         }
 
 
-        private IObservable<Unit> CloseWindowInteraction(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> CloseWindowInteraction(IInteractionContext<Unit, Unit> interaction)
         {
             // Output is set before Close so the awaiting interaction completes; both run on the
             // main thread scheduler because the window may only be closed from the UI thread.
@@ -119,16 +119,16 @@ namespace Runner.Views
         {
             switch(status)
             {
-                case ConnectionStatus.CONNECTED:
+                case ConnectionStatus.Connected:
                     return this.FindResource("CanvasConnectedIcon") as Canvas;
 
-                case ConnectionStatus.CONNECTING:
+                case ConnectionStatus.Connecting:
                     return this.FindResource("CanvasConnectingIcon") as Canvas;
 
-                case ConnectionStatus.DISCONNECTED:
+                case ConnectionStatus.Disconnected:
                     return this.FindResource("CanvasDisconnectedIcon") as Canvas;
 
-                case ConnectionStatus.INACTIVE:
+                case ConnectionStatus.Inactive:
                     return this.FindResource("CanvasInactiveIcon") as Canvas;
 
                 default:

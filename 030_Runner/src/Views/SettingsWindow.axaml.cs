@@ -77,7 +77,7 @@ public partial class SettingsWindow : ReactiveWindow<SettingsViewModel>
     }
 
     private IObservable<Unit> CloseWindowInteraction(
-        InteractionContext<Unit, Unit> interaction)
+        IInteractionContext<Unit, Unit> interaction)
     {
         // Runs on the UI thread because Close must be called there; the output is set before
         // closing so the awaiting command is not left pending.

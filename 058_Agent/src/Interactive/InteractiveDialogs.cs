@@ -1,18 +1,5 @@
-// The interactive activities' dialogs (Activities.Interactive) belong to an activities package that is
-// absent; App registers the agent's WPF implementations of them for the robots it runs.
-namespace Activities.Interactive
-{
-    /// <summary>The message box an interactive activity shows.</summary>
-    public class MessageBox
-    {
-    }
-
-    /// <summary>The input box an interactive activity shows.</summary>
-    public class InputBox
-    {
-    }
-}
-
+// App registers the agent's WPF dialogs for the interactive activities' MessageBox and InputBox
+// (Activities.Interactive, in 060_VALVINOR) for the robots it runs.
 namespace Interactive.WPF
 {
     using VALVINOR.Core;

@@ -20,7 +20,12 @@ public class OpenFileDialogFilter
 public enum DialogArgsFileType
 {
     EvvivioProject,
-    Image
+    Image,
+    OpenFile,
+    OpenImageFile,
+    Folder,
+    Png,
+    Icon
 }
 
 /// <summary>

@@ -20,7 +20,7 @@ namespace Runner.Core.Contacts.Tasks
 
         List<IRobotLaunch> Launches { get; set; }
 
-        DateTime LastLaunchDateTime { get; set; }
+        DateTime? LastLaunchDateTime { get; set; }
 
         DateTime NextLaunchDateTime { get; set; }
 
@@ -51,7 +51,7 @@ namespace Runner.Core.Contacts.Tasks
         public List<IRobotLaunch> Launches { get; set; } = new();
 
         [JsonProperty]
-        public DateTime LastLaunchDateTime { get; set; }
+        public DateTime? LastLaunchDateTime { get; set; }
 
         [JsonProperty]
         public DateTime NextLaunchDateTime { get; set; }

@@ -8,5 +8,6 @@ public enum MessageBoxButtons
     Ok,
     YesNo,
     OkCancel,
-    YesNoCancel
+    YesNoCancel,
+    Cancel
 }

@@ -18,12 +18,12 @@ namespace Runner.Core.ViewModels
         public ChatViewModel(Guid contactGuid, ReactiveCommand<Unit, Unit> loadPartialHistoryCommand)
         {
             ContactGuid = contactGuid;
-            LoadPartialHistoryCommand = loadPartialHistoryCommand;
+            LoadMessagesCommand = loadPartialHistoryCommand;
         }
 
         public Guid ContactGuid { get; }
 
-        public ReactiveCommand<Unit, Unit> LoadPartialHistoryCommand { get; }
+        public ReactiveCommand<Unit, Unit> LoadMessagesCommand { get; }
 
         public ObservableCollection<MessageViewModel> Messages { get; } = new();
 

@@ -26,6 +26,9 @@ namespace Runner.Core.ViewModels
     {
         private readonly List<string> _otherNames;
 
+        /// <summary>The dialog type the contact's edit view picks an icon under (each view names its own).</summary>
+        protected virtual DialogArgsFileType IconFileType => DialogArgsFileType.Image;
+
         protected EditContactViewModelBase(T contact, List<string>? contactNames)
         {
             Contact = contact;
@@ -34,7 +37,7 @@ namespace Runner.Core.ViewModels
             Description = contact.Description;
             DisplayIconLetters = contact.DisplayStyle?.IconLetters;
             IconPath = contact.DisplayStyle?.IconPath;
-            DisplayIconBackgroundIndex = Math.Max(0, Array.IndexOf(IconHelper.GetArrayByteColors(), contact.DisplayStyle?.IconBackground));
+            DisplayIconBackgroundIndex = Math.Max(0, Array.IndexOf(IconHelper.GetArrayColors(), contact.DisplayStyle?.IconBackground));
             TaskIcon = IconHelper.GetIcon(contact.DisplayStyle);
 
             this.WhenAnyValue(x => x.DisplayName).Subscribe(name => IsNameOccupied = _otherNames.Contains(name ?? string.Empty));
@@ -52,7 +55,7 @@ namespace Runner.Core.ViewModels
             });
             ChangeIconPathCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                var args = new FileDialogArgs { FileName = IconPath ?? string.Empty, FileType = DialogArgsFileType.Image };
+                var args = new FileDialogArgs { FileName = IconPath ?? string.Empty, FileType = IconFileType };
                 var filter = new OpenFileDialogFilter { FilterName = "Images" };
                 filter.Extensions.AddRange(PathBuilder.ImageExtensions);
                 args.Filters.Add(filter);
@@ -86,7 +89,7 @@ namespace Runner.Core.ViewModels
 
         protected virtual void Apply()
         {
-            var colors = IconHelper.GetArrayByteColors();
+            var colors = IconHelper.GetArrayColors();
             Contact.DisplayStyle = new DisplayStyle
             {
                 DisplayName = DisplayName,
@@ -102,6 +105,8 @@ namespace Runner.Core.ViewModels
     {
         private readonly List<string> _otherProjects;
 
+        protected override DialogArgsFileType IconFileType => DialogArgsFileType.OpenImageFile;
+
         public EditLocalTaskContactViewModel(LocalTaskContact contact, List<string>? contactNames, List<string>? projectFileNames)
             : base(contact, contactNames)
         {
@@ -111,7 +116,7 @@ namespace Runner.Core.ViewModels
             this.WhenAnyValue(x => x.ProjectPath).Subscribe(path => DisplayProjectPath = PathBuilder.BuildDisplayPath(path ?? string.Empty, 60));
             ChangeProjectPathCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                var args = new FileDialogArgs { FileName = ProjectPath ?? string.Empty, FileType = DialogArgsFileType.EvvivioProject };
+                var args = new FileDialogArgs { FileName = ProjectPath ?? string.Empty, FileType = DialogArgsFileType.OpenFile };
                 var filter = new OpenFileDialogFilter { FilterName = "Projects" };
                 filter.Extensions.AddRange(PathBuilder.EvvivioProjectExtensions);
                 args.Filters.Add(filter);
@@ -188,6 +193,8 @@ namespace Runner.Core.ViewModels
 
     public class EditMasterTaskImpactContactViewModel : EditContactViewModelBase<MasterTaskImpactContact>
     {
+        protected override DialogArgsFileType IconFileType => DialogArgsFileType.Icon;
+
         public EditMasterTaskImpactContactViewModel(MasterTaskImpactContact contact, List<string>? contactNames)
             : base(contact, contactNames)
         {

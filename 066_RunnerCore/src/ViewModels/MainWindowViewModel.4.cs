@@ -102,6 +102,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
     private async Task SendMessageToChatAsync(string chatMessage)
     {
+        _sentMessageIndex = -1;
         // An empty message is still sent to a task that is waiting, so the user can answer a
         // robot's question with an empty value; for every other contact it is ignored.
         if (string.IsNullOrWhiteSpace(chatMessage) &&

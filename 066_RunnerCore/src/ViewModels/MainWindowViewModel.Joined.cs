@@ -26,6 +26,28 @@ public partial class MainWindowViewModel
 {
     public IUnreadMessageService UnreadMessageService => _unreadMessageService;
 
+    private int _sentMessageIndex = -1;
+
+    /// <summary>
+    /// Up in the input: the previous text the user sent in the active chat (newest first).
+    /// </summary>
+    public void GetUpperMessage() => StepSentMessage(1);
+
+    /// <summary>
+    /// Down in the input: the next newer sent text; past the newest the input empties.
+    /// </summary>
+    public void GetDownerMessage() => StepSentMessage(-1);
+
+    private void StepSentMessage(int step)
+    {
+        var sent = ActiveChatViewModel?.Messages.Where(x => x.SenderType == MessageSenderType.User)
+            .Select(x => x.Message.FirstTextContent?.TextMessage).Where(x => !string.IsNullOrEmpty(x)).Reverse().ToList();
+        if (sent == null || sent.Count == 0)
+            return;
+        _sentMessageIndex = Math.Clamp(_sentMessageIndex + step, -1, sent.Count - 1);
+        ChatMessage = _sentMessageIndex < 0 ? string.Empty : sent[_sentMessageIndex];
+    }
+
     /// <summary>
     /// The Runner contact first, then the stored contacts (connections, tasks, impacts), then the
     /// custom contacts; the Runner contact is selected.

@@ -17,6 +17,8 @@ namespace Runner.Core.Models.Parameters
         public string ScriptFilePath { get; set; }
         public ScriptParameterType Flags { get; set; }
         public string Name { get; set; }
+        /// <summary>The name shown to the user: the script's description of the parameter, else its name.</summary>
+        public string NameUI => string.IsNullOrWhiteSpace(Parameter?.Description) ? Name : Parameter.Description;
         /// <summary>The value as a C# expression.</summary>
         public string Value { get => _value; set => this.RaiseAndSetIfChanged(ref _value, value); }
         /// <summary>A second part of the value (the time of a date parameter).</summary>

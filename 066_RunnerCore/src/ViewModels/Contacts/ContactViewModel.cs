@@ -56,7 +56,7 @@ namespace Runner.Core.ViewModels.Contacts
         [Reactive] public string? Description { get; set; }
         [Reactive] public byte[] ContactIcon { get; set; }
         [Reactive] public DateTime LastMessageDateTime { get; set; }
-        [Reactive] public DateTime LastLaunchDateTime { get; set; }
+        [Reactive] public DateTime? LastLaunchDateTime { get; set; }
         [Reactive] public DateTime NextLaunchDateTime { get; set; }
         [Reactive] public string LastMessageDateTimeText { get; set; }
         [Reactive] public int UnreadMessagesCount { get; set; }

@@ -65,7 +65,7 @@ namespace Runner.Views.Contacts.Connections
 
         private void ShowMenuButton_PointerPressed(object? sender, PointerPressedEventArgs e)
         {
-            var point = e.GetCurrentPoint(sender);
+            var point = e.GetCurrentPoint(sender as Avalonia.Visual);
 
             if (point.Properties.IsRightButtonPressed && sender is Button)
             {

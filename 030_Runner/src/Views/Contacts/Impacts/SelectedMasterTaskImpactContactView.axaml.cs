@@ -171,7 +171,7 @@ public class SelectedMasterTaskImpactContactView : ReactiveUserControl<MasterTas
             MasterTaskImpactStatus.Inactive => this.FindResource("CanvasInactiveIcon") as Avalonia.Controls.Canvas,
             MasterTaskImpactStatus.InProcess => null,
             MasterTaskImpactStatus.Running => this.FindResource("CanvasRunningIcon") as Avalonia.Controls.Canvas,
-            MasterTaskImpactStatus.Completed => this.FindResource("CanvasCompleteIcon") as Avalonia.Controls.Canvas,
+            MasterTaskImpactStatus.Complete => this.FindResource("CanvasCompleteIcon") as Avalonia.Controls.Canvas,
             MasterTaskImpactStatus.Failed => this.FindResource("CanvasFailedIcon") as Avalonia.Controls.Canvas,
             MasterTaskImpactStatus.TimedOut => this.FindResource("CanvasTimedOutIcon") as Avalonia.Controls.Canvas,
             MasterTaskImpactStatus.Canceled => this.FindResource("CanvasCanceledIcon") as Avalonia.Controls.Canvas,

@@ -14,5 +14,7 @@ public enum StylizedTextType
     Underline = 0x4,
     Image = 0x8,
     Foreground = 0x10,
-    Background = 0x20
+    Background = 0x20,
+    DotedUnderline = 0x40,
+    Small = 0x80
 }

@@ -5,6 +5,6 @@ namespace Runner.Core.Models.Messages.MessagesManagement
     /// </summary>
     public enum MessageSenderType
     {
-        System, Runner, User, Robot, CustomContact
+        System, Runner, User, Robot, CustomContact, RunnerComment, Long, Contact
     }
 }

@@ -21,12 +21,12 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
 
         public new MasterTaskContact Contact => (MasterTaskContact)_model;
 
-        [ReactiveUI.Fody.Helpers.Reactive] public string AdditionalInfoText { get; set; }
-        [ReactiveUI.Fody.Helpers.Reactive] public string StoredConnectionName { get; set; }
+        [ReactiveUI.Fody.Helpers.Reactive] public string AdditionalInfo { get; set; }
+        [ReactiveUI.Fody.Helpers.Reactive] public string MasterConnectionInfo { get; set; }
 
         /// <summary>Shows the downloaded project version.</summary>
-        public void UpdateAdditionalInfo() => AdditionalInfoText = Contact.Version;
+        public void UpdateAdditionalInfo() => AdditionalInfo = Contact.Version;
 
-        public void UpdateStoredConnectionName() => StoredConnectionName = Contact.StoredMasterConnectionName;
+        public void UpdateStoredConnectionName() => MasterConnectionInfo = Contact.StoredMasterConnectionName;
     }
 }
