@@ -29,7 +29,6 @@ using GPT.Core;
 using Images.Core.Extensions;
 using KeyboardLayouts;
 using Microsoft.Extensions.DependencyInjection;
-using Evvivio.Common.Logging;
 using Evvivio.Common.Services;
 using ObsaNex.Assemblies;
 using ObsaNex.Helpers.Extensions;

@@ -51,6 +51,9 @@ public static class BootstrapDI {
 
     private static Type? _defaultPropertyView = null;
 
+#if BOOTSTRAPDI_SPLAT_INITIALIZE
+    // Never called: registers through the Splat DI generator's no-op shells (SplatRegistrations); App.ConfigureServices
+    // is the registration the program makes. RegisterMVVM and RegisterPropertyViews below are App's.
     public static void Initialize() {
 
         // Lazy singletons are created on first request and then shared for the whole session.
@@ -83,6 +86,7 @@ public static class BootstrapDI {
         // Must run after all registrations so they are wired into the container.
         SplatRegistrations.SetupIOC();
     }
+#endif
 
     /// <summary>
     /// Registers every concrete IViewFor&lt;T&gt; implementation and its view model from the

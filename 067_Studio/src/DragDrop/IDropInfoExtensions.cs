@@ -78,7 +78,7 @@ namespace Studio.DragDrop {
     }
 
     public class StepDragData {
-        public StepDragData(IEnumerable<AbstractStep> steps, ScriptDocumentViewModel source)
+        public StepDragData(IEnumerable<AbstractStep> steps, ScriptDocumentViewModel source = null)
         {
             if (steps == null) {
                 throw new ArgumentNullException(nameof(steps));

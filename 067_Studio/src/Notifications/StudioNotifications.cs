@@ -29,6 +29,8 @@ namespace Studio.Notifications
 	public static class StudioNotificationGuids
 	{
 		public static readonly Guid ClipboardError = new("6b1f4f57-6f0e-4a8e-9a51-3c1c2f0b7d01");
+
+		public static readonly Guid InvalidLicense = new("0d8e3c52-4b7a-4f61-9d2e-7a5c1b9e4f10");
 	}
 
 	public interface IStudioNotificationManager

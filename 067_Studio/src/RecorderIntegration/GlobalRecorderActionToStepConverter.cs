@@ -1,5 +1,4 @@
 using VALVINOR.Logic;
-using BR.Recorder;
 using CodeContractor.Helpers;
 using EVVIVIO.Recorder.Actions;
 using System.Diagnostics.CodeAnalysis;

@@ -14,7 +14,6 @@ using Studio;
 using ObsaNex.Assemblies;
 using System.Runtime.Versioning;
 using Microsoft.Extensions.DependencyInjection;
-using OpenAI.ChatGPT.Engine;
 using VisualProvider;
 using Studio.GPT.Serializer;
 using Studio.Project;

@@ -21,7 +21,6 @@ using VisualProvider;
 using Studio.GPT.JsonProvider;
 using Activities.Interactive;
 using VALVINOR.Master.Projects;
-using OpenAI.ChatGPT.Engine;
 using KeyboardLayouts;
 
 namespace Splat

@@ -1,6 +1,5 @@
 using VALVINOR.Logic;
 using System;
-using Hjson;
 using System.IO.Compression;
 using BR.Launch;
 using Q;

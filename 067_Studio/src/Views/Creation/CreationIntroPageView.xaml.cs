@@ -1,9 +1,5 @@
 using Studio.ViewModels.Creation;
-using Studio.ViewModels.Project;
 using ReactiveUI;
-using Studio.Core.Extensions;
-using Studio.UI.Controls;
-using Studio.UI;
 using System.Reactive.Disposables;
 
 namespace Studio.Views.Creation

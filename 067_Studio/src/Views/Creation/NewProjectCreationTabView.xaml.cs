@@ -1,6 +1,5 @@
 using DynamicData;
 using ReactiveUI;
-using Studio.Edits.CodeEditor;
 using Studio.Extensions;
 using Studio.Resources;
 using Studio.ViewModels.Creation;

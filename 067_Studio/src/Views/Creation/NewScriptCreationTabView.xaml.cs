@@ -1,6 +1,5 @@
 using DynamicData;
 using ReactiveUI;
-using Studio.Edits.CodeEditor;
 using Studio.Extensions;
 using Studio.ViewModels.Creation;
 using System.Reactive.Disposables;

@@ -8,7 +8,7 @@ using UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using VALVINOR.Enums;
-using ChatGPT.ChatGPTModels;
+using static ChatGPT.ChatGPTModels;
 
 public partial class GptConnectionConfigurationView
 {

@@ -12,7 +12,6 @@ using Studio.ViewModels.ProjectScreen;
 using Studio.Views.Shell;
 using Studio.Views.ProjectScreen.Panels;
 using Studio.Extensions.Drawing;
-using Studio.Extensions.ProjectTree;
 using Studio.ViewModels.ProjectScreen.Panels;
 using Studio.Helpers;
 using Studio.Views.DesktopRecorder;
@@ -28,6 +27,8 @@ namespace Studio.Views.ProjectScreen
 {
     public partial class ProjectScreenView 
     {
+#if PROJECTSCREENVIEW_OLD_STARTBYSTEP
+        // An older copy of StartByStep_CanExecute/Executed; ProjectScreenView.xaml.cs holds the ones that are built.
         private void StartByStep_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
             // Step start needs an open project and is refused while running, while a step run is
@@ -44,6 +45,7 @@ namespace Studio.Views.ProjectScreen
             // subscribed; the empty Subscribe starts the project run.
             ViewModel.ExecuteProjectCommand.Execute(default).Subscribe();
         }
+#endif
 
         /// <summary>
         /// Execution panel refreshes at most twice per second.

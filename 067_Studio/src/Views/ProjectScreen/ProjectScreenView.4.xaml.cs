@@ -17,17 +17,13 @@ using DynamicData.Binding;
 using ReactiveUI;
 using Studio.LocalizationUI;
 using Studio.Project.Helpers;
-using Studio.UI.Windows;
-using Studio.UI.Windows.EmbeddedWindow;
 using Studio.ViewModels.Editors;
 using Studio.ViewModels.ProjectScreen;
 using Studio.ViewModels.ProjectScreen.Panels;
 using Studio.ViewModels.ProjectScreen.Tools.AdvancedSearch;
 using Studio.Views.ProjectScreen.Tools;
 using Studio.Assistive;
-using Studio.Assistive.UI;
 using Studio.Helpers;
-using Studio.UI;
 using UI;
 using Binding = System.Windows.Data.Binding;
 

@@ -21,7 +21,6 @@ using KeyboardLayouts;
 using Microsoft.Win32;
 using Ookii.Dialogs.Wpf;
 using EVVIVIO.FeatureFlags;
-using ObsaNex.Nuget.Models;
 using ReactiveUI;
 using Recorder;
 using Recorder.Recorders;
@@ -32,9 +31,6 @@ using Studio.Extensions;
 using Studio.Helpers;
 using Studio.LocalizationUI;
 using Studio.Masters.ScrapingDataMaster;
-using Studio.Messages.CreateProject;
-using Studio.Messages.ProjectScreen;
-using Studio.Messages.ProjectSettings;
 using Studio.Project.Helpers;
 using Studio.Project.Models;
 using Studio.ToolbarStructures;
@@ -73,7 +69,7 @@ namespace Studio.Views.ProjectScreen
     {
         private const double AvalonDockPanelMinWidth = 200;
 
-        private readonly IScriptDocumentViewCollection _scriptDocumentViews;
+        private readonly IScriptDocumentViewCollection _scriptDocumentViews = Locator.Current.GetRequiredService<IScriptDocumentViewCollection>();
         private ReadOnlyCollection<Window>? _editorWindows;
         private bool _canExecuteStartByStep;
 
@@ -85,6 +81,9 @@ namespace Studio.Views.ProjectScreen
         /// </summary>
         private Window _currentWindow => Window.GetWindow(this) ?? Application.Current.MainWindow;
 
+#if PROJECTSCREENVIEW_OLD_CONSTRUCTOR
+        // An older version of the constructor; ProjectScreenView.5.xaml.cs holds the one that is built (with
+        // HandleActivation in ProjectScreenView.3.xaml.cs).
         public ProjectScreenView()
         {
             _scriptDocumentViews = Locator.Current.GetRequiredService<IScriptDocumentViewCollection>();
@@ -224,6 +223,7 @@ namespace Studio.Views.ProjectScreen
                 d(ViewModel.RegisterSelectEditorCommand.RegisterHandler(SelectEditorHandler));
             });
         }
+#endif
 
         /// <summary>
         /// The null-forgiving resolve means a view model with no registered view yields a null
@@ -582,14 +582,8 @@ namespace Studio.Views.ProjectScreen
         {
             if (e.Parameter is ExecutableStep step)
             {
-                // Every executable step started this way must have a breakpoint object, otherwise
-                // this throws.
-                if (step.Breakpoint == null)
-                    throw new InvalidOperationException($"{nameof(step.Breakpoint)} property is null.");
-
                 // Activate breakpoint if it is not activated
-                if (!step.Breakpoint.IsActive.Value)
-                    step.Breakpoint.IsActive.OnNext(true);
+                step.HaveBreakPoint = true;
 
                 // Execute script
                 await ViewModel!.StartByStepCommand.Execute();

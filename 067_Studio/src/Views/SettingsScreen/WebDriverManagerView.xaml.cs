@@ -12,7 +12,6 @@ using Studio.Interactions;
 using Studio.LocalizationUI;
 using Studio.ViewModels.SettingsScreen;
 using UI.Windows;
-using Web.Core.Browsers.Selenium;
 using Extensions = UI.Extensions;
 
 namespace Studio.Views.SettingsScreen;

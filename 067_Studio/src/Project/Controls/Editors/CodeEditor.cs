@@ -15,7 +15,6 @@ using Microsoft.CodeAnalysis.CSharp.Syntax;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.Text;
 using Studio.ViewModels.ProjectScreen.Tools;
-using Studio.Text;
 using Studio.Project.Commands;
 using Studio.Settings;
 using System.Threading.Tasks;

@@ -17,7 +17,6 @@ using Studio;
 using Studio.Project.Commands;
 using Studio.Project.Helpers;
 using Studio.Settings;
-using Studio.Text;
 using Studio.LocalizationUI;
 using Studio.ViewModels.ProjectScreen;
 using Studio.ViewModels.ProjectScreen.Tools;

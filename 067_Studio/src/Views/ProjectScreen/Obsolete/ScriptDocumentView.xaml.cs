@@ -1,6 +1,5 @@
 using VALVINOR.Core;
 using VALVINOR.Core.Base;
-using VALVINOR.Core.Room.Activities;
 using VALVINOR.Logic;
 using DynamicData.Binding;
 using GongSolutions.Wpf.DragDrop;

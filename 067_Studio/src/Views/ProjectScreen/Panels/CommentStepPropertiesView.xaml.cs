@@ -9,7 +9,6 @@ using VALVINOR.Logic;
 using ReactiveUI;
 
 using Studio.Extensions;
-using Studio.UI.ViewModels.ProjectScreen.Panels.SmartForm;
 
 using UI;
 using UI.Controls;

@@ -11,7 +11,6 @@ using Splat;
 using Studio.Helpers;
 using Studio.Helpers.Mouse;
 using Studio.LocalizationUI;
-using Studio.Models.Project;
 using Studio.ViewModels.ProjectScreen.Panels;
 using Studio.ViewModels.ProjectScreen.Tools.DependencyManager;
 using Studio.Views.ProjectScreen.Tools.DependencyManager;

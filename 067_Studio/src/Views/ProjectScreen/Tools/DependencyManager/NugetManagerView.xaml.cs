@@ -6,7 +6,6 @@ using Studio.Models.DTO;
 using Studio.Services.Models;
 using Studio.Services.Services.PackageServices;
 using Studio.ViewModels.ProjectScreen.Tools.DependencyManager;
-using Studio.Views.Wizards.NuGet;
 using System.Diagnostics;
 using System.Reactive;
 using System.Reactive.Disposables;

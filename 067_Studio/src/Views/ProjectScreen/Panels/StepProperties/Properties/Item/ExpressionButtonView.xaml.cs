@@ -3,7 +3,6 @@ using CodeContractor.FeatureManagement;
 using EVVIVIO.FeatureFlags;
 using ReactiveUI;
 using Studio.ViewModels.ProjectScreen.Panels;
-using Studio.ViewModels.ProjectScreen.Panels.StepProperties.Properties;
 using System;
 using System.Reactive;
 using System.Reactive.Disposables;

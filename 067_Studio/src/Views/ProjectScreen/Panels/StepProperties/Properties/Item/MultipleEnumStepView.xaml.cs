@@ -6,7 +6,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows.Controls;
 using VALVINOR.Enums;
-using BR.Project.LogicaNodes.Base.Properties;
 using DynamicData;
 using DynamicData.Binding;
 using JetBrains.Annotations;
