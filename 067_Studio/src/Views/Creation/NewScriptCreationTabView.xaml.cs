@@ -5,7 +5,7 @@ using Studio.ViewModels.Creation;
 using System.Reactive.Disposables;
 using System.Windows;
 using System.Windows.Controls;
-using UI.Extensions;
+using static UI.Extensions;
 
 namespace Studio.Views.Creation
 {

@@ -3,7 +3,7 @@ using Studio.Settings;
 using System.Windows;
 using System.Windows.Controls;
 using Studio.Views.ProjectScreen;
-using UI.Extensions;
+using static UI.Extensions;
 
 namespace Studio.Project.Controls.Obsolete
 {

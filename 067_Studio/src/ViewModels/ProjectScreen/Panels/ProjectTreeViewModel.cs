@@ -27,6 +27,9 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 			private set => this.RaiseAndSetIfChanged(ref _name, value);
 		}
 
+		/// <summary>Every change is saved at once, so the project never has unsaved changes.</summary>
+		public bool IsDirty => false;
+
 		public string Directory => Path.GetDirectoryName(Project.FilePath)!;
 
 		public ObservableCollection<RobotizationProjectFile> Files { get; } = new();

@@ -9,7 +9,7 @@ using EVVIVIO.FeatureFlags;
 using ReactiveUI;
 using Studio.ViewModels.Master;
 using Studio.ViewModels.ProjectScreen.Panels;
-using UI.Extensions;
+using static UI.Extensions;
 
 namespace Studio.Views.ProjectScreen.Panels;
 
