@@ -34,6 +34,7 @@ public class Settings : ISettings
         var json = JsonConvert.SerializeObject(settingsViewModel);
 
         await Locker.WaitAsync();
+        FileSystem.Directory.CreateDirectory(FileSystem.Path.GetDirectoryName(_pathToFileSettings)!);
         await FileSystem.File.WriteAllTextAsync(_pathToFileSettings, json);
         Locker.Release();
     }

@@ -220,8 +220,9 @@ namespace Runner.Core.ViewModels
             SortPriority sortPriority = SortPriorityConverter.GetSortPriority(contactViewModel);
             foreach (var contact in _contactList.Items)
             {
-                // The contact being moved is skipped, matched by both display name and Guid.
-                if (contactViewModel.DisplayName.Equals(contact.DisplayName) && contactViewModel.ContactGuid.Equals(contact.ContactGuid))
+                // The contact being moved is skipped, matched by both display name and Guid; the
+                // Runner contact stays first.
+                if (contact is Contacts.Runner.RunnerContactViewModel || contactViewModel.DisplayName.Equals(contact.DisplayName) && contactViewModel.ContactGuid.Equals(contact.ContactGuid))
                 {
                     continue;
                 }

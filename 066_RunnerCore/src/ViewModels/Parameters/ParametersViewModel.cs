@@ -22,6 +22,15 @@ namespace Runner.Core.ViewModels.Parameters
         private readonly IParameterService _parameterService;
         private IContact? _contact;
 
+        public ParametersViewModel(IParameterService parameterService)
+        {
+            _parameterService = parameterService;
+            Parameters = new ObservableCollection<ScriptParameter>();
+            Parameters.CollectionChanged += Parameters_CollectionChanged;
+            SaveParametersCommand = ReactiveCommand.CreateFromTask<ICollection<ScriptParameter>>(SaveParameters);
+            RestoreDefaultCommand = ReactiveCommand.CreateFromTask(RestoreDefaultAsync);
+        }
+
         [Reactive]
         public bool IsStartup { get; set; }
 

@@ -1,0 +1,160 @@
+using System.Reactive.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Robot.Core;
+using Runner.Core.Builders;
+using Runner.Core.Contacts.Connections;
+using Runner.Core.Services;
+using Runner.Core.Services.CommandExecutionService;
+using Runner.Core.Settings;
+using Runner.Core.Statuses;
+using Runner.Core.ViewModels;
+using Runner.Core.ViewModels.Contacts.Connections;
+using Runner.Core.ViewModels.Contacts.Impacts;
+using Runner.Core.ViewModels.Contacts.Tasks;
+using Splat;
+using Xunit;
+
+namespace Runner.Tests;
+
+/// <summary>
+/// The Runner's Master jobs against the orchestrator stand-in on a loopback port, driven through
+/// MainWindowViewModel and its dialogs' view models.
+/// </summary>
+public sealed class MasterConnectionJobsTests : IAsyncLifetime
+{
+    private const string Password = "Pa55-word";
+    private WebApplication _master = null!;
+    private string _address = null!;
+
+    // The Runner's folders are static paths: this class uses the temporary data folder RunnerJobsTests sets.
+    static MasterConnectionJobsTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RunnerJobsTests).TypeHandle);
+
+    public async Task InitializeAsync()
+    {
+        _master = MasterStandIn.StandInServer.Build(new[] { "--urls=http://127.0.0.1:0", "--Password=" + Password });
+        await _master.StartAsync();
+        _address = _master.Urls.First() + "/";
+    }
+
+    public async Task DisposeAsync() => await _master.DisposeAsync();
+
+    private static MainWindowViewModel StartRunner()
+    {
+        var robot = new RobotCoreExecutor();
+        var connections = new RunnerConnectionsService();
+        var contactService = new ContactService();
+        var unread = new UnreadMessageService();
+        var resolver = Locator.CurrentMutable;
+        resolver.RegisterConstant<IContactService>(contactService);
+        resolver.RegisterConstant<IHistoryService>(new Runner.Core.History.Files.HistoryInFiles());
+        resolver.RegisterConstant<IUnreadMessageService>(unread);
+        resolver.RegisterConstant<IRunnerConnectionsService>(connections);
+        resolver.RegisterConstant<ISystemMessagesService>(new SystemMessagesService());
+        resolver.RegisterConstant<ILicenseService>(new LicenseService(robot, connections));
+        var viewModel = new MainWindowViewModel(contactService, Locator.Current.GetService<IHistoryService>()!, robot,
+            new RobotLaunchService(), new Settings(), new CommandExecutionService(), unread);
+        viewModel.Activator.Activate();
+        return viewModel;
+    }
+
+    private static async Task WaitFor(Func<bool> condition, string what)
+    {
+        for (var i = 0; i < 200 && !condition(); i++)
+            await Task.Delay(50);
+        Assert.True(condition(), what);
+    }
+
+    /// <summary>A click in the contact list: the view's two-way binding sets the (privately set) selection.</summary>
+    private static void Select(MainWindowViewModel runner, object contact) =>
+        typeof(MainWindowViewModel).GetProperty(nameof(MainWindowViewModel.SelectedContactViewModel))!.SetValue(runner, contact);
+
+    private static bool ChatHas(MainWindowViewModel runner, string text) => runner.ActiveChatViewModel!.Messages
+        .Any(m => m.Message.AllContent.Any(c => c.Data?.Contains(text) == true));
+
+    /// <summary>
+    /// Adds a connection through the connection dialog's view model (its test reads the version)
+    /// and selects it, as the "+" / add Master connection button does.
+    /// </summary>
+    private static async Task<(MasterConnectionContactViewModel Connection, EditMasterConnectionViewModel Dialog)> AddConnection(
+        MainWindowViewModel runner, string name, string address, string password)
+    {
+        EditMasterConnectionViewModel dialog = null!;
+        using var _ = runner.ShowMasterConnectionWindowInteraction.RegisterHandler(async ctx =>
+        {
+            dialog = new EditMasterConnectionViewModel(new MasterConnectionContact(), null)
+                { DisplayName = name, Address = address, Login = "admin", Password = password };
+            dialog.CloseWindow.RegisterHandler(c => c.SetOutput(System.Reactive.Unit.Default));
+            await dialog.ConnectionTestCommand.Execute();
+            await dialog.ApplyChangesCommand.Execute();
+            ctx.SetOutput(dialog.Contact);
+        });
+        await runner.AddEvvivioMasterConnectionReactiveCommand.Execute();
+        var connection = Assert.Single(runner.Contacts.OfType<MasterConnectionContactViewModel>(), x => x.DisplayName == name);
+        await WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == connection.ContactGuid && runner.DefaultConnectArgs?.TargetContactGuid == connection.ContactGuid,
+            "the connection chat is active");
+        return (connection, dialog);
+    }
+
+    [Fact]
+    public async Task ConnectionIsAddedConnectedListsDownloadsAndStartsTasksThenDisconnects()
+    {
+        var runner = StartRunner();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+        var (connection, dialog) = await AddConnection(runner, "Stand-in", _address, Password);
+        Assert.True(dialog.IsSuccessfulConnection && dialog.IsMasterVersionOk, dialog.ConnectionTestText);
+        Assert.Equal(MasterStandIn.StandInServer.Version, dialog.MasterVersionText);
+        var stored = await File.ReadAllTextAsync(connection.Contact.Paths.ContactSettingsFilename);
+        Assert.DoesNotContain(Password, stored);
+
+        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        await WaitFor(() => ChatHas(runner, ChatMessageBuilder.Connected("Stand-in")), "the chat says connected");
+
+        // The projects window: the stand-in's project is listed and its active version downloaded into a new task.
+        using (runner.ShowMasterProjectsInteraction.RegisterHandler(async ctx =>
+               {
+                   await WaitFor(() => ctx.Input.ProjectsInfoListOutput.Count > 0, "the projects are listed");
+                   await ctx.Input.ProjectsInfoListOutput[0].ReloadProjectCommand.Execute();
+                   await WaitFor(() => ctx.Input.MasterProjectsFinalInfo.Any(x => x.Edited), "the project is downloaded");
+                   ctx.SetOutput(ctx.Input);
+               }))
+            await runner.OpenEvvivioMasterProjectsWindowReactiveCommand.Execute();
+        await WaitFor(() => runner.Contacts.OfType<MasterTaskContactViewModel>().Any(x => x.Contact.MasterConnectionGuid == connection.ContactGuid
+            && File.Exists(x.Contact.ProjectFilename)), "the downloaded project is a task contact of this connection");
+
+        Select(runner, connection);
+        await WaitFor(() => runner.DefaultLoadTasksArgs?.TargetContactGuid == connection.ContactGuid, "load-tasks args follow the connection");
+        await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
+        await WaitFor(() => runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Any(), "the Master's task is a contact");
+        var impact = Assert.Single(runner.Contacts.OfType<MasterTaskImpactContactViewModel>());
+        Select(runner, impact);
+        await WaitFor(() => runner.DefaultStartTaskImpactArgs?.TargetContactGuid == impact.ContactGuid, "start args follow the task");
+        await runner.StartTaskImpactReactiveCommand.Execute(runner.DefaultStartTaskImpactArgs!);
+        var masterTask = Assert.Single(_master.Services.GetRequiredService<MasterStandIn.Store>().Tasks.Values);
+        await WaitFor(() => masterTask.Running, "the Master task is started");
+
+        Select(runner, connection);
+        await WaitFor(() => runner.DefaultDisconnectArgs?.TargetContactGuid == connection.ContactGuid, "disconnect args follow the connection");
+        await runner.DisconnectReactiveCommand.Execute(runner.DefaultDisconnectArgs!);
+        await WaitFor(() => connection.Contact.Status != ConnectionStatus.Connected, "the Runner is disconnected");
+    }
+
+    [Theory]
+    [InlineData("Wrong password", null, "wrong", "401")]
+    [InlineData("Nowhere", "http://127.0.0.1:1/", Password, "Version string portion was too short or too long")]
+    public async Task FailedConnectionEndsInTheMessageTheCodeGives(string name, string? address, string password, string error)
+    {
+        var runner = StartRunner();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+        var (connection, dialog) = await AddConnection(runner, name, address ?? _address, password);
+        Assert.False(dialog.IsSuccessfulConnection);
+        Assert.Contains(error, dialog.ConnectionTestText);
+
+        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+        await WaitFor(() => ChatHas(runner, ChatMessageBuilder.ConnectingFailed(name)) && ChatHas(runner, error), "the chat gives the failure");
+        Assert.NotEqual(ConnectionStatus.Connected, connection.Contact.Status);
+    }
+}

@@ -1,0 +1,157 @@
+using System.Runtime.CompilerServices;
+using Robot.Core;
+using Runner.Core.History.Files;
+using System.Reactive.Linq;
+using Runner.Core.Models.Messages.MessagesManagement;
+using Runner.Core.Models.Settings;
+using Runner.Core.Services;
+using Runner.Core.Services.CommandExecutionService;
+using Runner.Core.Settings;
+using Runner.Core.ViewModels;
+using Runner.Core.ViewModels.Contacts;
+using Runner.Core.ViewModels.Contacts.Runner;
+using Runner.Core.ViewModels.Contacts.Tasks;
+using Splat;
+using VALVINOR;
+using VALVINOR.BaseActivities;
+using VALVINOR.Core;
+using VALVINOR.Core.Base;
+using VALVINOR.Logic;
+using VALVINOR.Logic.Savers;
+using Xunit;
+using TaskStatus = Runner.Core.Statuses.TaskStatus;
+
+// The Runner keeps its services in Splat's global locator and its folders in static paths.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Runner.Tests;
+
+/// <summary>
+/// More of the Runner's jobs through MainWindowViewModel as the App joins it: the contact list,
+/// settings and the Runner contact's chat.
+/// </summary>
+public sealed class RunnerMoreJobsTests
+{
+    // The Runner's contact folders are fixed once per process; share RunnerJobsTests' data folder.
+    static RunnerMoreJobsTests() => RuntimeHelpers.RunClassConstructor(typeof(RunnerJobsTests).TypeHandle);
+
+    private static MainWindowViewModel StartRunner()
+    {
+        var robot = new RobotCoreExecutor();
+        var connections = new RunnerConnectionsService();
+        var contactService = new ContactService();
+        var historyService = new HistoryInFiles();
+        var unread = new UnreadMessageService();
+        var resolver = Locator.CurrentMutable;
+        resolver.RegisterConstant<IContactService>(contactService);
+        resolver.RegisterConstant<IHistoryService>(historyService);
+        resolver.RegisterConstant<IUnreadMessageService>(unread);
+        resolver.RegisterConstant<IRunnerConnectionsService>(connections);
+        resolver.RegisterConstant<ISystemMessagesService>(new SystemMessagesService());
+        resolver.RegisterConstant<ILicenseService>(new LicenseService(robot, connections));
+        var runner = new MainWindowViewModel(contactService, historyService, robot, new RobotLaunchService(),
+            new Settings(), new CommandExecutionService(), unread);
+        runner.Activator.Activate();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        return runner;
+    }
+
+    private static async Task WaitFor(Func<bool> condition, string what)
+    {
+        for (var i = 0; i < 300 && !condition(); i++)
+            await Task.Delay(50);
+        Assert.True(condition(), what);
+    }
+
+    /// <summary>
+    /// The user picks the project in the file dialog ("+" / add local project).
+    /// </summary>
+    private static async Task<LocalTaskContactViewModel> AddProject(MainWindowViewModel runner, string name, Script main)
+    {
+        var dir = Directory.CreateTempSubdirectory("runner-project").FullName;
+        var path = Path.Combine(dir, name + ".pixproj");
+        var project = new RobotizationProject(path);
+        main.Path = Path.Combine(dir, "Main.evvivio");
+        main.Save();
+        project.AddFile(main.Path);
+        project.SetMainScript(main.Path);
+        new FileSaver(path).Save(project);
+
+        using var handler = runner.ShowFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(path));
+        await runner.AddLocalProjectReactiveCommand.Execute();
+        var task = runner.Contacts.OfType<LocalTaskContactViewModel>().Last(x => x.DisplayName!.StartsWith(name));
+        await WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == task.ContactGuid && runner.DefaultStartTaskArgs != null, "the task chat is active");
+        return task;
+    }
+
+    private static async Task Run(MainWindowViewModel runner, LocalTaskContactViewModel task)
+    {
+        await runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!);
+        await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
+    }
+
+    // The contact list binds its selected item to SelectedContactViewModel, as the view does.
+    private static void Select(MainWindowViewModel runner, ContactViewModel contact) =>
+        typeof(MainWindowViewModel).GetProperty(nameof(MainWindowViewModel.SelectedContactViewModel))!.SetValue(runner, contact);
+
+    private static async Task Started(MainWindowViewModel runner) =>
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+
+    [Fact]
+    public async Task ContactListSearchesAndSortsByPriority()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var first = await AddProject(runner, "Alpha", new ScriptBuilder().WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "a").Build());
+        var second = await AddProject(runner, "Beta", new ScriptBuilder().Sleep(1).Build());
+
+        runner.ContactsSearchString = "bet";
+        Assert.True(second.IsVisible);
+        Assert.False(first.IsVisible);
+        runner.ContactsSearchString = string.Empty;
+        Assert.True(first.IsVisible);
+
+        await Run(runner, second);
+
+        Assert.IsType<RunnerContactViewModel>(runner.Contacts[0]);
+        Assert.True(runner.Contacts.IndexOf(second) < runner.Contacts.IndexOf(first), "the last run task moves up");
+    }
+
+    [Fact]
+    public async Task SettingsFromTheSettingsDialogAreKeptBetweenStarts()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        runner.ShowSettingsDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(new AllSettingsWindowData
+        {
+            SettingsModel = new SettingsModel { Language = Language.Spanish, Theme = Theme.White, MessagesPortion = 20 },
+            DisplayedData = ctx.Input.DisplayedData
+        }));
+        await runner.OpenSettingsReactiveCommand.Execute();
+
+        var restarted = StartRunner();
+        await Started(restarted);
+        SettingsModel? shown = null;
+        restarted.ShowSettingsDialogInteraction.RegisterHandler(ctx => { shown = ctx.Input.SettingsModel; ctx.SetOutput(null!); });
+        await restarted.OpenSettingsReactiveCommand.Execute();
+
+        Assert.Equal(Language.Spanish, shown!.Language);
+        Assert.Equal(Theme.White, shown.Theme);
+        Assert.Equal(20, shown.MessagesPortion);
+    }
+
+    [Fact]
+    public async Task RunnerContactAnswersAKnownWord()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        Select(runner, runner.Contacts.OfType<RunnerContactViewModel>().Single());
+        await WaitFor(() => runner.ActiveChatViewModel!.ContactGuid == runner.Contacts[0].ContactGuid, "the Runner chat is active");
+
+        await runner.SendMessageToChatReactiveCommand.Execute("toad");
+
+        var messages = runner.ActiveChatViewModel!.Messages;
+        await WaitFor(() => messages.Count >= 2 && messages[^1].SenderType == MessageSenderType.Runner, "the Runner answers");
+        Assert.Equal("toad", messages[^2].Message.FirstTextContent?.TextMessage);
+    }
+}
