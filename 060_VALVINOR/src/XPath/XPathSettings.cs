@@ -371,39 +371,8 @@ namespace VALVINOR.XPath
 
         private static int IndexOfTopLevel(string text, char value)
         {
-            var depth = 0;
-            char quote = '\0';
-
-            for (var i = 0; i < text.Length; i++)
-            {
-                var c = text[i];
-
-                if (quote != '\0')
-                {
-                    if (c == quote)
-                    {
-                        quote = '\0';
-                    }
-                }
-                else if (c is '\'' or '"')
-                {
-                    quote = c;
-                }
-                else if (c is '[' or '(' or '{')
-                {
-                    depth++;
-                }
-                else if (c is ']' or ')' or '}')
-                {
-                    depth--;
-                }
-                else if (depth == 0 && c == value)
-                {
-                    return i;
-                }
-            }
-
-            return -1;
+            var parts = SplitTopLevel(text, value.ToString());
+            return parts.Count > 1 ? parts[0].Length : -1;
         }
 
         [OnDeserialized]
