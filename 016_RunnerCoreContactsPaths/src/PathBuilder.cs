@@ -14,7 +14,7 @@ namespace Runner.Core.Contacts.Paths
 
         public static readonly string DefalutContactsFolderPath = Path.Combine(LocalAppDataPath, "EVVIVIO", "Runner", "Contacts");
         public static readonly string DefalutRunnerFolderPath = Path.Combine(LocalAppDataPath, "EVVIVIO", "Runner");
-        public static readonly string DefaultCustomContactsLibsFolder = "CustomContacts";
+        public static readonly string DefaultCustomContactsLibsFolder = Path.Combine(DefalutContactsFolderPath, "CustomContacts");
         public static readonly string DefalutSubfolderMasterTaskImpactContactFolderPath = "Tasks";
 
         public static readonly string[] EvvivioProjectExtensions = { "pixproj", "zip" };

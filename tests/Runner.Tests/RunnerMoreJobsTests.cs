@@ -1,7 +1,13 @@
 using System.Runtime.CompilerServices;
+using System.Reactive.Threading.Tasks;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Runner.ActivitiesCommunication;
+using Runner.Core.Contacts.Paths;
 using Robot.Core;
 using Runner.Core.History.Files;
 using System.Reactive.Linq;
+using Runner.Core.Models.Messages;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Runner.Core.Models.Settings;
 using Runner.Core.Services;
@@ -9,8 +15,10 @@ using Runner.Core.Services.CommandExecutionService;
 using Runner.Core.Settings;
 using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts;
+using Runner.Core.ViewModels.Contacts.Custom;
 using Runner.Core.ViewModels.Contacts.Runner;
 using Runner.Core.ViewModels.Contacts.Tasks;
+using Runner.Core.ViewModels.Parameters;
 using Splat;
 using VALVINOR;
 using VALVINOR.BaseActivities;
@@ -153,5 +161,88 @@ public sealed class RunnerMoreJobsTests
         var messages = runner.ActiveChatViewModel!.Messages;
         await WaitFor(() => messages.Count >= 2 && messages[^1].SenderType == MessageSenderType.Runner, "the Runner answers");
         Assert.Equal("toad", messages[^2].Message.FirstTextContent?.TextMessage);
+    }
+    /// <summary>
+    /// Adding the project keeps its parameter (default: a C# expression) for the parameters
+    /// window; the value changed there is saved and the next run uses it.
+    /// </summary>
+    [Fact]
+    public async Task ChangedTaskParameterIsSavedAndTheRunUsesIt()
+    {
+        Locator.CurrentMutable.RegisterConstant<IParameterService>(new ParameterService());
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Greet", new ScriptBuilder().WithScriptParameter("who", typeof(string), "\"Bob\"")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"hi \" + who").Build());
+        var window = new ParametersViewModel(Locator.Current.GetService<IParameterService>()!);
+        await window.UpdateParametersAsync(task.Contact);
+        var who = Assert.Single(window.Parameters);
+        Assert.Equal("\"Bob\"", who.Value);
+
+        who.Value = "\"Ann\"";
+        await window.SaveParametersCommand.Execute(window.Parameters);
+        await Run(runner, task);
+
+        await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
+            && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "hi Ann")), "the run logs the changed parameter");
+    }
+    /// <summary>
+    /// A chat-bot assembly in the CustomContacts folder is a contact at the next start; its greeting
+    /// arrives while the Runner contact is selected, so its unread count rises.
+    /// </summary>
+    [Fact]
+    public async Task CustomContactLoadsFromTheFolderAndItsGreetingCountsAsUnread()
+    {
+        var folder = Path.Combine(PathBuilder.DefalutContactsFolderPath, "CustomContacts");
+        var dll = Path.Combine(folder, "EchoContact.dll");
+        Directory.CreateDirectory(folder);
+        var echoSource = CSharpSyntaxTree.ParseText("""
+            using Runner.Core.Contacts.Custom;
+            public class Echo : CustomContact
+            {
+                public override void Init()
+                {
+                    Guid = new System.Guid("0c5e7a1e-0000-4000-8000-000000000001");
+                    DisplayStyle = new Runner.Core.Contacts.Visual.DisplayStyle { DisplayName = "Echo", IconLetters = "E" };
+                    HelloMessages = new() { "hello from echo" };
+                }
+                public override System.Threading.Tasks.Task Execute(CustomContactInputData data) => System.Threading.Tasks.Task.CompletedTask;
+            }
+            """);
+        var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")!).Split(Path.PathSeparator).Select(x => MetadataReference.CreateFromFile(x));
+        Assert.True(CSharpCompilation.Create("EchoContact", new[] { echoSource }, references,
+            new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(dll).Success);
+        // The assembly stays: robots compile their expressions against every loaded assembly.
+        var runner = StartRunner();
+        await Started(runner);
+
+        var echo = Assert.Single(runner.Contacts.OfType<CustomContactViewModel>(), x => x.DisplayName == "Echo");
+        await WaitFor(() => echo.UnreadMessagesCount == 1, "the greeting counts as unread");
+        Assert.IsType<RunnerContactViewModel>(runner.SelectedContactViewModel);
+    }
+
+    /// <summary>
+    /// A running robot's MessageBox, posted through the run's bridge as an interactive activity
+    /// posts it, shows in the task chat; the message-box button answers it.
+    /// </summary>
+    [Fact]
+    public async Task RunningRobotsMessageBoxReachesTheChatAndItsButtonAnswers()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Notify", new ScriptBuilder().Sleep(2).Build());
+
+        var run = runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!).ToTask();
+        await WaitFor(() => task.TaskStatus == TaskStatus.Running && CommunicatorActivityServerFactory.GetServer() != null, "the robot runs");
+        var answer = CommunicatorActivityServerFactory.GetServer()!.AskAsync(
+            new CommunicatorMessage { TypeMessage = "MessageBox", Title = "Note", Text = "Robot says hi", Timeout = 30 });
+        await WaitFor(() => runner.IsVisibleMessageBoxButtonProperty && task.TaskStatus == TaskStatus.Waiting, "the message-box button shows");
+        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data == "Robot says hi"));
+
+        await runner.MessageBoxReactiveCommand.Execute();
+
+        Assert.Equal(CommunicatorMessage.DefaultMessage.TypeMessage, (await answer).TypeMessage);
+        await run;
+        await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
     }
 }

@@ -399,7 +399,7 @@ namespace Runner.Core.Services
 
                 foreach (var item in scriptParameters)
                 {
-                    if (!string.IsNullOrEmpty(item.Parameter.DefaultValueExpression))
+                    if (!string.IsNullOrEmpty(item.Parameter?.DefaultValueExpression))
                     {
                         FormattingStringsAndPaths(item);
                     }

@@ -300,6 +300,7 @@ namespace Runner.Core.ViewModels
             CommandExecutionService.CreateServiceCommands(UpdateMasterTaskImpactContactsReactiveCommand);
 
             _chatViewModels = new ObservableCollection<ChatViewModel>();
+            _chatViewModels.CollectionChanged += (_, e) => e.NewItems?.OfType<ChatViewModel>().ToList().ForEach(CountUnreadInBackground);
 
             this.WhenActivated(
             (CompositeDisposable d) =>

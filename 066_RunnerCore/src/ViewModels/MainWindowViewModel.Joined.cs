@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.Reactive.Concurrency;
 using DynamicData;
 using ReactiveUI;
@@ -96,6 +97,17 @@ public partial class MainWindowViewModel
         _contactList.Insert(index, contactViewModel);
     }
 
+    /// <summary>
+    /// A message arriving in a chat that is not the active one raises its contact's unread count
+    /// (the chat view counts and clears it for the active chat).
+    /// </summary>
+    private void CountUnreadInBackground(ChatViewModel chat) =>
+        chat.Messages.CollectionChanged += (_, e) =>
+        {
+            if (e.Action == NotifyCollectionChangedAction.Add && chat != ActiveChatViewModel)
+                _unreadMessageService.SetUnreadCount(chat, chat.Messages.Count(x => x.Message.UnreadData.GetUnread(chat.ContactGuid) && x.SenderType != MessageSenderType.User));
+        };
+
     private async Task<bool> VerifyContactsLimit() => ContactService.CheckContactsLimit(_contactList.Count);
 
     /// <summary>
@@ -112,6 +124,10 @@ public partial class MainWindowViewModel
         try
         {
             var contact = await ContactService.AddNewLocalTaskContactAsync(projectPath, _contactList.Items.Select(x => x.Contact).ToList());
+            // The project's script parameters go to the contact's parameters.json, where the
+            // parameters window and each run read them.
+            if (_parameterService != null)
+                await _parameterService.SaveParametersAsync(contact.Paths.ContactPath, await _parameterService.ReadParametrsFromProjectAsync(projectPath));
             var viewModel = new LocalTaskContactViewModel(contact) { ContactIcon = IconHelper.GetIcon(contact.DisplayStyle) };
             viewModel.SetCommands(RemoveContactReactiveCommand, EditContactReactiveCommand, ClearChatHistoryReactiveCommand,
                 OpenHistoryFolderReactiveCommand, MoveContactWithPriorityReactiveCommand);

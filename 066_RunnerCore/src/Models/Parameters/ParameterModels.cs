@@ -6,8 +6,10 @@ using VALVINOR.Logic;
 namespace Runner.Core.Models.Parameters
 {
     /// <summary>
-    /// One parameter of a robot script as the Runner shows and stores it.
+    /// One parameter of a robot script as the Runner shows and stores it. Opt-out: ReactiveObject's
+    /// [DataContract] would otherwise leave every property out of parameters.json.
     /// </summary>
+    [JsonObject(MemberSerialization.OptOut)]
     public class ScriptParameter : ReactiveObject
     {
         private string _value;
