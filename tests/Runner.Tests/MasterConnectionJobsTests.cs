@@ -1,6 +1,7 @@
 using System.Reactive.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using ReactiveUI;
 using Robot.Core;
 using Runner.Core.Builders;
 using Runner.Core.Contacts.Connections;
@@ -14,6 +15,7 @@ using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Splat;
 using Xunit;
+using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
 namespace Runner.Tests;
 
@@ -135,10 +137,34 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         var masterTask = Assert.Single(_master.Services.GetRequiredService<MasterStandIn.Store>().Tasks.Values);
         await WaitFor(() => masterTask.Running, "the Master task is started");
 
+        // Renamed in their edit dialogs: the downloaded project moves with its task's folder, the
+        // tasks of the connection show its new name, the list shows the task's new name.
+        var downloaded = runner.Contacts.OfType<MasterTaskContactViewModel>().Single(x => x.Contact.MasterConnectionGuid == connection.ContactGuid);
+        runner.EditMasterTaskContactInteraction.RegisterHandler(ctx => Rename(new EditMasterTaskContactViewModel(ctx.Input, null, null), "Task renamed", ctx));
+        runner.EditMasterConnectionContactInteraction.RegisterHandler(ctx => Rename(new EditMasterConnectionViewModel(ctx.Input, null), "Master renamed", ctx));
+        runner.EditMasterTaskImpactContactInteraction.RegisterHandler(ctx => Rename(new EditMasterTaskImpactContactViewModel(ctx.Input, null), "Impact renamed", ctx));
+        await impact.EditContactCommand.Execute();
+        Select(runner, downloaded);
+        await WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == downloaded.ContactGuid, "the task chat is active");
+        await downloaded.EditContactCommand.Execute();
+        await connection.EditContactCommand.Execute();
+        Assert.Equal("Impact renamed", impact.DisplayName);
+        Assert.True(File.Exists(downloaded.Contact.ProjectFilename));
+        Assert.Equal(TaskStatus.Ready, downloaded.TaskStatus);
+        Assert.Equal("Master renamed", downloaded.Contact.StoredMasterConnectionName);
+
         Select(runner, connection);
         await WaitFor(() => runner.DefaultDisconnectArgs?.TargetContactGuid == connection.ContactGuid, "disconnect args follow the connection");
         await runner.DisconnectReactiveCommand.Execute(runner.DefaultDisconnectArgs!);
         await WaitFor(() => connection.Contact.Status != ConnectionStatus.Connected, "the Runner is disconnected");
+    }
+
+    private static async Task Rename<T>(EditContactViewModelBase<T> dialog, string name, IInteractionContext<T, T> ctx) where T : Runner.Core.Contacts.IContact
+    {
+        dialog.DisplayName = name;
+        dialog.CloseWindow.RegisterHandler(c => c.SetOutput(System.Reactive.Unit.Default));
+        await dialog.ApplyChangesCommand.Execute();
+        ctx.SetOutput(dialog.Contact);
     }
 
     [Theory]

@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Reactive.Threading.Tasks;
 using Microsoft.CodeAnalysis;
@@ -244,5 +245,108 @@ public sealed class RunnerMoreJobsTests
         Assert.Equal(CommunicatorMessage.DefaultMessage.TypeMessage, (await answer).TypeMessage);
         await run;
         await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
+    }
+
+    /// <summary>
+    /// A run stopped from the commands panel ends cancelled and the task can run again; that run
+    /// stops by a chat word the code knows.
+    /// </summary>
+    [Fact]
+    public async Task RunStopsFromThePanelAndByAChatWord()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Lengthy", new ScriptBuilder()
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "working").Sleep(30).Build());
+        int Working() => runner.ActiveChatViewModel!.Messages.Count(m => m.Message is MessageWithHiddenContent h
+            && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "working"));
+
+        for (var run = 1; run <= 2; run++)
+        {
+            Assert.True(task.CanStartTask);
+            var running = runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!).ToTask();
+            await WaitFor(() => Working() == run, "the robot runs");
+            if (run == 1)
+                await runner.StopTaskReactiveCommand.Execute(runner.DefaultStopTaskArgs!);
+            else
+                await runner.SendMessageToChatReactiveCommand.Execute(runner.ChatMessage = "стоп");
+            await running;
+            await WaitFor(() => task.TaskStatus == TaskStatus.Canceled, "the run is stopped");
+        }
+    }
+
+    /// <summary>
+    /// The task's context menu: edit (renamed in the edit dialog), open its history folder, clear
+    /// its history, remove it.
+    /// </summary>
+    [Fact]
+    public async Task TaskIsEditedItsFolderOpenedItsHistoryClearedAndItIsRemoved()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Menu", new ScriptBuilder().WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "m").Build());
+        await Run(runner, task);
+        var oldFolder = task.Contact.Paths.ContactPath;
+        runner.EditLocalTaskContactInteraction.RegisterHandler(async ctx =>
+        {
+            var dialog = new EditLocalTaskContactViewModel(ctx.Input, runner.Contacts.Select(x => x.DisplayName!).ToList(), null) { DisplayName = "Renamed" };
+            dialog.CloseWindow.RegisterHandler(c => c.SetOutput(System.Reactive.Unit.Default));
+            await dialog.ApplyChangesCommand.Execute();
+            ctx.SetOutput(dialog.Contact);
+        });
+        runner.ShowMessageBoxInteraction.RegisterHandler(ctx => ctx.SetOutput(Runner.Core.Util.DialogResult.Yes));
+
+        await task.EditContactCommand.Execute();
+        Assert.Equal("Renamed", task.DisplayName);
+        Assert.False(Directory.Exists(oldFolder));
+        Assert.Equal(TaskStatus.Ready, task.TaskStatus);
+
+        // A stand-in xdg-open on the PATH records the folder it is asked to open.
+        var bin = Directory.CreateTempSubdirectory("runner-bin").FullName;
+        var opener = Path.Combine(bin, "xdg-open");
+        File.WriteAllText(opener, "#!/bin/sh\necho \"$1\" > \"$0.arg\"\n");
+        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            await task.OpenHistoryFolderCommand.Execute();
+            await WaitFor(() => File.Exists(opener + ".arg"), "the folder is opened");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+        Assert.Equal(task.Contact.Paths.HistoryFolder, File.ReadAllText(opener + ".arg").Trim());
+
+        await task.ClearContactHistoryCommand.Execute();
+        Assert.Single(runner.ActiveChatViewModel!.Messages);
+        Assert.Empty(await new HistoryInFiles().LoadMessageHistoryAsync(task.Contact));
+
+        await task.RemoveContactCommand.Execute();
+        Assert.DoesNotContain(task, runner.Contacts);
+        Assert.False(Directory.Exists(task.Contact.Paths.ContactPath));
+    }
+
+    /// <summary>
+    /// The settings window: the licence line shows no licence (QLicense's stand-in validates none
+    /// and no Master lends one), and the diagnostics archive is saved where the user picks.
+    /// </summary>
+    [Fact]
+    public async Task SettingsWindowShowsNoLicenceAndSavesTheDiagnosticsArchive()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        SettingsViewModel window = null!;
+        runner.ShowSettingsDialogInteraction.RegisterHandler(ctx => { window = new SettingsViewModel(ctx.Input); ctx.SetOutput(null!); });
+        await runner.OpenSettingsReactiveCommand.Execute();
+        Assert.False(window.HaveLicense);
+
+        var archive = Path.Combine(Directory.CreateTempSubdirectory("runner-diagnostics").FullName, "diagnostics.zip");
+        window.ShowSaveFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(archive));
+        await window.UnloadLogsCommand.Execute();
+
+        using var zip = ZipFile.OpenRead(archive);
+        Assert.Contains(zip.Entries, e => e.FullName == "Process.log" && e.Length > 0);
     }
 }

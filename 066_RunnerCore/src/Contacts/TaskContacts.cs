@@ -92,9 +92,6 @@ namespace Runner.Core.Contacts.Tasks
         public Guid MasterConnectionGuid { get; set; }
 
         [JsonProperty]
-        public Guid StoredMasterConnectionId { get; set; }
-
-        [JsonProperty]
         public string StoredMasterConnectionName { get; set; }
 
         [JsonProperty]

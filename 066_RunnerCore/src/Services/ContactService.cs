@@ -602,10 +602,13 @@ public class ContactService : IContactService
     {
         if (!oldDisplayName.Equals(contactToEdit.DisplayStyle!.DisplayName))
         {
-            RenameContactDirectory(
-                PathBuilder.BuildContactPath(oldDisplayName),
-                PathBuilder.BuildContactPath(contactToEdit.DisplayStyle.DisplayName)
-            );
+            var oldPath = PathBuilder.BuildContactPath(oldDisplayName);
+            var newPath = PathBuilder.BuildContactPath(contactToEdit.DisplayStyle.DisplayName);
+            RenameContactDirectory(oldPath, newPath);
+            // The downloaded project and its rollback copy lie in the contact's folder (CopyProject,
+            // BackupProject), so they move with it.
+            contactToEdit.ProjectFilename = contactToEdit.ProjectFilename?.Replace(oldPath, newPath);
+            contactToEdit.RollbackProjectFilename = contactToEdit.RollbackProjectFilename?.Replace(oldPath, newPath);
         }
 
         contactToEdit.BuildPaths();

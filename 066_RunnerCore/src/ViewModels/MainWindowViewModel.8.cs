@@ -70,7 +70,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             // this connection by id is renamed and saved again.
             var taskContacts = _contactList.Items.Where(p =>
                 p is MasterTaskContactViewModel masterTaskContactViewModel && masterTaskContactViewModel.Contact
-                .StoredMasterConnectionId == res.Id);
+                .MasterConnectionGuid == res.Id);
 
             foreach (var item in taskContacts)
             {

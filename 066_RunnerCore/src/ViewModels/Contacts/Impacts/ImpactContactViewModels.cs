@@ -12,7 +12,12 @@ namespace Runner.Core.ViewModels.Contacts.Impacts
     {
         public ImpactContactViewModel(IImpactContact model) : base(model)
         {
-            EditContactCommand = ReactiveCommand.CreateFromTask(async () => { if (_editContactCommand != null) await _editContactCommand.Execute(this); });
+            EditContactCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                if (_editContactCommand != null) await _editContactCommand.Execute(this);
+                // The edit may have renamed the contact (as the task and connection view models re-read it).
+                DisplayName = _model.DisplayStyle.DisplayName;
+            });
             RemoveContactCommand = ReactiveCommand.CreateFromTask(async () => { if (_removeContactCommand != null) await _removeContactCommand.Execute(DisplayName); });
         }
 

@@ -111,19 +111,19 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
 
             // Created is allowed here and for delete, but not for start (see CanStartTask), so a
             // new task can be edited before it is ever run.
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Canceled || status == TaskStatus.Failed || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanEditContact, true, false, RxApp.MainThreadScheduler);
 
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Created || status == TaskStatus.Ready || status == TaskStatus.Canceled || status == TaskStatus.Failed || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanDeleteContact, true, false, RxApp.MainThreadScheduler);
 
-            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready || status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
+            this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready || status == TaskStatus.Canceled || status == TaskStatus.Failed || status == TaskStatus.Complete)
                 .ToPropertyEx(this, x => x.CanStartTask, true, false, RxApp.MainThreadScheduler);
 
             // Fires for running, stopping and finished states. Ready and Created are left out, so
             // this moves a task only once it has started at least once.
             this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Running || status == TaskStatus.StopRequestWaiting ||
-                                                           status == TaskStatus.Stopped || status == TaskStatus.Faulted || status == TaskStatus.Complete)
+                                                           status == TaskStatus.Canceled || status == TaskStatus.Failed || status == TaskStatus.Complete)
                 .Subscribe(MoveContactInList);
 
             this.WhenAnyValue(x => x.LastMessageDateTime, time => time > DateTime.MinValue)
@@ -168,14 +168,14 @@ namespace Runner.Core.ViewModels.Contacts.Tasks
             _openHistoryFolderCommand = openHistoryFolderMainWindowCommand;
 
             // Switch follows the CanExecute of whichever command is currently assigned. History
-            // can be cleared only when that command allows it and the task is Ready, Stopped,
-            // Faulted or Completed.
+            // can be cleared only when that command allows it and the task is Ready, Canceled,
+            // Failed or Complete.
             this.WhenAnyValue(x => x._clearChatHistoryCommand!.CanExecute)
                 .Switch()
                 .CombineLatest(
                     this.WhenAnyValue(x => x.TaskStatus, status => status == TaskStatus.Ready ||
-                                                             status == TaskStatus.Stopped ||
-                                                             status == TaskStatus.Faulted ||
+                                                             status == TaskStatus.Canceled ||
+                                                             status == TaskStatus.Failed ||
                                                              status == TaskStatus.Complete),
                     (a, b) => a && b)
                 .ToPropertyEx(this, x => x.CanClearHistory, true, false, RxApp.MainThreadScheduler);
