@@ -141,8 +141,9 @@ namespace Robot.Core
 
             _exManager.SetCompetitiveLicense(_competitiveLicense);
             // The run goes to the thread pool. The start event fires right after scheduling, not
-            // when the script actually begins.
-            var exTask = Task.Run(() => _exManager.StartAsync(script, null, null, isDetailLog: isDetailLog));
+            // when the script actually begins; the run's cancellation exists by then, so a stop
+            // that comes at once still cancels it.
+            var exTask = _exManager.StartAsync(script, null, null, isDetailLog: isDetailLog);
             OnStartEvent(null);
             try
             {

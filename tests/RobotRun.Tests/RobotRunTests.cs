@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO.Compression;
 using Newtonsoft.Json;
 using Robot.Core;
@@ -130,6 +131,27 @@ public sealed class RobotRunTests : IDisposable
 
         Assert.Equal(string.Empty, entryPoint);
         Assert.StartsWith("Robot can't read script file", error.Message);
+        Assert.False(_robot.IsBusy);
+    }
+
+    [Fact]
+    public async Task StopRightAfterStartCancelsTheRun()
+    {
+        var project = WriteProject(("Main.evvivio", new ScriptBuilder().Sleep(30)
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after").Build()));
+        var stopped = false;
+        _robot.Stopped += (_, _) => stopped = true;
+        var entryPoint = EntryPointExtractor.ExtractEntryPoint(project, false, RobotStartedBy.Runner);
+        var watch = Stopwatch.StartNew();
+
+        var run = _robot.StartAsync(project, entryPoint, null, false, false, RobotStartedBy.Runner);
+        await _robot.StopAsync();
+        await run;
+
+        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10));
+        Assert.True(stopped);
+        Assert.Empty(_log);
+        Assert.Empty(_errors);
         Assert.False(_robot.IsBusy);
     }
 
