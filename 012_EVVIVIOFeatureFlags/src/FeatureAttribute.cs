@@ -13,7 +13,7 @@ namespace EVVIVIO.FeatureFlags;
 /// <param name="isEnabled">Expected feature flag value.</param>
 /// <exception cref="ArgumentException">Raise when feature is not an Enum.</exception>
 [AttributeUsage(AttributeTargets.Enum | AttributeTargets.Struct | AttributeTargets.Class | AttributeTargets.Method)]
-public sealed class FeatureAttribute(object feature, bool isEnabled) : Attribute
+public sealed class FeatureAttribute(object feature, bool isEnabled = true) : Attribute
 {
     /// <summary>
     /// Any non-enum value fails at attribute construction, so a misplaced argument surfaces as soon

@@ -75,3 +75,6 @@ namespace TemplateDesigner { }
 namespace TemplateDesigner.Commands { }
 namespace VALVINOR.Core.PropertyEditors { }
 namespace VALVINOR.Logic.Steps.Collections { }
+namespace Studio.Project.Extensions { }
+namespace Studio.ViewModels.DialogHosts { }
+namespace VALVINOR.Logic.Interfaces { }

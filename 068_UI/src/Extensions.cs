@@ -8,7 +8,7 @@ namespace UI;
 /// <summary>
 /// Visual-tree lookups shared by the controls.
 /// </summary>
-public static class Extensions
+public static partial class Extensions
 {
     /// <summary>
     /// The nearest ancestor of type T in the visual tree, or null.

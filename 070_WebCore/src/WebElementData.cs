@@ -1,13 +1,13 @@
+using VisualProvider;
+
 namespace Web.Core
 {
     /// <summary>
     /// An element the user picked in the browser: its absolute and relative XPath, outer HTML and
     /// identifying attributes, and (when captured) a base64 screenshot.
     /// </summary>
-    public class WebElementData
+    public class WebElementData : VisualElementData
     {
-        public string XPath { get; }
-
         public string OuterHTML { get; }
 
         public string RelXPath { get; }
@@ -21,8 +21,8 @@ namespace Web.Core
         public string ScreenShotBase64 { get; set; }
 
         public WebElementData(string xpath, string outerHTML, string relXpath, string id, string @class, string name)
+            : base(xpath)
         {
-            XPath = xpath;
             OuterHTML = outerHTML;
             RelXPath = relXpath;
             Id = id;

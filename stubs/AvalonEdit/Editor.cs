@@ -22,7 +22,7 @@ namespace ICSharpCode.AvalonEdit.Editing
         public Rect CalculateCaretRectangle() => _area.GetRectFromCharacterIndex(_area.CaretIndex);
     }
 
-    public class TextArea : TextBox
+    public partial class TextArea : TextBox
     {
         private TextDocument _document = new();
 
@@ -84,7 +84,7 @@ namespace ICSharpCode.AvalonEdit.Editing
 
 namespace ICSharpCode.AvalonEdit
 {
-    public class TextEditor : Control
+    public partial class TextEditor : Control
     {
         public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
             nameof(IsReadOnly), typeof(bool), typeof(TextEditor),

@@ -89,6 +89,12 @@ public static class StandInServer
                 ? Results.Json(new { name = p.Name, compressedContent = v.Content })
                 : Results.Text("Project version not found.", statusCode: 404));
 
+        // Project uploads (041's ProjectApi): the archive comes as the form file "file", the rest in the query.
+        api.MapPost("/Projects", async (string entryPoint, string name, string? description, string version, HttpRequest request) =>
+            Results.Json(new { id = store.AddProject(name, version, await ReadFile(request)) }));
+        api.MapPost("/Projects/{id:int}/versions", async (int id, string entryPoint, string version, string? description, bool? isActual, HttpRequest request) =>
+            store.AddProjectVersion(id, version, isActual ?? true, await ReadFile(request)));
+
         api.MapPost("/Agents/{id}/start", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StartAgent", id));
         api.MapPost("/Agents/{id}/stop", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StopAgent", id));
         api.MapPost("/Hosts/heartbeat", (IHubContext<HostHub> hosts) => hosts.Clients.All.SendAsync("HeartBeat"));
@@ -130,6 +136,14 @@ public static class StandInServer
         api.MapPost("/IDP/recognize/{templateName}", async (string templateName, HttpRequest request) =>
             Results.Text(await Recognize("template", templateName, request), "application/json"));
         return app;
+    }
+
+    private static async Task<byte[]> ReadFile(HttpRequest request)
+    {
+        var file = (await request.ReadFormAsync()).Files["file"] ?? throw new BadHttpRequestException("No file sent.");
+        using var buffer = new MemoryStream();
+        await file.CopyToAsync(buffer);
+        return buffer.ToArray();
     }
 
     private static async Task<string> Recognize(string kind, string name, HttpRequest request)

@@ -57,6 +57,36 @@ public class Store
     }
 
     public ConcurrentDictionary<int, Project> Projects { get; } = new();
+
+    public int AddProject(string name, string version, byte[] content)
+    {
+        lock (Projects)
+        {
+            var id = Projects.Keys.DefaultIfEmpty().Max() + 1;
+            var versionId = NextProjectVersionId();
+            Projects[id] = new Project(id, name, versionId, new() { new(versionId, version, content.Length, true, Convert.ToBase64String(content)) });
+            return id;
+        }
+    }
+
+    /// <summary>A new version of a project; an actual one becomes the project's active version.</summary>
+    public IResult AddProjectVersion(int projectId, string version, bool isActual, byte[] content)
+    {
+        lock (Projects)
+        {
+            if (!Projects.TryGetValue(projectId, out var project))
+                return Results.Text("Project not found.", statusCode: 404);
+            if (project.ProjectVersions.Any(v => v.Version == version))
+                return Results.Text("Project version already exists.", statusCode: 400);
+            var versionId = NextProjectVersionId();
+            project.ProjectVersions.Add(new(versionId, version, content.Length, isActual, Convert.ToBase64String(content)));
+            if (isActual)
+                Projects[projectId] = project with { ActiveVersionId = versionId };
+            return Results.Ok();
+        }
+    }
+
+    private int NextProjectVersionId() => Projects.Values.SelectMany(p => p.ProjectVersions).Select(v => v.Id).DefaultIfEmpty().Max() + 1;
     public ConcurrentDictionary<int, TaskEntry> Tasks { get; } = new();
     public ConcurrentDictionary<string, DataEntry> Data { get; } = new();
     public ConcurrentDictionary<int, QueueEntry> QueueItems { get; } = new();

@@ -24,7 +24,7 @@ namespace Gma.System.MouseKeyHook
         public bool Handled { get; set; }
     }
 
-    public static class Hook
+    public static partial class Hook
     {
         /// <summary>
         /// Input of every application on the desktop, until disposed.

@@ -9,7 +9,7 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public class UIElementEvents
+    public partial class UIElementEvents
     {
         private readonly UIElement _data;
 
@@ -25,7 +25,7 @@ namespace System.Windows
         public IObservable<MouseButtonEventArgs> PreviewMouseRightButtonDown => Observable.FromEvent<MouseButtonEventHandler, MouseButtonEventArgs>(h => (_, e) => h(e), x => _data.PreviewMouseRightButtonDown += x, x => _data.PreviewMouseRightButtonDown -= x);
     }
 
-    public class FrameworkElementEvents : UIElementEvents
+    public partial class FrameworkElementEvents : UIElementEvents
     {
         private readonly FrameworkElement _data;
 

@@ -7,7 +7,7 @@ using RoslynPad.Roslyn;
 
 namespace RoslynPad.Editor
 {
-    public class RoslynCodeEditor : TextEditor
+    public partial class RoslynCodeEditor : TextEditor
     {
         private IRoslynHost? _host;
 

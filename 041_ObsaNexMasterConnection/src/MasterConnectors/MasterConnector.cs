@@ -9,7 +9,7 @@ using ObsaNex.MasterConnection.Helpers;
 namespace ObsaNex.MasterConnection.MasterConnectors;
 
 /// <summary>
-/// Holds one HttpClient that is shared by MasterApi, IdpApi and QueueApi, plus the hub connection
+/// Holds one HttpClient that is shared by MasterApi, IdpApi, QueueApi and ProjectApi, plus the hub connection
 /// that signs in with the same login and password.
 /// </summary>
 public class MasterConnector
@@ -39,6 +39,7 @@ public class MasterConnector
         MasterApi = Refit.RestService.For<IMasterApi>(_httpClient);
         IdpApi = new IdpApi(_httpClient);
         QueueApi = new QueueApi(_httpClient);
+        ProjectApi = new ProjectApi(_httpClient);
         ConnectionCancellationTokenSource = new CancellationTokenSource();
         _connectionCancellationToken = ConnectionCancellationTokenSource.Token;
     }
@@ -46,6 +47,7 @@ public class MasterConnector
     public IMasterApi MasterApi { get; }
     public IdpApi IdpApi { get; }
     public QueueApi QueueApi { get; }
+    public ProjectApi ProjectApi { get; }
     public Uri Uri { get; }
     public Version MasterVersion { get; private set; }
 

@@ -9,7 +9,7 @@ namespace VALVINOR.Core
     /// A public read/write property of an activity as the step editor and the engine see it: its
     /// attributes read once, and the value a new activity has as default.
     /// </summary>
-    public class Property
+    public partial class Property
     {
         public Property(PropertyInfo propertyInfo) : this(propertyInfo, null) { }
 

@@ -19,7 +19,7 @@ namespace VALVINOR.Engine
     /// source, by 026's CSExpressionExecutor) into a method that receives the context variables
     /// as typed locals.
     /// </summary>
-    public static class Coder
+    public static partial class Coder
     {
         private const string ClassName = "ValvinorExpression";
 

@@ -15,7 +15,7 @@ namespace VALVINOR.Engine
     /// Runs a script: declares its parameters and variables, executes its steps with the control
     /// actions of their activities, and reports the log, the errors and the finish.
     /// </summary>
-    public class ExecutionManager : PropertyChangedCatcher
+    public partial class ExecutionManager : PropertyChangedCatcher
     {
         private readonly EngineLogger _logger = new EngineLogger(LogManager.GetLogger("RobotLogger"));
         private readonly PauseTokenSource _pauseSource = new PauseTokenSource();

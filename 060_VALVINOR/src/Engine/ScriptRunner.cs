@@ -393,7 +393,9 @@ namespace VALVINOR.Engine
                         _manager.Logger.Debug("{0}. {1}", step.GlobalIndex, step.Title);
                     }
 
+                    var started = System.Diagnostics.Stopwatch.GetTimestamp();
                     activity.Execute(step.SelectedOptionId);
+                    _manager.ProfileStep(step, started);
                     var flow = activity switch
                     {
                         ExecuteScript call => CallScript(step, call),
@@ -426,6 +428,16 @@ namespace VALVINOR.Engine
                     var info = ex is StepFailedException inner
                         ? new ScriptExceptionInfo(inner.Info.Exception, inner.Info.Step, inner.Info.ScriptPath, inner.Info.MainScriptPosition ?? step.GlobalIndex.ToString())
                         : new ScriptExceptionInfo(ex, step, _script.Path);
+                    if (ex is not StepFailedException && _manager.WaitOnStepError(info, _token) is { } retry)
+                    {
+                        if (retry)
+                        {
+                            continue;
+                        }
+
+                        return (ControlAction.Next, Flow.Normal);
+                    }
+
                     throw new StepFailedException(info, step);
                 }
             }

@@ -11,7 +11,7 @@ namespace VALVINOR.Enums
     /// </summary>
     public static class EnumHelper
     {
-        public static string GetDisplayValue(Enum value)
+        public static string GetDisplayValue(this Enum value)
         {
             var field = value.GetType().GetField(value.ToString());
             return field?.GetCustomAttribute<DisplayAttribute>()?.GetName() ?? value.ToString();
@@ -22,7 +22,7 @@ namespace VALVINOR.Enums
             return GetDisplayValue((Enum)value);
         }
 
-        public static string[] GetDisplayValues(Type enumType)
+        public static string[] GetDisplayValues(this Type enumType)
         {
             return Enum.GetValues(enumType).Cast<Enum>().Select(GetDisplayValue).ToArray();
         }
@@ -35,7 +35,7 @@ namespace VALVINOR.Enums
             return Enum.GetValues(enumType).Cast<Enum>().FirstOrDefault(value => GetDisplayValue(value) == displayValue);
         }
 
-        public static T ConvertFromDisplayValue<T>(string displayValue) where T : struct, Enum
+        public static T ConvertFromDisplayValue<T>(this string displayValue) where T : struct, Enum
         {
             return (T)(ConvertFromDisplayValue(displayValue, typeof(T)) ?? default(T));
         }

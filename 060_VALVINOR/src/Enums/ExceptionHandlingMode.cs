@@ -15,6 +15,8 @@ namespace VALVINOR.Enums
         Skip,
 
         [Display(Name = nameof(VALVINOR.Properties.LocalizedEnums.ExceptionHandlingMode_Retry), ResourceType = typeof(VALVINOR.Properties.LocalizedEnums))]
-        Retry
+        Retry,
+
+        RetryOnAllErrors
     }
 }

@@ -14,6 +14,11 @@ namespace VALVINOR.Enums
         /// <summary>
         /// The value can only be edited in the full editor, not inline.
         /// </summary>
-        Blocked
+        Blocked,
+
+        /// <summary>
+        /// The value is a script; it is edited in the full editor only.
+        /// </summary>
+        PixieScript
     }
 }

@@ -14,7 +14,7 @@ using VALVINOR.Properties;
 namespace VALVINOR.Logic;
 
 [DataContract(IsReference = true)]
-public abstract class AbstractStep : PropertyChangedCatcher, IDisposable
+public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
 {
     #region Fields
 

@@ -14,7 +14,7 @@ namespace VALVINOR.Logic
     /// instance is created again from <see cref="ActivityManager.List"/> when the step is read.
     /// </summary>
     [DataContract(IsReference = true)]
-    public class ExecutableStep : AbstractStep
+    public partial class ExecutableStep : AbstractStep
     {
         [DataMember]
         private string _activityFullName;

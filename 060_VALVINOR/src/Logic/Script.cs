@@ -14,7 +14,7 @@ namespace VALVINOR.Logic
     /// file.
     /// </summary>
     [DataContract]
-    public class Script : PropertyChangedCatcher, IRobotizationFile
+    public partial class Script : PropertyChangedCatcher, IRobotizationFile
     {
         private IFileSystem _fileSystem;
         private string _name;

@@ -17,7 +17,7 @@ namespace VALVINOR.XPath
     /// element it was recorded from.
     /// </summary>
     [DataContract(Name = "XPathSettings")]
-    public class XPathSettings : PropertyChangedCatcher
+    public partial class XPathSettings : PropertyChangedCatcher
     {
         private static readonly (string Name, XPathAttributeOperator Operator)[] _functions =
         {

@@ -10,10 +10,10 @@ public sealed class InstallationResult
     {
     }
 
-    public InstallationResult(string? message, string? detail, bool isInstalled, string? shortVersionDesc, string? longVersionDesc)
+    public InstallationResult(string? message, string? caption, bool isInstalled, string? shortVersionDesc, string? longVersionDesc)
     {
         Message = message;
-        Detail = detail;
+        Caption = caption;
         IsInstalled = isInstalled;
         ShortVersionDesc = shortVersionDesc;
         LongVersionDesc = longVersionDesc;
@@ -21,7 +21,11 @@ public sealed class InstallationResult
 
     public string? Message { get; }
 
-    public string? Detail { get; }
+    /// <summary>Title of the message box that shows Message.</summary>
+    public string? Caption { get; }
+
+    /// <summary>Where the user can download the add-on by hand when it could not be installed.</summary>
+    public string? DownloadUrl { get; init; }
 
     public bool IsInstalled { get; }
 

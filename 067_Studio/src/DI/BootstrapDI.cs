@@ -15,6 +15,7 @@ using Studio.GPT.Serializer;
 using Studio.Project;
 using Studio.ViewModels;
 using Studio.ViewModels.ProjectScreen.Tools.DependencyManager;
+using Studio.ViewModels.ProjectScreen.Panels;
 using Studio.Views;
 using Studio.Views.ProjectScreen.Panels.StepProperties.Properties.Item;
 using System;

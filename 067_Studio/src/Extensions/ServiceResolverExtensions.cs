@@ -123,7 +123,7 @@ namespace Studio.Extensions
 
         internal static IServiceCollection RegisterSolutionGenerator(this IServiceCollection services)
         {
-            return services.AddSingleton<ISolutionGenerator, SolutionGenerator>();
+            return services.AddSingleton<ISolutionGenerator, ViewModels.ProjectScreen.Tools.ProjectVSTemplate.SolutionGenerator>();
         }
 
         internal static IServiceCollection RegisterFileSystem(this IServiceCollection services)

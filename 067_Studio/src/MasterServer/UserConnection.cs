@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Net.Http;
+using System.Collections.Immutable;
+using Core.Master.Projects;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using ReactiveUI;
 using System.Threading;
 using System.Threading.Tasks;
 using Activities.Queues.Enums;
@@ -16,10 +22,10 @@ namespace Studio.MasterServer
 {
 	/// <summary>
 	/// The Studio user's connection to the Master server (one per application), on 041's MasterConnector.
-	/// Data values and credentials go to the server's API; queue, attachment, project and template calls have no
-	/// Studio implementation here yet and throw NotSupportedException.
+	/// Data values, credentials, queues and projects go to the server through 041's client; queue item attachments and
+	/// templates, which 041 has no calls for, throw NotSupportedException.
 	/// </summary>
-	public sealed class UserConnection : IMasterConnection, IMasterProjects
+	public sealed class UserConnection : ReactiveObject, IMasterConnection, IMasterProjects
 	{
 		private MasterConnector? _connector;
 
@@ -29,7 +35,14 @@ namespace Studio.MasterServer
 
 		public static UserConnection Instance { get; } = new();
 
-		public ConnectionStatus Status { get; private set; } = ConnectionStatus.Disconnected;
+		private ConnectionStatus _status = ConnectionStatus.NotConnected;
+
+		/// <summary>Raises PropertyChanged, so views follow the connection.</summary>
+		public ConnectionStatus Status
+		{
+			get => _status;
+			private set => this.RaiseAndSetIfChanged(ref _status, value);
+		}
 
 		public Version MasterVersion => _connector?.MasterVersion!;
 
@@ -54,7 +67,7 @@ namespace Studio.MasterServer
 			}
 			catch
 			{
-				Status = ConnectionStatus.Disconnected;
+				Status = ConnectionStatus.NotConnected;
 				throw;
 			}
 
@@ -68,13 +81,15 @@ namespace Studio.MasterServer
 		{
 			var connector = _connector;
 			_connector = null;
-			Status = ConnectionStatus.Disconnected;
+			Status = ConnectionStatus.NotConnected;
 			ServerAddress = string.Empty;
 			UserName = string.Empty;
 			connector?.DisconnectAsync().GetAwaiter().GetResult();
 		}
 
-		private IMasterApi Api => _connector?.MasterApi ?? throw new InvalidOperationException("Not connected to the Master server.");
+		private MasterConnector Connector => _connector ?? throw new InvalidOperationException("Not connected to the Master server.");
+
+		private IMasterApi Api => Connector.MasterApi;
 
 		public Task<string> GetValueByIdAsync(int id, CancellationToken cancellationToken = default) => Api.GetValueByIdAsync(id);
 
@@ -94,38 +109,106 @@ namespace Studio.MasterServer
 		public Task UpdateOrCreateDataByKeyAsync(string key, string value, DataType type, string description = null, CancellationToken cancellationToken = default) =>
 			Api.UpdateOrCreateDataByKeyAsync(key, value, description, type);
 
-		// Not implemented for Studio yet.
+		/// <summary>A failed reply throws with the first line of its body as the message.</summary>
+		private static async Task<HttpResponseMessage> Checked(Task<HttpResponseMessage> request)
+		{
+			var response = await request;
+			if (!response.IsSuccessStatusCode)
+				throw new HttpRequestException((await response.Content.ReadAsStringAsync()).Split("\r\n")[0], null, response.StatusCode);
+			return response;
+		}
+
+		private static async Task<T> Read<T>(Task<HttpResponseMessage> request) =>
+			JsonConvert.DeserializeObject<T>(await (await Checked(request)).Content.ReadAsStringAsync(), new VersionConverter())!;
+
+		/// <summary>An item of the extended queue API: its JSON fields read, and the key/value pair activities take.</summary>
+		private static async Task<KeyValuePair<QueueItem, QueueItemData>?> ReadItem(Task<HttpResponseMessage> request)
+		{
+			var response = await Checked(request);
+			var json = await response.Content.ReadAsStringAsync();
+			if (string.IsNullOrEmpty(json))
+				return null;
+			var data = JsonConvert.DeserializeObject<QueueItemData>(json)!;
+			Prepare(data);
+			return new KeyValuePair<QueueItem, QueueItemData>(new QueueItem { Key = data.Id, Value = data.Data }, data);
+		}
+
+		private static void Prepare(QueueItemData data)
+		{
+			if (!string.IsNullOrEmpty(data.InputData))
+				data.InputDataDeserialized = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.InputData);
+			if (!string.IsNullOrEmpty(data.OutputData))
+				data.OutputDataDeserialized = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.OutputData);
+		}
+
+		// Attachments and templates have no call in 041's client.
 		private static NotSupportedException NotSupported() => new("Not supported by the Studio Master connection.");
 
 		public Task<KeyValuePair<QueueItem, QueueItemData>?> GetElementFromQueueAsync(string queueName, string reference, int? priority, string comment,
-			bool useReferenceStartsWith, CancellationToken cancellationToken = default) => throw NotSupported();
+			bool useReferenceStartsWith, CancellationToken cancellationToken = default) =>
+			ReadItem(Api.GetElementFromQueueExtAsync(queueName, reference, priority, comment, useReferenceStartsWith));
 
 		public Task<KeyValuePair<QueueItem, QueueItemData>?> PushElementToQueueAsync(string queueName, string data, int priority, DateTime? postponeDate,
 			DateTime? deadlineDate, string comment, string reference, bool isReferenceUnique, Dictionary<string, object> inputData, DataTable table,
-			int? slaTotal, CancellationToken cancellationToken = default) => throw NotSupported();
+			int? slaTotal, CancellationToken cancellationToken = default) =>
+			ReadItem(Api.PushElementToQueueExtAsync(new QueueItemPushApiInputData
+			{
+				QueueName = queueName,
+				Data = data,
+				Priority = priority,
+				PostponeDate = postponeDate?.ToUniversalTime(),
+				DeadlineDate = deadlineDate?.ToUniversalTime(),
+				Comment = comment,
+				Reference = reference,
+				IsReferenceUnique = isReferenceUnique,
+				InputData = inputData == null ? null : JsonConvert.SerializeObject(inputData),
+				Table = table == null ? null : JsonConvert.SerializeObject(table),
+				SlaTotal = slaTotal
+			}));
 
 		public Task<KeyValuePair<QueueItem, QueueItemData>?> PushDraftElementToQueueAsync(PushDraftElementToQueueRequest pushDraftElementToQueueRequest,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) => ReadItem(Api.PushDraftToQueueAsync(pushDraftElementToQueueRequest));
 
 		public Task ConfirmElementOfQueueAsync(string itemId, bool isSuccess, string errorComment, int? errorType, string errorDetails,
-			Dictionary<string, object> outputData, CancellationToken cancellationToken = default) => throw NotSupported();
+			Dictionary<string, object> outputData, CancellationToken cancellationToken = default) =>
+			Connector.QueueApi.ConfirmQueueItemProcessFinishExtAsync(new QueueItemConfirmApiInputData
+			{
+				Id = int.Parse(itemId),
+				IsSuccess = isSuccess,
+				ErrorComment = errorComment,
+				ErrorType = (QueueItemErrorType?)errorType,
+				ErrorDetails = errorDetails,
+				OutputData = outputData == null ? null : JsonConvert.SerializeObject(outputData)
+			}, cancellationToken);
 
-		public Task CancelElementOfQueueAsync(string itemId, string comment, CancellationToken cancellationToken = default) => throw NotSupported();
+		public Task CancelElementOfQueueAsync(string itemId, string comment, CancellationToken cancellationToken = default) =>
+			Checked(Api.CancelQueueItemAsync(itemId, comment));
 
-		public Task<List<QueueItemData>> GetQueueElementsByFilters(string queueName, int? maxItems = 100, string statuses = "new",
+		public async Task<List<QueueItemData>> GetQueueElementsByFilters(string queueName, int? maxItems = 100, string statuses = "new",
 			DateTime? creationStartDate = default, DateTime? creationEndDate = default, int? priority = default, string reference = default,
 			string comment = default, QueueItemErrorType? errorType = default, string errorComment = default,
-			bool? useReferenceStartsWith = false, int? skipItems = default, CancellationToken cancellation = default) => throw NotSupported();
+			bool? useReferenceStartsWith = false, int? skipItems = default, CancellationToken cancellation = default)
+		{
+			const string format = "yyyy-MM-ddTHH:mm:ss";
+			var items = await Read<List<QueueItemData>>(Api.GetQueueItemsByFiltersAsync(queueName, maxItems, statuses,
+				creationStartDate?.ToUniversalTime().ToString(format) ?? "", creationEndDate?.ToUniversalTime().ToString(format) ?? "", priority,
+				reference ?? "", comment ?? "", errorType, errorComment ?? "", useReferenceStartsWith, skipItems));
+			items.ForEach(Prepare);
+			return items;
+		}
 
-		public Task SetCommentForQueueItemAsync(string itemId, string comment, CancellationToken cancellationToken = default) => throw NotSupported();
+		public Task SetCommentForQueueItemAsync(string itemId, string comment, CancellationToken cancellationToken = default) =>
+			Checked(Api.SetCommentForElementAsync(itemId, comment));
 
 		public Task PostponeQueueItemAsync(string itemId, DateTime postponeDate, int? priority = default, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+			Checked(Api.PostponeElementAsync(itemId, postponeDate.ToString("O"), priority));
 
-		public Task<QueueItemStatus?> GetQueueItemStatusAsync(int itemId, CancellationToken cancellationToken = default) => throw NotSupported();
+		public async Task<QueueItemStatus?> GetQueueItemStatusAsync(int itemId, CancellationToken cancellationToken = default) =>
+			(QueueItemStatus)int.Parse(await (await Checked(Api.GetQueueItemStatusAsync(itemId))).Content.ReadAsStringAsync());
 
 		public Task ChangeElementStatusFromDraftToNew(string itemId, Dictionary<string, object> inputData = default,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) =>
+			Checked(Api.ChangeElementStatusFromDraftToNew(new QueueItemChangeElementStatusFromDraftToNew { QueueItemId = itemId, Data = inputData }));
 
 		public Task<string> AddAnAttachmentAsync(string itemId, string filePath, CancellationToken cancellationToken = default) => throw NotSupported();
 
@@ -141,18 +224,24 @@ namespace Studio.MasterServer
 		public Task<string> SetAttachAnAttachment(string itemId, string attachmentId, CancellationToken cancellationToken = default) =>
 			throw NotSupported();
 
-		public Task<IReadOnlyList<IProjectInfo>> GetProjectsAsync(CancellationToken cancellationToken = default) => throw NotSupported();
+		/// <summary>The Master lists projects as {"projects": [...]}.</summary>
+		public async Task<IReadOnlyList<IProjectInfo>> GetProjectsAsync(CancellationToken cancellationToken = default) =>
+			(await Read<ProjectList>(Api.GetProjectListAsync())).Projects ?? new List<ProjectInfo>();
 
-		public Task<IProjectInfo> GetProjectAsync(int projectId, CancellationToken cancellationToken = default) => throw NotSupported();
+		public async Task<IProjectInfo> GetProjectAsync(int projectId, CancellationToken cancellationToken = default) =>
+			await Read<ProjectInfo>(Api.GetProjectAsync(projectId));
 
-		public Task<IProjectFileInfo> GetProjectFileInfoAsync(int projectId, string version, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+		public async Task<IProjectFileInfo> GetProjectFileInfoAsync(int projectId, string version, CancellationToken cancellationToken = default) =>
+			await Read<ProjectFileInfo>(Api.DownloadProjectAsync(projectId.ToString(), version));
 
 		public Task UploadProjectAsync(int projectId, string version, string entryPoint, string archiveFilePath, string description, string isActual,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) =>
+			Connector.ProjectApi.UploadProjectVersionAsync(projectId, entryPoint, version, description, bool.TryParse(isActual, out var actual) ? actual : null,
+				archiveFilePath, cancellationToken);
 
 		public Task UploadNewProject(string entryPoint, string name, string description, string version, string archiveFilePath,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) =>
+			Connector.ProjectApi.UploadProjectAsync(entryPoint, name, description, version, archiveFilePath, cancellationToken);
 
 		public Task<IReadOnlyList<ITemplateInfo>> GetTemplatesAsync(TemplateType projectTemplateType, CancellationToken cancellationToken = default) =>
 			throw NotSupported();
@@ -169,5 +258,50 @@ namespace Studio.MasterServer
 
 		public Task<ITenplateFileInfo> DownloadTemplate(int templateId, string version, CancellationToken cancellationToken = default) =>
 			throw NotSupported();
+	}
+
+	internal sealed class ProjectList
+	{
+		public List<ProjectInfo> Projects { get; set; }
+	}
+
+	/// <summary>A project as the Master's project API gives it.</summary>
+	internal sealed class ProjectInfo : IProjectInfo
+	{
+		public int Id { get; set; }
+
+		public string Name { get; set; }
+
+		public int ActiveVersionId { get; set; }
+
+		[JsonProperty(ItemConverterType = typeof(ConcreteConverter<ProjectVersionInfo>))]
+		public ImmutableArray<IProjectVersionInfo> ProjectVersions { get; set; } = ImmutableArray<IProjectVersionInfo>.Empty;
+	}
+
+	internal sealed class ProjectVersionInfo : IProjectVersionInfo
+	{
+		public int Id { get; set; }
+
+		public Version Version { get; set; }
+
+		public int FileSize { get; set; }
+
+		public bool IsActual { get; set; }
+
+		public DateTime? CreatedOn { get; set; }
+
+		public string CreatedBy { get; set; }
+
+		public DateTime? ModifiedOn { get; set; }
+
+		public string ModifiedBy { get; set; }
+	}
+
+	/// <summary>A downloaded project: its name and archive.</summary>
+	internal sealed class ProjectFileInfo : IProjectFileInfo
+	{
+		public string Name { get; set; }
+
+		public byte[] CompressedContent { get; set; }
 	}
 }

@@ -38,6 +38,17 @@ namespace ReactiveUI
 
 
         /// <summary>
+        /// Binds an observable to a property of the target, written from the target's side
+        /// (target.BindTo(source, t => t.Property)).
+        /// </summary>
+        internal static IDisposable BindTo<TTarget, TValue, TTValue>(
+            this TTarget target,
+            IObservable<TValue> source,
+            System.Linq.Expressions.Expression<Func<TTarget, TTValue>> property)
+            where TTarget : class
+            => source.BindTo(target, property);
+
+        /// <summary>
         /// Handles the view model's file-creation request by showing the resolved window as a modal
         /// dialog. The dialog's owner is the view's window, and the main window is blurred while
         /// the dialog is open.

@@ -1,6 +1,7 @@
 using VALVINOR.Logic;
 using CodeContractor.Helpers;
 using EVVIVIO.Recorder.Actions;
+using VALVINOR.Recorder;
 using System.Diagnostics.CodeAnalysis;
 using Web.Core;
 

@@ -14,6 +14,7 @@ using Studio;
 using ObsaNex.Assemblies;
 using System.Runtime.Versioning;
 using Microsoft.Extensions.DependencyInjection;
+using VALVINOR.Extensions;
 using VisualProvider;
 using Studio.GPT.Serializer;
 using Studio.Project;
@@ -61,7 +62,7 @@ namespace Splat
             // every discovered provider type below.
             var providerTypes = new List<Type>()
             {
-                typeof(Citrix.CitrixVisualProvider<>)
+                typeof(Citrix::CitrixVisualProvider<>)
             };
 
             foreach (var assembly in appDomain.GetAssemblies())

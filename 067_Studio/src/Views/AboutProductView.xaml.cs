@@ -57,7 +57,7 @@ namespace Studio.Views
             );
         }
 
-        private IObservable<System.Reactive.Unit> ConfirmLicenseDeletionHandler(InteractionContext<System.Reactive.Unit, bool> interaction)
+        private IObservable<System.Reactive.Unit> ConfirmLicenseDeletionHandler(IInteractionContext<System.Reactive.Unit, bool> interaction)
         {
             var result = MessageBoxes.Show(this.GetWindow(), LocalizationUI.Messages.MessageBox_AboutWindow_DeleteLicense_Message, LocalizationUI.Messages.MessageBox_AboutWindow_DeleteLicense_Caption, MessageBoxButton.YesNo);
 
@@ -69,7 +69,7 @@ namespace Studio.Views
             return Observable.Return(System.Reactive.Unit.Default);
         }
 
-        private IObservable<System.Reactive.Unit> ShowDeletionResultHandler(InteractionContext<(bool, string), System.Reactive.Unit> interaction)
+        private IObservable<System.Reactive.Unit> ShowDeletionResultHandler(IInteractionContext<(bool, string), System.Reactive.Unit> interaction)
         {
             var (isSuccessful, error) = interaction.Input;
 

@@ -69,7 +69,7 @@ public partial class ActivationWindow : ReactiveWindow<ActivationViewModel>
     }
 
     private IObservable<Unit> ShowFileDialogInteraction(
-        InteractionContext<Unit, string> interaction)
+        IInteractionContext<Unit, string> interaction)
     {
         var dialog = new OpenFileDialog { Filter = UIElements.ActivationWindow_Dialog_Filter };
         // Runs on the main scheduler because OpenFileDialog must be shown on the UI thread.

@@ -187,6 +187,9 @@ namespace Studio.Views
                     this.Events().Closing.Subscribe(
                         e =>
                         {
+                            if (CanClose)
+                                return;
+
                             // Walks from the top of the stack down, so the most recently shown
                             // project screen is the one checked.
                             for (int i = ViewModel.Router.NavigationStack.Count - 1; i >= 0; i--)
@@ -221,9 +224,12 @@ namespace Studio.Views
             );
         }
 
+        /// <summary>Set on dispatcher shutdown so the save-or-discard guard below does not block closing.</summary>
+        public bool CanClose { get; set; }
+
         private void CheckInformationData() => InformationManager.OnApplicationStartUp(this);
 
-        private IObservable<Unit> ShowMasterConnectionDialogHandlerImpl(InteractionContext<MasterConnectionHostViewModel, Unit> interaction)
+        private IObservable<Unit> ShowMasterConnectionDialogHandlerImpl(IInteractionContext<MasterConnectionHostViewModel, Unit> interaction)
         {
             var connectionDialog = new MasterConnectionHostWindow
             {
@@ -251,7 +257,7 @@ namespace Studio.Views
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowGptConnectionDialogHandlerImpl(InteractionContext<GptConnectionConfigurationViewModel, Unit> interaction)
+        private IObservable<Unit> ShowGptConnectionDialogHandlerImpl(IInteractionContext<GptConnectionConfigurationViewModel, Unit> interaction)
         {
             var connectionDialog = new GptConnectionConfigurationView
             {
@@ -301,7 +307,7 @@ namespace Studio.Views
             BurgerMenu.Opacity = 1;
         }
 
-        private IObservable<Unit> OpenHotkeyWindowImpl(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> OpenHotkeyWindowImpl(IInteractionContext<Unit, Unit> interaction)
         {
             return Observable.Start(() =>
             {

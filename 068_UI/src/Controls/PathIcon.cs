@@ -10,7 +10,7 @@ namespace UI.Controls
     /// looked up by this type.
     /// </summary>
     [SuppressMessage( "ReSharper", "RedundantTypeDeclarationBody" )]
-    public sealed class PathIcon : System.Windows.Controls.Control
+    public sealed partial class PathIcon : System.Windows.Controls.Control
     {
         #region Constructor
         static PathIcon()

@@ -11,7 +11,7 @@ public static class MessageBoxes
     public static MessageBoxResult Show(Window? owner, string message, string caption = "", MessageBoxButton button = MessageBoxButton.OK) =>
         Show(owner, message, caption, button, MessageBoxImage.None);
 
-    public static MessageBoxResult ShowError(Window? owner, string message, string caption = "", string details = "", bool showDetails = true) =>
+    public static MessageBoxResult ShowError(this Window? owner, string message, string caption = "", string details = "", bool showDetails = true) =>
         Show(owner, showDetails && !string.IsNullOrEmpty(details) ? message + Environment.NewLine + Environment.NewLine + details : message,
             caption, MessageBoxButton.OK, MessageBoxImage.Error);
 

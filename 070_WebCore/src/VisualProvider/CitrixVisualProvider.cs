@@ -1,11 +1,10 @@
 namespace CitrixVisualProvider
 {
     /// <summary>
-    /// A visual provider (web or desktop) as seen inside a Citrix session. Only its type is named by
-    /// the parts built so far (056's WebVisualProviderConverter picks it for RuntimerKind.Citrix); the
-    /// Citrix picker itself is not in the tree.
+    /// A visual provider (web or desktop) as seen inside a Citrix session (056's WebVisualProviderConverter
+    /// picks it for RuntimerKind.Citrix); the picking is done there by <typeparamref name="TProvider"/>.
     /// </summary>
-    public class CitrixVisualProvider<TProvider>
+    public partial class CitrixVisualProvider<TProvider>
     {
     }
 }

@@ -9,7 +9,7 @@ namespace Web.Core.VisualProvider
     /// <summary>
     /// Element picking and lookup in one kind of browser (the Chromium providers of 057 derive from it).
     /// </summary>
-    public abstract class WebVisualProviderBase
+    public abstract partial class WebVisualProviderBase
     {
         /// <summary>
         /// While true, the picker lets the user interact with the page without selecting.

@@ -185,22 +185,20 @@ namespace CodeContractor.Completion
 					}
 				}
 
-				var tree = CSharpSyntaxTree.ParseText(code,
-					new CSharpParseOptions(kind: SourceCodeKind.Script, documentationMode: DocumentationMode.Parse));
-
 				var compilationOptions = new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, usings: usings);
 
-				var compilation = CSharpCompilation.Create("some")
-					.WithOptions(compilationOptions)
-					.AddReferences(this.MetadataReferences)
-					.AddSyntaxTrees(tree);
-
-				var model = compilation.GetSemanticModel(tree);
+				// The recommender works on a document of a workspace (a bare semantic model is refused).
 				var workspace = new AdhocWorkspace(MefHostServices.Create(_compositionHostLazy.Value));
+				var project = workspace.AddProject(ProjectInfo.Create(ProjectId.CreateNewId(), VersionStamp.Create(), "Script", "Script", "C#",
+					compilationOptions: compilationOptions, parseOptions: new CSharpParseOptions(kind: SourceCodeKind.Script, documentationMode: DocumentationMode.Parse),
+					metadataReferences: this.MetadataReferences));
+				var document = workspace.AddDocument(DocumentInfo.Create(DocumentId.CreateNewId(project.Id), "Script", sourceCodeKind: SourceCodeKind.Script,
+					loader: TextLoader.From(TextAndVersion.Create(SourceText.From(code), VersionStamp.Create()))));
+				var model = await document.GetSemanticModelAsync();
 
 				// Pre-decrement puts the position on the '(' itself, so recommendations are for
 				// the member being called; the decremented value is also used for display strings.
-				var symbols = await Recommender.GetRecommendedSymbolsAtPositionAsync(model, --position, workspace);
+				var symbols = await Recommender.GetRecommendedSymbolsAtPositionAsync(document, --position);
 				var methodName = GetMethodName(code);
 
 				// Only public overloads with the exact name are kept; the result is lazy and

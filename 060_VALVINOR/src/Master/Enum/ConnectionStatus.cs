@@ -11,6 +11,8 @@ namespace VALVINOR.Master.Enum
 
         Disconnected,
 
-        Inactive
+        Inactive,
+
+        NotConnected
     }
 }

@@ -1,6 +1,7 @@
 using Microsoft.CodeAnalysis.CodeActions;
 using RoslynPad.Roslyn;
 using RoslynPad.Roslyn.CodeActions;
+using RoslynPad.Editor;
 using System;
 using System.Globalization;
 using System.Windows.Data;

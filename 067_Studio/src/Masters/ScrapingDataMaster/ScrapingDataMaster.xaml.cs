@@ -14,13 +14,12 @@ using Studio.Enums;
 using System.Windows.Forms;
 using UI.Windows;
 using Studio.LocalizationUI;
-using static Studio.Extensions.EnumerableExtension;
 using static Studio.Extensions.CircularLinkedList;
 using System.Threading.Tasks;
 
 namespace Studio.Masters.ScrapingDataMaster
 {
-    [Feature(Features.HideOldScraper, isHidden: false)]
+    [Feature(Features.HideOldScraper, isEnabled: false)]
     public partial class ScrapingDataMaster : Window
     {
         public bool IncludeLink { get; set; }

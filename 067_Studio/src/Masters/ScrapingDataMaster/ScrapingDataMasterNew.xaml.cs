@@ -17,14 +17,13 @@ using Studio.Enums;
 using System.Windows.Forms;
 using UI.Windows;
 using Studio.LocalizationUI;
-using static Studio.Extensions.EnumerableExtension;
 using static Studio.Extensions.CircularLinkedList;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace Studio.Masters.ScrapingDataMaster
 {
-    [Feature(Features.HideOldScraper, isHidden: true)]
+    [Feature(Features.HideOldScraper, isEnabled: true)]
     public partial class ScrapingDataMasterNew : Window
     {
         private LinkedList<VisualProvider.IVisualProvider> visualproviders = new LinkedList<VisualProvider.IVisualProvider>();

@@ -1,6 +1,7 @@
 using ReactiveUI;
 using Splat;
-using Studio.App;
+using VALVINOR.Extensions;
+using static Studio.App;
 using Studio.ViewModels.ProjectScreen.Panels;
 using System;
 

@@ -5,7 +5,6 @@ using BR.Launch;
 using Q;
 using VALVINOR.Metadata;
 using VALVINOR.Core.Base;
-using ActivityAttribute = VALVINOR.Metadata.Obsolete.ActivityAttribute;
 
 namespace Studio.Project.Helpers
 {

@@ -27,13 +27,14 @@ namespace Studio.Project
 	{
 		IReadOnlyList<ProjectTemplate> GetTemplates();
 
-		/// <summary>Creates directory/name/name.evvivio (a project with a Main script, or the template's copy) and returns the project file path.</summary>
+		/// <summary>Creates directory/name/name.pixproj (a project with a Main script, or the template's copy) and returns the project file path.</summary>
 		string CreateProject(ProjectTemplate template, string directory, string name);
 	}
 
 	internal static class StudioFiles
 	{
 		public const string Extension = ".evvivio";
+		public const string ProjectExtension = ".pixproj";
 
 		/// <summary>The template that starts from nothing (an empty script, a project with an empty Main script).</summary>
 		public const string EmptyTemplateName = "Empty";
@@ -105,7 +106,7 @@ namespace Studio.Project
 		{
 			var projectDirectory = System.IO.Path.Combine(directory, name);
 			Directory.CreateDirectory(projectDirectory);
-			var projectPath = System.IO.Path.Combine(projectDirectory, name + StudioFiles.Extension);
+			var projectPath = System.IO.Path.Combine(projectDirectory, name + StudioFiles.ProjectExtension);
 
 			if (template.DirectoryPath is null)
 			{
@@ -126,7 +127,7 @@ namespace Studio.Project
 				File.Copy(file, target, false);
 			}
 
-			var copied = Directory.GetFiles(projectDirectory, "*" + StudioFiles.Extension)
+			var copied = Directory.GetFiles(projectDirectory, "*" + StudioFiles.ProjectExtension)
 				.Select(f => (path: f, project: new FileSaver(f).ReadProject(out _)))
 				.FirstOrDefault(p => p.project != null);
 			if (copied.project == null)

@@ -8,8 +8,10 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ReactiveUI;
+using Splat;
 using Studio.Project;
 using VALVINOR.Logic.Savers;
+using VALVINOR.Master.Projects;
 
 namespace Studio.ViewModels.Creation
 {
@@ -35,7 +37,7 @@ namespace Studio.ViewModels.Creation
 
 		public ScriptCreationPageViewModel(FileCreationHostViewModel host) : base(host)
 		{
-			Tabs = new CreationTabViewModel[] { new NewScriptCreationTabViewModel(host) };
+			Tabs = new CreationTabViewModel[] { new NewScriptCreationTabViewModel(host), new ImportScriptTemplateCreationTabViewModel(host, Locator.Current.GetService<IMasterProjects>()) };
 			_selectedTab = Tabs[0];
 			CreateCommand = ReactiveCommand.CreateFromObservable(
 				() => (File.Exists(SelectedTab.TargetPath) ? ConfirmOverwriteInteraction.Handle(Unit.Default) : Observable.Return(true))
@@ -66,7 +68,12 @@ namespace Studio.ViewModels.Creation
 
 		public ProjectCreationPageViewModel(FileCreationHostViewModel host) : base(host)
 		{
-			Tabs = new CreationTabViewModel[] { new NewProjectCreationTabViewModel(host) };
+			Tabs = new CreationTabViewModel[]
+			{
+				new NewProjectCreationTabViewModel(host),
+				new ImportProjectTemplateCreationTabViewModel(host, Locator.Current.GetService<IMasterProjects>()),
+				new ImportProjectCreationTabViewModel(host, Locator.Current.GetService<IMasterProjects>()),
+			};
 			_selectedTab = Tabs[0];
 			CreateCommand = ReactiveCommand.CreateFromObservable(
 				() => Directory.Exists(SelectedTab.TargetPath)
@@ -104,6 +111,7 @@ namespace Studio.ViewModels.Creation
 			ScriptTemplates = host.ScriptTemplates.GetTemplates();
 			_selectedScriptTemplate = ScriptTemplates.FirstOrDefault();
 			_addScriptToProject = CanAddScriptToProject;
+			host.SelectDirectoryCommand.WhereNotNull().Subscribe(path => ScriptDirectoryPath = path);
 		}
 
 		public IReadOnlyList<ScriptTemplate> ScriptTemplates { get; }
@@ -171,6 +179,7 @@ namespace Studio.ViewModels.Creation
 			_directoryPath = host.DirectoryPath;
 			ProjectTemplates = host.ProjectTemplates.GetTemplates().Select(t => new ProjectTemplateViewModel(t)).ToList();
 			_selectedProjectTemplate = ProjectTemplates.FirstOrDefault();
+			host.SelectDirectoryCommand.WhereNotNull().Subscribe(path => DirectoryPath = path);
 		}
 
 		public IReadOnlyList<ProjectTemplateViewModel> ProjectTemplates { get; }

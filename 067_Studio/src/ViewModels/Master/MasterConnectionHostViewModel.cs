@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using ReactiveUI;
+using Studio.Interactions;
 using Studio.MasterServer;
 using VALVINOR.Master;
 using VALVINOR.Master.Enum;
@@ -69,6 +70,8 @@ namespace Studio.ViewModels.Master
 				else
 					MasterCredentialManager.RemoveStoredCredentials();
 			}, filled);
+			// A refused login or an unreachable server is shown; the panel stays open.
+			Connect.ThrownExceptions.SelectMany(MessageInteractions.Error.Handle).Subscribe();
 			SaveCredentialsCommand = ReactiveCommand.CreateFromObservable(() => CreateMasterConnectShowDialog.Handle(Unit.Default)
 				.Where(name => !string.IsNullOrWhiteSpace(name))
 				.Do(name =>
@@ -85,6 +88,14 @@ namespace Studio.ViewModels.Master
 				MasterCredentialManager.Save(Collection);
 				SelectedCredentials = null;
 			}, this.WhenAnyValue(x => x.SelectedCredentials).Select(c => c != null));
+			RemoveSavedMasterCredentialsCommand = ReactiveCommand.Create<SavedMasterCredentials>(saved =>
+			{
+				Collection.Remove(saved);
+				MasterCredentialManager.Save(Collection);
+				if (SelectedCredentials == saved)
+					SelectedCredentials = null;
+				this.RaisePropertyChanged(nameof(IsSaved));
+			});
 			CancelCommand = host.CloseWindowCommand;
 
 			this.WhenAnyValue(x => x.SelectedCredentials).WhereNotNull().Subscribe(saved =>
@@ -145,6 +156,9 @@ namespace Studio.ViewModels.Master
 		public ReactiveCommand<Unit, Unit> SaveCredentialsCommand { get; }
 
 		public ReactiveCommand<Unit, Unit> RemoveCredentials { get; }
+
+		/// <summary>Removes the saved connection given (the delete button of its row).</summary>
+		public ReactiveCommand<SavedMasterCredentials, Unit> RemoveSavedMasterCredentialsCommand { get; }
 
 		public ReactiveCommand<Unit, Unit> CancelCommand { get; }
 

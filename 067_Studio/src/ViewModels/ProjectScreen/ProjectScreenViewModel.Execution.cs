@@ -8,6 +8,7 @@ using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using ReactiveUI;
 using VALVINOR.Engine;
+using VALVINOR.Engine.Enums;
 using VALVINOR.Logic;
 
 namespace Studio.ViewModels.ProjectScreen
@@ -43,6 +44,16 @@ namespace Studio.ViewModels.ProjectScreen
 		public ReactiveCommand<Unit, Unit> NextStep { get; private set; } = null!;
 
 		public ReactiveCommand<Unit, Unit> StopExecution { get; private set; } = null!;
+
+		/// <summary>While paused at a failed step: runs it again.</summary>
+		public ReactiveCommand<Unit, Unit> RetryStep { get; private set; } = null!;
+
+		/// <summary>While paused at a failed step: goes on with the next one.</summary>
+		public ReactiveCommand<Unit, Unit> IgnoreStep { get; private set; } = null!;
+
+		public Interaction<Unit, Unit> CollapseStudio { get; } = new();
+
+		public Interaction<Unit, Unit> RestoreStudio { get; } = new();
 
 		/// <summary>Shows the step the run is at in its document.</summary>
 		public ReactiveCommand<Unit, Unit> NavigateToCurrentStep { get; private set; } = null!;
@@ -92,6 +103,13 @@ namespace Studio.ViewModels.ProjectScreen
 				ExecutionManager.Resume();
 			}, isPausing);
 			StopExecution = ReactiveCommand.Create(StopExecutionCore, isExecuting);
+			var isPausedAtError = Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventArgs>(ExecutionManager, nameof(ExecutionManager.PropertyChanged))
+				.Select(_ => ExecutionManager.IsScriptExceptionAndPause)
+				.StartWith(false)
+				.DistinctUntilChanged()
+				.ObserveOn(RxApp.MainThreadScheduler);
+			RetryStep = ReactiveCommand.Create(ExecutionManager.RetryStep, isPausedAtError);
+			IgnoreStep = ReactiveCommand.Create(ExecutionManager.IgnoreStep, isPausedAtError);
 			NavigateToCurrentStep = ReactiveCommand.Create(() =>
 			{
 				var step = ExecutionManager.CurrentStep;
@@ -102,6 +120,12 @@ namespace Studio.ViewModels.ProjectScreen
 				document.NavigatedStep = step;
 			});
 
+			var logLock = new object();
+			ExecutionManager.OnLog += (_, e) =>
+			{
+				lock (logLock)
+					File.AppendAllText(ProjectLogPath, $"{e.TimeStamp:yyyy-MM-dd HH:mm:ss} {e.Level} {e.FormattedMessage}{Environment.NewLine}");
+			};
 			ExecutionManager.OnScriptException += info => RxApp.MainThreadScheduler.Schedule(() => NavigateToCurrentStep.Execute().Subscribe());
 		}
 
@@ -119,7 +143,20 @@ namespace Studio.ViewModels.ProjectScreen
 			ExecutionManager.Directory = Catalog;
 			ExecutionManager.IsDebug = debug;
 			ExecutionManager.StepByStep = stepByStep;
-			await ExecutionManager.StartAsync(document.Script, startStep: startStep);
+			var pauseOnError = Settings.PauseOnScriptException;
+			ExecutionManager.PauseOnStepError = pauseOnError == PauseOnScriptExceptionMode.Always || (debug && pauseOnError == PauseOnScriptExceptionMode.OnlyDebug);
+			// A plain run works on the desktop: the studio steps aside until it ends.
+			if (!debug)
+				await CollapseStudio.Handle(Unit.Default);
+			try
+			{
+				await ExecutionManager.StartAsync(document.Script, startStep: startStep);
+			}
+			finally
+			{
+				if (!debug)
+					await RestoreStudio.Handle(Unit.Default);
+			}
 		}
 
 		private void StopExecutionCore()

@@ -43,7 +43,7 @@ namespace Studio.ViewModels.ProjectScreen
 			{
 				if (ActiveDocument is not { } document)
 					return;
-				var anchor = document.SelectedSteps.LastOrDefault();
+				var anchor = document.EditableSteps.LastOrDefault();
 				var parent = anchor?.Parent ?? document.Script.Logic;
 				var step = StepFactory.Create(activity);
 				document.InsertAt(parent, anchor == null ? parent.Childs.Count : anchor.Index + 1, new[] { step });

@@ -49,8 +49,14 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 	{
 		private readonly ObservableAsPropertyHelper<ProjectTreeViewModel?> _projectTree;
 
-		public ProjectTreePanelViewModel(ProjectScreenViewModel screen) =>
+		public ProjectTreePanelViewModel(ProjectScreenViewModel screen)
+		{
 			_projectTree = screen.WhenAnyValue(x => x.ProjectTree).ToProperty(this, x => x.ProjectTree);
+			// The open project's tree, or the page that creates a project while a lone script is open.
+			screen.WhenAnyValue(x => x.ProjectTree).Subscribe(tree => Router.NavigateAndReset.Execute(tree == null
+				? new ProjectTreeEmptyContentViewModel(this, screen)
+				: new ProjectTreeMainContentViewModel(this, screen, tree)).Subscribe());
+		}
 
 		public string ContentId => "ProjectTreePanel";
 
@@ -60,19 +66,20 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 	}
 
 	/// <summary>The properties of the step navigated to in the active script; none while no step is.</summary>
-	public class StepPropertiesPanelViewModel : ReactiveObject
+	public partial class StepPropertiesPanelViewModel : ReactiveObject
 	{
 		private readonly ObservableAsPropertyHelper<AbstractStep?> _step;
 
 		public StepPropertiesPanelViewModel(ProjectScreenViewModel screen)
 		{
+			_screen = screen;
 			_step = screen.WhenAnyValue(x => x.ActiveDocument)
 				.Select(document => document == null
 					? Observable.Return<AbstractStep?>(null)
 					: document.WhenAnyValue(d => d.NavigatedStep))
 				.Switch()
 				.ToProperty(this, x => x.Step);
-			this.WhenAnyValue(x => x.Step).Subscribe(_ => this.RaisePropertyChanged(nameof(IsContextDisabled)));
+			this.WhenAnyValue(x => x.Step).Subscribe(_ => OnStepChanged());
 		}
 
 		public AbstractStep? Step => _step.Value;
@@ -180,7 +187,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 				.ToProperty(this, x => x.ParametersCount);
 		}
 
-		public static ObservableCollection<TypeItem> AllTypes => TypesManager.Items;
+		public static IEnumerable<Type> AllTypes => BrowsableTypes.All;
 
 		public string ContentId => "ScriptParametersPanel";
 
@@ -212,7 +219,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 		public UserVariablesPanelViewModel(ProjectScreenViewModel screen) : base(screen, script => script.Variables) =>
 			_userVariables = ItemsObservable.Select(list => list ?? NoVariables).ToProperty(this, x => x.UserVariables, NoVariables);
 
-		public static ObservableCollection<TypeItem> AllTypes => TypesManager.Items;
+		public static IEnumerable<Type> AllTypes => BrowsableTypes.All;
 
 		public string ContentId => "UserVariablesPanel";
 

@@ -48,7 +48,7 @@ namespace Studio.ViewModels.ProjectScreen
 				return ShowSearchDialog.Handle(search)
 					.Where(started => started)
 					.Do(_ => SearchResultViewModel.Show(search))
-					.Select(_ => Unit.Default)
+					.SelectMany(_ => SetActivePanelResult.Handle(Unit.Default))
 					.DefaultIfEmpty(Unit.Default);
 			});
 			NavigateToStepFromSearchCommand = ReactiveCommand.Create<object>(item =>

@@ -201,7 +201,16 @@ namespace Studio.ViewModels.ProjectScreen
 			if (document == null)
 			{
 				var script = new FileSaver(path).ReadScript(out var exception) ?? throw new InvalidDataException(path, exception);
-				document = new ScriptDocumentViewModel(script, path);
+				document = new ScriptDocumentViewModel(script, path)
+				{
+					CreateScriptCreationHost = () => new FileCreationHostViewModel(_services.ScriptTemplateManager, _services.ProjectTemplateManager,
+						FileCreationKind.Script, Catalog, ProjectTree?.Project.FilePath),
+				};
+				// Run from a step, and open a called script (relative to the folder runs resolve calls against), as the document's context menu asks.
+				document.ChangeCurrentStep
+					.SelectMany(step => StartByStep.CanExecute.Take(1).Where(canStart => canStart).SelectMany(_ => StartByStep.Execute(step)))
+					.Subscribe();
+				document.OpenScriptInNewTab.Subscribe(called => OpenDocument(Path.Combine(Catalog, called)));
 				ScriptDocuments.Add(document);
 				this.RaisePropertyChanged(nameof(IsProjectOpen));
 			}
@@ -210,10 +219,12 @@ namespace Studio.ViewModels.ProjectScreen
 			return document;
 		}
 
-		/// <summary>Saves the documents; a read-only file reports FileNotWritableError and keeps its changes.</summary>
+		/// <summary>Saves the documents; a read-only file reports FileNotWritableError and keeps its changes, a blocked one waits for the next save.</summary>
 		private IObservable<Unit> SaveDocuments(ScriptDocumentViewModel[] documents) =>
 			documents.Aggregate(Observable.Return(Unit.Default), (previous, document) => previous.SelectMany(_ =>
 			{
+				if (document.IsFileSavingBlocked)
+					return Observable.Return(Unit.Default);
 				if (File.Exists(document.FilePath) && !FileSaver.IsWritable(document.FilePath))
 					return FileNotWritableError.Handle(Unit.Default);
 				try

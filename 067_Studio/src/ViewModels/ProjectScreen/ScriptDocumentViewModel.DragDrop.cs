@@ -73,7 +73,13 @@ namespace Studio.ViewModels.ProjectScreen
 		private ReactiveCommand<StepDropData, Unit>? _dropStepData;
 		private ReactiveCommand<FileDropData, Unit>? _dropFileData;
 
-		public ReactiveCommand<StepDropData, Unit> DropStepData => _dropStepData ??= ReactiveCommand.Create<StepDropData>(data => Change(() => Drop(data, data.Steps)));
+		public ReactiveCommand<StepDropData, Unit> DropStepData => _dropStepData ??= ReactiveCommand.Create<StepDropData>(data =>
+		{
+			Change(() => Drop(data, data.Steps));
+			_lastItemsBeingDragDropped.Clear();
+			foreach (var step in data.Steps)
+				_lastItemsBeingDragDropped.Add(step);
+		});
 
 		public ReactiveCommand<FileDropData, Unit> DropFileData => _dropFileData ??= ReactiveCommand.CreateFromObservable<FileDropData, Unit>(DropFiles);
 

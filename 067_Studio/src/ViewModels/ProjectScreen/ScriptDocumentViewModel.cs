@@ -32,25 +32,26 @@ namespace Studio.ViewModels.ProjectScreen
 			_filePath = filePath;
 			Script.Path = filePath;
 			_undo.Add(StepSerializer.Serialize(Script.Logic.Childs));
+			RefreshGoToDependencies();
 
-			var hasSelection = this.WhenAnyValue(x => x.SelectedSteps.Count).Select(count => count > 0);
+			var hasSelection = this.WhenAnyValue(x => x.EditableSteps.Count).Select(count => count > 0);
 			CutOrCopy = ReactiveCommand.CreateFromObservable<bool, Unit>(CutOrCopySelected, hasSelection);
 			PasteSteps = ReactiveCommand.CreateFromObservable(PasteFromClipboard);
 			Delete = ReactiveCommand.Create(() => Change(DeleteSelected), hasSelection);
 			ToggleStepsBreakpoints = ReactiveCommand.Create(() => Change(() =>
 			{
-				var set = !SelectedSteps.Where(s => s.CanHaveBreakPoint).All(s => s.HaveBreakPoint);
-				foreach (var step in SelectedSteps.Where(s => s.CanHaveBreakPoint))
+				var set = !EditableSteps.Where(s => s.CanHaveBreakPoint).All(s => s.HaveBreakPoint);
+				foreach (var step in EditableSteps.Where(s => s.CanHaveBreakPoint))
 					step.HaveBreakPoint = set;
 			}), hasSelection);
 			ToggleStepsEnabled = ReactiveCommand.Create(() => Change(() =>
 			{
-				var steps = SelectedSteps.OfType<ExecutableStep>().ToList();
+				var steps = EditableSteps.OfType<ExecutableStep>().ToList();
 				var enable = !steps.All(s => s.EnableStatus);
 				steps.ForEach(s => s.EnableStatus = enable);
 			}), hasSelection);
-			WrapSelectedInContainer = ReactiveCommand.Create(() => Change(() => WrapSelected(typeof(Container))), hasSelection);
-			WrapSelectedInTryCatch = ReactiveCommand.Create(() => Change(() => WrapSelected(typeof(TryCatch))), hasSelection);
+			WrapSelectedInContainer = ReactiveCommand.CreateFromObservable(() => WrapAndRefresh(typeof(Container)), hasSelection);
+			WrapSelectedInTryCatch = ReactiveCommand.CreateFromObservable(() => WrapAndRefresh(typeof(TryCatch)), hasSelection);
 			GoToStep = ReactiveCommand.CreateFromObservable(() =>
 			{
 				var dialog = new GoToStepIndexViewModel(AllSteps().Select(s => s.GlobalIndex).DefaultIfEmpty(0).Max());
@@ -88,7 +89,7 @@ namespace Studio.ViewModels.ProjectScreen
 		public bool CanRedo => _redo.Count > 0;
 
 		/// <summary>The steps the step commands act on, in script order.</summary>
-		public ObservableCollection<AbstractStep> SelectedSteps { get; } = new();
+		public ObservableCollection<AbstractStep> EditableSteps { get; } = new();
 
 		/// <summary>The step the view scrolls to and selects.</summary>
 		public AbstractStep? NavigatedStep
@@ -134,6 +135,7 @@ namespace Studio.ViewModels.ProjectScreen
 			_undo.Add(StepSerializer.Serialize(Script.Logic.Childs));
 			_redo.Clear();
 			IsModified = true;
+			RefreshGoToDependencies();
 			RaiseUndoState();
 		}
 
@@ -188,7 +190,7 @@ namespace Studio.ViewModels.ProjectScreen
 				.Do(steps =>
 				{
 					// After the last selected step, or at the end of the script.
-					var anchor = SelectedSteps.LastOrDefault();
+					var anchor = EditableSteps.LastOrDefault();
 					var parent = anchor?.Parent ?? Script.Logic;
 					InsertAt(parent, anchor == null ? parent.Childs.Count : anchor.Index + 1, steps);
 				})
@@ -198,7 +200,14 @@ namespace Studio.ViewModels.ProjectScreen
 		private void DeleteSelected()
 		{
 			Script.DeleteSteps(TopSelected().Where(s => s.CanBeDeleted).ToArray(), true);
-			SelectedSteps.Clear();
+			EditableSteps.Clear();
+		}
+
+		private IObservable<Unit> WrapAndRefresh(Type activityType)
+		{
+			var parent = TopSelected().First().Parent;
+			Change(() => WrapSelected(activityType));
+			return RefreshViewContainers.Handle(new[] { parent });
 		}
 
 		/// <summary>Moves the selected siblings (those under the first one's parent) into a new step of the given activity.</summary>
@@ -216,18 +225,19 @@ namespace Studio.ViewModels.ProjectScreen
 		}
 
 		/// <summary>The selection without steps nested in other selected steps, in script order.</summary>
-		private AbstractStep[] TopSelected() => SelectedSteps
-			.Where(s => !SelectedSteps.Any(other => other != s && other.IsAncestorOf(s)))
+		private AbstractStep[] TopSelected() => EditableSteps
+			.Where(s => !EditableSteps.Any(other => other != s && other.IsAncestorOf(s)))
 			.OrderBy(s => s.GlobalIndex)
 			.ToArray();
 
 		private void Restore(string snapshot)
 		{
 			var steps = StepSerializer.Deserialize(snapshot, newIds: false);
-			SelectedSteps.Clear();
+			EditableSteps.Clear();
 			Script.DeleteSteps(Script.Logic.Childs.ToArray(), false);
 			Script.Logic.Add(steps, false);
 			IsModified = true;
+			RefreshGoToDependencies();
 			RaiseUndoState();
 		}
 

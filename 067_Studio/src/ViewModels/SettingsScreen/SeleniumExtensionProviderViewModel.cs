@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using PluginInstaller.InstallableExtension;
 using PluginInstaller.ViewModels;
 using ReactiveUI;
+using Studio.Interactions;
 
 namespace Studio.ViewModels.SettingsScreen
 {
@@ -27,12 +28,20 @@ namespace Studio.ViewModels.SettingsScreen
 				.Select(t => new ExtensionViewModel(t))
 				.Where(vm => vm.ExtensionProvider != null)
 				.ToList();
+			// Each driver's install message shows as information; a failed download shows once, as this command's error.
+			foreach (var driver in Drivers)
+			{
+				driver.ShowMessageInteraction.RegisterHandler(context => MessageInteractions.Information.Handle(context.Input.Message ?? string.Empty)
+					.Do(_ => context.SetOutput(Unit.Default)));
+				driver.InstallExtensionCommand.ThrownExceptions.Subscribe(_ => { });
+			}
 			InstallExtensionCommand = ReactiveCommand.CreateFromTask(async () =>
 			{
 				foreach (var driver in Drivers)
 					await driver.InstallExtensionCommand.Execute();
 				await RefreshAsync();
 			}, Observable.Return(Drivers.Count > 0));
+			InstallExtensionCommand.ThrownExceptions.SelectMany(MessageInteractions.Error.Handle).Subscribe();
 		}
 
 		public IReadOnlyList<ExtensionViewModel> Drivers { get; }

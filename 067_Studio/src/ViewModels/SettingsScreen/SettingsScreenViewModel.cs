@@ -34,6 +34,15 @@ namespace Studio.ViewModels.SettingsScreen
 			CitrixRemoteExecutorExtensionVM = new ExtensionViewModel(ExtensionTypes.CitrixRemoteExecutor);
 			SeleniumExtensionVM = new SeleniumExtensionProviderViewModel();
 
+			// The add-ons are checked each time the screen opens (each view model asks its provider once until it installs).
+			this.WhenAnyValue(x => x.IsShowed).Where(isShowed => isShowed).Subscribe(async _ =>
+			{
+				foreach (var extension in new[] { GoogleChromeExtensionVM, MozillaFirefoxExtensionVM, YandexBrowserExtensionVM, JavaExtensionVM,
+					         WindowsRdpExtensionVM, CitrixExtensionVM, CitrixRemoteExecutorExtensionVM })
+					await extension.CheckIsExtensionInstalledAsync();
+				await SeleniumExtensionVM.RefreshAsync();
+			});
+
 			ReturnToPreviousScreen = ReactiveCommand.Create(() => { IsShowed = false; });
 			ResetLayout = ReactiveCommand.CreateFromObservable(() => MessageInteractions.ConfirmLayoutReset.Handle(Unit.Default)
 				.Where(confirmed => confirmed == true)

@@ -96,7 +96,7 @@ namespace Studio.Views.Creation
             });
         }
 
-        private IObservable<Unit> HandleSelectDirectoryInteraction(InteractionContext<Unit, string?> context)
+        private IObservable<Unit> HandleSelectDirectoryInteraction(IInteractionContext<Unit, string?> context)
         {
             var dialog = new VistaFolderBrowserDialog();
             // A cancelled or closed picker yields null rather than an empty path.

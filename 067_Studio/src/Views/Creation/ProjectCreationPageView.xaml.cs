@@ -47,7 +47,7 @@ namespace Studio.Views.Creation
         /// since the notice only offers OK.
         /// </summary>
         private IObservable<System.Reactive.Unit> HandleNotifyDirectoryExistsInteraction(
-            InteractionContext<string, System.Reactive.Unit> context)
+            IInteractionContext<string, System.Reactive.Unit> context)
         {
             var directoryName = context.Input;
 

@@ -45,7 +45,7 @@ namespace Studio.Views.Creation
         }
 
         private IObservable<System.Reactive.Unit> HandleConfirmOverwriteInteraction(
-            InteractionContext<System.Reactive.Unit, bool> context)
+            IInteractionContext<System.Reactive.Unit, bool> context)
         {
             var result = MessageBoxes.Show(
                 this.GetWindow()!,
@@ -60,7 +60,7 @@ namespace Studio.Views.Creation
         }
 
         private void HandleErrorInteraction(
-            InteractionContext<Exception, System.Reactive.Unit> context)
+            IInteractionContext<Exception, System.Reactive.Unit> context)
         {
             var exception = context.Input;
             // Only IO and access errors get a message here; any other exception maps to null.

@@ -26,7 +26,7 @@ internal static class EditorExtensions
 							// The title shows a leading "* " while there are unsaved changes. The
 							// screen name is left empty for steps that are not ExecutableStep, and
 							// the index is null when there is no step.
-							var editorTitle = string.Format(UIElements.EditorWindow_Title_Template, isDirty ? "* " : string.Empty, name, (step as ExecutableStep)?.ActivityScreenName ?? string.Empty, step?.GlobalIndex);
+							var editorTitle = string.Format(UIElements.EditorWindow_Title_Template, isDirty ? "* " : string.Empty, name, (step as ExecutableStep)?.Title ?? string.Empty, step?.GlobalIndex);
 							view.GetWindow().Title = editorTitle;
 						});
 

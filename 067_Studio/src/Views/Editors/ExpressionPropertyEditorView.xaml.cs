@@ -7,6 +7,7 @@ using ReactiveUI;
 using RoslynPad.Roslyn;
 
 using Splat;
+using VALVINOR.Extensions;
 
 using Studio.Assistive;
 using Studio.Assistive.Variables.Items.Impl;
@@ -154,7 +155,7 @@ namespace Studio.Views.Editors
                     v => v.PropertyTypeLabel.Content)
                     .DisposeWith(disposable);
                 this.OneWayBind(ViewModel,
-                    vm => vm.StepPropertyValue.Property.ShortDescription,
+                    vm => vm.StepPropertyValue.Property.Description,
                     v => v.PropertyDescriptionLabel.Text)
                     .DisposeWith(disposable);
 
@@ -227,7 +228,7 @@ namespace Studio.Views.Editors
         /// output is set only after the box closes.
         /// </summary>
         private IObservable<Unit> ShowCodeEditorMessageHandler(
-            InteractionContext<Unit, Unit> context)
+            IInteractionContext<Unit, Unit> context)
         {
             return Observable.Start(() =>
             {
@@ -241,7 +242,7 @@ namespace Studio.Views.Editors
         }
 
         private IObservable<Unit> ShowExpressionEditorMessageHandler(
-            InteractionContext<Unit, Unit> context)
+            IInteractionContext<Unit, Unit> context)
         {
             return Observable.Start(() =>
             {
@@ -258,7 +259,7 @@ namespace Studio.Views.Editors
         /// The interaction input is the error detail, formatted into the localized message text.
         /// </summary>
         private IObservable<Unit> ShowXPathParseErrorHandler(
-            InteractionContext<string, Unit> context)
+            IInteractionContext<string, Unit> context)
         {
             return Observable.Start(() =>
             {
@@ -274,7 +275,7 @@ namespace Studio.Views.Editors
         }
 
         private void CodeEditor_Loaded(object sender, RoutedEventArgs e)
-            => codeEditor.TextEditor
+            => codeEditor
                 .TextArea
                 .Focus();
 

@@ -445,7 +445,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
     internal bool ShouldHideWindow => HideWindowToggleButton.IsChecked is true;
 
     private IObservable<Unit> SelectVisualElementHandler(
-        InteractionContext<VisualSelectorParams, VisualElementData> context) =>
+        IInteractionContext<VisualSelectorParams, VisualElementData> context) =>
         Observable
             .StartAsync(async () =>
             {
@@ -459,7 +459,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
             }, RxApp.MainThreadScheduler);
 
     private IObservable<Unit> HighlightElementsHandler(
-            InteractionContext<XPathPropertyEditorViewModel.HighlightOptions, Unit> context) =>
+            IInteractionContext<XPathPropertyEditorViewModel.HighlightOptions, Unit> context) =>
             Observable.Start(() =>
             {
                 // This handler runs on the task pool, so the busy text is posted to the UI
@@ -516,7 +516,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
             }, RxApp.TaskpoolScheduler);
 
     private IObservable<Unit> ShowAnalyzeErrorHandler(
-                InteractionContext<ReadOnlyCollection<VALVINOR.XPath.Errors.XPathAttributeError>, Unit> context) =>
+                IInteractionContext<ReadOnlyCollection<VALVINOR.XPath.Errors.XPathAttributeError>, Unit> context) =>
                 Observable.Start(() =>
                 {
                     MessageBoxes.ShowError(
@@ -529,7 +529,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
                 }, RxApp.MainThreadScheduler);
 
     private IObservable<Unit> ShowExpressionArgumentsEditorHandler(
-                    InteractionContext<ExpressionArgumentsEditorViewModel, bool?> context) =>
+                    IInteractionContext<ExpressionArgumentsEditorViewModel, bool?> context) =>
                     Observable.Start(() =>
                     {
                         // Stays false unless AcceptChangesInteraction fires. Any other way of
@@ -590,7 +590,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
 
                     }, RxApp.MainThreadScheduler);
 
-    private IObservable<Unit> SelectScreenRegionHandler(InteractionContext<Unit, Nullable<Rectangle>> context) =>
+    private IObservable<Unit> SelectScreenRegionHandler(IInteractionContext<Unit, Nullable<Rectangle>> context) =>
         Observable
             .Start(() =>
             {
@@ -600,7 +600,7 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
                 context.SetOutput(region);
             }, RxApp.MainThreadScheduler);
 
-    private IObservable<Unit> ConfirmSwitchEditor(InteractionContext<Unit, bool> context)
+    private IObservable<Unit> ConfirmSwitchEditor(IInteractionContext<Unit, bool> context)
         => Observable
             .Start(() =>
             {

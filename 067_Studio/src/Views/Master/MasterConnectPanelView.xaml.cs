@@ -173,7 +173,7 @@ namespace Studio.Views.Master
                 MessageBoxButton.OK);
         }
 
-        private IObservable<Unit> CreateNewCredentialHandler(InteractionContext<Unit, string> interaction)
+        private IObservable<Unit> CreateNewCredentialHandler(IInteractionContext<Unit, string> interaction)
         {
             // Runs on the main thread scheduler because the name dialog is a WPF window and must
             // be created and shown on the dispatcher thread.

@@ -109,7 +109,7 @@ public partial class MasterConnectionHostWindow : ReactiveWindow<MasterConnectio
     /// thread. The output is set after closing so the caller continues only once the window is
     /// gone.
     /// </summary>
-    private IObservable<Unit> CloseWindowHandler(InteractionContext<Unit,Unit> interaction) =>
+    private IObservable<Unit> CloseWindowHandler(IInteractionContext<Unit,Unit> interaction) =>
         Observable.Start(() =>
         {
             Close();

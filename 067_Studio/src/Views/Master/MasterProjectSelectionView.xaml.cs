@@ -9,7 +9,7 @@ using UI;
 
 namespace Studio.Views.Master;
 
-[Feature(FeatureManagement.Features.MasterConnectionHandler, false)]
+[Feature(CodeContractor.FeatureManagement.Features.MasterConnectionHandler, false)]
 public partial class MasterProjectSelectionView
 {
     public MasterProjectSelectionView()
@@ -20,7 +20,7 @@ public partial class MasterProjectSelectionView
         {
 
             // The spinner is visible only while LoadProjects executes.
-            d(this.WhenAnyObservable(v => v.ViewModel.LoadProjects.IsExecuting)
+            d.Add(this.WhenAnyObservable(v => v.ViewModel.LoadProjects.IsExecuting)
                 .BindTo(this, x => x.busyStatusSpinner.Visibility));
             this.OneWayBind(ViewModel, vm => vm.HasProjects, v => v.ListView.Visibility).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.Projects, v => v.ListView.ItemsSource).DisposeWith(d);
@@ -31,7 +31,7 @@ public partial class MasterProjectSelectionView
 
             // Every Confirm result closes the hosting dialog with a true result, so Confirm must
             // only complete once a project is chosen.
-            d(this.WhenAnyObservable(x => x.ViewModel.Confirm)
+            d.Add(this.WhenAnyObservable(x => x.ViewModel.Confirm)
                 .Subscribe(_ =>
                 {
                     this.GetWindow().DialogResult = true;

@@ -12,7 +12,7 @@ using UI;
 
 namespace Studio.Views.Master;
 
-[Feature(FeatureManagement.Features.MasterProjectsFeature, true)]
+[Feature(CodeContractor.FeatureManagement.Features.MasterProjectsFeature, true)]
 public partial class MasterProjectSelectionViewNew
 {
 	public MasterProjectSelectionViewNew()

@@ -11,7 +11,7 @@ using UI;
 
 namespace Studio.Views.Master
 {
-	[Feature(FeatureManagement.Features.MasterProjectsFeature, false)]
+	[Feature(CodeContractor.FeatureManagement.Features.MasterProjectsFeature, false)]
 public partial class MasterProjectSetupView
 	{
 		public MasterProjectSetupView()

@@ -38,7 +38,7 @@ public partial class MasterStatusView
         });
     }
 
-    private IObservable<Unit> ShowDisconnectMessageHandler(InteractionContext<Unit, Unit> interaction)
+    private IObservable<Unit> ShowDisconnectMessageHandler(IInteractionContext<Unit, Unit> interaction)
     {
         // The handler runs on the main thread because the message box is a WPF window owned by
         // this view's window.

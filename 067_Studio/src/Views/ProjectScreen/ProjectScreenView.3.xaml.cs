@@ -67,8 +67,6 @@ using TemplateDesigner.Commands;
 using ScrapingMaster.WPFControls.Dialogs;
 using UI.Pages.ExecutionLogPage.Controls;
 using Task = System.Threading.Tasks.Task;
-using IfStatement = VALVINOR.Logic.Steps.Control.IfStep;
-using WhileStatement = VALVINOR.Logic.Steps.Control.WhileStep;
 using TemplateDesigner;
 
 namespace Studio.Views.ProjectScreen
@@ -176,7 +174,7 @@ namespace Studio.Views.ProjectScreen
                 .Subscribe(
                     _ =>
                     {
-                        var window = this.GetWindow();
+                        var window = (MainWindow)this.GetWindow();
                         window.CanClose = true;
                         window.Close();
                     })
@@ -188,7 +186,7 @@ namespace Studio.Views.ProjectScreen
                 .FromEventPattern<DocumentClosingEventArgs>(handler => dockManager.DocumentClosing += handler, handler => dockManager.DocumentClosing -= handler)
                 .Where(pattern => pattern.EventArgs.Document.Content is IViewFor<ScriptDocumentViewModel> { ViewModel: not null })
                 .Subscribe(
-                    async x => await CloseAllDocumentAfterLastOneClosed(x))
+                    OnDocumentClosing)
                 .DisposeWith(d);
 
             // Ctrl+G is marked handled so the keystroke does not reach the focused control as
@@ -227,14 +225,14 @@ namespace Studio.Views.ProjectScreen
                         e.KeyboardDevice.Modifiers == ModifierKeys.Control
                         && e.Key == Key.W)
                 .Select(_ => ViewModel.ActiveDocument)
-                .Subscribe(async scriptDocument => await OnBookmarkClick(scriptDocument))
+                .Subscribe(SaveDocumentCore)
                 .DisposeWith(d);
 
             // When executing
             var visibilityWhenNotEditing = this.WhenAnyValue(
                                                    v => v.ViewModel.ActiveDocument,
                                                    v => v.ViewModel.ExecutionManager.IsExecuting,
-                                                   (document, isExecuting) => ToVisibility(document != null && !isExecuting))
+                                                   (document, isExecuting) => BooleanToVisibility(document != null && !isExecuting))
                                                .ObserveOnDispatcher()
                                                .Replay(1)
                                                .RefCount();
@@ -254,7 +252,7 @@ namespace Studio.Views.ProjectScreen
             var isExceptionToVisibility = this.WhenAnyValue(
                                                   v => v.ViewModel.ActiveDocument,
                                                   v => v.ViewModel.ExecutionManager.IsScriptExceptionAndPause,
-                                                  (document, isException) => ToVisibility(document != null && isException))
+                                                  (document, isException) => BooleanToVisibility(document != null && isException))
                                               .ObserveOnDispatcher()
                                               .Replay(1)
                                               .RefCount();
@@ -602,7 +600,7 @@ namespace Studio.Views.ProjectScreen
                 .DisposeWith(d);
             // The dialog is created and shown on the main thread scheduler. The output is true
             // only when ShowDialog returns true, while false or null both give false.
-            this.BindInteraction(ViewModel, vm => vm.ShowSearchDialog, (InteractionContext<AdvancedSearchViewModel, bool> context) =>
+            this.BindInteraction(ViewModel, vm => vm.ShowSearchDialog, (IInteractionContext<AdvancedSearchViewModel, bool> context) =>
             {
                     return Observable.Start(() =>
                     {
@@ -615,7 +613,7 @@ namespace Studio.Views.ProjectScreen
                 .DisposeWith(d);
             // Selecting the search result anchorable brings that pane forward. This step runs
             // synchronously before the output is set.
-            this.BindInteraction(ViewModel, vm => vm.SetActivePanelResult, (InteractionContext<Unit, Unit> interaction) => {
+            this.BindInteraction(ViewModel, vm => vm.SetActivePanelResult, (IInteractionContext<Unit, Unit> interaction) => {
                     GetLayoutAnchorableByContentId(ViewModel!.SearchResultViewModel.ContentId).IsSelected = true;
 
                 return Observable.Start(() => interaction.SetOutput(Unit.Default), RxApp.MainThreadScheduler);

@@ -18,6 +18,7 @@ namespace Studio.Views.ProjectScreen
         public ProjectScreenView()
         {
             InitializeComponent();
+            this.WhenActivated(HandleActivation);
 
             var runtimeBindingsDisposable = new CompositeDisposable();
 
@@ -80,17 +81,17 @@ namespace Studio.Views.ProjectScreen
                     // anchorable, one through SetAnchorableValidity and one through Title.
                     this.WhenAnyValue(v => v.ViewModel.ContextVariablesPanelViewModel.IsValid)
                         .ObserveOnDispatcher()
-                        .Subscribe(isValid => SetAnchorableValidity(ViewModel.ContextVariablesPanelViewModel.ContentId, isValid))
+                        .Subscribe(isValid => ShowPanelByContentId(ViewModel.ContextVariablesPanelViewModel.ContentId, isValid))
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.WatchPanelViewModel.IsValid)
                         .ObserveOnDispatcher()
-                        .Subscribe(isValid => SetAnchorableValidity(ViewModel.WatchPanelViewModel.ContentId, isValid))
+                        .Subscribe(isValid => ShowPanelByContentId(ViewModel.WatchPanelViewModel.ContentId, isValid))
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.ScriptParametersPanelViewModel.ParametersCount)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleParams, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleParams, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.ScriptParametersPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
@@ -98,43 +99,43 @@ namespace Studio.Views.ProjectScreen
                     // instance is picked up as well as items added or removed.
                     this.WhenAnyValue(v => v.ViewModel.UserVariablesViewModel.UserVariables.Count)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_UserVariables_Title, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_UserVariables_Title, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.UserVariablesViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.VariablesPanelViewModel.Variables.Count)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleVariables, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleVariables, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.VariablesPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.ErrorPanelViewModel.Exceptions.Count)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleErrors, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleErrors, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.ErrorPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.BreakpointsPanelViewModel.BreakpointsCount)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleBreakpoints, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleBreakpoints, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.BreakpointsPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.SearchResultViewModel.ResultsFound)
                         .ObserveOnDispatcher()
-                        .Select(totalCount => FormatTitleWithCount(UIElements.ProjectScreenView_SearchResultView, totalCount))
+                        .Select(totalCount => ApplyCount(UIElements.ProjectScreenView_SearchResultView, totalCount))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.SearchResultViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.ContextVariablesPanelViewModel.Variables.Count)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleContext, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleContext, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.ContextVariablesPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 
                     this.WhenAnyValue(v => v.ViewModel.WatchPanelViewModel.Items.Count)
                         .ObserveOnDispatcher()
-                        .Select(count => FormatTitleWithCount(UIElements.ProjectWindow_TitleWatch, count))
+                        .Select(count => ApplyCount(UIElements.ProjectWindow_TitleWatch, count))
                         .BindTo(GetLayoutAnchorableByContentId(ViewModel.WatchPanelViewModel.ContentId), layoutAnchorable => layoutAnchorable.Title)
                         .DisposeWith(runtimeBindingsDisposable);
 

@@ -238,7 +238,7 @@ namespace Studio.Views.ProjectScreen
 
         #region IObservable<Unit> handlers
 
-        private IObservable<Unit> ShowMultipleFileSelectionDialogHandler(InteractionContext<Unit, string[]?> interaction)
+        private IObservable<Unit> ShowMultipleFileSelectionDialogHandler(IInteractionContext<Unit, string[]?> interaction)
         {
             var dialog = new VistaOpenFileDialog
             {
@@ -253,7 +253,7 @@ namespace Studio.Views.ProjectScreen
             return Observable.Return(Unit.Default);
         }
 
-        private IObservable<Unit> ShowFileSavingDialogHandler(InteractionContext<Unit, string?> interaction)
+        private IObservable<Unit> ShowFileSavingDialogHandler(IInteractionContext<Unit, string?> interaction)
         {
             var dialog = new SaveFileDialog
             {
@@ -267,7 +267,7 @@ namespace Studio.Views.ProjectScreen
             return Observable.Return(Unit.Default);
         }
 
-        private IObservable<Unit> ShowCreatingVSProjectHandler(InteractionContext<CreateVSProjectViewModel, Unit> interaction)
+        private IObservable<Unit> ShowCreatingVSProjectHandler(IInteractionContext<CreateVSProjectViewModel, Unit> interaction)
         {
             // Dialogs run on the main thread scheduler because WPF windows must be created and
             // shown on the dispatcher thread. The output is set only after the modal window
@@ -284,7 +284,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> FileNotWritableErrorHandler(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> FileNotWritableErrorHandler(IInteractionContext<Unit, Unit> interaction)
         {
             return Observable.Start(() =>
             {
@@ -293,7 +293,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowExpressionArgumentsEditorHandler(InteractionContext<ExpressionArgumentsEditorViewModel, bool?> interaction)
+        private IObservable<Unit> ShowExpressionArgumentsEditorHandler(IInteractionContext<ExpressionArgumentsEditorViewModel, bool?> interaction)
         {
             return Observable.Start(() =>
             {
@@ -316,13 +316,13 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowRecorderHandler(InteractionContext<RecorderMode, IEnumerable<AbstractStep>?> interaction)
+        private IObservable<Unit> ShowRecorderHandler(IInteractionContext<RecorderMode, IEnumerable<AbstractStep>?> interaction)
         {
             // Any mode other than Screen or Web throws before a window is created.
             IRecorder recorder = interaction.Input switch
             {
                 RecorderMode.Screen => new ScreenRecorder(),
-                RecorderMode.Web => new WebRecorder(),
+                RecorderMode.Web => new global::Recorder.Recorders.WebRecorder(),
                 _ => throw new InvalidOperationException($"Unknown recorder mode: '{interaction.Input}'."),
             };
 
@@ -341,7 +341,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Task> ShowScrapingMasterHandlerNew(InteractionContext<Unit, (string?, AbstractStep?)> interaction)
+        private IObservable<Task> ShowScrapingMasterHandlerNew(IInteractionContext<Unit, (string?, AbstractStep?)> interaction)
         {
             Window currentWindow = this.GetWindow();
             // The main window is minimized while the wizard is open. It is restored to Normal
@@ -369,7 +369,7 @@ namespace Studio.Views.ProjectScreen
             }), RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowScrapingMasterHandler(InteractionContext<Unit, (string?, AbstractStep?)> interaction)
+        private IObservable<Unit> ShowScrapingMasterHandler(IInteractionContext<Unit, (string?, AbstractStep?)> interaction)
         {
             // The window is minimized as soon as the handler is invoked, before the wizard window
             // is even shown.
@@ -395,7 +395,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowProfilerResultsHandler(InteractionContext<ProfilingControlViewModel, Unit> interaction)
+        private IObservable<Unit> ShowProfilerResultsHandler(IInteractionContext<ProfilingControlViewModel, Unit> interaction)
         {
             return Observable.Start(() =>
             {
@@ -420,7 +420,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> CollapseMainWindowHandler(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> CollapseMainWindowHandler(IInteractionContext<Unit, Unit> interaction)
         {
             return Observable.Start(() =>
             {
@@ -429,7 +429,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> RestoreMainWindowHandler(InteractionContext<Unit, Unit> interaction)
+        private IObservable<Unit> RestoreMainWindowHandler(IInteractionContext<Unit, Unit> interaction)
         {
             return Observable.Start(() =>
             {
@@ -445,7 +445,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> SaveChangesInClosingDocumentDialogHandler(InteractionContext<string, bool?> interaction)
+        private IObservable<Unit> SaveChangesInClosingDocumentDialogHandler(IInteractionContext<string, bool?> interaction)
         {
             return Observable.Start(() =>
             {
@@ -463,13 +463,13 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> SaveChangesInCreateTemplateDialogHandler(InteractionContext<Unit, bool?> interaction)
+        private IObservable<Unit> SaveChangesInCreateTemplateDialogHandler(IInteractionContext<Unit, bool?> interaction)
         {
             return Observable.Start(() =>
             {
                 SavingChangesView savingChangesView = new()
                 {
-                    ViewModel = new SavingChangesViewModel(Locator.Current.GetRequiredService<IFileSystem>().Path.GetFileName(ViewModel!.OriginalFilePath)),
+                    ViewModel = new SavingChangesViewModel(Locator.Current.GetRequiredService<System.IO.Abstractions.IFileSystem>().Path.GetFileName(ViewModel!.OriginalFilePath)),
                     Owner = Application.Current.MainWindow,
                     Width = 600,
                     Height = 325,
@@ -481,7 +481,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> RenameFileDialogHandler(InteractionContext<RenameFileViewModel, bool> interaction)
+        private IObservable<Unit> RenameFileDialogHandler(IInteractionContext<RenameFileViewModel, bool> interaction)
         {
             return Observable.Start(() =>
             {
@@ -500,7 +500,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> ShowCreateUserTemplateDialogHandler(InteractionContext<ICreateUserTemplateViewModel, bool> interaction)
+        private IObservable<Unit> ShowCreateUserTemplateDialogHandler(IInteractionContext<ICreateUserTemplateViewModel, bool> interaction)
         {
             return Observable.Start(() =>
             {
@@ -538,7 +538,7 @@ namespace Studio.Views.ProjectScreen
             }, RxApp.MainThreadScheduler);
         }
 
-        private IObservable<Unit> SelectEditorHandler(InteractionContext<IEditorViewModel, Unit> interaction)
+        private IObservable<Unit> SelectEditorHandler(IInteractionContext<IEditorViewModel, Unit> interaction)
         {
             return Observable.Start(() =>
             {
@@ -640,7 +640,7 @@ namespace Studio.Views.ProjectScreen
             return false;
         }
 
-        private IObservable<Unit> ShowGitHandler(InteractionContext<Unit, Unit> context)
+        private IObservable<Unit> ShowGitHandler(IInteractionContext<Unit, Unit> context)
         {
             return Observable.Start(() =>
             {
@@ -752,7 +752,7 @@ namespace Studio.Views.ProjectScreen
             return count;
         }
 
-        private IObservable<Unit> ShowRestorePackageHandler(InteractionContext<ProjectTreeViewModel, Unit> context)
+        private IObservable<Unit> ShowRestorePackageHandler(IInteractionContext<ProjectTreeViewModel, Unit> context)
         {
             return Observable.Start(() =>
             {

@@ -1,4 +1,3 @@
-using VALVINOR.Core.Activities;
 using VALVINOR.Core.Base;
 using VALVINOR.Logic;
 using VALVINOR.Engine;
@@ -6,6 +5,7 @@ using DynamicData.Binding;
 using GongSolutions.Wpf.DragDrop;
 using ReactiveUI;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.Constants;
 using Studio.DragDrop;
 using Studio.Extensions;
@@ -166,7 +166,7 @@ namespace Studio.Views.ProjectScreen
 				// Navigating suppresses scroll-offset restore before anything else runs. The 10 ms
 				// throttle keeps only the last of a burst of navigations and lets the tree
 				// generate its containers before the item is searched for.
-				this.WhenAnyObservable(v => v.ViewModel.NavigatedStep)
+				this.WhenAnyValue(v => v.ViewModel.NavigatedStep).WhereNotNull()
 					.Do(_ => RestoreScrollOffset = false)
 					.Throttle(TimeSpan.FromMilliseconds(10), RxApp.MainThreadScheduler)
 					.Subscribe(step =>

@@ -10,6 +10,7 @@ using BR.Helpers;
 using VALVINOR.Logic;
 using ReactiveUI;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.Settings;
 using Studio.ViewModels.ProjectScreen;
 

@@ -33,7 +33,7 @@ namespace Studio.Views.SettingsScreen
           {
             // Type is read from the view model here because the binding only reacts to
             // IsInstalled, so the icon refreshes when install state changes.
-            return MapIcon ( ViewModel.Type , isInstalled );
+            return MapIcon ( ViewModel.Type.ToTile () , isInstalled );
           } )
           .DisposeWith ( d );
 
@@ -42,7 +42,7 @@ namespace Studio.Views.SettingsScreen
           v => v.MainTextBlock.Text,
           type =>
           {
-            return MapTitle ( type );
+            return MapTitle ( type.ToTile () );
           } )
           .DisposeWith ( d );
         

@@ -168,7 +168,7 @@ public partial class SettingsScreenView : ReactiveUserControl<SettingsScreenView
                     mode => mode != StringsDisplayMode.Autoscrambling)
                 .DisposeWith(d);
 
-            var settings = Locator.Current.GetRequiredService<IApplicationSettings>();
+            var settings = VALVINOR.Extensions.ResolverExtensions.GetRequiredService<IApplicationSettings>(Locator.Current);
 
             // Publish().RefCount() shares one SettingsUpdated subscription between the two derived
             // streams below; the handler is attached while either stream is subscribed and
@@ -315,7 +315,7 @@ public partial class SettingsScreenView : ReactiveUserControl<SettingsScreenView
     /// Returns null to the view model when the dialog is cancelled or closed, so callers must treat
     /// null as "keep the current path".
     /// </summary>
-    private IObservable<Unit> HandleSelectDirectoryInteraction(InteractionContext<Unit, string> context)
+    private IObservable<Unit> HandleSelectDirectoryInteraction(IInteractionContext<Unit, string> context)
     {
         var vistaFolderBrowserDialog = new Ookii.Dialogs.Wpf.VistaFolderBrowserDialog();
 

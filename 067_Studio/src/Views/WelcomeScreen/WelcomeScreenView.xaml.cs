@@ -160,7 +160,7 @@ namespace Studio.Views.WelcomeScreen
         /// Always completes with a single Unit after setting the output. The view model receives
         /// the chosen path, or null when the dialog is cancelled or closed.
         /// </summary>
-        private IObservable<Unit> ShowSingleFileSelectionDialogHandler(InteractionContext<Unit,string> interaction)
+        private IObservable<Unit> ShowSingleFileSelectionDialogHandler(IInteractionContext<Unit,string> interaction)
         {
             var dialog = new Ookii.Dialogs.Wpf.VistaOpenFileDialog
             {

@@ -69,7 +69,7 @@ namespace Studio.Project.Controls.Editors
 		/// Answers the view model's request for the classifier with whatever the embedded editor
 		/// holds now, then completes at once with a single Unit.
 		/// </summary>
-		private IObservable<Unit> GetActualClassifierHandler(InteractionContext<Unit, object> interaction)
+		private IObservable<Unit> GetActualClassifierHandler(IInteractionContext<Unit, object> interaction)
 		{
 			var sCIclassifier = this.editor.GetActualClassifier();
 			interaction.SetOutput(sCIclassifier);

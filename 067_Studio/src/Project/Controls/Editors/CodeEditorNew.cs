@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Documents;
@@ -359,7 +360,7 @@ namespace Studio.Project.Controls.Editors
 							var searchService = new VariableSearchService();
 
 							var step = ScriptDocument.ScriptWalker.FindStepByStepPropertyValueInScript(EditableStepPropertyValue);
-							var context = await ScriptDocument.ContextManager.GetStepContextAsync(step, true);
+							var context = await ScriptDocument.ContextManager.GetStepContextAsync(step);
 							var viewModel = new RenameVariableViewModel(searchService, ScriptDocument, context, stepPropertyValue, identifierString);
 
 							// The dialog opens only if the search found occurrences and the view

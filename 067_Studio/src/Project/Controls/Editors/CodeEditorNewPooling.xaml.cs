@@ -14,6 +14,7 @@ using EVVIVIO.FeatureFlags;
 using RoslynPad.Editor;
 using RoslynPad.Roslyn;
 using Splat;
+using VALVINOR.Extensions;
 
 namespace Studio.Project.Controls.Editors
 {

@@ -97,7 +97,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 	}
 
 	/// <summary>An expression watched while the run is paused: its value in the run's context, or the error computing it.</summary>
-	public class WatchItemViewModel : ReactiveObject
+	public class WatchPanelItemViewModel : ReactiveObject
 	{
 		private string _expression = string.Empty;
 		private object? _computedValue;
@@ -138,14 +138,17 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 	{
 		public string ContentId => "WatchPanel";
 
-		public ObservableCollection<WatchItemViewModel> Items { get; } = new() { new WatchItemViewModel() };
+		public ObservableCollection<WatchPanelItemViewModel> Items { get; } = new() { new WatchPanelItemViewModel() };
+
+		/// <summary>The namespaces the expressions are computed (and completed) with.</summary>
+		public IReadOnlyList<string> ScriptNamespaces { get; set; } = Coder.DefaultNamespaces;
 
 		public bool IsValid => Items.All(i => i.ComputedValue is not Exception);
 
 		public void Compute(Context context)
 		{
 			foreach (var item in Items)
-				item.Compute(context, Coder.DefaultNamespaces);
+				item.Compute(context, ScriptNamespaces);
 			this.RaisePropertyChanged(nameof(IsValid));
 		}
 	}
@@ -158,7 +161,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 
 		public string Name => Variable.Name;
 
-		public string Type => Variable.TypeRepresentation;
+		public Type Type => Variable.Type;
 
 		public object Value => Variable.Value;
 	}
@@ -166,11 +169,17 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 	/// <summary>The variables of the paused run, with the namespaces an edited value is evaluated with.</summary>
 	public class ContextVariablesPanelViewModel : ReactiveObject
 	{
+		private readonly ObservableCollection<ContextVariableViewModel> _variables = new();
 		private Context _context = new();
+
+		public ContextVariablesPanelViewModel() => Variables = new(_variables);
 
 		public string ContentId => "ContextVariablesPanel";
 
-		public ObservableCollection<ContextVariableViewModel> Variables { get; } = new();
+		public ReadOnlyObservableCollection<ContextVariableViewModel> Variables { get; }
+
+		/// <summary>Opens the object explorer on a variable's value.</summary>
+		public Interaction<ContextVariableViewModel, Unit> ShowObjectExporer { get; } = new();
 
 		public IReadOnlyList<string> Namespaces => Coder.DefaultNamespaces;
 
@@ -185,9 +194,9 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 		public void Show(Context context)
 		{
 			Context = context;
-			Variables.Clear();
+			_variables.Clear();
 			foreach (var variable in context)
-				Variables.Add(new ContextVariableViewModel(variable));
+				_variables.Add(new ContextVariableViewModel(variable));
 			this.RaisePropertyChanged(nameof(IsValid));
 		}
 	}
@@ -238,7 +247,11 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 
 		public string ContentId => "ErrorPanel";
 
-		public ObservableCollection<ErrorItemViewModel> Exceptions { get; } = new();
+		private readonly ObservableCollection<ErrorItemViewModel> _exceptions = new();
+
+		public ReadOnlyObservableCollection<ErrorItemViewModel> Exceptions => _exceptionsView ??= new(_exceptions);
+
+		private ReadOnlyObservableCollection<ErrorItemViewModel>? _exceptionsView;
 
 		public ErrorItemViewModel? SelectedItem
 		{
@@ -268,15 +281,15 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 
 		public void Refresh()
 		{
-			Exceptions.Clear();
+			_exceptions.Clear();
 			if (ShowErrors && _runError != null)
-				Exceptions.Add(new ErrorItemViewModel(_runError.Exception.Message, false, _runError.Step, _screen));
+				_exceptions.Add(new ErrorItemViewModel(_runError.Exception.Message, false, _runError.Step, _screen));
 			foreach (var step in _screen.ActiveDocument?.AllSteps() ?? Enumerable.Empty<AbstractStep>())
 			{
 				if (ShowErrors && step.HaveErrors)
-					Exceptions.Add(new ErrorItemViewModel(step.ErrorString, false, step, _screen));
+					_exceptions.Add(new ErrorItemViewModel(step.ErrorString, false, step, _screen));
 				if (ShowWarnings && step.HasWarnings)
-					Exceptions.Add(new ErrorItemViewModel(step.WarningString, true, step, _screen));
+					_exceptions.Add(new ErrorItemViewModel(step.WarningString, true, step, _screen));
 			}
 		}
 	}

@@ -8,7 +8,7 @@ using VALVINOR.Logic;
 namespace Studio.ViewModels.ProjectScreen.Panels
 {
 	/// <summary>An open project: its file, name and scripts (paths relative to the project folder).</summary>
-	public class ProjectTreeViewModel : ReactiveObject
+	public partial class ProjectTreeViewModel : ReactiveObject
 	{
 		private string _name;
 

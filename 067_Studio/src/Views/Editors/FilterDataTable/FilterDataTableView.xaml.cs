@@ -1,4 +1,3 @@
-using Studio.Core.Views;
 using Studio.ViewModels.Editors.FilterDataTable;
 using System.Windows;
 using System.Windows.Controls;

@@ -64,7 +64,7 @@ static class BusyMaker
         }
     }
 
-    public static void HandleBusyness(Control[] controls, bool isBusy)
+    public static void HandleBusyness(this Control[] controls, bool isBusy)
     {
         if (isBusy)
         {
@@ -79,7 +79,7 @@ static class BusyMaker
     /// <summary>
     /// Single-control convenience wrapping the array overload.
     /// </summary>
-    public static void HandleBusyness(Control control, bool isBusy)
+    public static void HandleBusyness(this Control control, bool isBusy)
     {
         HandleBusyness(new[] { control }, isBusy);
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reactive.Disposables;
+using System.Windows;
 using System.Reactive.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -1,5 +1,6 @@
 using System.Reactive;
 using System.Reactive.Disposables;
+using System.Windows;
 using System.Reactive.Linq;
 using System.Windows.Controls.Primitives;
 using VALVINOR.Core.Attributes;

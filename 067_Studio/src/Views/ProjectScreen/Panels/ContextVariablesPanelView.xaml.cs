@@ -74,7 +74,7 @@ namespace Studio.Views.ProjectScreen.Panels
                     })
                     .DisposeWith(d);
 
-                ViewModel.BindInteraction(
+                this.BindInteraction(ViewModel,
                     vm => vm.ShowObjectExporer,
                     interaction =>
                     {
@@ -109,11 +109,11 @@ namespace Studio.Views.ProjectScreen.Panels
                 return;
             }
             // The edit becomes an assignment statement, for example name "x" and text "5" give "x
-            // = 5", evaluated against the run's context.
+            // = 5", run against the run's context, which keeps the assigned value.
             var expression = vm.Name + " = " + codeEditor.Text;
             try
             {
-                Engine.Coder.ExecuteExpression(expression, ViewModel.Namespaces, ViewModel.Context);
+                VALVINOR.Engine.Coder.ExecuteCode(expression + ";", ViewModel.Namespaces, ViewModel.Context);
             }
             catch (Exception exc)
             {

@@ -14,6 +14,7 @@ using OneOf;
 using Studio.Assistive;
 using Studio.Settings;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.Project.Controls.Editors;
 using Studio.Views.Extensions;
 using EVVIVIO.FeatureFlags;

@@ -25,6 +25,7 @@ using UI.Controls;
 using Xceed.Wpf.Toolkit;
 using VALVINOR.Engine;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.Project.Controls.Editors;
 
 namespace Studio.Views.ProjectScreen.Panels
@@ -317,7 +318,7 @@ namespace Studio.Views.ProjectScreen.Panels
             var isExecuteCSharpCode = executable.ActivityType == typeof(VALVINOR.Core.Base.ExecuteCSCode);
 
             // Boost code editor performance by disabling parsing for some properties
-            propertyValueEditor.Update(host, isArchived: false, isIntellisenseEnabled: isExecuteCSharpCode && !isTimeoutProperty);
+            propertyValueEditor.Update(host, false, isExecuteCSharpCode && !isTimeoutProperty);
         }
     }
 }

@@ -280,7 +280,7 @@ public partial class ExecutableStepPropertiesView : ReactiveUserControl<Executab
 
     private void GoToKnowledgeButtonClicked(object sender, RoutedEventArgs e)
     {
-        KnowledgeBaseManager.OpenActivityPageInBrowser(ViewModel);
+        KnowledgeBaseManager.OpenActivityPage(ViewModel.ActivityType);
     }
 
     private void BindGoToStepControls(StepPropertiesPanelView stepPropertiesPanelView, CompositeDisposable d)
@@ -368,7 +368,7 @@ public partial class ExecutableStepPropertiesView : ReactiveUserControl<Executab
     /// Non-GoTo steps return without setting an output, leaving the interaction to any other
     /// registered handler.
     /// </summary>
-    private IObservable<Unit> GetHoveredStepImpl(InteractionContext<ExecutableStep, Unit> interaction)
+    private IObservable<Unit> GetHoveredStepImpl(IInteractionContext<ExecutableStep, Unit> interaction)
     {
         if (!ViewModel.ActivityType.IsAssignableTo(typeof(GoToBase)))
         {

@@ -89,7 +89,7 @@ public partial class NamespacesPanelView : ReactiveUserControl<NamespacesPanelVi
         });
     }
 
-    public IObservable<Unit> ShowNameSpaceBrowser(InteractionContext<NamespaceBrowserViewModel, bool> interaction)
+    public IObservable<Unit> ShowNameSpaceBrowser(IInteractionContext<NamespaceBrowserViewModel, bool> interaction)
     {
         // Runs on the main thread because the dialog and owner window are WPF objects; ShowDialog
         // blocks until closed, and a null result counts as cancelled.

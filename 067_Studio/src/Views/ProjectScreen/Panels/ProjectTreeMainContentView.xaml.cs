@@ -116,7 +116,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
     /// This handler runs synchronously on the calling thread, unlike the handlers that marshal onto
     /// RxApp.MainThreadScheduler.
     /// </summary>
-    private IObservable<Unit> ShowOpenFileDialogHandler(InteractionContext<Unit, IEnumerable<string>> interaction)
+    private IObservable<Unit> ShowOpenFileDialogHandler(IInteractionContext<Unit, IEnumerable<string>> interaction)
     {
         var openFileDialog = new Microsoft.Win32.OpenFileDialog
         {
@@ -137,7 +137,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         return Observable.Return(Unit.Default);
     }
 
-    private IObservable<Unit> FileNotInCurrentDirectoryErrorHandler(InteractionContext<Unit, Unit> interaction)
+    private IObservable<Unit> FileNotInCurrentDirectoryErrorHandler(IInteractionContext<Unit, Unit> interaction)
     {
         return Observable.Start(() =>
         {
@@ -147,7 +147,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         }, RxApp.MainThreadScheduler);
     }
 
-    private IObservable<Unit> ShowProjectSetupDialogHandler(InteractionContext<MasterProjectSetupViewModel, bool> interaction)
+    private IObservable<Unit> ShowProjectSetupDialogHandler(IInteractionContext<MasterProjectSetupViewModel, bool> interaction)
     {
         return Observable.Start(() =>
         {
@@ -179,7 +179,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         }, RxApp.MainThreadScheduler);
     }
 
-    private IObservable<Unit> ShowDependencyManagerHandler(InteractionContext<ProjectTreeViewModel, Unit> context)
+    private IObservable<Unit> ShowDependencyManagerHandler(IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -198,7 +198,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         }, RxApp.MainThreadScheduler);
     }
 
-    private IObservable<Unit> ShowNugetManagerHandler(InteractionContext<ProjectTreeViewModel, Unit> context)
+    private IObservable<Unit> ShowNugetManagerHandler(IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -214,7 +214,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         }, RxApp.MainThreadScheduler);
     }
 
-    private IObservable<Unit> ShowRestorePackageHandler(InteractionContext<ProjectTreeViewModel, Unit> context)
+    private IObservable<Unit> ShowRestorePackageHandler(IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -233,7 +233,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
     /// <summary>
     /// This handler also runs synchronously, and any result other than Yes counts as false.
     /// </summary>
-    private IObservable<Unit> ShowChangeFileInDependenciesDialogHandler(InteractionContext<Unit, bool> interaction)
+    private IObservable<Unit> ShowChangeFileInDependenciesDialogHandler(IInteractionContext<Unit, bool> interaction)
     {
         var result = MessageBoxes.Show(this.GetWindow(), Messages.MessageBox_ProjectTree_ChangeFileInDependencies_Message,
             string.Empty, MessageBoxButton.YesNo);
@@ -241,7 +241,7 @@ public partial class ProjectTreeMainContentView : ReactiveUserControl<ProjectTre
         return Observable.Return(Unit.Default);
     }
 
-    private IObservable<Unit> ShowSaveChangeDialogHandler(InteractionContext<Unit, bool?> interaction)
+    private IObservable<Unit> ShowSaveChangeDialogHandler(IInteractionContext<Unit, bool?> interaction)
     {
         return Observable.Start(() =>
         {

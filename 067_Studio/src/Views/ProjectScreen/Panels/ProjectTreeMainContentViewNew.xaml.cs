@@ -4,7 +4,6 @@ using VALVINOR.Engine.Helper;
 using CodeContractor.FeatureManagement;
 using Microsoft.Win32;
 using EVVIVIO.FeatureFlags;
-using Recorder.Core.Console;
 using ReactiveUI;
 using RoslynPad.Editor;
 using Splat;
@@ -248,7 +247,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     /// project files removed, and it may be empty if only project files were picked.
     /// </summary>
     private IObservable<Unit> ShowOpenFileDialogHandler(
-        InteractionContext<Unit, IEnumerable<string>> interaction)
+        IInteractionContext<Unit, IEnumerable<string>> interaction)
     {
         var dialog = new Microsoft.Win32.OpenFileDialog();
         dialog.Multiselect = true;
@@ -266,7 +265,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> FileNotInCurrentDirectoryErrorHandler(
-        InteractionContext<Unit, Unit> interaction)
+        IInteractionContext<Unit, Unit> interaction)
     {
         // The message box runs on the UI thread because the interaction may be raised from another
         // thread.
@@ -280,7 +279,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> ShowDependencyManagerHandler(
-        InteractionContext<ProjectTreeViewModel, Unit> context)
+        IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -295,7 +294,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> ShowNugetManagerHandler(
-        InteractionContext<ProjectTreeViewModel, Unit> context)
+        IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -308,7 +307,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> ShowRestorePackageHandler(
-        InteractionContext<ProjectTreeViewModel, Unit> context)
+        IInteractionContext<ProjectTreeViewModel, Unit> context)
     {
         return Observable.Start(() =>
         {
@@ -321,7 +320,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> ShowChangeFileInDependenciesDialogHandler(
-        InteractionContext<Unit, bool> interaction)
+        IInteractionContext<Unit, bool> interaction)
     {
         // The result is true only for Yes. Closing the box counts as No.
         var shouldProceed = MessageBoxes.Show(this.GetWindow(),
@@ -332,7 +331,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
     }
 
     private IObservable<Unit> CloseExpanderHandler(
-        InteractionContext<Unit, Unit> interaction)
+        IInteractionContext<Unit, Unit> interaction)
     {
         CloseExpander();
         interaction.SetOutput(Unit.Default);

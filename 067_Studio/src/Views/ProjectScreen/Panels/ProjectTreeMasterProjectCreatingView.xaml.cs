@@ -44,7 +44,7 @@ public partial class ProjectTreeMasterProjectCreatingView : ReactiveUserControl<
     /// emitted Unit completes the interaction after the output is set.
     /// </summary>
     private IObservable<Unit> ShowMasterProjectSetupWindowHandler(
-        InteractionContext<MasterProjectSetupViewModel, bool> interaction)
+        IInteractionContext<MasterProjectSetupViewModel, bool> interaction)
     {
         return Observable.Start(() =>
         {

@@ -6,7 +6,7 @@ using Studio.ViewModels.ProjectScreen.Panels;
 
 namespace Studio.Views.ProjectScreen.Panels;
 
-[Feature(CodeContractor.FeatureManagement.Features.MasterProjectUiImnplementation, value: false)]
+[Feature(CodeContractor.FeatureManagement.Features.MasterProjectUiImnplementation, isEnabled: false)]
 public partial class ProjectTreePropertyContentView
 {
     public ProjectTreePropertyContentView()

@@ -156,7 +156,7 @@ public partial class ProjectTreeUploadContentViewNew
 
     }
 
-    private IObservable<Unit> ProjectUploadedToMasterSuccessfullyHandler(InteractionContext<Unit, Unit> context)
+    private IObservable<Unit> ProjectUploadedToMasterSuccessfullyHandler(IInteractionContext<Unit, Unit> context)
     {
         // Show the completion panel only if the settings area is open. If the user cancelled and
         // collapsed it, leave the panels as they are.
@@ -177,7 +177,7 @@ public partial class ProjectTreeUploadContentViewNew
     /// Runs on the main thread scheduler because the dialog window has to be created and shown on
     /// the UI thread.
     /// </summary>
-    private IObservable<Unit> ShowMasterProjectSetupWindowHandler(InteractionContext<MasterProjectSetupViewModel, bool> interaction) =>
+    private IObservable<Unit> ShowMasterProjectSetupWindowHandler(IInteractionContext<MasterProjectSetupViewModel, bool> interaction) =>
         Observable.Start(() =>
         {
             var mw = this.GetWindow<MainWindow>();

@@ -186,7 +186,7 @@ namespace Studio.Views.ProjectScreen.Panels
             }
         }
 
-        private IObservable<Unit> RenameParameterDialogHandler(InteractionContext<RenameVariableViewModel, bool> interaction)
+        private IObservable<Unit> RenameParameterDialogHandler(IInteractionContext<RenameVariableViewModel, bool> interaction)
         {
             // The dialog is built and shown on the main thread scheduler because window creation
             // must happen on the UI thread, whatever thread raised the interaction.

@@ -5,6 +5,7 @@ using VALVINOR.Logic;
 using Studio.ViewModels.Editors;
 using Studio.ViewModels.ProjectScreen;
 using Studio.ViewModels.ProjectScreen.Panels;
+using Studio.Views.ProjectScreen.Panels.StepProperties.Properties;
 
 using System;
 using System.Linq;
@@ -17,10 +18,11 @@ using UI;
 
 using ReactiveUI;
 using Splat;
+using VALVINOR.Extensions;
 
 namespace Studio.Views.ProjectScreen.Panels
 {
-    [ViewContract(viewContractName: nameof(StepPropertyView))]
+    [ViewContract(nameof(StepPropertyView))]
     public partial class StepPropertyView : ReactiveUserControl<StepPropertyValue>
     {
         private static readonly IStudioPlatformOptions _platformOptions = Locator.Current.GetRequiredService<IStudioPlatformOptions>();

@@ -86,7 +86,7 @@ public partial class UserVariablesPanelView : ReactiveUserControl<UserVariablesP
         }
     }
 
-    IObservable<Unit> HandleRenameVariableDialogInteraction(InteractionContext<RenameVariableViewModel, bool> interaction)
+    IObservable<Unit> HandleRenameVariableDialogInteraction(IInteractionContext<RenameVariableViewModel, bool> interaction)
     {
         // The dialog must be built and shown on the UI thread; ShowDialog blocks until the window
         // closes.

@@ -88,7 +88,7 @@ namespace Studio.Views.ProjectScreen.Panels
         /// the UI thread.
         /// </summary>
         IObservable<Unit> RenameVariableDialogHandler(
-            InteractionContext<RenameVariableViewModel, bool> interaction)
+            IInteractionContext<RenameVariableViewModel, bool> interaction)
             => Observable
                 .Start(() =>
                 {

@@ -89,7 +89,7 @@ namespace Studio.Views.ProjectScreen.Tools
         }
 
   
-        private IObservable<Unit> ShowSingleFileSelectionDialogHandler(InteractionContext<Unit, string> interaction)
+        private IObservable<Unit> ShowSingleFileSelectionDialogHandler(IInteractionContext<Unit, string> interaction)
         {
             // The save dialog starts from the folder name, so the suggested file name follows what
             // the user typed.
@@ -132,7 +132,7 @@ namespace Studio.Views.ProjectScreen.Tools
 
 
             // We create a vm to load a view to show user the types list and select a new type
-            var vmTypesLoader = new TypeBrowserViewModel(ViewModel.AllTypes);
+            var vmTypesLoader = new TypeBrowserViewModel(ViewModel.AllTypes.Select(t => t.Type).OfType<Type>());
 
             var typesLoaderWindow = new TypeBrowserWindow
             {

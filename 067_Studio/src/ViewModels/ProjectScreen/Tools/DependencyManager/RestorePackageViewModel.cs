@@ -10,8 +10,8 @@ using VALVINOR.Logic;
 namespace Studio.ViewModels.ProjectScreen.Tools.DependencyManager
 {
 	/// <summary>
-	/// Restores the NuGet packages a project depends on that are not in the local cache: downloads each missing one,
-	/// then loads the project's dependencies. LoadingMessage tells what is going on.
+	/// Restores the packages a project depends on that are not in the local cache: downloads each missing NuGet one from
+	/// the feed, then loads the project's dependencies (fetching the Master's ones). LoadingMessage tells what is going on.
 	/// </summary>
 	public class RestorePackageViewModel : ReactiveObject
 	{
@@ -49,7 +49,7 @@ namespace Studio.ViewModels.ProjectScreen.Tools.DependencyManager
 				return;
 
 			LoadingMessage = LocalizationUI.UIElements.RestorePackageWindow_Loading_Message;
-			foreach (var dependency in _project.Dependencies.Where(d => !_localDependencyService.CheckLocalCache(d)))
+			foreach (var dependency in _project.Dependencies.Where(d => string.IsNullOrEmpty(d.MasterUrl) && !_localDependencyService.CheckLocalCache(d)))
 				await _nugetService.DownloadAndSavePackageAsync(dependency.Id, dependency.Version);
 
 			await _localDependencyService.DownloadAndInitializationFromProjectAsync(_project.FilePath);

@@ -38,7 +38,7 @@ public partial class CreateUserTemplateView : ReactiveWindow<CreateUserTemplateV
       /// <summary>
       /// Output is true only when the user picks Yes; closing the box counts as No.
       /// </summary>
-      private IObservable<Unit> HandleConfirmOverwriteInteraction(InteractionContext<Unit, bool> context)
+      private IObservable<Unit> HandleConfirmOverwriteInteraction(IInteractionContext<Unit, bool> context)
             {
             var result = MessageBoxes.Show(this.GetWindow(), Messages.MessageBox_NewTemplateWindow_CreateTempate_TemplateExists, string.Empty, MessageBoxButton.YesNo);
             context.SetOutput(result == MessageBoxResult.Yes);
@@ -49,7 +49,7 @@ public partial class CreateUserTemplateView : ReactiveWindow<CreateUserTemplateV
       /// Runs on the main thread because OpenFileDialog must be owned by the UI thread. A cancelled
       /// dialog returns null, not an empty list, so callers must check for null.
       /// </summary>
-      public IObservable<Unit> ShowOpenFileDialogHandler(InteractionContext<Unit, IEnumerable<string>> interaction)
+      public IObservable<Unit> ShowOpenFileDialogHandler(IInteractionContext<Unit, IEnumerable<string>> interaction)
       {
             return Observable.Start(() =>
             {

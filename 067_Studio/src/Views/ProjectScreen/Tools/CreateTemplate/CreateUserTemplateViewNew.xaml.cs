@@ -42,7 +42,7 @@ public partial class CreateUserTemplateViewNew : ReactiveWindow<CreateUserTempla
                     ViewModel,
                     vm => vm.SelectedTemplateType,
                     v => v.otherFilesChoose.Visibility,
-                    script => script == TemplateType.BR_Script ? Visibility.Visible : Visibility.Collapsed)
+                    script => script == TemplateType.Script ? Visibility.Visible : Visibility.Collapsed)
                 .DisposeWith(d);
 
             // The version field and the IsActual option are shown only when the template is saved
@@ -123,7 +123,7 @@ public partial class CreateUserTemplateViewNew : ReactiveWindow<CreateUserTempla
                 {
                     if (ViewModel != null)
                     {
-                        nameTextBox.ItemsSource = ViewModel.SelectedTemplateType == TemplateType.BR_Script
+                        nameTextBox.ItemsSource = ViewModel.SelectedTemplateType == TemplateType.Script
                             ? ViewModel.UserScriptTemplateFromMaster
                             : ViewModel.UserProjectTemplateFromMaster;
                     }
@@ -134,7 +134,7 @@ public partial class CreateUserTemplateViewNew : ReactiveWindow<CreateUserTempla
             this.WhenAnyValue(v => v.ViewModel.SelectedTemplateType)
                 .Subscribe(x =>
                 {
-                    nameTextBox.ItemsSource = x == TemplateType.BR_Script
+                    nameTextBox.ItemsSource = x == TemplateType.Script
                         ? ViewModel.UserScriptTemplateFromMaster
                         : ViewModel.UserProjectTemplateFromMaster;
                 })
@@ -318,7 +318,7 @@ public partial class CreateUserTemplateViewNew : ReactiveWindow<CreateUserTempla
     /// Asks the user before an existing template is overwritten. The output is true only when the
     /// user picks Yes.
     /// </summary>
-    private IObservable<Unit> HandleConfirmOverwriteInteraction(InteractionContext<Unit, bool> context)
+    private IObservable<Unit> HandleConfirmOverwriteInteraction(IInteractionContext<Unit, bool> context)
     {
         var result = MessageBoxes.Show(this.GetWindow(),
             Messages.MessageBox_NewTemplateWindow_CreateTempate_TemplateExists, string.Empty,
@@ -330,7 +330,7 @@ public partial class CreateUserTemplateViewNew : ReactiveWindow<CreateUserTempla
     }
 
     // ReSharper disable once UnusedParameter.Global
-    public IObservable<Unit> ShowOpenFileDialogHandler(InteractionContext<Unit, IEnumerable<string>> interaction)
+    public IObservable<Unit> ShowOpenFileDialogHandler(IInteractionContext<Unit, IEnumerable<string>> interaction)
     {
         // The dialog runs on the main thread because WPF windows must be shown on the UI thread.
         // The view model's StartExplorerPath sets the folder it opens in.

@@ -33,10 +33,10 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
         this.Bind<DependencyManagerViewModel, DependencyManagerView, string, string>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, string>>) (vm => vm.StatusText), (Expression<Func<DependencyManagerView, string>>) (v => v.tbStatusText.Text)).DisposeWith<IReactiveBinding<DependencyManagerView, (object, bool)>>(d);
         this.BindCommand<DependencyManagerView, DependencyManagerViewModel, ReactiveCommand<Unit, Unit>, Button>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, ReactiveCommand<Unit, Unit>>>) (vm => vm.DownloadDependencyFromMaster), (Expression<Func<DependencyManagerView, Button>>) (v => v.btnDownload), (string) null).DisposeWith<IReactiveBinding<DependencyManagerView, ReactiveCommand<Unit, Unit>>>(d);
         this.BindCommand<DependencyManagerView, DependencyManagerViewModel, ReactiveCommand<Unit, Unit>, Button>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, ReactiveCommand<Unit, Unit>>>) (vm => vm.UpdateDependencyListFromMaster), (Expression<Func<DependencyManagerView, Button>>) (v => v.btnUpdate), (string) null).DisposeWith<IReactiveBinding<DependencyManagerView, ReactiveCommand<Unit, Unit>>>(d);
-        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, Interaction<Unit, Unit>>>) (vm => vm.UpdateSelectIndex), new Func<InteractionContext<Unit, Unit>, IObservable<Unit>>(this.SelectIndexVersionComboboxHandler)).DisposeWith<IDisposable>(d);
-        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, DependencyManagerModel, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, Interaction<DependencyManagerModel, Unit>>>) (vm => vm.RefreshSelectInteraction), new Func<InteractionContext<DependencyManagerModel, Unit>, IObservable<Unit>>(this.RefreshSelectHandler)).DisposeWith<IDisposable>(d);
-        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, bool, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, Interaction<Unit, bool>>>) (vm => vm.ErrorDuplicateInstallInteraction), new Func<InteractionContext<Unit, bool>, IObservable<Unit>>(this.ErrorDuplicateInstallHandler)).DisposeWith<IDisposable>(d);
-        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, Interaction<Unit, Unit>>>) (vm => vm.ErrorMaterStorageInteraction), new Func<InteractionContext<Unit, Unit>, IObservable<Unit>>(this.ErrorMaterStorageHandler)).DisposeWith<IDisposable>(d);
+        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, IInteraction<Unit, Unit>>>) (vm => vm.UpdateSelectIndex), new Func<IInteractionContext<Unit, Unit>, IObservable<Unit>>(this.SelectIndexVersionComboboxHandler)).DisposeWith<IDisposable>(d);
+        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, DependencyManagerModel, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, IInteraction<DependencyManagerModel, Unit>>>) (vm => vm.RefreshSelectInteraction), new Func<IInteractionContext<DependencyManagerModel, Unit>, IObservable<Unit>>(this.RefreshSelectHandler)).DisposeWith<IDisposable>(d);
+        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, bool, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, IInteraction<Unit, bool>>>) (vm => vm.ErrorDuplicateInstallInteraction), new Func<IInteractionContext<Unit, bool>, IObservable<Unit>>(this.ErrorDuplicateInstallHandler)).DisposeWith<IDisposable>(d);
+        this.BindInteraction<DependencyManagerViewModel, DependencyManagerView, Unit, Unit, Unit>(this.ViewModel, (Expression<Func<DependencyManagerViewModel, IInteraction<Unit, Unit>>>) (vm => vm.ErrorMaterStorageInteraction), new Func<IInteractionContext<Unit, Unit>, IObservable<Unit>>(this.ErrorMaterStorageHandler)).DisposeWith<IDisposable>(d);
         // Whenever the version list is replaced, the first entry is selected so the combo box
         // never shows an empty choice after a new dependency is selected; an empty list gives
         // index -1 from WPF rather than an error. This subscription is not added to the activation
@@ -64,7 +64,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
     }
 
     private IObservable<Unit> ErrorMaterStorageHandler(
-      InteractionContext<Unit, Unit> context)
+      IInteractionContext<Unit, Unit> context)
     {
       MessageBoxes.Show((Window) this, UIElements.DependencyManager_Dependency_NotFound_Message, UIElements.DependencyManager_Dependency_NotFound_Title, MessageBoxButton.OK);
       context.SetOutput(Unit.Default);
@@ -74,7 +74,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
     }
 
     private IObservable<Unit> ErrorDuplicateInstallHandler(
-      InteractionContext<Unit, bool> context)
+      IInteractionContext<Unit, bool> context)
     {
       // Yes maps to true and any other answer, including closing the box, maps to false, which the
       // view model receives as the reply to the duplicate install question.
@@ -83,7 +83,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
     }
 
     private IObservable<Unit> SelectIndexVersionComboboxHandler(
-      InteractionContext<Unit, Unit> context)
+      IInteractionContext<Unit, Unit> context)
     {
       // The view model can raise this interaction from a background thread, so the combo box is
       // touched only through the main-thread scheduler; setting its output inside the same action
@@ -96,7 +96,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
     }
 
     private IObservable<Unit> RefreshSelectHandler(
-      InteractionContext<DependencyManagerModel, Unit> context)
+      IInteractionContext<DependencyManagerModel, Unit> context)
     {
       // Runs on the UI thread for the same reason as the version handler, because list box
       // selection may only be changed on the dispatcher thread.

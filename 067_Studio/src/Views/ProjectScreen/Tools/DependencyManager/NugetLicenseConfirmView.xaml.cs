@@ -30,7 +30,7 @@ public partial class NugetLicenseConfirmView
         Title = UIElements.NugetConfirmLicenseWindow_Title;
     }
 
-    private IObservable<Unit> CloseWindowHandler(InteractionContext<Unit, Unit> context)
+    private IObservable<Unit> CloseWindowHandler(IInteractionContext<Unit, Unit> context)
     {
         // Close runs on the main thread scheduler because the interaction can be raised from a
         // background thread, and WPF windows can only be closed on their own thread.

@@ -1,4 +1,3 @@
-using Activities.Localization;
 using Microsoft.Extensions.DependencyInjection;
 using NuGet.Protocol.Core.Types;
 using Studio.Extensions;
@@ -84,14 +83,14 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
 		this.OneWayBind(ViewModel, vm => vm.ProjectUrl, v => v.linkProject.NavigateUri, value => !string.IsNullOrEmpty(value) ? new Uri(value) : null).DisposeWith(d);
 	}
 
-	private IObservable<Unit> SetSearchFocusHandler(InteractionContext<Unit, Unit> context)
+	private IObservable<Unit> SetSearchFocusHandler(IInteractionContext<Unit, Unit> context)
 	{
 		// The interaction is answered right away, with no focus change.
 		context.SetOutput(Unit.Default);
 		return Observable.Return(Unit.Default);
 	}
 
-	private IObservable<Unit> ErrorDuplicateInstallHandler(InteractionContext<Unit, bool> context)
+	private IObservable<Unit> ErrorDuplicateInstallHandler(IInteractionContext<Unit, bool> context)
 	{
 		// Yes gives true and any other answer gives false, so the caller always receives an
 		// output.
@@ -109,7 +108,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
 		return Observable.Empty<Unit>();
 	}
 
-	private IObservable<Unit> ShowErrorHandler(InteractionContext<(string, string), Unit> context)
+	private IObservable<Unit> ShowErrorHandler(IInteractionContext<(string, string), Unit> context)
 	{
 		// The message box is shown on the dispatcher, and the output is set only after it closes.
 		// This means the view model waits for the user to dismiss the error.
@@ -126,7 +125,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
 		}, RxApp.MainThreadScheduler);
 	}
 
-	private IObservable<Unit> ShowConfirmLicenseWindowHandler(InteractionContext<List<NugetLicenseConfirmModel>, bool> context)
+	private IObservable<Unit> ShowConfirmLicenseWindowHandler(IInteractionContext<List<NugetLicenseConfirmModel>, bool> context)
 	{
 		return Observable.Start(() =>
 		{
@@ -143,7 +142,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
 		}, RxApp.MainThreadScheduler);
 	}
 
-	private IObservable<Unit> SelectVersionIndexHandler(InteractionContext<string, string> context)
+	private IObservable<Unit> SelectVersionIndexHandler(IInteractionContext<string, string> context)
 	{
 		return Observable.Start(() =>
 		{

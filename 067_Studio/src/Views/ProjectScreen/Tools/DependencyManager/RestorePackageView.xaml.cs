@@ -50,7 +50,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
             Title = Studio.LocalizationUI.UIElements.RestorePackageWindow_Title;
         }
 
-        private IObservable<System.Reactive.Unit> CloseWindowHandler(InteractionContext<System.Reactive.Unit, System.Reactive.Unit> context)
+        private IObservable<System.Reactive.Unit> CloseWindowHandler(IInteractionContext<System.Reactive.Unit, System.Reactive.Unit> context)
         {
             // Observable.Start runs the close on the UI scheduler, since Close must be called on
             // the window's own thread; output is set after closing so the view model's awaited

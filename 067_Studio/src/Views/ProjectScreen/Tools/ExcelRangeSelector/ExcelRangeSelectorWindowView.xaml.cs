@@ -103,7 +103,7 @@ public partial class ExcelRangeSelectorWindowView : ReactiveWindow<ExcelRangeSel
         });
     }
 
-    private Task CloseHandler(InteractionContext<Unit, Unit> context)
+    private Task CloseHandler(IInteractionContext<Unit, Unit> context)
     {
         // The last opened file is saved only when a path is set, so cancelling with an empty path
         // keeps the previously remembered file.
@@ -125,7 +125,7 @@ public partial class ExcelRangeSelectorWindowView : ReactiveWindow<ExcelRangeSel
         return Task.CompletedTask;
     }
 
-    private Task OpenFileHandler(InteractionContext<Unit, string> context)
+    private Task OpenFileHandler(IInteractionContext<Unit, string> context)
     {
         var dlg = new OpenFileDialog();
         dlg.Filter = UIElements.ExcelRangeSelector_Excel_Files;

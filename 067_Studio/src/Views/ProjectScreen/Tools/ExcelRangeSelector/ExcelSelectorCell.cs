@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using XLEnums = ClosedXML.Excel.Enums;
+using XLEnums = NPOI.SS.UserModel;
 using ExcelCellModel = VALVINOR.Core.Excel.ExcelCellModel;
 
 namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
@@ -28,10 +28,10 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
 
         #region Cell external information about thickness and border styles
 
-        private XLEnums.BorderWeight BorderLeft { get; init; }
-        private XLEnums.BorderWeight BorderTop { get; init; }
-        private XLEnums.BorderWeight BorderRight { get; init; }
-        private XLEnums.BorderWeight BorderBottom { get; init; }
+        private XLEnums.BorderStyle BorderLeft { get; init; }
+        private XLEnums.BorderStyle BorderTop { get; init; }
+        private XLEnums.BorderStyle BorderRight { get; init; }
+        private XLEnums.BorderStyle BorderBottom { get; init; }
 
         public int Order { get; set; }
         private ExcelSelectorCellThickness Thickness { get; set; } = _defaultThickness;
@@ -85,12 +85,12 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
         {
             Text = excelCellModel.Text;
             FontSize = excelCellModel.FontSize;
-            // The numeric border values are cast straight to ClosedXML's BorderWeight, so the
+            // The numeric border values are cast straight to NPOI's BorderStyle (024 reads the sheet with NPOI), so the
             // model must use the same numbering.
-            BorderLeft = (XLEnums.BorderWeight)excelCellModel.BorderLeft;
-            BorderRight = (XLEnums.BorderWeight)excelCellModel.BorderRight;
-            BorderTop = (XLEnums.BorderWeight)excelCellModel.BorderTop;
-            BorderBottom = (XLEnums.BorderWeight)excelCellModel.BorderBottom;
+            BorderLeft = (XLEnums.BorderStyle)excelCellModel.BorderLeft;
+            BorderRight = (XLEnums.BorderStyle)excelCellModel.BorderRight;
+            BorderTop = (XLEnums.BorderStyle)excelCellModel.BorderTop;
+            BorderBottom = (XLEnums.BorderStyle)excelCellModel.BorderBottom;
             Order = excelCellModel.Order;
             
             // A default thickness from the model is ignored, so the shared _defaultThickness
@@ -220,7 +220,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
         {
             // Any border weight other than None paints the side with BorderBrush (black by
             // default); None falls back to the grid-line Brush (light gray by default).
-            if (BorderTop != XLEnums.BorderWeight.None)
+            if (BorderTop != XLEnums.BorderStyle.None)
             {
                 return Thickness.BorderBrush;
             }
@@ -230,7 +230,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
 
         private SolidColorBrush GetLeftBrush()
         {
-            if (BorderLeft != XLEnums.BorderWeight.None)
+            if (BorderLeft != XLEnums.BorderStyle.None)
             {
                 return Thickness.BorderBrush;
             }
@@ -240,7 +240,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
 
         private SolidColorBrush GetRightBrush()
         {
-            if (BorderRight != XLEnums.BorderWeight.None)
+            if (BorderRight != XLEnums.BorderStyle.None)
             {
                 return Thickness.BorderBrush;
             }
@@ -250,7 +250,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
         
         private SolidColorBrush GetBottomBrush()
         {
-            if (BorderBottom != XLEnums.BorderWeight.None)
+            if (BorderBottom != XLEnums.BorderStyle.None)
             {
                 return Thickness.BorderBrush;
             }
@@ -263,7 +263,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
             // None and Thin both take the per-side stroke from Thickness; any heavier weight
             // (Medium, Thick, dashed styles and so on) is drawn at the fixed MediumBorderSize of
             // 3.
-            if (BorderTop == XLEnums.BorderWeight.None || BorderTop == XLEnums.BorderWeight.Thin)
+            if (BorderTop == XLEnums.BorderStyle.None || BorderTop == XLEnums.BorderStyle.Thin)
             {
                 return Thickness.Top;
             }
@@ -273,7 +273,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
 
         private int GetLeftThickness()
         {
-            if (BorderLeft == XLEnums.BorderWeight.None || BorderLeft == XLEnums.BorderWeight.Thin)
+            if (BorderLeft == XLEnums.BorderStyle.None || BorderLeft == XLEnums.BorderStyle.Thin)
             {
                 return Thickness.Left;
             }
@@ -283,7 +283,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
 
         private int GetRightThickness()
         {
-            if (BorderRight == XLEnums.BorderWeight.None || BorderRight == XLEnums.BorderWeight.Thin)
+            if (BorderRight == XLEnums.BorderStyle.None || BorderRight == XLEnums.BorderStyle.Thin)
             {
                 return Thickness.Right;
             }
@@ -293,7 +293,7 @@ namespace Studio.Views.ProjectScreen.Tools.ExcelRangeSelector
         
         private int GetBottomThickness()
         {
-            if (BorderBottom == XLEnums.BorderWeight.None || BorderBottom == XLEnums.BorderWeight.Thin)
+            if (BorderBottom == XLEnums.BorderStyle.None || BorderBottom == XLEnums.BorderStyle.Thin)
             {
                 return Thickness.Bottom;
             }

@@ -175,7 +175,7 @@ namespace Studio.Views.ProjectScreen.Panels.StepProperties.Properties.Item
             });
         }
 
-        private Task ShowExcelCellRangeSelectorHandler(InteractionContext<Unit, Unit> context)
+        private Task ShowExcelCellRangeSelectorHandler(IInteractionContext<Unit, Unit> context)
         {
             var excelCellRangeSelector = new ExcelRangeSelectorWindowView();
 

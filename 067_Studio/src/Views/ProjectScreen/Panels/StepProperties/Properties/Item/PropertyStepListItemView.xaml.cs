@@ -16,6 +16,7 @@ using VALVINOR.Enums;
 using VALVINOR.Logic;
 using VALVINOR.Logic.Steps;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.ViewModels.Editors;
 using UI.ViewModels;
 

@@ -10,6 +10,7 @@ using EVVIVIO.FeatureFlags;
 using ReactiveUI;
 using RoslynPad.Roslyn.Completion;
 using Splat;
+using VALVINOR.Extensions;
 using Studio.Assistive;
 using Studio.Assistive.StepProperties;
 using Studio.Core.Domain;
