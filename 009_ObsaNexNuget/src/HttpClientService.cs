@@ -6,14 +6,16 @@ public class HttpClientService : IHttpClientService
 {
     private readonly HttpClient _client = new();
     private string? _token;
+    private Uri? _baseUrl;
 
     public void SetBearerToken(string token) => _token = token;
 
-    public void SetBaseUrl(string url) => _client.BaseAddress = new Uri(url);
+    // Kept here, not in HttpClient.BaseAddress, which cannot change once a request was sent (icons, a later Master).
+    public void SetBaseUrl(string url) => _baseUrl = new Uri(url);
 
     public async Task<Stream?> DownloadFileStreamAsync(string url, bool withAuthorization)
     {
-        using var request = new HttpRequestMessage(HttpMethod.Get, url);
+        using var request = new HttpRequestMessage(HttpMethod.Get, _baseUrl == null ? new Uri(url, UriKind.RelativeOrAbsolute) : new Uri(_baseUrl, url));
         if (withAuthorization && !string.IsNullOrEmpty(_token))
         {
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", _token);

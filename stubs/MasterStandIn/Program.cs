@@ -1,6 +1,6 @@
 // Stand-in for the EVVIVIO Master orchestrator (not rebuilt). It issues JWTs for the users it holds,
 // serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects,
-// tasks, data and credentials, queues, IDP) and the attachmentFileHub hub from in-memory data that the calls change. It never lends a licence.
+// dependency packages (Studio's dependency manager), tasks, data and credentials, queues, IDP) and the attachmentFileHub hub from in-memory data that the calls change. It never lends a licence.
 // Agent hosts sign in by machine id (/token) to the hostHub hub; /api/Agents/{id}/start|stop sends them commands.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
@@ -94,6 +94,17 @@ public static class StandInServer
             Results.Json(new { id = store.AddProject(name, version, await ReadFile(request)) }));
         api.MapPost("/Projects/{id:int}/versions", async (int id, string entryPoint, string version, string? description, bool? isActual, HttpRequest request) =>
             store.AddProjectVersion(id, version, isActual ?? true, await ReadFile(request)));
+
+        // The dependency storage: its packages with their versions, and one version's .nupkg.
+        api.MapGet("/Dependencies", () => Results.Json(store.Dependencies.Values.GroupBy(d => d.Name).Select(g => new
+        {
+            name = g.Key, description = g.Last().Description, author = g.Last().Author, company = g.Last().Company,
+            versions = g.Select(d => d.Version).Order()
+        })));
+        api.MapGet("/Dependencies/Download/{name}/{version}", (string name, string version) =>
+            store.Dependencies.TryGetValue((name, version), out var d)
+                ? Results.File(d.Content, "application/octet-stream", $"{name}.{version}.nupkg")
+                : Results.Text("Dependency not found.", statusCode: 404));
 
         api.MapPost("/Agents/{id}/start", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StartAgent", id));
         api.MapPost("/Agents/{id}/stop", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StopAgent", id));

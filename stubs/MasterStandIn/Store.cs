@@ -1,4 +1,4 @@
-// Stand-in for the Master orchestrator's database: users, projects, tasks, data and queue items
+// Stand-in for the Master orchestrator's database: users, projects, dependency packages, tasks, data and queue items
 // held in memory.
 using System.Collections.Concurrent;
 using System.Text.Json;
@@ -7,6 +7,8 @@ namespace MasterStandIn;
 
 public record ProjectVersion(int Id, string Version, int FileSize, bool IsActual, string Content);
 public record Project(int Id, string Name, int ActiveVersionId, List<ProjectVersion> ProjectVersions);
+/// <summary>One version of a package in the dependency storage, with its .nupkg.</summary>
+public record DependencyPackage(string Name, string Version, string? Description, string? Author, string? Company, byte[] Content);
 public record TaskEntry(int Id, string Name, string Description, string[] GroupNames, int? TaskQueueId)
 {
     public bool Running { get; set; }
@@ -87,6 +89,9 @@ public class Store
     }
 
     private int NextProjectVersionId() => Projects.Values.SelectMany(p => p.ProjectVersions).Select(v => v.Id).DefaultIfEmpty().Max() + 1;
+
+    /// <summary>The dependency storage (orchestrator packages), by name and version.</summary>
+    public ConcurrentDictionary<(string Name, string Version), DependencyPackage> Dependencies { get; } = new();
     public ConcurrentDictionary<int, TaskEntry> Tasks { get; } = new();
     public ConcurrentDictionary<string, DataEntry> Data { get; } = new();
     public ConcurrentDictionary<int, QueueEntry> QueueItems { get; } = new();

@@ -1,5 +1,6 @@
-using System.Net;
-using System.Net.Sockets;
+using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
+using ObsaNex.MasterConnection.MasterConnectors;
 using NuGet.Frameworks;
 using NuGet.Packaging;
 using NuGet.Packaging.Core;
@@ -92,41 +93,33 @@ public class NugetServiceTests
     }
 
     [Fact]
-    public async Task A_Master_dependency_is_fetched_from_the_Master_download_link()
+    public async Task Master_dependencies_are_listed_and_one_is_fetched_with_the_connection_token()
     {
-        var port = FreePort();
-        using var master = new HttpListener();
-        master.Prefixes.Add($"http://127.0.0.1:{port}/");
-        master.Start();
-        var served = Task.Run(async () =>
-        {
-            var context = await master.GetContextAsync();
-            var bytes = File.ReadAllBytes(Path.Combine(Feed, "Acme.Util.2.0.0.nupkg"));
-            context.Response.StatusCode = context.Request.Url!.AbsolutePath == "/api/Dependencies/Download/Acme.Util/2.0.0"
-                && context.Request.Headers["Authorization"] == "Bearer token" ? 200 : 404;
-            await context.Response.OutputStream.WriteAsync(bytes);
-            context.Response.Close();
-        });
+        await using var master = MasterStandIn.StandInServer.Build(new[] { "--urls=http://127.0.0.1:0" });
+        await master.StartAsync();
+        var bytes = File.ReadAllBytes(Path.Combine(Feed, "Acme.Util.2.0.0.nupkg"));
+        master.Services.GetRequiredService<MasterStandIn.Store>().Dependencies[("Acme.Util", "2.0.0")] =
+            new("Acme.Util", "2.0.0", "Utilities for tests", "tests", null, bytes);
+        // What Studio's UserConnection hands over on connecting.
+        var address = master.Urls.First() + "/";
+        var connector = new MasterConnector(new Uri(address), "admin", "admin");
+        await connector.RequestTokenAsync();
         var http = new HttpClientService();
-        http.SetBaseUrl($"http://127.0.0.1:{port}/");
-        http.SetBearerToken("token");
+        http.SetBaseUrl(address);
+        http.SetBearerToken(connector.AccessToken);
         var cache = new LocalDependencyService(http, new AssemblyLoadContextService());
         Locator.CurrentMutable.RegisterConstant<INugetService>(new NugetOrgService(new NugetIconService(http), cache, Feed));
-        var dependency = new ProjectDependency { Id = "Acme.Util", Name = "Acme.Util", Version = "2.0.0", MasterUrl = "http://master" };
+        var dependency = new ProjectDependency { Id = "Acme.Util", Name = "Acme.Util", Version = "2.0.0", MasterUrl = address };
         var project = new RobotizationProject(Path.Combine(Root, "master", "Robot.pixproj")) { Dependencies = { dependency } };
 
-        var loading = cache.ExternalNugetLoadingAsync(project);
-        await Task.WhenAll(loading, served).WaitAsync(TimeSpan.FromSeconds(30));
+        // The dependency manager's list (GET /api/Dependencies), then its download of the chosen version.
+        await using var list = await http.DownloadFileStreamAsync("/api/Dependencies", true);
+        var package = Assert.Single(JsonDocument.Parse(list!).RootElement.EnumerateArray());
+        http.SetBaseUrl(address); // connecting again, after requests were sent
+        await cache.ExternalNugetLoadingAsync(project);
 
-        Assert.True(cache.CheckLocalCache(dependency));
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
+        Assert.Equal("Acme.Util", package.GetProperty("name").GetString());
+        Assert.Equal("2.0.0", Assert.Single(package.GetProperty("versions").EnumerateArray()).GetString());
+        Assert.Equal(bytes, File.ReadAllBytes(cache.GetDependencyPath(dependency)));
     }
 }

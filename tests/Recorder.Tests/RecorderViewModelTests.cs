@@ -1,3 +1,4 @@
+using System.IO.Pipes;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using EVVIVIO.Recorder;
@@ -97,6 +98,28 @@ public class RecorderViewModelTests
         Record("/Window/AfterEditing");
 
         Assert.Equal(["/Window/Pane/Button", "/Window/AfterEditing"], _recorder.RecordedActions.Select(a => a.XPath));
+    }
+
+    [Fact]
+    public async Task The_recorder_app_sends_the_completed_actions_to_studios_pipe()
+    {
+        var pipeName = "EVVIVIO.Recorder.Tests." + Guid.NewGuid().ToString("N");
+        await using var pipe = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        var studio = new Studio();
+        var serving = Task.Run(async () =>
+        {
+            await pipe.WaitForConnectionAsync();
+            using var rpc = JsonRpc.Attach(pipe, studio);
+            await rpc.Completion;
+        });
+        var recorder = EVVIVIO.Recorder.Desktop.App.CreateRecorderViewModel(new Listeners(_input), new ElementPickerFactory([]), _options, pipeName);
+        recorder.Activator.Activate();
+
+        Record("/Window/Button");
+        await recorder.CompleteCommand.Execute();
+        await serving.WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.Equal("/Window/Button", Assert.Single(studio.Message!.Actions).XPathSettings.XPath);
     }
 
     private void Record(string xpath)

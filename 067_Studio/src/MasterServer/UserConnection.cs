@@ -71,6 +71,13 @@ namespace Studio.MasterServer
 				throw;
 			}
 
+			// Master dependency downloads (dependency manager, 009's LocalDependencyService) go through this client.
+			if (Splat.Locator.Current.GetService(typeof(ObsaNex.Nuget.IHttpClientService)) is ObsaNex.Nuget.IHttpClientService http)
+			{
+				http.SetBaseUrl(address);
+				http.SetBearerToken(connector.AccessToken);
+			}
+
 			_connector = connector;
 			ServerAddress = credentials.ServerAddress;
 			UserName = credentials.UserName;

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using EVVIVIO.Recorder.Options;
 using EVVIVIO.Recorder.Rpc;
 using EVVIVIO.Recorder.Rpc.Messages;
 using StreamJsonRpc;
@@ -32,7 +35,8 @@ namespace Recorder
 	/// <summary>
 	/// Studio's side of the recorder: serves IRecorderRpcServer on the named pipe PipeName (the recorder
 	/// application connects to it and sends the actions the user kept), turns the actions of the recorder's mode
-	/// into steps and closes with them as Result. Closed by the user, Result stays null.
+	/// into steps and closes with them as Result. Closed by the user, Result stays null. It starts the recorder
+	/// application (EVVIVIO.Recorder.Desktop beside Studio) with the options as JSON and the pipe name as arguments.
 	/// </summary>
 	public class RecorderWindow : Window
 	{
@@ -72,6 +76,7 @@ namespace Recorder
 			try
 			{
 				await using var pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+				StartRecorderApplication();
 				await pipe.WaitForConnectionAsync(_closing.Token);
 				using var rpc = JsonRpc.Attach(pipe, new RpcServer(this));
 				await rpc.Completion.WaitAsync(_closing.Token);
@@ -79,6 +84,15 @@ namespace Recorder
 			catch (OperationCanceledException)
 			{
 			}
+		}
+
+		private void StartRecorderApplication()
+		{
+			var options = new RecorderApplicationOptions { StartupAppMode = AppRunMode.Recorder, StartupRecorderPickerMode = _recorder.Mode };
+			var info = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "EVVIVIO.Recorder.Desktop.exe"));
+			info.ArgumentList.Add(new RecorderApplicationOptionsJsonSerializer().Serialize(options));
+			info.ArgumentList.Add(PipeName);
+			Process.Start(info)?.Dispose();
 		}
 
 		/// <summary>The only methods the recorder may call.</summary>

@@ -20,13 +20,13 @@ public static class PickerRegistrations
 
         return
         [
-            new(RecorderOrPickerMode.WebPicker, new Factory(() => new WebBrowserElementPicker(new CompositeWebProvider()))),
-            new(RecorderOrPickerMode.OtherWebPicker, new Factory(() => new CitrixElementPicker<CompositeWebProvider>(new CitrixVisualProvider.CitrixVisualProvider<CompositeWebProvider>()))),
+            new(RecorderOrPickerMode.WebPicker, new Factory<IElementPicker>(() => new WebBrowserElementPicker(new CompositeWebProvider()))),
+            new(RecorderOrPickerMode.OtherWebPicker, new Factory<IElementPicker>(() => new CitrixElementPicker<CompositeWebProvider>(new CitrixVisualProvider.CitrixVisualProvider<CompositeWebProvider>()))),
         ];
     }
 
-    private sealed class Factory(Func<IElementPicker> create) : IAbstractFactory<IElementPicker>
+    internal sealed class Factory<T>(Func<T> create) : IAbstractFactory<T>
     {
-        public IElementPicker Create() => create();
+        public T Create() => create();
     }
 }

@@ -1,0 +1,47 @@
+using System.Reactive.Linq;
+using EVVIVIO.Recorder.Actions;
+using EVVIVIO.Recorder.Actions.Listeners;
+using OneOf;
+using VALVINOR.Recorder;
+using VALVINOR.XPath;
+using Web.Core;
+using Web.Core.Browsers.Chromium;
+
+namespace EVVIVIO.Recorder.Desktop.Recording;
+
+/// <summary>
+/// Records the clicks in Chrome through the extension's event catcher in recorder mode (WebAutomation);
+/// the catcher runs while the actions are subscribed, and a failure arrives as a value.
+/// </summary>
+public sealed class BrowserActionListener : IActionListener
+{
+    public IObservable<OneOf<RecorderAction, Exception>> Actions => Observable
+        .Using(() => ChromiumEventCatcher.StartSelector(calledFromRecorder: true, BrowserType.Chrome),
+            selector => Observable.Create<CatchEventArgs>(async (observer, ct) =>
+            {
+                await foreach (var e in selector.Events.ReadAllAsync(ct))
+                    observer.OnNext(e);
+            }))
+        .Where(e => e.EventType == EventType.ClickElement)
+        .Select(e => (OneOf<RecorderAction, Exception>)new ClickElementRecorderAction
+        {
+            RecorderMode = RecorderOrPickerMode.WebAutomation,
+            XPathSettings = XPathSettings.TryParse(e.AbsoluteXPathToElement, out _),
+            ClickType = Activities.Desktop.Core.MouseClickType.LeftClick,
+        })
+        .Catch((Exception exception) => Observable.Return<OneOf<RecorderAction, Exception>>(exception));
+
+    public void Dispose()
+    {
+    }
+
+    /// <summary>
+    /// The modes this app records in: the browser only.
+    /// </summary>
+    public sealed class Factory : IActionListenerFactory
+    {
+        public IEnumerable<RecorderOrPickerMode> GetRegisteredModes() => [RecorderOrPickerMode.WebAutomation];
+
+        public IActionListener Create(RecorderOrPickerMode mode) => new BrowserActionListener();
+    }
+}
