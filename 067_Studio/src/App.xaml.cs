@@ -543,6 +543,10 @@ namespace Studio
 			UiThread = SynchronizationContext.Current;
 
 			MakeMainWindow().Show();
+			// Auto-connect (the connect panel keeps the credentials while it is set): connect in the background; no stored credentials, no connection.
+			Observable.FromAsync(() => Task.Run(() => UserConnection.Instance.ConnectAsync(MasterCredentialManager.LoadCredentials())))
+				.Catch((FileNotFoundException _) => Observable.Empty<Unit>())
+				.Catch((Exception error) => MessageInteractions.MasterBackgroundConnectionError.Handle(error)).Subscribe();
 
 			var assemblyLoadContextService = Locator.Current.GetRequiredService<IAssemblyLoadContextService>();
 			// Hooked only after the main window is shown. Assembly resolution failures before then

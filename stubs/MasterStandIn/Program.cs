@@ -1,5 +1,5 @@
 // Stand-in for the EVVIVIO Master orchestrator (not rebuilt). It issues JWTs for the users it holds,
-// serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects,
+// serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects, templates,
 // dependency packages (Studio's dependency manager), tasks, data and credentials, queues, IDP) and the attachmentFileHub hub from in-memory data that the calls change. It never lends a licence.
 // Agent hosts sign in by machine id (/token) to the hostHub hub; /api/Agents/{id}/start|stop sends them commands.
 using System.IdentityModel.Tokens.Jwt;
@@ -95,6 +95,25 @@ public static class StandInServer
         api.MapPost("/Projects/{id:int}/versions", async (int id, string entryPoint, string version, string? description, bool? isActual, HttpRequest request) =>
             store.AddProjectVersion(id, version, isActual ?? true, await ReadFile(request)));
 
+        // Script and project templates: listed by type, downloaded as {Key: name, Value: zip} (060's TemplateFileInfo),
+        // uploaded like projects (041's ProjectApi) with the archive's name as the form file's name.
+        api.MapGet("/Templates", (string templateType) =>
+            Results.Json(store.Templates.Values.Where(t => string.Equals(t.Type, templateType, StringComparison.OrdinalIgnoreCase))));
+        api.MapGet("/Templates/{id:int}/download", (int id, string version) =>
+            store.Templates.TryGetValue(id, out var t) && t.TemplateVersions.FirstOrDefault(v => v.Version == version) is { } v
+                ? Results.Json(new { Key = t.Name, Value = v.Content })
+                : Results.Text("Template version not found.", statusCode: 404));
+        api.MapPost("/Templates", async (string name, string templateType, string? description, string version, HttpRequest request) =>
+        {
+            var file = await ReadFormFile(request);
+            return Results.Json(new { id = store.AddTemplate(name, templateType, description, version, file.FileName, file.Content) });
+        });
+        api.MapPost("/Templates/{id:int}/versions", async (int id, string version, string? description, bool? isActual, HttpRequest request) =>
+        {
+            var file = await ReadFormFile(request);
+            return store.AddTemplateVersion(id, version, description, isActual ?? true, file.FileName, file.Content);
+        });
+
         // The dependency storage: its packages with their versions, and one version's .nupkg.
         api.MapGet("/Dependencies", () => Results.Json(store.Dependencies.Values.GroupBy(d => d.Name).Select(g => new
         {
@@ -149,12 +168,14 @@ public static class StandInServer
         return app;
     }
 
-    private static async Task<byte[]> ReadFile(HttpRequest request)
+    private static async Task<byte[]> ReadFile(HttpRequest request) => (await ReadFormFile(request)).Content;
+
+    private static async Task<(string FileName, byte[] Content)> ReadFormFile(HttpRequest request)
     {
         var file = (await request.ReadFormAsync()).Files["file"] ?? throw new BadHttpRequestException("No file sent.");
         using var buffer = new MemoryStream();
         await file.CopyToAsync(buffer);
-        return buffer.ToArray();
+        return (file.FileName, buffer.ToArray());
     }
 
     private static async Task<string> Recognize(string kind, string name, HttpRequest request)

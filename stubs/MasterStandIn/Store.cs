@@ -1,4 +1,4 @@
-// Stand-in for the Master orchestrator's database: users, projects, dependency packages, tasks, data and queue items
+// Stand-in for the Master orchestrator's database: users, projects, script and project templates, dependency packages, tasks, data and queue items
 // held in memory.
 using System.Collections.Concurrent;
 using System.Text.Json;
@@ -7,6 +7,9 @@ namespace MasterStandIn;
 
 public record ProjectVersion(int Id, string Version, int FileSize, bool IsActual, string Content);
 public record Project(int Id, string Name, int ActiveVersionId, List<ProjectVersion> ProjectVersions);
+public record TemplateVersion(int Id, string Version, int FileSize, bool IsActual, string FileName, string? Description, string Content);
+/// <summary>A script or project template (Type: VALVINOR.Master.Templates.TemplateType's name).</summary>
+public record Template(int Id, string Name, string Type, string? Description, int ActiveVersionId, List<TemplateVersion> TemplateVersions);
 /// <summary>One version of a package in the dependency storage, with its .nupkg.</summary>
 public record DependencyPackage(string Name, string Version, string? Description, string? Author, string? Company, byte[] Content);
 public record TaskEntry(int Id, string Name, string Description, string[] GroupNames, int? TaskQueueId)
@@ -89,6 +92,39 @@ public class Store
     }
 
     private int NextProjectVersionId() => Projects.Values.SelectMany(p => p.ProjectVersions).Select(v => v.Id).DefaultIfEmpty().Max() + 1;
+
+    public ConcurrentDictionary<int, Template> Templates { get; } = new();
+
+    public int AddTemplate(string name, string type, string? description, string version, string fileName, byte[] content)
+    {
+        lock (Templates)
+        {
+            var id = Templates.Keys.DefaultIfEmpty().Max() + 1;
+            var versionId = NextTemplateVersionId();
+            Templates[id] = new Template(id, name, type, description, versionId,
+                new() { new(versionId, version, content.Length, true, fileName, description, Convert.ToBase64String(content)) });
+            return id;
+        }
+    }
+
+    /// <summary>A new version of a template; an actual one becomes the template's active version.</summary>
+    public IResult AddTemplateVersion(int templateId, string version, string? description, bool isActual, string fileName, byte[] content)
+    {
+        lock (Templates)
+        {
+            if (!Templates.TryGetValue(templateId, out var template))
+                return Results.Text("Template not found.", statusCode: 404);
+            if (template.TemplateVersions.Any(v => v.Version == version))
+                return Results.Text("Template version already exists.", statusCode: 400);
+            var versionId = NextTemplateVersionId();
+            template.TemplateVersions.Add(new(versionId, version, content.Length, isActual, fileName, description, Convert.ToBase64String(content)));
+            if (isActual)
+                Templates[templateId] = template with { ActiveVersionId = versionId };
+            return Results.Ok();
+        }
+    }
+
+    private int NextTemplateVersionId() => Templates.Values.SelectMany(t => t.TemplateVersions).Select(v => v.Id).DefaultIfEmpty().Max() + 1;
 
     /// <summary>The dependency storage (orchestrator packages), by name and version.</summary>
     public ConcurrentDictionary<(string Name, string Version), DependencyPackage> Dependencies { get; } = new();

@@ -1,10 +1,13 @@
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using ObsaNex.MasterConnection.MasterConnectors;
+using VALVINOR.Master.Templates;
 using Xunit;
 
 namespace MasterConnection.Tests;
 
-/// <summary>Studio's publishing path: a project archive uploaded as a new project, then as a new version of it.</summary>
+/// <summary>Studio's publishing path: a project (or template) archive uploaded as a new one, then as a new version of it.</summary>
 public sealed class ProjectUploadTests : IAsyncLifetime
 {
     private WebApplication _master = null!;
@@ -45,5 +48,27 @@ public sealed class ProjectUploadTests : IAsyncLifetime
         var missing = await Assert.ThrowsAsync<HttpRequestException>(() => connector.ProjectApi.UploadProjectVersionAsync(999, "Main.pix", "1.0.0", "", null, _archive));
         Assert.Equal("Project not found.", missing.Message);
         Assert.Equal(System.Net.HttpStatusCode.NotFound, missing.StatusCode);
+    }
+
+    [Fact]
+    public async Task UploadTemplate_IsListedByType_Downloaded_AndGetsVersion()
+    {
+        var connector = new MasterConnector(new Uri(_master.Urls.First() + "/"), "admin", "admin");
+        await connector.ConnectAsync();
+        // Read as Studio's UserConnection reads them.
+        async Task<T> Read<T>(Task<HttpResponseMessage> request) =>
+            JsonConvert.DeserializeObject<T>(await (await request).EnsureSuccessStatusCode().Content.ReadAsStringAsync(), new VersionConverter())!;
+
+        await connector.ProjectApi.UploadTemplateAsync("Mail robot", TemplateType.Project, "sends mail", "1.0.0", "Mail robot.zip", _archive);
+        var template = Assert.Single(await Read<List<TemplateInfo>>(connector.MasterApi.GetTemplateListAsync(TemplateType.Project)));
+        Assert.Empty(await Read<List<TemplateInfo>>(connector.MasterApi.GetTemplateListAsync(TemplateType.Script)));
+        Assert.Equal(("Mail robot", "sends mail", "Mail robot.zip"), (template.Name, template.Description, template.TemplateVersions[0].FileName));
+
+        var file = await Read<TemplateFileInfo>(connector.MasterApi.DownloadTemplateAsync(template.Id, "1.0.0"));
+        Assert.Equal(("Mail robot", "project archive"), (file.Name, System.Text.Encoding.UTF8.GetString(file.ZipCompressedContent)));
+
+        await connector.ProjectApi.UploadTemplateVersionAsync(template.Id, "1.1.0", "second", true, "Mail robot.zip", _archive);
+        template = (await Read<List<TemplateInfo>>(connector.MasterApi.GetTemplateListAsync(TemplateType.Project)))[0];
+        Assert.Equal(new Version(1, 1, 0), template.TemplateVersions.Single(v => v.Id == template.ActiveVersionId).Version);
     }
 }

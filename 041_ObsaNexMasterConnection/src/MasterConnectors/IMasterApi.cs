@@ -6,6 +6,7 @@ using VALVINOR.Master.Data;
 using VALVINOR.Master.Queues;
 using VALVINOR.Master.Tasks;
 using VALVINOR.Master.TaskQueues;
+using VALVINOR.Master.Templates;
 
 namespace ObsaNex.MasterConnection.MasterConnectors;
 
@@ -39,6 +40,12 @@ public interface IMasterApi
 
     [Post("/api/Projects")]
     Task<IActionResult> UploadProject(string entryPoint, string name, string description, string version);
+
+    [Get("/api/Templates")]
+    Task<HttpResponseMessage> GetTemplateListAsync(TemplateType templateType);
+
+    [Get("/api/Templates/{templateId}/download")]
+    Task<HttpResponseMessage> DownloadTemplateAsync(int templateId, string version);
 
     [Get("/api/Data/{dataId}")]
     Task<string> GetValueByIdAsync(int dataId, int? agentId = null);

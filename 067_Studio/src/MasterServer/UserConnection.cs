@@ -22,8 +22,8 @@ namespace Studio.MasterServer
 {
 	/// <summary>
 	/// The Studio user's connection to the Master server (one per application), on 041's MasterConnector.
-	/// Data values, credentials, queues and projects go to the server through 041's client; queue item attachments and
-	/// templates, which 041 has no calls for, throw NotSupportedException.
+	/// Data values, credentials, queues, projects and templates go to the server through 041's client; queue item attachments
+	/// (Studio has no caller for them) and the template calls nobody makes throw NotSupportedException.
 	/// </summary>
 	public sealed class UserConnection : ReactiveObject, IMasterConnection, IMasterProjects
 	{
@@ -148,7 +148,7 @@ namespace Studio.MasterServer
 				data.OutputDataDeserialized = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.OutputData);
 		}
 
-		// Attachments and templates have no call in 041's client.
+		// Attachments and single-template queries have no call in 041's client.
 		private static NotSupportedException NotSupported() => new("Not supported by the Studio Master connection.");
 
 		public Task<KeyValuePair<QueueItem, QueueItemData>?> GetElementFromQueueAsync(string queueName, string reference, int? priority, string comment,
@@ -250,21 +250,23 @@ namespace Studio.MasterServer
 			CancellationToken cancellationToken = default) =>
 			Connector.ProjectApi.UploadProjectAsync(entryPoint, name, description, version, archiveFilePath, cancellationToken);
 
-		public Task<IReadOnlyList<ITemplateInfo>> GetTemplatesAsync(TemplateType projectTemplateType, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+		public async Task<IReadOnlyList<ITemplateInfo>> GetTemplatesAsync(TemplateType projectTemplateType, CancellationToken cancellationToken = default) =>
+			await Read<List<TemplateInfo>>(Api.GetTemplateListAsync(projectTemplateType));
 
 		public Task<ITemplateInfo> GetTemplateAsync(int templateId, CancellationToken cancellationToken = default) => throw NotSupported();
 
 		public Task<bool> CheckTemplateExistAsync(int templateId, CancellationToken cancellationToken = default) => throw NotSupported();
 
 		public Task UploadTemplateVersionAsync(string archivePath, int templateId, string filename, string version, string description, bool isActual,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) =>
+			Connector.ProjectApi.UploadTemplateVersionAsync(templateId, version, description, isActual, filename, archivePath, cancellationToken);
 
 		public Task UploadTemplateAsync(string archivePath, string fileName, string name, TemplateType templateType, string description, string version,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) =>
+			Connector.ProjectApi.UploadTemplateAsync(name, templateType, description, version, fileName, archivePath, cancellationToken);
 
-		public Task<ITenplateFileInfo> DownloadTemplate(int templateId, string version, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+		public async Task<ITenplateFileInfo> DownloadTemplate(int templateId, string version, CancellationToken cancellationToken = default) =>
+			await Read<TemplateFileInfo>(Api.DownloadTemplateAsync(templateId, version));
 	}
 
 	internal sealed class ProjectList
