@@ -98,6 +98,7 @@ namespace Studio
 			ApplicationSettings.TryLoad(out var settings);
 
 			var serviceProvider = ConfigureServices(settings).BuildServiceProvider();
+			MasterConnection.GlobalConnection = serviceProvider.GetRequiredService<IMasterConnection>();
 			RegisterSplat(serviceProvider);
 
 			SystemInteractions.CopyText.RegisterHandler(

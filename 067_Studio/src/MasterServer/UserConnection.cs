@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Net.Http;
+using System.Text.Json;
 using System.Collections.Immutable;
 using Core.Master.Projects;
 using Newtonsoft.Json;
@@ -10,7 +11,9 @@ using ReactiveUI;
 using System.Threading;
 using System.Threading.Tasks;
 using Activities.Queues.Enums;
+using MasterApiVersions;
 using ObsaNex.MasterConnection.MasterConnectors;
+using ObsaNex.MasterConnection.QueueHost;
 using VALVINOR.Master;
 using VALVINOR.Master.Data;
 using VALVINOR.Master.Enum;
@@ -22,12 +25,14 @@ namespace Studio.MasterServer
 {
 	/// <summary>
 	/// The Studio user's connection to the Master server (one per application), on 041's MasterConnector.
-	/// Data values, credentials, queues, projects and templates go to the server through 041's client; queue item attachments
-	/// (Studio has no caller for them) and the template calls nobody makes throw NotSupportedException.
+	/// Data values, credentials, queues, projects and templates go to the server through 041's client, queue item attachments
+	/// through 064's attachment hub (as the Runner's connection does); the template calls nobody makes throw NotSupportedException.
 	/// </summary>
 	public sealed class UserConnection : ReactiveObject, IMasterConnection, IMasterProjects
 	{
 		private MasterConnector? _connector;
+
+		private IQueueHubConnection? _queue;
 
 		private UserConnection()
 		{
@@ -57,6 +62,7 @@ namespace Studio.MasterServer
 			var address = credentials.ServerAddress.EndsWith('/') ? credentials.ServerAddress : credentials.ServerAddress + "/";
 			var connector = new MasterConnector(new Uri(address), credentials.UserName, credentials.RawPassword);
 			Status = ConnectionStatus.Connecting;
+			IQueueHubConnection? queue = null;
 			try
 			{
 				using var registration = cancellationToken.Register(() => connector.ConnectionCancellationTokenSource.Cancel());
@@ -64,6 +70,12 @@ namespace Studio.MasterServer
 				if (connector.AccessToken == null)
 					throw new UnauthorizedAccessException(credentials.UserName);
 				await connector.ConnectAsync();
+				// As the Runner: the attachment hub is started only on a Master that serves queue items.
+				if (connector.MasterVersion >= ApiVersions.QueueItems)
+				{
+					queue = new QueueHubApiConnectionFactory(new HttpClient(), new Uri(address), credentials.UserName, credentials.RawPassword).GetHostHubConnection();
+					await queue.StartAsync(cancellationToken);
+				}
 			}
 			catch
 			{
@@ -79,6 +91,7 @@ namespace Studio.MasterServer
 			}
 
 			_connector = connector;
+			_queue = queue;
 			ServerAddress = credentials.ServerAddress;
 			UserName = credentials.UserName;
 			Status = ConnectionStatus.Connected;
@@ -87,16 +100,21 @@ namespace Studio.MasterServer
 		public void Disconnect()
 		{
 			var connector = _connector;
+			var queue = _queue;
 			_connector = null;
+			_queue = null;
 			Status = ConnectionStatus.NotConnected;
 			ServerAddress = string.Empty;
 			UserName = string.Empty;
 			connector?.DisconnectAsync().GetAwaiter().GetResult();
+			queue?.DisposeAsync().AsTask().GetAwaiter().GetResult();
 		}
 
 		private MasterConnector Connector => _connector ?? throw new InvalidOperationException("Not connected to the Master server.");
 
 		private IMasterApi Api => Connector.MasterApi;
+
+		private IQueueHubConnection Queue => _queue ?? throw new InvalidOperationException("Not connected to the Master server's attachment hub.");
 
 		public Task<string> GetValueByIdAsync(int id, CancellationToken cancellationToken = default) => Api.GetValueByIdAsync(id);
 
@@ -148,7 +166,7 @@ namespace Studio.MasterServer
 				data.OutputDataDeserialized = JsonConvert.DeserializeObject<Dictionary<string, object>>(data.OutputData);
 		}
 
-		// Attachments and single-template queries have no call in 041's client.
+		// Single-template queries have no call in 041's client.
 		private static NotSupportedException NotSupported() => new("Not supported by the Studio Master connection.");
 
 		public Task<KeyValuePair<QueueItem, QueueItemData>?> GetElementFromQueueAsync(string queueName, string reference, int? priority, string comment,
@@ -217,19 +235,24 @@ namespace Studio.MasterServer
 			CancellationToken cancellationToken = default) =>
 			Checked(Api.ChangeElementStatusFromDraftToNew(new QueueItemChangeElementStatusFromDraftToNew { QueueItemId = itemId, Data = inputData }));
 
-		public Task<string> AddAnAttachmentAsync(string itemId, string filePath, CancellationToken cancellationToken = default) => throw NotSupported();
+		/// <summary>The hub returns a JSON-encoded string, so it is decoded a second time.</summary>
+		private static string ReadString(JsonElement response) => JsonConvert.DeserializeObject<string>(response.GetString()!)!;
+
+		public async Task<string> AddAnAttachmentAsync(string itemId, string filePath, CancellationToken cancellationToken = default) =>
+			ReadString(await Queue.AddAnAttachmentAsync(itemId, filePath, cancellationToken));
 
 		public Task DeleteAttachmentFileFromQueueItem(string itemId, string attachmentId, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+			Queue.DeleteAttachmentFileFromQueueItem(itemId, attachmentId, cancellationToken);
 
 		public Task<IAsyncEnumerable<byte[]>> DownloadAttachmentFromQueueItemAsync(string itemId, string attachmentId,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+			CancellationToken cancellationToken = default) => Queue.DownloadAttachmentFromQueueItemAsync(itemId, attachmentId, cancellationToken);
 
-		public Task<IEnumerable<QueueItemAttachmentFileModel>> GetAttachmentFilesFromQueueItemAsync(string itemId,
-			CancellationToken cancellationToken = default) => throw NotSupported();
+		public async Task<IEnumerable<QueueItemAttachmentFileModel>> GetAttachmentFilesFromQueueItemAsync(string itemId,
+			CancellationToken cancellationToken = default) =>
+			JsonConvert.DeserializeObject<IEnumerable<QueueItemAttachmentFileModel>>((await Queue.GetAttachmentFilesFromQueueItemAsync(itemId, cancellationToken)).ToString())!;
 
-		public Task<string> SetAttachAnAttachment(string itemId, string attachmentId, CancellationToken cancellationToken = default) =>
-			throw NotSupported();
+		public async Task<string> SetAttachAnAttachment(string itemId, string attachmentId, CancellationToken cancellationToken = default) =>
+			ReadString(await Queue.SetAttachAnAttachmentAsync(itemId, attachmentId, cancellationToken));
 
 		/// <summary>The Master lists projects as {"projects": [...]}.</summary>
 		public async Task<IReadOnlyList<IProjectInfo>> GetProjectsAsync(CancellationToken cancellationToken = default) =>
