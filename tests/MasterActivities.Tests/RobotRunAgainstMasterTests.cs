@@ -65,7 +65,6 @@ public sealed class RobotRunAgainstMasterTests : IAsyncLifetime
         _connections = new RunnerConnectionsService();
         _connections.CreateMasterConnector(uri, "admin", "admin");
         await _connections.MasterConnector.ConnectAsync();
-        _connections.QueueConnection = new QueueHubApiConnectionFactory(new HttpClient(), new Uri(uri), "admin", "admin").GetHostHubConnection();
         await _connections.QueueConnection.StartAsync();
         Locator.CurrentMutable.RegisterConstant<IRunnerConnectionsService>(_connections);
         MasterConnection.GlobalConnection = new RunnerActivitiesConnection();

@@ -151,6 +151,7 @@ namespace Runner.Core.Services
         public void CreateMasterConnector(string uri, string login, string password)
         {
             MasterConnector = new MasterConnector(new Uri(uri), login, password);
+            QueueConnection = new QueueHubApiConnectionFactory(new HttpClient(), new Uri(uri), login, password).GetHostHubConnection();
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MasterConnector)));
         }
     }
