@@ -43,7 +43,7 @@ namespace Studio.ViewModels.Creation
 				() => (File.Exists(SelectedTab.TargetPath) ? ConfirmOverwriteInteraction.Handle(Unit.Default) : Observable.Return(true))
 					.Where(confirmed => confirmed)
 					.SelectMany(_ => Observable.Start(SelectedTab.Create, RxApp.TaskpoolScheduler)),
-				this.WhenAnyValue(x => x.SelectedTab).Select(tab => tab?.CanCreate == true));
+				this.WhenAnyValue(x => x.SelectedTab).Select(tab => tab?.Changed.Select(_ => tab.CanCreate).StartWith(tab.CanCreate) ?? Observable.Return(false)).Switch());
 		}
 
 		public override string UrlPathSegment => "script";
@@ -79,7 +79,7 @@ namespace Studio.ViewModels.Creation
 				() => Directory.Exists(SelectedTab.TargetPath)
 					? NotifyDirectoryExistsInteraction.Handle(SelectedTab.TargetPath).SelectMany(_ => Observable.Empty<string>())
 					: Observable.Start(SelectedTab.Create, RxApp.TaskpoolScheduler),
-				this.WhenAnyValue(x => x.SelectedTab).Select(tab => tab?.CanCreate == true));
+				this.WhenAnyValue(x => x.SelectedTab).Select(tab => tab?.Changed.Select(_ => tab.CanCreate).StartWith(tab.CanCreate) ?? Observable.Return(false)).Switch());
 		}
 
 		public override string UrlPathSegment => "project";

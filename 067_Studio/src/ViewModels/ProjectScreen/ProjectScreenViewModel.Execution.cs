@@ -73,6 +73,7 @@ namespace Studio.ViewModels.ProjectScreen
 				.DistinctUntilChanged()
 				.ObserveOn(RxApp.MainThreadScheduler);
 
+			EditableSPV.CollectionChanged += (_, _) => IsActivityInEdition = EditableSPV.Count > 0;
 			var canStart = this.WhenAnyValue(x => x.IsExecuting, x => x.IsActivityInEdition, x => x.ActiveDocument,
 				(executing, editing, document) => !executing && !editing && (document != null || ProjectTree?.MainScriptPath != null));
 

@@ -50,7 +50,12 @@ namespace Studio.ViewModels.ProjectScreen
 				document.NavigatedStep = step;
 			});
 
-			this.WhenAnyValue(x => x.ActiveDocument).Subscribe(_ =>
+			// Also after each change, undo or redo of the active script (a breakpoint toggled, a step added).
+			this.WhenAnyValue(x => x.ActiveDocument)
+				.Select(document => document?.Changed.Where(e => e.PropertyName == nameof(ScriptDocumentViewModel.CanUndo)).Select(_ => Unit.Default).StartWith(Unit.Default)
+					?? Observable.Return(Unit.Default))
+				.Switch()
+				.Subscribe(_ =>
 			{
 				BreakpointsPanelViewModel.Refresh();
 				ErrorPanelViewModel.Refresh();

@@ -76,7 +76,8 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 			_step = screen.WhenAnyValue(x => x.ActiveDocument)
 				.Select(document => document == null
 					? Observable.Return<AbstractStep?>(null)
-					: document.WhenAnyValue(d => d.NavigatedStep))
+					: document.WhenAnyValue(d => d.NavigatedStep).Merge(VariablesPanelViewModel.Changes(document.EditableSteps)
+						.Where(_ => document.EditableSteps.Count == 1).Select(_ => (AbstractStep?)document.EditableSteps[0])))
 				.Switch()
 				.ToProperty(this, x => x.Step);
 			this.WhenAnyValue(x => x.Step).Subscribe(_ => OnStepChanged());
@@ -277,7 +278,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 
 		public Interaction<RenameVariableViewModel, bool> ShowVariableRenameDialog { get; } = new();
 
-		private static IObservable<Unit> Changes(INotifyCollectionChanged collection) =>
+		internal static IObservable<Unit> Changes(INotifyCollectionChanged collection) =>
 			Observable.FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
 				h => collection.CollectionChanged += h, h => collection.CollectionChanged -= h).Select(_ => Unit.Default);
 

@@ -13,7 +13,7 @@ namespace Studio.ViewModels.SettingsScreen
 {
 	/// <summary>
 	/// The Selenium tile of the settings: the web drivers of the browsers that have one (the plugin installer's
-	/// Selenium providers), installed together; installed when any is, with their versions.
+	/// Selenium providers), managed in the web driver manager; installed when any is, with their versions.
 	/// </summary>
 	public class SeleniumExtensionProviderViewModel : ReactiveObject
 	{
@@ -28,19 +28,9 @@ namespace Studio.ViewModels.SettingsScreen
 				.Select(t => new ExtensionViewModel(t))
 				.Where(vm => vm.ExtensionProvider != null)
 				.ToList();
-			// Each driver's install message shows as information; a failed download shows once, as this command's error.
-			foreach (var driver in Drivers)
-			{
-				driver.ShowMessageInteraction.RegisterHandler(context => MessageInteractions.Information.Handle(context.Input.Message ?? string.Empty)
-					.Do(_ => context.SetOutput(Unit.Default)));
-				driver.InstallExtensionCommand.ThrownExceptions.Subscribe(_ => { });
-			}
-			InstallExtensionCommand = ReactiveCommand.CreateFromTask(async () =>
-			{
-				foreach (var driver in Drivers)
-					await driver.InstallExtensionCommand.Execute();
-				await RefreshAsync();
-			}, Observable.Return(Drivers.Count > 0));
+			// The tile opens the web driver manager, where each driver is installed, updated or removed; the tile is refreshed after.
+			InstallExtensionCommand = ReactiveCommand.CreateFromObservable(() => ShowWebDriverManager.Handle(Unit.Default)
+				.SelectMany(_ => Observable.FromAsync(RefreshAsync)));
 			InstallExtensionCommand.ThrownExceptions.SelectMany(MessageInteractions.Error.Handle).Subscribe();
 		}
 
@@ -65,6 +55,8 @@ namespace Studio.ViewModels.SettingsScreen
 		}
 
 		public ReactiveCommand<Unit, Unit> InstallExtensionCommand { get; }
+
+		public Interaction<Unit, Unit> ShowWebDriverManager { get; } = new();
 
 		public async Task RefreshAsync()
 		{

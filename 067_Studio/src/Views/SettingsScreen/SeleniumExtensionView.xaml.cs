@@ -84,6 +84,12 @@ namespace Studio.Views.SettingsScreen
                 RootBorder.Events().MouseLeftButtonDown.Select(_ => System.Reactive.Unit.Default)
                     .InvokeCommand(this, x => x.ViewModel!.InstallExtensionCommand)
                     .DisposeWith(d);
+
+                this.BindInteraction(ViewModel, vm => vm.ShowWebDriverManager, context => Observable.Start(() =>
+                {
+                    new WebDriverManagerView { Owner = this.GetWindow() }.ShowDialog();
+                    context.SetOutput(System.Reactive.Unit.Default);
+                }, RxApp.MainThreadScheduler)).DisposeWith(d);
             });
         }
 

@@ -22,6 +22,12 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 		{
 			_screen = screen;
 			var hasProject = screen.WhenAnyValue(x => x.ProjectTree).Select(p => p != null);
+			// ProjectTree and PluggableNamespaces follow the screen's project, which the view watches.
+			screen.WhenAnyValue(x => x.ProjectTree).Subscribe(_ =>
+			{
+				this.RaisePropertyChanged(nameof(ProjectTree));
+				this.RaisePropertyChanged(nameof(PluggableNamespaces));
+			});
 			AddScriptNamespacesCommand = ReactiveCommand.CreateFromObservable(() =>
 			{
 				var browser = new NamespaceBrowserViewModel(AvailableNamespaces());
