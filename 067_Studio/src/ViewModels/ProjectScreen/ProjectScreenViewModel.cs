@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
+using ObsaNex.Nuget;
 using ReactiveUI;
+using Splat;
 using Studio.Assistive;
 using Studio.Interactions;
 using Studio.Settings;
@@ -22,7 +24,7 @@ namespace Studio.ViewModels.ProjectScreen
 	/// The workspace of an open project (or a lone script): its documents in the dock, saving, undo/redo, creating files
 	/// and running the main script (or the active one) through the engine's ExecutionManager.
 	/// </summary>
-	public partial class ProjectScreenViewModel : ReactiveObject, IRoutableViewModel, IFileCreationHostInteractible, IDisposable
+	public partial class ProjectScreenViewModel : ReactiveObject, IRoutableViewModel, IActivatableViewModel, IFileCreationHostInteractible, IDisposable
 	{
 		private readonly ProjectScreenServices _services;
 		private ScriptDocumentViewModel? _activeDocument;
@@ -108,11 +110,19 @@ namespace Studio.ViewModels.ProjectScreen
 			InitializeExecution();
 			InitializePanels();
 			InitializeSearch();
+
+			// Once the view is bound (its first activation), a project with dependencies missing from the local cache asks to restore them.
+			Activator.Activated.Take(1).ObserveOn(RxApp.MainThreadScheduler)
+				.Where(_ => ProjectTree?.Project.Dependencies.Any(d => !Locator.Current.GetService<ILocalDependencyService>()!.CheckLocalCache(d)) == true)
+				.SelectMany(_ => ShowRestorePackageDialog.Handle(ProjectTree!))
+				.Subscribe();
 		}
 
 		public string UrlPathSegment => "project";
 
 		public IScreen HostScreen { get; }
+
+		public ViewModelActivator Activator { get; } = new();
 
 		/// <summary>The file the screen was opened with (the project file, or the lone script).</summary>
 		public string OriginalFilePath { get; }

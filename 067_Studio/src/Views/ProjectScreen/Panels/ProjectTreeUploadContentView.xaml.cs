@@ -1,4 +1,6 @@
+using System.Reactive;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Input;
 using CodeContractor.FeatureManagement;
@@ -23,6 +25,15 @@ namespace Studio.Views.ProjectScreen.Panels
             this.WhenActivated(
                 disposable =>
                 {
+                    // As in ProjectTreeUploadContentViewNew: the project info is fetched on activation and each time the view model changes.
+                    this.WhenAnyValue(x => x.ViewModel).Select(_ => Unit.Default).InvokeCommand(ViewModel.GetProjectInfo).DisposeWith(disposable);
+                    // This form has no completion panel: the upload only needs the output, then the info is fetched again.
+                    this.BindInteraction(ViewModel, vm => vm.ProjectUploadedToMasterSuccessfullyInteraction, context =>
+                    {
+                        context.SetOutput(Unit.Default);
+                        return Observable.Return(Unit.Default);
+                    }).DisposeWith(disposable);
+
                     // A bool is bound straight to Visibility here; this relies on ReactiveUI's
                     // bool-to-Visibility binding converter, with false giving Collapsed, not
                     // Hidden.
