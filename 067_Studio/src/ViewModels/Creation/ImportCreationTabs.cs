@@ -90,29 +90,29 @@ namespace Studio.ViewModels.Creation
 			ZipFile.ExtractToDirectory(stream, directory, false);
 		}
 
-		/// <summary>The project file the folder holds (the first file of Studio's extension that reads as a project).</summary>
+		/// <summary>The project file the folder holds (the first project file that reads as a project).</summary>
 		protected static RobotizationProject FindProject(string directory) =>
-			Directory.GetFiles(directory, "*" + StudioFiles.Extension, SearchOption.AllDirectories)
+			Directory.GetFiles(directory, "*" + StudioFiles.ProjectExtension, SearchOption.AllDirectories)
 				.Select(f => new FileSaver(f).ReadProject(out _))
 				.FirstOrDefault(p => p != null)
 			?? throw new InvalidDataException(directory);
 	}
 
-	/// <summary>Downloads a project (its active version) from the Master server into DirectoryPath\name.</summary>
-	public class ImportProjectCreationTabViewModel : MasterImportCreationTabViewModel<IProjectInfo>
+	/// <summary>A Master import tab that creates a project in DirectoryPath\(the selected item's name).</summary>
+	public abstract class MasterProjectImportCreationTabViewModel<TItem> : MasterImportCreationTabViewModel<TItem> where TItem : class
 	{
 		private string _directoryPath;
-		private IProjectInfo _selectedProject;
+		private TItem _selectedProject;
 
-		public ImportProjectCreationTabViewModel(FileCreationHostViewModel host, IMasterProjects master) : base(host, master)
+		protected MasterProjectImportCreationTabViewModel(FileCreationHostViewModel host, IMasterProjects master) : base(host, master)
 		{
 			_directoryPath = host.DirectoryPath;
 			host.SelectDirectoryCommand.WhereNotNull().Subscribe(path => DirectoryPath = path);
 		}
 
-		public IReadOnlyList<IProjectInfo> Projects => Items;
+		public IReadOnlyList<TItem> Projects => Items;
 
-		public IProjectInfo SelectedProject
+		public TItem SelectedProject
 		{
 			get => _selectedProject;
 			set => this.RaiseAndSetIfChanged(ref _selectedProject, value);
@@ -126,13 +126,21 @@ namespace Studio.ViewModels.Creation
 
 		protected override string ItemsPropertyName => nameof(Projects);
 
+		public override string TargetPath => Path.Combine(DirectoryPath ?? string.Empty, SelectedProject == null ? string.Empty : NameOf(SelectedProject) ?? string.Empty);
+
+		public override bool CanCreate => SelectedProject != null && !string.IsNullOrWhiteSpace(DirectoryPath);
+	}
+
+	/// <summary>Downloads a project (its active version) from the Master server into DirectoryPath\name.</summary>
+	public class ImportProjectCreationTabViewModel : MasterProjectImportCreationTabViewModel<IProjectInfo>
+	{
+		public ImportProjectCreationTabViewModel(FileCreationHostViewModel host, IMasterProjects master) : base(host, master)
+		{
+		}
+
 		protected override string NameOf(IProjectInfo item) => item.Name;
 
 		protected override Task<IReadOnlyList<IProjectInfo>> LoadAsync() => Master.GetProjectsAsync();
-
-		public override string TargetPath => Path.Combine(DirectoryPath ?? string.Empty, SelectedProject?.Name ?? string.Empty);
-
-		public override bool CanCreate => SelectedProject != null && !string.IsNullOrWhiteSpace(DirectoryPath);
 
 		public override string Create()
 		{
@@ -146,40 +154,15 @@ namespace Studio.ViewModels.Creation
 	}
 
 	/// <summary>Creates a project in DirectoryPath\template name from a project template kept on the Master server.</summary>
-	public class ImportProjectTemplateCreationTabViewModel : MasterImportCreationTabViewModel<ITemplateInfo>
+	public class ImportProjectTemplateCreationTabViewModel : MasterProjectImportCreationTabViewModel<ITemplateInfo>
 	{
-		private string _directoryPath;
-		private ITemplateInfo _selectedProject;
-
 		public ImportProjectTemplateCreationTabViewModel(FileCreationHostViewModel host, IMasterProjects master) : base(host, master)
 		{
-			_directoryPath = host.DirectoryPath;
-			host.SelectDirectoryCommand.WhereNotNull().Subscribe(path => DirectoryPath = path);
 		}
-
-		public IReadOnlyList<ITemplateInfo> Projects => Items;
-
-		public ITemplateInfo SelectedProject
-		{
-			get => _selectedProject;
-			set => this.RaiseAndSetIfChanged(ref _selectedProject, value);
-		}
-
-		public string DirectoryPath
-		{
-			get => _directoryPath;
-			set => this.RaiseAndSetIfChanged(ref _directoryPath, value);
-		}
-
-		protected override string ItemsPropertyName => nameof(Projects);
 
 		protected override string NameOf(ITemplateInfo item) => item.Name;
 
 		protected override Task<IReadOnlyList<ITemplateInfo>> LoadAsync() => Master.GetTemplatesAsync(TemplateType.Project);
-
-		public override string TargetPath => Path.Combine(DirectoryPath ?? string.Empty, SelectedProject?.Name ?? string.Empty);
-
-		public override bool CanCreate => SelectedProject != null && !string.IsNullOrWhiteSpace(DirectoryPath);
 
 		public override string Create()
 		{
