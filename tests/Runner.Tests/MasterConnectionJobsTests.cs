@@ -41,24 +41,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
 
     public async Task DisposeAsync() => await _master.DisposeAsync();
 
-    private static MainWindowViewModel StartRunner()
-    {
-        var robot = new RobotCoreExecutor();
-        var connections = new RunnerConnectionsService();
-        var contactService = new ContactService();
-        var unread = new UnreadMessageService();
-        var resolver = Locator.CurrentMutable;
-        resolver.RegisterConstant<IContactService>(contactService);
-        resolver.RegisterConstant<IHistoryService>(new Runner.Core.History.Files.HistoryInFiles());
-        resolver.RegisterConstant<IUnreadMessageService>(unread);
-        resolver.RegisterConstant<IRunnerConnectionsService>(connections);
-        resolver.RegisterConstant<ISystemMessagesService>(new SystemMessagesService());
-        resolver.RegisterConstant<ILicenseService>(new LicenseService(robot, connections));
-        var viewModel = new MainWindowViewModel(contactService, Locator.Current.GetService<IHistoryService>()!, robot,
-            new RobotLaunchService(), new Settings(), new CommandExecutionService(), unread);
-        viewModel.Activator.Activate();
-        return viewModel;
-    }
+    private static MainWindowViewModel StartRunner() => RunnerJobsTests.StartRunner();
 
     private static async Task WaitFor(Func<bool> condition, string what)
     {

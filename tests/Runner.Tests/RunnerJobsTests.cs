@@ -42,7 +42,7 @@ public sealed class RunnerJobsTests
     /// <summary>
     /// A new view model on the same folders, as after a restart of the Runner.
     /// </summary>
-    private static MainWindowViewModel StartRunner()
+    internal static MainWindowViewModel StartRunner()
     {
         var robot = new RobotCoreExecutor();
         var connections = new RunnerConnectionsService();
@@ -62,14 +62,14 @@ public sealed class RunnerJobsTests
         return viewModel;
     }
 
-    private static async Task WaitFor(Func<bool> condition, string what)
+    internal static async Task WaitFor(Func<bool> condition, string what)
     {
         for (var i = 0; i < 300 && !condition(); i++)
             await Task.Delay(50);
         Assert.True(condition(), what);
     }
 
-    private static string WriteProject(string name, Script main)
+    internal static string WriteProject(string name, Script main)
     {
         var dir = Directory.CreateTempSubdirectory("runner-project").FullName;
         var path = Path.Combine(dir, name + ".pixproj");

@@ -46,46 +46,19 @@ public sealed class RunnerMoreJobsTests
 
     private static MainWindowViewModel StartRunner()
     {
-        var robot = new RobotCoreExecutor();
-        var connections = new RunnerConnectionsService();
-        var contactService = new ContactService();
-        var historyService = new HistoryInFiles();
-        var unread = new UnreadMessageService();
-        var resolver = Locator.CurrentMutable;
-        resolver.RegisterConstant<IContactService>(contactService);
-        resolver.RegisterConstant<IHistoryService>(historyService);
-        resolver.RegisterConstant<IUnreadMessageService>(unread);
-        resolver.RegisterConstant<IRunnerConnectionsService>(connections);
-        resolver.RegisterConstant<ISystemMessagesService>(new SystemMessagesService());
-        resolver.RegisterConstant<ILicenseService>(new LicenseService(robot, connections));
-        var runner = new MainWindowViewModel(contactService, historyService, robot, new RobotLaunchService(),
-            new Settings(), new CommandExecutionService(), unread);
-        runner.Activator.Activate();
+        var runner = RunnerJobsTests.StartRunner();
         runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
         return runner;
     }
 
-    private static async Task WaitFor(Func<bool> condition, string what)
-    {
-        for (var i = 0; i < 300 && !condition(); i++)
-            await Task.Delay(50);
-        Assert.True(condition(), what);
-    }
+    private static Task WaitFor(Func<bool> condition, string what) => RunnerJobsTests.WaitFor(condition, what);
 
     /// <summary>
     /// The user picks the project in the file dialog ("+" / add local project).
     /// </summary>
     private static async Task<LocalTaskContactViewModel> AddProject(MainWindowViewModel runner, string name, Script main)
     {
-        var dir = Directory.CreateTempSubdirectory("runner-project").FullName;
-        var path = Path.Combine(dir, name + ".pixproj");
-        var project = new RobotizationProject(path);
-        main.Path = Path.Combine(dir, "Main.evvivio");
-        main.Save();
-        project.AddFile(main.Path);
-        project.SetMainScript(main.Path);
-        new FileSaver(path).Save(project);
-
+        var path = RunnerJobsTests.WriteProject(name, main);
         using var handler = runner.ShowFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(path));
         await runner.AddLocalProjectReactiveCommand.Execute();
         var task = runner.Contacts.OfType<LocalTaskContactViewModel>().Last(x => x.DisplayName!.StartsWith(name));
