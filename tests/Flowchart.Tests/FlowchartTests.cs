@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using System.Reactive.Linq;
@@ -26,14 +28,25 @@ public class FlowchartTests
         root.Init();
         flowchart.Activator.Activate();
         root.Activator.Activate();
-        await Task.Delay(50);
+        // Nodes are generated asynchronously on activation: wait until every step has its node.
+        await WaitUntilAsync(() => Steps(script.Logic).All(s => flowchart.Items.OfType<NodeViewModel>().Any(n => n.Step == s)));
 
         foreach (var node in flowchart.Items.OfType<SingleNodeViewModel>())
             node.SetSize(120, 50);
         await flowchart.AlignStepsCommand.Execute();
         root.GenerateArrowsRecursive();
-        await Task.Delay(50);
+        // Arrows are updated without being awaited: wait until no more items come.
+        var count = -1;
+        await WaitUntilAsync(() => count == (count = flowchart.Items.Count), 100);
         return (flowchart, root);
+    }
+
+    private static IEnumerable<AbstractStep> Steps(AbstractStep step) => step.Childs.SelectMany(c => Steps(c).Prepend(c));
+
+    private static async Task WaitUntilAsync(Func<bool> done, int pollMilliseconds = 20)
+    {
+        for (var waited = 0; waited < 10_000 && !done(); waited += pollMilliseconds)
+            await Task.Delay(pollMilliseconds);
     }
 
     private static Script BuildScript() => new ScriptBuilder()
