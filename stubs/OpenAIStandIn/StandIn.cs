@@ -3,7 +3,8 @@
 // document's words, other chats echo the user (or the document's first sentence); embeddings are
 // word-hash vectors, so texts sharing words are near. A key other than ApiKey gets 401 as the real API.
 // When tools are offered, the answer is a tool call (see ToolCall); a "### USER CONDITION:" prompt gets
-// the condition back as the C# code block asked for.
+// the condition back as the C# code block asked for. An element-finding prompt ("id | type | text" lines and a
+// description) gets the id of the element sharing the most words with the description, or nothing.
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -78,6 +79,15 @@ public static class StandIn
             var head = user.Contains("resultOfUserCondition") ? "bool resultOfUserCondition = "
                 : user.Contains("TransformDataTable") ? "DataTable TransformDataTable(DataTable dt) => " : "bool DataTableCheck(DataTable dt) => ";
             return $"```csharp\n{head}{condition.Groups[1].Value.Trim()};\n```";
+        }
+        if (system.Contains("You find the element of a web page"))
+        {
+            var request = Regex.Match(user, @"Elements:\n(.*)\nDescription: (.*)$", RegexOptions.Singleline);
+            var described = Words(request.Groups[2].Value).ToHashSet();
+            var best = Regex.Matches(request.Groups[1].Value, @"^(\S+) \| (.*)$", RegexOptions.Multiline)
+                .Select(e => (Id: e.Groups[1].Value, Hits: Words(e.Groups[2].Value).Distinct().Count(described.Contains)))
+                .OrderByDescending(e => e.Hits).FirstOrDefault();
+            return best.Hits > 0 ? best.Id : "";
         }
         if (system.Contains("document classification"))
         {

@@ -48,7 +48,8 @@ namespace Activities.SmartWeb.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to window._elementSelector = window._elementSelector || {};
+        ///   Looks up a localized string similar to element =&gt; {
+        ///window._elementSelector = window._elementSelector || {};
         ///(function(window) {
         ///&apos;use strict&apos;;
         ///class ElementSelector {
