@@ -109,6 +109,40 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task ConvertedWorkflowDeclaresItsVariablesAndRuns()
+        {
+            File.WriteAllText(Path.Combine(_root, "project.json"), @"{""name"":""Run"",""description"":"""",""schemaVersion"":""4.0"",""main"":""Main.xaml""}");
+            File.WriteAllText(Path.Combine(_root, "Main.xaml"), string.Format(Head, "Main") + @"
+  <Sequence DisplayName=""Main"">
+    <Sequence.Variables>
+      <Variable x:TypeArguments=""x:Int32"" Name=""i"" Default=""0"" />
+      <Variable x:TypeArguments=""x:String"" Name=""text"" Default=""[&quot;n&quot;]"" />
+      <Variable x:TypeArguments=""x:Boolean"" Name=""big"" />
+    </Sequence.Variables>
+    <While Condition=""[i &lt; 3]"">
+      <Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[i]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[i + 5]</InArgument></Assign.Value></Assign>
+    </While>
+    <If Condition=""[i &gt; 3]"">
+      <If.Then><Assign><Assign.To><OutArgument x:TypeArguments=""x:String"">[text]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:String"">[text &amp; i.ToString()]</InArgument></Assign.Value></Assign></If.Then>
+      <If.Else><Assign><Assign.To><OutArgument x:TypeArguments=""x:Boolean"">[big]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Boolean"">[True]</InArgument></Assign.Value></Assign></If.Else>
+    </If>
+  </Sequence>
+</Activity>");
+            var parsed = await UIPathParser.ParseFromFileAsync(Path.Combine(_root, "project.json"),
+                new UIPathParsingSettings(null, ExpressionLanguage.CSharp, false));
+            var target = Path.Combine(_root, "out");
+            EVVIVIOConverter.ConvertInDirectory(target, new ConverterSettings(parsed, null, true, false));
+
+            var run = await RobotRun.RunAsync(new FileSaver(Path.Combine(target, "Main.evvivio")).ReadScript(out _));
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("5", "n5", "False"), (run.Variables["i"], run.Variables["text"], run.Variables["big"]));
+        }
+
+        [Fact]
         public async Task FolderWithoutProjectJsonFails()
         {
             var error = await Assert.ThrowsAsync<FileNotFoundException>(() =>

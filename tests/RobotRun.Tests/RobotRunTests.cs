@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO.Compression;
+using Activities.Web;
 using Newtonsoft.Json;
 using Robot.Core;
 using Robot.Core.Impl.SerializationTypes;
@@ -10,6 +11,7 @@ using VALVINOR.Core;
 using VALVINOR.Core.Base;
 using VALVINOR.Logic;
 using VALVINOR.Logic.Savers;
+using Web.Core;
 using Xunit;
 
 namespace RobotRun.Tests;
@@ -113,7 +115,9 @@ public sealed class RobotRunTests : IDisposable
         await _robot.StartAsync(project, entryPoint, null, false, false, RobotStartedBy.Runner);
 
         Assert.Equal(new[] { "before" }, _log);
-        Assert.StartsWith("boom: ", Assert.Single(_errors));
+        var error = Assert.Single(_errors);
+        Assert.StartsWith("boom: ", error);
+        Assert.EndsWith($"Положение в сценарии: \"2\"\nПоложение в основном сценарии: \"\"\n\nboom\nШаг: \"{main.Logic.Childs[1].Title}\"\nДочерняя ошибка: \"\"\n", error);
         Assert.Contains("Script exception:", _output);
         Assert.DoesNotContain(_output, line => line.StartsWith("------End_params"));
     }
@@ -132,6 +136,36 @@ public sealed class RobotRunTests : IDisposable
         Assert.Equal(string.Empty, entryPoint);
         Assert.StartsWith("Robot can't read script file", error.Message);
         Assert.False(_robot.IsBusy);
+    }
+
+    [Fact]
+    public async Task ProjectWhoseScriptFileIsMissingReportsTheMissingPath()
+    {
+        var project = WriteProject(("Main.evvivio", new ScriptBuilder().Sleep(0).Build()));
+        File.Delete(Path.Combine(_dir, "Main.evvivio"));
+
+        var entryPoint = EntryPointExtractor.ExtractEntryPoint(project, false, RobotStartedBy.Runner);
+        var error = await Assert.ThrowsAsync<Exception>(() => _robot.StartAsync(project, entryPoint, null, false, false, RobotStartedBy.Runner));
+
+        Assert.Equal($"Robot can't read script file: Внутренняя не корректность сценария, неизвестный путь {Path.Combine(_dir, "Main.evvivio")}.", error.Message);
+    }
+
+    [Fact]
+    public async Task CitrixStepGoesToItsRuntimerAndEndsWithoutAnIcaSession()
+    {
+        var main = new ScriptBuilder()
+            .WithStep<LaunchChrome>().WithOption(0)
+                .WithPropertyValue(nameof(LaunchChrome.URL), "about:blank")
+                .WithPropertyValue(nameof(LaunchChrome.RuntimerKind), RuntimerKind.Citrix)
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
+            .Build();
+        var project = WriteProject(("Main.evvivio", main));
+
+        var entryPoint = EntryPointExtractor.ExtractEntryPoint(project, false, RobotStartedBy.Runner);
+        await _robot.StartAsync(project, entryPoint, null, false, false, RobotStartedBy.Runner);
+
+        Assert.Empty(_log);
+        Assert.StartsWith("The Citrix ICA virtual channel 'EVVRPA' is not available: no ICA session.: ", Assert.Single(_errors));
     }
 
     [Fact]

@@ -32,7 +32,7 @@ namespace VALVINOR.Engine
             var position = Step?.GlobalIndex.ToString() ?? string.Empty;
             var inner = Exception.InnerException?.Message ?? string.Empty;
             return Step != null
-                ? string.Format(LocalizedStrings.ScriptExceptionInfo_MessageWithStepFormat, ScriptPath, position, MainScriptPosition, Exception.Message, Step.Title, inner)
+                ? string.Format(LocalizedStrings.ScriptExceptionInfo_MessageWithStepFormat, ScriptPath, position, MainScriptPosition, Exception.Message, Step.Title, inner, string.Empty)
                 : string.Format(LocalizedStrings.ScriptExceptionInfo_MessageWithoutStepFormat, ScriptPath, position, MainScriptPosition, Exception.Message, string.Empty, inner, string.Empty);
         }
     }

@@ -15,6 +15,7 @@ using VALVINOR.Enums;
 using VALVINOR.Logic;
 using VALVINOR.Logic.Savers;
 using VALVINOR.Properties;
+using VALVINOR.Remote;
 using VALVINOR.XPath;
 
 namespace VALVINOR.Engine
@@ -393,8 +394,18 @@ namespace VALVINOR.Engine
                         _manager.Logger.Debug("{0}. {1}", step.GlobalIndex, step.Title);
                     }
 
+                    // A remote activity with a runtimer runs there; its outputs come from the activity sent back.
                     var started = System.Diagnostics.Stopwatch.GetTimestamp();
-                    activity.Execute(step.SelectedOptionId);
+                    var executed = activity;
+                    if ((activity as IRemoteActivity)?.GetRemoteRuntimer(step.SelectedOptionId) is { } runtimer)
+                    {
+                        executed = runtimer.ExecuteActivityRemotelyAsync(activity, step.SelectedOptionId, _token).GetAwaiter().GetResult();
+                    }
+                    else
+                    {
+                        activity.Execute(step.SelectedOptionId);
+                    }
+
                     _manager.ProfileStep(step, started);
                     var flow = activity switch
                     {
@@ -402,7 +413,7 @@ namespace VALVINOR.Engine
                         ExecuteScriptsInParallelActivity or ExecuteScriptsInParallelUntilAnyIsCompletedActivity => RunParallel(step, activity),
                         _ => Flow.Normal
                     };
-                    SetOutputs(step, activity);
+                    SetOutputs(step, executed);
                     if (activity is WriteLog writeLog)
                     {
                         _manager.Logger.Write(NLog.LogLevel.FromString(writeLog.Level.ToString()), writeLog.Text ?? string.Empty);

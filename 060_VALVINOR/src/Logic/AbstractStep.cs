@@ -179,10 +179,11 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
         get
         {
             // Children of the root and the root itself share the script-level scope name. Deeper
-            // steps are scoped by their parent's title and GlobalIndex.
+            // steps are scoped by their parent's title; the script name stays to be filled in, as
+            // in the script-level name.
             if (Parent != null && Parent.StepLevel != 0)
             {
-                return string.Format(LocalizedStrings.VariableScope_ScopeNameFormat, Parent.Title, Parent.GlobalIndex);
+                return LocalizedStrings.VariableScope_ScopeNameFormat.Replace("{0}", Parent.Title);
             }
 
             return LocalizedStrings.VariableScope_ScriptName;

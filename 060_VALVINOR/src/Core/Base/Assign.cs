@@ -22,7 +22,7 @@ namespace VALVINOR.Core.Base
         [LocalizableScreenName(nameof(LocalizedStrings.Activities_Assign_To_ScreenName))]
         [LocalizableDescription(nameof(LocalizedStrings.Activities_Assign_To_Description))]
         [IsRequired]
-        [IsOut]
+        [IsOut(true, false)]
         public object To { get; set; }
 
         public override void Execute(int? optionID)

@@ -396,7 +396,7 @@ namespace VALVINOR.Logic.Savers
                 {
                     // A missing file returns an empty string plus an exception; callers must check
                     // exception before using the text.
-                    exception = new FileNotFoundException(string.Format(LocalizedStrings.ScriptPathError_WrongPath, FilePath));
+                    exception = new FileNotFoundException(LocalizedStrings.ScriptPathError_WrongPath.Replace("{PathObject}", FilePath));
                      return "";
                 }
 
