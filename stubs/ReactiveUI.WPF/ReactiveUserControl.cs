@@ -51,8 +51,8 @@ namespace ReactiveUI
         internal static object? ResolveView(object? viewModel, string? contract, IViewLocator? locator)
         {
             if (viewModel is null) return null;
-            var view = (locator ?? ReactiveUI.ViewLocator.Current).ResolveView(viewModel, contract)
-                       ?? throw new Exception($"Couldn't find view for '{viewModel}'.");
+            var view = (locator ?? ReactiveUI.ViewLocator.Current).ResolveView(viewModel, contract);
+            if (view is null) return null;
             view.ViewModel = viewModel;
             return view;
         }
@@ -85,7 +85,7 @@ namespace ReactiveUI
             _subscription?.Dispose();
             _subscription = Router?.CurrentViewModel
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(vm => Content = ViewModelViewHost.ResolveView(vm, ViewContract, ViewLocator) ?? DefaultContent);
+                .Subscribe(vm => Content = vm is null ? DefaultContent : ViewModelViewHost.ResolveView(vm, ViewContract, ViewLocator) ?? throw new Exception($"Couldn't find view for '{vm}'."));
         }
     }
 }

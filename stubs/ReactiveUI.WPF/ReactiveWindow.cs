@@ -58,6 +58,8 @@ namespace ReactiveUI.Wpf
         {
             registerFunction(() => new ActivationForViewFetcher(), typeof(IActivationForViewFetcher));
             registerFunction(() => new DependencyObjectObservableForProperty(), typeof(ICreatesObservableForProperty));
+            registerFunction(() => new BooleanToVisibilityTypeConverter(), typeof(IBindingTypeConverter));
+            registerFunction(() => new AutoDataTemplateBindingHook(), typeof(IPropertyBindingHook));
 
             // Outside unit tests the main-thread scheduler is the dispatcher of the thread that starts ReactiveUI.
             if (!Splat.ModeDetector.InUnitTestRunner())

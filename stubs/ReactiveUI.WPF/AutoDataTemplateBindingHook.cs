@@ -1,0 +1,34 @@
+// Stands in for ReactiveUI.WPF's AutoDataTemplateBindingHook: an ItemsControl whose ItemsSource is bound and
+// that has no item template shows each item through a ViewModelViewHost (the item's view from the locator).
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ReactiveUI
+{
+    public class AutoDataTemplateBindingHook : IPropertyBindingHook
+    {
+        public static Lazy<DataTemplate> DefaultItemTemplate { get; } = new(() =>
+        {
+            var host = new FrameworkElementFactory(typeof(ViewModelViewHost));
+            host.SetBinding(ViewModelViewHost.ViewModelProperty, new System.Windows.Data.Binding { Mode = System.Windows.Data.BindingMode.OneWay });
+            host.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch);
+            host.SetValue(Control.VerticalContentAlignmentProperty, VerticalAlignment.Stretch);
+            host.SetValue(Control.IsTabStopProperty, false);
+            var template = new DataTemplate { VisualTree = host };
+            template.Seal();
+            return template;
+        });
+
+        public bool ExecuteHook(object? source, object target, Func<IObservedChange<object, object>[]> getCurrentViewModelProperties, Func<IObservedChange<object, object>[]> getCurrentViewProperties, BindingDirection direction)
+        {
+            var viewProperty = getCurrentViewProperties().LastOrDefault();
+            if (viewProperty?.Sender is ItemsControl itemsControl && viewProperty.GetPropertyName() == nameof(ItemsControl.ItemsSource)
+                && string.IsNullOrEmpty(itemsControl.DisplayMemberPath) && itemsControl.ItemTemplate is null && itemsControl.ItemTemplateSelector is null)
+            {
+                itemsControl.ItemTemplate = DefaultItemTemplate.Value;
+            }
+
+            return true;
+        }
+    }
+}
