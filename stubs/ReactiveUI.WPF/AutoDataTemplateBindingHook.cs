@@ -1,5 +1,6 @@
 // Stands in for ReactiveUI.WPF's AutoDataTemplateBindingHook: an ItemsControl whose ItemsSource is bound and
-// that has no item template shows each item through a ViewModelViewHost (the item's view from the locator).
+// that has no item template shows each item through a ViewModelViewHost (the item's view from the locator);
+// a TabControl shows it as the selected tab's content.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -25,7 +26,11 @@ namespace ReactiveUI
             if (viewProperty?.Sender is ItemsControl itemsControl && viewProperty.GetPropertyName() == nameof(ItemsControl.ItemsSource)
                 && string.IsNullOrEmpty(itemsControl.DisplayMemberPath) && itemsControl.ItemTemplate is null && itemsControl.ItemTemplateSelector is null)
             {
-                itemsControl.ItemTemplate = DefaultItemTemplate.Value;
+                // A tab control shows each item's view as the selected tab's content.
+                if (itemsControl is TabControl tabControl)
+                    tabControl.ContentTemplate ??= DefaultItemTemplate.Value;
+                else
+                    itemsControl.ItemTemplate = DefaultItemTemplate.Value;
             }
 
             return true;
