@@ -86,7 +86,7 @@ public sealed class RunnerJobsTests
     /// Starts the Runner and adds the project as the user does ("+" / add local project); the new
     /// task contact is selected and its chat active.
     /// </summary>
-    private static async Task<(MainWindowViewModel Runner, LocalTaskContactViewModel Task)> StartWithProject(string name, Script main)
+    internal static async Task<(MainWindowViewModel Runner, LocalTaskContactViewModel Task)> StartWithProject(string name, Script main)
     {
         var projectPath = WriteProject(name, main);
         var runner = StartRunner();

@@ -6,6 +6,8 @@ namespace VALVINOR.Core
     /// </summary>
     public interface IMessage<T>
     {
+        /// <summary>Shows the activity's dialog and returns once it is answered or closed (an input box's answer set on it).</summary>
+        void Show(T activity);
     }
 }
 
