@@ -1,5 +1,5 @@
-// App registers the agent's WPF dialogs for the interactive activities' MessageBox and InputBox
-// (Activities.Interactive, in 060_VALVINOR) for the robots it runs.
+// The WPF dialogs for the interactive activities' MessageBox and InputBox (Activities.Interactive, in
+// 060_VALVINOR): the agent's and Studio's App (067 compiles this file too) register them for the robots they run.
 namespace Interactive.WPF
 {
     using System.Windows;
@@ -8,7 +8,7 @@ namespace Interactive.WPF
     using Microsoft.Win32;
     using VALVINOR.Core;
 
-    /// <summary>The agent's WPF message box for interactive activities.</summary>
+    /// <summary>The WPF message box for interactive activities.</summary>
     public class MessageBox : IMessage<Activities.Interactive.MessageBox>
     {
         /// <summary>Waits for OK or the timeout; without a timeout the box stays open and the robot goes on.</summary>
@@ -22,7 +22,7 @@ namespace Interactive.WPF
         });
     }
 
-    /// <summary>The agent's WPF input box for interactive activities.</summary>
+    /// <summary>The WPF input box for interactive activities.</summary>
     public class InputBox : IMessage<Activities.Interactive.InputBox>
     {
         /// <summary>The typed (or picked) text is the answer; closing the box or its timeout gives none.</summary>
