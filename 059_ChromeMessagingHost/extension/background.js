@@ -122,7 +122,7 @@ async function framesLoaded(tabId) {
   }
 }
 
-// Recorder clicks and focus changes, taken in order by checkForEvent.
+// Recorder clicks, focus changes and typed text, taken in order by checkForEvent.
 const caughtEvents = [];
 let catchingEvents = false;
 

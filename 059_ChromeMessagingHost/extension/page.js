@@ -60,6 +60,8 @@ if (!self.evv) {
   const onEvent = (e) => {
     if (!catching || !(e.target instanceof Element)) return;
     const el = e.target;
+    // Text typed into a field is reported once committed (change), as a focus event carrying the text.
+    if (e.type === 'change' && !(el instanceof HTMLTextAreaElement || (el instanceof HTMLInputElement && !/^(checkbox|radio|file|range|color)$/.test(el.type)))) return;
     chrome.runtime.sendMessage({
       evvEvent: {
         eventType: e.type === 'click' ? 'ClickElement' : 'ElementFocus',
@@ -70,7 +72,7 @@ if (!self.evv) {
         fullHtml: el.outerHTML,
         xPathToElement: xpathOf(el, false),
         absoluteXPathToElement: xpathOf(el, true),
-        keys: el.value !== undefined ? String(el.value) : '',
+        keys: e.type === 'change' ? String(el.value) : '',
       },
     });
   };
@@ -141,6 +143,7 @@ if (!self.evv) {
       if (on && !self.evvListening) {
         document.addEventListener('click', onEvent, true);
         document.addEventListener('focusin', onEvent, true);
+        document.addEventListener('change', onEvent, true);
         self.evvListening = true;
       }
       catching = on;

@@ -4,6 +4,7 @@ using System.Reactive.Subjects;
 using EVVIVIO.Recorder;
 using EVVIVIO.Recorder.Actions;
 using EVVIVIO.Recorder.Actions.Listeners;
+using EVVIVIO.Recorder.Desktop.Recording;
 using EVVIVIO.Recorder.Mvvm.ViewModels;
 using EVVIVIO.Recorder.Options;
 using EVVIVIO.Recorder.Picker;
@@ -15,7 +16,12 @@ using ReactiveUI;
 using StreamJsonRpc;
 using VALVINOR.Recorder;
 using VALVINOR.XPath;
+using Web.Core.Browsers.Chromium;
+using WebActivities.Tests;
 using Xunit;
+
+// The web picker and recorder tests each start a Chromium whose 059 pipe any Chromium client of this process may reach.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Recorder.Tests;
 
@@ -103,15 +109,7 @@ public class RecorderViewModelTests
     [Fact]
     public async Task The_recorder_app_sends_the_completed_actions_to_studios_pipe()
     {
-        var pipeName = "EVVIVIO.Recorder.Tests." + Guid.NewGuid().ToString("N");
-        await using var pipe = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-        var studio = new Studio();
-        var serving = Task.Run(async () =>
-        {
-            await pipe.WaitForConnectionAsync();
-            using var rpc = JsonRpc.Attach(pipe, studio);
-            await rpc.Completion;
-        });
+        var (pipeName, studio, serving) = ServeStudio();
         var recorder = EVVIVIO.Recorder.Desktop.App.CreateRecorderViewModel(new Listeners(_input), new ElementPickerFactory([]), _options, pipeName);
         recorder.Activator.Activate();
 
@@ -120,6 +118,50 @@ public class RecorderViewModelTests
         await serving.WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.Equal("/Window/Button", Assert.Single(studio.Message!.Actions).XPathSettings.XPath);
+    }
+
+    [Fact]
+    public async Task The_recorder_app_records_a_click_and_typed_text_in_Chromium_through_the_extension()
+    {
+        // The page plays the user (059 serves one client at a time, and the recorder holds it): it clicks and types again and again.
+        using var chromium = new Chromium("""
+            <!DOCTYPE html><html><body><button>Go</button><input name="who"><script>
+            const input = document.querySelector('input');
+            setInterval(() => { document.querySelector('button').click(); input.value = 'Ann'; input.dispatchEvent(new Event('change')); }, 300);
+            </script></body></html>
+            """);
+        _ = new ChromeBrowser(null, chromium.Url, 30000, CancellationToken.None);
+        var (pipeName, studio, serving) = ServeStudio();
+        var options = new RecorderApplicationOptions { StartupAppMode = AppRunMode.Recorder, StartupRecorderPickerMode = RecorderOrPickerMode.WebAutomation };
+        var recorder = EVVIVIO.Recorder.Desktop.App.CreateRecorderViewModel(new BrowserActionListener.Factory(), new ElementPickerFactory([]), options, pipeName);
+        recorder.Activator.Activate();
+
+        for (var end = DateTime.UtcNow.AddSeconds(30); recorder.RecordedActions.Count < 4 && DateTime.UtcNow < end;)
+            await Task.Delay(100);
+        await recorder.CompleteCommand.Execute();
+        await serving.WaitAsync(TimeSpan.FromSeconds(10));
+
+        var sent = studio.Message!.Actions;
+        Assert.Equal("/html[1]/body[1]/button[1]", sent.OfType<ClickElementRecorderAction>().First().XPathSettings.XPath);
+        var typed = sent.OfType<TypeIntoElementRecorderAction>().First();
+        Assert.Equal(("/html[1]/body[1]/input[1]", "Ann"), (typed.XPathSettings.XPath, typed.Text));
+    }
+
+    /// <summary>Studio's end of the recorder pipe: takes one connection and keeps the message sent on it.</summary>
+    private static (string PipeName, Studio Studio, Task Serving) ServeStudio()
+    {
+        var pipeName = "EVVIVIO.Recorder.Tests." + Guid.NewGuid().ToString("N");
+        var pipe = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        var studio = new Studio();
+        return (pipeName, studio, Task.Run(async () =>
+        {
+            await using (pipe)
+            {
+                await pipe.WaitForConnectionAsync();
+                using var rpc = JsonRpc.Attach(pipe, studio);
+                await rpc.Completion;
+            }
+        }));
     }
 
     private void Record(string xpath)

@@ -10,7 +10,7 @@ using Web.Core.Browsers.Chromium;
 namespace EVVIVIO.Recorder.Desktop.Recording;
 
 /// <summary>
-/// Records the clicks in Chrome through the extension's event catcher in recorder mode (WebAutomation);
+/// Records the clicks and the text typed in Chrome through the extension's event catcher in recorder mode (WebAutomation);
 /// the catcher runs while the actions are subscribed, and a failure arrives as a value.
 /// </summary>
 public sealed class BrowserActionListener : IActionListener
@@ -22,13 +22,21 @@ public sealed class BrowserActionListener : IActionListener
                 await foreach (var e in selector.Events.ReadAllAsync(ct))
                     observer.OnNext(e);
             }))
-        .Where(e => e.EventType == EventType.ClickElement)
-        .Select(e => (OneOf<RecorderAction, Exception>)new ClickElementRecorderAction
-        {
-            RecorderMode = RecorderOrPickerMode.WebAutomation,
-            XPathSettings = XPathSettings.TryParse(e.AbsoluteXPathToElement, out _),
-            ClickType = Activities.Desktop.Core.MouseClickType.LeftClick,
-        })
+        // The extension reports text typed into an element as a focus event carrying the text (Keys).
+        .Where(e => e.EventType == EventType.ClickElement || !string.IsNullOrEmpty(e.Keys))
+        .Select(e => (OneOf<RecorderAction, Exception>)(e.EventType == EventType.ClickElement
+            ? new ClickElementRecorderAction
+            {
+                RecorderMode = RecorderOrPickerMode.WebAutomation,
+                XPathSettings = XPathSettings.TryParse(e.AbsoluteXPathToElement, out _),
+                ClickType = Activities.Desktop.Core.MouseClickType.LeftClick,
+            }
+            : new TypeIntoElementRecorderAction
+            {
+                RecorderMode = RecorderOrPickerMode.WebAutomation,
+                XPathSettings = XPathSettings.TryParse(e.AbsoluteXPathToElement, out _),
+                Text = e.Keys,
+            }))
         .Catch((Exception exception) => Observable.Return<OneOf<RecorderAction, Exception>>(exception));
 
     public void Dispose()
