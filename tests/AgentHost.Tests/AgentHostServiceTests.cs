@@ -76,10 +76,21 @@ public sealed class AgentHostServiceTests : IAsyncLifetime
         Assert.Equal(1, _host.ExitCode);
     }
 
-    private Process StartHost(string machineId, string agentPath)
+    [Fact]
+    public async Task Install_TakesTheInstallBranch_WhichHasNoServiceControlOffWindows()
     {
-        var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
-        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "AgentHostService.dll"), "run",
+        _host = StartHost("machine-1", "/bin/true", "install");
+        var errors = _host.StandardError.ReadToEndAsync();
+        using var timeout = new CancellationTokenSource(Wait);
+        await _host.WaitForExitAsync(timeout.Token);
+        Assert.Contains(nameof(PlatformNotSupportedException), await errors);
+        Assert.True(_state.ClientInfo.IsEmpty);
+    }
+
+    private Process StartHost(string machineId, string agentPath, string verb = "run")
+    {
+        var start = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = verb != "run" };
+        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "AgentHostService.dll"), verb,
                      "--machine-id", machineId, "--master-url", _uri.ToString(), "--agent-path", agentPath })
             start.ArgumentList.Add(a);
         var process = Process.Start(start)!;

@@ -11,8 +11,8 @@ public interface ICredentialOptions
     string? EvvivioAgentExecutablePath { get; set; }
 }
 
-[Verb("run", HelpText = nameof(CliResources.RunOptions), ResourceType = typeof(CliResources))]
-public class RunOptions : ICredentialOptions
+/// <summary>The options `run` and `install` share; each verb is its own class, so `Main` maps each to its own handler.</summary>
+public abstract class CredentialOptions : ICredentialOptions
 {
     [Option("machine-id", Required = true, HelpText = nameof(CliResources.ICredentialOptions_MachineId), ResourceType = typeof(CliResources))]
     public string MachineId { get; set; } = "";
@@ -24,8 +24,13 @@ public class RunOptions : ICredentialOptions
     public string? EvvivioAgentExecutablePath { get; set; }
 }
 
+[Verb("run", HelpText = nameof(CliResources.RunOptions), ResourceType = typeof(CliResources))]
+public class RunOptions : CredentialOptions
+{
+}
+
 [Verb("install", HelpText = nameof(CliResources.InstallOptions), ResourceType = typeof(CliResources))]
-public class InstallOptions : RunOptions
+public class InstallOptions : CredentialOptions
 {
 }
 
