@@ -60,11 +60,11 @@ if (!self.evv) {
   const onEvent = (e) => {
     if (!catching || !(e.target instanceof Element)) return;
     const el = e.target;
-    // Text typed into a field is reported once committed (change), as a focus event carrying the text.
+    // Text typed into a field is reported once committed (change), with the text as its keys.
     if (e.type === 'change' && !(el instanceof HTMLTextAreaElement || (el instanceof HTMLInputElement && !/^(checkbox|radio|file|range|color)$/.test(el.type)))) return;
     chrome.runtime.sendMessage({
       evvEvent: {
-        eventType: e.type === 'click' ? 'ClickElement' : 'ElementFocus',
+        eventType: e.type === 'click' ? 'ClickElement' : e.type === 'change' ? 'TypeIntoElement' : 'ElementFocus',
         url: location.href,
         elementId: el.id,
         elementClass: el.className && el.className.baseVal !== undefined ? el.className.baseVal : el.className,
@@ -72,7 +72,7 @@ if (!self.evv) {
         fullHtml: el.outerHTML,
         xPathToElement: xpathOf(el, false),
         absoluteXPathToElement: xpathOf(el, true),
-        keys: e.type === 'change' ? String(el.value) : '',
+        keys: el.value !== undefined ? String(el.value) : '',
       },
     });
   };

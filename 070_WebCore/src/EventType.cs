@@ -6,6 +6,7 @@ namespace Web.Core
     public enum EventType
     {
         ClickElement,
-        ElementFocus
+        ElementFocus,
+        TypeIntoElement
     }
 }

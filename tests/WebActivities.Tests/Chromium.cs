@@ -5,9 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 
-// Every test's Chromium serves 059 on the user's one pipe name, so the test classes run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace WebActivities.Tests;
 
 /// <summary>

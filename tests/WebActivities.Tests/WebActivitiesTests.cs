@@ -4,6 +4,9 @@ using VALVINOR.Core.Base;
 using VALVINOR;
 using Web.Core;
 
+// Every test's Chromium serves 059 on the user's one pipe name, so the test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WebActivities.Tests;
 
 /// <summary>

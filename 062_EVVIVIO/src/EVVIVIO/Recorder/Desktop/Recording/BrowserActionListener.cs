@@ -22,8 +22,8 @@ public sealed class BrowserActionListener : IActionListener
                 await foreach (var e in selector.Events.ReadAllAsync(ct))
                     observer.OnNext(e);
             }))
-        // The extension reports text typed into an element as a focus event carrying the text (Keys).
-        .Where(e => e.EventType == EventType.ClickElement || !string.IsNullOrEmpty(e.Keys))
+        // The extension reports text typed into an element with the text as its keys.
+        .Where(e => e.EventType == EventType.ClickElement || e.EventType == EventType.TypeIntoElement && !string.IsNullOrEmpty(e.Keys))
         .Select(e => (OneOf<RecorderAction, Exception>)(e.EventType == EventType.ClickElement
             ? new ClickElementRecorderAction
             {
