@@ -54,6 +54,12 @@ namespace Runner
             services.AddSingleton<IParameterService, ParameterService>();
             services.AddSingleton<ISystemMessagesService, SystemMessagesService>();
             services.AddSingleton<IAssemblyLoadContextService, AssemblyLoadContextService>();
+            // 009's dependency services, as Studio registers them: StartTaskCommand and ContactService hand them the
+            // Master's token and address, and the robot restores a project's dependencies through them.
+            services.AddSingleton<ObsaNex.Nuget.IHttpClientService, ObsaNex.Nuget.HttpClientService>();
+            services.AddSingleton<ObsaNex.Nuget.INugetIconService, ObsaNex.Nuget.NugetIconService>();
+            services.AddSingleton<ObsaNex.Nuget.INugetService, ObsaNex.Nuget.NugetOrgService>();
+            services.AddSingleton<ObsaNex.Nuget.ILocalDependencyService, ObsaNex.Nuget.LocalDependencyService>();
             services.AddSingleton<WebHostMessageSocketService>();
             // The socket service is registered once and these three interfaces resolve to that
             // same instance, so messages, bound commands and instance messages share one

@@ -222,7 +222,7 @@ namespace Robot.Core
             {
                 DateTime = e.TimeStamp,
                 Level = e.Level.Name,
-                Message = e.Message,
+                Message = e.FormattedMessage,
             };
 
             OnConnectionLogEvent(newLogEvent);

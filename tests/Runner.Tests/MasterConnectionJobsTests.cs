@@ -5,6 +5,7 @@ using ReactiveUI;
 using Robot.Core;
 using Runner.Core.Builders;
 using Runner.Core.Contacts.Connections;
+using Runner.Core.Models.Messages;
 using Runner.Core.Services;
 using Runner.Core.Services.CommandExecutionService;
 using Runner.Core.Settings;
@@ -14,6 +15,14 @@ using Runner.Core.ViewModels.Contacts.Connections;
 using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Splat;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using NuGet.Packaging;
+using NuGet.Versioning;
+using VALVINOR;
+using VALVINOR.Core.Base;
+using VALVINOR.Logic;
+using VALVINOR.Logic.Savers;
 using Xunit;
 using TaskStatus = Runner.Core.Statuses.TaskStatus;
 
@@ -67,7 +76,8 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         EditMasterConnectionViewModel dialog = null!;
         using var _ = runner.ShowMasterConnectionWindowInteraction.RegisterHandler(async ctx =>
         {
-            dialog = new EditMasterConnectionViewModel(new MasterConnectionContact(), null)
+            // The window hands the interaction's input (null: a new connection) to the dialog.
+            dialog = new EditMasterConnectionViewModel(ctx.Input, null)
                 { DisplayName = name, Address = address, Login = "admin", Password = password };
             dialog.CloseWindow.RegisterHandler(c => c.SetOutput(System.Reactive.Unit.Default));
             await dialog.ConnectionTestCommand.Execute();
@@ -148,6 +158,62 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         dialog.CloseWindow.RegisterHandler(c => c.SetOutput(System.Reactive.Unit.Default));
         await dialog.ApplyChangesCommand.Execute();
         ctx.SetOutput(dialog.Contact);
+    }
+
+    /// <summary>
+    /// A project whose dependency is an activity package in the Master's dependency storage runs
+    /// through the dependency services the Runner's App registers (030's ConfigureServices).
+    /// </summary>
+    [Fact]
+    public async Task ProjectWithAMasterActivityPackageRunsOnTheRunnersDependencyServices()
+    {
+        _master.Services.GetRequiredService<MasterStandIn.Store>().Dependencies[("Acme.Deps", "1.0.0")] =
+            new("Acme.Deps", "1.0.0", "answers", "tests", null, ActivityPackage());
+        var services = new ServiceCollection();
+        Runner.DiExtensions.ConfigureServices(services);
+        var provider = services.BuildServiceProvider();
+        foreach (var type in new[] { typeof(ObsaNex.Assemblies.IAssemblyLoadContextService), typeof(ObsaNex.Nuget.IHttpClientService),
+                     typeof(ObsaNex.Nuget.INugetService), typeof(ObsaNex.Nuget.ILocalDependencyService) })
+            Locator.CurrentMutable.RegisterConstant(provider.GetRequiredService(type), type);
+        var path = RunnerJobsTests.WriteProject("Answers", new ScriptBuilder().WithScriptVariablesExpression<int>("n", "Acme.Deps.Answer.Value")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"answer \" + n").Build());
+        var project = new FileSaver(path).ReadProject(out _);
+        project.Dependencies.Add(new ProjectDependency { Id = "Acme.Deps", Name = "Acme.Deps", Version = "1.0.0", MasterUrl = _address });
+        new FileSaver(path).Save(project);
+
+        var runner = StartRunner();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+        var (connection, _) = await AddConnection(runner, "Storage", _address, Password);
+        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        runner.ShowFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(path));
+        await runner.AddLocalProjectReactiveCommand.Execute();
+        var task = Assert.Single(runner.Contacts.OfType<LocalTaskContactViewModel>(), x => x.DisplayName == "Answers");
+        await WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == task.ContactGuid && runner.DefaultStartTaskArgs != null, "the task chat is active");
+
+        await runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!);
+
+        await WaitFor(() => task.TaskStatus is TaskStatus.Complete or TaskStatus.Failed, "the run ends");
+        await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
+            && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "answer 42")), "the package's value is logged");
+        Assert.Equal(TaskStatus.Complete, task.TaskStatus);
+    }
+
+    /// <summary>A .nupkg whose lib/net10.0/Acme.Deps.Activities.dll holds Acme.Deps.Answer.</summary>
+    private static byte[] ActivityPackage()
+    {
+        var dir = Directory.CreateTempSubdirectory("runner-package").FullName;
+        var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")!).Split(Path.PathSeparator).Select(x => MetadataReference.CreateFromFile(x));
+        Assert.True(CSharpCompilation.Create("Acme.Deps.Activities",
+            new[] { CSharpSyntaxTree.ParseText("namespace Acme.Deps { public static class Answer { public static int Value => 42; } }") },
+            references, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(Path.Combine(dir, "Acme.Deps.Activities.dll")).Success);
+        var package = new PackageBuilder { Id = "Acme.Deps", Version = NuGetVersion.Parse("1.0.0"), Description = "answers" };
+        package.Authors.Add("tests");
+        package.AddFiles(dir, "Acme.Deps.Activities.dll", "lib/net10.0");
+        using var stream = new MemoryStream();
+        package.Save(stream);
+        return stream.ToArray();
     }
 
     [Theory]

@@ -151,15 +151,63 @@ public sealed class RunnerMoreJobsTests
         var window = new ParametersViewModel(Locator.Current.GetService<IParameterService>()!);
         await window.UpdateParametersAsync(task.Contact);
         var who = Assert.Single(window.Parameters);
-        Assert.Equal("\"Bob\"", who.Value);
+        Assert.Equal("\"Bob\"", who.ValueJson);
 
-        who.Value = "\"Ann\"";
+        // The window's box is bound to ValueJson.
+        who.ValueJson = "\"Ann\"";
         await window.SaveParametersCommand.Execute(window.Parameters);
+        var reopened = new ParametersViewModel(Locator.Current.GetService<IParameterService>()!);
+        await reopened.UpdateParametersAsync(task.Contact);
+        Assert.Equal("\"Ann\"", Assert.Single(reopened.Parameters).ValueJson);
         await Run(runner, task);
 
         await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
             && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "hi Ann")), "the run logs the changed parameter");
     }
+    /// <summary>
+    /// A task started from its own chat finishes while the Runner contact is selected, then runs
+    /// again by a command typed in the Runner's chat: the list reorders around the selection and
+    /// the command is echoed as typed.
+    /// </summary>
+    [Fact]
+    public async Task TaskFinishesAndRunsByATypedCommandWhileTheRunnerContactIsSelected()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var errors = new List<Exception>();
+        runner.MoveContactWithPriorityReactiveCommand.ThrownExceptions.Subscribe(errors.Add);
+        var task = await AddProject(runner, "Napper", new ScriptBuilder().Sleep(1).Build());
+        var run = runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!).ToTask();
+        await WaitFor(() => task.TaskStatus == TaskStatus.Running, "the robot runs");
+        Select(runner, runner.Contacts[0]);
+        await run;
+        await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
+
+        await runner.SendMessageToChatReactiveCommand.Execute(runner.ChatMessage = "run Napper");
+        await WaitFor(() => task.TaskStatus == TaskStatus.Complete && task.Contact.Launches.Count == 2, "the typed command runs the task");
+
+        Assert.Empty(errors);
+        Assert.IsType<RunnerContactViewModel>(runner.SelectedContactViewModel);
+        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.FirstTextContent?.TextMessage == "→ run Napper");
+        
+    }
+
+    /// <summary>A script whose step throws ends its launch as failed, with the error in the chat.</summary>
+    [Fact]
+    public async Task RunWhoseStepThrowsEndsFailed()
+    {
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Faulty", new ScriptBuilder()
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "((string)null).Length.ToString()").Build());
+
+        await runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!);
+
+        await WaitFor(() => task.TaskStatus == TaskStatus.Failed, "the run fails");
+        Assert.Equal(TaskStatus.Failed, task.Contact.Launches.Last().Status);
+        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data?.Contains("Object reference not set") == true));
+    }
+
     /// <summary>
     /// A chat-bot assembly in the CustomContacts folder is a contact at the next start; its greeting
     /// arrives while the Runner contact is selected, so its unread count rises.

@@ -53,11 +53,16 @@ namespace Runner.Core.Managers
 
             _logsQueue = new RobotMessagesQueue(launch.Guid, _messagesManager, name);
             _logsQueue.StartDequeueMessages();
+            Exception? failure = null;
             void OnLog(object? s, LogRobotEventArgs e) => _logsQueue?.Enqueue(e.Message);
-            void OnError(object? s, string line) => _logsQueue?.Enqueue(line);
+            // The robot reports a script's exception here and then returns normally: the run failed.
+            void OnError(object? s, string line)
+            {
+                _logsQueue?.Enqueue(line);
+                failure ??= new Exception(line);
+            }
             robot.ConnectionLog += OnLog;
             robot.ErrorDataReceived += OnError;
-            Exception? failure = null;
             try
             {
                 var entryPoint = EntryPointExtractor.ExtractEntryPoint(args.PathToFile, args.IsZipped, args.RobotStartedBy);

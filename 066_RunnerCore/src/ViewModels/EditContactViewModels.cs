@@ -217,8 +217,9 @@ namespace Runner.Core.ViewModels
     /// </summary>
     public class EditMasterConnectionViewModel : EditContactViewModelBase<MasterConnectionContact>
     {
-        public EditMasterConnectionViewModel(MasterConnectionContact contact, List<string>? contactNames)
-            : base(contact, contactNames)
+        /// <param name="contact">Null for a new connection ("+" / connection with the Master).</param>
+        public EditMasterConnectionViewModel(MasterConnectionContact? contact, List<string>? contactNames)
+            : base(contact ??= new MasterConnectionContact(), contactNames)
         {
             IsNewMasterConnection = string.IsNullOrEmpty(contact.Address);
             Address = contact.Address;

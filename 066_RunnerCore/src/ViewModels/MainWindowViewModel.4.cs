@@ -175,10 +175,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
             if (chatCommand is IChatActionCommand chatActionCommand)
             {
-                // Args are built from the ChatMessage property, not the chatMessage parameter; for
-                // non-task contacts that property was cleared on the UI scheduler above, so the
-                // two may differ.
-                chatActionCommand.CreateArgs(ChatMessage, SelectedContactViewModel.ContactGuid,
+                chatActionCommand.CreateArgs(chatMessage, SelectedContactViewModel.ContactGuid,
                     targetContact.ContactGuid, new List<object> { Robot });
                 // The subscription lives only while the command runs, so panel show/hide requests
                 // from the command are honoured only during execution.

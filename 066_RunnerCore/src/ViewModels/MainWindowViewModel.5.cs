@@ -169,9 +169,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             var targetContact = CommandExecutionService.Services.ContactSearchingService
                 .FindTargetContact(originalUserMessage, SelectedContactViewModel);
         
-            // Args are built from ChatMessage, the bound input text, not from originalUserMessage.
-            // The Robot is passed as the only extra argument.
-            actionCommand.CreateArgs(ChatMessage, SelectedContactViewModel.ContactGuid, targetContact.ContactGuid,
+            // Args are built from the message as typed (the input box is cleared by now). The
+            // Robot is passed as the only extra argument.
+            actionCommand.CreateArgs(originalUserMessage, SelectedContactViewModel.ContactGuid, targetContact.ContactGuid,
                 new List<object?> { Robot });
         
             // The event subscription is disposed in the finally block. This happens both on the
@@ -222,9 +222,9 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
 
        /// <summary>
-       /// Builds the default args for loading from any master. It uses the first connection contact
-       /// that can load tasks, or falls back to the runner contact. If several LoadTasksCommand
-       /// entries exist, the last one's args win.
+       /// Builds the default args for loading from any master (the refresh icon, enabled while a
+       /// master is connected). It uses the first connected master connection, or falls back to the
+       /// runner contact. If several LoadTasksCommand entries exist, the last one's args win.
        /// </summary>
        private void RefreshDefualtLoadingTasksArgs()
        {
@@ -233,7 +233,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                if (command is LoadTasksCommand loadTasksCommand)
                {
                    var contactViewModel = Contacts.FirstOrDefault(x => 
-                                              x is ConnectionContactViewModel { CanLoadTasks: true }) ?? RunnerContact;
+                                              x is ConnectionContactViewModel { Contact: IConnectionContact { Status: ConnectionStatus.Connected } }) ?? RunnerContact;
                    loadTasksCommand.CreateDefaultArgs(contactViewModel.Contact, new List<object?>());
                    // The cast leaves the property null if the command produced args of another
                    // type.

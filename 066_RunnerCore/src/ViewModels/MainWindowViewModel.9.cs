@@ -241,9 +241,8 @@ namespace Runner.Core.ViewModels
                             contactIndex--;
                         if (selectedIndex != contactIndex)
                             _contactList.Move(selectedIndex, contactIndex);
-                        // Reselect by the saved Guid. The reserved runner contact is excluded, so
-                        // it can never become the selection here.
-                        SelectedContactViewModel = _contactList.Items.First(x => x.ContactGuid == selectedContactGuid && x.ContactGuid != ReservedGuids.RunnerContactGuid);
+                        // Reselect by the saved Guid; that may be the Runner contact, which stays first.
+                        SelectedContactViewModel = _contactList.Items.First(x => x.ContactGuid == selectedContactGuid);
                         isFinded = true;
                         break;
                     }
@@ -256,7 +255,7 @@ namespace Runner.Core.ViewModels
                 // list.
                 _contactList.Move(selectedIndex, _contactList.Count - 1);
                 SelectedContactViewModel =
-                    _contactList.Items.First(x => x.ContactGuid == selectedContactGuid && x.ContactGuid != ReservedGuids.RunnerContactGuid);
+                    _contactList.Items.First(x => x.ContactGuid == selectedContactGuid);
             }
 
             // The view is given the new index of the selection, because the moves may have shifted

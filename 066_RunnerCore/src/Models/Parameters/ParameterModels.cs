@@ -22,11 +22,20 @@ namespace Runner.Core.Models.Parameters
         /// <summary>The name shown to the user: the script's description of the parameter, else its name.</summary>
         public string NameUI => string.IsNullOrWhiteSpace(Parameter?.Description) ? Name : Parameter.Description;
         /// <summary>The value as a C# expression.</summary>
-        public string Value { get => _value; set => this.RaiseAndSetIfChanged(ref _value, value); }
+        public string Value
+        {
+            get => _value;
+            set
+            {
+                this.RaiseAndSetIfChanged(ref _value, value);
+                this.RaisePropertyChanged(nameof(ValueJson));
+            }
+        }
         /// <summary>A second part of the value (the time of a date parameter).</summary>
         public string SubValue { get => _subValue; set => this.RaiseAndSetIfChanged(ref _subValue, value); }
-        /// <summary>The value as it goes into the robot's JSON parameter string.</summary>
-        public string ValueJson { get; set; }
+        /// <summary>The value as it goes into the robot's JSON parameter string: the parameters window's box, kept in <see cref="Value"/>.</summary>
+        [JsonIgnore]
+        public string ValueJson { get => Value; set => Value = value; }
     }
 
     /// <summary>
