@@ -180,7 +180,7 @@ public sealed class RunnerMoreJobsTests
         var run = runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!).ToTask();
         await WaitFor(() => task.TaskStatus == TaskStatus.Running, "the robot runs");
         Select(runner, runner.Contacts[0]);
-        await run;
+        await run.WaitAsync(TimeSpan.FromSeconds(60));
         await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
 
         await runner.SendMessageToChatReactiveCommand.Execute(runner.ChatMessage = "run Napper");
@@ -189,7 +189,6 @@ public sealed class RunnerMoreJobsTests
         Assert.Empty(errors);
         Assert.IsType<RunnerContactViewModel>(runner.SelectedContactViewModel);
         Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.FirstTextContent?.TextMessage == "→ run Napper");
-        
     }
 
     /// <summary>A script whose step throws ends its launch as failed, with the error in the chat.</summary>
@@ -264,7 +263,7 @@ public sealed class RunnerMoreJobsTests
         await runner.MessageBoxReactiveCommand.Execute();
 
         Assert.Equal(CommunicatorMessage.DefaultMessage.TypeMessage, (await answer).TypeMessage);
-        await run;
+        await run.WaitAsync(TimeSpan.FromSeconds(60));
         await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
     }
 
