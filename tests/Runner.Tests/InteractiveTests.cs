@@ -24,20 +24,20 @@ public sealed class InteractiveTests
     {
         Locator.CurrentMutable.RegisterLazySingleton(() => new Interactive.Runner.MessageBox(), typeof(IMessage<MessageBox>));
         Locator.CurrentMutable.RegisterLazySingleton(() => new Interactive.Runner.InputBox(), typeof(IMessage<InputBox>));
-        var (runner, task) = await StartWithProject("Greet", new ScriptBuilder().WithScriptVariables("name", typeof(string))
+        var (runner, task) = await StartWithProject("Interview", new ScriptBuilder().WithScriptVariables("name", typeof(string))
             .WithStep<InputBox>().WithPropertyValue(nameof(InputBox.Title), "Name").WithPropertyValue(nameof(InputBox.Text), "Who runs me?")
                 .WithPropertyExpression(nameof(InputBox.Answer), "name")
             .WithStep<MessageBox>().WithPropertyExpression(nameof(MessageBox.Text), "\"Hello, \" + name").WithPropertyValue(nameof(MessageBox.Timeout), 30)
             .Build());
 
         var run = runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!).ToTask();
-        await WaitFor(() => task.TaskStatus == TaskStatus.Waiting && runner.IsChatVisibleProperty, "the input box waits in the chat");
-        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data == "Who runs me?"));
+        await WaitFor(() => task.TaskStatus == TaskStatus.Waiting && runner.IsChatVisibleProperty
+            && runner.ActiveChatViewModel!.Messages.Any(m => m.Message.AllContent.Any(c => c.Data == "Who runs me?")), "the input box waits in the chat");
 
         await runner.SendMessageToChatReactiveCommand.Execute("Ann");
 
-        await WaitFor(() => runner.IsVisibleMessageBoxButtonProperty && task.TaskStatus == TaskStatus.Waiting, "the message box waits for its button");
-        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data == "Hello, Ann"));
+        await WaitFor(() => runner.IsVisibleMessageBoxButtonProperty && task.TaskStatus == TaskStatus.Waiting
+            && runner.ActiveChatViewModel!.Messages.Any(m => m.Message.AllContent.Any(c => c.Data == "Hello, Ann")), "the message box waits for its button");
         await runner.MessageBoxReactiveCommand.Execute();
         await run;
         await WaitFor(() => task.TaskStatus == TaskStatus.Complete, "the run completes");
