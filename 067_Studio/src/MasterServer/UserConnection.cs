@@ -14,6 +14,7 @@ using Activities.Queues.Enums;
 using MasterApiVersions;
 using ObsaNex.MasterConnection.MasterConnectors;
 using ObsaNex.MasterConnection.QueueHost;
+using Runner.Core.Models;
 using VALVINOR.Master;
 using VALVINOR.Master.Data;
 using VALVINOR.Master.Enum;
@@ -295,45 +296,5 @@ namespace Studio.MasterServer
 	internal sealed class ProjectList
 	{
 		public List<ProjectInfo> Projects { get; set; }
-	}
-
-	/// <summary>A project as the Master's project API gives it.</summary>
-	internal sealed class ProjectInfo : IProjectInfo
-	{
-		public int Id { get; set; }
-
-		public string Name { get; set; }
-
-		public int ActiveVersionId { get; set; }
-
-		[JsonProperty(ItemConverterType = typeof(ConcreteConverter<ProjectVersionInfo>))]
-		public ImmutableArray<IProjectVersionInfo> ProjectVersions { get; set; } = ImmutableArray<IProjectVersionInfo>.Empty;
-	}
-
-	internal sealed class ProjectVersionInfo : IProjectVersionInfo
-	{
-		public int Id { get; set; }
-
-		public Version Version { get; set; }
-
-		public int FileSize { get; set; }
-
-		public bool IsActual { get; set; }
-
-		public DateTime? CreatedOn { get; set; }
-
-		public string CreatedBy { get; set; }
-
-		public DateTime? ModifiedOn { get; set; }
-
-		public string ModifiedBy { get; set; }
-	}
-
-	/// <summary>A downloaded project: its name and archive.</summary>
-	internal sealed class ProjectFileInfo : IProjectFileInfo
-	{
-		public string Name { get; set; }
-
-		public byte[] CompressedContent { get; set; }
 	}
 }
