@@ -235,10 +235,10 @@ const handlers = {
         const el = document.querySelector('[data-evvivio-call]');
         el.removeAttribute('data-evvivio-call');
         // The code is documented as a function of the element ("element => element.classList");
-        // a bare member ("classList") is read from the element.
+        // a statement ("element.focus();") is run as it stands; a bare member ("classList") is read from the element.
         let v;
         try { const f = new Function('element', 'return (' + member + ');')(el); v = typeof f === 'function' ? f(el) : f; }
-        catch { v = new Function('el', 'return el.' + member)(el); }
+        catch (e) { v = e instanceof SyntaxError ? new Function('element', member)(el) : new Function('el', 'return el.' + member)(el); }
         return v === undefined || v === null ? '' : typeof v === 'object' ? JSON.stringify(v) : String(v);
       }, [r.elementFunction]);
       return wrap(frameId, x.result);

@@ -9,7 +9,7 @@ namespace WebActivities.Tests;
 
 /// <summary>
 /// Debian's Chromium as a user would have it for the robot: a "chromium" on PATH (the real binary,
-/// headless, with the EVVIVIO extension and its own home), 059 installed and registered as that
+/// headless unless asked, with the EVVIVIO extension and its own home), 059 installed and registered as that
 /// home's native-messaging host, and a test page served on 127.0.0.1. Dispose ends the browsers
 /// the wrapper started and the page server.
 /// </summary>
@@ -35,7 +35,8 @@ public sealed class Chromium : IDisposable
 
     public string Url { get; }
 
-    public Chromium(string page)
+    /// <param name="headless">False shows the window on the X display, for the robot's real mouse.</param>
+    public Chromium(string page, bool headless = true)
     {
         var home = Directory.CreateDirectory(Path.Combine(_dir, "home")).FullName;
         Directory.CreateDirectory(PipeFolder);
@@ -49,7 +50,7 @@ public sealed class Chromium : IDisposable
             #!/bin/sh
             echo $$ >> '{_dir}/pids'
             export HOME='{home}'
-            exec /usr/lib/chromium/chromium --no-sandbox --headless=new --disable-gpu --no-first-run --no-default-browser-check --disable-background-networking --disable-component-update --disable-sync --user-data-dir='{home}/.config/chromium' --load-extension='{extension}' "$@"
+            exec /usr/lib/chromium/chromium --no-sandbox {(headless ? "--headless=new " : "")}--disable-gpu --no-first-run --no-default-browser-check --disable-background-networking --disable-component-update --disable-sync --user-data-dir='{home}/.config/chromium' --load-extension='{extension}' "$@"
             """);
         File.SetUnixFileMode(wrapper, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         var path = Environment.GetEnvironmentVariable("PATH") ?? "";
