@@ -434,6 +434,7 @@ namespace Studio
 			services.AddSingleton<IRunModeSetter>(scriptVariantEnvironment);
 			services.AddSingleton<IHighliter, ElementHighlighter>();
 			services.AddSingleton<IDebugHighliteInfo>(_ => settings);
+			services.AddSingleton<UI.Interfaces.IUiSettings>(_ => settings);
 			// Serves the App-owned instance, so notifications pushed through DI and the clipboard
 			// notifications share one manager.
 			services.AddSingleton<IStudioNotificationManager>(_ => StudioNotificationManager);

@@ -4,6 +4,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using VALVINOR.Core.ScriptEnvironment;
 using VALVINOR.Engine.Enums;
+using UI.Interfaces;
 
 namespace Studio.Settings
 {
@@ -27,10 +28,10 @@ namespace Studio.Settings
 
 	/// <summary>
 	/// Studio's user settings, kept as JSON in %LOCALAPPDATA%\EVVIVIO\Studio\settings.json. Default is the instance
-	/// TryLoad loaded (App registers it as IApplicationSettings and IDebugHighliteInfo); Save writes it and raises
+	/// TryLoad loaded (App registers it as IApplicationSettings, IDebugHighliteInfo and 068's IUiSettings); Save writes it and raises
 	/// SettingsUpdated.
 	/// </summary>
-	public sealed class ApplicationSettings : IApplicationSettings, IDebugHighliteInfo
+	public sealed class ApplicationSettings : IApplicationSettings, IDebugHighliteInfo, IUiSettings
 	{
 		private static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = true, Converters = { new JsonStringEnumConverter() } };
 
@@ -72,6 +73,8 @@ namespace Studio.Settings
 		public bool HideWindowWhenXPathCheckIsActive { get; set; }
 
 		public double CodeEditorFontScale { get; set; } = 1;
+
+		public double ScriptDocumentScale { get; set; } = 1;
 
 		public bool EnableHighliteOnDebug { get; set; }
 

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using ReactiveUI;
 using Studio.Project.Commands;
@@ -38,7 +39,7 @@ namespace Studio.ViewModels.ProjectScreen
 
 		public VariablesPanelViewModel VariablesPanelViewModel => _variablesPanelViewModel ??= new(this);
 
-		public LogPanelViewModel LogPanelViewModel => _logPanelViewModel ??= new();
+		public LogPanelViewModel LogPanelViewModel => _logPanelViewModel ??= new(ExecutionManager);
 	}
 }
 
@@ -292,8 +293,13 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 		}
 	}
 
-	/// <summary>The log panel's view model (the log view itself binds nothing of it yet).</summary>
+	/// <summary>The log panel: what the engine logs while a script runs, a line an entry as the project's log file has it.</summary>
 	public class LogPanelViewModel : ReactiveObject
 	{
+		public LogPanelViewModel(ExecutionManager executionManager) =>
+			executionManager.OnLog += (_, e) => RxApp.MainThreadScheduler.Schedule(() =>
+				Entries.Add($"{e.TimeStamp:yyyy-MM-dd HH:mm:ss} {e.Level} {e.FormattedMessage}"));
+
+		public ObservableCollection<string> Entries { get; } = new();
 	}
 }
