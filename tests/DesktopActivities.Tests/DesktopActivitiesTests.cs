@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing;
 using Activities.Desktop;
 using Activities.Desktop.Core;
@@ -7,6 +8,7 @@ using VALVINOR.Core.Base;
 
 namespace DesktopActivities.Tests;
 
+[Collection("X screen")]
 public class DesktopActivitiesTests
 {
     [X11Fact]
@@ -30,6 +32,34 @@ public class DesktopActivitiesTests
         Assert.Contains("X=340\nY=180\n", new XdoTool().Run("getmouselocation", "--shell"));
         using var shot = new Bitmap(file);
         Assert.Equal(new Size(1280, 1024), shot.Size);
+    }
+
+    [X11Fact]
+    public async Task ClicksAWindowAtAScreenPointAndLeavesTheUsersDevicesOn()
+    {
+        using var window = ImageActivitiesTests.Show(ImageActivitiesTests.Blocks(3), 700, 500);
+        try
+        {
+            var script = new ScriptBuilder()
+                .WithStep<ClickElement>().WithOption(0)
+                    .WithPropertyValue(nameof(ClickElement.CoordinateX), 710)
+                    .WithPropertyValue(nameof(ClickElement.CoordinateY), 520)
+                .Build();
+
+            var run = await RobotRun.RunAsync(script);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            var click = window.StandardOutput.ReadLineAsync();
+            Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
+            Assert.Equal("click 10 20", click.Result);
+            // xinput lists a disabled device as a floating slave.
+            var devices = Process.Start(new ProcessStartInfo("xinput", "list --short") { RedirectStandardOutput = true })!.StandardOutput.ReadToEnd();
+            Assert.Matches(@"Xvfb mouse\s+id=\d+\s+\[slave  pointer", devices);
+        }
+        finally
+        {
+            window.Kill();
+        }
     }
 
     [X11Fact]

@@ -23,10 +23,12 @@ public sealed class X11FactAttribute : FactAttribute
     }
 }
 
+/// <summary>Shares the one X screen and pointer with the other desktop tests, so they run one after another.</summary>
+[Collection("X screen")]
 public class ImageActivitiesTests
 {
     /// <summary>Coloured blocks from a seed, so each seed gives a picture found nowhere else.</summary>
-    private static byte[] Blocks(int seed)
+    internal static byte[] Blocks(int seed)
     {
         var random = new Random(seed);
         using var bitmap = new Bitmap(120, 90, PixelFormat.Format24bppRgb);
@@ -58,7 +60,7 @@ public class ImageActivitiesTests
     }
 
     /// <summary>Shows the picture at (x, y) in a Tk window (python3-tk) that prints each click on it.</summary>
-    private static Process Show(byte[] png, int x, int y)
+    internal static Process Show(byte[] png, int x, int y)
     {
         var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".png");
         File.WriteAllBytes(path, png);

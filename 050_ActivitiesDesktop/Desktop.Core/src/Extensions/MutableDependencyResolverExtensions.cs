@@ -7,7 +7,7 @@ using Splat;
 namespace Desktop.Core.Extensions;
 
 /// <summary>
-/// Registers the desktop back ends of this OS: user32 on Windows, xdotool (X11) elsewhere.
+/// Registers the desktop back ends of this OS: user32 on Windows, xdotool and xinput (X11) elsewhere.
 /// </summary>
 public static class MutableDependencyResolverExtensions
 {
@@ -18,10 +18,12 @@ public static class MutableDependencyResolverExtensions
         => OperatingSystem.IsWindows() ? resolver : resolver.RegisterLazySingletonAnd<IXdo>(() => new XdoTool());
 
     /// <summary>
-    /// Registers <see cref="IBlockInputProvider"/>; only Windows has one.
+    /// Registers <see cref="IBlockInputProvider"/>: user32 on Windows, xinput (X11) elsewhere.
     /// </summary>
     public static IMutableDependencyResolver RegisterBlockInputProvider(this IMutableDependencyResolver resolver)
-        => OperatingSystem.IsWindows() ? resolver.RegisterLazySingletonAnd<IBlockInputProvider>(() => new WindowsBlockInputProvider()) : resolver;
+        => resolver.RegisterLazySingletonAnd<IBlockInputProvider>(() => OperatingSystem.IsWindows()
+            ? new WindowsBlockInputProvider()
+            : new XinputBlockInputProvider());
 
     /// <summary>
     /// On Windows the emulator lets blocked input through while it types, so it takes the
