@@ -2266,6 +2266,24 @@ namespace Studio.LocalizationUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Project from Master.
+        /// </summary>
+        public static string FileCreationWindow_ImportProjectTabHeader {
+            get {
+                return ResourceManager.GetString("FileCreationWindow_ImportProjectTabHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Template from Master.
+        /// </summary>
+        public static string FileCreationWindow_ImportProjectTemplateTabHeader {
+            get {
+                return ResourceManager.GetString("FileCreationWindow_ImportProjectTemplateTabHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Loading templates..
         /// </summary>
         public static string FileCreationWindow_LoadingTemplates {
@@ -2280,6 +2298,15 @@ namespace Studio.LocalizationUI {
         public static string FileCreationWindow_Location {
             get {
                 return ResourceManager.GetString("FileCreationWindow_Location", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New project.
+        /// </summary>
+        public static string FileCreationWindow_NewProjectTabHeader {
+            get {
+                return ResourceManager.GetString("FileCreationWindow_NewProjectTabHeader", resourceCulture);
             }
         }
         

@@ -74,12 +74,12 @@ public partial class ActivityPanelView : ReactiveUserControl<ActivityPanelViewMo
             this.OneWayBind(ViewModel, vm => vm.SelectedPlatformFilter, v => v.SelectedPlatformFilterTextBlock.Text).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.ClearPlatformFilterCommand, v => v.SelectedPlatformFilterButton.Command).DisposeWith(d);
 
-            // Only double-clicks whose original element carries an ActivityTreeItemViewModel pass.
-            // Clicks on empty space or chrome are ignored.
+            // Only double-clicks whose original element carries an activity's ActivityTreeItemViewModel pass.
+            // Clicks on groups, empty space or chrome are ignored.
             this.UnhiddenActivitiesTreeView
                 .Events()
                 .MouseDoubleClick
-                .Where(args => (args.OriginalSource as FrameworkElement)?.DataContext is ActivityTreeItemViewModel)
+                .Where(args => (args.OriginalSource as FrameworkElement)?.DataContext is ActivityTreeItemViewModel { Activity: not null })
                 .Select(x =>
                 {
                     // The Where above guarantees that this cast succeeds.
@@ -92,7 +92,7 @@ public partial class ActivityPanelView : ReactiveUserControl<ActivityPanelViewMo
             this.HiddenActivitiesTreeView
                 .Events()
                 .MouseDoubleClick
-                .Where(args => (args.OriginalSource as FrameworkElement)?.DataContext is ActivityTreeItemViewModel)
+                .Where(args => (args.OriginalSource as FrameworkElement)?.DataContext is ActivityTreeItemViewModel { Activity: not null })
                 .Select(x =>
                 {
                     var item = (x.OriginalSource as FrameworkElement)!.DataContext as ActivityTreeItemViewModel;
@@ -105,11 +105,11 @@ public partial class ActivityPanelView : ReactiveUserControl<ActivityPanelViewMo
     
     /// <summary>
     /// The payload is built here rather than in StartDrag. Each drag makes a new step from the
-    /// activity, as a one-element array. Any other source item refuses the drag.
+    /// activity, as a one-element array. Any other source item (a group too) refuses the drag.
     /// </summary>
     public bool CanStartDrag(IDragInfo dragInfo)
     {
-        if (dragInfo.SourceItem is ActivityTreeItemViewModel treeItem)
+        if (dragInfo.SourceItem is ActivityTreeItemViewModel { Activity: not null } treeItem)
         {
             dragInfo.Effects = DragDropEffects.Copy;
             dragInfo.Data = new StepDragData(new AbstractStep[] { StepFactory.Create(treeItem.Activity) });
