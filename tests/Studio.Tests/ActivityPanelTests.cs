@@ -21,8 +21,6 @@ public sealed class ActivityPanelTests : IDisposable
     {
         // Studio keeps its recent files under LocalApplicationData.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("studio-appdata").FullName);
-        // ReactiveUI's WPF registrations need the Windows Desktop runtime, absent here; the core ones do for view models.
-        PlatformRegistrationManager.SetRegistrationNamespaces(RegistrationNamespace.None);
     }
 
     public void Dispose() => Directory.Delete(_dir, true);
