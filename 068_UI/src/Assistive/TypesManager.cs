@@ -4,13 +4,18 @@ using System.Windows.Markup;
 namespace UI.Assistive;
 
 /// <summary>
-/// The types offered in type pickers: the placeholder row that opens the type browser, and the types
-/// the user added through it.
+/// The types offered in type pickers: the placeholder row that opens the type browser, the common types
+/// (a new variable's Object among them, since a picker opens the browser only when switching from a shown type),
+/// and the types the user added through it.
 /// </summary>
 public static class TypesManager
 {
-    /// <summary>The placeholder row first, then the user's types in the order they were added.</summary>
-    public static ObservableCollection<TypeItem> Items { get; } = new() { Placeholders.NewItem };
+    /// <summary>The placeholder row first, the common types, then the user's types in the order they were added.</summary>
+    public static ObservableCollection<TypeItem> Items { get; } = new()
+    {
+        Placeholders.NewItem,
+        new(typeof(object)), new(typeof(string)), new(typeof(int)), new(typeof(long)), new(typeof(double)), new(typeof(bool)), new(typeof(DateTime))
+    };
 
     public static class Placeholders
     {
@@ -28,10 +33,10 @@ public static class TypesManager
     }
 }
 
-/// <summary>A type picker row: the type (null for the placeholder) and the name shown.</summary>
+/// <summary>A type picker row: the type (null for the placeholder, shown as "…") and the name shown.</summary>
 public sealed record TypeItem(Type? Type)
 {
-    public string? Title => Type?.Name;
+    public string Title => Type?.Name ?? "…";
 }
 
 /// <summary>XAML source of a type picker's rows: {assistive:TypesManagerBindable} gives TypesManager.Items.</summary>
