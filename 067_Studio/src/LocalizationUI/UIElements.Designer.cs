@@ -2311,6 +2311,15 @@ namespace Studio.LocalizationUI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to New script.
+        /// </summary>
+        public static string FileCreationWindow_NewScriptTabHeader {
+            get {
+                return ResourceManager.GetString("FileCreationWindow_NewScriptTabHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Not connected to Master..
         /// </summary>
         public static string FileCreationWindow_NotConnectedToMaster {
