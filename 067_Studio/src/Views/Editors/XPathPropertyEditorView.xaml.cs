@@ -162,12 +162,12 @@ public partial class XPathPropertyEditorView : ReactiveUserControl<XPathProperty
                     : UIElements.PropertyEditor_ToggleWindowHiding_NotChecked)
                 .BindTo(this, v => v.HideWindowToggleButton.ToolTip)
                 .DisposeWith(d);
-            // The icon geometries come from the application's resources. The Cast fails if either key
+            // The icon geometries come from this control's resources. The Cast fails if either key
             // holds something other than a Geometry.
             this.WhenAnyValue(v => v.HideWindowToggleButton.IsChecked)
                 .Select(isChecked => (isChecked.HasValue && isChecked.GetValueOrDefault())
-                    ? TryFindResource("EyeOffOutlineIconData")
-                    : TryFindResource("EyeOutlineIconData"))
+                    ? Resources["EyeOffOutlineIconData"]
+                    : Resources["EyeOutlineIconData"])
                 .Cast<Geometry>()
                 .BindTo(this, v => v.HideWindowIconPath.Data)
                 .DisposeWith(d);
