@@ -152,6 +152,37 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         await WaitFor(() => connection.Contact.Status != ConnectionStatus.Connected, "the Runner is disconnected");
     }
 
+    /// <summary>A newer Master version of a downloaded project, downloaded from the projects window, updates its task.</summary>
+    [Fact]
+    public async Task NewerVersionOfADownloadedProjectUpdatesItsTaskInsteadOfAddingOne()
+    {
+        var store = _master.Services.GetRequiredService<MasterStandIn.Store>();
+        var id = store.AddProject("Tally", "1.0.0", "tally"u8.ToArray());
+        var runner = StartRunner();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+        var (connection, _) = await AddConnection(runner, "Versions", _address, Password);
+        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        runner.ShowMasterProjectsInteraction.RegisterHandler(async ctx =>
+        {
+            await WaitFor(() => ctx.Input.ProjectsInfoListOutput.Any(x => x.Name == "Tally"), "the projects are listed");
+            await ctx.Input.ProjectsInfoListOutput.First(x => x.Name == "Tally").ReloadProjectCommand.Execute();
+            await WaitFor(() => ctx.Input.MasterProjectsFinalInfo.Any(x => x.Edited), "the project is downloaded");
+            ctx.SetOutput(ctx.Input);
+        });
+        MasterTaskContactViewModel[] Tasks() => runner.Contacts.OfType<MasterTaskContactViewModel>()
+            .Where(x => x.Contact.MasterConnectionGuid == connection.ContactGuid).ToArray();
+
+        await runner.OpenEvvivioMasterProjectsWindowReactiveCommand.Execute();
+        await WaitFor(() => Tasks().Length == 1, "the project is a task");
+        store.AddProjectVersion(id, "2.0.0", true, "tally 2"u8.ToArray());
+        await runner.OpenEvvivioMasterProjectsWindowReactiveCommand.Execute();
+
+        await WaitFor(() => Tasks().Any(x => x.Contact.Version.Contains("2.0.0")), "the task has the newer version");
+        Assert.Single(Tasks());
+    }
+
     private static async Task Rename<T>(EditContactViewModelBase<T> dialog, string name, IInteractionContext<T, T> ctx) where T : Runner.Core.Contacts.IContact
     {
         dialog.DisplayName = name;

@@ -68,9 +68,9 @@ public class ProjectInfoItemViewModel : ViewModelBase, IActivatableViewModel
 		_masterConnectionName = masterConnectionName;
 		DownloadStatus = status;
 		_runnerConnectionsService = Locator.Current.GetService<IRunnerConnectionsService>();
-		// A project counts as new while its status is at or below Queue in the enum order; after
-		// the first successful download it is no longer new.
-		_newProject = DownloadStatus <= ProjectDownloadStatus.Queue;
+		// A project counts as new only while it has no local copy; after the first successful
+		// download it is no longer new.
+		_newProject = DownloadStatus == ProjectDownloadStatus.NotDownloaded;
 		if (DownloadStatus == ProjectDownloadStatus.OutdatedVersion)
 		{
 			AdditionalInfoText = Resources.ProjectInfoItem_Additionallnfo_OutdatedVersion;
