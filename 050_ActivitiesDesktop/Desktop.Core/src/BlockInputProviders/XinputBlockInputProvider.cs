@@ -1,5 +1,5 @@
-using System.Diagnostics;
 using System.Text.RegularExpressions;
+using Desktop.Core.Services;
 
 namespace Desktop.Core.BlockInputProviders;
 
@@ -9,8 +9,6 @@ namespace Desktop.Core.BlockInputProviders;
 /// </summary>
 public sealed class XinputBlockInputProvider : IBlockInputProvider
 {
-    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
-
     // "⎜   ↳ Xvfb mouse    id=6    [slave  pointer  (2)]"; a disabled device is listed as a floating slave.
     private static readonly Regex UserDevice = new(@"^(?!.*XTEST).*\bid=(\d+)\s+\[slave\s+(pointer|keyboard)", RegexOptions.Multiline);
 
@@ -40,29 +38,7 @@ public sealed class XinputBlockInputProvider : IBlockInputProvider
         return new Reblocker(this, wasBlocked);
     }
 
-    private static string Run(params string[] arguments)
-    {
-        var startInfo = new ProcessStartInfo("xinput")
-        {
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            UseShellExecute = false
-        };
-        foreach (var argument in arguments)
-            startInfo.ArgumentList.Add(argument);
-
-        using var process = Process.Start(startInfo)!;
-        var output = process.StandardOutput.ReadToEndAsync();
-        var error = process.StandardError.ReadToEndAsync();
-        if (!process.WaitForExit(Timeout))
-        {
-            process.Kill();
-            throw new TimeoutException($"xinput {string.Join(' ', arguments)} did not end in {Timeout.TotalSeconds} s.");
-        }
-        if (process.ExitCode != 0)
-            throw new InvalidOperationException($"xinput {string.Join(' ', arguments)} failed ({process.ExitCode}): {error.Result.Trim()}");
-        return output.Result;
-    }
+    private static string Run(params string[] arguments) => XdoTool.RunProgram("xinput", arguments);
 
     private sealed class Reblocker(XinputBlockInputProvider provider, bool block) : IDisposable
     {

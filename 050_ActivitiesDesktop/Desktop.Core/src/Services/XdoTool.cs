@@ -9,9 +9,12 @@ public sealed class XdoTool : IXdo
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
 
-    public string Run(params string[] arguments)
+    public string Run(params string[] arguments) => RunProgram("xdotool", arguments);
+
+    /// <summary>Runs a program found on PATH for at most 10 s; its output, or an exception with its error output.</summary>
+    internal static string RunProgram(string program, string[] arguments)
     {
-        var startInfo = new ProcessStartInfo("xdotool")
+        var startInfo = new ProcessStartInfo(program)
         {
             RedirectStandardOutput = true,
             RedirectStandardError = true,
@@ -26,10 +29,10 @@ public sealed class XdoTool : IXdo
         if (!process.WaitForExit(Timeout))
         {
             process.Kill();
-            throw new TimeoutException($"xdotool {string.Join(' ', arguments)} did not end in {Timeout.TotalSeconds} s.");
+            throw new TimeoutException($"{program} {string.Join(' ', arguments)} did not end in {Timeout.TotalSeconds} s.");
         }
         if (process.ExitCode != 0)
-            throw new InvalidOperationException($"xdotool {string.Join(' ', arguments)} failed ({process.ExitCode}): {error.Result.Trim()}");
+            throw new InvalidOperationException($"{program} {string.Join(' ', arguments)} failed ({process.ExitCode}): {error.Result.Trim()}");
         return output.Result;
     }
 }
