@@ -15,17 +15,16 @@ namespace Activities.Desktop
     [PlatformCompatibility(VALVINOR.Enums.PlatformCompatibilityTypes.Simulator)]
     public sealed class BlockMouseAndKeyboard : DesktopUIBaseActivity, IResettableActivity
     {
-        /// <summary>
-        /// Falls back to the Windows provider when none is injected, so this field is never null.
-        /// </summary>
-        private readonly IBlockInputProvider _provider;
         private bool _isStarted;
 
         public BlockMouseAndKeyboard() : this(null) { }
 
+        /// <summary>
+        /// Without a provider the base class's BlockInputProvider is the registered one, the same
+        /// that child steps unblock around their own input.
+        /// </summary>
         public BlockMouseAndKeyboard(IBlockInputProvider provider) : base(provider)
         {
-            _provider = provider ?? new WindowsBlockInputProvider();
         }
 
         public override void Execute(int? optionID)
@@ -34,7 +33,7 @@ namespace Activities.Desktop
             // before the child steps.
             if (!_isStarted)
             {
-                _provider.Block();
+                BlockInputProvider.Block();
             }
         }
 
@@ -62,7 +61,7 @@ namespace Activities.Desktop
         public void Reset()
         {
             _isStarted = false;
-            _provider.UnBlock();
+            BlockInputProvider.UnBlock();
         }
     }
 }

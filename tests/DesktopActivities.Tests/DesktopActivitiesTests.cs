@@ -63,6 +63,23 @@ public class DesktopActivitiesTests
     }
 
     [X11Fact]
+    public async Task BlockMouseAndKeyboardRunsItsChildWithTheUsersMouseOffThenOn()
+    {
+        var script = new ScriptBuilder()
+            .WithStep<BlockMouseAndKeyboard>().Do(child => child
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
+                    "System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(\"xinput\", \"list --short\") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd()"))
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Matches(@"Xvfb mouse\s+id=\d+\s+\[floating slave", Assert.Single(run.Log));
+        var devices = Process.Start(new ProcessStartInfo("xinput", "list --short") { RedirectStandardOutput = true })!.StandardOutput.ReadToEnd();
+        Assert.Matches(@"Xvfb mouse\s+id=\d+\s+\[slave  pointer", devices);
+    }
+
+    [X11Fact]
     public async Task ClickingAWindowThatIsNotThereEndsInElementNotFound()
     {
         var script = new ScriptBuilder()
