@@ -405,7 +405,11 @@ public class CoreBrowser : global::Web.Core.Browsers.Chromium.ChromiumBrowser
         using var defaultCancel = CreateDefaultTimeoutTokenSource();
 
         var createTabFunction = new CreateTabFunction(webHostMessageService.GetInstanceId(), TabId, Timeout_ms);
-        await webHostMessageService.SendMessageAndWaitAsync(createTabFunction.ToJsonString(), defaultCancel.Token);
+        var result = await webHostMessageService.SendMessageAndWaitAsync(createTabFunction.ToJsonString(), defaultCancel.Token);
+
+        // The new tab becomes the one later requests address.
+        if (result["tabId"].TryGetInt32(out int tabId))
+            TabId = tabId;
     }
 
     public override void SwitchToTab(string tabTitle) =>

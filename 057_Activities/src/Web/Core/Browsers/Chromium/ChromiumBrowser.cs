@@ -629,7 +629,8 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		SendWithResponse(new CreateTabFunction(CurrentPipeName, TabId, 15000))["message"].ToString();
+		// The new tab becomes the one later requests address.
+		TabId = int.Parse(SendWithResponse(new CreateTabFunction(CurrentPipeName, TabId, 15000))["tabId"].ToString());
 	}
 
 	public override void SwitchToTab(string tabTitle)
