@@ -56,11 +56,12 @@ namespace Activities.Web
                 throw new InvalidOperationException();
             }
             OutputFilePath = FilePath;
-            // When the parent folder is missing, FilePath itself is created as a directory; a path
-            // with no extension is then treated as a folder to save into.
-            if (!Directory.Exists(System.IO.Path.GetDirectoryName(FilePath)))
+            // The folder the file goes into is created when missing: FilePath itself when it has no
+            // extension (a folder to save into, see below), otherwise its parent.
+            var folder = string.IsNullOrEmpty(System.IO.Path.GetExtension(FilePath)) ? FilePath : System.IO.Path.GetDirectoryName(FilePath);
+            if (!string.IsNullOrEmpty(folder))
             {
-                Directory.CreateDirectory(FilePath);
+                Directory.CreateDirectory(folder);
             }
             var handler = _handlerLazy.Value;
             using (var client = new HttpClient(handler, false))

@@ -81,6 +81,22 @@ public sealed class WebActivitiesTests : IDisposable
     }
 
     [Fact]
+    public async Task SaveFileByLinkCreatesTheFolderTheFileGoesInto()
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory("save").FullName, "new", "orders.html");
+        var script = new ScriptBuilder()
+            .WithStep<SaveFileByLink>()
+                .WithPropertyValue(nameof(SaveFileByLink.Link), _chromium.Url + "orders.html")
+                .WithPropertyValue(nameof(SaveFileByLink.FilePath), file)
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(Page, File.ReadAllText(file));
+    }
+
+    [Fact]
     public async Task ClickOnMissingElementEndsInElementNotFound()
     {
         var script = new ScriptBuilder()
