@@ -143,11 +143,56 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task FlowchartDecisionLoopingBackRunsTheLoop()
+        {
+            // Without comments the loop's target is the first step the converter adds for it.
+            var run = await ConvertAndRunAsync(@"
+  <Flowchart>
+    <Flowchart.Variables>
+      <Variable x:TypeArguments=""x:Int32"" Name=""n"" Default=""0"" />
+      <Variable x:TypeArguments=""x:Int32"" Name=""done"" Default=""0"" />
+    </Flowchart.Variables>
+    <Flowchart.StartNode><x:Reference>__ReferenceID0</x:Reference></Flowchart.StartNode>
+    <FlowStep x:Name=""__ReferenceID0"">
+      <Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[n]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[n + 1]</InArgument></Assign.Value></Assign>
+      <FlowStep.Next>
+        <FlowDecision x:Name=""__ReferenceID1"" Condition=""[n &lt; 5]"">
+          <FlowDecision.True><x:Reference>__ReferenceID0</x:Reference></FlowDecision.True>
+          <FlowDecision.False>
+            <FlowStep x:Name=""__ReferenceID2"">
+              <Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[done]</OutArgument></Assign.To>
+                <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[n * 10]</InArgument></Assign.Value></Assign>
+            </FlowStep>
+          </FlowDecision.False>
+        </FlowDecision>
+      </FlowStep.Next>
+    </FlowStep>
+  </Flowchart>
+</Activity>", false);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("5", "50"), (run.Variables["n"], run.Variables["done"]));
+        }
+
+        [Fact]
         public async Task FolderWithoutProjectJsonFails()
         {
             var error = await Assert.ThrowsAsync<FileNotFoundException>(() =>
                 UIPathParser.ParseFromFileAsync(_root, new UIPathParsingSettings(null, ExpressionLanguage.CSharp, false)));
             Assert.Equal(Path.Combine(_root, "project.json"), error.FileName);
+        }
+
+        /// <summary>Converts a one-file project as 040 does and runs its main script as a robot.</summary>
+        private async Task<RobotRun> ConvertAndRunAsync(string mainXaml, bool addComments)
+        {
+            File.WriteAllText(Path.Combine(_root, "project.json"), @"{""name"":""Run"",""description"":"""",""schemaVersion"":""4.0"",""main"":""Main.xaml""}");
+            File.WriteAllText(Path.Combine(_root, "Main.xaml"), string.Format(Head, "Main") + mainXaml);
+            var parsed = await UIPathParser.ParseFromFileAsync(Path.Combine(_root, "project.json"),
+                new UIPathParsingSettings(null, ExpressionLanguage.CSharp, false));
+            var target = Path.Combine(_root, "out");
+            EVVIVIOConverter.ConvertInDirectory(target, new ConverterSettings(parsed, null, addComments, false));
+            return await RobotRun.RunAsync(new FileSaver(Path.Combine(target, "Main.evvivio")).ReadScript(out _));
         }
 
         private static string Expression(ExecutableStep step, string property) =>

@@ -62,9 +62,10 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 {
                     int currentStepCounter= scriptBuilder.GetCount();
                     EVVIVIOConverter.ConvertStep(scriptBuilder, flowStep.ActivityContainer, settings);
-                    // The id is looked up at the count taken before ConvertStep plus one. For
-                    // example, with 4 steps before the call, the id of step 5 is recorded.
-                    stepId.TryAdd(flowStep.Id, scriptBuilder.GetIdstebByCount(currentStepCounter+1));
+                    // The id is looked up at the count taken before ConvertStep, which is the index
+                    // of the first step it added. For example, with 4 steps before the call, the id
+                    // of step 5 is recorded.
+                    stepId.TryAdd(flowStep.Id, scriptBuilder.GetIdstebByCount(currentStepCounter));
                     
 
 
@@ -125,13 +126,14 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             if(currentNode is UIPathFlowDecision decision)
             {
                 // If only one target of the decision was already visited, that target is a loop
-                // back. The decision then just continues with the other target as NextStep, and no
-                // branch children are built for it.
+                // back. It becomes that branch's only child, so the emitter writes a GoToStep to
+                // it, and the decision continues with the other target as NextStep.
                 if (!usedId.Contains(decision.TrueNodeId) || !usedId.Contains(decision.FalseNodeId))
                 {
                     if (usedId.Contains(decision.TrueNodeId))
                     {
                         var current = nodes.FlowNodes.First(x => x.Id == decision.TrueNodeId);
+                        decision.TrueChildren.Add(current);
                         decision.NextStep = decision.FalseNodeId;
                         return;
                     }
@@ -139,6 +141,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     if (usedId.Contains(decision.FalseNodeId))
                     {
                         var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
+                        decision.FalseChildren.Add(current);
                         decision.NextStep = decision.TrueNodeId;
                         return;
                     }
@@ -553,9 +556,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
                         int counter = x.GetCount();
                         EVVIVIOConverter.ConvertStep(x, falseStep.ActivityContainer, settings);
-                        // In the else branch the id is looked up at counter plus one, as in the
-                        // top-level loop.
-                        stepId.TryAdd(falseStep.Id, x.GetIdstebByCount(counter+1));
+                        stepId.TryAdd(falseStep.Id, x.GetIdstebByCount(counter));
                     }
                     else if (falseA is UIPathFlowDecision falseDecision)
                     {
