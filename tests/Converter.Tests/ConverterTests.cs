@@ -176,6 +176,22 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task PlainStringAndBooleanDefaultsAreLiterals()
+        {
+            var run = await ConvertAndRunAsync(@"
+  <Sequence>
+    <Sequence.Variables>
+      <Variable x:TypeArguments=""x:String"" Name=""text"" Default=""hello"" />
+      <Variable x:TypeArguments=""x:Boolean"" Name=""flag"" Default=""True"" />
+    </Sequence.Variables>
+  </Sequence>
+</Activity>", true);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("hello", "True"), (run.Variables["text"], run.Variables["flag"]));
+        }
+
+        [Fact]
         public async Task FolderWithoutProjectJsonFails()
         {
             var error = await Assert.ThrowsAsync<FileNotFoundException>(() =>

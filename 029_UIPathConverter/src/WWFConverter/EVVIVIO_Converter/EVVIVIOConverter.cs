@@ -429,10 +429,15 @@ namespace WWFConverter.EVVIVIO_Converter
                 }
                 else {
                     var value = variable.DefaultValue;
-                    // A VB bracketed expression such as "[x + 1]" becomes "x + 1"; a value with
-                    // only one bracket is kept as is.
+                    // A VB bracketed expression such as "[x + 1]" becomes "x + 1". Any other text
+                    // is a literal: a String one becomes a verbatim string, a Boolean one true or
+                    // false; literals of other types are kept as they are.
                     if (value.StartsWith('[') && value.EndsWith(']'))
                         value = value.Remove(value.Length - 1, 1).Remove(0, 1);
+                    else if (variable.GetActualType() == typeof(string))
+                        value = @"@""" + value.Replace("\"", "\"\"") + @"""";
+                    else if (variable.GetActualType() == typeof(bool))
+                        value = value.ToLowerInvariant();
                     scriptBuilder
                         .WithStep<Assign>()
                         .SetName(name)
