@@ -1,17 +1,13 @@
 using System;
-using System.IO;
-using System.IO.Compression;
-using System.Linq;
-using System.Xml.Linq;
+using Activities.Office.Excel.Helpers;
 using Activities.Office.Excel.Properties;
 using VALVINOR.Core.Attributes;
 
 namespace Activities.Office.Excel
 {
     /// <summary>
-    /// Renames a sheet by editing the workbook XML inside the zip package directly, so it only
-    /// works on zip-based workbooks that contain the workbook part; any other file fails when the
-    /// archive is opened.
+    /// Renames a sheet in the workbook and writes the book back to its file only when the book asks
+    /// to be saved.
     /// </summary>
     [LocalizableScreenName("Excel_RenameSheet_ScreenName", typeof(ExcelCellProperties.Properties.Resources))]
     [LocalizableDescription("Excel_RenameSheet_Description", typeof(ExcelCellProperties.Properties.Resources))]
@@ -20,10 +16,6 @@ namespace Activities.Office.Excel
     [PathIndex(new[] { 60, 20, 10, 60 })]
     public class RenameSheet : ExcelActivityBase
     {
-        private const string XmlNameWorkbook = "xl/workbook.xml";
-        private const string XmlNameSheet = "sheet";
-        private const string XmlNameTagSheetName = "name";
-
         /// <summary>
         /// Sheet old name.
         /// </summary>
@@ -43,34 +35,27 @@ namespace Activities.Office.Excel
         /// <inheritdoc />
         public override void Execute(int? optionID)
         {
-            // The file is opened for read and write because the zip archive is updated in place;
-            // disposal of the archive at the end of the method writes the changes back.
-            using var excelFileZip = File.Open(FileName.PathToBook, System.IO.FileMode.Open);
-            using var archive = new ZipArchive(excelFileZip, ZipArchiveMode.Update);
-            using Stream stream = (archive.GetEntry(XmlNameWorkbook) ?? throw new InvalidOperationException(Resources.Excel_RenameSheet_IncorrectFormat)).Open();
-            var doc = XDocument.Load(stream);
+            var workbook = FileName.GetNpoiWorkbook(false);
             // The new name is checked first so that a rename never produces two sheets with the
-            // same name; renaming a sheet to its own current name also fails here.
-            if (doc.Descendants().FirstOrDefault(e => e.Name.LocalName == XmlNameSheet && e.Attribute(XmlNameTagSheetName)?.Value == NewName) != null)
+            // same name; renaming a sheet to its own current name also fails here. NPOI compares
+            // sheet names ignoring case.
+            if (workbook.GetSheetIndex(NewName) >= 0)
             {
                 throw new InvalidOperationException(Resources.Exception_WorksheetAlreadyExists);
             }
 
-            // Only the first sheet element whose name matches the old name exactly is renamed; the
-            // comparison is case-sensitive.
-            XElement findedSheet = doc.Descendants().Elements().Where(x => x.Name.LocalName == XmlNameSheet).FirstOrDefault(e => e.Attribute(XmlNameTagSheetName)?.Value == OldName);
-            if (findedSheet == null)
+            int index = workbook.GetSheetIndex(OldName);
+            if (index < 0)
             {
                 throw new InvalidOperationException(string.Format(Resources.Excel_NoSheetError, (string)OldName));
             }
 
-            // Only the name attribute changes, so relationship ids and sheet ids keep pointing at
-            // the same sheet part.
-            findedSheet.Attribute(XmlNameTagSheetName).Value = NewName;
-            // The entry stream is truncated before saving, otherwise a shorter document would
-            // leave old bytes at the end and corrupt the XML.
-            stream.SetLength(0);
-            doc.Save(stream);
+            workbook.SetSheetName(index, NewName);
+            // Without a save the sheet is renamed only in the in-memory workbook.
+            if (FileName.NeedSaveAfterWork)
+            {
+                ExcelHelper.WriteWorkbookToFile(workbook, FileName.PathToBook);
+            }
         }
 
         /// <inheritdoc />

@@ -65,6 +65,30 @@ public class NpoiExcelTests
     }
 
     [Fact]
+    public async Task RenameOnAnOpenWorkbookIsKeptAtClose()
+    {
+        var path = Book.Create();
+        var script = new ScriptBuilder()
+            .WithScriptVariables("wb", typeof(CommonExcelWorkbook))
+            .WithStep<OpenWorkbook>()
+                .WithPropertyValue(nameof(OpenWorkbook.PathToFile), path)
+                .WithPropertyExpression(nameof(OpenWorkbook.Workbook), "wb")
+            .WithStep<RenameSheet>()
+                .WithPropertyExpression(nameof(RenameSheet.FileName), "wb")
+                .WithPropertyValue(nameof(RenameSheet.OldName), "Data")
+                .WithPropertyValue(nameof(RenameSheet.NewName), "Stock")
+            .WithStep<CloseWorkbook>().WithPropertyExpression(nameof(CloseWorkbook.Workbook), "wb")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        using var book = Book.Open(path);
+        Assert.Equal(new[] { "Stock", "Out" }, book.Worksheets.Select(s => s.Name));
+        Assert.Equal("plum", book.Worksheet("Stock").Cell("A4").GetString());
+    }
+
+    [Fact]
     public async Task MissingSheetIsReported()
     {
         var script = new ScriptBuilder()
