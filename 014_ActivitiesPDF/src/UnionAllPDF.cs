@@ -63,9 +63,9 @@ namespace Activities.PDF
 
         public override void Execute(int? optionID)
         {
-            // Both files are opened in import mode so that pages from the second document can be
-            // inserted into the first.
-            PdfDocument firstDoc = PdfReader.Open(FirstPath, PdfDocumentOpenMode.Import);
+            // The first file is opened for modifying, so that it takes and saves the pages; the
+            // second in import mode, so that its pages can be inserted into the first.
+            PdfDocument firstDoc = PdfReader.Open(FirstPath, PdfDocumentOpenMode.Modify);
             PdfDocument secondDoc = PdfReader.Open(SecondPath, PdfDocumentOpenMode.Import);
 
             // The output path is resolved before any index checks, so an extensionless ResultPath

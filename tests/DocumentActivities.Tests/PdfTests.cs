@@ -66,6 +66,24 @@ public class PdfTests
     }
 
     [Fact]
+    public async Task UnionInsertsTheSecondDocumentsPagesAndSavesTheResult()
+    {
+        var resultPath = System.IO.Path.Combine(Directory.CreateTempSubdirectory().FullName, "joined.pdf");
+        var builder = new ScriptBuilder()
+            .WithScriptVariables("all", typeof(string))
+            .WithStep<UnionAllPDF>()
+                .WithPropertyValue(nameof(UnionAllPDF.FirstPath), WritePdf("First one", "First two"))
+                .WithPropertyValue(nameof(UnionAllPDF.FirstIndex), 2)
+                .WithPropertyValue(nameof(UnionAllPDF.SecondPath), WritePdf("Second one", "Second two"))
+                .WithPropertyValue(nameof(UnionAllPDF.ResultPath), resultPath);
+
+        var run = await RobotRun.RunAsync(ReadPage(builder, resultPath, 0, "all").Build());
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(string.Concat(new[] { "First one", "Second one", "Second two", "First two" }.Select(p => p + Environment.NewLine)), run.Variables["all"]);
+    }
+
+    [Fact]
     public async Task PageIndexPastTheEndIsReported()
     {
         var run = await RobotRun.RunAsync(ReadPage(new ScriptBuilder().WithScriptVariables("page", typeof(string)), WritePdf("Only page"), 2, "page").Build());
