@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using VALVINOR.Core;
@@ -111,7 +112,7 @@ namespace Activities.DataBaseSQL
                             var bulkService = Connection.GetBulkService();
                             if (bulkService == null)
                                 throw new InvalidOperationException("No Bulk object for this provider");
-                            bulkService.InsertTable(DataTable, DataBaseTableName, BulkTableInsertTimeout);
+                            bulkService.InsertTable(DataTable, BuildTableFullName(), BulkTableInsertTimeout);
                             // When the first row holds headers it is counted out of the total,
                             // matching the chunked path, which skips row 0 in that case.
                             AffectedRows = TableWithHeaders ? DataTable.Rows.Count - 1 : DataTable.Rows.Count;
@@ -168,10 +169,10 @@ namespace Activities.DataBaseSQL
                     dateWithTimeAndDotsCondition = DateTime.TryParse(cell, out DateTime dt);
                     if (dateWithTimeAndDotsCondition)
                     {
-                        // A parsed date is written again in the current culture's default format;
-                        // for Oracle it is wrapped in TO_DATE using the DD.MM.YYYY HH24:MI:SS
-                        // mask.
-                        cell = dt.ToString();
+                        // A parsed date is written again in one invariant form, whatever the
+                        // culture; for Oracle it is wrapped in TO_DATE using the matching
+                        // YYYY-MM-DD HH24:MI:SS mask.
+                        cell = dt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                         if (isOracleConnection)
                             sb.Append("TO_DATE(");
                     }
@@ -185,7 +186,7 @@ namespace Activities.DataBaseSQL
 
                 sb.Append('\'').Append(cell).Append('\'');
                 if (isOracleConnection && dateWithTimeAndDotsCondition)
-                    sb.Append(",'DD.MM.YYYY HH24:MI:SS')");
+                    sb.Append(",'YYYY-MM-DD HH24:MI:SS')");
 
                 if (c < DataTable.Columns.Count - 1)
                     sb.Append(',');
