@@ -34,7 +34,7 @@ namespace Activities.Queues
         [LocalizableScreenName("QueueAttachmentActivity_NewAttachmentId_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("QueueAttachmentActivity_NewAttachmentId_Description", typeof(Properties.Resources))]
         [IsOut]
-        private string NewAttachmentId { get; set; }
+        public string NewAttachmentId { get; set; }
 
         //======================================================
 
@@ -46,8 +46,6 @@ namespace Activities.Queues
             if (MasterConnection.GlobalConnection == null)
                 throw new NotConnectedToMasterException();
 
-            // The result lands in a private property, so it is set here but is not reachable as a
-            // public member.
             NewAttachmentId = MasterConnection.GlobalConnection.SetAttachAnAttachment(ID, AttachmentId, CancellationToken).Result;
         }
 

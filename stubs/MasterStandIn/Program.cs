@@ -152,6 +152,11 @@ public static class StandInServer
             store.Change(itemId, i => (i.Status, i.PostponeDate, i.Priority) = (0, postponeDate.ToUniversalTime(), priority ?? i.Priority)));
         api.MapGet("/Queues/GetQueueItemStatus", (int id) =>
             store.QueueItems.TryGetValue(id, out var i) ? Results.Text(i.Status.ToString()) : Results.Text("Queue item not found.", statusCode: 404));
+        // Drafts (054's PushElement with a form) wait outside the queue until moved to New; the filter
+        // lists a queue's items as 054's GetElementsByFilter asks for them.
+        api.MapPost("/Queues/PushDraft", (JsonElement body) => Results.Json(store.PushDraft(body)));
+        api.MapPost("/Queues/ChangeElementStatusFromDraftToNew", (JsonElement body) => store.DraftToNew(body));
+        api.MapGet("/Queues/GetQueueItemsByFilters", (HttpRequest request) => Results.Json(store.Filter(request.Query)));
 
         // IDP: a document sent to a process is read at once; its result and a template recognition
         // both describe the file received (name, size, SHA-256, and "name: value" text lines as fields).

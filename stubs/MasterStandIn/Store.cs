@@ -214,6 +214,55 @@ public class Store
         return Results.Ok();
     }
 
+    /// <summary>Status names as filters send them (VALVINOR.Master.Enum.QueueItemStatus, lower case), by number; Draft comes after them.</summary>
+    public static readonly string[] StatusNames = { "new", "processing", "processed", "failed", "canceled", "timedout", "retried", "draft" };
+    public const int Draft = 7;
+
+    public QueueEntry PushDraft(JsonElement body)
+    {
+        var item = Push(body);
+        item.Status = Draft;
+        return item;
+    }
+
+    /// <summary>Moves a draft to New; the field values sent, if any, become its input data.</summary>
+    public IResult DraftToNew(JsonElement body)
+    {
+        if (!int.TryParse(Get(body, "QueueItemId"), out var id) || !QueueItems.TryGetValue(id, out var item))
+            return Results.Text("Queue item not found.", statusCode: 404);
+        lock (QueueItems)
+        {
+            if (item.Status != Draft)
+                return Results.Text("Queue item is not a draft.", statusCode: 400);
+            item.Status = 0;
+            if (Prop(body, "Data") is { ValueKind: JsonValueKind.Object } data)
+                item.InputData = data.GetRawText();
+        }
+        return Results.Ok();
+    }
+
+    /// <summary>
+    /// A queue's items, oldest first, matching the filters given (empty ones are left out): statuses
+    /// (names, comma-separated), creation period (UTC), priority, reference (whole or its start),
+    /// comment and error comment; then skipItems are skipped and at most maxItems returned.
+    /// </summary>
+    public List<QueueEntry> Filter(IQueryCollection query)
+    {
+        string? Q(string name) => query[name].FirstOrDefault() is { Length: > 0 } v ? v : null;
+        DateTime? Date(string name) => Q(name) is { } v
+            ? DateTime.Parse(v, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal)
+            : null;
+        var statuses = Q("statuses")?.Split(',').Select(s => Array.IndexOf(StatusNames, s.Trim().ToLowerInvariant())).ToList();
+        var (from, to, priority, reference) = (Date("creationStartDate"), Date("creationEndDate"), Q("priority"), Q("reference"));
+        var startsWith = Q("useReferenceStartsWith") is { } b && bool.Parse(b);
+        lock (QueueItems)
+            return QueueItems.Values.Where(i => i.QueueName == Q("queueName") && (statuses == null || statuses.Contains(i.Status))
+                    && !(i.CreationTime < from) && !(i.CreationTime > to) && (priority == null || i.Priority == int.Parse(priority))
+                    && (reference == null || (startsWith ? i.Reference?.StartsWith(reference) == true : i.Reference == reference))
+                    && (Q("comment") is not { } comment || i.Comment == comment) && (Q("errorComment") is not { } error || i.ErrorComment == error))
+                .OrderBy(i => i.Id).Skip(int.Parse(Q("skipItems") ?? "0")).Take(int.Parse(Q("maxItems") ?? "100")).ToList();
+    }
+
     public AttachmentEntry AddAttachment(int itemId, string name, byte[] content)
     {
         var attachment = new AttachmentEntry(Interlocked.Increment(ref _nextAttachmentId), itemId, name, content);

@@ -118,6 +118,41 @@ public sealed class RobotRunAgainstMasterTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ScriptPushesDraftMovesItToNewFindsItByFilterAndAttachesAFileAgain()
+    {
+        await ConnectAsync();
+        var file = Path.Combine(_dir, "form.txt");
+        await File.WriteAllTextAsync(file, "form 1");
+        const string dictionary = "new System.Collections.Generic.Dictionary<string, object>";
+        var script = new ScriptBuilder()
+            .WithScriptVariables("id", typeof(string)).WithScriptVariables("items", typeof(List<QueueItemData>))
+            .WithScriptVariables("attachmentId", typeof(string)).WithScriptVariables("newId", typeof(string))
+            .WithStep<PushElement>().WithOption(1).WithPropertyValue(nameof(PushElement.QueueName), "forms")
+                .WithPropertyExpression(nameof(PushElement.FormField),
+                    "new VALVINOR.Master.FormModels.FormFieldModel { CollectionOfVariables = { new VALVINOR.Master.FormModels.FormFieldVariable { Id = \"amount\", Value = \"\" } } }")
+                .WithPropertyExpression(nameof(PushElement.InputData), dictionary + " { [\"amount\"] = 120 }").WithPropertyExpression(nameof(PushElement.ID), "id")
+            .WithStep<ChangeElementStatusFromDraftToNewActivity>().WithPropertyExpression(nameof(ChangeElementStatusFromDraftToNewActivity.Id), "id")
+                .WithPropertyExpression(nameof(ChangeElementStatusFromDraftToNewActivity.InputData), dictionary + " { [\"amount\"] = 125 }")
+            .WithStep<GetElementsByFilter>().WithPropertyValue(nameof(GetElementsByFilter.QueueName), "forms")
+                .WithPropertyExpression(nameof(GetElementsByFilter.Result), "items")
+            .WithStep<AddAnAttachment>().WithPropertyExpression(nameof(AddAnAttachment.ID), "id")
+                .WithPropertyValue(nameof(AddAnAttachment.FilePath), file).WithPropertyExpression(nameof(AddAnAttachment.AttachmentId), "attachmentId")
+            .WithStep<AttachAnAttachment>().WithPropertyExpression(nameof(AttachAnAttachment.ID), "id")
+                .WithPropertyExpression(nameof(AttachAnAttachment.AttachmentId), "attachmentId")
+                .WithPropertyExpression(nameof(AttachAnAttachment.NewAttachmentId), "newId")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
+                "string.Join(\";\", items.Select(i => i.Id + \"|\" + i.Data + \"|\" + i.InputData))")
+            .Build();
+
+        var variables = await RunAsync(script);
+
+        Assert.Equal(new[] { variables["id"] + "|{\"CollectionOfVariables\":[{\"Id\":\"amount\",\"Value\":120}]}|{\"amount\":125}" }, _log);
+        var store = _master.Services.GetRequiredService<MasterStandIn.Store>();
+        Assert.Equal(new[] { variables["attachmentId"], variables["newId"] },
+            store.Attachments.Values.Where(a => a.ItemId == int.Parse(variables["id"])).OrderBy(a => a.Id).Select(a => a.Id.ToString()));
+    }
+
+    [Fact]
     public async Task ScriptSendsDocumentToIdpAndReadsResultComputedFromIt()
     {
         await ConnectAsync();
