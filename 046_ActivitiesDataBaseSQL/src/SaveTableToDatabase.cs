@@ -169,10 +169,10 @@ namespace Activities.DataBaseSQL
                     dateWithTimeAndDotsCondition = DateTime.TryParse(cell, out DateTime dt);
                     if (dateWithTimeAndDotsCondition)
                     {
-                        // A parsed date is written again in one invariant form, whatever the
-                        // culture; for Oracle it is wrapped in TO_DATE using the matching
-                        // YYYY-MM-DD HH24:MI:SS mask.
-                        cell = dt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                        // A parsed date is written again in a fixed form, whatever the culture;
+                        // for Oracle it is wrapped in TO_DATE using the DD.MM.YYYY HH24:MI:SS
+                        // mask.
+                        cell = dt.ToString(isOracleConnection ? "dd.MM.yyyy HH:mm:ss" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                         if (isOracleConnection)
                             sb.Append("TO_DATE(");
                     }
@@ -186,7 +186,7 @@ namespace Activities.DataBaseSQL
 
                 sb.Append('\'').Append(cell).Append('\'');
                 if (isOracleConnection && dateWithTimeAndDotsCondition)
-                    sb.Append(",'YYYY-MM-DD HH24:MI:SS')");
+                    sb.Append(",'DD.MM.YYYY HH24:MI:SS')");
 
                 if (c < DataTable.Columns.Count - 1)
                     sb.Append(',');
