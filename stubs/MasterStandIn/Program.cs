@@ -2,6 +2,7 @@
 // serves the runnerHub SignalR hub and the REST calls of 041's IMasterApi/QueueApi (version, projects, templates,
 // dependency packages (Studio's dependency manager), tasks, data and credentials, queues, IDP) and the attachmentFileHub hub from in-memory data that the calls change. It never lends a licence.
 // Agent hosts sign in by machine id (/token) to the hostHub hub; /api/Agents/{id}/start|stop sends them commands.
+// Agents sign in by agent id (/token) to the agentHub hub; /api/Agents/{id}/request/{kind}|stopRobot sends them jobs and stops.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -33,6 +34,7 @@ public static class StandInServer
         store.Agents["agent-2"] = new AgentEntry("agent-2", "rdp-robot", "robot");
         builder.Services.AddSingleton(store);
         builder.Services.AddSingleton<HostState>();
+        builder.Services.AddSingleton<AgentState>();
         builder.Services.AddSignalR();
         builder.Services.AddAuthorization();
         builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
@@ -48,7 +50,7 @@ public static class StandInServer
                 {
                     var t = c.Request.Query["access_token"];
                     if (!string.IsNullOrEmpty(t) && (c.HttpContext.Request.Path.StartsWithSegments("/runnerHub") || c.HttpContext.Request.Path.StartsWithSegments("/hostHub")
-                        || c.HttpContext.Request.Path.StartsWithSegments("/attachmentFileHub")))
+                        || c.HttpContext.Request.Path.StartsWithSegments("/attachmentFileHub") || c.HttpContext.Request.Path.StartsWithSegments("/agentHub")))
                         c.Token = t;
                     return Task.CompletedTask;
                 }
@@ -73,13 +75,14 @@ public static class StandInServer
         app.MapPost("/api/tokenByBodyData", (JsonElement body) => store.CheckUser(Str(body, "Login"), Str(body, "Password"))
             ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(Str(body, "Login")!) })
             : Results.Text("Invalid login or password.", statusCode: 401));
-        app.MapPost("/token", (JsonElement body) => Str(body, "MachineId") is { } machine && store.Machines.Contains(machine)
+        app.MapPost("/token", (JsonElement body) => Str(body, "MachineId") is { } machine && (store.Machines.Contains(machine) || store.Agents.ContainsKey(machine))
             ? Results.Json(new Dictionary<string, string> { ["access_token"] = Issue(machine) })
             : Results.Text("Unknown machine.", statusCode: 401));
         app.MapGet("/api/version", () => Results.Text(Version));
         app.MapHub<HostHub>("/hostHub").RequireAuthorization();
         app.MapHub<RunnerHub>("/runnerHub").RequireAuthorization();
         app.MapHub<AttachmentFileHub>("/attachmentFileHub").RequireAuthorization();
+        app.MapHub<AgentHub>("/agentHub").RequireAuthorization();
 
         var api = app.MapGroup("/api").RequireAuthorization();
         api.MapGet("/Projects", () => Results.Json(new { projects = store.Projects.Values }));
@@ -128,6 +131,23 @@ public static class StandInServer
         api.MapPost("/Agents/{id}/start", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StartAgent", id));
         api.MapPost("/Agents/{id}/stop", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StopAgent", id));
         api.MapPost("/Hosts/heartbeat", (IHubContext<HostHub> hosts) => hosts.Clients.All.SendAsync("HeartBeat"));
+
+        // Master's part towards a connected agent: a request of a kind (1 = run the robot in the body, 2 = a competitive
+        // licence, 3 = can it take a queued task), answered with the agent's reply, and a stop of its robot.
+        api.MapPost("/Agents/{id}/request/{kind:int}", async (string id, int kind, HttpRequest request, AgentState agents, IHubContext<AgentHub> hub) =>
+        {
+            if (!agents.Connections.TryGetValue(id, out var connection))
+                return Results.Text("Agent not connected.", statusCode: 404);
+            var data = await new StreamReader(request.Body).ReadToEndAsync();
+            return Results.Text(await hub.Clients.Client(connection).InvokeAsync<string>("Request", kind, data, request.HttpContext.RequestAborted));
+        });
+        api.MapPost("/Agents/{id}/stopRobot", async (string id, AgentState agents, IHubContext<AgentHub> hub) =>
+        {
+            if (!agents.Connections.TryGetValue(id, out var connection))
+                return Results.Text("Agent not connected.", statusCode: 404);
+            await hub.Clients.Client(connection).SendAsync("StopRobot");
+            return Results.Ok();
+        });
 
         api.MapGet("/Tasks", () => Results.Json(store.Tasks.Values.Select(t => new { t.Id, t.Name, t.Description, t.GroupNames, t.TaskQueueId })));
         api.MapPost("/Tasks/{id:int}/start", (int id) => store.StartTask(id));

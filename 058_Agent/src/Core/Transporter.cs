@@ -35,6 +35,7 @@ namespace Agent.Core
         private HubConnectionState _connectionStatus = HubConnectionState.Disconnected;
         private bool _isRobotRunning;
         private string _endParameters;
+        private string _errorLine;
 
         public Transporter(AgentConnectionFactory connectionFactory)
         {
@@ -59,7 +60,11 @@ namespace Agent.Core
                 Send("RobotStopped");
             };
             _robot.OutputDataReceived += OnRobotOutput;
-            _robot.ErrorDataReceived += (_, line) => RobotLogger.Error(line);
+            _robot.ErrorDataReceived += (_, line) =>
+            {
+                _errorLine ??= line;
+                RobotLogger.Error(line);
+            };
             _robot.ConnectionLog += OnRobotLog;
         }
 
@@ -98,7 +103,7 @@ namespace Agent.Core
             }
 
             connection.On<int, string, string>("Request", OnRequestAsync);
-            connection.On("StopRobot", () => _robot.StopAsync());
+            connection.On("StopRobot", () => _robot.IsBusy ? _robot.StopAsync() : Task.CompletedTask);
             connection.Reconnecting += _ => SetStatusAsync(HubConnectionState.Reconnecting);
             connection.Reconnected += _ => SetStatusAsync(HubConnectionState.Connected);
             connection.Closed += _ =>
@@ -178,9 +183,18 @@ namespace Agent.Core
         private async Task RunRobotAsync(StartRobotRequest request)
         {
             _endParameters = null;
+            _errorLine = null;
             try
             {
                 await _robot.StartAsync(request.Project, request.EntryPoint, request.Parameters, request.IsDetailLog, compressedFile: true, RobotStartedBy.Agent);
+
+                // 038 reports a script's exception as an error line and returns normally, with neither
+                // finish nor stop: the run failed.
+                if (_errorLine != null && IsRobotRunning)
+                {
+                    IsRobotRunning = false;
+                    Send("RobotFailed", _errorLine);
+                }
             }
             catch (Exception e)
             {
