@@ -53,6 +53,12 @@ public abstract class HubConnectionFactory
             .WithAutomaticReconnect(DefaultRetryPolicy)
             .Build();
 
+        // A restarted Master no longer takes the token it issued before, so each reconnect fetches a new one.
+        hubConnection.Reconnecting += _ =>
+        {
+            accessToken.Deinitialize();
+            return Task.CompletedTask;
+        };
         hubConnection.ServerTimeout = hubConnectionOptions.ServerTimeout;
         hubConnection.KeepAliveInterval = hubConnectionOptions.KeepAliveInterval;
 

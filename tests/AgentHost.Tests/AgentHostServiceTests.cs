@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
@@ -19,10 +21,12 @@ public sealed class AgentHostServiceTests : IAsyncLifetime
     private HostState _state = null!;
     private Process? _host;
 
-    public async Task InitializeAsync()
+    public Task InitializeAsync() => StartMaster("--urls=http://127.0.0.1:0");
+
+    private async Task StartMaster(string urls)
     {
         // agent-1 runs as the current user, who already has a session; agent-2's user has none.
-        _master = StandInServer.Build(new[] { "--urls=http://127.0.0.1:0", "--AgentLogin=" + Environment.UserName });
+        _master = StandInServer.Build(new[] { urls, "--AgentLogin=" + Environment.UserName });
         await _master.StartAsync();
         _uri = new Uri(_master.Urls.First() + "/");
         _state = _master.Services.GetRequiredService<HostState>();
@@ -65,6 +69,33 @@ public sealed class AgentHostServiceTests : IAsyncLifetime
 
         (await api.PostAsync("api/Hosts/heartbeat", null)).EnsureSuccessStatusCode();
         await Until(() => _state.HeartBeats > 0);
+    }
+
+    [Fact]
+    public async Task Run_AfterMasterRestarts_ReconnectsWithANewToken()
+    {
+        // The restarted stand-in (with a new signing key) comes back on the same address, a port free now.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        await _master.DisposeAsync();
+        await StartMaster($"--urls=http://127.0.0.1:{port}");
+        _host = StartHost("machine-1", "/bin/true");
+        await Until(() => !_state.Versions.IsEmpty);
+
+        await _master.DisposeAsync();
+        await StartMaster($"--urls=http://127.0.0.1:{port}");
+
+        // Master's heartbeat reaches only connected hosts; the host answers it once it is back.
+        using var api = await ApiClient();
+        var watch = Stopwatch.StartNew();
+        while (_state.HeartBeats == 0)
+        {
+            Assert.True(watch.Elapsed < Wait, "The host did not reconnect.");
+            (await api.PostAsync("api/Hosts/heartbeat", null)).EnsureSuccessStatusCode();
+            await Task.Delay(500);
+        }
     }
 
     [Fact]
