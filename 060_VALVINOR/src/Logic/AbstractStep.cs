@@ -383,7 +383,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
     public virtual byte[] ImageData { get; }
     #endregion
 
-    public virtual bool CanHaveBreakPoint { get; } = true;
+    public virtual bool CanHaveBreakPoint => true;
 
     private bool _haveBreakPoint;
     /// <summary>

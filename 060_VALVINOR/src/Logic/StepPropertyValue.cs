@@ -320,7 +320,7 @@ namespace VALVINOR.Logic
         /// <summary>
         /// ValueRepresentation gets the expression, raw value, or xpath, depending on
         /// which mode the property is in, formatted so that it can be directly compiled
-        /// as C#: strings are put in quotation marks, booleans are written as
+        /// as C#: strings are written as C# string literals, booleans are written as
         /// <c>true</c> or <c>false</c>, and doubles use the invariant format, so 3.14 is
         /// shown as '3.14' rather than '3,14' [de-DE]. Enums are shown by their display
         /// value.
@@ -347,9 +347,8 @@ namespace VALVINOR.Logic
                         }
                         else if(Value is string)
                         {
-                            // Quotes or backslashes inside the string are not escaped; the text is
-                            // just wrapped in double quotes.
-                            valueRepresentation = '"' + Value.ToString() + '"';
+                            // Written as a C# string literal, its quotes and backslashes escaped.
+                            valueRepresentation = Microsoft.CodeAnalysis.CSharp.SymbolDisplay.FormatLiteral((string)Value, true);
                         }
                         else if(Value is double d)
                         {
@@ -409,6 +408,9 @@ namespace VALVINOR.Logic
                 RaisePropertyChanged(nameof(ValueRepresentation));
             }
         }
+
+        /// <summary>The expression's text, shown as the tooltip of the property's expression editor.</summary>
+        public string GetExpressionDisplayValue => Expression;
 
         private bool isVisible;
         /// <summary>

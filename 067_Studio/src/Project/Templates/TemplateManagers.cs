@@ -71,7 +71,8 @@ namespace Studio.Project
 			Script script;
 			if (template.FilePath is null)
 			{
-				script = new ScriptBuilder().SetName(name).Build();
+				script = new ScriptBuilder().Build();
+				script.Name = name;
 			}
 			else
 			{

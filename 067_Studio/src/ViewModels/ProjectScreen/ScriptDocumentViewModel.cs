@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using DynamicData;
+using DynamicData.Binding;
 using ReactiveUI;
 using Studio.Interactions;
 using VALVINOR.Core;
@@ -20,6 +22,7 @@ namespace Studio.ViewModels.ProjectScreen
 	/// </summary>
 	public partial class ScriptDocumentViewModel : ReactiveObject
 	{
+		private static readonly string[] SavedVariableProperties = { nameof(Parameter.Name), nameof(Parameter.Type), nameof(Parameter.DefaultValueExpression), nameof(Parameter.Description), nameof(Parameter.RunnerType) };
 		private readonly List<string> _undo = new();
 		private readonly List<string> _redo = new();
 		private string _filePath;
@@ -33,6 +36,10 @@ namespace Studio.ViewModels.ProjectScreen
 			Script.Path = filePath;
 			_undo.Add(StepSerializer.Serialize(Script.Logic.Childs));
 			RefreshGoToDependencies();
+			// Edits made in the parameters and variables grids change what is saved, not the steps (no undo point).
+			Script.Params.ToObservableChangeSet().WhenAnyPropertyChanged(SavedVariableProperties).Select(_ => Unit.Default)
+				.Merge(Script.Variables.ToObservableChangeSet().WhenAnyPropertyChanged(SavedVariableProperties).Select(_ => Unit.Default))
+				.Subscribe(_ => IsModified = true);
 
 			var hasSelection = this.WhenAnyValue(x => x.EditableSteps.Count).Select(count => count > 0);
 			CutOrCopy = ReactiveCommand.CreateFromObservable<bool, Unit>(CutOrCopySelected, hasSelection);

@@ -74,18 +74,20 @@ public partial class ExpressionStepListItemView
 
             // Two-way sync between the view model's value text and the editor document. The
             // view-to-model side skips the initial document text and waits 700 ms of typing quiet
-            // before pushing, so each keystroke does not rewrite the property. While the editor
-            // document is closed, the model-to-view converter keeps the current document text
-            // instead of the incoming value.
-            this.Bind(ViewModel, 
+            // before writing the property as a change of the script document, so each keystroke
+            // does not rewrite the property. While the editor document is closed, the
+            // model-to-view side keeps the current document text instead of the incoming value.
+            this.OneWayBind(ViewModel, 
                     vm => vm.StepPropertyValue.ValueRepresentation,
                     v => v.propertyValueEditor.Document.Text,
-                    this.WhenAnyValue(x => x.propertyValueEditor.Document.Text)
-                        .Skip(1)
-                        .Throttle(TimeSpan.FromMilliseconds(700), RxApp.MainThreadScheduler)
-                        .DistinctUntilChanged(),
-                    value => IsEditorDocumentClosed ? propertyValueEditor.Document.Text : value, 
-                    value => value)
+                    value => IsEditorDocumentClosed ? propertyValueEditor.Document.Text : value)
+                .DisposeWith(d);
+            this.WhenAnyValue(x => x.propertyValueEditor.Document.Text)
+                .Skip(1)
+                .Throttle(TimeSpan.FromMilliseconds(700), RxApp.MainThreadScheduler)
+                .DistinctUntilChanged()
+                .Where(text => text != ViewModel.StepPropertyValue.ValueRepresentation)
+                .Subscribe(text => ViewModel.ScriptDocument.Change(() => ViewModel.StepPropertyValue.ValueRepresentation = text))
                 .DisposeWith(d);
             
             this.OneWayBind(ViewModel, vm => vm.ScriptContext,
