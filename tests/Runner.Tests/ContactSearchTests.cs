@@ -2,6 +2,7 @@ using System.Reactive.Linq;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
+using Avalonia.Input;
 using Avalonia.ReactiveUI;
 using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
@@ -33,6 +34,8 @@ public sealed class ContactSearchTests
         runner.ShowFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(RunnerJobsTests.WriteProject("Other one", script)));
         await runner.AddLocalProjectReactiveCommand.Execute();
         var other = Assert.Single(runner.Contacts.OfType<LocalTaskContactViewModel>(), x => x.DisplayName == "Other one");
+        // The added task is selected; its chat becomes active off the window's thread before the window binds to it.
+        await RunnerJobsTests.WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == other.ContactGuid, "the other task's chat is active");
         // The window's WhenActivated bindings, as the Runner's UseReactiveUI registers them.
         Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
 
@@ -49,5 +52,37 @@ public sealed class ContactSearchTests
             return (list.ContainerFromItem(searched)?.IsVisible, list.ContainerFromItem(other)?.IsVisible);
         }, CancellationToken.None);
         Assert.Equal((true, false), visible);
+    }
+
+    /// <summary>The commands panel's button closes the panel it opened, with a task selected.</summary>
+    [Fact]
+    public async Task CommandsPanelClosesFromItsButtonWithATaskSelected()
+    {
+        var script = new ScriptBuilder().WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "hi").Build();
+        var (runner, _) = await RunnerJobsTests.StartWithProject("Panel one", script);
+        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
+
+        using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessApp));
+        var visible = await session.Dispatch(() =>
+        {
+            var window = new MainWindow { DataContext = runner };
+            window.Show();
+            Dispatcher.UIThread.RunJobs();
+            Click(window, "commandsButton");
+            var opened = window.FindControl<Panel>("commandsPanel")!.IsVisible;
+            Click(window, "commandsButton");
+            return (opened, window.FindControl<Panel>("commandsPanel")!.IsVisible);
+        }, CancellationToken.None);
+        Assert.Equal((true, false), visible);
+    }
+
+    /// <summary>A left click in the middle of the window's named button.</summary>
+    internal static void Click(Window window, string button)
+    {
+        var control = window.FindControl<Button>(button)!;
+        var at = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
     }
 }

@@ -183,7 +183,7 @@ namespace Runner.Core.ViewModels
 
             ShowCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(ChangeCommandsIconVisibility, outputScheduler: RxApp.MainThreadScheduler);
 
-            HideCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(HideCommandsIconVisibilityIfNotNeeded, outputScheduler: RxApp.MainThreadScheduler);
+            HideCommandsPanelReactiveCommand = ReactiveCommand.CreateFromTask(HideCommandsIconVisibility, outputScheduler: RxApp.MainThreadScheduler);
 
             ClearChatHistoryReactiveCommand = ReactiveCommand.CreateFromTask<string>(ClearHistoryAsync, canExecute: isChatNotNull, outputScheduler: RxApp.MainThreadScheduler);
 

@@ -199,6 +199,19 @@ namespace Runner.Core.ViewModels
             await ChangeCommandsIconInteraction.Handle(IsVisibleCommandsPanel);
         }
 
+        /// <summary>
+        /// Closes an open panel whatever contact is selected (its close button, a contact switch, a
+        /// command's start).
+        /// </summary>
+        private async Task HideCommandsIconVisibility()
+        {
+            if (IsVisibleCommandsPanel)
+            {
+                IsVisibleCommandsPanel = false;
+                await ChangeCommandsIconInteraction.Handle(false);
+            }
+        }
+
         private async Task HideCommandsIconVisibilityIfNotNeeded()
         {
             // This only ever hides the panel. It does so when the panel is open and the selection
