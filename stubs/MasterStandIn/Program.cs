@@ -129,9 +129,11 @@ public static class StandInServer
         api.MapPost("/Agents/{id}/stop", (string id, IHubContext<HostHub> hosts) => SendToHosts(store, hosts, "StopAgent", id));
         api.MapPost("/Hosts/heartbeat", (IHubContext<HostHub> hosts) => hosts.Clients.All.SendAsync("HeartBeat"));
 
-        api.MapGet("/Tasks", () => Results.Json(store.Tasks.Values.Select(t => new { t.Id, t.Name, t.Description, t.GroupNames, t.TaskQueueId })));
+        api.MapGet("/Tasks", () => Results.Json(store.Tasks.Values.Select(t => new { t.Id, t.Name, t.Description, t.GroupNames, t.TaskQueueId, t.TaskQueueItemId })));
         api.MapPost("/Tasks/{id:int}/start", (int id) => store.StartTask(id));
         api.MapPost("/Tasks/{id:int}/stop", (int id) => store.StopTask(id));
+        api.MapGet("/TaskQueues/items/status", (int[] taskQueueItemIds) =>
+            Results.Json(taskQueueItemIds.Where(store.TaskQueueItems.ContainsKey).Select(i => store.TaskQueueItems[i])));
 
         api.MapGet("/Data/{id:int}", (int id) => Value(store.Data.Values.FirstOrDefault(d => d.Id == id && !d.IsCredential)));
         api.MapGet("/Data/byKey/{key}", (string key) => Value(store.Data.GetValueOrDefault(key) is { IsCredential: false } d ? d : null));

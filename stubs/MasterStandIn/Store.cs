@@ -15,6 +15,13 @@ public record DependencyPackage(string Name, string Version, string? Description
 public record TaskEntry(int Id, string Name, string Description, string[] GroupNames, int? TaskQueueId)
 {
     public bool Running { get; set; }
+    /// <summary>The queue item of the task's last start.</summary>
+    public int? TaskQueueItemId { get; set; }
+}
+/// <summary>One start of a task (060's GetTaskQueueItemsStatusResponse); Status follows VALVINOR.Master.Enum.TaskQueueItemStatus (0 New, 5 Canceled).</summary>
+public record TaskQueueItemEntry(int Id, int TaskId)
+{
+    public int Status { get; set; }
 }
 public class DataEntry(int id, string key, string value, bool isCredential)
 {
@@ -139,7 +146,12 @@ public class Store
 
     public bool CheckUser(string? login, string? password) => login == _user && password == _password;
 
-    /// <summary>Status values follow VALVINOR.Master.Enum.StartTaskStatus (0 Success, 2 already in progress).</summary>
+    public ConcurrentDictionary<int, TaskQueueItemEntry> TaskQueueItems { get; } = new();
+
+    /// <summary>
+    /// Status values follow VALVINOR.Master.Enum.StartTaskStatus (0 Success, 2 already in progress).
+    /// A start puts a new item of the task in the task queue and answers with its id.
+    /// </summary>
     public IResult StartTask(int id)
     {
         if (!Tasks.TryGetValue(id, out var t)) return Results.Text("Task not found.", statusCode: 404);
@@ -147,10 +159,17 @@ public class Store
         {
             if (t.Running) return Results.Json(new { status = 2, message = "Task is already in progress." });
             t.Running = true;
+            lock (TaskQueueItems)
+            {
+                var item = new TaskQueueItemEntry(TaskQueueItems.Keys.DefaultIfEmpty().Max() + 1, id);
+                TaskQueueItems[item.Id] = item;
+                t.TaskQueueItemId = item.Id;
+            }
+            return Results.Json(new { status = 0, message = "Task started.", taskQueueItemId = t.TaskQueueItemId });
         }
-        return Results.Json(new { status = 0, message = "Task started." });
     }
 
+    /// <summary>A stop cancels the queue item of the task's last start.</summary>
     public IResult StopTask(int id)
     {
         if (!Tasks.TryGetValue(id, out var t)) return Results.Text("Task not found.", statusCode: 404);
@@ -158,6 +177,7 @@ public class Store
         {
             if (!t.Running) return Results.Text("Task is not running.");
             t.Running = false;
+            TaskQueueItems[t.TaskQueueItemId!.Value].Status = 5;
         }
         return Results.Text("Task stopped.");
     }

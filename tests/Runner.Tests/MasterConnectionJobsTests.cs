@@ -1,4 +1,8 @@
 using System.Reactive.Linq;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.ReactiveUI;
+using Avalonia.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using ReactiveUI;
@@ -14,6 +18,7 @@ using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts.Connections;
 using Runner.Core.ViewModels.Contacts.Impacts;
 using Runner.Core.ViewModels.Contacts.Tasks;
+using Runner.Views;
 using Splat;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
@@ -122,8 +127,8 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         Select(runner, connection);
         await WaitFor(() => runner.DefaultLoadTasksArgs?.TargetContactGuid == connection.ContactGuid, "load-tasks args follow the connection");
         await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
-        await WaitFor(() => runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Any(), "the Master's task is a contact");
-        var impact = Assert.Single(runner.Contacts.OfType<MasterTaskImpactContactViewModel>());
+        await WaitFor(() => runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Any(x => x.Contact.MasterConnectionGuid == connection.ContactGuid), "the Master's task is a contact");
+        var impact = Assert.Single(runner.Contacts.OfType<MasterTaskImpactContactViewModel>(), x => x.Contact.MasterConnectionGuid == connection.ContactGuid);
         Select(runner, impact);
         await WaitFor(() => runner.DefaultStartTaskImpactArgs?.TargetContactGuid == impact.ContactGuid, "start args follow the task");
         await runner.StartTaskImpactReactiveCommand.Execute(runner.DefaultStartTaskImpactArgs!);
@@ -181,6 +186,59 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
 
         await WaitFor(() => Tasks().Any(x => x.Contact.Version.Contains("2.0.0")), "the task has the newer version");
         Assert.Single(Tasks());
+    }
+
+    /// <summary>
+    /// In the main window, the Master's task is started and then cancelled from the commands panel: the
+    /// start closes the panel, the task's contact takes its queue item's status, the stop cancels that item.
+    /// The Runner runs on the window's thread with Avalonia's main-thread scheduler, as its App sets it.
+    /// </summary>
+    [Fact]
+    public async Task MasterTaskStartedFromTheCommandsPanelIsCancelledFromIt()
+    {
+        var store = _master.Services.GetRequiredService<MasterStandIn.Store>();
+        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
+        var scheduler = RxApp.MainThreadScheduler;
+        using var session = HeadlessUnitTestSession.StartNew(typeof(ContactSearchTests.HeadlessApp));
+        await session.Dispatch(async () =>
+        {
+            RxApp.MainThreadScheduler = AvaloniaScheduler.Instance;
+            try
+            {
+                var runner = StartRunner();
+                runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+                await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+                var (connection, _) = await AddConnection(runner, "Cancels", _address, Password);
+                await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+                await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+                Select(runner, connection);
+                await WaitFor(() => runner.DefaultLoadTasksArgs?.TargetContactGuid == connection.ContactGuid, "load-tasks args follow the connection");
+                await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
+                await WaitFor(() => runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Any(x => x.Contact.MasterConnectionGuid == connection.ContactGuid), "the Master's task is a contact");
+                var impact = Assert.Single(runner.Contacts.OfType<MasterTaskImpactContactViewModel>(), x => x.Contact.MasterConnectionGuid == connection.ContactGuid);
+
+                var window = new MainWindow { DataContext = runner };
+                window.Show();
+                Dispatcher.UIThread.RunJobs();
+                window.FindControl<ListBox>("contactItemsControl")!.SelectedItem = impact;
+                await WaitFor(() => runner.DefaultCancelTaskImpactArgs?.TargetContactGuid == impact.ContactGuid, "the commands follow the task");
+                ContactSearchTests.Click(window, "commandsButton");
+                ContactSearchTests.Click(window, "StartTaskImpactListButton");
+                await WaitFor(() => impact.TaskStatus == MasterTaskImpactStatus.InQueue, "the task is in the Master's queue");
+                Assert.False(runner.IsVisibleCommandsPanel);
+                ContactSearchTests.Click(window, "commandsButton");
+                ContactSearchTests.Click(window, "CancelTaskImpactListButton");
+                await WaitFor(() => store.TaskQueueItems[impact.Contact.LastTaskQueueItemId!.Value].Status == 5, "the queue item is canceled");
+                ContactSearchTests.Click(window, "loadTasksFromMasterButton");
+                await WaitFor(() => impact.TaskStatus == MasterTaskImpactStatus.Canceled, "the refresh shows the task canceled");
+                window.Close();
+            }
+            finally
+            {
+                RxApp.MainThreadScheduler = scheduler;
+            }
+            return 0;
+        }, CancellationToken.None);
     }
 
     private static async Task Rename<T>(EditContactViewModelBase<T> dialog, string name, IInteractionContext<T, T> ctx) where T : Runner.Core.Contacts.IContact

@@ -138,6 +138,15 @@ namespace Runner.Views
             this.OneWayBind(ViewModel, vm => vm.AreVisibleTaskImpactCommands, v => v.StartTaskImpactListButton.IsVisible)
                 .DisposeWith(d);
 
+            this.BindCommand(ViewModel, vm => vm.StopTaskImpactReactiveCommand, v => v.CancelTaskImpactListButton,
+                    vm => vm.DefaultCancelTaskImpactArgs)
+                .DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.AreVisibleTaskImpactCommands,
+                    v => v.cancelTaskImpactListBoxItem.IsVisible)
+                .DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.AreVisibleTaskImpactCommands, v => v.CancelTaskImpactListButton.IsVisible)
+                .DisposeWith(d);
+
             this.BindCommand(ViewModel, vm => vm.ConnectReactiveCommand, v => v.ConnectListButton,
                     vm => vm.DefaultConnectArgs)
                 .DisposeWith(d);
