@@ -82,7 +82,11 @@ public sealed class AgentHostServiceTests : IAsyncLifetime
         await _master.DisposeAsync();
         await StartMaster($"--urls=http://127.0.0.1:{port}");
         _host = StartHost("machine-1", "/bin/true");
-        await Until(() => !_state.Versions.IsEmpty);
+        // The host has ended its start (a Master lost before that ends the host) once it answers a heartbeat.
+        await Until(() => !_state.ClientInfo.IsEmpty);
+        using (var first = await ApiClient())
+            (await first.PostAsync("api/Hosts/heartbeat", null)).EnsureSuccessStatusCode();
+        await Until(() => _state.HeartBeats > 0);
 
         await _master.DisposeAsync();
         await StartMaster($"--urls=http://127.0.0.1:{port}");
