@@ -52,6 +52,7 @@ public class Store
     private readonly string _password;
     private int _nextItemId;
     private int _nextAttachmentId;
+    private int _nextTaskQueueItemId;
 
     public Store(string user, string password)
     {
@@ -159,12 +160,9 @@ public class Store
         {
             if (t.Running) return Results.Json(new { status = 2, message = "Task is already in progress." });
             t.Running = true;
-            lock (TaskQueueItems)
-            {
-                var item = new TaskQueueItemEntry(TaskQueueItems.Keys.DefaultIfEmpty().Max() + 1, id);
-                TaskQueueItems[item.Id] = item;
-                t.TaskQueueItemId = item.Id;
-            }
+            var item = new TaskQueueItemEntry(Interlocked.Increment(ref _nextTaskQueueItemId), id);
+            TaskQueueItems[item.Id] = item;
+            t.TaskQueueItemId = item.Id;
             return Results.Json(new { status = 0, message = "Task started.", taskQueueItemId = t.TaskQueueItemId });
         }
     }
