@@ -15,7 +15,6 @@ using Splat;
 using VALVINOR;
 using VALVINOR.Core.Base;
 using VALVINOR.Logic;
-using VALVINOR.Logic.Savers;
 using Xunit;
 
 namespace AgentHost.Tests;
@@ -114,13 +113,7 @@ public sealed class AgentTests : IAsyncLifetime
     private async Task<string> Request(Script script, string? parameters)
     {
         var dir = Directory.CreateTempSubdirectory("agent-job").FullName;
-        var projectPath = Path.Combine(dir, "project.pixproj");
-        var project = new RobotizationProject(projectPath);
-        script.Path = Path.Combine(dir, "Main.evvivio");
-        script.Save();
-        project.AddFile(script.Path);
-        project.SetMainScript(script.Path);
-        new FileSaver(projectPath).Save(project);
+        RobotProject.Save(script, dir);
         using var zip = new MemoryStream();
         ZipFile.CreateFromDirectory(dir, zip);
         Directory.Delete(dir, true);

@@ -39,14 +39,7 @@ public sealed class RobotRun
         executor.OutputDataReceived += (_, line) => robot.Output.Add(line);
         executor.ErrorDataReceived += (_, line) => robot.Errors.Add(line);
 
-        var dir = Directory.CreateTempSubdirectory("robot-run").FullName;
-        var projectPath = Path.Combine(dir, "project.pixproj");
-        var project = new RobotizationProject(projectPath);
-        script.Path = Path.Combine(dir, "Main.evvivio");
-        script.Save();
-        project.AddFile(script.Path);
-        project.SetMainScript(script.Path);
-        new FileSaver(projectPath).Save(project);
+        var projectPath = RobotProject.Save(script, Directory.CreateTempSubdirectory("robot-run").FullName);
 
         var entryPoint = EntryPointExtractor.ExtractEntryPoint(projectPath, false, RobotStartedBy.Runner);
         await executor.StartAsync(projectPath, entryPoint, null, false, false, RobotStartedBy.Runner);
@@ -62,4 +55,21 @@ public sealed class RobotRun
 
     /// <summary>The run's errors and output, for assertion messages.</summary>
     public override string ToString() => string.Join("\n", Errors.Concat(Output));
+}
+
+/// <summary>A script saved as a project, as a robot's project folder holds it (without RobotRun's set-up).</summary>
+public static class RobotProject
+{
+    /// <summary>Saves the script as Main.evvivio, the main script of a new project in the folder; gives the project file.</summary>
+    public static string Save(Script script, string dir)
+    {
+        var projectPath = Path.Combine(dir, "project.pixproj");
+        var project = new RobotizationProject(projectPath);
+        script.Path = Path.Combine(dir, "Main.evvivio");
+        script.Save();
+        project.AddFile(script.Path);
+        project.SetMainScript(script.Path);
+        new FileSaver(projectPath).Save(project);
+        return projectPath;
+    }
 }
