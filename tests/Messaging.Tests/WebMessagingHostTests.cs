@@ -1,8 +1,6 @@
-using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
+using Tests.Shared;
 using Xunit;
 
 namespace Messaging.Tests;
@@ -18,12 +16,8 @@ public sealed class WebMessagingHostTests
     [Fact]
     public async Task FreezesAnInstanceUntilTheExtensionBindsThenRelaysBothWays()
     {
-        int port = FreePort();
-        using var host = Process.Start(new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "WebMessagingHost"), $"--Port {port}")
-        {
-            RedirectStandardOutput = true,
-            UseShellExecute = false,
-        })!;
+        var (host, port) = WebMessagingHostProcess.Start(Path.Combine(AppContext.BaseDirectory, "WebMessagingHost"));
+        using var _ = host;
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         try
         {
@@ -52,15 +46,6 @@ public sealed class WebMessagingHostTests
 
     private static string Instance(int messageType, string data) =>
         $"{{\"InstanceId\":\"robot1\",\"MessageType\":{messageType},\"Data\":\"{Convert.ToBase64String(Encoding.UTF8.GetBytes(data))}\"}}";
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 
     private static async Task<ClientWebSocket> ConnectAsync(int port, string path, CancellationToken cancellationToken)
     {

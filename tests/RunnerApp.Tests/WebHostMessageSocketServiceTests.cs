@@ -1,9 +1,7 @@
-using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using Runner.Core.Services;
+using Tests.Shared;
 using Xunit;
 
 namespace RunnerApp.Tests;
@@ -17,22 +15,14 @@ public class WebHostMessageSocketServiceTests
     [Fact]
     public async Task MessageReachesTheBoundExtensionAndItsAnswerComesBack()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        using var host = Process.Start(new ProcessStartInfo(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../045_WebMessagingHost/bin",
-            new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name, "net10.0/WebMessagingHost")), $"--Port {port}")
-            { RedirectStandardOutput = true, UseShellExecute = false })!;
+        var (host, port) = WebMessagingHostProcess.Start(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../045_WebMessagingHost/bin",
+            new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name, "net10.0/WebMessagingHost")));
+        using var _ = host;
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         try
         {
             var service = new WebHostMessageSocketService(port);
-            while (true)
-            {
-                try { await service.ConnectToWebHostAsync(); break; }
-                catch (WebSocketException) { await Task.Delay(200, cts.Token); }
-            }
+            await service.ConnectToWebHostAsync();
 
             using var extension = new ClientWebSocket();
             await extension.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), cts.Token);
