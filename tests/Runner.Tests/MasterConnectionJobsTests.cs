@@ -57,12 +57,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
 
     private static MainWindowViewModel StartRunner() => RunnerJobsTests.StartRunner();
 
-    private static async Task WaitFor(Func<bool> condition, string what)
-    {
-        for (var i = 0; i < 200 && !condition(); i++)
-            await Task.Delay(50);
-        Assert.True(condition(), what);
-    }
+    private static Task WaitFor(Func<bool> condition, string what) => RunnerJobsTests.WaitFor(condition, what);
 
     /// <summary>A click in the contact list: the view's two-way binding sets the (privately set) selection.</summary>
     private static void Select(MainWindowViewModel runner, object contact) =>

@@ -64,8 +64,21 @@ public sealed class RunnerJobsTests
 
     internal static async Task WaitFor(Func<bool> condition, string what)
     {
-        for (var i = 0; i < 300 && !condition(); i++)
+        for (var i = 0; i < 300; i++)
+        {
+            // The robot's messages come into the chat on its own thread while the condition reads them.
+            try
+            {
+                if (condition())
+                    return;
+            }
+            catch (InvalidOperationException)
+            {
+            }
+
             await Task.Delay(50);
+        }
+
         Assert.True(condition(), what);
     }
 
