@@ -7,6 +7,7 @@ using Avalonia.ReactiveUI;
 using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using ReactiveUI;
+using Runner.Core.ViewModels;
 using Runner.Core.ViewModels.Contacts.Tasks;
 using Runner.Views;
 using Splat;
@@ -36,21 +37,14 @@ public sealed class ContactSearchTests
         var other = Assert.Single(runner.Contacts.OfType<LocalTaskContactViewModel>(), x => x.DisplayName == "Other one");
         // The added task is selected; its chat becomes active off the window's thread before the window binds to it.
         await RunnerJobsTests.WaitFor(() => runner.ActiveChatViewModel?.ContactGuid == other.ContactGuid, "the other task's chat is active");
-        // The window's WhenActivated bindings, as the Runner's UseReactiveUI registers them.
-        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
-
-        using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessApp));
-        var visible = await session.Dispatch(() =>
+        var visible = await InWindow(runner, window =>
         {
-            var window = new MainWindow { DataContext = runner };
-            window.Show();
-            Dispatcher.UIThread.RunJobs();
             // The box's throttle runs on the tests' current-thread main scheduler, so the search is applied here.
             window.FindControl<TextBox>("contactsSearchTextBox")!.Text = "searched";
             Dispatcher.UIThread.RunJobs();
             var list = window.FindControl<ListBox>("contactItemsControl")!;
             return (list.ContainerFromItem(searched)?.IsVisible, list.ContainerFromItem(other)?.IsVisible);
-        }, CancellationToken.None);
+        });
         Assert.Equal((true, false), visible);
     }
 
@@ -60,20 +54,31 @@ public sealed class ContactSearchTests
     {
         var script = new ScriptBuilder().WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "hi").Build();
         var (runner, _) = await RunnerJobsTests.StartWithProject("Panel one", script);
-        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
-
-        using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessApp));
-        var visible = await session.Dispatch(() =>
+        var visible = await InWindow(runner, window =>
         {
-            var window = new MainWindow { DataContext = runner };
-            window.Show();
-            Dispatcher.UIThread.RunJobs();
             Click(window, "commandsButton");
             var opened = window.FindControl<Panel>("commandsPanel")!.IsVisible;
             Click(window, "commandsButton");
             return (opened, window.FindControl<Panel>("commandsPanel")!.IsVisible);
-        }, CancellationToken.None);
+        });
         Assert.Equal((true, false), visible);
+    }
+
+    /// <summary>
+    /// Shows the main window on the view model, with the window's WhenActivated bindings as the Runner's
+    /// UseReactiveUI registers them, and runs the action on the window's thread.
+    /// </summary>
+    private static async Task<T> InWindow<T>(MainWindowViewModel runner, Func<MainWindow, T> action)
+    {
+        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
+        using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessApp));
+        return await session.Dispatch(() =>
+        {
+            var window = new MainWindow { DataContext = runner };
+            window.Show();
+            Dispatcher.UIThread.RunJobs();
+            return action(window);
+        }, CancellationToken.None);
     }
 
     /// <summary>A left click in the middle of the window's named button.</summary>

@@ -19,7 +19,6 @@ using VALVINOR.BaseActivities;
 using VALVINOR.Core;
 using VALVINOR.Core.Base;
 using VALVINOR.Logic;
-using VALVINOR.Logic.Savers;
 using Xunit;
 
 namespace Runner.Tests;
@@ -82,18 +81,8 @@ public sealed class RunnerJobsTests
         Assert.True(condition(), what);
     }
 
-    internal static string WriteProject(string name, Script main)
-    {
-        var dir = Directory.CreateTempSubdirectory("runner-project").FullName;
-        var path = Path.Combine(dir, name + ".pixproj");
-        var project = new RobotizationProject(path);
-        main.Path = Path.Combine(dir, "Main.evvivio");
-        main.Save();
-        project.AddFile(main.Path);
-        project.SetMainScript(main.Path);
-        new FileSaver(path).Save(project);
-        return path;
-    }
+    internal static string WriteProject(string name, Script main) =>
+        RobotProject.Save(main, Directory.CreateTempSubdirectory("runner-project").FullName, name);
 
     /// <summary>
     /// Starts the Runner and adds the project as the user does ("+" / add local project); the new

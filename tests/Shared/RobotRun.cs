@@ -61,9 +61,9 @@ public sealed class RobotRun
 public static class RobotProject
 {
     /// <summary>Saves the script as Main.evvivio, the main script of a new project in the folder; gives the project file.</summary>
-    public static string Save(Script script, string dir)
+    public static string Save(Script script, string dir, string name = "project")
     {
-        var projectPath = Path.Combine(dir, "project.pixproj");
+        var projectPath = Path.Combine(dir, name + ".pixproj");
         var project = new RobotizationProject(projectPath);
         script.Path = Path.Combine(dir, "Main.evvivio");
         script.Save();
