@@ -80,22 +80,28 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
                 .WithPropertyExpression(nameof(ConfigureAIChat.GPTEngine), $"new EVVIVIO.GPT.Engine.PIXGPTEngine(\"{StandInFixture.Key}\")")
                 .WithPropertyValue(nameof(ConfigureAIChat.SystemContext), "You answer weather questions.")
                 .WithPropertyExpression(nameof(ConfigureAIChat.Result), "chat");
-        // The first send branches to OnFunctionCall, whose steps capture the function's result; the
-        // second send gives the model that result for the final answer.
-        for (var i = 0; i < 2; i++)
+        // Each send branches to OnFunctionCall and runs again after it: the first branch captures the
+        // function's result, which gives the final answer; the second does not, so the send fails.
+        foreach (var city in new[] { "Paris", "Oslo" })
         {
             script.WithStep<SendToAIChatWithFunctions>()
                 .WithPropertyExpression(nameof(SendToAIChatWithFunctions.ChatManager), "chat")
-                .WithPropertyValue(nameof(SendToAIChatWithFunctions.UserMessage), "Call get_weather for city Paris")
+                .WithPropertyValue(nameof(SendToAIChatWithFunctions.UserMessage), "Call get_weather for city " + city)
                 .WithPropertyExpression(nameof(SendToAIChatWithFunctions.Functions), "functions")
                 .WithPropertyExpression(nameof(SendToAIChatWithFunctions.AssistantAnswer), "reply")
-                .OnManagerBranch<OnFunctionCall>(b => b
-                    .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "fn + \" \" + args[\"city\"]")
-                    .WithStep<CaptureFunctionResult>()
-                        .WithPropertyExpression(nameof(CaptureFunctionResult.ChatManager), "chat")
-                        .WithPropertyExpression(nameof(CaptureFunctionResult.FunctionResult), "\"Sunny in \" + args[\"city\"]"));
+                .OnManagerBranch<OnFunctionCall>(b =>
+                {
+                    b.WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "fn + \" \" + args[\"city\"]");
+                    if (city == "Paris")
+                    {
+                        b.WithStep<CaptureFunctionResult>()
+                            .WithPropertyExpression(nameof(CaptureFunctionResult.ChatManager), "chat")
+                            .WithPropertyExpression(nameof(CaptureFunctionResult.FunctionResult), "\"Sunny in \" + args[\"city\"]");
+                    }
+                })
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "reply");
         }
-        var built = script.WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "reply").Build();
+        var built = script.Build();
         foreach (var branch in built.Logic.Childs.SelectMany(s => s.Childs).OfType<ExecutableStep>().Where(s => s.Activity is OnFunctionCall))
         {
             branch.SetPropertyExpression(nameof(OnFunctionCall.FunctionName), "fn");
@@ -104,8 +110,9 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
 
         var run = await RobotRun.RunAsync(built);
 
-        Assert.True(run.Errors.Count == 0, run.ToString());
-        Assert.Equal(new[] { "What is two plus two?|Invoice|True|64", "Selected function: 'get_weather' With Arguments: 'city: Paris'", "get_weather Paris", "Sunny in Paris" }, run.Log);
+        Assert.Contains("Response from function is expected but not received.", Assert.Single(run.Errors));
+        Assert.Equal(new[] { "What is two plus two?|Invoice|True|64", "Selected function: 'get_weather' With Arguments: 'city: Paris'", "get_weather Paris", "Sunny in Paris",
+            "Selected function: 'get_weather' With Arguments: 'city: Oslo'", "get_weather Oslo" }, run.Log);
     }
 
     [Fact]

@@ -198,8 +198,10 @@ namespace VALVINOR.Engine
                     }
 
                     // A loop runs again until its Next says otherwise; leaving it any other way
-                    // resets it for the next entry.
-                    if (flow.Kind != FlowKind.Normal || !activity.IsLoop || action.Type != ControlActionType.Default)
+                    // resets it for the next entry. A manager runs again after its branch.
+                    var again = activity.IsLoop ? action.Type == ControlActionType.Default
+                        : activity.IsManager && action.Type == ControlActionType.Branch;
+                    if (flow.Kind != FlowKind.Normal || !again)
                     {
                         finished = flow.Kind == FlowKind.Normal;
                         return flow;
