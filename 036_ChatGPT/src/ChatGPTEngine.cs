@@ -287,11 +287,10 @@ Result:
         var splitterIdx = response.IndexOf('|');
         try
         {
-            // For "Class1 | 90", Class is "Class1 " with the trailing space kept, and int.Parse
-            // accepts " 90" because surrounding whitespace is allowed.
+            // int.Parse accepts " 90" because surrounding whitespace is allowed.
             return new ClassificationResult
             {
-                Class = response.Substring(0, splitterIdx),
+                Class = response.Substring(0, splitterIdx).Trim(),
                 Accuracy = int.Parse(response.Substring(splitterIdx + 1))
             };
         }

@@ -69,7 +69,7 @@ public class AIActivitiesTests(StandInFixture standIn) : IClassFixture<StandInFi
                 .WithPropertyValue(nameof(GetEmbeddings.Text), "cats purr")
                 .WithPropertyExpression(nameof(GetEmbeddings.Embeddings), "vector")
             .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text),
-                "answer + \"|\" + cls.Trim() + \"|\" + (accuracy > 0) + \"|\" + vector.Vector.Length")
+                "answer + \"|\" + cls + \"|\" + (accuracy > 0) + \"|\" + vector.Vector.Length")
             .WithStep<DefineAIChatFunction>()
                 .WithPropertyValue(nameof(DefineAIChatFunction.FunctionName), "get_weather")
                 .WithPropertyValue(nameof(DefineAIChatFunction.FunctionDescription), "Weather of a city")

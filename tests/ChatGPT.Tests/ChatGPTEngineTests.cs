@@ -37,7 +37,7 @@ public class ChatGPTEngineTests(StandInFixture standIn) : IClassFixture<StandInF
     {
         var result = await _engine.ClassifyText("Invoice 42: total amount due 100 USD.",
             new() { ["Letter"] = "a personal letter", ["Invoice"] = "a bill with an amount due", [" "] = "blank keys are skipped" });
-        Assert.Equal("Invoice", result.Class.Trim());
+        Assert.Equal("Invoice", result.Class);
         Assert.InRange(result.Accuracy, 1, 100);
     }
 
