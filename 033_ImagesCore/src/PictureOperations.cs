@@ -218,11 +218,13 @@ public static class PictureOperations
     {
         try
         {
-            using (PictureHelper helper = new(source.Bitmap))
+            // A picture made from bytes has no bitmap until they are decoded.
+            using Bitmap? decoded = source.RawImageData is { } bytes ? new Bitmap(new MemoryStream(bytes)) : null;
+            using (PictureHelper helper = new(decoded ?? source.Bitmap))
             {
                 // The helper's grayscale copy goes unused here; the barcode reader reads the
                 // original bitmap, copied at imageScale.
-                return helper.FindAllBarcodes(source.Bitmap, formats, autoRotate, imageScale);
+                return helper.FindAllBarcodes(decoded ?? source.Bitmap, formats, autoRotate, imageScale);
             }
         }
         catch (Exception ex)

@@ -122,6 +122,36 @@ public class ImageActivitiesTests
         }
     }
 
+    [Fact]
+    public async Task ReadsABarcodeFromAPictureMadeFromBytes()
+    {
+        var file = QrCodeFile("ORDER-7731");
+        var script = new ScriptBuilder()
+            .WithScriptVariables("sheet", typeof(Picture))
+            .WithScriptVariables("fromFile", typeof(List<BarcodeScannerResult>))
+            .WithScriptVariables("fromPicture", typeof(List<BarcodeScannerResult>))
+            .WithStep<RecognizeBarcode>().WithOption(0)
+                .WithPropertyValue(nameof(RecognizeBarcode.ImagePath), file)
+                .WithPropertyValue(nameof(RecognizeBarcode.Formats), Images.Core.Enums.BarcodeFormat.QR_CODE)
+                .WithPropertyExpression(nameof(RecognizeBarcode.Result), "fromFile")
+            .WithStep<GetImage>().WithOption(0)
+                .WithPropertyValue(nameof(GetImage.FilePath), file)
+                .WithPropertyExpression(nameof(GetImage.Result), "sheet")
+            .WithStep<RecognizeBarcode>().WithOption(1)
+                .WithPropertyExpression(nameof(RecognizeBarcode.Target), "sheet")
+                .WithPropertyValue(nameof(RecognizeBarcode.Formats), Images.Core.Enums.BarcodeFormat.QR_CODE)
+                .WithPropertyExpression(nameof(RecognizeBarcode.Result), "fromPicture")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "fromFile[0].Text + \" \" + fromFile[0].Point")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "fromPicture[0].Text + \" \" + fromPicture[0].Point")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.StartsWith("ORDER-7731 {X=", run.Log[0]);
+        Assert.Equal(new[] { run.Log[0], run.Log[0] }, run.Log);
+    }
+
     [X11Fact]
     public async Task WaitingForAPictureThatNeverShowsTimesOut()
     {
