@@ -27,16 +27,17 @@ public sealed class X11FactAttribute : FactAttribute
 [Collection("X screen")]
 public class ImageActivitiesTests
 {
-    /// <summary>Coloured blocks from a seed, so each seed gives a picture found nowhere else.</summary>
-    internal static byte[] Blocks(int seed)
+    /// <summary>Coloured blocks from a seed, so each seed gives a picture found nowhere else; scale 2 gives it twice as large.</summary>
+    internal static byte[] Blocks(int seed, int scale = 1)
     {
         var random = new Random(seed);
-        using var bitmap = new Bitmap(120, 90, PixelFormat.Format24bppRgb);
+        int side = 15 * scale;
+        using var bitmap = new Bitmap(8 * side, 6 * side, PixelFormat.Format24bppRgb);
         using (var g = Graphics.FromImage(bitmap))
-            for (int y = 0; y < 90; y += 15)
-                for (int x = 0; x < 120; x += 15)
+            for (int y = 0; y < 6 * side; y += side)
+                for (int x = 0; x < 8 * side; x += side)
                     using (var brush = new SolidBrush(Color.FromArgb(random.Next(256), random.Next(256), random.Next(256))))
-                        g.FillRectangle(brush, x, y, 15, 15);
+                        g.FillRectangle(brush, x, y, side, side);
         return Png(bitmap);
     }
 
@@ -115,6 +116,38 @@ public class ImageActivitiesTests
             var click = window.StandardOutput.ReadLineAsync();
             Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
             Assert.Equal("click 30 45", click.Result);
+        }
+        finally
+        {
+            window.Kill();
+        }
+    }
+
+    [X11Fact]
+    public async Task FindsAPictureShownAtTwiceItsSizeWholeAndInFragments()
+    {
+        using var window = Show(Blocks(4, 2), 900, 700);
+        try
+        {
+            var script = new ScriptBuilder()
+                .WithScriptVariables("whole", typeof(Rectangle))
+                .WithScriptVariables("fragmented", typeof(Rectangle))
+                .WithStep<FindImageOnScreen>().WithOption(0)
+                    .WithPropertyValue(nameof(FindImageOnScreen.Target), new Picture(Blocks(4)))
+                    .WithPropertyExpression(nameof(FindImageOnScreen.Result), "whole")
+                .WithStep<FindImageOnScreen>().WithOption(0)
+                    .WithPropertyValue(nameof(FindImageOnScreen.Target), new Picture(Blocks(4)))
+                    .WithPropertyValue(nameof(FindImageOnScreen.WithFragmentation), true)
+                    .WithPropertyExpression(nameof(FindImageOnScreen.Result), "fragmented")
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "whole.ToString()")
+                .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "fragmented.ToString()")
+                .Build();
+
+            var run = await RobotRun.RunAsync(script);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            var shown = new Rectangle(900, 700, 240, 180).ToString();
+            Assert.Equal(new[] { shown, shown }, run.Log);
         }
         finally
         {

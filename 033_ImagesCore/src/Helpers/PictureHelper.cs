@@ -45,9 +45,7 @@ internal sealed class PictureHelper : IDisposable
                 {
                     // Factor that maps result coordinates back to the unscaled source, for example
                     // a 1000-wide source resized to 500 gives 2.
-                    scale_Rev = (double)source.Cols / image.Cols;
-                    // targetScale is always left at 1 here, so callers size found rectangles from
-                    // the unscaled target.
+                    targetScale = scale_Rev = (double)source.Cols / image.Cols;
                     size = new Size((int)(target.Width * scale_Rev), (int)(target.Height * scale_Rev));
                     MinMax(image2, out maxVal, out maxLoc);
                 }
@@ -87,6 +85,7 @@ internal sealed class PictureHelper : IDisposable
         Size size = Size.Empty;
         double maxVal = 0;
         Point maxLoc = Point.Empty;
+        Point offset = Point.Empty;
 
         List<Rectangle> list = new();
         try
@@ -147,8 +146,8 @@ internal sealed class PictureHelper : IDisposable
                         {
                             using (var cropped = _source.Copy(rect))
                             {
-                                // These outputs replace the scores from earlier passes; maxLoc is
-                                // then relative to the fragment, not the full source.
+                                // These outputs replace the scores from earlier passes.
+                                offset = rect.Location;
                                 MatchTemplate(cropped, cast, scale, out size, out scaleR_Rev, out targetScale, out maxVal, out maxLoc);
                                 if (maxVal >= accuracy)
                                     break;
@@ -167,7 +166,7 @@ internal sealed class PictureHelper : IDisposable
                     break;
                 var matchRect = new Rectangle(maxLoc, size);
                 // Score map coordinates are mapped back to source pixels through scaleR_Rev.
-                Rectangle item = new Rectangle((int)(maxLoc.X * scaleR_Rev), (int)(maxLoc.Y * scaleR_Rev),
+                Rectangle item = new Rectangle((int)(maxLoc.X * scaleR_Rev) + offset.X, (int)(maxLoc.Y * scaleR_Rev) + offset.Y,
                     (int)(target.Width * targetScale), (int)(target.Height * targetScale));
                 result.Draw(matchRect, new Gray(0d), 3);
                 list.Add(item);
