@@ -231,8 +231,8 @@ public class CalcQueryBuilder
         {
             if (range.Rows[row] != null)
             {
-                // Only the text of the first paragraph child is replaced; the cell's type
-                // attributes stay as they are, and cells without a paragraph are left unchanged.
+                // Each written cell becomes a text cell and the text of its first paragraph is
+                // replaced.
                 for (var col = 0; col < range.Rows[row].ItemArray.Length; col++)
                 {
                     var stringValue = range.Rows[row].ItemArray[col]?.ToString();
@@ -241,6 +241,7 @@ public class CalcQueryBuilder
                     if (stringValue != null)
                     {
                         var cell = CalcDoc.Document?.GetCell(row + startRow - 1, col + startCol - 1, sheetName);
+                        cell?.ReplaceCellValueTypeToString();
                         if (cell != null && cell.HasElements)
                         {
                             if (cell.Elements().Where(x => x.Name.LocalName == "p").Count() > 0)

@@ -55,13 +55,10 @@ namespace Activities.OpenOffice.Calc.Converters
             {
 
                 var rowData = dataTable.NewRow();
-                int columnIndex = 0;
-                // Values are placed by their order within the row, starting at the first table
-                // column, not by ColumnIndex.
+                // Values are placed by their ColumnIndex, so an empty cell leaves its column empty.
                 foreach (var calcCell in calcCells.Where(x => x.RowIndex == i).OrderBy(x => x.ColumnIndex))
                 {
-                    rowData[columnIndex] = calcCell.StringValue;
-                    columnIndex++;
+                    rowData[calcCell.ColumnIndex!.Value - minColumnIndex.Value] = calcCell.StringValue;
                 }
                 dataTable.Rows.Add(rowData);
             }

@@ -95,22 +95,28 @@ public static class XDocumentExtension
                 else
                 {
                     var currentCell = documentToChange.GetCell(row, col, sheetName);
-                    // Each existing cell in the range has its value type changed to string before
-                    // being written to.
-                    currentCell.ReplaceCellValueTypeToString();
 
                     var repeatedCells = currentCell.GetRepeats();
                     if (repeatedCells > 0)
                     {
                         currentCell.RemoveRepeatAttribute();
 
-                        // Unlike rows, repeated cells are always expanded to their full count.
-                        for (int i = 0; i < repeatedCells; i++)
+                        // Repeated cells are expanded only up to the needed column count; the
+                        // rest stay one repeated cell, so the row keeps its width.
+                        var expandedCells = Math.Min(repeatedCells, rangeColumnCount - col);
+                        for (int i = 0; i < expandedCells; i++)
                         {
                             row.AddNewCell(sheet, currentCell);
                         }
 
-                        currentCell.Remove();
+                        if (expandedCells < repeatedCells)
+                        {
+                            currentCell.SetRepeats(repeatedCells - expandedCells);
+                        }
+                        else
+                        {
+                            currentCell.Remove();
+                        }
                     }
                 }
             }

@@ -99,6 +99,9 @@ public static class CalcXmlMethods
     public static int GetRepeats(this XElement element) =>
         (int?)(element.Attribute(Table + "number-rows-repeated") ?? element.Attribute(Table + "number-columns-repeated")) ?? 0;
 
+    public static void SetRepeats(this XElement cell, int repeats) =>
+        cell.SetAttributeValue(Table + "number-columns-repeated", repeats);
+
     public static void RemoveRepeatAttribute(this XElement element)
     {
         element.Attribute(Table + "number-rows-repeated")?.Remove();
