@@ -84,6 +84,38 @@ public class PdfTests
     }
 
     [Fact]
+    public async Task GetImagesSavesEachImageOfThePageOnce()
+    {
+        var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".pdf");
+        using (var stream = new FileStream(path, FileMode.Create))
+        {
+            var document = new Document();
+            PdfWriter.GetInstance(document, stream);
+            document.Open();
+            foreach (var rgb in new byte[][] { [255, 0, 0], [0, 0, 255] })
+            {
+                // A raw RGB image, which the PDF holds Flate-compressed.
+                document.NewPage();
+                document.Add(Image.GetInstance(2, 2, 3, 8, Enumerable.Repeat(rgb, 4).SelectMany(b => b).ToArray()));
+            }
+            document.Close();
+        }
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var script = new ScriptBuilder()
+            .WithStep<GetImages>()
+                .WithPropertyValue(nameof(GetImages.PDFPath), path)
+                .WithPropertyValue(nameof(GetImages.PathTo), folder)
+                .WithPropertyValue(nameof(GetImages.PageIndex), 2)
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        using var saved = SixLabors.ImageSharp.Image.Load<SixLabors.ImageSharp.PixelFormats.Rgb24>(Assert.Single(Directory.GetFiles(folder)));
+        Assert.True(saved[0, 0].B > 200 && saved[0, 0].R < 50, saved[0, 0].ToString());
+    }
+
+    [Fact]
     public async Task PageIndexPastTheEndIsReported()
     {
         var run = await RobotRun.RunAsync(ReadPage(new ScriptBuilder().WithScriptVariables("page", typeof(string)), WritePdf("Only page"), 2, "page").Build());

@@ -150,8 +150,6 @@ namespace Activities.PDF.Core
                 }
             }
 
-            images.AddRange(GetImagesbyFlateDecode());
-
             return images.ToArray();
         }
 
@@ -171,8 +169,6 @@ namespace Activities.PDF.Core
                 if (xObjects != null)
                     GetPdfImages(images, xObjects);
             }
-
-            images.AddRange(GetImagesbyFlateDecode());
 
             return images.ToArray();
         }
