@@ -174,7 +174,9 @@ namespace Activities.Office.OpenXMLExcel
 
             // Must match the start row computed in InitializeLoop, or a restarted loop would skip
             // the first block or reread the header row.
-            _currentRowIndex = AddHeaders ? _targetReducedRange.StartExcelPoint.Row + 1 : _targetReducedRange.StartExcelPoint.Row;
+            // The range is unset when InitializeLoop failed, and the engine resets the loop then too.
+            if (_targetReducedRange != null)
+                _currentRowIndex = AddHeaders ? _targetReducedRange.StartExcelPoint.Row + 1 : _targetReducedRange.StartExcelPoint.Row;
             _currentCounter = 0;
         }
 

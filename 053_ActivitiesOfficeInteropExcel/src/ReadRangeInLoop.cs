@@ -160,7 +160,9 @@ namespace Activities.Office.InteropExcel
         {
             base.Reset();
 
-            _currentRowIndex = AddHeaders ? _targetReducedRange.StartExcelPoint.Row + 1 : _targetReducedRange.StartExcelPoint.Row;
+            // The range is unset when InitializeLoop failed, and the engine resets the loop then too.
+            if (_targetReducedRange != null)
+                _currentRowIndex = AddHeaders ? _targetReducedRange.StartExcelPoint.Row + 1 : _targetReducedRange.StartExcelPoint.Row;
             // The counter restarts with the row index so a rerun numbers batches from 1 again.
             _currentCounter = 0;
         }

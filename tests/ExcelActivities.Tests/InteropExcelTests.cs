@@ -72,6 +72,23 @@ public class InteropExcelTests
     }
 
     [Fact]
+    public async Task LoopOnMissingSheetIsReportedWithItsOwnError()
+    {
+        var script = Connect(Book.Create())
+            .WithStep<ReadRangeInLoop>()
+                .WithPropertyExpression(nameof(ReadRangeInLoop.ExcelVariable), "excel")
+                .WithPropertyValue(nameof(ReadRangeInLoop.NameList), "Missing")
+                .WithPropertyValue(nameof(ReadRangeInLoop.Range), "A1:B3")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        var error = Assert.Single(run.Errors);
+        Assert.StartsWith("Exception_SheetNotFound", error);
+        Assert.Contains("ReadRangeInLoop_ScreenName", error);
+    }
+
+    [Fact]
     public async Task BadRangeIsReported()
     {
         var script = Connect(Book.Create())

@@ -42,6 +42,25 @@ public class OpenXmlExcelTests
     }
 
     [Fact]
+    public async Task LoopOnMissingSheetFailsWithItsOwnErrorThatTryCatchCatches()
+    {
+        var script = new ScriptBuilder()
+            .WithScriptVariables("caught", typeof(string))
+            .Try()
+                .Do(b => b.WithStep<ReadRangeInLoop>()
+                    .WithPropertyValue(nameof(ReadRangeInLoop.PathToFile), Book.Create())
+                    .WithPropertyValue(nameof(ReadRangeInLoop.NameList), "Missing"))
+                .WithPropertyExpression(nameof(Catch.Message), "caught")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "caught")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.StartsWith("Exception_SheetNotFound", Assert.Single(run.Log));
+    }
+
+    [Fact]
     public async Task AppendToMissingSheetIsReported()
     {
         var script = new ScriptBuilder()
