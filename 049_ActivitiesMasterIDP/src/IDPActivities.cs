@@ -274,7 +274,7 @@ public sealed class SendToIDPProcess : IDPActivityBase
     [LocalizableDescription(nameof(Resources.SendToIDPProcess_PictureBytes_Description), typeof(Resources))]
     [Options(2)]
     [IsRequired(true)]
-    private IEnumerable<byte>? PictureBytes { get; set; }
+    public IEnumerable<byte>? PictureBytes { get; set; }
     
     /// <summary>
     /// Unique Id.

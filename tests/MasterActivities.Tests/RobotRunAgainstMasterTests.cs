@@ -160,12 +160,18 @@ public sealed class RobotRunAgainstMasterTests : IAsyncLifetime
         await File.WriteAllTextAsync(file, "Name: Ivan\nNumber: 4510 123456\n");
         var script = new ScriptBuilder()
             .WithScriptVariables("id", typeof(string)).WithScriptVariables("result", typeof(string)).WithScriptVariables("recognized", typeof(string))
+            .WithScriptVariables("fromBytes", typeof(string))
             .WithStep<SendToIDPProcess>().WithOption(1).WithPropertyValue(nameof(SendToIDPProcess.ProcessName), "passports")
                 .WithPropertyValue(nameof(SendToIDPProcess.PicturePath), file).WithPropertyExpression(nameof(SendToIDPProcess.Id), "id")
             .WithStep<GetFromIdpProcess>().WithPropertyExpression(nameof(GetFromIdpProcess.Id), "id")
                 .WithPropertyExpression(nameof(GetFromIdpProcess.JsonResult), "result")
             .WithStep<RecognizeByTemplate>().WithOption(1).WithPropertyValue(nameof(RecognizeByTemplate.TemplateName), "passport")
                 .WithPropertyValue(nameof(RecognizeByTemplate.PicturePath), file).WithPropertyExpression(nameof(RecognizeByTemplate.JsonResult), "recognized")
+            .WithStep<SendToIDPProcess>().WithOption(2).WithPropertyValue(nameof(SendToIDPProcess.ProcessName), "passports")
+                .WithPropertyExpression(nameof(SendToIDPProcess.PictureBytes), "System.Text.Encoding.UTF8.GetBytes(\"Number: 77\")")
+                .WithPropertyExpression(nameof(SendToIDPProcess.Id), "id")
+            .WithStep<GetFromIdpProcess>().WithPropertyExpression(nameof(GetFromIdpProcess.Id), "id")
+                .WithPropertyExpression(nameof(GetFromIdpProcess.JsonResult), "fromBytes")
             .Build();
 
         var variables = await RunAsync(script);
@@ -174,6 +180,7 @@ public sealed class RobotRunAgainstMasterTests : IAsyncLifetime
         Assert.Equal("passports", (string?)result["process"]);
         Assert.Equal("passport.txt", (string?)result["fileName"]);
         Assert.Equal("4510 123456", (string?)JObject.Parse(variables["recognized"])["fields"]!["Number"]);
+        Assert.Equal("77", (string?)JObject.Parse(variables["fromBytes"])["fields"]!["Number"]);
     }
 
     [Fact]
