@@ -66,7 +66,7 @@ public class Store
         });
         Tasks[1] = new TaskEntry(1, "Demo task", "Runs the demo project", new[] { "Default" }, null);
         Data["greeting"] = new DataEntry(1, "greeting", "hello", false);
-        Data["mail"] = new DataEntry(2, "mail", "robot:secret", true);
+        Data["mail"] = new DataEntry(2, "mail", "{\"login\":\"robot\",\"password\":\"secret\"}", true);
     }
 
     public ConcurrentDictionary<int, Project> Projects { get; } = new();

@@ -76,7 +76,7 @@ public sealed class MasterConnectorTests : IAsyncLifetime
 
         await api.SetValueByKeyAsync("greeting", "bonjour");
         Assert.Equal("bonjour", await api.GetValueByIdAsync(1));
-        Assert.Equal("robot:secret", await api.GetCredentialByKeyAsync("mail"));
+        Assert.Equal("{\"login\":\"robot\",\"password\":\"secret\"}", await api.GetCredentialByKeyAsync("mail"));
         await Assert.ThrowsAsync<Refit.ApiException>(() => api.GetValueByKeyAsync("mail"));
 
         var pushed = await api.PushElementToQueueExtAsync(new QueueItemPushApiInputData { QueueName = "q", Data = "d1", Priority = 1 });
