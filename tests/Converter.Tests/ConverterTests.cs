@@ -192,6 +192,33 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task BooleanLiteralsStringSwitchKeysAndBracketedArgumentDefaultsAreCSharp()
+        {
+            var run = await ConvertAndRunAsync(@"
+  <x:Members>
+    <x:Property Name=""in_Flag"" Type=""InArgument(x:Boolean)"" />
+    <x:Property Name=""in_Sum"" Type=""InArgument(x:Int32)"" />
+  </x:Members>
+  <Flowchart>
+    <Flowchart.Variables>
+      <Variable x:TypeArguments=""x:String"" Name=""s"" Default=""b"" />
+      <Variable x:TypeArguments=""x:Boolean"" Name=""hit"" />
+    </Flowchart.Variables>
+    <Flowchart.StartNode><x:Reference>__ReferenceID0</x:Reference></Flowchart.StartNode>
+    <FlowSwitch x:TypeArguments=""x:String"" x:Name=""__ReferenceID0"" Expression=""[s]"">
+      <FlowStep x:Key=""a"" x:Name=""__ReferenceID1""><Assign><Assign.To><OutArgument x:TypeArguments=""x:String"">[s]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:String"">was a</InArgument></Assign.Value></Assign></FlowStep>
+      <FlowStep x:Key=""b"" x:Name=""__ReferenceID2""><Assign><Assign.To><OutArgument x:TypeArguments=""x:Boolean"">[hit]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Boolean"">True</InArgument></Assign.Value></Assign></FlowStep>
+    </FlowSwitch>
+  </Flowchart>
+</Activity>", false, @" Main.in_Flag=""True"" Main.in_Sum=""[7 Mod 2 + 4]""");
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("True", "5", "b", "True"), (run.Variables["in_Flag"], run.Variables["in_Sum"], run.Variables["s"], run.Variables["hit"]));
+        }
+
+        [Fact]
         public async Task FolderWithoutProjectJsonFails()
         {
             var error = await Assert.ThrowsAsync<FileNotFoundException>(() =>
@@ -199,11 +226,11 @@ namespace Converter.Tests
             Assert.Equal(Path.Combine(_root, "project.json"), error.FileName);
         }
 
-        /// <summary>Converts a one-file project as 040 does and runs its main script as a robot.</summary>
-        private async Task<RobotRun> ConvertAndRunAsync(string mainXaml, bool addComments)
+        /// <summary>Converts a one-file project as 040 does and runs its main script as a robot; argumentDefaults are root attributes such as Main.in_X="1".</summary>
+        private async Task<RobotRun> ConvertAndRunAsync(string mainXaml, bool addComments, string argumentDefaults = "")
         {
             File.WriteAllText(Path.Combine(_root, "project.json"), @"{""name"":""Run"",""description"":"""",""schemaVersion"":""4.0"",""main"":""Main.xaml""}");
-            File.WriteAllText(Path.Combine(_root, "Main.xaml"), string.Format(Head, "Main") + mainXaml);
+            File.WriteAllText(Path.Combine(_root, "Main.xaml"), string.Format(Head, "Main").Replace("<Activity", "<Activity" + argumentDefaults) + mainXaml);
             var parsed = await UIPathParser.ParseFromFileAsync(Path.Combine(_root, "project.json"),
                 new UIPathParsingSettings(null, ExpressionLanguage.CSharp, false));
             var target = Path.Combine(_root, "out");

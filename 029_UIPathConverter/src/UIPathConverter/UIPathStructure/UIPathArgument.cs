@@ -24,7 +24,7 @@ namespace UIPathConverter.UIPathStructure
         /// </summary>
         public string XAMLTypeName { get; private set; }
 
-        public string DefaultValue { get; private set; }
+        public string DefaultValue { get; internal set; }
 
         public bool IsTypeDetected => _detectedType != null;
 

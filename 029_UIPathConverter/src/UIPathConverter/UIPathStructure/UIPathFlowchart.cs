@@ -324,14 +324,16 @@ namespace UIPathConverter.UIPathStructure
                 }
 
 
-                // Every other child element is read as a case, keyed by x:Key and pointing to its
-                // x:Name; a duplicate key makes Add throw.
+                // Every other child element is read as a case, keyed by x:Key (a string literal in a
+                // switch of x:String) and pointing to its x:Name; a duplicate key makes Add throw.
+                var isString = flowStepNode.Attributes["x:TypeArguments"]?.Value == "x:String";
                 var variantNodes = flowStepNode.SelectNodes("a:*", namespaceManager).Cast<XmlNode>()
                                               .Where(x => x.Name != "FlowSwitch.Default" && x.Name != "FlowSwitch.Expression").Select(x => x);
 
                 foreach (var variantNode in variantNodes)
                 {
-                    flowDecision.Variants.Add(variantNode.Attributes["x:Key"].Value, variantNode.Attributes["x:Name"].Value);
+                    var key = variantNode.Attributes["x:Key"].Value;
+                    flowDecision.Variants.Add(isString ? "@\"" + key.Replace("\"", "\"\"") + "\"" : key, variantNode.Attributes["x:Name"].Value);
                 }
 
                 FlowNodes.Add(flowDecision);

@@ -98,6 +98,9 @@ namespace UIPathConverter.UIPathStructure
             if (expressionLanguage == ExpressionLanguage.VisualBasic)
             {
                 VisualBasicToCSharpExpressionTranslator.Initialize(script.NamespacesForImplementation, script.Arguments);
+                // Argument defaults are translated as variable defaults are, once the arguments are known.
+                foreach (var argument in script.Arguments)
+                    argument.DefaultValue = await UIPathArgument.TranslateAsync(argument.DefaultValue, parsingResult);
             }
 
             // All three lookups run, but only the first match wins, in this order: Sequence,

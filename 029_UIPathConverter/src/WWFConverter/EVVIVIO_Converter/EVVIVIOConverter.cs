@@ -353,12 +353,14 @@ namespace WWFConverter.EVVIVIO_Converter
             }
 
             var expression = uipathArgument.DefaultValue;
-            // Array defaults written as [a, b] lose their surrounding brackets; for example "[1,
-            // 2]" becomes "1, 2".
-            if (new_type.Name.Contains("[]"))
-                expression = expression.TrimStart('[').TrimEnd(']');
-            if (new_type == typeof(string))
+            // As for variables: a bracketed expression such as "[2 + 3]" becomes "2 + 3"; other
+            // text is a literal, a String one quoted and a Boolean one true or false.
+            if (expression.StartsWith('[') && expression.EndsWith(']'))
+                expression = expression.Substring(1, expression.Length - 2);
+            else if (new_type == typeof(string))
                 expression = @"@""" + expression + @"""";
+            else if (new_type == typeof(bool))
+                expression = expression.ToLowerInvariant();
             scriptBuilder.WithScriptParameter(uipathArgument.Name, new_type, expression);
         }
 

@@ -23,7 +23,8 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
         /// <summary>
         /// A property of the activity (argument or attribute) as a C# expression: "[x + 1]" becomes
-        /// "x + 1"; plain text of a String argument becomes a verbatim string literal.
+        /// "x + 1"; plain text of a String argument becomes a verbatim string literal, of a Boolean
+        /// one true or false.
         /// </summary>
         protected static string GetExpression(UIPathActivity activity, string propertyName)
         {
@@ -33,6 +34,8 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 return "";
             if (value.StartsWith("[") && value.EndsWith("]"))
                 return value.Substring(1, value.Length - 2);
+            if (argument?.XAMLTypeName == "x:Boolean")
+                return value.ToLowerInvariant();
             return argument?.XAMLTypeName == "x:String" ? "@\"" + value.Replace("\"", "\"\"") + "\"" : value;
         }
     }
