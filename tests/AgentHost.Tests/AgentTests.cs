@@ -95,6 +95,20 @@ public sealed class AgentTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ShortJobs_AreReportedStartedBeforeFinished()
+    {
+        // A robot without steps ends at once, on the thread pool, while 038 is still returning from scheduling it.
+        for (var i = 0; i < 20; i++)
+        {
+            _state.Reports.Clear();
+            Assert.Equal(bool.TrueString, await Request(new ScriptBuilder().Build(), null));
+            await Report("RobotFinished");
+            Assert.Equal(new[] { "RobotStarted", "RobotFinished" }, _state.Reports.Select(r => r.Report).Where(r => r != "RobotLog"));
+            Assert.False(_transporter.IsRobotRunning);
+        }
+    }
+
+    [Fact]
     public async Task StopRobot_StopsOnlyABusyRobot()
     {
         // No robot runs yet: the stop changes nothing and reports nothing.

@@ -42,11 +42,6 @@ namespace Agent.Core
             _connectionFactory = connectionFactory ?? throw new ArgumentNullException(nameof(connectionFactory));
 
             _robot.RobotStartedBy = RobotStartedBy.Agent;
-            _robot.Started += (_, _) =>
-            {
-                IsRobotRunning = true;
-                Send("RobotStarted");
-            };
             _robot.Finished += (_, _) =>
             {
                 IsRobotRunning = false;
@@ -184,6 +179,10 @@ namespace Agent.Core
         {
             _endParameters = null;
             _errorLine = null;
+            // Reported before 038 schedules the run: its Started event comes after, so a short robot's
+            // finish (and log) could reach Master first.
+            IsRobotRunning = true;
+            Send("RobotStarted");
             try
             {
                 await _robot.StartAsync(request.Project, request.EntryPoint, request.Parameters, request.IsDetailLog, compressedFile: true, RobotStartedBy.Agent);
