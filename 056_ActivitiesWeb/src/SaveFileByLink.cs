@@ -50,8 +50,8 @@ namespace Activities.Web
 
         public override void Execute(int? optionID)
         {
-            // Only the validation uses the guarded URL; the request itself uses Link unchanged.
-            if (!Uri.IsWellFormedUriString(GuardUrl(Link), UriKind.Absolute))
+            var link = GuardUrl(Link);
+            if (!Uri.IsWellFormedUriString(link, UriKind.Absolute))
             {
                 throw new InvalidOperationException();
             }
@@ -66,14 +66,14 @@ namespace Activities.Web
             var handler = _handlerLazy.Value;
             using (var client = new HttpClient(handler, false))
             {
-                using (HttpResponseMessage response = client.GetAsync(Link, CancellationToken).Result)
+                using (HttpResponseMessage response = client.GetAsync(link, CancellationToken).Result)
                 {
                     response.EnsureSuccessStatusCode();
                     // An extensionless FilePath is used as a folder, and the file name comes from
                     // the last URL segment, e.g. "/docs/a.pdf" gives "a.pdf".
                     if (string.IsNullOrEmpty(System.IO.Path.GetExtension(FilePath)))
                     {
-                        var uri = new Uri(Link);
+                        var uri = new Uri(link);
                         // Try to get extension from link before redirect
                         var fileName = uri.Segments[uri.Segments.Length - 1];
                         // Try to get extension from link after redirect

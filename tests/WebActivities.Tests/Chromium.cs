@@ -10,7 +10,7 @@ namespace WebActivities.Tests;
 /// <summary>
 /// Debian's Chromium as a user would have it for the robot: a "chromium" on PATH (the real binary,
 /// headless unless asked, with the EVVIVIO extension and its own home), 059 installed and registered as that
-/// home's native-messaging host, and a test page served on 127.0.0.1. Dispose ends the browsers
+/// home's native-messaging host, and a test page served on 127.0.0.1 (and localhost). Dispose ends the browsers
 /// the wrapper started and the page server.
 /// </summary>
 public sealed class Chromium : IDisposable
@@ -62,6 +62,7 @@ public sealed class Chromium : IDisposable
         listener.Stop();
         Url = $"http://127.0.0.1:{port}/";
         _pages.Prefixes.Add(Url);
+        _pages.Prefixes.Add($"http://localhost:{port}/");
         _pages.Start();
         _ = Task.Run(async () =>
         {

@@ -97,6 +97,22 @@ public sealed class WebActivitiesTests : IDisposable
     }
 
     [Fact]
+    public async Task SaveFileByLinkWithoutSchemeRequestsAndNamesTheFileFromTheHttpLink()
+    {
+        var folder = Directory.CreateTempSubdirectory("save").FullName;
+        var script = new ScriptBuilder()
+            .WithStep<SaveFileByLink>()
+                .WithPropertyValue(nameof(SaveFileByLink.Link), _chromium.Url.Replace("http://127.0.0.1", "localhost") + "files/x.txt")
+                .WithPropertyValue(nameof(SaveFileByLink.FilePath), folder)
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(Page, File.ReadAllText(Path.Combine(folder, "x.txt")));
+    }
+
+    [Fact]
     public async Task ClickOnMissingElementEndsInElementNotFound()
     {
         var script = new ScriptBuilder()
