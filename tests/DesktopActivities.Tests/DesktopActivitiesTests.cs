@@ -2,7 +2,9 @@ using System.Diagnostics;
 using System.Drawing;
 using Activities.Desktop;
 using Activities.Desktop.Core;
+using Activities.Image;
 using Desktop.Core.Services;
+using Images.Core;
 using VALVINOR;
 using VALVINOR.Core.Base;
 
@@ -55,6 +57,41 @@ public class DesktopActivitiesTests
             // xinput lists a disabled device as a floating slave.
             var devices = Process.Start(new ProcessStartInfo("xinput", "list --short") { RedirectStandardOutput = true })!.StandardOutput.ReadToEnd();
             Assert.Matches(@"Xvfb mouse\s+id=\d+\s+\[slave  pointer", devices);
+        }
+        finally
+        {
+            window.Kill();
+        }
+    }
+
+    [X11Fact]
+    public async Task MouseStepsAtThePointWhereThePointerIsAlsoArrive()
+    {
+        var picture = ImageActivitiesTests.Blocks(4);
+        using var window = ImageActivitiesTests.Show(picture, 700, 500);
+        try
+        {
+            // Each second step finds the pointer at its point already (FlaUI's Mouse, then ClickImage's mouse emulator).
+            var script = new ScriptBuilder()
+                .WithStep<MoveMouse>().WithOption(0)
+                    .WithPropertyValue(nameof(MoveMouse.PositionX), 710)
+                    .WithPropertyValue(nameof(MoveMouse.PositionY), 520)
+                .WithStep<ClickElement>().WithOption(0)
+                    .WithPropertyValue(nameof(ClickElement.CoordinateX), 710)
+                    .WithPropertyValue(nameof(ClickElement.CoordinateY), 520)
+                .WithStep<ClickImage>().WithPropertyValue(nameof(ClickImage.Target), new Picture(picture))
+                .WithStep<ClickImage>().WithPropertyValue(nameof(ClickImage.Target), new Picture(picture))
+                .Build();
+
+            var run = await RobotRun.RunAsync(script);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            foreach (var expected in new[] { "click 10 20", "click 60 45", "click 60 45" })
+            {
+                var click = window.StandardOutput.ReadLineAsync();
+                Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
+                Assert.Equal(expected, click.Result);
+            }
         }
         finally
         {

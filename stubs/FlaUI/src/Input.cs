@@ -39,7 +39,12 @@ public static class Mouse
                 .Select(line => line.Split('=')).Where(pair => pair.Length == 2).ToDictionary(pair => pair[0], pair => pair[1]);
             return new Point(int.Parse(values["X"], CultureInfo.InvariantCulture), int.Parse(values["Y"], CultureInfo.InvariantCulture));
         }
-        set => Xdo.Run("mousemove", "--sync", Text(value.X), Text(value.Y));
+        set
+        {
+            // mousemove --sync waits for the pointer to move, so it never ends at the point where the pointer is.
+            if (value != Position)
+                Xdo.Run("mousemove", "--sync", Text(value.X), Text(value.Y));
+        }
     }
 
     /// <summary>

@@ -15,7 +15,14 @@ public sealed class XdoMouseEmulator : IMouseEmulator
     public XdoMouseEmulator(IXdo xdo) => _xdo = xdo;
 
     public void MoveCursorTo(Point point)
-        => _xdo.Run("mousemove", "--sync", point.X.ToString(CultureInfo.InvariantCulture), point.Y.ToString(CultureInfo.InvariantCulture));
+    {
+        var x = point.X.ToString(CultureInfo.InvariantCulture);
+        var y = point.Y.ToString(CultureInfo.InvariantCulture);
+        // mousemove --sync waits for the pointer to move, so it never ends at the point where the pointer is
+        // ("X=10\nY=20\nSCREEN=0\n...").
+        if (!_xdo.Run("getmouselocation", "--shell").StartsWith($"X={x}\nY={y}\n", StringComparison.Ordinal))
+            _xdo.Run("mousemove", "--sync", x, y);
+    }
 
     /// <summary>
     /// X buttons: 1 left, 2 middle, 3 right.
