@@ -116,6 +116,37 @@ public class FlowchartTests
     });
 
     [Fact]
+    public void PointerOverCanvas_ShowsConnectors_AndCtrlDragDropsStepIntoContainer() => UiThread.Run(async () =>
+    {
+        var script = new ScriptBuilder().Sleep(1).While(false).Do(b => b.Sleep(3)).Build();
+        var (flowchart, root) = await OpenAsync(script);
+        foreach (var item in flowchart.Items)
+            item.IsDisplayed = true; // as 068 realizes every item in view
+        var step = root.ChildNodes[1];
+        var loop = Assert.IsType<ContainerNodeViewModel>(root.ChildNodes[2]);
+
+        // As 068's Flowchart reports the pointer on every move: near the step, then far from it.
+        flowchart.SetMousePosition(new Vector2(step.X - 10, step.Y + 10));
+        Assert.All(step.NodeConnectors, c => Assert.True(c.IsVisible));
+        flowchart.SetMousePosition(new Vector2(step.X - 100, step.Y + 10));
+        Assert.All(step.NodeConnectors, c => Assert.False(c.IsVisible));
+
+        // A Ctrl-drag of the step over the loop, as 068's Node drives it, and its drop there.
+        var pos = new Vector2(loop.X + 5, loop.Y + loop.Height - 5);
+        step.IsDragging = true;
+        step.IsDraggingOverContainer = true;
+        flowchart.SetMousePosition(pos);
+        step.SetPosition(pos.X - 10, pos.Y - 10);
+        Assert.True(loop.IsDragOver);
+        step.IsDragging = false;
+        await step.DropCommand.Execute(pos);
+        step.IsDraggingOverContainer = false;
+
+        Assert.Same(loop.Step, step.Step.Parent);
+        Assert.False(loop.IsDragOver);
+    });
+
+    [Fact]
     public void GoToArrow_IsRoutedAroundNodes() => UiThread.Run(async () =>
     {
         var script = new ScriptBuilder().Sleep(1).Sleep(2).WithStep<ConditionalGoTo>().Build();

@@ -207,6 +207,18 @@ namespace UI.Flowchart.ViewModels
         public NodeViewModel? FindStepNode(AbstractStep step) =>
             Nodes.FirstOrDefault(x => x.Step is not null && x.Step == step);
 
+        /// <summary>
+        /// The pointer's position over the canvas, as the view reports it on every move.
+        /// </summary>
+        public void SetMousePosition(Vector2 posOnCanvas)
+        {
+            foreach (var node in Nodes)
+            {
+                node.IsMouseWithinBounds = node.BoundsContains(posOnCanvas);
+                node.IsMouseNearStep = node.BoundsContains(posOnCanvas, NodeViewModel.MouseNearStepOffset);
+            }
+        }
+
         internal async Task AddItemToFlowchartAsync(FlowchartItemViewModel item)
         {
             // The semaphore serializes adds and removes, so the Contains check and the edit happen

@@ -145,6 +145,20 @@ public class Flowchart : Control
         ViewModel?.DeselectAllCommand.Execute().Subscribe();
     }
 
+    /// <summary>
+    /// Tunnels, so the nodes know the pointer's position before a dragged node moves with it.
+    /// </summary>
+    protected override void OnPreviewMouseMove(MouseEventArgs e)
+    {
+        base.OnPreviewMouseMove(e);
+
+        if (ViewModel is not null && Canvas is not null)
+        {
+            var position = e.GetPosition(Canvas);
+            ViewModel.SetMousePosition(new System.Numerics.Vector2((float)position.X, (float)position.Y));
+        }
+    }
+
     protected override void OnKeyDown(KeyEventArgs e)
     {
         base.OnKeyDown(e);

@@ -80,8 +80,8 @@ internal class DragAndDropService
     
 
     /// <summary>
-    /// A drop with no captured drag data or no target is ignored. posOnCanvas is not used; the
-    /// target comes from the mouse-bounds checks made during the drag.
+    /// A drop with no captured drag data or no target is ignored. The target is the container at
+    /// posOnCanvas, or the root when there is none.
     /// </summary>
     internal void Drop(Vector2 posOnCanvas)
     {
@@ -89,6 +89,8 @@ internal class DragAndDropService
         {
             return;
         }
+        
+        _dragOverContainer = GetDragOverContainer(_nodesDragData.Select(x => x.Node), posOnCanvas) ?? _flowchart.RootNode!;
         
         // On an invalid target, only the main node is put back at its pre-drag position and
         // nothing is moved.
