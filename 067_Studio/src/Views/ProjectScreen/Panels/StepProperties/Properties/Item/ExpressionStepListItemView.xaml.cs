@@ -102,6 +102,12 @@ public partial class ExpressionStepListItemView
                     v => v.propertyValueEditor.EditableStepPropertyValue)
                 .DisposeWith(d);
             
+            // The expression's text as the editor's tooltip, read again whenever the expression changes.
+            this.WhenAnyValue(v => v.ViewModel.StepPropertyValue.Expression)
+                .Select(_ => ViewModel.StepPropertyValue.GetExpressionDisplayValue)
+                .BindTo(this, v => v.propertyValueEditor.ToolTip)
+                .DisposeWith(d);
+            
             #endregion
             
             var hostBindingDisposable = new CompositeDisposable();
