@@ -82,9 +82,11 @@ public sealed class ContactSearchTests
     }
 
     /// <summary>A left click in the middle of the window's named button.</summary>
-    internal static void Click(Window window, string button)
+    internal static void Click(Window window, string button) => Click(window, window.FindControl<Button>(button)!);
+
+    /// <summary>A left click in the middle of the control.</summary>
+    internal static void Click(Window window, Control control)
     {
-        var control = window.FindControl<Button>(button)!;
         var at = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
         window.MouseDown(at, MouseButton.Left);
         window.MouseUp(at, MouseButton.Left);

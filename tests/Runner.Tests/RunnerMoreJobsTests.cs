@@ -1,4 +1,16 @@
 using System.IO.Compression;
+using System.Reflection;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Platform;
+using Avalonia.Headless;
+using Avalonia.Platform.Storage;
+using Avalonia.ReactiveUI;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using ReactiveUI;
+using Runner.Controls.Parameters;
+using Runner.Views.Parameters;
 using System.Runtime.CompilerServices;
 using System.Reactive.Threading.Tasks;
 using Microsoft.CodeAnalysis;
@@ -164,6 +176,80 @@ public sealed class RunnerMoreJobsTests
         await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
             && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "hi Ann")), "the run logs the changed parameter");
     }
+
+    private static bool Logged(MainWindowViewModel runner, string text) => runner.ActiveChatViewModel!.Messages.Any(m =>
+        m.Message is MessageWithHiddenContent h && h.Container.HiddenContent.Any(c => c.Data?.Trim() == text));
+
+    /// <summary>
+    /// A new project's parameters reach the robot by their names, without the parameters window
+    /// opened, over the defaults its script was given since.
+    /// </summary>
+    [Fact]
+    public async Task NewProjectsParametersReachTheRobotByName()
+    {
+        Locator.CurrentMutable.RegisterConstant<IParameterService>(new ParameterService());
+        var runner = StartRunner();
+        await Started(runner);
+        Script Greeting(string who, int times) => new ScriptBuilder().WithScriptParameter("who", typeof(string), who).WithScriptParameter("times", typeof(int), times)
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"who=\" + who + \" times=\" + times").Build();
+        var task = await AddProject(runner, "Named", Greeting("\"Mila\"", 3));
+        RobotProject.Save(Greeting("\"Zoe\"", 2), Path.GetDirectoryName(task.Contact.ProjectFilename)!, "Named");
+
+        await Run(runner, task);
+
+        await WaitFor(() => Logged(runner, "who=Mila times=3"), "the run logs the project's parameters");
+    }
+
+    /// <summary>The platform's file picker: it gives the picked file (a stand-in for the storage provider and the file).</summary>
+    public class PickedFile : DispatchProxy
+    {
+        public static string Path = "";
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
+        {
+            nameof(IStorageProviderFactory.CreateProvider) => Create<IStorageProvider, PickedFile>(),
+            nameof(IStorageProvider.OpenFilePickerAsync) => Task.FromResult<IReadOnlyList<IStorageFile>>(new[] { Create<IStorageFile, PickedFile>() }),
+            "get_Path" => new Uri(Path),
+            _ => throw new NotSupportedException(method.Name),
+        };
+    }
+
+    /// <summary>
+    /// The parameters window's path row opens the file picker for a file parameter as a new project
+    /// gives it; the picked path reaches the robot.
+    /// </summary>
+    [Fact]
+    public async Task PickedFileParameterReachesTheRobot()
+    {
+        Locator.CurrentMutable.RegisterConstant<IParameterService>(new ParameterService());
+        var runner = StartRunner();
+        await Started(runner);
+        var task = await AddProject(runner, "Reader", new ScriptBuilder().WithScriptParameter("inFile", typeof(FilePath), "\"/none.txt\"")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"in=\" + inFile").Build());
+        var parameters = new ParametersViewModel(Locator.Current.GetService<IParameterService>()!);
+        await parameters.UpdateParametersAsync(task.Contact);
+        PickedFile.Path = Path.Combine(Directory.CreateTempSubdirectory("runner-picked").FullName, "in.txt");
+        Locator.CurrentMutable.RegisterConstant<IActivationForViewFetcher>(new AvaloniaActivationForViewFetcher());
+        using (var session = HeadlessUnitTestSession.StartNew(typeof(ContactSearchTests.HeadlessApp)))
+            await session.Dispatch(() =>
+            {
+                // Windows take their storage provider from Avalonia's locator (public at run time, not in its reference assembly).
+                ((dynamic)typeof(AvaloniaLocator).GetProperty("CurrentMutable")!.GetValue(null)!).Bind<IStorageProviderFactory>()
+                    .ToConstant(DispatchProxy.Create<IStorageProviderFactory, PickedFile>());
+                var window = new ParametersWindow { ViewModel = parameters };
+                window.Show();
+                Dispatcher.UIThread.RunJobs();
+                ContactSearchTests.Click(window, window.GetVisualDescendants().OfType<PathParameterItem>().Single().FindControl<Button>("selectButton")!);
+                window.Close();
+                return 0;
+            }, CancellationToken.None);
+        await parameters.SaveParametersCommand.Execute(parameters.Parameters);
+
+        await Run(runner, task);
+
+        await WaitFor(() => Logged(runner, "in=" + PickedFile.Path), "the run logs the picked file");
+    }
+
     /// <summary>
     /// A task started from its own chat finishes while the Runner contact is selected, then runs
     /// again by a command typed in the Runner's chat: the list reorders around the selection and

@@ -29,9 +29,11 @@ namespace VALVINOR.Enums
 
         Switch = 0x0100,
 
-        OpenFileDialog = 0x0200,
+        // Other names for File and Directory (not bits of their own): the Runner's path row opens
+        // its picker for either name.
+        OpenFileDialog = File,
 
-        OpenFolderDialog = 0x0400,
+        OpenFolderDialog = Directory,
 
         StorageValue = 0x0800,
 

@@ -80,6 +80,7 @@ namespace Runner.Core.Services
                     {
                         var newParameter = new ScriptParameter
                         {
+                            Name = param.Name,
                             Parameter = param,
                             ScriptFilePath = projectRobotPath,
                             Flags = ScriptParameterType.None,
@@ -480,7 +481,7 @@ namespace Runner.Core.Services
                 var path = value.Value;
                 path = path.TrimStart('@');
                 path = path.Replace(@"\", "/");
-                value.Value = path;
+                value.Value = path.StartsWith('"') ? path : JsonConvert.SerializeObject(path);
             }
 
             if (value.Parameter.Type == typeof(string))
