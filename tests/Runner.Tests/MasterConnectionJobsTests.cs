@@ -24,6 +24,8 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using NuGet.Packaging;
 using NuGet.Versioning;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using VALVINOR;
 using VALVINOR.Core.Base;
 using VALVINOR.Logic;
@@ -181,6 +183,71 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
 
         await WaitFor(() => Tasks().Any(x => x.Contact.Version.Contains("2.0.0")), "the task has the newer version");
         Assert.Single(Tasks());
+    }
+
+    /// <summary>Connects a new connection to the stand-in and selects it.</summary>
+    private async Task<(MainWindowViewModel Runner, MasterConnectionContactViewModel Connection)> Connected(string name)
+    {
+        var runner = StartRunner();
+        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
+        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
+        var (connection, _) = await AddConnection(runner, name, _address, Password);
+        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
+        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        return (runner, connection);
+    }
+
+    /// <summary>The projects window's "Downloaded first" and "Update required first" put a project just downloaded there first.</summary>
+    [Fact]
+    public async Task ProjectsWindowSortsAProjectDownloadedThereFirst()
+    {
+        _master.Services.GetRequiredService<MasterStandIn.Store>().AddProject("Tally", "1.0.0", "tally"u8.ToArray());
+        var (runner, _) = await Connected("Sorts");
+        MasterTasksViewModel window = null!;
+        runner.ShowMasterProjectsInteraction.RegisterHandler(async ctx =>
+        {
+            window = ctx.Input;
+            await WaitFor(() => window.ProjectsInfoListOutput.Any(x => x.Name == "Tally"), "the projects are listed");
+            await window.ProjectsInfoListOutput.First(x => x.Name == "Tally").ReloadProjectCommand.Execute();
+            ctx.SetOutput(window);
+        });
+        await runner.OpenEvvivioMasterProjectsWindowReactiveCommand.Execute();
+
+        // The sorts are picked here, not in the handler: an exception there leaves the window's command waiting.
+        using var active = window.Activator.Activate();
+        var firsts = new List<string>();
+        foreach (var sort in window.ProjectItemSortTypes.Skip(2))
+        {
+            window.SelectedProjectItemSortItem = sort;
+            firsts.Add(window.ProjectsInfoListOutput[0].Name);
+        }
+
+        Assert.Equal(new[] { "Tally", "Tally" }, firsts);
+    }
+
+    /// <summary>Loading the Master's tasks again keeps the name of a task's contact.</summary>
+    [Fact]
+    public async Task TasksLoadedAgainKeepTheirContactsName()
+    {
+        var (runner, connection) = await Connected("Reloads");
+        Select(runner, connection);
+        await WaitFor(() => runner.DefaultLoadTasksArgs?.TargetContactGuid == connection.ContactGuid, "load-tasks args follow the connection");
+        await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
+        await WaitFor(() => runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Any(x => x.Contact.MasterConnectionGuid == connection.ContactGuid), "the Master's task is a contact");
+        var impact = runner.Contacts.OfType<MasterTaskImpactContactViewModel>().Single(x => x.Contact.MasterConnectionGuid == connection.ContactGuid);
+        var (name, settings) = (impact.DisplayName, impact.Contact.Paths!.ContactSettingsFilename);
+        var saved = File.GetLastWriteTimeUtc(settings);
+        string? Stored()
+        {
+            try { return JObject.Parse(File.ReadAllText(settings))["DisplayStyle"]!["DisplayName"]!.ToString(); }
+            catch (Exception e) when (e is IOException or JsonException) { return null; }
+        }
+
+        await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
+
+        await WaitFor(() => File.GetLastWriteTimeUtc(settings) > saved && Stored() != null, "the task's contact is saved again");
+        Assert.Equal(name, Stored());
+        Assert.Equal(name, impact.DisplayName);
     }
 
     /// <summary>

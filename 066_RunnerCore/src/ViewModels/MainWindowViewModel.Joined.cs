@@ -242,7 +242,7 @@ public partial class MainWindowViewModel
             {
                 var existing = _contactList.Items.OfType<MasterTaskImpactContactViewModel>()
                     .FirstOrDefault(x => IsSameMasterTaskImpactInfo(info, x.Contact));
-                var contact = await ContactService.AddNewMasterTaskImpactContactAsync(info, _contactList.Items.Select(x => x.Contact).ToList());
+                var contact = await ContactService.AddNewMasterTaskImpactContactAsync(info, _contactList.Items.Where(x => x != existing).Select(x => x.Contact).ToList());
                 if (existing != null)
                 {
                     existing.DisplayName = contact.DisplayStyle.DisplayName;

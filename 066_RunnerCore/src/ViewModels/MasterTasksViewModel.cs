@@ -337,8 +337,12 @@ namespace Runner.Core.ViewModels
             // The value at index (int)DownloadStatus is that status's rank, and lower ranks come
             // first. For example, a status with value 2 ranks 0 here but 1 in the second map. Each
             // map needs an entry for every status value.
-            int[] dowloadedFirstMap = { 4, 2, 0, 1, 3};
-            int[] updateRequiredMapping = {4, 2, 1, 0, 3};
+            // The added statuses rank as the first five they mean: Active, ActualAndDownloaded and
+            // Downloaded as DownloadedActual; NotActualButDownloaded, OutdatedVersion and
+            // PreDownload as DownloadedNotActual; Download, InWork and Queue as Downloading;
+            // DownloadError and Uploaded as NotDownloaded; NotFoundOnHub as Unknown.
+            int[] dowloadedFirstMap = { 4, 2, 0, 1, 3, 0, 0, 3, 2, 0, 3, 1, 4, 1, 1, 3, 2 };
+            int[] updateRequiredMapping = { 4, 2, 1, 0, 3, 1, 1, 3, 2, 1, 3, 0, 4, 0, 0, 3, 2 };
 
             List<ProjectInfoItemViewModel> temp = type switch
             {
