@@ -4,6 +4,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Platform;
 using Avalonia.Headless;
+using Avalonia.Input;
 using Avalonia.Platform.Storage;
 using Avalonia.ReactiveUI;
 using Avalonia.Threading;
@@ -216,7 +217,7 @@ public sealed class RunnerMoreJobsTests
 
     /// <summary>
     /// The parameters window's path row opens the file picker for a file parameter as a new project
-    /// gives it; the picked path reaches the robot.
+    /// gives it; the picked path, saved by the window's Save button, reaches the robot.
     /// </summary>
     [Fact]
     public async Task PickedFileParameterReachesTheRobot()
@@ -240,10 +241,11 @@ public sealed class RunnerMoreJobsTests
                 window.Show();
                 Dispatcher.UIThread.RunJobs();
                 ContactSearchTests.Click(window, window.GetVisualDescendants().OfType<PathParameterItem>().Single().FindControl<Button>("selectButton")!);
-                window.Close();
+                // Save saves on the press and closes the window, so no release follows.
+                var save = window.FindControl<Button>("SaveButton")!;
+                window.MouseDown(save.TranslatePoint(new Point(5, 5), window)!.Value, MouseButton.Left);
                 return 0;
             }, CancellationToken.None);
-        await parameters.SaveParametersCommand.Execute(parameters.Parameters);
 
         await Run(runner, task);
 
