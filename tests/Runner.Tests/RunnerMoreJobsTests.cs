@@ -345,8 +345,9 @@ public sealed class RunnerMoreJobsTests
         await WaitFor(() => task.TaskStatus == TaskStatus.Running && CommunicatorActivityServerFactory.GetServer() != null, "the robot runs");
         var answer = CommunicatorActivityServerFactory.GetServer()!.AskAsync(
             new CommunicatorMessage { TypeMessage = "MessageBox", Title = "Note", Text = "Robot says hi", Timeout = 30 });
-        await WaitFor(() => runner.IsVisibleMessageBoxButtonProperty && task.TaskStatus == TaskStatus.Waiting, "the message-box button shows");
-        Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data == "Robot says hi"));
+        // Read in the wait, which tries again when the robot adds to the chat meanwhile.
+        await WaitFor(() => runner.IsVisibleMessageBoxButtonProperty && task.TaskStatus == TaskStatus.Waiting
+            && runner.ActiveChatViewModel!.Messages.Any(m => m.Message.AllContent.Any(c => c.Data == "Robot says hi")), "the message and its button show");
 
         await runner.MessageBoxReactiveCommand.Execute();
 
