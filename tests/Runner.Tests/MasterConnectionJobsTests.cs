@@ -346,8 +346,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         await runner.StartTaskReactiveCommand.Execute(runner.DefaultStartTaskArgs!);
 
         await WaitFor(() => task.TaskStatus is TaskStatus.Complete or TaskStatus.Failed, "the run ends");
-        await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
-            && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "answer 42")), "the package's value is logged");
+        await WaitFor(() => RunnerMoreJobsTests.Logged(runner, "answer 42"), "the package's value is logged");
         Assert.Equal(TaskStatus.Complete, task.TaskStatus);
     }
 

@@ -174,11 +174,10 @@ public sealed class RunnerMoreJobsTests
         Assert.Equal("\"Ann\"", Assert.Single(reopened.Parameters).ValueJson);
         await Run(runner, task);
 
-        await WaitFor(() => runner.ActiveChatViewModel!.Messages.Any(m => m.Message is MessageWithHiddenContent h
-            && h.Container.HiddenContent.Any(c => c.Data?.Trim() == "hi Ann")), "the run logs the changed parameter");
+        await WaitFor(() => Logged(runner, "hi Ann"), "the run logs the changed parameter");
     }
 
-    private static bool Logged(MainWindowViewModel runner, string text) => runner.ActiveChatViewModel!.Messages.Any(m =>
+    internal static bool Logged(MainWindowViewModel runner, string text) => runner.ActiveChatViewModel!.Messages.Any(m =>
         m.Message is MessageWithHiddenContent h && h.Container.HiddenContent.Any(c => c.Data?.Trim() == text));
 
     /// <summary>
