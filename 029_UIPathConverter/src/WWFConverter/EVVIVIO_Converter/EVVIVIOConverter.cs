@@ -352,16 +352,21 @@ namespace WWFConverter.EVVIVIO_Converter
                 return;
             }
 
-            var expression = uipathArgument.DefaultValue;
-            // As for variables: a bracketed expression such as "[2 + 3]" becomes "2 + 3"; other
-            // text is a literal, a String one quoted and a Boolean one true or false.
-            if (expression.StartsWith('[') && expression.EndsWith(']'))
-                expression = expression.Substring(1, expression.Length - 2);
-            else if (new_type == typeof(string))
-                expression = @"@""" + expression + @"""";
-            else if (new_type == typeof(bool))
-                expression = expression.ToLowerInvariant();
-            scriptBuilder.WithScriptParameter(uipathArgument.Name, new_type, expression);
+            scriptBuilder.WithScriptParameter(uipathArgument.Name, new_type, DefaultValueExpression(uipathArgument.DefaultValue, new_type));
+        }
+
+        /// <summary>
+        /// A variable's or argument's default as a C# expression. A VB bracketed expression such as
+        /// "[x + 1]" becomes "x + 1". Any other text is a literal: a String one becomes a verbatim
+        /// string, a Boolean one true or false; literals of other types are kept as they are.
+        /// </summary>
+        static string DefaultValueExpression(string value, System.Type type)
+        {
+            if (value.StartsWith('[') && value.EndsWith(']'))
+                return value.Remove(value.Length - 1, 1).Remove(0, 1);
+            if (type == typeof(string))
+                return @"@""" + value.Replace("\"", "\"\"") + @"""";
+            return type == typeof(bool) ? value.ToLowerInvariant() : value;
         }
 
         /// <summary>
@@ -430,21 +435,11 @@ namespace WWFConverter.EVVIVIO_Converter
                     }        
                 }
                 else {
-                    var value = variable.DefaultValue;
-                    // A VB bracketed expression such as "[x + 1]" becomes "x + 1". Any other text
-                    // is a literal: a String one becomes a verbatim string, a Boolean one true or
-                    // false; literals of other types are kept as they are.
-                    if (value.StartsWith('[') && value.EndsWith(']'))
-                        value = value.Remove(value.Length - 1, 1).Remove(0, 1);
-                    else if (variable.GetActualType() == typeof(string))
-                        value = @"@""" + value.Replace("\"", "\"\"") + @"""";
-                    else if (variable.GetActualType() == typeof(bool))
-                        value = value.ToLowerInvariant();
                     scriptBuilder
                         .WithStep<Assign>()
                         .SetName(name)
                         .WithPropertyExpression("To", variable.Name)
-                        .WithPropertyExpression("Value", value);
+                        .WithPropertyExpression("Value", DefaultValueExpression(variable.DefaultValue, variable.GetActualType()));
                 }
             }
         }
