@@ -51,9 +51,7 @@ public class DesktopActivitiesTests
             var run = await RobotRun.RunAsync(script);
 
             Assert.True(run.Errors.Count == 0, run.ToString());
-            var click = window.StandardOutput.ReadLineAsync();
-            Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
-            Assert.Equal("click 10 20", click.Result);
+            Assert.Equal("click 10 20", ImageActivitiesTests.NextClick(window));
             // xinput lists a disabled device as a floating slave.
             var devices = Process.Start(new ProcessStartInfo("xinput", "list --short") { RedirectStandardOutput = true })!.StandardOutput.ReadToEnd();
             Assert.Matches(@"Xvfb mouse\s+id=\d+\s+\[slave  pointer", devices);
@@ -87,11 +85,7 @@ public class DesktopActivitiesTests
 
             Assert.True(run.Errors.Count == 0, run.ToString());
             foreach (var expected in new[] { "click 10 20", "click 60 45", "click 60 45" })
-            {
-                var click = window.StandardOutput.ReadLineAsync();
-                Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
-                Assert.Equal(expected, click.Result);
-            }
+                Assert.Equal(expected, ImageActivitiesTests.NextClick(window));
         }
         finally
         {

@@ -60,6 +60,14 @@ public class ImageActivitiesTests
         return path;
     }
 
+    /// <summary>The next click the window of <see cref="Show"/> prints, seen within 5 s.</summary>
+    internal static string? NextClick(Process window)
+    {
+        var click = window.StandardOutput.ReadLineAsync();
+        Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
+        return click.Result;
+    }
+
     /// <summary>Shows the picture at (x, y) in a Tk window (python3-tk) that prints each click on it.</summary>
     internal static Process Show(byte[] png, int x, int y)
     {
@@ -113,9 +121,7 @@ public class ImageActivitiesTests
             var shown = new Rectangle(300, 200, 120, 90).ToString();
             Assert.Equal(new[] { shown, $"1 {shown} True", "EVVIVIO-20" }, run.Log);
             // 25 % across and half way down the picture.
-            var click = window.StandardOutput.ReadLineAsync();
-            Assert.True(click.Wait(TimeSpan.FromSeconds(5)), "no click seen");
-            Assert.Equal("click 30 45", click.Result);
+            Assert.Equal("click 30 45", NextClick(window));
         }
         finally
         {

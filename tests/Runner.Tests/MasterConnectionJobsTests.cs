@@ -160,12 +160,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
     {
         var store = _master.Services.GetRequiredService<MasterStandIn.Store>();
         var id = store.AddProject("Tally", "1.0.0", "tally"u8.ToArray());
-        var runner = StartRunner();
-        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
-        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
-        var (connection, _) = await AddConnection(runner, "Versions", _address, Password);
-        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
-        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        var (runner, connection) = await Connected("Versions");
         runner.ShowMasterProjectsInteraction.RegisterHandler(async ctx =>
         {
             await WaitFor(() => ctx.Input.ProjectsInfoListOutput.Any(x => x.Name == "Tally"), "the projects are listed");
@@ -267,12 +262,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
             RxApp.MainThreadScheduler = AvaloniaScheduler.Instance;
             try
             {
-                var runner = StartRunner();
-                runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
-                await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
-                var (connection, _) = await AddConnection(runner, "Cancels", _address, Password);
-                await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
-                await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+                var (runner, connection) = await Connected("Cancels");
                 Select(runner, connection);
                 await WaitFor(() => runner.DefaultLoadTasksArgs?.TargetContactGuid == connection.ContactGuid, "load-tasks args follow the connection");
                 await runner.LoadTasksReactiveCommand.Execute(runner.DefaultLoadTasksArgs!);
@@ -332,12 +322,7 @@ public sealed class MasterConnectionJobsTests : IAsyncLifetime
         project.Dependencies.Add(new ProjectDependency { Id = "Acme.Deps", Name = "Acme.Deps", Version = "1.0.0", MasterUrl = _address });
         new FileSaver(path).Save(project);
 
-        var runner = StartRunner();
-        runner.SwitchSelectedContactInteraction.RegisterHandler(ctx => ctx.SetOutput(System.Reactive.Unit.Default));
-        await WaitFor(() => runner.ActiveChatViewModel != null, "the Runner contact is loaded");
-        var (connection, _) = await AddConnection(runner, "Storage", _address, Password);
-        await runner.ConnectReactiveCommand.Execute(runner.DefaultConnectArgs!);
-        await WaitFor(() => connection.Contact.Status == ConnectionStatus.Connected, "the Runner is connected");
+        var (runner, connection) = await Connected("Storage");
         runner.ShowFileDialogInteraction.RegisterHandler(ctx => ctx.SetOutput(path));
         await runner.AddLocalProjectReactiveCommand.Execute();
         var task = Assert.Single(runner.Contacts.OfType<LocalTaskContactViewModel>(), x => x.DisplayName == "Answers");
