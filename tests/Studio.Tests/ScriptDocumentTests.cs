@@ -57,6 +57,21 @@ public sealed class ScriptDocumentTests : IDisposable
         Assert.Contains(logPanel.Entries, entry => entry.EndsWith("Info " + file.FullName));
     }
 
+    // The expression row's tooltip reads the text again on each Expression change, as typed and as a picked variable.
+    [Fact]
+    public void ExpressionTooltipFollowsTheEdits()
+    {
+        var document = Open(new ScriptBuilder().WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"a\"").Build()).ActiveDocument!;
+        var text = document.Script.Logic.Childs[0].PropertyValues.First(value => value.PropertyName == nameof(WriteLog.Text));
+        var tooltips = new List<string>();
+        text.WhenAnyValue(v => v.Expression).Select(_ => text.GetExpressionDisplayValue).Subscribe(tooltips.Add);
+
+        document.Change(() => text.ValueRepresentation = "\"b\" + 1");
+        document.Change(() => text.ValueRepresentation = "total");
+
+        Assert.Equal(["\"a\"", "\"b\" + 1", "total"], tooltips);
+    }
+
     [Fact]
     public async Task ScriptFromTheEmptyTemplateIsNamedAsGiven()
     {

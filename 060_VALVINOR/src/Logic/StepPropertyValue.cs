@@ -308,6 +308,7 @@ namespace VALVINOR.Logic
             _expression = value;
             _value = null;
             _screenShotBase64 = screenShotBase64;
+            RaisePropertyChanged(nameof(Expression));
             RaisePropertyChanged(nameof(Value));
             RaisePropertyChanged(nameof(XPathSettings));
             RaisePropertyChanged(nameof(ValueRepresentation));
