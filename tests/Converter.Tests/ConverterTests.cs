@@ -219,6 +219,26 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task IfWithLiteralConditionAttributeTakesItsBranch()
+        {
+            var run = await ConvertAndRunAsync(@"
+  <Sequence>
+    <Sequence.Variables>
+      <Variable x:TypeArguments=""x:Int32"" Name=""a"" Default=""0"" />
+      <Variable x:TypeArguments=""x:Int32"" Name=""b"" Default=""0"" />
+    </Sequence.Variables>
+    <If Condition=""True""><If.Then><Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[a]</OutArgument></Assign.To>
+      <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[1]</InArgument></Assign.Value></Assign></If.Then></If>
+    <If Condition=""False""><If.Else><Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[b]</OutArgument></Assign.To>
+      <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[2]</InArgument></Assign.Value></Assign></If.Else></If>
+  </Sequence>
+</Activity>", false);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("1", "2"), (run.Variables["a"], run.Variables["b"]));
+        }
+
+        [Fact]
         public async Task FolderWithoutProjectJsonFails()
         {
             var error = await Assert.ThrowsAsync<FileNotFoundException>(() =>

@@ -24,7 +24,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// <summary>
         /// A property of the activity (argument or attribute) as a C# expression: "[x + 1]" becomes
         /// "x + 1"; plain text of a String argument becomes a verbatim string literal, of a Boolean
-        /// one true or false.
+        /// one (or a True/False attribute) true or false.
         /// </summary>
         protected static string GetExpression(UIPathActivity activity, string propertyName)
         {
@@ -34,7 +34,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 return "";
             if (value.StartsWith("[") && value.EndsWith("]"))
                 return value.Substring(1, value.Length - 2);
-            if (argument?.XAMLTypeName == "x:Boolean")
+            if (argument?.XAMLTypeName == "x:Boolean" || argument == null && bool.TryParse(value, out _))
                 return value.ToLowerInvariant();
             return argument?.XAMLTypeName == "x:String" ? "@\"" + value.Replace("\"", "\"\"") + "\"" : value;
         }
