@@ -46,7 +46,7 @@ namespace Microsoft.Office.Interop.Excel
             {
                 var a = Cell1 as Range ?? get_Range(Cell1);
                 var b = Cell2 as Range ?? get_Range(Cell2);
-                return new Range(this, Sheet.Range(a.Row, a.Column, b.Row + b.Rows.Count - 1, b.Column + b.Columns.Count - 1));
+                return new Range(this, Normal(Sheet.Range(a.Row, a.Column, b.Row + b.Rows.Count - 1, b.Column + b.Columns.Count - 1)));
             }
             var text = Convert.ToString(Cell1);
             try
@@ -54,12 +54,19 @@ namespace Microsoft.Office.Interop.Excel
                 if (Parent.Book.DefinedNames.TryGetValue(text, out var name) || Sheet.DefinedNames.TryGetValue(text, out name))
                     return new Range(this, name.Ranges.First());
                 var range = Sheet.Range(text);
-                return range != null ? new Range(this, range) : throw new ArgumentException(text);
+                return range != null ? new Range(this, Normal(range)) : throw new ArgumentException(text);
             }
             catch (Exception e) when (e is not COMException)
             {
                 throw new COMException("Exception from HRESULT: 0x800A03EC", unchecked((int)0x800A03EC));
             }
+        }
+
+        /// <summary> Like Excel, a reversed address ("A5:B4") is the same range the right way round ("A4:B5"). </summary>
+        private IXLRange Normal(IXLRange range)
+        {
+            IXLAddress a = range.RangeAddress.FirstAddress, b = range.RangeAddress.LastAddress;
+            return Sheet.Range(Math.Min(a.RowNumber, b.RowNumber), Math.Min(a.ColumnNumber, b.ColumnNumber), Math.Max(a.RowNumber, b.RowNumber), Math.Max(a.ColumnNumber, b.ColumnNumber));
         }
 
         public void Activate() => Parent.ActiveSheet = this;

@@ -72,6 +72,28 @@ public class InteropExcelTests
     }
 
     [Fact]
+    public async Task LoopEndsAfterItsLastBlockAndTheRobotGoesOn()
+    {
+        var script = Connect(Book.Create())
+            .WithScriptVariables("n", typeof(int))
+            .WithStep<ReadRangeInLoop>()
+                .WithPropertyExpression(nameof(ReadRangeInLoop.ExcelVariable), "excel")
+                .WithPropertyValue(nameof(ReadRangeInLoop.NameList), "Data")
+                .WithPropertyValue(nameof(ReadRangeInLoop.Range), "A1:B10")
+                .WithPropertyValue(nameof(ReadRangeInLoop.NumberRowsInOutput), 2)
+                .WithPropertyExpression(nameof(ReadRangeInLoop.DataTable), "table")
+                .WithPropertyExpression(nameof(ReadRangeInLoop.Counter), "n")
+                .Do(b => b.WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "n + \": \" + table.Rows.Count"))
+            .WithStep<WriteLog>().WithPropertyValue(nameof(WriteLog.Text), "after")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "1: 2", "2: 1", "after" }, run.Log);
+    }
+
+    [Fact]
     public async Task LoopOnMissingSheetIsReportedWithItsOwnError()
     {
         var script = Connect(Book.Create())
