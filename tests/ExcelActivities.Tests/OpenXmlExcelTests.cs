@@ -60,6 +60,33 @@ public class OpenXmlExcelTests
         Assert.StartsWith("Exception_SheetNotFound", Assert.Single(run.Log));
     }
 
+    /// <summary> Pass 1 fails in InitializeLoop (missing sheet), pass 2 in the body at "pear"; both are caught. </summary>
+    [Fact]
+    public async Task LoopLeftEarlyStartsOverWhenEnteredAgain()
+    {
+        var script = new ScriptBuilder()
+            .WithScriptVariables("table", typeof(DataTable))
+            .WithScriptVariables("i", typeof(int))
+            .For(1, 3).WithPropertyExpression(nameof(LoopFor.Index), "i")
+                .Do(b => b.Try()
+                    .Do(t => t.WithStep<ReadRangeInLoop>()
+                        .WithPropertyValue(nameof(ReadRangeInLoop.PathToFile), Book.Create())
+                        .WithPropertyExpression(nameof(ReadRangeInLoop.NameList), "i == 1 ? \"Missing\" : \"Data\"")
+                        .WithPropertyValue(nameof(ReadRangeInLoop.Range), "A1:B4")
+                        .WithPropertyValue(nameof(ReadRangeInLoop.NumberRowsInOutput), 1)
+                        .WithPropertyExpression(nameof(ReadRangeInLoop.DataTable), "table")
+                        .Do(l => l
+                            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "i + \": \" + table.Rows[0][\"Name\"]")
+                            .If("i == 2 && (string)table.Rows[0][\"Name\"] == \"pear\"")
+                                .Do(f => f.WithStep<ThrowException>().WithOption(0).WithPropertyValue(nameof(ThrowException.Text), "stop")))))
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "2: apple", "2: pear", "3: apple", "3: pear", "3: plum" }, run.Log);
+    }
+
     [Fact]
     public async Task AppendToMissingSheetIsReported()
     {

@@ -12,7 +12,7 @@ namespace VALVINOR.Core
     {
         /// <summary>
         /// Starts true so the first Execute initializes the loop instead of advancing it; Next sets
-        /// it back when the loop ends.
+        /// it back when the loop ends, and Reset when the loop is left early by a break or an error.
         /// </summary>
         private bool _isFirstIteration = true;
 
@@ -57,10 +57,12 @@ namespace VALVINOR.Core
         }
 
         /// <summary>
-        /// Reset iterator.
+        /// Reset iterator; the next run of this step starts a fresh loop from InitializeLoop.
         /// </summary>
         public virtual void Reset()
-        { }
+        {
+            _isFirstIteration = true;
+        }
 
         /// <inheritdoc/>
         public override ControlAction Next()
