@@ -90,6 +90,30 @@ public class CalcTests
         Assert.Equal(new[] { "float 1", "float 4", "3:1|2|;3|4|;||9" }, run.Log);
     }
 
+    [Theory]
+    [InlineData(false, "2:9|8;7|8")]
+    [InlineData(true, "2:8|8;7|8")]
+    public async Task WriteKeepsTheRowsOfARepeatedRow(bool range, string expected)
+    {
+        var builder = Connect("<table:table-row table:number-rows-repeated=\"2\">" + Float(7) + Float(8) +
+            "<table:table-cell table:number-columns-repeated=\"1022\"/></table:table-row>");
+        builder = range
+            ? ReadRange(builder, "B1:B1").WithStep<WriteRange>().WithOption(0)
+                .WithPropertyExpression(nameof(WriteRange.Document), "doc")
+                .WithPropertyExpression(nameof(WriteRange.Range), "table")
+                .WithPropertyValue(nameof(WriteRange.StartCell), "A1")
+            : builder.WithStep<WriteCell>().WithOption(0)
+                .WithPropertyExpression(nameof(WriteCell.Document), "doc")
+                .WithPropertyValue(nameof(WriteCell.CellName), "A1")
+                .WithPropertyValue(nameof(WriteCell.TypeOfCell), CalcCellType.Float)
+                .WithPropertyValue(nameof(WriteCell.Value), "9");
+
+        var run = await RobotRun.RunAsync(LogTable(ReadRange(builder, "A1:B2")).Build());
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { expected }, run.Log);
+    }
+
     [Fact]
     public async Task ReadRangeWithoutRangeKeepsEachValueInItsColumn()
     {

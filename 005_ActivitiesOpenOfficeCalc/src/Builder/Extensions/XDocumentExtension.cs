@@ -64,25 +64,26 @@ public static class XDocumentExtension
                 var repeatedRows = currentRow.GetRepeats();
                 if (repeatedRows > 0)
                 {
-                    var finalRowCount = repeatedRows;
-                    // A large repeat block at the end of the sheet is expanded only to the needed
-                    // row count, so a block of empty trailing rows does not become that many real
-                    // rows.
-                    if ((repeatedRows > rangeRowsCount) && (!sheet.SheetHasDataAfterRow(currentRow)))
-                    {
-                        finalRowCount = rangeRowsCount;
-                    }
-
                     currentRow.RemoveRepeatAttribute();
 
-                    for (int i = 0; i < finalRowCount; i++)
+                    // Repeated rows are expanded only up to the needed row count; the rest stay
+                    // one repeated row, so they keep their values and the sheet its height.
+                    var expandedRows = Math.Min(repeatedRows, rangeRowsCount - row);
+                    for (int i = 0; i < expandedRows; i++)
                     {
-                        // Copies are added before the original is removed, so each repeated row
-                        // becomes a separate element that indexing can reach.
+                        // Copies are added before the original, so each needed row becomes a
+                        // separate element that indexing can reach.
                         sheet.AddNewRow(currentRow);
                     }
 
-                    currentRow.Remove();
+                    if (expandedRows < repeatedRows)
+                    {
+                        currentRow.SetRepeats(repeatedRows - expandedRows);
+                    }
+                    else
+                    {
+                        currentRow.Remove();
+                    }
                 }
             }
 

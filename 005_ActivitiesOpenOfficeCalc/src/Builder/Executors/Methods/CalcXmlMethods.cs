@@ -99,8 +99,8 @@ public static class CalcXmlMethods
     public static int GetRepeats(this XElement element) =>
         (int?)(element.Attribute(Table + "number-rows-repeated") ?? element.Attribute(Table + "number-columns-repeated")) ?? 0;
 
-    public static void SetRepeats(this XElement cell, int repeats) =>
-        cell.SetAttributeValue(Table + "number-columns-repeated", repeats);
+    public static void SetRepeats(this XElement element, int repeats) =>
+        element.SetAttributeValue(Table + (element.Name == Table + "table-row" ? "number-rows-repeated" : "number-columns-repeated"), repeats);
 
     public static void RemoveRepeatAttribute(this XElement element)
     {
@@ -126,9 +126,6 @@ public static class CalcXmlMethods
             cell.Add(new XElement(Text + "p"));
         }
     }
-
-    public static bool SheetHasDataAfterRow(this XElement sheet, XElement row) =>
-        row.ElementsAfterSelf(Table + "table-row").Any(r => r.GetElements().Any(HasContent));
 
     /// <summary>
     /// Cells of a sheet that hold a value or text; repeated rows and cells are counted in the
