@@ -356,11 +356,12 @@ namespace WWFConverter.EVVIVIO_Converter
         }
 
         /// <summary>
-        /// A variable's or argument's default as a C# expression. A VB bracketed expression such as
-        /// "[x + 1]" becomes "x + 1". Any other text is a literal: a String one becomes a verbatim
-        /// string, a Boolean one true or false; literals of other types are kept as they are.
+        /// A variable's or argument's default (or an activity's property) as a C# expression. A VB
+        /// bracketed expression such as "[x + 1]" becomes "x + 1". Any other text is a literal: a
+        /// String one becomes a verbatim string, a Boolean one true or false; literals of other
+        /// types are kept as they are.
         /// </summary>
-        static string DefaultValueExpression(string value, System.Type type)
+        internal static string DefaultValueExpression(string value, System.Type type)
         {
             if (value.StartsWith('[') && value.EndsWith(']'))
                 return value.Remove(value.Length - 1, 1).Remove(0, 1);

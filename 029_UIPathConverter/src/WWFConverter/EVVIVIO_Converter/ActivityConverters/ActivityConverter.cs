@@ -32,11 +32,9 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             var value = argument?.DefaultValue ?? (activity.Parameters.TryGetValue(propertyName, out var parameter) ? parameter : null);
             if (value == null)
                 return "";
-            if (value.StartsWith("[") && value.EndsWith("]"))
-                return value.Substring(1, value.Length - 2);
-            if (argument?.XAMLTypeName == "x:Boolean" || argument == null && bool.TryParse(value, out _))
-                return value.ToLowerInvariant();
-            return argument?.XAMLTypeName == "x:String" ? "@\"" + value.Replace("\"", "\"\"") + "\"" : value;
+            // An attribute has no type of its own; a True/False one is read as a Boolean.
+            var type = argument?.GetActualType() ?? (bool.TryParse(value, out _) ? typeof(bool) : null);
+            return EVVIVIOConverter.DefaultValueExpression(value, type);
         }
     }
 }
