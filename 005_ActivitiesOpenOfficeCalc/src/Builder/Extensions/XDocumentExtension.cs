@@ -61,30 +61,9 @@ public static class XDocumentExtension
             else
             {
                 var currentRow = documentToChange.GetRow(row, sheetName);
-                var repeatedRows = currentRow.GetRepeats();
-                if (repeatedRows > 0)
-                {
-                    currentRow.RemoveRepeatAttribute();
-
-                    // Repeated rows are expanded only up to the needed row count; the rest stay
-                    // one repeated row, so they keep their values and the sheet its height.
-                    var expandedRows = Math.Min(repeatedRows, rangeRowsCount - row);
-                    for (int i = 0; i < expandedRows; i++)
-                    {
-                        // Copies are added before the original, so each needed row becomes a
-                        // separate element that indexing can reach.
-                        sheet.AddNewRow(currentRow);
-                    }
-
-                    if (expandedRows < repeatedRows)
-                    {
-                        currentRow.SetRepeats(repeatedRows - expandedRows);
-                    }
-                    else
-                    {
-                        currentRow.Remove();
-                    }
-                }
+                // Repeated rows are expanded only up to the needed row count; the rest stay one
+                // repeated row, so they keep their values and the sheet its height.
+                ExpandRepeats(currentRow, rangeRowsCount - row, () => sheet.AddNewRow(currentRow));
             }
 
             for (int col = 0; col < rangeColumnCount; col++)
@@ -96,31 +75,41 @@ public static class XDocumentExtension
                 else
                 {
                     var currentCell = documentToChange.GetCell(row, col, sheetName);
-
-                    var repeatedCells = currentCell.GetRepeats();
-                    if (repeatedCells > 0)
-                    {
-                        currentCell.RemoveRepeatAttribute();
-
-                        // Repeated cells are expanded only up to the needed column count; the
-                        // rest stay one repeated cell, so the row keeps its width.
-                        var expandedCells = Math.Min(repeatedCells, rangeColumnCount - col);
-                        for (int i = 0; i < expandedCells; i++)
-                        {
-                            row.AddNewCell(sheet, currentCell);
-                        }
-
-                        if (expandedCells < repeatedCells)
-                        {
-                            currentCell.SetRepeats(repeatedCells - expandedCells);
-                        }
-                        else
-                        {
-                            currentCell.Remove();
-                        }
-                    }
+                    // Repeated cells are expanded only up to the needed column count; the rest
+                    // stay one repeated cell, so the row keeps its width.
+                    ExpandRepeats(currentCell, rangeColumnCount - col, () => row.AddNewCell(sheet, currentCell));
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// Splits a repeated row or cell into separate copies for the next needed indexes; the rest
+    /// stay the element, repeated, and it is removed when none are left.
+    /// </summary>
+    /// <param name="addCopy">Adds one copy before the element, so indexing can reach each one.</param>
+    private static void ExpandRepeats(XElement element, int needed, Action addCopy)
+    {
+        var repeats = element.GetRepeats();
+        if (repeats <= 0)
+        {
+            return;
+        }
+
+        element.RemoveRepeatAttribute();
+        var expanded = Math.Min(repeats, needed);
+        for (int i = 0; i < expanded; i++)
+        {
+            addCopy();
+        }
+
+        if (expanded < repeats)
+        {
+            element.SetRepeats(repeats - expanded);
+        }
+        else
+        {
+            element.Remove();
         }
     }
 }
