@@ -33,12 +33,11 @@ namespace Activities.SFTP
             
             Connection.ThrowIfDisconnected();
 
-            // Entries are not filtered, so the result includes the current and parent entries as
-            // well as subfolders.
+            // Only regular files are kept; the current and parent entries and subfolders are left out.
             var listDirectory = Connection.ListDirectory(RemoteDirectory);
             // Only bare names are kept, not full paths, so callers must prefix RemoteDirectory
             // themselves.
-            FileNames = listDirectory.Select(x => x.Name).ToList();
+            FileNames = listDirectory.Where(x => x.IsRegularFile).Select(x => x.Name).ToList();
 
         }
     }

@@ -77,7 +77,7 @@ public sealed class SftpTests : IDisposable
         var run = await RobotRun.RunAsync(script);
 
         Assert.True(run.Errors.Count == 0, run.ToString());
-        Assert.Equal(new[] { ".,..,report.txt" }, run.Log);
+        Assert.Equal(new[] { "report.txt" }, run.Log);
         Assert.Equal("quarterly numbers", File.ReadAllText($"{_server.Dir}/down/report.txt"));
         Assert.False(Directory.Exists(remote));
     }
