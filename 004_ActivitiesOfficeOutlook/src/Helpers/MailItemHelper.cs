@@ -14,11 +14,11 @@ namespace Activities.Office.Outlook.Helpers
             }
             else if(Directory.Exists(fileOrDirPath))
             {
-                // Adds only the folder's top-level files, not subfolders, each path as the
-                // enumeration returns it.
+                // Adds only the folder's top-level files, not subfolders, each as a full
+                // path.
                 foreach(var filePath in Directory.EnumerateFiles(fileOrDirPath))
                 {
-                    mailItem.Attachments.Add(filePath);
+                    mailItem.Attachments.Add(System.IO.Path.GetFullPath(filePath));
                 }
             }
         }
