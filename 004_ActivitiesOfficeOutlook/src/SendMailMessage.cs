@@ -87,7 +87,7 @@ namespace Activities.Office.Outlook
                 // it is forwarded.
                 if (!SaveAttachmentsOldMessage)
                 {
-                    foreach (NetOffice.OutlookApi.Attachment attachment in originalMessage.Attachments)
+                    foreach (NetOffice.OutlookApi.Attachment attachment in originalMessage.Attachments.Cast<NetOffice.OutlookApi.Attachment>().ToList())
                     {
                         object isImage = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x37140003");
                         // A missing or non-integer property value counts as "not 4", so that
