@@ -37,15 +37,19 @@ namespace Activities.OpenOffice.Calc.Converters
                 {
                     // PM hours below 12 move to 24-hour form, e.g. "2:30 PM" gives "PT14H30M00S".
                     // 12 PM stays 12.
-                    if (parts.Length == ThreeTimePartsCount && parts[2].Equals("PM") && Convert.ToInt32(parts[0]) < PMHours)
+                    if (parts.Length >= ThreeTimePartsCount && parts[parts.Length - 1].Equals("PM") && Convert.ToInt32(parts[0]) < PMHours)
                     {
                         parts[0] = (Convert.ToInt32(parts[0]) + PMHours).ToString();
+                    }
+                    else if (parts.Length >= ThreeTimePartsCount && parts[parts.Length - 1].Equals("AM") && Convert.ToInt32(parts[0]) == PMHours)
+                    {
+                        parts[0] = "0";
                     }
 
                     calcString.Append("PT").Append(parts[0]).Append("H").Append(parts[1]).Append("M");
                 }
 
-                if (parts.Length == ThreeTimePartsCount)
+                if (parts.Length >= ThreeTimePartsCount)
                 {
                     // An AM/PM marker in the third part carries no seconds, so zero seconds are
                     // written.
