@@ -180,8 +180,12 @@ public class LocalDependencyService : ILocalDependencyService
             return null;
         }
 
-        var localDependency = _cacheDependencies.Find(x =>
-            x.Id == id);
+        ProjectDependency? localDependency;
+        lock (_cacheDependencies)
+        {
+            localDependency = _cacheDependencies.Find(x =>
+                x.Id == id && x.Hash == hash);
+        }
         if (localDependency is not null)
         {
             return localDependency;
@@ -190,8 +194,11 @@ public class LocalDependencyService : ILocalDependencyService
         if (!string.IsNullOrEmpty(filename))
         {
             // if dependency donwloaded from master, id is a file name
-            localDependency = _cacheDependencies.Find(x =>
-                x.FileName == filename && x.Hash == hash);
+            lock (_cacheDependencies)
+            {
+                localDependency = _cacheDependencies.Find(x =>
+                    x.FileName == filename && x.Hash == hash);
+            }
             return localDependency;
         }
 
@@ -225,7 +232,7 @@ public class LocalDependencyService : ILocalDependencyService
             if (string.IsNullOrEmpty(dependency.MasterUrl))
             {
                 var path = GetDependencyPath(dependency);
-                if (File.Exists(path))
+                if (CheckLocalCache(dependency))
                 {
                     await using var fileStream = new FileStream(path, FileMode.Open);
                     await LoadFromPackageAsync(fileStream);
@@ -447,7 +454,8 @@ public class LocalDependencyService : ILocalDependencyService
 
     public bool CheckLocalCache(ProjectDependency dependency)
     {
-        return File.Exists(GetDependencyPath(dependency));
+        var path = GetDependencyPath(dependency);
+        return File.Exists(path) && new FileInfo(path).Length > 0;
     }
 
     public async Task<bool> DownloadAndInitializationFromProjectAsync(string projectPath)
@@ -617,7 +625,10 @@ public class LocalDependencyService : ILocalDependencyService
     {
         try
         {
-            _cacheDependencies.Clear();
+            lock (_cacheDependencies)
+            {
+                _cacheDependencies.Clear();
+            }
             var paths = Directory.GetFiles(_cacheDependencyDirectoryPath, "*.nupkg", SearchOption.AllDirectories);
             using var sha256Hash = SHA256.Create();
             foreach (var path in paths)
@@ -644,12 +655,15 @@ public class LocalDependencyService : ILocalDependencyService
 
     private static void AddDependencyInCache(string name, string version, string id, byte[] hash)
     {
-        _cacheDependencies.Add(new ProjectDependency
+        lock (_cacheDependencies)
         {
-            FileName = name,
-            Hash = Convert.ToBase64String(hash),
-            Id = id,
-            Version = version,
-        });
+            _cacheDependencies.Add(new ProjectDependency
+            {
+                FileName = name,
+                Hash = Convert.ToBase64String(hash),
+                Id = id,
+                Version = version,
+            });
+        }
     }
 }
