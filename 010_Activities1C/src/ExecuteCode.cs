@@ -26,15 +26,20 @@ public class ExecuteCode : Activity1CExecutionBase
         else
             connection = Connection;
 
-        // Pause or cancel is honoured before the code runs, so a temporary connection already
-        // opened is never closed on cancel.
-        CheckPauseOrCancel();
-        connection.ExecuteCode(Code1C);
-        
-        // The connection is closed only if this step opened it; a passed-in connection stays open,
-        // and an exception skips the close.
-        if (optionID == 0) 
-            connection.CloseConnection();
+        try
+        {
+            // Pause or cancel is honoured before the code runs; a temporary connection already
+            // opened is still closed on cancel.
+            CheckPauseOrCancel();
+            connection.ExecuteCode(Code1C);
+        }
+        finally
+        {
+            // The connection is closed only if this step opened it; a passed-in connection stays open,
+            // and the close also runs when an exception is raised.
+            if (optionID == 0)
+                connection.CloseConnection();
+        }
     }
 
     public override string GetRepresentation(int? optionID)
