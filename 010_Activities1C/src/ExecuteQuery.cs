@@ -37,15 +37,20 @@ public class ExecuteQuery : Activity1CExecutionBase
         else
             connection = Connection;
 
-        // Checked after connecting, so cancelling here leaves a temporary connection unclosed.
-        CheckPauseOrCancel();
-        // ExecutedValues must be a Dictionary<string, object> or the cast throws; with no
-        // parameters configured, null is passed instead.
-        Result = connection.ExecuteQuery(QueryString, (Dictionary<string, object>)QueryProperties?.ExecutedValues);
-        
-        // Only a connection opened by this step is closed, and only if the query did not throw.
-        if (optionID == 0) 
-            connection.CloseConnection();
+        try
+        {
+            // Checked after connecting; a temporary connection is still closed below.
+            CheckPauseOrCancel();
+            // ExecutedValues must be a Dictionary<string, object> or the cast throws; with no
+            // parameters configured, null is passed instead.
+            Result = connection.ExecuteQuery(QueryString, (Dictionary<string, object>)QueryProperties?.ExecutedValues);
+        }
+        finally
+        {
+            // Only a connection opened by this step is closed, whether or not the query threw.
+            if (optionID == 0) 
+                connection.CloseConnection();
+        }
     }
 
     public override string GetRepresentation(int? optionID)
