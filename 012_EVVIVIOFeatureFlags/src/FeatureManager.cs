@@ -49,8 +49,8 @@ public class FeatureManager<T> : IFeatureManager<T> where T : struct, Enum
     {
         allFeatureFlags.Clear();
 
-        // Load feature flags only in case, if there is at least one existed file
-        if (flagsFilenames.Length == 0 || !Array.Exists(flagsFilenames, File.Exists))
+        // Load feature flags only in case, if there is at least one existed file (checked on disk for the default reader)
+        if (flagsFilenames.Length == 0 || (textReader is FileTextReader && !Array.Exists(flagsFilenames, File.Exists)))
         {
             FillOtherFlagsAs(false);
             return;
