@@ -73,7 +73,7 @@ internal sealed class ImageSharpPdfImage : IPdfImage
         {
             1 => Image.LoadPixelData<A8>(bytes, width, height),
             8 => Image.LoadPixelData<L8>(bytes, width, height),
-            16 => Image.LoadPixelData<Abgr32>(bytes, width, height),
+            16 => Image.LoadPixelData<Bgra5551>(bytes, width, height),
             24 => Image.LoadPixelData<Rgb24>(bytes, width, height),
             32 => Image.LoadPixelData<Bgra32>(bytes, width, height),
             64 => Image.LoadPixelData<Rgba64>(bytes, width, height),
