@@ -26,6 +26,20 @@ namespace Activities.PDF.Core
         {
             var pixelFormat = GetPixelFormat(bits);
             byteArray = byteArray.Reverse().ToArray();
+            if (bits == 1)
+            {
+                for (var i = 0; i < byteArray.Length; i++)
+                {
+                    int b = byteArray[i];
+                    var r = 0;
+                    for (var k = 0; k < 8; k++)
+                    {
+                        r = (r << 1) | (b & 1);
+                        b >>= 1;
+                    }
+                    byteArray[i] = (byte)r;
+                }
+            }
 
             return new SystemDrawingPdfImage(CreateBitmap(
                 byteArray,
@@ -42,8 +56,17 @@ namespace Activities.PDF.Core
             var bm = new Bitmap(width, height, PixelFormat.Format24bppRgb);
             var bmd = bm.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
 
-            var length = (int)Math.Min(byteArray.Length, (long)Math.Abs(bmd.Stride) * bmd.Height);
-            Marshal.Copy(byteArray, 0, bmd.Scan0, length);
+            var rowLength = width * 3;
+            for (var line = 0; line < height; ++line)
+            {
+                var offset = line * rowLength;
+                var length = Math.Min(rowLength, byteArray.Length - offset);
+                if (length <= 0)
+                {
+                    break;
+                }
+                Marshal.Copy(byteArray, offset, new IntPtr(bmd.Scan0.ToInt64() + (long)line * bmd.Stride), length);
+            }
 
             bm.UnlockBits(bmd);
 
