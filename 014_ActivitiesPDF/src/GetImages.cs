@@ -69,6 +69,6 @@ namespace Activities.PDF
         }
         [LocalizableScreenName("GetImages_FormatOutPut_ScreenName", typeof(Properties.Resources))]
         [LocalizableDescription("GetImages_FormatOutPut_Description", typeof(Properties.Resources))]
-        public static FormatImageType FormatOutPut { get; set; } = FormatImageType.jpeg;
+        public FormatImageType FormatOutPut { get; set; } = FormatImageType.jpeg;
     }
 }
