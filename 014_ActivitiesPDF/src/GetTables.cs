@@ -175,7 +175,8 @@ namespace Activities.PDF
             {
                 var cellName = cell.GetText();
                 cellName = string.IsNullOrWhiteSpace(cellName) ? GetDefaultColumnName() : cellName.Replace(Environment.NewLine, " ");
-                dt.Columns.Add(dt.Columns.Contains(cellName) ? $"{cellName}{++indexToDuplicatedNameColumn}" : cellName);
+                cellName = dt.Columns.Contains(cellName) ? $"{cellName}{++indexToDuplicatedNameColumn}" : cellName;
+                dt.Columns.Add(cellName);
                 // Maps each header's right edge to its column; two headers with the same right
                 // edge would make Add throw.
                 keyValuePairs.Add(cell.BoundingBox.Right, cellName);
@@ -333,11 +334,11 @@ namespace Activities.PDF
             result[result.Length - 1] = table.Right;
             for (int i = table.ColumnCount - 1; i > 0; i--)
             {
-                double secondColumnPosition =  -1;
+                double secondColumnPosition =  0;
                 for (int k = 0; k < table.RowCount; k++)
                 {
                     // Values already in the result are skipped so two columns never share the same
-                    // border; when a column has no new value, the border stays at -1.
+                    // border; when a column has no new value, the border stays at 0.
                     if (table[k, i].Left > secondColumnPosition && !result.Contains(table[k, i].Left))
                     {
                         secondColumnPosition = table[k, i].Left;
