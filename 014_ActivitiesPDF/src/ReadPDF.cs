@@ -114,21 +114,23 @@ namespace Activities.PDF
         }
 
         /// <summary>
-        /// Pages are rendered as PNG files into the shared temp folder, passed through OCR, and
-        /// then removed.
+        /// Pages are rendered as PNG files into a folder of their own under the temp folder, passed
+        /// through OCR, and then removed.
         /// </summary>
         private void GetTextByOCR(int pageIndex, StringBuilder stringBuilder)
         {
 
 
-            var tempPath = System.IO.Path.GetTempPath();
+            var tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(tempPath);
             var convertPdfToImageActivity = new ConvertPDFasImage { PageIndex = pageIndex, Path = this.Path, PathTo = tempPath, Dpi = this.Dpi };
             try
             {
                 convertPdfToImageActivity.Execute(0);
-                // The file mask picks up every matching PNG in the temp folder, including ones not
-                // written by this call, and GetFiles returns them in no guaranteed order.
+                // The folder holds only this call's images; they are sorted by name length and then
+                // by name so that page numbers come out in numeric order.
                 var files = Directory.GetFiles(tempPath, "*EVVIVIO PageImage*.png");
+                Array.Sort(files, (a, b) => a.Length != b.Length ? a.Length.CompareTo(b.Length) : string.CompareOrdinal(a, b));
                 foreach (var file in files)
                 {
                     var dict = this.OcrProvider.Run(file);
@@ -155,6 +157,7 @@ namespace Activities.PDF
                         File.Delete(file);
                     }
                 }
+                Directory.Delete(tempPath, true);
             }
         }
 
