@@ -41,13 +41,14 @@ namespace Activities.PDF
         /// </summary>
         public override void Execute(int? optionID)
         {
-            PdfReader reader = new(this.FromPdfPath);
+            using PdfReader reader = new(this.FromPdfPath);
             var copy = default(PdfImportedPage);
             var document = default(iTextSharp.text.Document);
             // Every copied page keeps its own size; the first page's size is only what the
             // document is created with.
             document = new iTextSharp.text.Document(reader.GetPageSizeWithRotation(1));
-            var writer = new PdfCopy(document, new FileStream(this.ToPdfPath, FileMode.Create));
+            using var stream = new FileStream(this.ToPdfPath, FileMode.Create);
+            var writer = new PdfCopy(document, stream);
             document.Open();
             if (Range.Contains(":"))
             {
