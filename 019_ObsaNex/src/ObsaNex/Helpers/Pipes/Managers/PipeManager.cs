@@ -189,6 +189,11 @@ namespace ObsaNex.Helpers.Pipes.Managers
                     if (IsTimeoutExpired()) { break; }
                     await Task.Delay(PingRate);
                 }
+                catch (Exception e)
+                {
+                    _logger?.LogError(e, "Error while reading from stream");
+                    break;
+                }
             }
             // Any exit from the loop, including an exception other than cancellation, falls
             // through to Disconnect and so to reconnect.
@@ -303,7 +308,7 @@ namespace ObsaNex.Helpers.Pipes.Managers
             int numberOfTries = 1;
             // When NumberOfTries is 0, the counter never advances, so retries continue until the
             // link is online.
-            while (numberOfTries <= ReconnectPolicy.NumberOfTries)
+            while (ReconnectPolicy.NumberOfTries == 0 || numberOfTries <= ReconnectPolicy.NumberOfTries)
             {
                 try
                 {
@@ -321,7 +326,9 @@ namespace ObsaNex.Helpers.Pipes.Managers
                         PipeOptions.Asynchronous);
                     // ConnectAsync already binds the streams and starts listening; the second bind
                     // below repeats the binding.
-                    await ConnectAsync(token);
+                    using var attemptTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
+                    attemptTokenSource.CancelAfter(TimeSpan.FromSeconds(100));
+                    await ConnectAsync(attemptTokenSource.Token);
                     _streamManager.BindToStreams(ReadingStream, WritingStream);
                 }
                 catch (Exception exception)
@@ -352,11 +359,12 @@ namespace ObsaNex.Helpers.Pipes.Managers
                 await _reconnectSemaphore.WaitAsync();
                 if (!_reconnecting)
                 {
-                    // The token gives a 100 s limit to each connection wait. Retries after a
+                    // ReconnectAsync gives a 100 s limit to each connection wait. Retries after a
                     // cancelled wait still follow the retry policy.
-                    using var timeoutTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(100));
+                    using var timeoutTokenSource = new CancellationTokenSource();
                     _reconnecting = true;
                     await ReconnectAsync(timeoutTokenSource.Token);
+                    _reconnecting = false;
                 }
                 _reconnectSemaphore.Release();
             }
