@@ -31,6 +31,7 @@ public class WebHostMessageService : IWebHostMessageService
     private IPipeManager? _pipeManager;
     private TaskCompletionSource<string?>? _pendingMessageResponse;
     private readonly SemaphoreSlim _messageProcessingLock = new(1, 1);
+    private readonly object _connectStatusSync = new();
 
     /// <inheritdoc cref="IWebHostMessageService.DefaultSpinner" />
     public string DefaultSpinner
@@ -68,27 +69,34 @@ public class WebHostMessageService : IWebHostMessageService
 
         // A concurrent caller already connecting is awaited by polling every 100 ms, so only one
         // connect attempt runs at a time.
-        while (_connectedStatus == WebHostConnectStatus.Connecting)
+        while (true)
         {
+            lock (_connectStatusSync)
+            {
+                if (_connectedStatus == WebHostConnectStatus.Connected)
+                {
+                    return;
+                }
+
+                if (_connectedStatus != WebHostConnectStatus.Connecting)
+                {
+                    // After an error a fresh id is used, which gives the new connection different pipe names.
+                    if (_connectedStatus == WebHostConnectStatus.Error)
+                    {
+                        _instanceId = GenerateNewId();
+                    }
+
+                    // The status is set before the handshake so other callers wait in this loop instead
+                    // of starting their own connect.
+                    _connectedStatus = WebHostConnectStatus.Connecting;
+                    break;
+                }
+            }
+
             await Task
                 .Delay(ConnectWaitDelayMilliseconds)
                 .ConfigureAwait(false);
         }
-
-        if (_connectedStatus == WebHostConnectStatus.Connected)
-        {
-            return;
-        }
-
-        // After an error a fresh id is used, which gives the new connection different pipe names.
-        if (_connectedStatus == WebHostConnectStatus.Error)
-        {
-            _instanceId = GenerateNewId();
-        }
-
-        // The status is set before the handshake so other callers wait in the loop above instead
-        // of starting their own connect.
-        _connectedStatus = WebHostConnectStatus.Connecting;
 
         try
         {
@@ -157,11 +165,13 @@ public class WebHostMessageService : IWebHostMessageService
             .WaitAsync(cancellationToken)
             .ConfigureAwait(false);
 
+        using var cts = new CancellationTokenSource();
+        bool lockReleased = false;
+
         try
         {
             try
             {
-                using var cts = new CancellationTokenSource();
 
                 async Task TimeoutTask()
                 {
@@ -195,6 +205,7 @@ public class WebHostMessageService : IWebHostMessageService
             }
             catch (PipeSendException)
             {
+                cts.Cancel();
                 // The old id is captured here because reconnecting from the Error state generates
                 // a new one. The "change:old:new" message then tells the web host which instance
                 // replaced which.
@@ -209,6 +220,7 @@ public class WebHostMessageService : IWebHostMessageService
                 // The lock is released so the recursive call below can take it again for the
                 // retried message.
                 _messageProcessingLock.Release();
+                lockReleased = true;
 
                 string sourceResponse = await SendAndAwaitPipeResponseAsync(message, cancellationToken)
                     .ConfigureAwait(false);
@@ -218,17 +230,21 @@ public class WebHostMessageService : IWebHostMessageService
         }
         finally
         {
-            // The short delay runs before the pending response is cleared. The lock is released
-            // only while it is still held, because the resend path has already released it before
-            // recursing.
+            // The short delay runs before the pending response is cleared. The response is cleared
+            // and the lock released only while this call still holds the lock, because the resend
+            // path has already released it before recursing and another caller may hold it now.
+            cts.Cancel();
             await Task.Delay(30)
                 .ConfigureAwait(false);
 
-            _pendingMessageResponse = null;
-
-            if (IsOperationInProgress())
+            if (!lockReleased)
             {
-                _messageProcessingLock.Release();
+                _pendingMessageResponse = null;
+
+                if (IsOperationInProgress())
+                {
+                    _messageProcessingLock.Release();
+                }
             }
         }
     }
