@@ -10,7 +10,7 @@ public static class StreamHelper
     public static async ValueTask FillBufferAsync(this Stream stream, Memory<byte> buffer
         , CancellationToken cancellationToken = default)
     {
-        await stream.ReadAtLeastAsync(buffer, buffer.Length, false, cancellationToken).ConfigureAwait(false);
+        await stream.ReadAtLeastAsync(buffer, buffer.Length, true, cancellationToken).ConfigureAwait(false);
     }
 
     public static void FillBuffer(this Stream stream, Span<byte> buffer)
