@@ -138,7 +138,7 @@ public abstract class FTP2BaseActivity : Activity
         if (index != -1)
         {
             // The message names the first offending character found in the name.
-            throw new InvalidOperationException(string.Format(Resources.FTP_Exception_InvalidChars, name, _invalidChars[index]));
+            throw new InvalidOperationException(string.Format(Resources.FTP_Exception_InvalidChars, name, name[index]));
         }
     }
 
