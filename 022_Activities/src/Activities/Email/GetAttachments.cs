@@ -125,6 +125,10 @@ namespace Activities.Email
                         var part = (MimePart)item;
                         var filename = part.FileName;
                         filename = RenameFileName(filename);
+                        // A part with no usable file name gets a random GUID name, as attached
+                        // messages do.
+                        if (string.IsNullOrEmpty(filename))
+                            filename = Guid.NewGuid().ToString();
 
                         var path = System.IO.Path.Combine(Folder, filename);
                         if (File.Exists(path))
