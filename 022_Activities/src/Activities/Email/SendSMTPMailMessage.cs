@@ -6,6 +6,7 @@ using System.Net.Mail;
 using System.Net.Security;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using Activities.Email.Properties;
 using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
@@ -153,6 +154,8 @@ namespace Activities.Email
         [LocalizableDescription("Emails_TimeoutMS_Description", typeof(Resources))]
         public int TimeoutMS { get; set; } = 30000;
 
+        private static readonly object certCheckLock = new object();
+
         /// <summary>
         /// Method execution logic.
         /// </summary>
@@ -223,11 +226,19 @@ namespace Activities.Email
                         }
                     }
 
+                    bool certCheckLockTaken = false;
                     if (IgnoreCertCheck)
                     {
-                        ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
+                        Monitor.Enter(certCheckLock, ref certCheckLockTaken);
+                        certCheckCallbackBkp = ServicePointManager.ServerCertificateValidationCallback;
+                        int ownerThreadId = Environment.CurrentManagedThreadId;
+                        ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
                         {
-                            return true;
+                            if (Environment.CurrentManagedThreadId == ownerThreadId)
+                            {
+                                return true;
+                            }
+                            return certCheckCallbackBkp != null ? certCheckCallbackBkp(sender, certificate, chain, sslPolicyErrors) : sslPolicyErrors == SslPolicyErrors.None;
                         };
                     }
                     if (DeliveryReportRequested)
@@ -241,7 +252,11 @@ namespace Activities.Email
                     }
                     finally
                     {
-                        ServicePointManager.ServerCertificateValidationCallback = certCheckCallbackBkp;
+                        if (certCheckLockTaken)
+                        {
+                            ServicePointManager.ServerCertificateValidationCallback = certCheckCallbackBkp;
+                            Monitor.Exit(certCheckLock);
+                        }
                     }
                 }
             }
