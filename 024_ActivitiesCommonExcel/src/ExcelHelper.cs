@@ -17,20 +17,35 @@ namespace Activities.CommonExcel
             FileInfo fi = new FileInfo(pathToFile);
 
             ExcelMicrosoft.Application excel = new ExcelMicrosoft.Application();
-            excel.Visible = visible;
-            // Suppresses prompts so SaveAs over an existing name or a close never blocks a hidden
-            // instance.
-            excel.DisplayAlerts = false;
-            if (File.Exists(fi.FullName))
+            try
             {
-                excel.Workbooks.Open(fi.FullName, ReadOnly: readOnly, Password: password);
+                excel.Visible = visible;
+                // Suppresses prompts so SaveAs over an existing name or a close never blocks a hidden
+                // instance.
+                excel.DisplayAlerts = false;
+                if (File.Exists(fi.FullName))
+                {
+                    excel.Workbooks.Open(fi.FullName, ReadOnly: readOnly, Password: password);
+                }
+                else
+                {
+                    // A missing file is created as a new workbook saved at the requested path, so
+                    // later closes have a target.
+                    excel.Workbooks.Add();
+                    excel.Workbooks[1].SaveAs(fi.FullName);
+                }
             }
-            else
+            catch
             {
-                // A missing file is created as a new workbook saved at the requested path, so
-                // later closes have a target.
-                excel.Workbooks.Add();
-                excel.Workbooks[1].SaveAs(fi.FullName);
+                try
+                {
+                    excel.Quit();
+                }
+                finally
+                {
+                    Marshal.ReleaseComObject(excel);
+                }
+                throw;
             }
             return excel;
         }
