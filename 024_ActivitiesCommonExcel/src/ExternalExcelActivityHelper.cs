@@ -109,6 +109,7 @@ namespace Activities.CommonExcel
             {
                 workbook = new CommonExcelWorkbook(pathToWorkbook).GetNpoiWorkbook();
                 sheet = workbook.GetSheet(sheetName);
+                if (sheet == null) return returnableModel;
             }
             catch
             {
@@ -244,7 +245,7 @@ namespace Activities.CommonExcel
         /// </summary>
         private int GetColumnCount(ISheet sheet)
         {
-            int numberOfCheckingRows = Math.Min(sheet.LastRowNum, MaxScaningRowCount);
+            int numberOfCheckingRows = Math.Min(sheet.LastRowNum + 1, MaxScaningRowCount);
 
             short maxColumnIndex = sheet.GetRow(0)?.LastCellNum ?? 0;
             for (int i = 0; i < numberOfCheckingRows; i++)
@@ -269,7 +270,7 @@ namespace Activities.CommonExcel
             Dictionary<int, int> columnsWidth = new Dictionary<int, int>();
 
 
-            int numberOfCheckingRows = Math.Min(sheet.LastRowNum, MaxScaningRowCount);
+            int numberOfCheckingRows = Math.Min(sheet.LastRowNum + 1, MaxScaningRowCount);
 
             short maxColumnIndex = sheet.GetRow(0)?.LastCellNum ?? 0;
             for (int i = 0; i < numberOfCheckingRows; i++)
