@@ -187,8 +187,9 @@ namespace Activities.AIChat
                     ChatManager.AddToHistory(EVVIVIO.GPT.Engine.Core.Models.Chat.ChatMessage.CreateAssistantMessage(functionResultMessage), true);
                     AssistantAnswer = ChatManager.CompleteChat(CancellationToken).Result;
                     ChatManager.AddToHistory(EVVIVIO.GPT.Engine.Core.Models.Chat.ChatMessage.CreateAssistantMessage(AssistantAnswer));
-                    // The status is left as it is here, so Next throws while it is still
-                    // CapturedFunctionResult.
+                    // The status returns to Base here, so Next continues and the next run starts a
+                    // fresh turn.
+                    ChatManager.Status = ChatManagerStatus.Base;
                     ChatManager.RemoveTemporaryMessages();
                     break;
             }
