@@ -105,7 +105,12 @@ namespace CodeContractor.Completion
 
 			var returnNode = root.DescendantNodes()
 				.OfType<ReturnStatementSyntax>()
-				.First();
+				.FirstOrDefault();
+
+			if (returnNode == null)
+			{
+				return null;
+			}
 
 			Microsoft.CodeAnalysis.TypeInfo typeInfo;
 			try
