@@ -82,12 +82,12 @@ namespace CodeContractor.JsonServices
         }
 
         /// <summary>
-        /// Unlike the numeric Try* methods, no value-kind check is made before parsing.
+        /// Like the numeric Try* methods, the value kind is checked before parsing.
         /// </summary>
         public bool TryGetDateTime(out DateTime value)
         {
             value = new DateTime();
-            return _element != null && _element.Value.TryGetDateTime(out value);
+            return _element != null && _element.Value.ValueKind == JsonValueKind.String && _element.Value.TryGetDateTime(out value);
         }
 
         public bool TryGetDecimal(out decimal value)
