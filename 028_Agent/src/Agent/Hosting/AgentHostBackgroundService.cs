@@ -449,6 +449,15 @@ namespace Agent.Hosting
             // Hub handlers move to the new connection; leaving them on the old one would keep it
             // referenced and split events.
             SubscribeToHubEvents(false);
+            try
+            {
+                await _connection.StopAsync(CancellationToken.None).ConfigureAwait(false);
+                await _connection.DisposeAsync().ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogWarning(ex, "Failed to stop hub connection: {Message}", ex.Message);
+            }
             _connection = _hostHubConnectionFactory.GetHostHubConnection();
             SubscribeToHubEvents(true);
 
