@@ -646,9 +646,6 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                         else if (node is UIPathFlowStep flowStep)
                         {
                             int counter = x.GetCount();
-                            // A nested builder with no steps yet gets its lookup count raised to
-                            // 1, so the recorded id refers to the first step ConvertStep adds.
-                            if (counter == 0) counter += 1;
                             EVVIVIOConverter.ConvertStep(x, flowStep.ActivityContainer, settings);
                             stepId.TryAdd(flowStep.Id, x.GetIdstebByCount(counter));
                         }
@@ -681,7 +678,6 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                         else if (node is UIPathFlowStep flowStep)
                         {
                             int counter = x.GetCount();
-                            if (counter == 0) counter += 1;
                             EVVIVIOConverter.ConvertStep(x, flowStep.ActivityContainer, settings);
                             stepId.TryAdd(flowStep.Id, x.GetIdstebByCount(counter));
                         }
