@@ -51,8 +51,8 @@ namespace WWFConverter.EVVIVIO_Converter
             }
             if (argumentType.Contains(":"))
             {
-                // Only the part after the first colon is kept: x:String becomes String.
-                return argumentType.Split(":")[1];
+                // Namespace prefixes are removed and generic arguments get Of: x:String becomes String.
+                return System.Text.RegularExpressions.Regex.Replace(argumentType, @"\w+:", "").Replace("(", "(Of ");
             }
 
             return argumentType;
