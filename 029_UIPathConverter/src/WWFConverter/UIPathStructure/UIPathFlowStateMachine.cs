@@ -77,9 +77,10 @@ namespace WWFConverter.UIPathStructure
             }
               
 
-            // "//" searches the whole document from its root, not just this element's subtree, so
-            // nested state machines' states are collected too.
-            XmlNodeList allState = flowchartNode.SelectNodes("//a:State", namespaceManager);
+            // Only states inside this element whose nearest enclosing StateMachine is this one are
+            // collected, so nested state machines keep their own states.
+            List<XmlNode> allState = flowchartNode.SelectNodes(".//a:State", namespaceManager).Cast<XmlNode>()
+                .Where(s => s.SelectSingleNode("ancestor::a:StateMachine[1]", namespaceManager) == flowchartNode).ToList();
 
             logger?.Info("STATEMACHINE" + Environment.NewLine
                                     + "  DisplayName: " + (stateMachine.DisplayName ?? " < empty > ") + Environment.NewLine
