@@ -353,7 +353,7 @@ public partial class BaloonText : ReactiveUserControl<BaloonTextViewModel>
         {
             return;
         }
-        var matches = HyperlinkService.ParseHyperlinkGeneratedRegex().Matches(value);
+        var matches = HyperlinkService.ParseHyperlinkGeneratedRegex().Matches(value ?? string.Empty);
         if (matches.Count > 0)
         {
             selectableTextBlock.Inlines.Add(new Run(" "));
