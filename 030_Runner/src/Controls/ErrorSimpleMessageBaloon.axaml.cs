@@ -99,6 +99,7 @@ public class ErrorSimpleMessageBaloon : ReactiveUserControl<ErrorSimpleMessageVi
                                 ? ViewModel.ShortMessage
                                 : ViewModel.TextMessage)
             .DisposeWith(d);
+        expandButton.IsVisible = true;
         this.OneWayBind(ViewModel, vm => vm.ButtonText, v => v.expandButton.Content).DisposeWith(d);
         this.BindCommand(ViewModel, vm => vm.ChangeExpandCommand, v => v.expandButton).DisposeWith(d);
     }
