@@ -19,6 +19,8 @@ public partial class ParameterItem : ReactiveUserControl<ParameterItemViewModel>
             // cast throws.
             var viewModel = (Core.Models.Parameters.ScriptParameter)DataContext!;
 
+            parameterContainer.Children.Clear();
+
             // Types are compared exactly, so subclasses and nullable forms get no editor. A type
             // matching none of these checks leaves the grid empty. The checked types are distinct,
             // so at most one editor is added.
