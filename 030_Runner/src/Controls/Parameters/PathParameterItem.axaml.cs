@@ -41,7 +41,7 @@ namespace Runner.Controls.Parameters
             // Tunnel routing runs this handler before the Button's own pointer handling, which
             // usually marks the press handled. Because handledEventsToo is false, the handler must
             // be added during tunnelling or it would never fire.
-            this.selectButton.AddHandler(InputElement.PointerPressedEvent, ClickOnChosePathButtonAsync, RoutingStrategies.Tunnel, handledEventsToo: false);
+            this.selectButton.AddHandler(InputElement.PointerPressedEvent, async (object? sender, PointerPressedEventArgs eventArgs) => await ClickOnChosePathButtonAsync(sender, eventArgs), RoutingStrategies.Tunnel, handledEventsToo: false);
         }
         private async Task ClickOnChosePathButtonAsync(object? sender, PointerPressedEventArgs eventArgs)
         {
