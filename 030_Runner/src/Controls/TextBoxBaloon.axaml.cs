@@ -21,9 +21,9 @@ public class TextBoxBaloon : TextBox
     }
 
     /// <summary>
-    /// This new property hides TextBox.TextProperty, so the value set here is stored separately and
-    /// is not what the base text box edits or displays.
+    /// This property refers to TextBox.TextProperty, so the value set here is
+    /// what the base text box edits and displays.
     /// </summary>
     public static readonly new StyledProperty<string> TextProperty =
-            AvaloniaProperty.Register<TextBoxBaloon, string>(nameof(Text));
+            TextBox.TextProperty;
 }
