@@ -533,9 +533,8 @@ namespace Runner.Views
                 FontWeight = FontWeight.Normal,
                 ContextMenu = null
             }, "chatTextBox");
-            Grid.SetColumn(chatTextBox, 0);
-            Grid.SetColumnSpan(chatTextBox, 2);
             chatTextBox.Classes.Add("ChatTextBox");
+            chatTextBox.Classes.Add("longInputTextBox");
             taskGrid.Children.Add(chatTextBox);
 
             sendMessageButton = Named(nameScope, new Button
