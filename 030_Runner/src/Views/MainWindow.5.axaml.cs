@@ -32,7 +32,7 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 {
     public MainWindow()
     {
-        
+        InitializeComponent();
     }
 
     protected override void OnOpened(EventArgs e)
@@ -134,6 +134,10 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 
                 ViewModel.Interaction.RegisterHandler(async interaction =>
                 {
+                    if (interaction.Input is not MasterTaskContact)
+                    {
+                        return;
+                    }
                     blackOut.Background = new SolidColorBrush(ColorGetter.GetColor("Blackout", ColorType.Background));
                     blackOut.ZIndex = 1;
                     // Also passes the project file names of existing master task contacts.
@@ -163,6 +167,10 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 
                 ViewModel.Interaction.RegisterHandler(async interaction =>
                 {
+                    if (interaction.Input is MasterConnectionContact or MasterTaskContact)
+                    {
+                        return;
+                    }
                     blackOut.Background = new SolidColorBrush(ColorGetter.GetColor("Blackout", ColorType.Background));
                     blackOut.ZIndex = 1;
                     var vm = new EditMasterTaskImpactContactViewModel(interaction.Input, ViewModel?.Contacts.Select(x => x.DisplayName).ToList());
@@ -191,6 +199,10 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 
                 ViewModel.Interaction.RegisterHandler(async interaction =>
                 {
+                    if (interaction.Input is not LocalTaskContact)
+                    {
+                        return;
+                    }
                     blackOut.Background = new SolidColorBrush(ColorGetter.GetColor("Blackout", ColorType.Background));
                     blackOut.ZIndex = 1;
 
