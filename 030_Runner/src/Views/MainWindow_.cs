@@ -116,6 +116,7 @@ namespace Runner.Views
                 // its own three seconds.
                 await Task.Delay(TimeSpan.FromSeconds(3));
                 borderAnimation.Stop();
+                interaction.SetOutput(System.Reactive.Unit.Default);
             }, RxApp.MainThreadScheduler);
         }
         
