@@ -156,7 +156,7 @@ public partial class ParametersWindow : ReactiveWindow<ParametersViewModel>
             if (item is ScriptParameter parameter)
             {
                 // Paths are stored with forward slashes, so C:\a\b becomes C:/a/b.
-                if (parameter.Flags.HasFlag(ScriptParameterType.File | ScriptParameterType.Folder) &&
+                if ((parameter.Flags.HasFlag(ScriptParameterType.File) || parameter.Flags.HasFlag(ScriptParameterType.Folder)) &&
                     parameter?.Value is not null)
                 {
                     parameter.Value = parameter.Value.Replace("\\", "/");
@@ -169,7 +169,7 @@ public partial class ParametersWindow : ReactiveWindow<ParametersViewModel>
                         if (value.StartsWith("@\""))
                         {
                             parameter.Value = value.Replace("\\", "\\\\");
-                            parameter.Value = value.Replace("\\\\\\\\", "\\\\");
+                            parameter.Value = parameter.Value.Replace("\\\\\\\\", "\\\\");
                         }
                         // wrap values that are not already quoted as a JSON string literal
                         else if (value[0] != '\"' || value[^1] != '\"')
