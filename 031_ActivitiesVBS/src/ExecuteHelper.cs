@@ -251,6 +251,8 @@ public static partial class ExecuteHelper
             // A timeout of 0 or less is treated as no limit; for example 5 seconds gives 5000 ms,
             // about 50 polls of 100 ms.
             var remainingTime = timeOutSecond > 0 ? timeOutSecond * 1000 : int.MaxValue;
+            var outputBuffer = new MemoryStream();
+            var readTask = proc.StandardOutput.BaseStream.CopyToAsync(outputBuffer);
 
             while (remainingTime > 0 && !proc.HasExited)
             {
@@ -266,9 +268,17 @@ public static partial class ExecuteHelper
             }
 
             int errorCode = 0;
+            // On a timeout the script is stopped here, so its output pipe closes and the read
+            // below ends.
+            if (!proc.HasExited)
+            {
+                proc.Kill();
+            }
+
+            readTask.GetAwaiter().GetResult();
             // Only the first 65535 bytes of output are read; anything beyond that is not seen by
             // the error check or the decoder.
-            var stdOut = GetStringFromStream(proc.StandardOutput.BaseStream, oemEncoding);
+            var stdOut = GetStringFromStream(outputBuffer, oemEncoding);
 
             // The generated script echoes "{Error=<number>}"; any line other than "{Error=0}"
             // after a newline marks the run as failed.
@@ -281,7 +291,7 @@ public static partial class ExecuteHelper
         }
         finally
         {
-            // Kill also covers the case of a timeout where the script is still running.
+            // Kill also covers cancellation, where the script is still running.
             proc.Kill();
         }
     }
