@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Text;
+using System.Globalization;
 using Activities.VBS.Properties;
 using System.Resources;
 
@@ -112,9 +113,9 @@ public sealed partial class VBScript
 
     private static IEnumerable<string> GetVariables(string line)
     {
-        // The result is lowercased, so names are matched in lowercase; every occurrence of "dim"
-        // is removed, including inside names.
-        return line.Trim().ToLower().Replace(ScriptDefineVariableKeyword, string.Empty).Split(',').Select(x => x.Trim());
+        // The result is lowercased, so names are matched in lowercase; only the leading "dim"
+        // keyword is removed.
+        return Regex.Replace(line.Trim().ToLower(), "^" + ScriptDefineVariableKeyword + "\\s+", string.Empty).Split(',').Select(x => x.Trim());
     }
 
     private string BuildScriptBlocksToString()
@@ -150,6 +151,7 @@ public sealed partial class VBScript
     private void AddIOParameters(Dictionary<string, object> inputs, List<object> outputKeys)
     {
         int blockNumber = 0;
+        inputs ??= new Dictionary<string, object>();
 
         if (inputs != null)
         {
@@ -167,7 +169,7 @@ public sealed partial class VBScript
             VBScriptBlock scriptBlock = new()
             {
                 BlockNumber = blockNumber,
-                Text = "Function clearString6135a23e581(str)\r\n\tstr = Replace(str, vbcrlf, \"{{{vbcrlf}}}\")\r\n\tstr = Replace(str, \"'\", \"\\'\")\r\n\tstr = Replace(str, \"[\", \"\\[\")\r\n\tstr = Replace(str, \"]\", \"\\]\")\r\n\tclearString6135a23e581 = str\r\nEnd Function\r\n\r\nFunction returnArrayf271472da(c37301a5f271472da486135a23e581ca)\r\n\tresult = \"[\"\r\n\r\n\tFor counter = 0 To UBound(c37301a5f271472da486135a23e581ca)\r\n\t   if TypeName(c37301a5f271472da486135a23e581ca(counter)) = \"String\" then\r\n\t\t\tresult = result + \"'\" + clearString6135a23e581(c37301a5f271472da486135a23e581ca(counter)) + \"'; \"\r\n\t   else\r\n\t\t\tresult = result + \"\" + CStr(c37301a5f271472da486135a23e581ca(counter)) + \"; \"\r\n\t   end if\r\n\tNext\r\n\r\n   returnArrayf271472da =  Left(result, Len(result) - 4) + \"]\"\r\nEnd Function"
+                Text = "Function clearString6135a23e581(str)\r\n\tstr = Replace(str, vbcrlf, \"{{{vbcrlf}}}\")\r\n\tstr = Replace(str, \"'\", \"\\'\")\r\n\tstr = Replace(str, \"[\", \"\\[\")\r\n\tstr = Replace(str, \"]\", \"\\]\")\r\n\tclearString6135a23e581 = str\r\nEnd Function\r\n\r\nFunction returnArrayf271472da(c37301a5f271472da486135a23e581ca)\r\n\tresult = \"[\"\r\n\r\n\tFor counter = 0 To UBound(c37301a5f271472da486135a23e581ca)\r\n\t   if TypeName(c37301a5f271472da486135a23e581ca(counter)) = \"String\" then\r\n\t\t\tresult = result + \"'\" + clearString6135a23e581(c37301a5f271472da486135a23e581ca(counter)) + \"'; \"\r\n\t   else\r\n\t\t\tresult = result + \"\" + CStr(c37301a5f271472da486135a23e581ca(counter)) + \"; \"\r\n\t   end if\r\n\tNext\r\n\r\n   if Len(result) > 1 then result = Left(result, Len(result) - 2)\r\n   returnArrayf271472da = result + \"]\"\r\nEnd Function"
             };
             _blocks.Add(scriptBlock);
 
@@ -288,7 +290,12 @@ public sealed partial class VBScript
             }
         }
 
-        return $"{value}";
+        if (value is DateTime dateTime)
+        {
+            return "#" + dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#";
+        }
+
+        return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
     private void RemoveSourceVariable(string? variable)
@@ -300,9 +307,9 @@ public sealed partial class VBScript
 
             if (block != null && !string.IsNullOrEmpty(block.Text))
             {
-                // The other names on the same dim line are kept; a prefix test is used, so a name
-                // that starts with the removed one is also dropped.
-                var blockVariables = GetVariables(block.Text).Where(x => !x.StartsWith(variable)).ToList();
+                // The other names on the same dim line are kept; names are compared whole, without
+                // their parenthesised bounds.
+                var blockVariables = GetVariables(block.Text).Where(x => SelectorSelectRegexGenerate().Replace(x, string.Empty).Trim() != variable).ToList();
                 string clearBlock = string.Empty;
 
                 if (blockVariables.Count > 0)
