@@ -136,6 +136,7 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
     private async Task<T> SelectElement(T lastHoveredElement, ElementSelectorOptions options, CancellationToken cancellationToken = default)
     {
         var isTracking = true;
+        var escapePressed = false;
         TimeSpan getElementByCoordinateTimeout = GetElementByCoordinateTimeout;
         // The ancestor list is built from a factory so it reflects whatever element is hovered
         // when the wheel is used; on cancellation or with nothing hovered it is empty.
@@ -159,6 +160,7 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
                                       if (evt.KeyCode == Keys.Escape)
                                       {
                                           isTracking = false;
+                                          escapePressed = true;
                                           lastHoveredElement = null;
                                       }
                                   };
@@ -239,10 +241,9 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
             });
             OnHighlightStopped();
 
-            // Cancellation returns null even if an element was already hovered; Escape instead
-            // clears the hovered element, but a wheel-chosen ancestor or the last valid point can
-            // still produce a result below.
-            if (cancellationToken.IsCancellationRequested) return null;
+            // Cancellation or Escape returns null even if an element was already hovered, so
+            // neither a wheel-chosen ancestor nor the last valid point produces a result below.
+            if (cancellationToken.IsCancellationRequested || escapePressed) return null;
             // A wheel-chosen ancestor wins over the element under the cursor; otherwise the last
             // valid point is looked up again so the pick reflects the control as it is at click
             // time.
