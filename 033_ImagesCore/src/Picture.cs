@@ -55,7 +55,12 @@ public sealed class Picture : IPicture, IDisposable
         get
         {
             ThrowIfDisposed();
-            // Returns null when the picture was built from bytes, despite the non-nullable type.
+            // Decodes the raw bytes on first access when the picture was built from bytes; the
+            // decoded bitmap is kept and disposed together with the picture.
+            if (_bitmap is null && _rawImageData is not null)
+            {
+                _bitmap = new Bitmap(new MemoryStream(_rawImageData));
+            }
             return _bitmap!;
         }
     } 
