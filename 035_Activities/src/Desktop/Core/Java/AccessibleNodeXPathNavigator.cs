@@ -112,11 +112,15 @@ namespace Activities.Desktop.Core.Java
         #region Methods
 
         /// <summary>
-        /// The clone starts with an empty parent stack, so MoveToNext, MoveToPrevious and
-        /// MoveToParent on a clone fail until it descends again.
+        /// The clone copies the current element, attribute index and parent stack, so
+        /// MoveToNext, MoveToPrevious and MoveToParent work on it as on the source.
         /// </summary>
-        public override XPathNavigator Clone() =>
-            new AccessibleNodeXPathNavigator(_rootElement) { _currentElement = _currentElement, _attributeIndex = _attributeIndex };
+        public override XPathNavigator Clone()
+        {
+            var clone = new AccessibleNodeXPathNavigator(_rootElement);
+            clone.MoveTo(this);
+            return clone;
+        }
         public override bool MoveToFirstAttribute()
         {
             if (IsInAttribute)
@@ -354,8 +358,7 @@ namespace Activities.Desktop.Core.Java
 
         private string GetAttributeValue(int attributeIndex)
         {
-            // Null for JVM and window nodes. Reading name or role on those nodes then throws
-            // NullReferenceException.
+            // Null for JVM and window nodes. Name and role on those nodes then yield null.
             var information = (_currentElement as AccessibleContextNode)?.GetInfo();
 
             if (!Enum.IsDefined(typeof(ElementAttributes), attributeIndex)) { throw new ArgumentOutOfRangeException("attributeIndex"); }
@@ -370,9 +373,9 @@ namespace Activities.Desktop.Core.Java
                         _ => null
                     };
                 case (int)ElementAttributes.name:
-                    return information.name;
+                    return information?.name;
                 case (int)ElementAttributes.role:
-                    return information.role;
+                    return information?.role;
                 default:
                     throw new ArgumentOutOfRangeException("attributeIndex");
             }
