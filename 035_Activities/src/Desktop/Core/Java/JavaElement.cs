@@ -40,9 +40,9 @@ namespace Activities.Desktop.Core.Java
         public override bool IsEnabled => Node is AccessibleContextNode xCtxEnabled && xCtxEnabled.HasState("enabled");
 
         /// <summary>
-        /// The value is true when the element has the "visible" state.
+        /// The value is true when the element lacks the "visible" state.
         /// </summary>
-        public override bool IsOffScreen => Node is AccessibleContextNode xCtxVisible && xCtxVisible.HasState("visible");
+        public override bool IsOffScreen => Node is AccessibleContextNode xCtxVisible && !xCtxVisible.HasState("visible");
 
         public override IntPtr NWHandle
         {
