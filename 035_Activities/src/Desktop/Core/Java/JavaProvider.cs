@@ -83,6 +83,21 @@ namespace Activities.Desktop.Core.Java
             dispatcher.Invoke(_accessBridge.Initialize);
         }
 
+        private static string ToXPathLiteral(string value)
+        {
+            if (!value.Contains('\''))
+            {
+                return $"'{value}'";
+            }
+
+            if (!value.Contains('"'))
+            {
+                return $"\"{value}\"";
+            }
+
+            return "concat('" + value.Replace("'", "', \"'\", '") + "')";
+        }
+
         private static string GetXPathPart(AccessibleNode node)
         {
             IEnumerable<AccessibleNode> GetParentChildren()
@@ -141,13 +156,13 @@ namespace Activities.Desktop.Core.Java
                 var predicates = "[";
                 foreach (var pair in elementPredicates)
                 {
-                    // Values are quoted with single quotes and are not escaped.
+                    // Values are written as XPath string literals, so quotes inside them are kept.
                     var length = pair.Value.Length;
                     predicates += (attributes > 0 ? " and " : "") +
                                   (
                                       length > _valueMaxLength
-                                          ? $"starts-with(@{pair.Key}, '{pair.Value.Substring(0, _valueMaxLength)}')"
-                                          : $"@{pair.Key}='{pair.Value}'"
+                                          ? $"starts-with(@{pair.Key}, {ToXPathLiteral(pair.Value.Substring(0, _valueMaxLength))})"
+                                          : $"@{pair.Key}={ToXPathLiteral(pair.Value)}"
                                   );
                     attributes++;
                 }
@@ -171,10 +186,14 @@ namespace Activities.Desktop.Core.Java
                         nodesWithSimilarPredicates = GetParentChildren().OfType<AccessibleContextNode>().Where(contextNode => contextNode.GetName() == theName);
                     }
                 }
+                else if (elementPredicates.ContainsKey("id"))
+                {
+                    nodesWithSimilarPredicates = new[] { node };
+                }
             }
 
-            // With no predicates, or for a JVM or window, the index counts all siblings of the
-            // same node kind.
+            // With no predicates, or for a JVM or window without an id, the index counts all
+            // siblings of the same node kind.
             nodesWithSimilarPredicates ??= (nodeType switch
             {
                 NodeType.Jvm => GetParentChildren().Where(x => x is AccessibleJvm),
