@@ -103,8 +103,9 @@ namespace Activities.Desktop.Java
             System.Threading.CancellationToken cancellationToken)
         {
             await
-                GetResultSafeTimeoutAsync<Task>(async () => {
-                    await Click(element).ConfigureAwait(false);
+                GetResultSafeTimeoutAsync<bool>(() => {
+                    Click(element).GetAwaiter().GetResult();
+                    return true;
                 }, cancellationToken).ConfigureAwait(false);
         }
 
