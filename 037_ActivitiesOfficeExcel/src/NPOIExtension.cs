@@ -162,7 +162,7 @@ namespace Activities.Office.Excel
             if (cellRangeAddress.IsFullColumnRange)
             {
                 cellRangeAddress.FirstRow = 0;
-                cellRangeAddress.LastRow = NPOI.SS.SpreadsheetVersion.EXCEL97.MaxRows;
+                cellRangeAddress.LastRow = NPOI.SS.SpreadsheetVersion.EXCEL97.MaxRows - 1;
             }
             for (int i = cellRangeAddress.FirstRow; i <= cellRangeAddress.LastRow; i++)
             {
