@@ -105,9 +105,9 @@ public sealed class ConverterApplicationSettings : IConverterApplicationSettings
             return language;
         }
 
-        // Walks up parents until a neutral culture is reached, turning a regional culture into its
-        // bare language.
-        while (!currentCulture.IsNeutralCulture)
+        // Walks up parents until a neutral culture or the invariant culture is reached, turning a
+        // regional culture into its bare language.
+        while (!currentCulture.IsNeutralCulture && currentCulture.Name.Length > 0)
         {
             currentCulture = currentCulture.Parent;
         }
