@@ -181,11 +181,15 @@ namespace MiraLia.ViewModels
                     {
                         var projectName = pr.ProjectName;
 
-                        // Every invalid path character becomes an underscore, so "A|B" turns into
+                        // Every invalid file name character becomes an underscore, so "A|B" turns into
                         // "A_B" and the combined path stays legal.
-                        foreach (var invalidPathChar in Path.GetInvalidPathChars())
+                        foreach (var invalidPathChar in Path.GetInvalidFileNameChars())
                         {
                             projectName = projectName.Replace(invalidPathChar, '_');
+                        }
+                        if (projectName.Trim('.').Length == 0)
+                        {
+                            projectName = projectName.Replace('.', '_');
                         }
                         path = Path.Combine(path, projectName);
                     }
