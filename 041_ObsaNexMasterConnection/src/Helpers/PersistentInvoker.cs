@@ -48,7 +48,7 @@ public sealed class PersistentInvoker
     public void InvokeAndForget(string name, params object[] parameters)
     {
         _connection
-            .InvokeAsync(name, parameters)
+            .InvokeCoreAsync(name, parameters)
             .ContinueWith(tryPosting =>
             {
                 if (tryPosting.Exception?
@@ -77,7 +77,7 @@ public sealed class PersistentInvoker
                 if (!InvokeQueue.TryPeek(out var id))
                     return false;
                 
-                await _connection.InvokeAsync(id.Name, id.Parameters);
+                await _connection.InvokeCoreAsync(id.Name, id.Parameters);
                 InvokeQueue.TryDequeue(out _);
             }
 
@@ -99,7 +99,7 @@ public sealed class PersistentInvoker
     {
         try
         {
-            await _connection.InvokeAsync(name, parameters, token);
+            await _connection.InvokeCoreAsync(name, parameters, token);
         }
         catch (HubException ex) when (IsMethodMissingException(ex))
         {
@@ -125,7 +125,7 @@ public sealed class PersistentInvoker
                 throw new OperationCanceledException();
             try
             {
-                await _connection.InvokeAsync(invokeParameters.Name, invokeParameters.Parameters, token);
+                await _connection.InvokeCoreAsync(invokeParameters.Name, invokeParameters.Parameters, token);
                 success = true;
             }
             catch (Exception e)
@@ -140,7 +140,7 @@ public sealed class PersistentInvoker
     {
         try
         {
-            return await _connection.InvokeAsync<T>(name, parameters, token);
+            return await _connection.InvokeCoreAsync<T>(name, parameters, token);
         }
         catch (HubException ex) when (IsMethodMissingException(ex))
         {
@@ -163,7 +163,7 @@ public sealed class PersistentInvoker
                 throw new OperationCanceledException();
             try
             {
-                return await _connection.InvokeAsync<T>(invokeParameters.Name, invokeParameters.Parameters, token);
+                return await _connection.InvokeCoreAsync<T>(invokeParameters.Name, invokeParameters.Parameters, token);
             }
             catch (Exception e)
             {
@@ -184,7 +184,7 @@ public sealed class PersistentInvoker
     {
         try
         {
-            return await _connection.InvokeAsync<T>(name, parameters, token);
+            return await _connection.InvokeCoreAsync<T>(name, parameters, token);
         }
         catch (HubException ex) when (IsMethodMissingException(ex))
         {
