@@ -140,6 +140,7 @@ public class MasterConnector
             {
                 // Handlers registered on the previous HubConnection are not copied to this one.
                 // Here the version is read over HTTP before the hub starts.
+                await HubConnection.DisposeAsync().ConfigureAwait(false);
                 HubConnection = GetHubConnection(false);
                 version = await GetMasterVersionAsync();
                 MasterVersion = new Version(version);
