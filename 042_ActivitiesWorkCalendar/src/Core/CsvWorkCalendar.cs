@@ -13,7 +13,7 @@ namespace Activities.WorkCalendar.Core
     {
         #region Private fields
 
-        private readonly Lazy<DataTable> _calendarData;
+        private Lazy<DataTable> _calendarData;
 
         private readonly Encoding _csvEncoding = Encoding.UTF8;
 
@@ -25,9 +25,7 @@ namespace Activities.WorkCalendar.Core
 
         public CsvWorkCalendar()
         {
-            // The table is built once, on first access, and cached. Rows read from CSV after that
-            // are not reflected. If the first access happens before any data is loaded, the
-            // exception from the factory is cached too, so later accesses keep failing.
+            // The table is built on first access and cached until more rows are read from CSV.
             _calendarData = new Lazy<DataTable>(GetCalendarData);
         }
 
@@ -45,6 +43,7 @@ namespace Activities.WorkCalendar.Core
             using var sr = new StreamReader(fileName, _csvEncoding);
             using var csv = new CsvReader(sr);
 
+            _calendarData = new Lazy<DataTable>(GetCalendarData);
             ConfigureCSV(csv);
             // The first row is a header and is read past without being parsed.
             csv.Read();
