@@ -8,7 +8,7 @@ namespace Runner.Core.RobotLaunch;
 public class RobotLaunchBase : IRobotLaunch
 {
     [JsonProperty]
-    public Guid Guid { get; }
+    public Guid Guid { get; private set; }
 
     [JsonProperty]
     public TaskStatus Status { get; set; }
