@@ -274,8 +274,8 @@ public class Router : IRouter
     {
         using (_lock.GetReadLock())
         {
-            // Returns the live key collection; it is read after the lock is released.
-            return _routes.Keys;
+            // Returns a copy of the keys taken while the lock is held.
+            return _routes.Keys.ToList();
         }
     }
 
