@@ -78,6 +78,7 @@ namespace FreeRdpClient
 			else
 			{
 				Console.WriteLine("FreeRdpClient: connection failure...");
+				throw new InvalidOperationException($"Could not connect to {this.HostName}.");
 			}
 
 			// Loop indefinitely to keep the connection running.
