@@ -203,15 +203,16 @@ namespace Activities.Desktop
         }
 
         /// <summary>
-        /// Round-trips the image through JPEG and returns a new bitmap read from that stream; the
-        /// input bitmap is not disposed.
+        /// Round-trips the image through JPEG and returns a new bitmap copied from the image read
+        /// back from that stream; the input bitmap is not disposed.
         /// </summary>
         private static Bitmap PrepareBitmap(Bitmap bitmap)
         {
             using var ms = new MemoryStream();
 
             bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-            bitmap = new Bitmap(ms);
+            using var decoded = new Bitmap(ms);
+            bitmap = new Bitmap(decoded);
 
             return bitmap;
         }
