@@ -10,6 +10,8 @@ namespace Activities.Desktop.Core
     [DataContract]
     public sealed class DesktopElementNativeHandleIdentifier : ISerializableIdentifier<DesktopUIElementUIA3>
     {
+        private static readonly Lazy<UIA3Automation> SharedAutomation = new Lazy<UIA3Automation>(() => new UIA3Automation());
+
         public DesktopElementNativeHandleIdentifier()
         {
         }
@@ -29,11 +31,9 @@ namespace Activities.Desktop.Core
             if (Handle == IntPtr.Zero)
                 throw new InvalidOperationException($"{nameof(Handle)} cannot be null.");
 
-            using (var automation = new UIA3Automation())
-            {
-                var element = automation.FromHandle(Handle);
-                return new DesktopUIElementUIA3(element);
-            }
+            var automation = SharedAutomation.Value;
+            var element = automation.FromHandle(Handle);
+            return new DesktopUIElementUIA3(element);
         }
 
         object ISerializableIdentifier.ToObject() => throw new NotImplementedException();
