@@ -232,7 +232,7 @@ namespace Activities.Desktop.Core
             Mouse.Position = itemPoint;
         }
 
-        public override bool Exist() => _element.IsOffscreen;
+        public override bool Exist() => !_element.IsOffscreen;
 
         public override string GetText() => _element.GetText();
 
