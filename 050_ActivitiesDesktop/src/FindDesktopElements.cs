@@ -102,6 +102,7 @@ namespace Activities.Desktop
         {
             if (SearchTimeout > 0)
             {
+                Element = null;
                 while (Element is null && TimeSearchIsNotOver(startTime))
                 {
                     CheckPauseOrCancel();
@@ -124,6 +125,7 @@ namespace Activities.Desktop
         {
             if (SearchTimeout > 0)
             {
+                Element = null;
                 while (Element is null && TimeSearchIsNotOver(startTime))
                 {
                     CheckPauseOrCancel();
@@ -149,6 +151,7 @@ namespace Activities.Desktop
         {
             if (SearchTimeout > 0)
             {
+                Elements = null;
                 while (Elements is null || Elements.Count == 0)
                 {
                     if (TimeSearchIsNotOver(startTime))
@@ -173,6 +176,7 @@ namespace Activities.Desktop
         {
             if (SearchTimeout > 0)
             {
+                Elements = null;
                 while (Elements is null || Elements.Count == 0)
                 {
                     if (TimeSearchIsNotOver(startTime))
