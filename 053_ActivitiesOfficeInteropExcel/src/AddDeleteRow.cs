@@ -36,14 +36,14 @@ namespace Activities.Office.InteropExcel
         #region Methods
 
         /// <summary>
-        /// Any option other than Add, including null, falls through to deletion, although the
-        /// representation shows null as Add.
+        /// A null option is treated as Add, matching the representation; any other option falls
+        /// through to deletion.
         /// </summary>
         public override void Execute(int? optionID)
         {
             CodeContracts.Requires(ExcelVariable != null);
 
-            if (optionID == (int)ModeAddDeleteRow.Add)
+            if (optionID == null || optionID == (int)ModeAddDeleteRow.Add)
             {
                 // Row is where the block starts and CountRow how many rows are inserted, for
                 // example Row 3 and CountRow 2 affect rows 3 and 4.
