@@ -157,6 +157,9 @@ namespace Activities.Office.InteropExcel
                 {
                     throw new TimeoutException(ActivityRes.Excel_Operation_Timeout);
                 }
+
+                // The macro task finished first; rethrow any exception it raised.
+                task.GetAwaiter().GetResult();
             }
         }
 
