@@ -184,21 +184,20 @@ namespace Activities.Queues
             foreach (var variable in FormField.CollectionOfVariables)
             {
                 // A blank string value is replaced by the InputData entry with the same Id, or by
-                // null when InputData has no such key. InputData must be non-null on this path,
-                // otherwise GetValueOrDefault throws.
+                // null when InputData has no such key or is not set.
                 if (variable.Value is string valueInString && string.IsNullOrEmpty(valueInString))
                 {
                     //Map the value from InputData to FormField.CollectionOfVariables
-                    variable.Value = InputData.GetValueOrDefault(variable.Id);
+                    variable.Value = InputData?.GetValueOrDefault(variable.Id);
                 }
 
                 // This runs after the replacement above, so a value just mapped from InputData is
                 // checked again. Any value with at least one null or empty string property is
                 // overwritten from InputData, even when other properties are filled. A null Value
-                // here throws, because IsAnyNullOrEmptyObject calls GetType on it.
-                if (IsAnyNullOrEmptyObject(variable.Value))
+                // is also taken from InputData and is not passed to IsAnyNullOrEmptyObject.
+                if (variable.Value == null || IsAnyNullOrEmptyObject(variable.Value))
                 {
-                    variable.Value = InputData.GetValueOrDefault(variable.Id);
+                    variable.Value = InputData?.GetValueOrDefault(variable.Id);
                 }
             }
 
