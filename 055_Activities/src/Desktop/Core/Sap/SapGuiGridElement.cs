@@ -160,7 +160,7 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
         {
             _gridView.FirstVisibleRow = rowPos;
             // VisibleRowCount is read again on each pass, so the page size follows the grid.
-            for (int count = 0; count < _gridView.VisibleRowCount; ++count)
+            for (int count = 0; count < Math.Max(1, _gridView.VisibleRowCount); ++count)
             {
                 var list = new List<SapGuiGridCellElement>(columnCount);
                 foreach (string key in this.EnumerateColumnKeys())
