@@ -142,7 +142,7 @@ public sealed class SapGuiTableControlElement : SapGuiVComponentElement
 
             // Stops once the visible window reaches the maximum, e.g. position 40 plus 10 visible
             // rows against maximum 49.
-            if (VerticalScrollBarPosition + VisibleRowCount >= VerticalScrollBarMaxPosition)
+            if (VerticalScrollBarPosition + VisibleRowCount > VerticalScrollBarMaxPosition)
             {
                 break;
             }
@@ -210,8 +210,8 @@ public sealed class SapGuiTableControlElement : SapGuiVComponentElement
             throw new ArgumentException(string.Format(Activities.SAP.Properties.Resources.Exception_Row_IndexOutRange, indx));
 
         if (VerticalScrollBarPosition > indx)
-            VerticalScrollBarPosition = indx - 1;
-        else if (VerticalScrollBarPosition + VisibleRowCount < indx)
+            VerticalScrollBarPosition = System.Math.Max(0, indx - 1);
+        else if (VerticalScrollBarPosition + VisibleRowCount <= indx)
             VerticalScrollBarPosition = (indx - 1);
 
     }
