@@ -102,23 +102,26 @@ namespace Activities.Desktop.Sap
             {
                 if (FocusBeforeClick)
                 {
-                    // Relies on the XPath containing "ses[n]". Without a match, Convert.ToInt32
-                    // receives an empty string and throws.
-                    var sessionIndexStr = SessionIndex.Match(XPath).Value;
-                    var window = sapGuiProvider.GuiWindowById(Convert.ToInt32(sessionIndexStr));
-                    IntPtr hWnd = new IntPtr(window.Handle);
-
-                    // A minimised window is restored first, otherwise it has no on-screen position
-                    // to bring to the front.
-                    if (window.Iconic)
+                    // Relies on the XPath containing "ses[n]". Without a match, the window is not
+                    // brought to the front and only the element is focused.
+                    var sessionMatch = XPath == null ? Match.Empty : SessionIndex.Match(XPath);
+                    if (sessionMatch.Success)
                     {
-                        ShowWindow(hWnd, SW_RESTORE);
-                    }
+                        var window = sapGuiProvider.GuiWindowById(Convert.ToInt32(sessionMatch.Value));
+                        IntPtr hWnd = new IntPtr(window.Handle);
 
-                    // Setting the window topmost and then immediately not-topmost brings it to the
-                    // front without leaving it pinned above other windows.
-                    SetWindowPos(hWnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
-                    SetWindowPos(hWnd, HWND_NOTOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
+                        // A minimised window is restored first, otherwise it has no on-screen position
+                        // to bring to the front.
+                        if (window.Iconic)
+                        {
+                            ShowWindow(hWnd, SW_RESTORE);
+                        }
+
+                        // Setting the window topmost and then immediately not-topmost brings it to the
+                        // front without leaving it pinned above other windows.
+                        SetWindowPos(hWnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
+                        SetWindowPos(hWnd, HWND_NOTOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
+                    }
 
                     element.Focus();
                 }
