@@ -313,6 +313,8 @@ namespace Activities.Desktop.Sap
                         MessageText = message
                     };
                     getStatusBarInfoAct.Execute(0);
+                    type = getStatusBarInfoAct.MessageType;
+                    message = getStatusBarInfoAct.MessageText;
                     if (type is "E" or "A")
                     {
                         throw new InvalidOperationException(message);
