@@ -43,7 +43,9 @@ namespace Activities.Web
             }
             catch (Exception)
             {
-                //Nothing
+                // A failed search counts as not found; a cancelled run is still reported.
+                Result = false;
+                CancellationToken.ThrowIfCancellationRequested();
             }
         }
     }
