@@ -35,9 +35,15 @@ namespace Activities.Web
                 {
                     Browser.GoForward(Timeout * 1000);
                 });
-                // Wait rethrows a fault as AggregateException, so the IsFaulted check and the
-                // retry are reached only when the call succeeds.
-                goForwardTask.Wait();
+                // Wait rethrows a fault as AggregateException; it is caught here so the
+                // IsFaulted check decides whether to retry.
+                try
+                {
+                    goForwardTask.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
                 if(!goForwardTask.IsFaulted)
                 {
                     break;
