@@ -262,7 +262,7 @@ public class ChromeCoreBrowser : CoreBrowser {
 				// The incognito flag is appended only once. If the arguments already contain
 				// "--incognito" they are kept as they are, and in any other case a new window is
 				// requested. Null arguments with a null flag become " --new-window".
-				if ( incognitoArg != null && launchArguments != null && !launchArguments.Contains(incognitoArg) )
+				if ( incognitoArg != null && (launchArguments == null || !launchArguments.Contains(incognitoArg)) )
 						launchArguments += $" {incognitoArg}";
 				else if ( launchArguments != null && launchArguments.Contains(IncognitoArg) ) {
 						launchArguments ??= "";
