@@ -262,7 +262,8 @@ public class CoreBrowser : global::Web.Core.Browsers.Chromium.ChromiumBrowser
     /// </summary>
     protected async Task WaitLoadAsync(CancellationToken ct, int timeoutMilliseconds = 15000)
     {
-        using var cancellationTokenSource = new CancellationTokenSource(timeoutMilliseconds);
+        using var timeoutCancellation = new CancellationTokenSource(timeoutMilliseconds);
+        using var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, timeoutCancellation.Token);
 
         string? version = null;
         try
