@@ -26,9 +26,8 @@ namespace Activities.Web.Core.CoreBrowsers
             var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
             var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
 
-            // The private flag is appended only when the caller supplied arguments that lack it;
-            // with null arguments the flag is not added and the new-window branch runs.
-            if (incognitoArg != null && launchArguments != null && !launchArguments.Contains(incognitoArg))
+            // The private flag is appended when the caller's arguments are null or lack it.
+            if (incognitoArg != null && (launchArguments == null || !launchArguments.Contains(incognitoArg)))
             {
                 launchArguments = launchArguments + " " + incognitoArg;
             }
