@@ -28,9 +28,8 @@ namespace Activities.Web.Core.CoreBrowsers
             var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
             var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
 
-            // Incognito is appended only to non-null arguments that lack it; null arguments fall
-            // through to the new-window branch.
-            if (incognitoArg != null && launchArguments != null && !launchArguments.Contains(incognitoArg))
+            // Incognito is appended to arguments that lack it, including null arguments.
+            if (incognitoArg != null && (launchArguments == null || !launchArguments.Contains(incognitoArg)))
             {
                 launchArguments = launchArguments + " " + incognitoArg;
             }
