@@ -71,6 +71,7 @@ internal sealed class JsonRpcElementSelector : IElementSelector, IDisposable
             _channel.Writer.TryComplete(ex);
             _clientCancellationTokenSource.Cancel();
             _clientCancellationTokenSource.Dispose();
+            _clientCancellationTokenSource = null;
             throw;
         }
     }
@@ -92,7 +93,9 @@ internal sealed class JsonRpcElementSelector : IElementSelector, IDisposable
             return;
         }
 
-        // Disposing does not cancel anything, so client tasks end only after Stop.
+        // Disposing cancels the client tasks and completes the channel, as Stop does.
+        _clientCancellationTokenSource?.Cancel();
+        _channel?.Writer.TryComplete();
         _clientCancellationTokenSource?.Dispose();
         _disposed = true;
     }
