@@ -51,7 +51,12 @@ internal sealed class StaticChromiumElementSelector : IWebElementSelector, IDisp
             return;
         }
 
-        // Dispose neither unsubscribes nor stops the catcher; Stop has to run first.
+        // Dispose unsubscribes and stops the catcher when Stop has not already run.
+        if(!_tokenSource.IsCancellationRequested)
+        {
+            Stop();
+        }
+
         _tokenSource.Dispose();
 
         _disposed = true;
