@@ -224,7 +224,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 	[Obsolete("Use GetTabIdByHeaderAsync")]
 	protected static (int TabId, string PipeName) GetTabIdByHeader(string defaultPipeName, string browserName, string tabHeader)
 	{
-		return GetTabIdByHeaderAsync(null, browserName, tabHeader, default(TimeSpan), default(CancellationToken)).Result;
+		return GetTabIdByHeaderAsync(defaultPipeName, browserName, tabHeader, default(TimeSpan), default(CancellationToken)).Result;
 	}
 
 	[Obsolete("Use GetTabIdByUrlAsync")]
@@ -373,7 +373,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			message = response["message"];
 			// A message that names a frame but has no "response" yet is not a final answer, so the
 			// same request is sent again.
-			if (message.ToObject<JObject>().ContainsKey("frameId") && !message.ToObject<JObject>().ContainsKey("response"))
+			if (message is JObject && message.ToObject<JObject>().ContainsKey("frameId") && !message.ToObject<JObject>().ContainsKey("response"))
 			{
 				continue;
 			}
