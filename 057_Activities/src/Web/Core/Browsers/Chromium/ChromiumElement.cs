@@ -299,14 +299,18 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
         };
 
         var result = ChromiumMessagingClient.SendWithResponse(func);
+        var response = result["message"];
+        var answer = response.HasValues && response.ToObject<JObject>().ContainsKey("frameId")
+            ? response["response"]
+            : response;
 
-        // Expects "left", "top", "width" and "height" under message.response; a reply without a
-        // frame wrapper makes this indexing fail.
+        // Expects "left", "top", "width" and "height" in the answer, whether or not the reply
+        // carries a frame wrapper.
         return new Rectangle(
-            result["message"]["response"].Value<int>("left"),
-            result["message"]["response"].Value<int>("top"),
-            result["message"]["response"].Value<int>("width"),
-            result["message"]["response"].Value<int>("height"));
+            answer.Value<int>("left"),
+            answer.Value<int>("top"),
+            answer.Value<int>("width"),
+            answer.Value<int>("height"));
     }
 
     public override string MemberCall(string customFunction)
