@@ -70,7 +70,7 @@ internal static class ChromiumMessagingClient
         // filter active
         var activePipes = new System.Collections.Concurrent.ConcurrentBag<string>();
         // Pinged in parallel so ten 1-second timeouts cost about one second; the bag gives no
-        // order, so the result is not in priority order.
+        // order, so the result is rebuilt in priority order from the candidate list.
         Parallel.ForEach(availablePipes, pipename =>
         {
             try
@@ -86,7 +86,7 @@ internal static class ChromiumMessagingClient
             }
         });
 
-        return activePipes.ToList();
+        return availablePipes.Where(activePipes.Contains).ToList();
     }
 
     /// <summary>
@@ -316,11 +316,11 @@ internal static class ChromiumMessagingClient
             var data = SendWithResponse(functionFactory.Invoke())["message"];
             var answer = data.ToString();
 
-            // "complete" counts as a result, and ToObject then yields an empty or value-less
-            // object rather than event data.
+            // "complete" counts as a result, and then yields an empty object rather than
+            // event data.
             if (data.HasValues || answer == CompleteMessage)
             {
-                return data.ToObject<JObject>();
+                return data.HasValues ? data.ToObject<JObject>() : new JObject();
             }
             else if (answer != _eventNotFiredString)
             {
