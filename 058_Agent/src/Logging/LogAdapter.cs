@@ -36,7 +36,7 @@ public sealed class LogAdapter : ILogger
     public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
     {
         string message = formatter(state, exception);
-        _logger.Log(ConvertLogLevel(logLevel), message);
+        _logger.Log(ConvertLogLevel(logLevel), exception, message);
     }
 
     private NLog.LogLevel ConvertLogLevel(LogLevel logLevel)
