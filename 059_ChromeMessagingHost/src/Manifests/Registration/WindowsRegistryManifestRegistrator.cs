@@ -46,9 +46,8 @@ namespace ChromeMessagingHost.Manifests.Registration
                 return;
             }
 
-            // The subkey is looked up by the empty name, relative to the opened key, rather than
-            // deleting the value written by RegisterCore.
-            regKey.DeleteSubKey("");
+            // The empty name removes the key's default value written by RegisterCore.
+            regKey.DeleteValue("", false);
         }
     }
 }
