@@ -284,7 +284,7 @@ namespace VALVINOR.Core
 
             if (TryGetCustomAttribute<IsStepIDChooser>(out var chl))
             {
-                Path = pa.Value ?? string.Empty;
+                Path = pa?.Value ?? Path;
             }
 
             if (TryGetCustomAttribute<NotForUser>(out var nfu))
