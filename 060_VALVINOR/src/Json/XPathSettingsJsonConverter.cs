@@ -71,6 +71,7 @@ public sealed class XPathSettingsJsonConverter : JsonConverter<XPathSettings>
 
         // The string is taken only after WriteObject returns; a failed serialization throws before
         // anything is written to the JSON output.
+        xmlWriter.Flush();
         writer.WriteStringValue(builder.ToString());
     }
 
