@@ -84,9 +84,8 @@ namespace VALVINOR.Logic.Params
                 _value = value;
                 RaisePropertyChanged("Value");
 
-                // Type follows the runtime type of each new value; setting Value to null throws
-                // here after the change is already raised.
-                Type = _value.GetType();
+                // Type follows the runtime type of each new value; a null value keeps the current type.
+                Type = _value?.GetType() ?? Type;
             }
         }
 
