@@ -220,30 +220,31 @@ public sealed partial class RecorderViewModel : ActivatableViewModel, IPickerOrR
 
   private void ChangeIsFirstIsLastInRecordedActions()
   {
-    // Reads the bound output, which is updated on the main thread, so it may lag the source by one
-    // notification.
-    if (_recordedActionsOutput.Count == 0)
+    // Reads the source list, which already holds the current order, rather than the bound output
+    // that is updated later on the main thread.
+    var actions = _recordedActionsSource.Items.ToList();
+    if (actions.Count == 0)
       return;
 
-    if (_recordedActionsOutput.Count == 1)
+    if (actions.Count == 1)
     {
-      _recordedActionsOutput[0].IsLast = true;
-      _recordedActionsOutput[0].IsFirst = true;
+      actions[0].IsLast = true;
+      actions[0].IsFirst = true;
       return;
     }
 
     // Example with 3 items: index 0 is first only, index 2 is last only, and the loop clears index
     // 1.
-    _recordedActionsOutput[0].IsFirst = true;
-    _recordedActionsOutput[0].IsLast = false;
+    actions[0].IsFirst = true;
+    actions[0].IsLast = false;
 
-    _recordedActionsOutput[^1].IsFirst = false;
-    _recordedActionsOutput[^1].IsLast = true;
+    actions[^1].IsFirst = false;
+    actions[^1].IsLast = true;
 
-    for (var i = 1; i < _recordedActionsOutput.Count - 1; i++)
+    for (var i = 1; i < actions.Count - 1; i++)
     {
-      _recordedActionsOutput[i].IsLast = false;
-      _recordedActionsOutput[i].IsFirst = false;
+      actions[i].IsLast = false;
+      actions[i].IsFirst = false;
     }
   }
 
