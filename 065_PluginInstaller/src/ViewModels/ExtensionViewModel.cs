@@ -54,6 +54,7 @@ namespace PluginInstaller.ViewModels
     /// <summary>
     /// Показывать развернутое описание независимо от того, установлен ли компонет.
     /// </summary>
+    [Reactive]
     public bool ForceShowLongVersionDesc { get; set; }
     #endregion
 
