@@ -57,11 +57,14 @@ public static class CustomContactDataConverter
             case CustomContactMessageType.ComplexMessage:
                 if (data.AllContent is not null && data.AllContent.Count > 0)
                 {
-                    // Picks the first Image content. If none is present, imageData is null and the
-                    // next line throws.
+                    // Picks the first Image content. If none is present, the unknown message below
+                    // is returned.
                     var imageData = data.AllContent.Where(x =>
                         x.CustomContactContentType == CustomContactContentType.Image).FirstOrDefault();
-                    return messagesCreator.CreateMessageWithImage(data.TextMessage, imageData.ContentData, GetAlias(data.From));
+                    if (imageData is not null)
+                    {
+                        return messagesCreator.CreateMessageWithImage(data.TextMessage, imageData.ContentData, GetAlias(data.From));
+                    }
                 }
                 return messagesCreator.CreateSimpleExceptionMessage("UnknownMessage", "UnknownMessage", default);
             default:
