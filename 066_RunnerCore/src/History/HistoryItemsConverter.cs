@@ -166,9 +166,9 @@ namespace Runner.Core.History
                 }
                 else if (allContent[0].ContentType == ContentType.Text && allContent[1] is ImageContent imageContent)
                 {
-                    // This branch passes Guid.Empty for both the message and launch ids, unlike
-                    // the image-then-text branch above.
-                    return new ImageMessage(messageSenderType, imageContent, allContent[0].Data, Guid.Empty, Guid.Empty, messageDateTime);
+                    // This branch passes the message and launch ids, like the image-then-text
+                    // branch above.
+                    return new ImageMessage(messageSenderType, imageContent, allContent[0].Data, messageId, launchId, messageDateTime);
                 }
                 else if (allContent[0].ContentType == ContentType.File && allContent[1].ContentType == ContentType.Text)
                 {
@@ -386,7 +386,7 @@ namespace Runner.Core.History
             // IsParentItem, data. ConvertStringToHistoryItem reads the fields back by this
             // position. The timestamp looks like "2024.01.31 13:05:09:123", with a colon before
             // the milliseconds.
-            var text = $"{item.DateTime.ToString(ItemDateTimeFormat)} " +
+            var text = $"{item.DateTime.ToString(ItemDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture)} " +
                        $"{item.MessageId} {item.LaunchId} {item.SenderAlias ?? item.SenderType.ToString()} " +
                        $"{item.ItemType} {item.HasParentItem} {item.IsParentItem} " +
                        $"{item.Data}" +
@@ -483,7 +483,7 @@ namespace Runner.Core.History
 
         public static string ConvertRobotLogHistoryItemToString(RobotLogHistoryItem item, string separator)
         {
-            var text = $"{item.DateTime.ToString(ItemDateTimeFormat)} " +
+            var text = $"{item.DateTime.ToString(ItemDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture)} " +
                        $"{item.Text} " +
                        $"{separator}" + $"{Environment.NewLine}";
             return text;
