@@ -123,9 +123,17 @@ public class LoadTasksCommand : IChatActionCommand
         }
 
 
-        // The server version check assumes a connector already exists; with no connection this
-        // dereference throws.
+        // The server version check needs a connector; with no connection the command stops here.
         IRunnerConnectionsService? runnerConnectionsService = Locator.Current.GetService<IRunnerConnectionsService>();
+
+        if(runnerConnectionsService?.MasterConnector is null)
+        {
+            await serviceForCommands.Managers.MessagesManager.MakeAndSendBaseConnectionMessage(
+                                                                                               ChatMessageBuilder.ConnectionsStatusNotAllowToExecuteCommand(
+                                                                                                                                                            targetContact.DisplayName));
+            serviceForCommands.MasterTasksLoading = false;
+            return;
+        }
 
         if(runnerConnectionsService.MasterConnector.MasterVersion < ApiVersions.RemoteTask)
         {
