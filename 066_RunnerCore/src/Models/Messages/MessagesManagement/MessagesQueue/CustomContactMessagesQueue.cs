@@ -61,7 +61,11 @@ namespace Runner.Core.Models.Messages.MessagesManagement.MessagesQueue
                     {
                         if (_messagesQueue.TryDequeue(out var message))
                         {
-                            await _messagesManager.MessagesSender.SendMessageForChatAndHistory(message, CustomContactGuid, true);
+                            try
+                            {
+                                await _messagesManager.MessagesSender.SendMessageForChatAndHistory(message, CustomContactGuid, true);
+                            }
+                            catch (Exception) { }
                         }
 
                         // Waits 200 ms after each message, so at most about five messages are sent
