@@ -59,8 +59,16 @@ namespace Runner.Core.Models.Messages.MessagesManagement.MessagesQueue
                         // Only the first string after a start is sent with the first-message flag;
                         // the timestamp is taken when the string is dequeued, not when it was
                         // enqueued.
-                        await _messagesManager.MakeAndSendRobotLogMessage(message, _launchGuid, _isFirstRobotMessage, _contactDisplayName, DateTime.Now);
+                        var isFirstRobotMessage = _isFirstRobotMessage;
                         _isFirstRobotMessage = false;
+                        try
+                        {
+                            await _messagesManager.MakeAndSendRobotLogMessage(message, _launchGuid, isFirstRobotMessage, _contactDisplayName, DateTime.Now);
+                        }
+                        catch (Exception)
+                        {
+                            // A message that cannot be built or sent is skipped so the loop keeps running.
+                        }
                     }
 
                     await Task.Delay(QueueItemsCountCheckDelay);
