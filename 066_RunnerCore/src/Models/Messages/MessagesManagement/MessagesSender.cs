@@ -137,8 +137,8 @@ namespace Runner.Core.Models.Messages.MessagesManagement
             
             try
             {
-                // WaitOne blocks the calling thread rather than awaiting.
-                _autoResetEvent.WaitOne();
+                // WaitOne runs on a pool thread, so the calling thread is not blocked.
+                await Task.Run(() => _autoResetEvent.WaitOne());
                 for (int i = 0; i < AllReceivers.Count; i++)
                     await AllReceivers[i].WriteMessageAsync(message, updateLastMessageDateTime);
             }
