@@ -24,8 +24,6 @@ public class ContactService : IContactService
     private const string ProjectFolderName = "Project";
     private const string BackupFolderName = "Backup";
 
-    private const int SaveContactTimeout = 500;
-
     private readonly int _contactsLimit = 100;
 
     private SemaphoreSlim semaphoreSlim;
@@ -147,9 +145,10 @@ public class ContactService : IContactService
         if (!Directory.Exists(contactToSave.Paths!.ContactPath))
             CreateContactFolder(contactToSave.Paths.ContactPath);
 
+        await semaphoreSlim.WaitAsync();
+
         try
         {
-            await semaphoreSlim.WaitAsync(SaveContactTimeout);
             await File.WriteAllTextAsync(contactToSave.Paths.ContactSettingsFilename, json);
 
             while (semaphoreSlim.CurrentCount > 0)
@@ -1215,8 +1214,15 @@ public class ContactService : IContactService
         if (!Directory.Exists(customContact.Paths!.ContactPath))
             CreateContactFolder(customContact.StoredUniqueObjectName!);
 
-        semaphoreSlim.Wait(SaveContactTimeout);
-        await File.WriteAllTextAsync(customContact.Paths.ContactSettingsFilename, json);
-        semaphoreSlim.Release();
+        await semaphoreSlim.WaitAsync();
+
+        try
+        {
+            await File.WriteAllTextAsync(customContact.Paths.ContactSettingsFilename, json);
+        }
+        finally
+        {
+            semaphoreSlim.Release();
+        }
     }
 }
