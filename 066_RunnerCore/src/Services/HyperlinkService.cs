@@ -69,10 +69,10 @@ namespace Runner.Core.Services
             {
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 {
-                    // With shell execution on Windows, "&" is escaped as "^&" so the link is not
-                    // cut at the first query separator.
+                    // When launched through the command shell on Windows, "&" is escaped as "^&"
+                    // so the link is not cut at the first query separator.
                     url = url.Replace("&", "^&");
-                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                    Process.Start(new ProcessStartInfo("cmd", $"/c start {url}") { CreateNoWindow = true });
                 }
                 else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                 {
