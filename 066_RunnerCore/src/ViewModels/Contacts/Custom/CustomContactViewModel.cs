@@ -28,19 +28,19 @@ namespace Runner.Core.ViewModels.Contacts.Custom
             if (Contact.Paths == null)
             {
                 Contact.Paths = new CustomContactPaths();
-                (Contact.Paths as CustomContactPaths)?.BuildPaths(model.DisplayStyle.DisplayName);
+                (Contact.Paths as CustomContactPaths)?.BuildPaths(model.DisplayStyle?.DisplayName);
             }
 
             _clearChatHistoryCommand = clearChatHistoryMainWindowCommand;
             _moveContactInListCommand = moveContactInListMainWindowCommand;
             _openHistoryFolderCommand = openHistoryFolderMainWindowCommand;
 
-            DisplayName = model.DisplayStyle.DisplayName;
+            DisplayName = model.DisplayStyle?.DisplayName;
             Description = model.Description;
             Representation = model.SelectedContactRepresentation;
 
             // Anything after this point runs only with a display style present; the earlier lines
-            // already read DisplayName from it.
+            // read DisplayName from it only when it is present.
             if (model.DisplayStyle == null)
                 return;
 
