@@ -357,7 +357,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 #if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
     private async Task MoveContactWithPriorityAsync(ContactViewModel contactViewModel)
     {
-        _contactList.Edit(async edit =>
+        await new Func<Task>(async () =>
         {
             var currentMoveContactIndex = _contactListOutput.IndexOf(contactViewModel);
             var indexForMoveContact =
@@ -419,7 +419,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                     currentMoveContactIndex = await ProcessUpPriorityMove(contactViewModel, currentMoveContactIndex);
                 }
             }
-        });
+        })();
     }
 #endif
 
