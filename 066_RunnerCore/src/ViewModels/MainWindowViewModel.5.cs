@@ -35,6 +35,7 @@ using Runner.Core.ViewModels.Messages;
 using Robot.Core;
 using Runner.Core.Models.ChatCommands.ActionCommand;
 using Runner.Core.Models.ChatCommands.ActionCommands;
+using Runner.Logging;
 
 namespace Runner.Core.ViewModels;
 
@@ -174,8 +175,8 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             actionCommand.CreateArgs(originalUserMessage, SelectedContactViewModel.ContactGuid, targetContact.ContactGuid,
                 new List<object?> { Robot });
         
-            // The event subscription is disposed in the finally block. This happens both on the
-            // early return for parameter errors and once the command has been scheduled.
+            // The event subscription is disposed in the finally block when the command does not
+            // run, and by the running command itself once execution finishes.
             var disposable = SubscribeToCommandEvent(actionCommand);
             
             try
@@ -198,10 +199,28 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                     }
                 }
 
-                // The command is only scheduled through Observable.Start, not awaited. Execution
-                // can therefore still be running after the subscription above is disposed.
+                // The command runs on a background thread and is not awaited, so the chat stays
+                // free while it runs; the subscription above is disposed when execution finishes.
                 if(await CommandExecutionService.CanRunCommand(actionCommand))
-                    Observable.Start(() => actionCommand.Execute(CommandExecutionService));
+                {
+                    var subscription = disposable;
+                    disposable = null;
+                    _ = Task.Run(async () =>
+                    {
+                        try
+                        {
+                            await actionCommand.Execute(CommandExecutionService);
+                        }
+                        catch (Exception ex)
+                        {
+                            RunnerLogger.Error(ex);
+                        }
+                        finally
+                        {
+                            subscription.Dispose();
+                        }
+                    });
+                }
             }
             finally
             {
