@@ -85,6 +85,7 @@ namespace Runner.Core.ViewModels
                         IMessageReceiver receiver = new ChatMessageReceiver(chatViewModel, MessageReceiverContactType.JustAdded);
                         var receivers = new List<IMessageReceiver> { receiver };
                         _messagesManager.MessagesSender.AddNewRecievers(receivers);
+                        var helloSendTasks = new List<Task>();
                         foreach (var nextHelloMessage in nextCustomContact.HelloMessages)
                         {
                             // The returned task is not awaited, so this line causes no pause.
@@ -93,9 +94,9 @@ namespace Runner.Core.ViewModels
                             var from = string.IsNullOrEmpty(nextCustomContact.From) ? null : nextCustomContact.From;
                             // The sends are started and not awaited. Their failures are not caught
                             // by the catch below.
-                            _messagesManager.MakeAndSendCustomContactHelloMessageAsync(nextHelloMessage, chatViewModel.ContactGuid, from).ConfigureAwait(false);
+                            helloSendTasks.Add(_messagesManager.MakeAndSendCustomContactHelloMessageAsync(nextHelloMessage, chatViewModel.ContactGuid, from));
                         }
-                        _messagesManager.MessagesSender.RemoveReceivers(receivers).ConfigureAwait(false);
+                        Task.WhenAll(helloSendTasks).ContinueWith(_ => _messagesManager.MessagesSender.RemoveReceivers(receivers)).ConfigureAwait(false);
                     }
                 }
                 catch (Exception e)
