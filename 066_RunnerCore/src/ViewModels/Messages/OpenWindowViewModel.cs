@@ -28,10 +28,11 @@ public class OpenWindowViewModel : MessageViewModel
     }
 
     /// <summary>
-    /// Always cuts to 297 characters plus "..."; a text shorter than 297 characters makes Substring
-    /// throw.
+    /// Cuts to 297 characters plus "..."; a text shorter than 300 characters is returned as it is.
     /// </summary>
-    public string ShortMessage => TextMessage.Substring(0, LargeMessageCharCount - ShortMessageEnd.Length) + ShortMessageEnd;
+    public string ShortMessage => TextMessage.Length < LargeMessageCharCount
+        ? TextMessage
+        : TextMessage.Substring(0, LargeMessageCharCount - ShortMessageEnd.Length) + ShortMessageEnd;
 
     public ReactiveCommand<Unit, Unit> OpenPropertiesWindowCommand { get; }
 
