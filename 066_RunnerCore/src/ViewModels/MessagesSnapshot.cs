@@ -22,16 +22,16 @@ namespace Runner.Core.ViewModels
 
         public static IEnumerable<MessageViewModel> GetSnapshotWithoutSystemMessages(ObservableCollection<MessageViewModel>? allMessages)
         {
-            // The filter runs lazily each time the result is enumerated. A null collection gives
+            // The filtered result is copied into a new list. A null collection gives
             // an empty list.
-            return allMessages?.Where(x => !x.SenderType.Equals(MessageSenderType.System)) ?? new List<MessageViewModel>();
+            return allMessages?.Where(x => !x.SenderType.Equals(MessageSenderType.System)).ToList() ?? new List<MessageViewModel>();
         }
 
         public static IEnumerable<MessageViewModel> GetSnapshotWithOnlySystemMessages(ObservableCollection<MessageViewModel>? allMessages)
         {
-            // Keeps only System-sender messages. The filter is evaluated lazily, and a null
+            // Keeps only System-sender messages. The filter is evaluated once into a copied list, and a null
             // collection gives an empty list.
-            return allMessages?.Where(x => x.SenderType.Equals(MessageSenderType.System)) ?? new List<MessageViewModel>();
+            return allMessages?.Where(x => x.SenderType.Equals(MessageSenderType.System)).ToList() ?? new List<MessageViewModel>();
         }
     }
 }
