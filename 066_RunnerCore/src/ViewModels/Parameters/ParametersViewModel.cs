@@ -207,9 +207,9 @@ namespace Runner.Core.ViewModels.Parameters
                 errorMessage = (true, string.Format(Resources.ParameterWindow_ErrorParameterMessage, parameter.Name!));
             }
 
-            // The plus check runs only when the value is still valid and the type is not text or a
-            // path.
-            if (type != typeof(string) && type != typeof(FilePath) && type != typeof(DirectoryPath) && !errorMessage.Result)
+            // The plus check runs only when the value is still valid and the type is not text, a
+            // path or a date.
+            if (type != typeof(string) && type != typeof(FilePath) && type != typeof(DirectoryPath) && type != typeof(DateTime) && !errorMessage.Result)
             {
                 errorMessage = CheckPlus(errorMessage, parameter);
             }
@@ -245,7 +245,7 @@ namespace Runner.Core.ViewModels.Parameters
                 errorMessage = (true, string.Format(Resources.ParameterWindow_ErrorParameterMessage, parameter.Name!));
             }
 
-            if (type != typeof(string) && type != typeof(FilePath) && type != typeof(DirectoryPath) && !errorMessage.Result)
+            if (type != typeof(string) && type != typeof(FilePath) && type != typeof(DirectoryPath) && type != typeof(DateTime) && !errorMessage.Result)
             {
                 errorMessage = CheckPlus(errorMessage, parameter);
             }
