@@ -210,10 +210,12 @@ namespace Studio.Masters.ScrapingDataMaster
 
         private void FinishPage_Enter(object sender, RoutedEventArgs e)
         {
-            // The document is created once and kept. Each time this page is entered, columns are
-            // added again, so going back and forth adds duplicate column elements.
+            // The document is created once and kept. Each time this page is entered, its columns
+            // are cleared and added again, so going back and forth does not duplicate them.
             if (_XMLDocument == null)
                 CreateXMLDocument();
+            else
+                _XMLDocument.Descendants("columns").FirstOrDefault()?.RemoveNodes();
 
             if (IncludeContent)
                 AddToXMLDocument(ContentColumnName, "innerText", _firstElementXPathSettings.XPath);
@@ -228,7 +230,7 @@ namespace Studio.Masters.ScrapingDataMaster
 
         /// <summary>
         /// Clearing both selections and jumping to the first page restarts element picking. The XML
-        /// document is kept, so the next visit to the finish page appends more columns.
+        /// document is kept, and its columns are rebuilt on the next visit to the finish page.
         /// </summary>
         private void ScrapeAssociatedDataButton_Click(object sender, RoutedEventArgs e)
         {
