@@ -41,7 +41,7 @@ namespace Studio.Project.Controls.Creators
                 // The editor works on a clone so cancelling leaves the caller's table untouched;
                 // Save copies the clone back into the instance kept in _initialTable. A null value
                 // throws here.
-                SetValue(TableProperty, value.Clone());
+                SetValue(TableProperty, value.Copy());
             }
         }
         public Context ScriptContext
