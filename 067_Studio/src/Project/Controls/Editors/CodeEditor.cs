@@ -482,7 +482,9 @@ internal class CodeEditor : ICSharpCode.AvalonEdit.TextEditor
 
     private void CreateCompletionWindow()
     {
+        completionWindow?.Close();
         completionWindow = new ICSharpCode.AvalonEdit.CodeCompletion.CompletionWindow(this.TextArea);
+        var createdWindow = completionWindow;
 
         var completionDatas = completionWindow.CompletionList.CompletionData;
 
@@ -499,7 +501,8 @@ internal class CodeEditor : ICSharpCode.AvalonEdit.TextEditor
         // trigger create a fresh window.
         completionWindow.Closed += delegate
         {
-            completionWindow = null;
+            if (completionWindow == createdWindow)
+                completionWindow = null;
         };
 
         // Opening the completion list hides the signature popup so the two never overlap.
