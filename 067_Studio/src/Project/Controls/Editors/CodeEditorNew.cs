@@ -312,13 +312,19 @@ namespace Studio.Project.Controls.Editors
 			{
 				case Key.Tab:
 					if (ChangeFocusOnTab)
+					{
 						TextArea.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+						e.Handled = true;
+					}
 					break;
 				case Key.Enter:
 					// Enter moves focus only when no modifier is held, so Shift+Enter and similar
 					// combinations still reach the editor.
 					if (ChangeFocusOnEnter && e.KeyboardDevice.Modifiers == ModifierKeys.None)
+					{
 						TextArea.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+						e.Handled = true;
+					}
 					break;
 			}
 		}
@@ -359,7 +365,7 @@ namespace Studio.Project.Controls.Editors
 						{
 							var searchService = new VariableSearchService();
 
-							var step = ScriptDocument.ScriptWalker.FindStepByStepPropertyValueInScript(EditableStepPropertyValue);
+							var step = ScriptDocument.ScriptWalker.FindStepByStepPropertyValueInScript(stepPropertyValue);
 							var context = await ScriptDocument.ContextManager.GetStepContextAsync(step);
 							var viewModel = new RenameVariableViewModel(searchService, ScriptDocument, context, stepPropertyValue, identifierString);
 
