@@ -31,7 +31,7 @@ namespace Studio.Project.Controls.Editors
         /// registered before any panel is created.
         /// </summary>
         private static readonly IRoslynPadHostProvider _roslynPadHostProvider = Locator.Current.GetRequiredService<IRoslynPadHostProvider>();
-        private readonly Lazy<CodeEditorNew> _codeEditor;
+        private Lazy<CodeEditorNew> _codeEditor;
         private bool _addContextActionsRenderer;
         private bool _processDiagnostics;
         private bool _isInitialized;
@@ -155,7 +155,12 @@ namespace Studio.Project.Controls.Editors
             // The editor goes back to the pool only when this feature is enabled; otherwise this
             // panel keeps it after unload.
             if (RpaFeatureManager.IsEnabled(CodeContractor.FeatureManagement.Features.CombineOpenParameterWindows))
-                EditorPool.EditorPool.Return(this.CodeEditor);
+            {
+                var editor = this.CodeEditor;
+                this.ContainerGrid.Children.Remove(editor);
+                EditorPool.EditorPool.Return(editor);
+                this._codeEditor = new Lazy<CodeEditorNew>(InitializeCodeEditor);
+            }
         }
     }
 }
