@@ -126,10 +126,9 @@ namespace Studio.Project.Controls.Editors
                     {
                         if (RpaFeatureManager.Default.IsEnabled(Features.ExportDataTableValuesSeparatedBySemicolon))
                         {
-                            // Values holding a line break are wrapped in quotes so a reader does
-                            // not split them into separate rows; semicolons and quotes inside
-                            // values are written unchanged.
-                            file.WriteLine(string.Join(';', row.ItemArray.Select(x => x.ToString().Contains('\n') || x.ToString().Contains(Environment.NewLine) ? $"\"{x}\"" : x)));
+                            // Values holding a line break, semicolon or quote are wrapped in quotes so a
+                            // reader does not split them; quotes inside values are doubled.
+                            file.WriteLine(string.Join(';', row.ItemArray.Select(x => x.ToString().IndexOfAny(new[] { '\n', '\r', ';', '"' }) >= 0 ? $"\"{x.ToString().Replace("\"", "\"\"")}\"" : x.ToString())));
                         }
                         else
                         {
