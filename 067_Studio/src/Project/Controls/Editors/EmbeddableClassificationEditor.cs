@@ -411,18 +411,17 @@ public partial class EmbeddableClassificationEditor : UserControl, IDropTarget, 
               {
                      var targetNodeData = dropInfo.TargetItem as TreeNode;
                      var targetParent = (targetNodeData.Tag as AClassificationCondition).Parent;
-                     // Uses TreeNode.Index, while the Before branch looks the node up in its
-                     // parent's Nodes. Both are assumed to match the position in Children.
-                     var targetIndex = targetNodeData.Index;
+                     // Both branches look the target up in its parent's Children, after the
+                     // dragged item has been removed.
+                     var targetIndex = targetParent.Children.IndexOf(targetNodeData.Tag as AClassificationCondition);
                      targetParent.Children.Insert(targetIndex + 1, dragData);
                      dragData.Parent = targetParent;
               }
               else if (dropInfo.InsertPosition.HasFlag(RelativeInsertPosition.BeforeTargetItem))
               {
                      var targetNodeData = dropInfo.TargetItem as TreeNode;
-                     var parentNode = targetNodeData.Parent;
                      var targetParent = (targetNodeData.Tag as AClassificationCondition).Parent;
-                     var targetIndex = parentNode.Nodes.IndexOf(targetNodeData);
+                     var targetIndex = targetParent.Children.IndexOf(targetNodeData.Tag as AClassificationCondition);
                      targetParent.Children.Insert(targetIndex, dragData);
                      dragData.Parent = targetParent;
               }
