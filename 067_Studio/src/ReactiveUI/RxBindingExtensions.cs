@@ -32,6 +32,7 @@ namespace ReactiveUI
                     .WhenAnyValue(view, viewProperty)
                     .Skip(1)
                     .Throttle(delay, scheduler ?? RxApp.TaskpoolScheduler)
+                    .ObserveOn(RxApp.MainThreadScheduler)
                     .DistinctUntilChanged());
         }
 
