@@ -73,7 +73,7 @@ namespace Studio.Views.Creation
                     .Merge(
                         _isConnectedObservable
                             .Where(isConnected => !isConnected)
-                            .Select(_ => Visibility.Collapsed)
+                            .Select(_ => Visibility.Visible)
                     ).BindTo(this, v => v.busyIndicator.Visibility)
                     .DisposeWith(d);
             });
