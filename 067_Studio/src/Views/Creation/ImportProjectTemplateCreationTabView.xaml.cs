@@ -78,7 +78,7 @@ public partial class ImportProjectTemplateCreationTabView : ReactiveUserControl<
                 .Select(_ => Visibility.Visible)
                 .Merge(_isConnectedObservable
                     .Where(isConnected => !isConnected)
-                    .Select(_ => Visibility.Hidden))
+                    .Select(_ => Visibility.Visible))
                 .BindTo(this, v => v.busyIndicator.Visibility)
                 .DisposeWith(d);
         });
