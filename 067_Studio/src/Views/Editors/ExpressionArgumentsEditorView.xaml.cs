@@ -114,11 +114,12 @@ namespace Studio.Views.Editors
                         v => v.OkButton)
                     .DisposeWith(d);
 
-                // OK still runs AcceptChangesCommand through BindCommand and also sets
-                // DialogResult to true through the merge below.
+                // OK still runs AcceptChangesCommand through BindCommand and, in dialog mode, also
+                // sets DialogResult to true through the merge below.
                 var ok = this.OkButton.Events()
                     .Click
                     .Do(e => e.Handled = true)
+                    .Where(_ => ViewModel.IsDialog)
                     .Select(_ => true);
                 // Escape sets DialogResult to false only in dialog mode and marks the key handled.
                 // Setting DialogResult closes a window shown with ShowDialog.
