@@ -171,11 +171,10 @@ namespace Studio.Views.Editors
                         if (pattern.EventArgs.OriginalSource is VariableElement element &&
                             !string.IsNullOrWhiteSpace(element.SettableValue))
                         {
-                            // Inserts at the editor's caret offset into the view model's
-                            // Expression, so it assumes the two texts match; edits still inside
-                            // the 700 ms throttle window are not yet in Expression and the offset
-                            // may then point past its end or into a different spot.
-                            var tmp = ViewModel.Expression;
+                            // Inserts at the editor's caret offset into the live editor text,
+                            // so edits still inside the 700 ms throttle window are included and
+                            // the offset matches the text it is applied to.
+                            var tmp = codeEditor.Document.Text;
                             ViewModel.Expression = tmp
                                 .Insert(
                                     codeEditor.CaretOffset,
