@@ -31,11 +31,11 @@ public partial class MasterProjectSetupView
 					.BindCommand(ViewModel, vm => vm.SelectProject, v => v.SelectProjectButton)
 					.DisposeWith(d);
 				
-				// Enter closes the window without running either command, whichever button has
+				// Escape closes the window without running either command, whichever button has
 				// focus.
 				this.Events()
 					.KeyDown
-					.Where(args => args.Key == Key.Enter)
+					.Where(args => args.Key == Key.Escape)
 					.Subscribe(_ => Close())
 					.DisposeWith(d);
 			});
