@@ -269,12 +269,14 @@ namespace Studio.Views.ProjectScreen.Obsolete
                 TreeView.Style = (Style)FindResource("ScriptTreeView");
 
                 // In code mode horizontal scrolling is turned off, so long lines wrap to the panel
-                // width. Switching back to flowchart does not restore this setting.
+                // width. Switching back to flowchart restores this setting.
                 ScrollViewer.SetHorizontalScrollBarVisibility(TreeView, ScrollBarVisibility.Disabled);
             }
             else // переключение в режим ScriptViewMode.Flowchart 
             {
                 TreeView.Style = (Style)FindResource("ScriptFlowchart");
+
+                TreeView.ClearValue(ScrollViewer.HorizontalScrollBarVisibilityProperty);
             }
         }
 
