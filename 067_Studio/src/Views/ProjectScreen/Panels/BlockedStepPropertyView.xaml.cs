@@ -95,8 +95,7 @@ namespace Studio.Views.ProjectScreen.Panels
 
                 // Opens the date-time picker and waits until the user closes it. If the current
                 // value is unset, the picker is seeded with the current time first. The
-                // interaction output is then the text shown in the picker, parsed back into a
-                // DateTime.
+                // interaction output is then the picker's value.
                 this.BindInteraction(ViewModel, vm => vm.ShowDateTimePicker, context => Observable.StartAsync(async () =>
                 {
                     var timePicker = SelectDateTimeCalendar;
@@ -111,13 +110,12 @@ namespace Studio.Views.ProjectScreen.Panels
 
                     // Waits for IsOpen to turn false. It does not matter whether the user
                     // confirmed or dismissed the picker, so the output is always taken from
-                    // whatever text the picker shows at that point.
+                    // whatever value the picker holds at that point.
                     await timePicker.WhenAnyValue(c => c.IsOpen).FirstAsync(isOpen => isOpen == false);
 
-                    // DateTime.Parse uses the current culture and throws if the text is not a
-                    // date. It relies on the picker's display format being parseable in that
-                    // culture.
-                    var parsedDate = DateTime.Parse(timePicker.Text);
+                    // The picker's own value is used rather than its display text, so the display
+                    // format and culture do not matter. A cleared picker yields the default value.
+                    var parsedDate = timePicker.Value.GetValueOrDefault();
 
                     context.SetOutput(parsedDate);
                 }, RxApp.MainThreadScheduler)).DisposeWith(d);
