@@ -274,7 +274,7 @@ namespace Studio.Views.ProjectScreen.Panels
                         await dateTimePicker.WhenAnyValue(c => c.IsOpen)
                             .FirstAsync(isOpen => !isOpen);
 
-                        var dateTime = DateTime.Parse(dateTimePicker.Text);
+                        var dateTime = dateTimePicker.Value.GetValueOrDefault();
                         context.SetOutput(dateTime);
                     }, RxApp.MainThreadScheduler))
                     .DisposeWith(d);
