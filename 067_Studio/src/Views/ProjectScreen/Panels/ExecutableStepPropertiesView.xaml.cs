@@ -102,18 +102,21 @@ public partial class ExecutableStepPropertiesView : ReactiveUserControl<Executab
                     type => type == typeof(ExecuteScript) ? Visibility.Visible : Visibility.Collapsed)
                 .DisposeWith(d);
 
-            OpenScriptButton.Events().Click
-                .Select(x => Unit.Default)
-                .InvokeCommand(parent,
-                 x => x.ViewModel.ScriptDocument.OpenScriptInNewTab)
-                .DisposeWith(d);
+            if (parent != null)
+            {
+                OpenScriptButton.Events().Click
+                    .Select(x => Unit.Default)
+                    .InvokeCommand(parent,
+                     x => x.ViewModel.ScriptDocument.OpenScriptInNewTab)
+                    .DisposeWith(d);
 
-            // The button follows the parent command's CanExecute, so it is disabled whenever the
-            // script cannot be opened in a new tab.
-            parent
-                .WhenAnyObservable(x => x.ViewModel.ScriptDocument.OpenScriptInNewTab.CanExecute)
-                .BindTo(this, v => v.OpenScriptButton.IsEnabled)
-                .DisposeWith(d);
+                // The button follows the parent command's CanExecute, so it is disabled whenever the
+                // script cannot be opened in a new tab.
+                parent
+                    .WhenAnyObservable(x => x.ViewModel.ScriptDocument.OpenScriptInNewTab.CanExecute)
+                    .BindTo(this, v => v.OpenScriptButton.IsEnabled)
+                    .DisposeWith(d);
+            }
             
             // The focus request looks the text box up by name and moves the caret, so the user can
             // type straight away.
@@ -335,20 +338,21 @@ public partial class ExecutableStepPropertiesView : ReactiveUserControl<Executab
         // StartWith(true) reports the target as present until the walker answers, so the document
         // does not flag a missing step before the search has run.
         isGoToStepActivity
-            .Where(isGoToStepActivity => isGoToStepActivity)
-            .Select(_ => this
+            .Select(isGoToStepActivity => !isGoToStepActivity
+                ? Observable.Empty<bool>()
+                : this
                 .WhenAnyValue(v => v.ViewModel.PropertyValues)
                 .Select(props => props.ToObservableChangeSet())
                 .Switch()
-                .AutoRefresh(property => property.Value))
-            .Switch()
-            .Select(_ => scriptDocument
-                .WhenAnyValue(x => x.ScriptWalker)
-                .WhereNotNull()
-                .Select(sw => sw.FindAllStepsByCriteria(null, step => step.Id == GetStepGUID(), true))
-                .WhereNotNull()
-                .Select(steps => steps.SingleOrDefault() != null)
-                .StartWith(true))
+                .AutoRefresh(property => property.Value)
+                .Select(_ => scriptDocument
+                    .WhenAnyValue(x => x.ScriptWalker)
+                    .WhereNotNull()
+                    .Select(sw => sw.FindAllStepsByCriteria(null, step => step.Id == GetStepGUID(), true))
+                    .WhereNotNull()
+                    .Select(steps => steps.SingleOrDefault() != null)
+                    .StartWith(true))
+                .Switch())
             .Switch()
             .BindTo(scriptDocument, doc => doc.IsExecutableStepWithIdPresent)
             .DisposeWith(d);
