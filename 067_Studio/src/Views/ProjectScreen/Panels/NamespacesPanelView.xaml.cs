@@ -81,6 +81,7 @@ public partial class NamespacesPanelView : ReactiveUserControl<NamespacesPanelVi
             // SelectionChanged handler above.
             pluggableNamespaces.Events()
                 .LostFocus
+                .Where(_ => !pluggableNamespaces.IsKeyboardFocusWithin)
                 .Subscribe(_ => pluggableNamespaces.SelectedIndex = -1)
                 .DisposeWith(d);
 
