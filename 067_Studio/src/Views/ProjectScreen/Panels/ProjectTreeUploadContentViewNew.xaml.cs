@@ -32,7 +32,7 @@ public partial class ProjectTreeUploadContentViewNew
     {
         // Each time the view model changes, including the first activation, the project info is
         // fetched again.
-        this.WhenAnyValue(x => x.ViewModel).Select(_ => Unit.Default).InvokeCommand(ViewModel.GetProjectInfo).DisposeWith(d);
+        this.WhenAnyValue(x => x.ViewModel).Select(_ => Unit.Default).InvokeCommand(this, x => x.ViewModel.GetProjectInfo).DisposeWith(d);
         this.WhenAnyObservable(v => v.ViewModel.UploadProject.IsExecuting)
             .Select(isUpload => isUpload)
             .Subscribe(isUpload =>
