@@ -62,7 +62,7 @@ namespace Studio.Views.ProjectScreen.Panels.StepProperties.Properties.Item {
         this.OneWayBind(ViewModel, vm => vm.ScriptDocument, v => v.PropertyValueEditor.ScriptDocument).DisposeWith(d);
           
         // Clears any selection when the editor loses focus.
-        this.PropertyValueEditor.CodeEditor.Events().LostFocus.Subscribe(e => ((TextEditor)e.Source).Select(0, 0)).DisposeWith(d);
+        this.PropertyValueEditor.CodeEditor.Events().LostFocus.Subscribe(_ => this.PropertyValueEditor.CodeEditor.Select(0, 0)).DisposeWith(d);
         
         // The template parts exist only after InitializeComponent, so they are looked up on
         // activation.
