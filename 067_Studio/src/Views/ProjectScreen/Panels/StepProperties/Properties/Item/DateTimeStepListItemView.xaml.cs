@@ -278,9 +278,9 @@ namespace Studio.Views.ProjectScreen.Panels.StepProperties.Properties.Item
                             datePicker.IsOpen = true;
                             await datePicker.WhenAnyValue(c => c.IsOpen).FirstAsync(isOpen => !isOpen);
 
-                            // Reads the picker's displayed text rather than Value; Parse throws if
-                            // that text is not a valid date and time.
-                            var result = DateTime.Parse(datePicker.Text);
+                            // Reads the picker's typed Value; an empty picker yields
+                            // DateTime.MinValue.
+                            var result = datePicker.Value.GetValueOrDefault();
                             this.SelectDateTimeCalendar.IsEnabled = false;
                             context.SetOutput(result);
                         }, 
