@@ -28,7 +28,8 @@ public partial class ExpressionButtonView
     /// and writes ViewModel directly, not this property's stored value.
     /// </summary>
     public static readonly DependencyProperty StepPropertyValueEditorViewModelProperty =
-        DependencyProperty.Register(nameof(StepPropertyViewModel), typeof(StepPropertyValueEditorViewModel), typeof(ExpressionButtonView), new FrameworkPropertyMetadata(null));
+        DependencyProperty.Register(nameof(StepPropertyViewModel), typeof(StepPropertyValueEditorViewModel), typeof(ExpressionButtonView), new FrameworkPropertyMetadata(null,
+            (o, e) => ((ExpressionButtonView)o).ViewModel = (StepPropertyValueEditorViewModel)e.NewValue));
 
     public StepPropertyValueEditorViewModel StepPropertyViewModel
     {
@@ -43,6 +44,9 @@ public partial class ExpressionButtonView
         // are released on deactivation.
         this.WhenActivated(d =>
         {
+            var initialCount = ButtonStackPanel.Children.Count;
+            Disposable.Create(() => ButtonStackPanel.Children.RemoveRange(initialCount, ButtonStackPanel.Children.Count - initialCount))
+                .DisposeWith(d);
             // The edit button is always added first; the others follow in a fixed order driven by
             // the property's flags, which sets their left-to-right order.
             CreateEditPropertyButton(d);
