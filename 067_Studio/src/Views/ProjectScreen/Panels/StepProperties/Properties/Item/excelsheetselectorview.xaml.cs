@@ -128,10 +128,10 @@ public partial class ExcelSheetSelectorView : ReactiveUserControl<StepPropertyVa
 		{
 			return;
 		}
-		// Every step property change anywhere in the program lands here. The 500 ms throttle keeps
+		// Only changes to this step's workbook path property pass on. The 500 ms throttle keeps
 		// only the last change in a burst, so a path typed character by character triggers a
 		// single sheet-name reload.
-		_eventService.Events<StepPropertyChangedInfo>().Throttle(_loadSheetNamesDelay, RxApp.MainThreadScheduler).Do(delegate
+		_eventService.Events<StepPropertyChangedInfo>().Where((StepPropertyChangedInfo x) => x.StepPropertyValue != null && ExcelActivitiesConstants.AvailableFileNameProperties.Contains(x.StepPropertyValue.PropertyName) && (base.ViewModel?.Step?.PropertyValues?.Contains(x.StepPropertyValue) ?? false)).Throttle(_loadSheetNamesDelay, RxApp.MainThreadScheduler).Do(delegate
 		{
 			// Refreshes the editor against the current Roslyn host before sheet names are
 			// requested.
