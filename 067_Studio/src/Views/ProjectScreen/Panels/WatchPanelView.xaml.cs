@@ -86,7 +86,7 @@ namespace Studio.Views.ProjectScreen.Panels
             var window = WindowHelper.CreateObjectBrowserWindow(explorerViewModel, this.GetWindow());
             // The title is built from the value's runtime type. The button appears only in the
             // computed-value template, so blank and error rows never reach here.
-            window.Title = item.Expression + " (" + value.GetType().Representation() + ")";
+            window.Title = item.Expression + " (" + value?.GetType().Representation() + ")";
             window.Show();
         }
 
