@@ -216,7 +216,7 @@ namespace Studio.Views.ProjectScreen
                 // Panels           
                 d(ErrorPanel.ClearErrors.RegisterHandler(context =>
                 {
-                    ViewModel.ClearErrors.Execute();
+                    ViewModel.ClearErrors.Execute().Subscribe();
                     context.SetOutput(Unit.Default);
                 }));
                 d(ViewModel.RegisterSaveChangesClosingDocument.RegisterHandler(SaveChangesInClosingDocumentDialogHandler));
