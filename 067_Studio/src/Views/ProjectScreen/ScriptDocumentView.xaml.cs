@@ -862,12 +862,13 @@ namespace Studio.Views.ProjectScreen
 			{
 				TreeView.Style = (Style)FindResource("ScriptTreeViewStyle");
 				// The text view wraps to the width of the panel, so horizontal scrolling is turned
-				// off. Switching to flowchart does not turn it back on.
+				// off. Switching to flowchart turns it back on.
 				ScrollViewer.SetHorizontalScrollBarVisibility(TreeView, ScrollBarVisibility.Disabled);
 			}
 			else
 			{
 				TreeView.Style = (Style)FindResource("ScriptFlowchart");
+				TreeView.ClearValue(ScrollViewer.HorizontalScrollBarVisibilityProperty);
 			}
 		}
 
