@@ -72,11 +72,11 @@ namespace Studio.Views.ProjectScreen.Tools
             this.BindCommand(ViewModel, vm => vm.CreateTemplateProject, v => v.createTemplateProjectButton)
                 .DisposeWith(disposables);
 
-            // The Create button is visible only while the command cannot execute, so it shows
-            // while a creation is running or the inputs are not valid and hides when it is ready.
+            // The Create button is visible only while the command can execute, so it hides
+            // while a creation is running or the inputs are not valid and shows when it is ready.
             this.WhenAnyObservable(v => v.ViewModel.CreateTemplateProject.CanExecute)
-                .Select(canExecute => !canExecute)
-                .BindTo(this, v => v.createTemplateProjectButton.IsVisible)
+                .Select(canExecute => canExecute ? Visibility.Visible : Visibility.Collapsed)
+                .BindTo(this, v => v.createTemplateProjectButton.Visibility)
                 .DisposeWith(disposables);
 
             // The window is closed once the project has been created
