@@ -47,6 +47,12 @@ public partial class NugetLicenseConfirmView
     private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e) 
 #pragma warning restore IDE0060
     {
+        if (e.Uri == null || !e.Uri.IsAbsoluteUri
+            || (e.Uri.Scheme != Uri.UriSchemeHttp && e.Uri.Scheme != Uri.UriSchemeHttps))
+        {
+            return;
+        }
+
         var processStartInfo = new ProcessStartInfo
         {
             FileName = e.Uri.ToString(),
