@@ -223,7 +223,7 @@ public partial class NugetManagerView : ReactiveWindow<NugetManagerViewModel>
 		// then requests the next page as well.
 		if (e.VerticalOffset == scrollviewer?.ScrollableHeight)
 		{
-			ViewModel?.NextPage.Execute();
+			ViewModel?.NextPage.Execute().Subscribe();
 		}
 	}
 
