@@ -77,7 +77,7 @@ namespace Studio.Views.WelcomeScreen
             ViewModel!.UpdateCatalogLength((int)(ColumnCatalog.ActualWidth / PixelsPerSymbol));
             // Keeps the column from shrinking below the shortened text. A 30-symbol catalog gives
             // 30 * 8 - 15 = 225 pixels. ViewModel must be set before the first resize.
-            ColumnCatalog.MinWidth = ViewModel.Catalog.Length * PixelsPerSymbol - ColumnsMargin;
+            ColumnCatalog.MinWidth = Math.Max(0, ViewModel.Catalog.Length * PixelsPerSymbol - ColumnsMargin);
         }
     }
 }
