@@ -18,7 +18,7 @@ public static class ScrollViewerAttachedProperties
             new FrameworkPropertyMetadata(false));
 
     public static readonly DependencyProperty VerticalOffsetWrapperProperty =
-        DependencyProperty.RegisterAttached("VerticalOffsetWrapper", typeof(double), typeof(ScrollViewerAttachedProperties),
+        DependencyProperty.RegisterAttached("VerticalOffset", typeof(double), typeof(ScrollViewerAttachedProperties),
             new UIPropertyMetadata(0.0, HandleVerticalOffsetChanged));
 
     public static readonly DependencyProperty HorizontalOffsetWrapperProperty =
@@ -36,7 +36,7 @@ public static class ScrollViewerAttachedProperties
         target.SetValue(OverlayHorizontalScrollBarProperty, value);
 
     /// <summary>
-    /// Accessor names differ from the registered name "VerticalOffsetWrapper". XAML attached syntax
+    /// Accessor names match the registered name "VerticalOffset". XAML attached syntax
     /// looks up Get/Set plus that registered name.
     /// </summary>
     public static double GetVerticalOffset(FrameworkElement target) => (double)target.GetValue(VerticalOffsetWrapperProperty);
