@@ -81,7 +81,7 @@ namespace UI.Behaviors
                 Point screenPoint = placementTarget.PointToScreen(new Point(0, placementTarget.RenderSize.Height));
                 // Remaining screen height below the target, divided by the vertical DPI scale to
                 // turn pixels into device-independent units.
-                double maxHeight = (SystemParameters.PrimaryScreenHeight - screenPoint.Y) / dpiScale.DpiScaleY;
+                double maxHeight = (SystemParameters.PrimaryScreenHeight * dpiScale.DpiScaleY - screenPoint.Y) / dpiScale.DpiScaleY;
 
                 AssociatedObject.MaxHeight = maxHeight;
             }
