@@ -338,6 +338,7 @@ namespace UI.Behaviors
         {
             // No animation starts when already at the target, since Completed would never reset
             // the flag otherwise.
+            x = Math.Max(MinXOffset, Math.Min(x, MaxXOffset));
             if (XOffset == x)
             {
                 return;
@@ -353,6 +354,7 @@ namespace UI.Behaviors
 
         private void BeginAnimationYOffset(double y)
         {
+            y = Math.Max(MinYOffset, Math.Min(y, MaxYOffset));
             if (YOffset == y)
             {
                 return;
@@ -449,6 +451,13 @@ namespace UI.Behaviors
         private static void HandleElementForDraggingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var behavior = (RepositionBehavior)d;
+
+            if (e.OldValue is FrameworkElement oldElement)
+            {
+                oldElement.MouseLeftButtonDown -= behavior.ElementForDragging_MouseLeftButtonDown;
+                oldElement.MouseLeftButtonUp -= behavior.ElementForDragging_MouseLeftButtonUp;
+                oldElement.MouseEnter -= behavior.ElementForDragging_MouseEnter;
+            }
 
             behavior.DetachEventHandlersToElementForDragging();
             behavior.AttachEventHandlersToElementForDragging();
