@@ -21,7 +21,23 @@ namespace UI.Controls.Flowchart
 
         public CommentNode()
         {
+            Loaded += HandleLoaded;
             Unloaded += HandleUnloaded;
+        }
+
+        /// <summary>
+        /// Restores the handlers that an earlier unload removed.
+        /// </summary>
+        private void HandleLoaded(object sender, RoutedEventArgs e)
+        {
+            Unloaded -= HandleUnloaded;
+            Unloaded += HandleUnloaded;
+
+            if (_commentTextBox is not null)
+            {
+                _commentTextBox.LostFocus -= HandleCommentTextBoxLostFocus;
+                _commentTextBox.LostFocus += HandleCommentTextBoxLostFocus;
+            }
         }
 
         private protected override void FindTemplateParts()
@@ -58,8 +74,8 @@ namespace UI.Controls.Flowchart
         }
 
         /// <summary>
-        /// Unsubscribes itself and the text box handler on the first unload. A node that is
-        /// reloaded later loses both handlers.
+        /// Unsubscribes itself and the text box handler on unload. A node that is
+        /// reloaded later gets both handlers back when it loads.
         /// </summary>
         private void HandleUnloaded(object sender, RoutedEventArgs e)
         {
