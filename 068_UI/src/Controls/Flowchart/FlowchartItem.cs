@@ -72,7 +72,7 @@ class FlowchartItem<T> : Control, IFlowchartItem where T : FlowchartItemViewMode
         _virtualizationState        = VirtualizationState.Realized;
         // The outgoing view model is kept so callers can tell which data this control showed
         // before being reused.
-        _previousViewModel          = (FlowchartItemViewModel) ViewModel;
+        _previousViewModel          = (FlowchartItemViewModel) ViewModel ?? _previousViewModel;
         DataContext                 = newViewModel; // The data context needs to be set before the OnRealized call(s)!
         ViewModel                   = (T) newViewModel;
         ViewModel.IsDisplayed       = true;
@@ -232,7 +232,7 @@ class FlowchartItem<T> : Control, IFlowchartItem where T : FlowchartItemViewMode
     void HandleViewModelPropertyChanged(object? sender, PropertyChangedEventArgs e) {
         // BeginInvoke queues the update on this control's dispatcher without blocking the worker
         // thread that raised the notice.
-        Dispatcher.BeginInvoke(() => { ViewModelPropertyChanged(e); });
+        Dispatcher.BeginInvoke(() => { if (ReferenceEquals(sender, ViewModel)) ViewModelPropertyChanged(e); });
     }
 
     private
