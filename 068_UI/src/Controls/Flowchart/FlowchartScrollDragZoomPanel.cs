@@ -43,6 +43,7 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
     private double _zoomLevel = Locator.Current.GetRequiredService<IUiSettings>().ScriptDocumentScale;
     private Point _dragButtonDownPos;
     private bool _isZooming = false;
+    private Window _keyWindow;
 
     private readonly DoubleAnimationUsingKeyFrames _horizontalOffsetAnimation;
     private readonly DoubleAnimationUsingKeyFrames _verticalOffsetAnimation;
@@ -104,6 +105,8 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
         PreviewMouseDown += HandlePreviewMouseDown;
         MouseUp += HandleMouseUp;
         MouseMove += HandleMouseMove;
+        Loaded += (_, _) => AttachWindowKeyHandlers();
+        Unloaded += (_, _) => DetachWindowKeyHandlers();
         
         // WhenAnyValue also fires with the initial value. The template parts are null before
         // OnApplyTemplate, so that first call returns early.
@@ -278,10 +281,29 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
         InitTransforms();
         
         // Ctrl is tracked on the whole window, so wheel zoom works whatever element has focus.
-        // This requires the control to be inside a window when the template is applied. Handlers
-        // are added again each time the template is applied.
-        Window.GetWindow(this)!.KeyDown += HandleKeyDown;
-        Window.GetWindow(this)!.KeyUp += HandleKeyUp;
+        // The handlers are attached when the template is applied or the control is loaded, and
+        // detached when it is unloaded.
+        AttachWindowKeyHandlers();
+    }
+
+    private void AttachWindowKeyHandlers()
+    {
+        DetachWindowKeyHandlers();
+        _keyWindow = Window.GetWindow(this);
+        if (_keyWindow == null)
+            return;
+        _keyWindow.KeyDown += HandleKeyDown;
+        _keyWindow.KeyUp += HandleKeyUp;
+    }
+
+    private void DetachWindowKeyHandlers()
+    {
+        if (_keyWindow == null)
+            return;
+        _keyWindow.KeyDown -= HandleKeyDown;
+        _keyWindow.KeyUp -= HandleKeyUp;
+        _keyWindow = null;
+        _isZooming = false;
     }
     
     static FlowchartScrollDragZoomPanel()
@@ -506,8 +528,8 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
         // This is how far the grab point has moved across the viewport, shifted by the content
         // margin. A positive result means content is being pulled right of its origin. A result of
         // zero or less means the view should be scrolled right by that amount.
-        var x = scrollViewerMousePos.X - _dragButtonDownPos.X + ContentLeftMargin;
-        var y = scrollViewerMousePos.Y - _dragButtonDownPos.Y + ContentTopMargin;
+        var x = scrollViewerMousePos.X - _dragButtonDownPos.X + ContentLeftMargin * _zoomLevel;
+        var y = scrollViewerMousePos.Y - _dragButtonDownPos.Y + ContentTopMargin * _zoomLevel;
         
         AdjustScrollAndContentPosOnDrag(x, y);
         UpdateContentBorderBounds();
@@ -538,7 +560,7 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
 
             contentX += scrollViewerHorOffset;
                 
-            translateX = contentX + Math.Abs(ContentLeftMargin);
+            translateX = contentX + Math.Abs(ContentLeftMargin) * _zoomLevel;
             // The root must reach the scaled right edge of the content, or the scroll extent would
             // cut it off.
             rootPanelWidth = contentX + _contentPresenter.ActualWidth * _zoomLevel;
@@ -548,7 +570,7 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
         {
             var contentPresenterWidth = _contentPresenter.ActualWidth * _zoomLevel;
 
-            translateX = Math.Abs(ContentLeftMargin);
+            translateX = Math.Abs(ContentLeftMargin) * _zoomLevel;
             rootPanelWidth = Math.Max(contentPresenterWidth, _scrollViewer.ViewportWidth + Math.Abs(contentX));
             horizontalOffset = Math.Abs(contentX);
         }
@@ -559,7 +581,7 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
                 
             contentY += scrollViewerVertOffset;
                 
-            translateY = contentY + Math.Abs(ContentTopMargin);
+            translateY = contentY + Math.Abs(ContentTopMargin) * _zoomLevel;
             rootPanelHeight = contentY + _contentPresenter.ActualHeight * _zoomLevel;
             verticalOffset = scrollViewerVertOffset;
         }
@@ -567,7 +589,7 @@ public sealed class FlowchartScrollDragZoomPanel : ContentControl
         {
             var contentPresenterHeight = _contentPresenter.ActualHeight * _zoomLevel;
 
-            translateY = Math.Abs(ContentTopMargin);
+            translateY = Math.Abs(ContentTopMargin) * _zoomLevel;
             rootPanelHeight = Math.Max(contentPresenterHeight, _scrollViewer.ViewportHeight + Math.Abs(contentY));
             verticalOffset = Math.Abs(contentY);
         }
