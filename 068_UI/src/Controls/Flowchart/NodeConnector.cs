@@ -89,13 +89,14 @@ namespace UI.Controls.Flowchart
             Point position = e.GetPosition(this);
 
             // Check if drag threshold is exceeded, and handle there the code.
-            if (e.LeftButton == MouseButtonState.Pressed &&
+            if (e.LeftButton == MouseButtonState.Pressed && ViewModel!.IsMouseDown &&
                 Vector2.Distance(new Vector2((float)ActualWidth / 2, (float)ActualHeight / 2),
                 new Vector2((float)position.X, (float)position.Y)) > MinDragDistanceForConnectionCreation)
             {
                 // Capture is released before starting the connection so the link being created can
-                // receive the following mouse events; with the button still held each further move
-                // past the threshold runs the command again.
+                // receive the following mouse events; the mouse-down state is cleared so the command
+                // runs only once per press.
+                ViewModel!.IsMouseDown = false;
                 ReleaseMouseCapture();
                 ViewModel!.BeginConnectionCreationCommand.Execute().Subscribe();
             }
