@@ -255,11 +255,13 @@ namespace UI.Controls.Flowchart
 
         private void HandleBottomLeftDragDelta(object sender, DragDeltaEventArgs e)
         {
-            // Here the width and the offset are clamped separately, and the offset has no lower
-            // bound. Near a limit, the left edge and the width can therefore drift apart.
-            _dragWidth = Math.Clamp(_dragWidth - e.HorizontalChange, MinWidth, double.PositiveInfinity);
+            // The offset is clamped first, and the width is then changed by exactly the amount the
+            // offset really moved, the same way as for the top-left corner.
+            var actualXOffset = Math.Clamp(RepositionBehavior.XOffset + e.HorizontalChange, RepositionBehavior.MinXOffset, _dragMaxX);
+            var actualHorizontalChange = actualXOffset - RepositionBehavior.XOffset;
+            _dragWidth = Math.Clamp(_dragWidth - actualHorizontalChange, MinWidth, double.PositiveInfinity);
             _dragHeight = Math.Clamp(_dragHeight + e.VerticalChange, MinHeight, double.PositiveInfinity);
-            RepositionBehavior.XOffset = Math.Clamp(RepositionBehavior.XOffset + e.HorizontalChange, double.NegativeInfinity, _dragMaxX);
+            RepositionBehavior.XOffset = actualXOffset;
 
             Width = _dragWidth;
             Height = _dragHeight;
