@@ -90,9 +90,9 @@ internal sealed class ToolTipRepresentationBuilder : RepresentationBuilder
 
             int length = propertyNameIndex - startSearchIndex;
 
-            // if the property name is present in the representation string and its not in the beginning then
+            // if the property name is present in the representation string at or after the search start then
             // add the regular text part between the property names and display the property value
-            if (propertyNameIndex >= 0 && length > 0)
+            if (propertyNameIndex >= 0 && length >= 0)
             {
                 string regularText = representationString.Substring(startSearchIndex, length);
 
