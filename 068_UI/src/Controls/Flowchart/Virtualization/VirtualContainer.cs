@@ -61,7 +61,7 @@ namespace UI.Controls.Flowchart.Virtualization
             nameof(DataObjectsProvider),
             typeof(IDataObjectsProvider),
             typeof(VirtualContainer),
-            new FrameworkPropertyMetadata(null)
+            new FrameworkPropertyMetadata(null, HandleDataObjectsProviderChanged)
         );
 
         public static readonly DependencyProperty IsVirtualizingProperty = DependencyProperty.Register(
@@ -95,23 +95,27 @@ namespace UI.Controls.Flowchart.Virtualization
         public IDataObjectsProvider DataObjectsProvider
         {
             get => (IDataObjectsProvider)GetValue(DataObjectsProviderProperty);
-            set
+            set => SetValue(DataObjectsProviderProperty, value);
+        }
+
+        private static void HandleDataObjectsProviderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            // Handlers move from the old provider to the new one, however the property is set.
+            if (d is not VirtualContainer container)
             {
-                // Handlers move from the old provider to the new one. Setting the property through
-                // SetValue or a binding skips this setter, so no handlers get attached that way.
-                if (DataObjectsProvider is not null)
-                {
-                    DataObjectsProvider.DataObjectAdded -= HandleDataObjectAdded;
-                    DataObjectsProvider.DataObjectRemoved -= HandleDataObjectRemoved;
-                }
+                return;
+            }
 
-                SetValue(DataObjectsProviderProperty, value);
+            if (e.OldValue is IDataObjectsProvider oldProvider)
+            {
+                oldProvider.DataObjectAdded -= container.HandleDataObjectAdded;
+                oldProvider.DataObjectRemoved -= container.HandleDataObjectRemoved;
+            }
 
-                if (DataObjectsProvider is not null)
-                {
-                    DataObjectsProvider.DataObjectAdded += HandleDataObjectAdded;
-                    DataObjectsProvider.DataObjectRemoved += HandleDataObjectRemoved;
-                }
+            if (e.NewValue is IDataObjectsProvider newProvider)
+            {
+                newProvider.DataObjectAdded += container.HandleDataObjectAdded;
+                newProvider.DataObjectRemoved += container.HandleDataObjectRemoved;
             }
         }
 
@@ -282,6 +286,11 @@ namespace UI.Controls.Flowchart.Virtualization
             {
                 visual = VisualFactory.Realize(item);
 
+                if (visual is null)
+                {
+                    return null;
+                }
+
                 var uiElement = (UIElement)visual;
 
                 // Skipped when the template part is missing; the visual is still mapped.
@@ -400,6 +409,7 @@ namespace UI.Controls.Flowchart.Virtualization
             if (visualToRemove is not null)
             {
                 _itemsCanvas?.Children.Remove((UIElement)visualToRemove);
+                _visualMap.Remove(removedDataObject);
             }
             else if (_visualMap.TryGetValue(removedDataObject, out Visual visual))
             {
