@@ -85,6 +85,23 @@ public class NugetServiceTests
     }
 
     [Fact]
+    public async Task A_package_left_empty_in_the_cache_is_downloaded_again_when_the_project_loads()
+    {
+        var (feed, cache) = Services();
+        Locator.CurrentMutable.RegisterConstant<INugetService>(feed);
+        var projectPath = Path.Combine(Root, "empty", "Robot.pixproj");
+        Directory.CreateDirectory(Path.GetDirectoryName(projectPath)!);
+        var dependency = new ProjectDependency { Id = "Acme.Util", Name = "Acme.Util", Version = "2.0.0" };
+        new RobotizationProject(projectPath) { Dependencies = { dependency } }.Save();
+        var cached = cache.GetDependencyPath(dependency);
+        Directory.CreateDirectory(Path.GetDirectoryName(cached)!);
+        File.WriteAllBytes(cached, Array.Empty<byte>()); // what an interrupted download leaves
+
+        Assert.True(await cache.DownloadAndInitializationFromProjectAsync(projectPath));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Feed, "Acme.Util.2.0.0.nupkg")), File.ReadAllBytes(cached));
+    }
+
+    [Fact]
     public async Task Download_of_a_version_the_feed_lacks_fails()
     {
         var (feed, _) = Services();
