@@ -1,3 +1,5 @@
+using System.Text.Json;
+using VALVINOR.Json;
 using VALVINOR.XPath;
 using Xunit;
 
@@ -22,5 +24,16 @@ public class XPathReconfigureTests
         var settings = XPathSettings.TryParse("/Window/List/ListItem", out _);
 
         Assert.Throws<InvalidOperationException>(() => settings.ReconfigureByXPath("/Window/Tree/TreeItem", false));
+    }
+
+    [Fact]
+    public void SettingsSurviveAJsonRoundTrip()
+    {
+        var settings = XPathSettings.TryParse("/Window[@Name='Shop']/List/ListItem[@Name='Apple'][1]", out _);
+        var options = new JsonSerializerOptions { Converters = { new XPathSettingsJsonConverter() } };
+
+        var read = JsonSerializer.Deserialize<XPathSettings>(JsonSerializer.Serialize(settings, options), options);
+
+        Assert.Equal(settings.XPath, read!.XPath);
     }
 }
