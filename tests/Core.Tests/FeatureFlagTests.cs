@@ -1,5 +1,7 @@
+using System.Text;
 using CodeContractor.FeatureManagement;
 using EVVIVIO.FeatureFlags;
+using EVVIVIO.FeatureFlags.Files;
 using Xunit;
 
 namespace Core.Tests;
@@ -37,5 +39,20 @@ public class FeatureFlagTests
 
         File.WriteAllText(file, """{ "NoSleepOn": { "Enabled": 1 } }""");
         Assert.Throws<FormatException>(manager.LoadFlags);
+    }
+
+    [Fact]
+    public void FlagsComeFromAGivenReaderWhoseNamesAreNoFiles()
+    {
+        var reader = new FixedTextReader("""{ "NoSleepOn": true }""");
+        var manager = new FeatureManager<Features>(new[] { "Features.Remote.json" }, reader, typeof(FeatureFlagTests).Assembly);
+        manager.LoadFlags();
+
+        Assert.True(manager.IsEnabled(Features.NoSleepOn));
+    }
+
+    private sealed class FixedTextReader(string text) : ITextReader
+    {
+        public string ReadAllText(string filename, Encoding encoding) => text;
     }
 }
