@@ -21,7 +21,7 @@ public static class StreamHelper
             var read = stream.Read(buffer[totalRead..]);
             if (read == 0)
             {
-                break;
+                throw new EndOfStreamException();
             }
 
             totalRead += read;
