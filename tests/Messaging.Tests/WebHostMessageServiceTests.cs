@@ -60,4 +60,32 @@ public sealed class WebHostMessageServiceTests
             }
         }
     }
+
+    [Fact]
+    public async Task PipeManagerReportsDisconnectedWhenThePeerCloses()
+    {
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        string instanceId = Guid.NewGuid().ToString("N");
+        var (first, second) = PipeNameHelper.GetPipeNames(instanceId);
+        var client = (PipeManager)new PipeManagerBuilder(PipeManagerMode.First).WithNames(first, second).WithoutTimeout().WithoutPings().Build();
+        var host = (PipeManager)new PipeManagerBuilder(PipeManagerMode.Second).WithNames(second, first).WithoutTimeout().WithoutPings().Build();
+        var disconnected = new TaskCompletionSource();
+        client.Disconnected += (_, _) => disconnected.TrySetResult();
+        try
+        {
+            await Task.WhenAll(client.ConnectAsync(cts.Token), host.ConnectAsync(cts.Token));
+
+            host.Dispose();
+
+            await disconnected.Task.WaitAsync(cts.Token);
+        }
+        finally
+        {
+            cts.Cancel();
+            foreach (string socket in Directory.GetFiles(Path.GetTempPath(), $"CoreFxPipe_*{instanceId}"))
+            {
+                File.Delete(socket);
+            }
+        }
+    }
 }
