@@ -123,6 +123,21 @@ public sealed class AgentTests : IAsyncLifetime
         Assert.False(_transporter.IsRobotRunning);
     }
 
+    [Fact]
+    public void LogAdapter_PassesTheExceptionToNLog()
+    {
+        var factory = new NLog.LogFactory();
+        var config = new NLog.Config.LoggingConfiguration(factory);
+        var target = new NLog.Targets.MemoryTarget { Layout = "${message}|${exception:format=message}" };
+        config.AddRuleForAllLevels(target);
+        factory.Configuration = config;
+        var adapter = new Agent.Logging.LogAdapter(factory.GetLogger("agent"));
+
+        Microsoft.Extensions.Logging.LoggerExtensions.LogError(adapter, new InvalidOperationException("boom"), "Job failed");
+
+        Assert.Equal("Job failed|boom", target.Logs.Single());
+    }
+
     /// <summary>Sends agent-1 a job (RequestKind.NewRobotParams): the script as a project archive, Base64.</summary>
     private async Task<string> Request(Script script, string? parameters)
     {
