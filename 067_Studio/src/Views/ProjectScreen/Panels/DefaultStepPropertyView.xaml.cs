@@ -85,7 +85,7 @@ namespace Studio.Views.ProjectScreen.Panels
                 // Reset SelectionStart to 0 when editor lost focus. It prevents selecting all text in the editor on focus 
                 this.propertyValueEditor.Events().LostFocus
                     .Subscribe(
-                        e => ((TextEditor)e.Source).Select(0, 0)
+                        _ => this.propertyValueEditor.Select(0, 0)
                     )
                     .DisposeWith(d);
 
