@@ -164,10 +164,9 @@ public partial class ExpressionButtonView
                     // model's interaction awaits the user's choice rather than returning
                     // immediately.
                     _ = await selectDateTimeCalendar.WhenAnyValue(c => c.IsOpen).FirstAsync(isOpen => isOpen == false);
-                    // The picker's Text, not its Value, is parsed, so whatever the user typed or
-                    // picked as shown text is what is returned; a Text that DateTime.Parse cannot
-                    // read throws inside the interaction handler.
-                    var dateTimeValue = DateTime.Parse(selectDateTimeCalendar.Text);
+                    // The picker's Value is returned, so the display format and culture do not
+                    // matter; a cleared picker yields the default value.
+                    var dateTimeValue = selectDateTimeCalendar.Value.GetValueOrDefault();
                     context.SetOutput(dateTimeValue);
                 }, RxApp.MainThreadScheduler))
             .DisposeWith(d);
