@@ -279,9 +279,9 @@ public partial class DefaultStepPropertyViewNew : ReactiveUserControl<StepProper
             await picker.WhenAnyValue(c => c.IsOpen)
                 .FirstAsync(isOpen => !isOpen)
                 .GetAwaiter();
-            // DateTime.Parse throws if the picker text is empty or not a valid date. In that case
-            // the interaction fails and gets no output.
-            var date = DateTime.Parse(picker.Text);
+            // The picker's Value is used rather than its text, so an empty picker yields the
+            // default value instead of failing the interaction.
+            var date = picker.Value.GetValueOrDefault();
             context.SetOutput(date);
         }, RxApp.MainThreadScheduler)).DisposeWith(d);
         
