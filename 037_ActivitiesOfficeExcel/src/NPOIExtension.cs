@@ -109,7 +109,7 @@ namespace Activities.Office.Excel
             if (cellRangeAddress.IsFullColumnRange)
             {
                 cellRangeAddress.FirstRow = 0;
-                cellRangeAddress.LastRow = NPOI.SS.SpreadsheetVersion.EXCEL97.MaxRows;
+                cellRangeAddress.LastRow = NPOI.SS.SpreadsheetVersion.EXCEL97.MaxRows - 1;
             }
             for (int c = cellRangeAddress.FirstColumn; c <= cellRangeAddress.LastColumn; c++)
             {
