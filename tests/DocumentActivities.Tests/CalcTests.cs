@@ -133,4 +133,13 @@ public class CalcTests
 
         Assert.StartsWith("Range is not found error", Assert.Single(run.Errors));
     }
+
+    [Theory]
+    [InlineData("12:30 AM", "PT0H30M00S")]
+    [InlineData("2:30:15 PM", "PT14H30M15S")]
+    public void ClockTimesBecomeTwentyFourHourDurations(string time, string expected)
+    {
+        Assert.True(Activities.OpenOffice.Calc.Converters.CalcTimeConverter.TryConvertStringToCalcTime(time, out var value));
+        Assert.Equal(expected, value);
+    }
 }
