@@ -43,4 +43,16 @@ public class VbsTests
 
         Assert.Equal("FileNotFoundException 0", Assert.Single(run.Log));
     }
+
+    [Fact]
+    public void AnInputRemovesOnlyItsOwnSourceDeclaration()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var script = Path.Combine(folder, "sum.vbs");
+        File.WriteAllText(script, "Dim total, totalCount\ntotalCount = total + 1\n");
+
+        var generated = new VBScript(script).GenerateExecuteScript(new Dictionary<string, object?> { ["total"] = 2 }, new List<object?> { "totalCount" });
+
+        Assert.Contains("dim totalcount", File.ReadAllText(generated), StringComparison.OrdinalIgnoreCase);
+    }
 }
