@@ -156,6 +156,9 @@ namespace Activities.Email
                 var buffer = new byte[attach.ContentStream.Length];
                 attach.ContentStream.Read(buffer, 0, (int)attach.ContentStream.Length);
                 var name = RenameFileName(attach.Name);
+                // An attachment with no usable name gets a random GUID name, as in option 0.
+                if (string.IsNullOrEmpty(name))
+                    name = Guid.NewGuid().ToString();
                 var path = System.IO.Path.Combine(Folder, name);
                 if (File.Exists(path))
                 {
