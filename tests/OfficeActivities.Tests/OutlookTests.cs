@@ -45,6 +45,32 @@ public class OutlookTests
     }
 
     [Fact]
+    public async Task ForwardingWithoutOldAttachmentsDropsEveryOne()
+    {
+        var folder = Directory.CreateTempSubdirectory("outlook").FullName;
+        File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+        File.WriteAllText(Path.Combine(folder, "b.txt"), "b");
+        File.WriteAllText(Path.Combine(folder, "c.txt"), "c");
+        var script = new ScriptBuilder()
+            .WithStep<SendMailMessage>()
+                .WithPropertyValue(nameof(SendMailMessage.CreateDraft), true)
+                .WithPropertyValue(nameof(SendMailMessage.Subject), "Three files")
+                .WithPropertyValue(nameof(SendMailMessage.Attachment), folder)
+            .WithStep<SendMailMessage>()
+                .WithPropertyValue(nameof(SendMailMessage.CreateDraft), true)
+                .WithPropertyExpression(nameof(SendMailMessage.ForwardMessage), LastDraft)
+                .WithPropertyValue(nameof(SendMailMessage.SaveAttachmentsOldMessage), false)
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        var draft = (MailItem)new Application().Session.GetDefaultFolder(OlDefaultFolders.olFolderDrafts).Items.Last();
+        Assert.Equal("FW: Three files", draft.Subject);
+        Assert.Empty(draft.Attachments);
+    }
+
+    [Fact]
     public async Task AnUnknownCategoryIsRefusedWhenNotToBeAdded()
     {
         var script = new ScriptBuilder()
