@@ -153,6 +153,24 @@ public sealed class RobotRunAgainstMasterTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ScriptPushesDraftWithABlankFormVariableAndNoInputData()
+    {
+        await ConnectAsync();
+        var script = new ScriptBuilder()
+            .WithScriptVariables("id", typeof(string))
+            .WithStep<PushElement>().WithOption(1).WithPropertyValue(nameof(PushElement.QueueName), "forms")
+                .WithPropertyExpression(nameof(PushElement.FormField),
+                    "new VALVINOR.Master.FormModels.FormFieldModel { CollectionOfVariables = { new VALVINOR.Master.FormModels.FormFieldVariable { Id = \"amount\", Value = \"\" } } }")
+                .WithPropertyExpression(nameof(PushElement.ID), "id")
+            .Build();
+
+        var variables = await RunAsync(script);
+
+        var store = _master.Services.GetRequiredService<MasterStandIn.Store>();
+        Assert.Equal("{\"CollectionOfVariables\":[{\"Id\":\"amount\",\"Value\":null}]}", store.QueueItems[int.Parse(variables["id"])].Data);
+    }
+
+    [Fact]
     public async Task ScriptSendsDocumentToIdpAndReadsResultComputedFromIt()
     {
         await ConnectAsync();
