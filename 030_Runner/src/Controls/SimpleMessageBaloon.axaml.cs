@@ -112,6 +112,7 @@ namespace Runner.Controls
             this.OneWayBind(ViewModel, vm => vm.IsExpanded, v => v.BaloonTextBlock.Text,
                 (bool isExpanded) => isExpanded ? ViewModel.ShortMessage : ViewModel.TextMessage).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.IsExpanded, v => v.BaloonTextBlock.IsExpanded).DisposeWith(d);
+            expandButton.IsVisible = true;
             this.OneWayBind(ViewModel, vm => vm.ButtonText, v => v.expandButton.Content)
                 .DisposeWith(d);
             this.BindCommand(ViewModel, vm => vm.ChangeExpandCommand, v => v.expandButton).DisposeWith(d);
