@@ -156,7 +156,7 @@ namespace Runner.Core.Models.Messages.MessagesManagement
         {
             try
             {
-                _autoResetEvent.WaitOne();
+                await Task.Run(() => _autoResetEvent.WaitOne());
                 if (_hyperlinkService != null)
                     await _hyperlinkService.ScanHyperlinkAsync(message);
 
