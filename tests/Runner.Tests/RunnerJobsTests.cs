@@ -152,4 +152,19 @@ public sealed class RunnerJobsTests
         await WaitFor(() => task.TaskStatus == Runner.Core.Statuses.TaskStatus.Complete, "the run completes");
         Assert.Contains(runner.ActiveChatViewModel!.Messages, m => m.Message.AllContent.Any(c => c.Data == "Ann"));
     }
+
+    /// <summary>
+    /// A task started by typing in its chat runs on its own: sending the command returns while the
+    /// robot still runs, so the chat stays free for the run's questions.
+    /// </summary>
+    [Fact]
+    public async Task TaskStartedFromItsChatLeavesTheChatFree()
+    {
+        var (runner, task) = await StartWithProject("Typed", new ScriptBuilder().Sleep(2).Build());
+
+        await runner.SendMessageToChatReactiveCommand.Execute("start");
+
+        Assert.NotEqual(Runner.Core.Statuses.TaskStatus.Complete, task.TaskStatus);
+        await WaitFor(() => task.TaskStatus == Runner.Core.Statuses.TaskStatus.Complete, "the run completes");
+    }
 }
