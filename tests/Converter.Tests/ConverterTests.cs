@@ -176,6 +176,42 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task FlowchartSwitchBranchLoopingBackRunsTheLoop()
+        {
+            // The loop's target is the first step of a switch branch, converted without comments.
+            var run = await ConvertAndRunAsync(@"
+  <Flowchart>
+    <Flowchart.Variables>
+      <Variable x:TypeArguments=""x:String"" Name=""s"" Default=""k"" />
+      <Variable x:TypeArguments=""x:Int32"" Name=""n"" Default=""0"" />
+      <Variable x:TypeArguments=""x:Int32"" Name=""done"" Default=""0"" />
+    </Flowchart.Variables>
+    <Flowchart.StartNode><x:Reference>__ReferenceID0</x:Reference></Flowchart.StartNode>
+    <FlowSwitch x:TypeArguments=""x:String"" x:Name=""__ReferenceID0"" Expression=""[s]"">
+      <FlowStep x:Key=""k"" x:Name=""__ReferenceID1"">
+        <Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[n]</OutArgument></Assign.To>
+          <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[n + 1]</InArgument></Assign.Value></Assign>
+        <FlowStep.Next>
+          <FlowDecision x:Name=""__ReferenceID2"" Condition=""[n &lt; 3]"">
+            <FlowDecision.True><x:Reference>__ReferenceID1</x:Reference></FlowDecision.True>
+            <FlowDecision.False>
+              <FlowStep x:Name=""__ReferenceID3"">
+                <Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[done]</OutArgument></Assign.To>
+                  <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[n * 10]</InArgument></Assign.Value></Assign>
+              </FlowStep>
+            </FlowDecision.False>
+          </FlowDecision>
+        </FlowStep.Next>
+      </FlowStep>
+    </FlowSwitch>
+  </Flowchart>
+</Activity>", false);
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal(("3", "30"), (run.Variables["n"], run.Variables["done"]));
+        }
+
+        [Fact]
         public async Task PlainStringAndBooleanDefaultsAreLiterals()
         {
             var run = await ConvertAndRunAsync(@"
