@@ -239,11 +239,11 @@ namespace Activities.Desktop.Core
         }
 
         /// <summary>
-        /// Returns the offscreen flag as the result.
+        /// Returns the inverse of the offscreen flag as the result.
         /// </summary>
         public override bool Exist()
         {
-            return _element!.IsOffscreen;
+            return !_element!.IsOffscreen;
         }
 
         public override string GetText()
