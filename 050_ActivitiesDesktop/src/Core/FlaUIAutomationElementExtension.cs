@@ -45,10 +45,15 @@ namespace Activities.Desktop.Core
 
         /// <summary>
         /// /ControlType[@Name='..'] steps below the desktop down to the element (callers pass false or null;
-        /// the path is the same).
+        /// the path is the same). A name with an apostrophe is written as an XPath string literal that keeps it.
         /// </summary>
         public static string GetXPathToElement(this AutomationElement element, bool? fromDesktop = null)
-            => element.Parent is null ? string.Empty : element.Parent.GetXPathToElement(fromDesktop) + $"/{element.ControlType}[@Name='{element.Name}']";
+            => element.Parent is null ? string.Empty : element.Parent.GetXPathToElement(fromDesktop) + $"/{element.ControlType}[@Name={ToXPathLiteral(element.Name)}]";
+
+        private static string ToXPathLiteral(string value)
+            => value?.Contains('\'') != true ? $"'{value}'"
+                : !value.Contains('"') ? $"\"{value}\""
+                : "concat('" + value.Replace("'", "', \"'\", '") + "')";
     }
 
     internal static class LevenshtaineSearch
