@@ -12,10 +12,14 @@ namespace Activities.Desktop.Core
     {
         private static DesktopUIElementUIA3 Wrap(AutomationElement element) => element is null ? null : new DesktopUIElementUIA3(element);
 
+        /// <summary>
+        /// One automation object for all lookups: the returned elements keep using it, so it is never disposed.
+        /// </summary>
+        private static readonly Lazy<UIA3Automation> SharedAutomation = new(() => new UIA3Automation());
+
         private static T WithDesktop<T>(Func<UIA3Automation, T> function)
         {
-            using var automation = new UIA3Automation();
-            return function(automation);
+            return function(SharedAutomation.Value);
         }
 
         public override Task<DesktopUIElementUIA3> GetElementByCoordinatesAsync(int x, int y, CancellationToken cancellationToken = default)
