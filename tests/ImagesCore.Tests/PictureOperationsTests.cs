@@ -62,6 +62,22 @@ public class PictureOperationsTests
         Assert.Equal(Rectangle.Empty, sourcePicture.Find(targetPicture, 0.95));
     }
 
+    [Fact]
+    public void Find_SearchesAPictureMadeFromBytes()
+    {
+        var source = Noise(160, 120);
+        using (var g = Graphics.FromImage(source))
+        using (var target = Target())
+            g.DrawImage(target, 50, 40);
+        using var stream = new MemoryStream();
+        source.Save(stream, ImageFormat.Png);
+
+        using var sourcePicture = new Picture(stream.ToArray());
+        using var targetPicture = new Picture(Target());
+
+        Assert.Equal(new Rectangle(50, 40, 40, 30), sourcePicture.Find(targetPicture, 0.95));
+    }
+
     private static void DrawBarcode(Graphics g, ZXing.BarcodeFormat format, string text, int x, int y)
     {
         var pixels = new BarcodeWriterPixelData
