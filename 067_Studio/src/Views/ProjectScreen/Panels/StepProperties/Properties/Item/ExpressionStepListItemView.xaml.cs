@@ -52,15 +52,14 @@ public partial class ExpressionStepListItemView
             }
             else
             {
-                // IsReadOnly follows IsBeingEdited, so the editor accepts input only while the
-                // view model reports editing.
+                // IsReadOnly follows IsBeingEdited, so the editor accepts no input while the value
+                // is open in the full editor.
                 this.OneWayBind(ViewModel, vm => vm.IsBeingEdited, 
                     v => v.propertyValueEditor.CodeEditor.IsReadOnly)
                     .DisposeWith(d);
                 
-                // A left click on a read-only editor starts editing through EditProperty. Once
-                // IsBeingEdited flips and the editor becomes writable, clicks pass through
-                // normally.
+                // A left click on a read-only editor goes to EditProperty, which runs only while the
+                // value is not open in the full editor; a writable editor takes clicks normally.
                 propertyValueEditor.Events().PreviewMouseLeftButtonDown
                     .Where(_ => propertyValueEditor.CodeEditor.IsReadOnly)
                     .Select(_ => Unit.Default)
