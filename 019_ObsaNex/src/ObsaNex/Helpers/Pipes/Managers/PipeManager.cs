@@ -361,9 +361,8 @@ namespace ObsaNex.Helpers.Pipes.Managers
                 {
                     // ReconnectAsync gives a 100 s limit to each connection wait. Retries after a
                     // cancelled wait still follow the retry policy.
-                    using var timeoutTokenSource = new CancellationTokenSource();
                     _reconnecting = true;
-                    await ReconnectAsync(timeoutTokenSource.Token);
+                    await ReconnectAsync();
                     _reconnecting = false;
                 }
                 _reconnectSemaphore.Release();
