@@ -125,10 +125,6 @@ namespace Activities.Email
                         var part = (MimePart)item;
                         var filename = part.FileName;
                         filename = RenameFileName(filename);
-                        // A part with no usable file name gets a random GUID name, as attached
-                        // messages do.
-                        if (string.IsNullOrEmpty(filename))
-                            filename = Guid.NewGuid().ToString();
 
                         var path = System.IO.Path.Combine(Folder, filename);
                         if (File.Exists(path))
@@ -156,9 +152,6 @@ namespace Activities.Email
                 var buffer = new byte[attach.ContentStream.Length];
                 attach.ContentStream.Read(buffer, 0, (int)attach.ContentStream.Length);
                 var name = RenameFileName(attach.Name);
-                // An attachment with no usable name gets a random GUID name, as in option 0.
-                if (string.IsNullOrEmpty(name))
-                    name = Guid.NewGuid().ToString();
                 var path = System.IO.Path.Combine(Folder, name);
                 if (File.Exists(path))
                 {
@@ -188,13 +181,14 @@ namespace Activities.Email
         private String RenameFileName(String fileName)
         {
             // Invalid characters are deleted, not replaced. For example, "a:b?.txt" becomes
-            // "ab.txt" on Windows.
+            // "ab.txt" on Windows. A name with nothing usable left gets a random GUID name, as
+            // attached messages do.
             StringBuilder sb = new StringBuilder(fileName);
             foreach (var item in System.IO.Path.GetInvalidFileNameChars())
             {
                 sb.Replace(item.ToString(), null);
             }
-            return sb.ToString();
+            return sb.Length > 0 ? sb.ToString() : Guid.NewGuid().ToString();
         }
     }
 }
