@@ -10,8 +10,6 @@ namespace Activities.Desktop.Core
     [DataContract]
     public sealed class DesktopElementNativeHandleIdentifier : ISerializableIdentifier<DesktopUIElementUIA3>
     {
-        private static readonly Lazy<UIA3Automation> SharedAutomation = new Lazy<UIA3Automation>(() => new UIA3Automation());
-
         public DesktopElementNativeHandleIdentifier()
         {
         }
@@ -31,7 +29,7 @@ namespace Activities.Desktop.Core
             if (Handle == IntPtr.Zero)
                 throw new InvalidOperationException($"{nameof(Handle)} cannot be null.");
 
-            var automation = SharedAutomation.Value;
+            var automation = WindowsDesktopProvider.SharedAutomation.Value;
             var element = automation.FromHandle(Handle);
             return new DesktopUIElementUIA3(element);
         }

@@ -13,9 +13,10 @@ namespace Activities.Desktop.Core
         private static DesktopUIElementUIA3 Wrap(AutomationElement element) => element is null ? null : new DesktopUIElementUIA3(element);
 
         /// <summary>
-        /// One automation object for all lookups: the returned elements keep using it, so it is never disposed.
+        /// One automation object for all lookups, here and in DesktopElementNativeHandleIdentifier: the returned
+        /// elements keep using it, so it is never disposed.
         /// </summary>
-        private static readonly Lazy<UIA3Automation> SharedAutomation = new(() => new UIA3Automation());
+        internal static readonly Lazy<UIA3Automation> SharedAutomation = new(() => new UIA3Automation());
 
         private static T WithDesktop<T>(Func<UIA3Automation, T> function)
         {
