@@ -93,9 +93,8 @@ internal sealed class JsonRpcElementSelector : IElementSelector, IDisposable
             return;
         }
 
-        // Disposing cancels the client tasks and completes the channel, as Stop does.
-        _clientCancellationTokenSource?.Cancel();
-        _channel?.Writer.TryComplete();
+        // Disposing cancels the client tasks and completes the channel through Stop.
+        Stop();
         _clientCancellationTokenSource?.Dispose();
         _disposed = true;
     }
