@@ -32,11 +32,11 @@ public sealed class IconButton : System.Windows.Controls.Primitives.ToggleButton
         "MouseOverBackground", typeof(Brush), typeof(IconButton), new UIPropertyMetadata(null));
 
     /// <summary>
-    /// The null default is converted to a default CornerRadius by the property system, which gives
+    /// The default is a CornerRadius of zero, which gives
     /// zero radius on every corner.
     /// </summary>
     public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(
-        "CornerRadius", typeof(CornerRadius), typeof(IconButton), new UIPropertyMetadata(null));
+        "CornerRadius", typeof(CornerRadius), typeof(IconButton), new UIPropertyMetadata(new CornerRadius(0)));
 
     public static readonly DependencyProperty IconPathStyleProperty = DependencyProperty.Register(
         "IconPathStyle", typeof(Style), typeof(IconButton), new UIPropertyMetadata(null));
