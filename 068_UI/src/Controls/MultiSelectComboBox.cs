@@ -145,10 +145,11 @@ public class MultiSelectComboBox : ItemsControl
     {
         if (_dropDownListBox is null)
         {
+            IsAnyItemSelected = SelectedItems.Any();
             return;
         }
 
-        // Only Add and Remove are mirrored. The Contains checks elsewhere keep the list box from
+        // Add, Remove and Reset are mirrored. The Contains checks elsewhere keep the list box from
         // getting duplicates when it raises its own change.
         if (e.Action == NotifyCollectionChangedAction.Add && e.NewItems != null)
         {
@@ -163,6 +164,11 @@ public class MultiSelectComboBox : ItemsControl
             {
                 _dropDownListBox.SelectedItems.Remove(oldItem);
             }
+        }
+
+        if (e.Action == NotifyCollectionChangedAction.Reset)
+        {
+            _dropDownListBox.SelectedItems.Clear();
         }
 
         // Updated after every change, including Reset, so it reads false once the collection is
