@@ -52,16 +52,18 @@ public class PopUpNotTopMost : Popup
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
-        // Handlers are attached only once per instance. Later loads keep the ones from the first
-        // load.
+        // Handlers are attached once per load. Unloading detaches them and the next load attaches
+        // them again.
         if (_isLoaded)
         {
-            // Unloading then re-loading the popup will not update the _currentTopMost
+            // A second Loaded with no Unloaded between attaches nothing more
             return;
         }
 
         _isLoaded = true;
 
+        _verticalOffsetPropertyDescriptor.RemoveValueChanged(this, VerticalOffsetPropertyChanged);
+        _verticalOffsetPropertyDescriptor.AddValueChanged(this, VerticalOffsetPropertyChanged);
         Child?.AddHandler(PreviewMouseLeftButtonDownEvent, _childPreviewMouseLeftButtonDownHandler, true);
 
         _parentWindow = Window.GetWindow(this);
@@ -87,6 +89,7 @@ public class PopUpNotTopMost : Popup
 
     private void OnUnLoaded(object sender, RoutedEventArgs e) // Memory leak prevent
     {
+        _isLoaded = false;
         Child?.RemoveHandler(PreviewMouseLeftButtonDownEvent, _childPreviewMouseLeftButtonDownHandler);
         _verticalOffsetPropertyDescriptor.RemoveValueChanged(this, VerticalOffsetPropertyChanged);
 
@@ -165,6 +168,7 @@ public class PopUpNotTopMost : Popup
 
     protected override void OnOpened(EventArgs e)
     {
+        base.OnOpened(e);
         _currentTopMost = null;
         SetTopmostState(IsTopmost);
         
@@ -228,7 +232,7 @@ public class PopUpNotTopMost : Popup
             return;
         }
         
-        Placement = PlacementMode.Bottom;
+        Placement = PlacementMode.Relative;
         double verticalOffset;
         bool forceBottomHalf = false;
         
@@ -241,7 +245,7 @@ public class PopUpNotTopMost : Popup
         // Updated DPI according to monitor on which current PlacementTarget is located
         DpiScale changedDPI = VisualTreeHelper.GetDpi(PlacementTarget);
         
-        // Current monitor height
+        // Bottom edge of the current monitor in screen coordinates
         double clientScreenHeight = GetCurrentScreenHeight();
 
         // If target is partially visible then set vertical offset to display popup box on the visible area
@@ -289,7 +293,7 @@ public class PopUpNotTopMost : Popup
     }
 
     /// <summary>
-    /// Returns desktop active screen height. If there are 2 monitors with different resolution, the taller one is current.
+    /// Returns the bottom edge, in screen coordinates, of the desktop active screen. If there are 2 monitors with different resolution, the taller one is current.
     /// Using SystemParameters.WorkArea.Height is not recommended, as it returns height of the primary screen
     /// </summary>
     /// <returns></returns>
@@ -297,7 +301,7 @@ public class PopUpNotTopMost : Popup
     {
         double screenHeight = 0;
         
-        // Uses the monitor nearest to the popup's window. If the lookup fails, the height is 0,
+        // Uses the monitor nearest to the popup's window. If the lookup fails, the bottom edge is 0,
         // and the check in AlignPopup then treats the popup as not fitting below.
         HMONITOR monitorFromWindow = WM.MonitorFromWindow((HWND)((HwndSource)PresentationSource.FromVisual(this)).Handle, MONITOR_FROM_FLAGS.MONITOR_DEFAULTTONEAREST);
         if (monitorFromWindow != IntPtr.Zero)
@@ -306,8 +310,8 @@ public class PopUpNotTopMost : Popup
             MONITORINFO mInfo = new MONITORINFO { cbSize = (uint)Marshal.SizeOf(typeof(MONITORINFO)) };
             if (WM.GetMonitorInfo(monitorFromWindow, ref mInfo))
             {
-                // This is the full monitor height, including any taskbar area.
-                screenHeight = mInfo.rcMonitor.bottom - mInfo.rcMonitor.top;
+                // This is the bottom of the full monitor area, including any taskbar area.
+                screenHeight = mInfo.rcMonitor.bottom;
             }
         }
 
