@@ -110,6 +110,7 @@ namespace UI.Controls
         private PasswordBox? _contentPasswordBox;
         private RaldeVoButton? _clearTextButton;
         private Border? _rootBorder;
+        private bool _isReplayingRootBorderMouseDown;
 
         public override void OnApplyTemplate()
         {
@@ -209,8 +210,21 @@ namespace UI.Controls
         {
             // A mouse press on the border is replayed on both inner editors, so a click on the
             // padding around an editor still reaches it.
-            _contentTextBox?.RaiseEvent(e);
-            _contentPasswordBox?.RaiseEvent(e);
+            if (_isReplayingRootBorderMouseDown)
+            {
+                return;
+            }
+
+            _isReplayingRootBorderMouseDown = true;
+            try
+            {
+                _contentTextBox?.RaiseEvent(e);
+                _contentPasswordBox?.RaiseEvent(e);
+            }
+            finally
+            {
+                _isReplayingRootBorderMouseDown = false;
+            }
         }
 
         private void HandleRootBorderIsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e)
