@@ -18,7 +18,7 @@ namespace UI.Controls
     public sealed class ScriptToolbarButtonsPresenter : Panel
     {
         public static readonly DependencyProperty SeparatorBackgroundProperty =
-            DependencyProperty.Register(nameof(SeparatorBackground), typeof(Brush), typeof(ScriptToolbarButton), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register(nameof(SeparatorBackground), typeof(Brush), typeof(ScriptToolbarButtonsPresenter), new FrameworkPropertyMetadata(null));
 
         /// <summary>
         /// One animation instance is reused for every fade; its Duration and To are rewritten just
