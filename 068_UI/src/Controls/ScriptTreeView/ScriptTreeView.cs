@@ -196,7 +196,8 @@ public sealed class ScriptTreeView : MultiSelectTreeView
                     // The change can arrive after the dependency has left the current collection.
                     // It is then ignored so no arrow is recreated. An empty source keeps the
                     // existing arrow unchanged.
-                    if (!x.Item2.Contains(goToDependency)
+                    if (x.Item2 is null
+                        || !x.Item2.Contains(goToDependency)
                         || string.IsNullOrEmpty(value))
                     {
                         return;
