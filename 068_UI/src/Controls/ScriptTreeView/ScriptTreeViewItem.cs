@@ -323,6 +323,7 @@ public sealed class ScriptTreeViewItem : MultiSelectTreeViewItem
         MouseMove += HandleMouseMove;
         MouseLeave += HandleMouseLeave;
         _itemsSourceDP.AddValueChanged(this, HandleItemsSourcePropertyChanged);
+        HandleItemsSourcePropertyChanged(this, EventArgs.Empty);
         _headerDP.AddValueChanged(this, HandleHeaderPropertyChanged);
 
         // Viewport width and zoom are observed only when the tree has a scroll panel;
@@ -638,7 +639,7 @@ public sealed class ScriptTreeViewItem : MultiSelectTreeViewItem
         // HandleItemsSourceCollectionChanged only sees later additions.
         if (ItemsSource is not null)
         {
-            foreach (object item in ItemsSource)
+            foreach (object item in ItemsSource.Cast<object>().ToList())
             {
                 await AddTreeItemToStoreAsync(item);
             }
