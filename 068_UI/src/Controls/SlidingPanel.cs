@@ -183,7 +183,7 @@ public sealed class SlidingPanel : ContentControl
 
         _opacityAnimation.Completed -= OpacityAnimation_Completed;
 
-        _root.IsHitTestVisible = false;
+        _root.IsHitTestVisible = IsShowed;
     }
 
     private void SetContentBorderX(double x)
