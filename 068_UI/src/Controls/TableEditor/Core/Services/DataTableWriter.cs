@@ -147,14 +147,14 @@ namespace UI.Controls.TableEditor.Core.Services
             }
             catch
             {
-                // On a conversion failure the old column is dropped anyway and the new column
-                // keeps only the values copied so far.
-                dataTable.Columns.Remove(columnName);
-                if (newColumn != null)
+                // On a conversion failure the partly filled new column is discarded while the
+                // original column and its values are kept.
+                if (newColumn != null && newColumn.Table != null && originalColumn.Table != null)
                 {
-                    newColumn!.ColumnName = columnName;
-                    newColumn!.SetOrdinal(columnIndex);
+                    dataTable.Columns.Remove(newColumn);
                 }
+
+                throw;
             }
         }
 
