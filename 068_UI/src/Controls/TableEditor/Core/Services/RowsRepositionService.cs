@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UI.Controls.TableEditor.Core.Models;
 
@@ -24,9 +25,11 @@ internal sealed class RowsRepositionService
             return;
         }
 
-        for (var index = 0; index < rows.Count; index++)
+        var rowsByDistance = rows.OrderBy(row => Math.Abs(row.Index - draggableRow.Index)).ToList();
+
+        for (var index = 0; index < rowsByDistance.Count; index++)
         {
-            var row = rows[index];
+            var row = rowsByDistance[index];
             if (row == draggableRow || row.IsEmpty)
             {
                 continue;
