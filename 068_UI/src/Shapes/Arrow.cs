@@ -514,7 +514,7 @@ namespace UI.Shapes
 				// Even indices are the line segments. Line i pairs with the corner at point i/2 +
 				// 1 and with the arc at i + 1. For 4 points, i = 0 and 2 handle corners at points
 				// 1 and 2.
-				for (int i = 0; i < Points.Count - 1; i += 2)
+				for (int i = 0; i < 2 * Points.Count - 4; i += 2)
 				{
 					if (i == 0)
 					{
