@@ -48,9 +48,18 @@ public partial class StudioWindowStyle
             }
         }
 
-        // Both handlers are attached before they can fire, and arrangeRequired keeps LayoutUpdated
-        // from moving anything until SourceInitialized has run.
-        window.SourceInitialized += OnSourceInitialized;
+        // If the native window already exists, the source initialization step runs at once;
+        // otherwise it waits for SourceInitialized. arrangeRequired keeps LayoutUpdated
+        // from moving anything until that step has run.
+        if (PresentationSource.FromVisual(window) != null)
+        {
+            OnSourceInitialized(window, EventArgs.Empty);
+        }
+        else
+        {
+            window.SourceInitialized += OnSourceInitialized;
+        }
+
         window.LayoutUpdated += OnLayoutUpdated;
     }
     #endregion
