@@ -134,6 +134,10 @@ namespace UI.Flowchart.Services.StepNodes
                 if (selectedNode != _node)
                     yield return selectedNode;
 
+                // A node nested inside another selected node has its children yielded by that node.
+                if (selectedNodes.Any(o => o != selectedNode && o.EnumerateNestedChildItems().Contains(selectedNode)))
+                    continue;
+
                 var nestedChildItems = selectedNode.EnumerateNestedChildItems();
                 foreach (var nestedChild in nestedChildItems)
                 {
