@@ -109,9 +109,9 @@ public sealed class ArrowConnectorViewModel : ConnectorViewModel
             return;
         }
 
-        RectangleBounds preBoundsCopy = new(CenterPosOnCanvas.X, CenterPosOnCanvas.Y);
+        RectangleBounds preBoundsCopy = GetBounds();
         CenterPosOnCanvas = _repositionService.CenterPosOnCanvas;
-        RectangleBounds postBoundsCopy = new(CenterPosOnCanvas.X, CenterPosOnCanvas.Y);
+        RectangleBounds postBoundsCopy = GetBounds();
 
         RaiseBoundsChanged(new BoundsChangedEventArgs(preBoundsCopy, postBoundsCopy));
     }
