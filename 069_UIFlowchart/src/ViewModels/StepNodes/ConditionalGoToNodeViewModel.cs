@@ -18,7 +18,7 @@ public sealed class ConditionalGoToNodeViewModel : SingleNodeViewModel
 
 	internal override NodeConnectorViewModel GetDefaultOutputConnector()
 	{
-		return base.LeftMiddleNodeConnector;
+		return base.BottomMiddleNodeConnector;
 	}
 
 	private protected override INodeArrowsGenerator InitArrowsGenerator()
