@@ -90,8 +90,9 @@ namespace UI.Flowchart.ViewModels.StepNodes
             // stack handlers.
             this.WhenActivated(d =>
             {
-                // The list is not cleared between activations, so each activation adds to the
-                // modifiers already in it.
+                // The list is cleared on each activation, so it holds only the modifiers created
+                // here.
+                _scriptModifiers.Clear();
                 CreateScriptModifiers(_scriptModifiers);
                 _positionSynchronizationService.Activate(d);
                 _nodeDragService.Activate(d);
