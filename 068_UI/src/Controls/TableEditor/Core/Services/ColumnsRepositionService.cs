@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UI.Controls.TableEditor.Core.Models;
 
@@ -22,9 +23,11 @@ namespace UI.Controls.TableEditor.Core.Services
                 return;
             }
 
-            for (var i = 0; i < columns.Count; i++)
+            var columnsByDistance = columns.OrderBy(column => Math.Abs(column.Index - draggableColumn.Index)).ToList();
+
+            for (var i = 0; i < columnsByDistance.Count; i++)
             {
-                var currentColumn = columns[i];
+                var currentColumn = columnsByDistance[i];
                 if (currentColumn == draggableColumn)
                 {
                     continue;
