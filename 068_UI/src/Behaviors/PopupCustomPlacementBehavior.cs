@@ -17,7 +17,7 @@ namespace UI.Behaviors
           DependencyProperty.Register(
             nameof(PopupCustomPlacement),
             typeof(PopupCustomPlacement),
-            typeof(RepositionBehavior),
+            typeof(PopupCustomPlacementBehavior),
             new PropertyMetadata(PopupCustomPlacement.BottomRight));
 
         public PopupCustomPlacementBehavior()

@@ -12,13 +12,10 @@ namespace UI.Controls;
 
 public sealed class ScriptToolbarSeparator : Control
 {
-    /// <summary>
-    /// The owner type passed here is ScriptToolbarButton, not this class.
-    /// </summary>
     public static readonly DependencyProperty MinXOffsetProperty = DependencyProperty.Register(
         nameof(MinXOffset),
         typeof(double),
-        typeof(ScriptToolbarButton),
+        typeof(ScriptToolbarSeparator),
         new FrameworkPropertyMetadata(double.NegativeInfinity));
 
 
