@@ -220,7 +220,8 @@ public sealed class ScriptTreeView : MultiSelectTreeView
                     var goToDependency = x.Item1.Sender;
                     var value = x.Item1.Value;
 
-                    if (!x.Item2.Contains(goToDependency))
+                    if (x.Item2 is null
+                        || !x.Item2.Contains(goToDependency))
                     {
                         return;
                     }
