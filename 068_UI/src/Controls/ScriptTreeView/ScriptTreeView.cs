@@ -448,7 +448,7 @@ public sealed class ScriptTreeView : MultiSelectTreeView
             // Items are awaited one by one, so the store fills in ItemsSource order. The arrow
             // visibility and executing-step updates below wait until every top-level item has been
             // tried.
-            foreach (var item in ItemsSource)
+            foreach (var item in ItemsSource.Cast<object>().ToList())
             {
                 await AddTreeItemToStoreAsync(item);
             }
