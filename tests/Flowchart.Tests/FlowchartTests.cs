@@ -147,9 +147,30 @@ public class FlowchartTests
     });
 
     [Fact]
+    public void DraggingSelectedLoopWithSelectedInnerLoop_MovesInnerBodyOnce() => UiThread.Run(async () =>
+    {
+        var script = new ScriptBuilder().While(false).Do(b => b.While(false).Do(c => c.Sleep(1))).Build();
+        var (_, root) = await OpenAsync(script);
+        var outer = Assert.IsType<ContainerNodeViewModel>(root.ChildNodes[1]);
+        var inner = Assert.IsType<ContainerNodeViewModel>(Assert.Single(outer.ChildNodes));
+        var body = Assert.Single(inner.ChildNodes);
+        var (innerX, bodyX) = (inner.X, body.X);
+
+        // Both loops selected, the outer one dragged 40 to the right: the inner body keeps its place in its loop.
+        outer.Select();
+        inner.Select();
+        outer.IsDragging = true;
+        outer.SetPosition(outer.X + 40, outer.Y);
+        outer.IsDragging = false;
+
+        Assert.Equal(innerX + 40, inner.X);
+        Assert.Equal(bodyX + 40, body.X);
+    });
+
+    [Fact]
     public void GoToArrow_IsRoutedAroundNodes() => UiThread.Run(async () =>
     {
-        var script = new ScriptBuilder().Sleep(1).Sleep(2).WithStep<ConditionalGoTo>().Build();
+        var script = new ScriptBuilder().Sleep(1).Sleep(2).WithStep<ConditionalGoTo>().Sleep(3).Build();
         var target = script.Logic.Childs[0];
         ((ExecutableStep)script.Logic.Childs[2]).InPropertyValues.First(p => p.Property.IsGoToTargetSelector).SetValue(target.Id, false);
         var (flowchart, root) = await OpenAsync(script);
@@ -158,6 +179,9 @@ public class FlowchartTests
         var arrow = flowchart.Items.OfType<ArrowViewModel>().Single(a => a.SourceNodeConnector is GoToConditionTrueConnectorViewModel);
         Assert.Same(goTo, arrow.SourceNodeConnector.ParentNode);
         Assert.Same(root.ChildNodes[1], arrow.EndArrowConnector.AttachedNode);
+        // Its ordinary exit leads on to the next step.
+        Assert.Contains(flowchart.Items.OfType<ArrowViewModel>(), a =>
+            a.SourceNodeConnector == goTo.BottomMiddleNodeConnector && a.EndArrowConnector.AttachedNode == root.ChildNodes[4]);
 
         // The route goes back up beside the nodes: straight segments, and no bend inside a node.
         var path = arrow.Path;
