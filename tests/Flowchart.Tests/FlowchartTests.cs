@@ -190,5 +190,12 @@ public class FlowchartTests
             Assert.True(path[i].X == path[i - 1].X || path[i].Y == path[i - 1].Y, string.Join(" ", path));
         foreach (var bend in path.Skip(1).Take(path.Count - 2))
             Assert.DoesNotContain(root.ChildNodes.Skip(1), n => n.X < bend.X && bend.X < n.X + n.Width && n.Y < bend.Y && bend.Y < n.Y + n.Height);
+
+        // The jump arrow's end dragged onto another node, as 068's ArrowConnector drives it, retargets the jump.
+        var other = root.ChildNodes[2];
+        arrow.EndArrowConnector.IsDragging = true;
+        await arrow.EndArrowConnector.MoveOnDragCommand.Execute(new Vector2(other.X + other.Width / 2, other.Y + other.Height / 2));
+        arrow.EndArrowConnector.IsDragging = false;
+        Assert.Equal(other.Step.Id, goTo.Step.GoToTargetId);
     });
 }
