@@ -135,7 +135,7 @@ namespace UI.Flowchart.Services.StepNodes
                     yield return selectedNode;
 
                 // A node nested inside another selected node has its children yielded by that node.
-                if (selectedNodes.Any(o => o != selectedNode && o.EnumerateNestedChildItems().Contains(selectedNode)))
+                if (selectedNode.EnumerateParents(false).Any(selectedNodes.Contains))
                     continue;
 
                 var nestedChildItems = selectedNode.EnumerateNestedChildItems();
