@@ -22,9 +22,9 @@ namespace Activities.Web.Core.CoreBrowsers
         /// </summary>
         public override Process RunCoreBrowser(string launchArguments, string incognitoArg)
         {
-            var launchInfo1 = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
-            var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
-            var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
+            var launchInfo = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
+            var jsonLaunchInfo = JsonSerializer.Serialize(launchInfo);
+            var base64JsonLaunchInfo = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo));
 
             // The private flag is appended when the caller's arguments are null or lack it.
             if (incognitoArg != null && (launchArguments == null || !launchArguments.Contains(incognitoArg)))
@@ -43,7 +43,7 @@ namespace Activities.Web.Core.CoreBrowsers
 
             // The JSON launch info travels Base64-encoded after a '#' on the spinner argument, so
             // quotes and spaces in it cannot split the command line.
-            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo1}";
+            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo}";
             return ProcessHelper.Start(ProcessName, launchArguments);
         }
         public override void CloseBrowser()

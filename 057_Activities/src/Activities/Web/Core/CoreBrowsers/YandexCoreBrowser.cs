@@ -24,9 +24,9 @@ namespace Activities.Web.Core.CoreBrowsers
         /// </summary>
         public override Process RunCoreBrowser(string launchArguments, string incognitoArg)
         {
-            var launchInfo1 = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
-            var jsonLaunchInfo1 = JsonSerializer.Serialize(launchInfo1);
-            var base64JsonLaunchInfo1 = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo1));
+            var launchInfo = new LaunchInfo(launchArguments, webHostMessageService.GetInstanceId());
+            var jsonLaunchInfo = JsonSerializer.Serialize(launchInfo);
+            var base64JsonLaunchInfo = Convert.ToBase64String(Encoding.UTF8.GetBytes(jsonLaunchInfo));
 
             // Incognito is appended to arguments that lack it, including null arguments.
             if (incognitoArg != null && (launchArguments == null || !launchArguments.Contains(incognitoArg)))
@@ -44,7 +44,7 @@ namespace Activities.Web.Core.CoreBrowsers
 
             // The Base64 JSON after '#' keeps spaces and quotes in the launch info from breaking
             // the argument list.
-            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo1}";
+            launchArguments = $"{launchArguments} {webHostMessageService.DefaultSpinner}#{base64JsonLaunchInfo}";
             return ProcessHelper.Start(ProcessName, launchArguments);
         }
         public override void CloseBrowser()
