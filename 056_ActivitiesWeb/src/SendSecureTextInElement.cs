@@ -26,10 +26,10 @@ namespace Activities.Web
         {
             // NetworkCredential converts the SecureString into an ordinary managed string, so the
             // secret is held in plain form for the rest of the call.
-            var _string = new System.Net.NetworkCredential(string.Empty, Keys).Password;
+            var plainKeys = new System.Net.NetworkCredential(string.Empty, Keys).Password;
             // The value check is never requested here, so the secret is not read back from the
             // page.
-            SendKeys(_string, optionID);
+            SendKeys(plainKeys, optionID);
         }
     }
 }
