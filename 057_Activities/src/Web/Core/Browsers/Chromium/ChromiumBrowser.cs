@@ -403,7 +403,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		// no-receiver error, so frames without a listening script do not block completion.
 		Func<JToken, bool> complete = (JToken c) => c["message"]["response"].ToString() != "complete";
 		Func<JToken, bool> fail_connect = (JToken c) => c["message"]["response"].ToString() != "Could not establish connection. Receiving end does not exist.";
-		JObject response2 = null;
+		JObject framesResponse = null;
 		while (!operationTimeout.Token.IsCancellationRequested && version != null)
 		{
 			try
@@ -412,7 +412,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 				// Each round gives the host a quarter of the total budget to wait, plus 1500 ms
 				// for the pipe round trip. For 15000 ms that is a 3750 ms wait and a 5250 ms
 				// request timeout.
-				response2 = SendWithResponse(new WaitAllFramesFunction(CurrentPipeName, TabId, timeoutMilliseconds / 4 + 1500)
+				framesResponse = SendWithResponse(new WaitAllFramesFunction(CurrentPipeName, TabId, timeoutMilliseconds / 4 + 1500)
 				{
 					WaitTimeout = timeoutMilliseconds / 4
 				});
@@ -425,7 +425,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			}
 			// Complete means no frame reply that has a "response" key failed both predicates. An
 			// empty list of children also counts as complete.
-			isComplete = response2["message"].Children().Where((JToken c) => c.ToObject<JObject>().ContainsKey("response")).FirstOrDefault((JToken y) => complete(y) && fail_connect(y)) == null;
+			isComplete = framesResponse["message"].Children().Where((JToken c) => c.ToObject<JObject>().ContainsKey("response")).FirstOrDefault((JToken y) => complete(y) && fail_connect(y)) == null;
 			if (isComplete)
 			{
 				break;
@@ -612,12 +612,12 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		}
 		else
 		{
-			string response2 = result.ToString();
+			string response = result.ToString();
 			// For a single-frame reply, -1 gives an empty list. Any other scalar is treated as an
 			// error text.
-			if (response2 != "-1")
+			if (response != "-1")
 			{
-				throw new Exception(response2);
+				throw new Exception(response);
 			}
 		}
 		return elements;
