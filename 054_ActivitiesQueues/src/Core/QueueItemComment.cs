@@ -55,9 +55,7 @@ namespace Activities.Queues.Core
                 return null;
             }
 
-            string result = string.Format(Resources.PrepearString_InvalidData_Info, MaxLength, Base64Value.Length);
-
-            return result;
+            return string.Format(Resources.PrepearString_InvalidData_Info, MaxLength, Base64Value.Length);
         }
 
         public static implicit operator QueueItemComment(string text)

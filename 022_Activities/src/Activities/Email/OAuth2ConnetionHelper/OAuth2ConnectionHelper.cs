@@ -43,9 +43,7 @@ namespace Activities.Email.OAuth2ConnetionHelper
             // Blocks the calling thread until the interactive sign-in finishes; a closed or
             // cancelled login surfaces here as an exception.
             var result = task.GetAwaiter().GetResult();
-            var oauth2 = new SaslMechanismOAuth2(result.Account.Username, result.AccessToken);
-
-            return oauth2;
+            return new SaslMechanismOAuth2(result.Account.Username, result.AccessToken);
         }
     }
 }
