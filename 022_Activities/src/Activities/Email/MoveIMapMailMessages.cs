@@ -207,13 +207,13 @@ namespace Activities.Email
 
             string messageID = $"<{message.MessageId}>";
             items = MessageSummaryItems.UniqueId | MessageSummaryItems.Headers;
-            IMessageSummary ms = (await folderFrom.FetchAsync(ides, items, token).ConfigureAwait(false))!.FirstOrDefault(x => x.Headers[HeaderId.MessageId] == messageID)!;
-            if (ms == null)
+            IMessageSummary messageSummary = (await folderFrom.FetchAsync(ides, items, token).ConfigureAwait(false))!.FirstOrDefault(x => x.Headers[HeaderId.MessageId] == messageID)!;
+            if (messageSummary == null)
             {
                 throw new ArgumentNullException($"Message {messageID} was null");
             }
 
-            _ = await folderFrom.MoveToAsync(ms.UniqueId, folderTo, token).ConfigureAwait(false);
+            _ = await folderFrom.MoveToAsync(messageSummary.UniqueId, folderTo, token).ConfigureAwait(false);
         }
     }
 }
