@@ -25,11 +25,11 @@ namespace Activities.HTTP.Core
         /// <summary>
         /// The part is always added under the form field "file"; only the file name varies.
         /// </summary>
-        public override void AddContent(HttpRequestMessage request, string сontenDataType)
+        public override void AddContent(HttpRequestMessage request, string contenDataType)
         {
             var multyPartContent = new MultipartFormDataContent();
             var byteContent = new ByteArrayContent(_data);
-            byteContent.Headers.ContentType = new MediaTypeHeaderValue(сontenDataType);
+            byteContent.Headers.ContentType = new MediaTypeHeaderValue(contenDataType);
 
             string name;
             if (string.IsNullOrEmpty(_fileName))

@@ -20,7 +20,7 @@ namespace Activities.HTTP.Core
             _data = datas;
         }
 
-        public override void AddContent(HttpRequestMessage request, string сontenDataType)
+        public override void AddContent(HttpRequestMessage request, string contenDataType)
         {
             var multyPartContent = new MultipartFormDataContent();
             // Counts and indexes the sequence on each pass, so the source is enumerated repeatedly
@@ -28,7 +28,7 @@ namespace Activities.HTTP.Core
             for (int i = 0; i < _data.Count(); i++)
             {
                 var byteContent = new ByteArrayContent(_data.ElementAt(i));
-                byteContent.Headers.ContentType = new MediaTypeHeaderValue(сontenDataType);
+                byteContent.Headers.ContentType = new MediaTypeHeaderValue(contenDataType);
 
                 // A missing, short or empty name list falls back to "file{i}" per index; with
                 // names ["a.txt"] and three arrays the parts are named a.txt, file1, file2.
