@@ -89,10 +89,10 @@ namespace Activities.Office.Outlook
                 {
                     foreach (NetOffice.OutlookApi.Attachment attachment in originalMessage.Attachments.Cast<NetOffice.OutlookApi.Attachment>().ToList())
                     {
-                        object isImage = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x37140003");
+                        object attachFlags = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x37140003");
                         // A missing or non-integer property value counts as "not 4", so that
                         // attachment is deleted too.
-                        if (!(isImage is int image && image == 4))
+                        if (!(attachFlags is int flags && flags == 4))
                             attachment.Delete();
                     }
                 }
