@@ -184,7 +184,7 @@ public abstract class ChromiumBrowserProviderBase : WebVisualProviderBase
 
     private string GetScreenShotBase64Unsafe(string xpath, BrowserType browserType)
     {
-        var jSfun = ScreenshotHelper.GetJsFunction(xpath);
-        return ScreenshotHelper.ChromiumGetElementScreenShotBase64(AttachToBrowser().ExecuteJSCode(jSfun), browserType);
+        var jsFunction = ScreenshotHelper.GetJsFunction(xpath);
+        return ScreenshotHelper.ChromiumGetElementScreenShotBase64(AttachToBrowser().ExecuteJSCode(jsFunction), browserType);
     }
 }
