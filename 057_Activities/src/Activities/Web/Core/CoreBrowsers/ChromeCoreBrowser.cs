@@ -273,9 +273,9 @@ public class ChromeCoreBrowser : CoreBrowser {
 
 				// The launch target is the host's DefaultSpinner followed by the encoded payload
 				// and then the arguments.
-				var fileName = $"{webHostMessageService.DefaultSpinner}#{base64Data} {launchArguments}";
+				var processArguments = $"{webHostMessageService.DefaultSpinner}#{base64Data} {launchArguments}";
 
-				return ProcessHelper.Start(ProcessName, fileName);
+				return ProcessHelper.Start(ProcessName, processArguments);
 		}
 
 
