@@ -215,8 +215,6 @@ public class ChromeCoreBrowser : CoreBrowser {
 
 
 		private async Task<global::Web.Core.WebElement> FindElementAsync ( string path, global::Web.Core.ElementSearchBy searchBy, int timeoutMilliseconds, CancellationToken ct ) {
-				global::Web.Core.WebElement result = null;
-
 				// The host wait is 1000 ms longer than the search itself, so the search can finish
 				// and reply before the wait expires; for example, a 3000 ms search gets a 4000 ms
 				// wait.
@@ -242,9 +240,7 @@ public class ChromeCoreBrowser : CoreBrowser {
 						elementId = -1;
 
 
-				result = elementId == -1 ? null : new ChromiumCoreElement(this, TabId, elementId, frameId);
-
-				return result;
+				return elementId == -1 ? null : new ChromiumCoreElement(this, TabId, elementId, frameId);
 		}
 
 
