@@ -96,7 +96,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			// With the feature flag on, this waits up to 15 s for the messaging host process to
 			// appear, checking every 100 ms. If it never appears, the loop just ends, and the pipe
 			// wait below decides the outcome.
-			if (((IFeatureManager<Features>)RpaFeatureManager.Default).IsEnabled(Features.Web_EnableWaitingLaunchChromiumHost))
+			if (RpaFeatureManager.Default.IsEnabled(Features.Web_EnableWaitingLaunchChromiumHost))
 			{
 				DateTime waitUntil = DateTime.Now.AddMilliseconds(15000.0);
 				while (DateTime.Now < waitUntil)
