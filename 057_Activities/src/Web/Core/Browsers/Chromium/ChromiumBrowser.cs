@@ -70,7 +70,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		}
 		// Asks every host pipe for its active tab. The result is keyed by pipe name, and an empty
 		// result means no browser host is connected.
-		Dictionary<string, JObject> activeTabInfos = SendWithResponseToAll(new GetActiveInfoFunction(defaultPipeName, 0, 15000));
+		Dictionary<string, JObject> activeTabInfos = SendWithResponseToAll(new GetActiveInfoFunction(defaultPipeName, 0, DefaultTimeout));
 		// An incognito launch always starts a new process, even when a host is already connected,
 		// so the new window is not opened in the existing normal session.
 		bool isIncognitoLaunch = launchArguments != null && incognitoArg != null && launchArguments.Contains(incognitoArg);
@@ -82,7 +82,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			{
 				// A new window is opened in the connected browser. If the reply cannot be read as
 				// a tab id, the tab id falls back to 0 instead of failing the attach.
-				TabId = int.Parse(SendWithResponse(new CreateWindowFunction(CurrentPipeName, 0, 15000))["tabId"].ToString());
+				TabId = int.Parse(SendWithResponse(new CreateWindowFunction(CurrentPipeName, 0, DefaultTimeout))["tabId"].ToString());
 			}
 			catch
 			{
@@ -129,7 +129,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			throw new Exception(string.Format(ChromiumResources.ChromiumBrowser_Error_HostIsNotAvaliable, BrowserName));
 		}
-		TabId = int.Parse(SendWithResponse(new GetActiveInfoFunction(CurrentPipeName, 0, 15000))["tabId"].ToString());
+		TabId = int.Parse(SendWithResponse(new GetActiveInfoFunction(CurrentPipeName, 0, DefaultTimeout))["tabId"].ToString());
 	}
 
 	/// <summary>
@@ -239,7 +239,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 	/// </summary>
 	protected static (int TabId, string PipeName) GetActiveTabId(string pipeName, string browserName)
 	{
-		Dictionary<string, JObject> values = SendWithResponseToAll(new GetActiveInfoFunction(pipeName, 0, 15000));
+		Dictionary<string, JObject> values = SendWithResponseToAll(new GetActiveInfoFunction(pipeName, 0, DefaultTimeout));
 		if (values.Count == 0)
 		{
 			throw new Exception(string.Format(ChromiumResources.ChromiumBrowser_Error_HostIsNotAvaliable, browserName));
@@ -258,7 +258,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		JToken result = SendWithResponse(new GetUrlFunction(CurrentPipeName, TabId, 15000))["message"];
+		JToken result = SendWithResponse(new GetUrlFunction(CurrentPipeName, TabId, DefaultTimeout))["message"];
 		if (result.HasValues)
 		{
 			return result["url"].ToString();
@@ -276,7 +276,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		string result = SendWithResponse(new NavigateFunction(CurrentPipeName, TabId, 15000)
+		string result = SendWithResponse(new NavigateFunction(CurrentPipeName, TabId, DefaultTimeout)
 		{
 			Url = url
 		})["message"].ToString();
@@ -318,7 +318,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		JObject response = SendWithResponse(new GoBackFunction(CurrentPipeName, TabId, 15000));
+		JObject response = SendWithResponse(new GoBackFunction(CurrentPipeName, TabId, DefaultTimeout));
 		CheckUrl(timeoutMilliseconds, response);
 	}
 
@@ -338,7 +338,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		string result = SendWithResponse(new RefreshPageFunction(CurrentPipeName, TabId, 15000))["message"].ToString();
+		string result = SendWithResponse(new RefreshPageFunction(CurrentPipeName, TabId, DefaultTimeout))["message"].ToString();
 		if (result == "complete")
 		{
 			WaitLoad(default(CancellationToken), timeoutMilliseconds);
@@ -447,7 +447,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			{
 				WaitForConnection(CurrentPipeName, timeout.Token);
 			}
-			string result = SendWithResponse(new CloseFunction(CurrentPipeName, TabId, 15000))["message"].ToString();
+			string result = SendWithResponse(new CloseFunction(CurrentPipeName, TabId, DefaultTimeout))["message"].ToString();
 			if (result != "complete")
 			{
 				throw new Exception(result);
@@ -472,7 +472,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		JToken message = SendWithResponse(new ExecuteJsCodeFunction(CurrentPipeName, TabId, 15000)
+		JToken message = SendWithResponse(new ExecuteJsCodeFunction(CurrentPipeName, TabId, DefaultTimeout)
 		{
 			FrameId = 0,
 			JsCode = jscode
@@ -493,7 +493,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		JToken message = SendWithResponse(new GetHtmlFunction(CurrentPipeName, TabId, 15000)
+		JToken message = SendWithResponse(new GetHtmlFunction(CurrentPipeName, TabId, DefaultTimeout)
 		{
 			FrameId = 0
 		})["message"];
@@ -511,7 +511,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		JToken message = SendWithResponse(new GetFramesHtmlFunction(CurrentPipeName, TabId, 15000)
+		JToken message = SendWithResponse(new GetFramesHtmlFunction(CurrentPipeName, TabId, DefaultTimeout)
 		{
 			FrameId = 0
 		})["message"];
@@ -630,7 +630,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
 		// The new tab becomes the one later requests address.
-		TabId = int.Parse(SendWithResponse(new CreateTabFunction(CurrentPipeName, TabId, 15000))["tabId"].ToString());
+		TabId = int.Parse(SendWithResponse(new CreateTabFunction(CurrentPipeName, TabId, DefaultTimeout))["tabId"].ToString());
 	}
 
 	public override void SwitchToTab(string tabTitle)
@@ -641,7 +641,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		}
 		// The lookup runs on the current pipe only. -1 means no tab with that title, and TabId is
 		// then left unchanged.
-		int result = int.Parse(SendWithResponse(new GetTabIdByTabHeaderFunction(CurrentPipeName, TabId, 15000)
+		int result = int.Parse(SendWithResponse(new GetTabIdByTabHeaderFunction(CurrentPipeName, TabId, DefaultTimeout)
 		{
 			TabHeader = tabTitle
 		})["message"].ToString());
@@ -658,7 +658,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			WaitForConnection(CurrentPipeName, timeout.Token);
 		}
-		return JToken.Parse(SendWithResponse(new TabGetActiveTabsFunction(CurrentPipeName, TabId, 15000))["message"].ToString()).Select((JToken tab) => tab.Value<string>("title")).ToArray();
+		return JToken.Parse(SendWithResponse(new TabGetActiveTabsFunction(CurrentPipeName, TabId, DefaultTimeout))["message"].ToString()).Select((JToken tab) => tab.Value<string>("title")).ToArray();
 	}
 
 	public override void CloseBrowser()

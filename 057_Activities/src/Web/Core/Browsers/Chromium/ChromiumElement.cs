@@ -86,7 +86,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementHighlightFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementHighlightFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId,
@@ -108,7 +108,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
 
-        var func = new ElementGetTextFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementGetTextFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId
@@ -136,7 +136,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementGetPropertyFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementGetPropertyFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId,
@@ -160,7 +160,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementSendKeysFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementSendKeysFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId,
@@ -183,7 +183,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementSelectOptionFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementSelectOptionFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId
@@ -207,7 +207,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementGetChildElementsFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementGetChildElementsFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId
@@ -253,7 +253,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementAllFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementAllFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             ElementId = _elementId,
             FrameId = _frameId
@@ -292,7 +292,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
         
-        var func = new ElementGetScreenPosition(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementGetScreenPosition(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             FrameId = _frameId,
             ElementId = _elementId
@@ -320,7 +320,7 @@ public sealed class ChromiumElement : WebElement, IIdentifiable<ChromiumElement>
             ChromiumMessagingClient.WaitForConnection(_browser.CurrentPipeName, cts.Token);
         }
 
-        var func = new ElementCustomFunction(_browser.CurrentPipeName, _tabId, 15000)
+        var func = new ElementCustomFunction(_browser.CurrentPipeName, _tabId, ChromiumMessagingClient.DefaultTimeout)
         {
             FrameId = _frameId,
             ElementId = _elementId,

@@ -84,7 +84,7 @@ namespace Web.Core.Browsers.Chromium
                 ChromiumMessagingClient.WaitForConnection(CurrentPipeName, cancellationTokenSource.Token);
             }
 
-            var response = ChromiumMessagingClient.SendWithResponse(new ExecuteJsCodeFunction(CurrentPipeName, TabId, 15000) { FrameId = 0, JsCode = jscode })["message"];
+            var response = ChromiumMessagingClient.SendWithResponse(new ExecuteJsCodeFunction(CurrentPipeName, TabId, ChromiumMessagingClient.DefaultTimeout) { FrameId = 0, JsCode = jscode })["message"];
             
             // A reply that names a frameId carries its payload under "response"; any other reply
             // is used as is.
