@@ -671,8 +671,7 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 		{
 			if (string.Equals(x.ProcessName, Path.GetFileNameWithoutExtension(ProcessName), StringComparison.InvariantCultureIgnoreCase))
 			{
-				int sessionId = x.SessionId;
-				return sessionId == session;
+				return x.SessionId == session;
 			}
 			return false;
 		}).ToList())
