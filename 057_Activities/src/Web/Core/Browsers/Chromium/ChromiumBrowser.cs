@@ -207,10 +207,10 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 			{
 				continue;
 			}
-			var jObject = value["message"];
-			string jtoken = jObject?.ToString();
+			var message = value["message"];
+			string messageText = message?.ToString();
 			// A missing or non-numeric message, or -1, means this pipe has no matching tab.
-			if (!int.TryParse(jtoken, out var tabId) || tabId == -1)
+			if (!int.TryParse(messageText, out var tabId) || tabId == -1)
 			{
 				continue;
 			}
