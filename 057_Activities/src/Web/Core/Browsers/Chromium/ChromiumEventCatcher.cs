@@ -58,7 +58,7 @@ public static class ChromiumEventCatcher
         {
             // One background loop per pipe; tasks are not kept, so their exceptions are never
             // observed here.
-            var task = Task.Run(() => Start(pipeName, ct), ct);
+            _ = Task.Run(() => Start(pipeName, ct), ct);
         }
     }
 
@@ -117,7 +117,7 @@ public static class ChromiumEventCatcher
     {
         foreach (var pipeName in new ChromiumPipesEnumerable(browserType))
         {
-            var task = Task.Run(() => Stop(pipeName));
+            _ = Task.Run(() => Stop(pipeName));
         }
     }
 
