@@ -177,7 +177,7 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
                 }
                 catch
                 {
-                    // DOTNET-21663 Grid component contain column number more then actual grid columns
+                    // Grid component contain column number more then actual grid columns
                     if (rowPos >= rowCount)
                     {
                         break;
