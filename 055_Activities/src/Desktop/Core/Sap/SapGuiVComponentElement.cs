@@ -22,7 +22,7 @@ namespace Activities.Desktop.Core.Sap
             _element = element ?? throw new ArgumentNullException(nameof(element));
         }
 
-        public override bool IsEnabled => ((ISapControlTarget)_element).Changeable;
+        public override bool IsEnabled => _element.Changeable;
 
         /// <summary>
         /// Only shells, status bars and frame windows expose a window handle. Any other component
@@ -36,17 +36,17 @@ namespace Activities.Desktop.Core.Sap
             _ => IntPtr.Zero
         };
 
-        public string Id => ((ISapControlTarget)_element).Id;
+        public string Id => _element.Id;
 
-        public override string Name => ((ISapControlTarget)_element).Name;
+        public override string Name => _element.Name;
 
-        public string Type => ((ISapControlTarget)_element).Type;
+        public string Type => _element.Type;
 
         public string SubType => (_element as GuiShell)?.SubType;
 
-        public string Text => ((ISapControlTarget)_element).Text;
+        public string Text => _element.Text;
 
-        public string Tooltip => ((ISapControlTarget)_element).Tooltip;
+        public string Tooltip => _element.Tooltip;
 
         public override void Click(MouseClickType clickType = MouseClickType.LeftClick, bool focusBeforeClick = true, int offsetX = 50, int offsetY = 50)
         {
@@ -80,12 +80,12 @@ namespace Activities.Desktop.Core.Sap
 
         public override void EnterText(string text)
         {
-            ((ISapControlTarget)_element).Text = text;
+            _element.Text = text;
         }
 
         public override void Focus()
         {
-            ((ISapControlTarget)_element).SetFocus();
+            _element.SetFocus();
         }
 
         public override List<UIElement> GetChildElements()
@@ -110,13 +110,13 @@ namespace Activities.Desktop.Core.Sap
         public override UIElement GetParent()
         {
             // The TryParse result is ignored, so the parent returned may be null.
-            TryParse(((ISapControlTarget)_element).Parent, out SapGuiElement element);
+            TryParse(_element.Parent, out SapGuiElement element);
             return element;
         }
 
         public override Rectangle GetRectangle()
         {
-            return new Rectangle(((ISapControlTarget)_element).ScreenLeft, ((ISapControlTarget)_element).ScreenTop, ((ISapControlTarget)_element).Width, ((ISapControlTarget)_element).Height);
+            return new Rectangle(_element.ScreenLeft, _element.ScreenTop, _element.Width, _element.Height);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace Activities.Desktop.Core.Sap
         {
             GuiCheckBox guiCheckBox => ((ISapCheckBoxTarget)guiCheckBox).Selected.ToString(),
             GuiRadioButton guiRadioButton => ((ISapRadioButtonTarget)guiRadioButton).Selected.ToString(),
-            _ => ((ISapControlTarget)_element).Text
+            _ => _element.Text
         };
 
         public override string GetXPathToElement()
@@ -139,9 +139,9 @@ namespace Activities.Desktop.Core.Sap
         {
             Task.Run(async () =>
             {
-                ((ISapControlTarget)_element).Visualize(true);
+                _element.Visualize(true);
                 await Task.Delay(milliseconds);
-                ((ISapControlTarget)_element).Visualize(false);
+                _element.Visualize(false);
             });
         }
 
