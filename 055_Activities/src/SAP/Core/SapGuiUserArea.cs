@@ -8,7 +8,7 @@ namespace Activities.SAP.Core
     /// property getters, throws NotImplementedException, so any call or property read on an
     /// instance fails at runtime.
     /// </summary>
-    internal class SapGuiUserArea : GuiVContainer, ISapVContainerTarget
+    internal class SapGuiUserArea : GuiVContainer
     {
         public void SetFocus()
         {

@@ -32,7 +32,7 @@ namespace Activities.Desktop.Core.Sap
         {
             GuiShell guiShell => new IntPtr(((ISapShell)guiShell).Handle),
             GuiStatusbar guiStatusbar => new IntPtr(((ISapStatusbarTarget)guiStatusbar).Handle),
-            GuiFrameWindow guiFrameWindow => new IntPtr(((ISapWindowTarget)guiFrameWindow).Handle),
+            GuiFrameWindow guiFrameWindow => new IntPtr(guiFrameWindow.Handle),
             _ => IntPtr.Zero
         };
 
@@ -73,7 +73,7 @@ namespace Activities.Desktop.Core.Sap
                     break;
 
                 case GuiTab guiTab when clickType == MouseClickType.LeftClick:
-                    ((ISapTabTarget)guiTab).Select();
+                    guiTab.Select();
                     break;
             }
         }
@@ -94,7 +94,7 @@ namespace Activities.Desktop.Core.Sap
 
             if (_element is GuiVContainer guiVContainer)
             {
-                foreach (var guiVComponent in ((ISapVContainerTarget)guiVContainer).Children)
+                foreach (var guiVComponent in guiVContainer.Children)
                 {
                     // Children that TryParse cannot map to a SapGuiElement are skipped.
                     if (TryParse(guiVComponent, out SapGuiElement element))
