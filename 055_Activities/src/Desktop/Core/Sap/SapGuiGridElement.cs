@@ -229,11 +229,11 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
         var list = new List<GuiShellToolbarButton>();
         for (int index = 0; index < ToolbarButtonCount; ++index)
         {
-            string sapId = _gridView.GetToolbarButtonTooltip(index);
+            string tooltip = _gridView.GetToolbarButtonTooltip(index);
 
-            if (!string.IsNullOrEmpty(sapId))
+            if (!string.IsNullOrEmpty(tooltip))
             {
-                list.Add(new GuiShellToolbarButton(sapId, _gridView.GetToolbarButtonId(index)));
+                list.Add(new GuiShellToolbarButton(tooltip, _gridView.GetToolbarButtonId(index)));
             }
         }
 
