@@ -192,8 +192,8 @@ public class SapGuiProvider : Win32VisualProviderBase<SapGuiElement>
 
                     // Reached with a ColumnName present, or with a key that names no node, which
                     // then breaks out here.
-                    var key1 = keyAttribute.Value?.Trim('\'');
-                    if (key1 == null || !treeView.HasNodeKey(key1))
+                    var nodeKey = keyAttribute.Value?.Trim('\'');
+                    if (nodeKey == null || !treeView.HasNodeKey(nodeKey))
                     {
                         break;
                     }
@@ -204,7 +204,7 @@ public class SapGuiProvider : Win32VisualProviderBase<SapGuiElement>
                         break;
                     }
 
-                    retElement = new SapGuiTreeCellElement(treeView, key1, columnName);
+                    retElement = new SapGuiTreeCellElement(treeView, nodeKey, columnName);
                     break;
                 }
             case GuiToolbar toolbar:
@@ -341,8 +341,8 @@ public class SapGuiProvider : Win32VisualProviderBase<SapGuiElement>
         // screen area and would give wrong hits.
         if (rootElement is GuiTab activeTab)
         {
-            var guiTabStrip1 = (GuiTabStrip)activeTab.Parent;
-            if (activeTab.Id == guiTabStrip1.SelectedTab.Id)
+            var parentTabStrip = (GuiTabStrip)activeTab.Parent;
+            if (activeTab.Id == parentTabStrip.SelectedTab.Id)
             {
                 var enumerator = activeTab.Children.GetEnumerator();
                 enumerator.MoveNext();
@@ -446,14 +446,14 @@ public class SapGuiProvider : Win32VisualProviderBase<SapGuiElement>
         try
         {
             var session = ActiveGuiSessionByCoordinate(x, y);
-            var ar = session.FindByPosition(x, y) as GuiCollection;
+            var positionResult = session.FindByPosition(x, y) as GuiCollection;
 
             // The first item of the position result is taken as the element id.
-            if (ar is not null &&
-                ar.Item(0) is string content &&
+            if (positionResult is not null &&
+                positionResult.Item(0) is string content &&
                 !string.IsNullOrEmpty(content))
             {
-                SapGuiElement.TryParse(session.FindById(ar.Item(0).ToString()), out var retElement);
+                SapGuiElement.TryParse(session.FindById(positionResult.Item(0).ToString()), out var retElement);
                 return retElement;
             }
 
