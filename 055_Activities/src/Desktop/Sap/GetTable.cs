@@ -56,14 +56,14 @@ namespace Activities.Desktop.Sap
                 else
                     GuiTableControl = guiTableControl;
             }
-            else if (element is SapGuiSimpleContainerElement guiTableControlSimpleContainer)
+            else if (element is SapGuiSimpleContainerElement simpleContainer)
             {
                 // A simple container can only be read into a DataTable. The two element outputs
                 // both throw for it.
                 if (optionID == 0)
                     throw new Exception(Resources.Exception_GuiVComponentToGuiGrid);
                 else if (optionID == 1)
-                    DataTable = guiTableControlSimpleContainer.GetTable();
+                    DataTable = simpleContainer.GetTable();
                 else
                     throw new Exception(Resources.Exception_GuiGridToGuiTableControl);
             }
