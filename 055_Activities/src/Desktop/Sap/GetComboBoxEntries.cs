@@ -52,8 +52,7 @@ namespace Activities.Desktop.Sap
 
                 // The entries are copied into a new list, so the output does not hold on to the
                 // element's own collection after disposal.
-                List<KeyValuePair<string, string>> entries = comboBoxElement.Entries.ToList();
-                Entries = entries;
+                Entries = comboBoxElement.Entries.ToList();
             }
             finally
             {
