@@ -22,7 +22,7 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
     /// list is also captured once.
     /// </summary>
     public SapGuiGridElement(GuiGridView gridView)
-        : base((GuiVComponent)gridView)
+        : base(gridView)
     {
         _gridView = gridView ?? throw new ArgumentNullException(nameof(gridView));
         Rows = ParseVisibleGridView();

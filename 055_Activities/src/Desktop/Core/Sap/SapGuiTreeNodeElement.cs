@@ -17,7 +17,7 @@ namespace Activities.Desktop.Core.Sap
         private readonly GuiTree _guiTree;
 
         public SapGuiTreeNodeElement(GuiTree guiTree, string key)
-            : base((GuiVComponent)guiTree)
+            : base(guiTree)
         {
             _guiTree = guiTree ?? throw new ArgumentNullException(nameof(guiTree));
 
