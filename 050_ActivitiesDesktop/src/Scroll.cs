@@ -44,15 +44,15 @@ namespace Activities.Desktop
             switch (VisualDesktopProvider)
             {
                 case VisualDesktopProvider.UIA3:
-                    var provider1 = new WindowsDesktopProvider();
-                    GetElement(provider1, XPath, TimeToSearchElement)
+                    var uia3Provider = new WindowsDesktopProvider();
+                    GetElement(uia3Provider, XPath, TimeToSearchElement)
                     .Scroll(ScrollDirection, ScrollPercentage);
                     break;
 
                 case VisualDesktopProvider.MSAA:
-                    var provider2 = new WindowsDesktopProviderMSAA();
+                    var msaaProvider = new WindowsDesktopProviderMSAA();
                     
-                    GetElement(provider2, XPath, TimeToSearchElement)
+                    GetElement(msaaProvider, XPath, TimeToSearchElement)
                     .Scroll(ScrollDirection, ScrollPercentage);
                     break;
             }
