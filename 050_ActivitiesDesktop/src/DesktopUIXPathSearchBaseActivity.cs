@@ -233,9 +233,7 @@ namespace Activities.Desktop
                 ? new CancellationTokenSource(timeout * DurationOfSecond)
                 : new CancellationTokenSource(DefautTimeout * DurationOfSecond);
 
-            var combinedToken = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken, cancellationTokenSource.Token).Token;
-
-            return combinedToken;
+            return CancellationTokenSource.CreateLinkedTokenSource(CancellationToken, cancellationTokenSource.Token).Token;
         }
 
         /// <summary>
