@@ -418,13 +418,10 @@ namespace Activities.Desktop.Core
             // native window.
             if (_element!.NativeWindowHandle != IntPtr.Zero)
             {
-                var handle = _element.NativeWindowHandle;
-                return new DesktopElementNativeHandleIdentifierMSAA { Handle = handle };
+                return new DesktopElementNativeHandleIdentifierMSAA { Handle = _element.NativeWindowHandle };
             }
 
-            var xPath = _element.GetXPathToElement();
-
-            return new DesktopElementXPathIdentifierMSAA { XPath = xPath };
+            return new DesktopElementXPathIdentifierMSAA { XPath = _element.GetXPathToElement() };
         }
 
         protected override string? GetPropertyValue(string propertyName)

@@ -411,12 +411,10 @@ namespace Activities.Desktop.Core
         {
             if (_element.Properties.NativeWindowHandle.IsSupported)
             {
-                var handle = _element.Properties.NativeWindowHandle.Value;
-                return new DesktopElementNativeHandleIdentifier { Handle = handle };
+                return new DesktopElementNativeHandleIdentifier { Handle = _element.Properties.NativeWindowHandle.Value };
             }
 
-            var xPath = _element.GetXPathToElement(false);
-            return new DesktopElementXPathIdentifier { XPath = xPath };
+            return new DesktopElementXPathIdentifier { XPath = _element.GetXPathToElement(false) };
         }
 
         protected override string GetPropertyValue(string propertyName) => _element.GetElementAttributeByName(propertyName)?.Value;
