@@ -212,9 +212,7 @@ namespace Activities.Desktop
 
             bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
             using var decoded = new Bitmap(ms);
-            bitmap = new Bitmap(decoded);
-
-            return bitmap;
+            return new Bitmap(decoded);
         }
 
         /// <summary>
