@@ -360,13 +360,13 @@ namespace Activities.Desktop
             // The KeyToPress value is cast directly to the emulator key code, so its numeric
             // values must match EmulatedKeyCode.
             if (KeyToPress != KeyToPress.None)
-                KeyboardEmulator.ReleaseKey((EmulatedKeyCode)(ushort)KeyToPress);
+                KeyboardEmulator.ReleaseKey((EmulatedKeyCode)KeyToPress);
         }
 
         private void HoldKey()
         {
             if (KeyToPress != KeyToPress.None)
-                KeyboardEmulator.HoldKey((EmulatedKeyCode)(ushort)KeyToPress);
+                KeyboardEmulator.HoldKey((EmulatedKeyCode)KeyToPress);
         }
     }
 }
