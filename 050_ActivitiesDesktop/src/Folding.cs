@@ -76,9 +76,9 @@ namespace Activities.Desktop
                     }
                     break;
                 case VisualDesktopProvider.MSAA:
-                    var am = new MSAAAutomation();
-                    var d = am.GetDesktop();
-                    var element = new WindowsDesktopProviderMSAA().FindTargetWindow(d, Element);
+                    var automation = new MSAAAutomation();
+                    var desktopElement = automation.GetDesktop();
+                    var element = new WindowsDesktopProviderMSAA().FindTargetWindow(desktopElement, Element);
                     if (element is null)
                     {
                         throw new InvalidOperationException(global::Desktop.Core.Properties.Resources.Message_ElementNotFound);
