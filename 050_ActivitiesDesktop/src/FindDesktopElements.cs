@@ -59,8 +59,7 @@ namespace Activities.Desktop
         {
             // For any other provider nothing is searched, and Element and Elements keep their
             // previous values.
-            VisualDesktopProvider visualDesktopProvider = VisualDesktopProvider;
-            switch (visualDesktopProvider)
+            switch (VisualDesktopProvider)
             {
                 case VisualDesktopProvider.UIA3:
                     {
