@@ -76,7 +76,7 @@ namespace Activities.Desktop.Java
             
             // The timeout in seconds also limits the click itself, and it is combined with the
             // activity's cancellation.
-            using var timeoutCancellationTokenSource = new System.Threading.CancellationTokenSource(SearchTimeout * 1000);
+            using var timeoutCancellationTokenSource = new System.Threading.CancellationTokenSource(SearchTimeout * DesktopUIXPathSearchBaseActivity.DurationOfSecond);
             using var linkedCancellationTokenSource = 
                 System.Threading.CancellationTokenSource.CreateLinkedTokenSource(timeoutCancellationTokenSource.Token, CancellationToken);
             var cancellationToken = linkedCancellationTokenSource.Token;

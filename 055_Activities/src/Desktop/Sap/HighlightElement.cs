@@ -37,7 +37,7 @@ namespace Activities.Desktop.Sap
 
             // The highlight takes milliseconds, so Seconds is converted first. For example, 3
             // becomes 3000. Seconds defaults to 0, which passes 0.
-            element.Highlight(Seconds * 1000);
+            element.Highlight(Seconds * DesktopUIXPathSearchBaseActivity.DurationOfSecond);
             if (optionID == 0)
                 element.Dispose();
         }
