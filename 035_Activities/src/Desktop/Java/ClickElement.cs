@@ -8,14 +8,14 @@ using VALVINOR.Core;
 using VALVINOR.Core.Attributes;
 using FlaUI.Core.Tools;
 using VisualProvider.WindowsDesktop;
-using pc = Activities.Java.Properties.Resources;
+using JavaResources = Activities.Java.Properties.Resources;
 
 namespace Activities.Desktop.Java
 {
-    [LocalizableScreenName(nameof(pc.Java_ClickElement_ScreenName), typeof(Activities.Java.Properties.Resources))]
-    [LocalizableDescription(nameof(pc.Java_ClickElement_Description), typeof(Activities.Java.Properties.Resources))]
-    [LocalizableOptionList(typeof(Activities.Java.Properties.Resources), nameof(pc.Java_ClickElement_Option0), nameof(pc.Java_ClickElement_Option1))]
-    [LocalizableOptionsDescriptions(typeof(Activities.Java.Properties.Resources), nameof(pc.Java_ClickElement_Option0_Description), nameof(pc.Java_ClickElement_Option1_Description))]
+    [LocalizableScreenName(nameof(JavaResources.Java_ClickElement_ScreenName), typeof(Activities.Java.Properties.Resources))]
+    [LocalizableDescription(nameof(JavaResources.Java_ClickElement_Description), typeof(Activities.Java.Properties.Resources))]
+    [LocalizableOptionList(typeof(Activities.Java.Properties.Resources), nameof(JavaResources.Java_ClickElement_Option0), nameof(JavaResources.Java_ClickElement_Option1))]
+    [LocalizableOptionsDescriptions(typeof(Activities.Java.Properties.Resources), nameof(JavaResources.Java_ClickElement_Option0_Description), nameof(JavaResources.Java_ClickElement_Option1_Description))]
     [PathIndex(200, 30)]
     public class ClickElement : Activities.Java.JavaUIBaseActivity
     {
@@ -27,8 +27,8 @@ namespace Activities.Desktop.Java
         [LocalizableDescription(nameof(global::Desktop.Core.Properties.Resources.ClickElement_ClickType_Description), typeof(global::Desktop.Core.Properties.Resources))]
         public MouseClickType ClickType { get; set; }
         
-        [LocalizableScreenName(nameof(pc.Java_ClickElement_IsProgrammaticClick_ScreenName), typeof(Activities.Java.Properties.Resources))]
-        [LocalizableDescription(nameof(pc.Java_ClickElement_IsProgrammaticClick_Description), typeof(Activities.Java.Properties.Resources))]
+        [LocalizableScreenName(nameof(JavaResources.Java_ClickElement_IsProgrammaticClick_ScreenName), typeof(Activities.Java.Properties.Resources))]
+        [LocalizableDescription(nameof(JavaResources.Java_ClickElement_IsProgrammaticClick_Description), typeof(Activities.Java.Properties.Resources))]
         [Options(0, 1)]
         public bool IsProgrammaticClick { get; set; } = true;
 
@@ -213,8 +213,8 @@ namespace Activities.Desktop.Java
         {
             return optionID switch
             {
-                0 => pc.Java_ClickElement_Representation_Option0,
-                _ => pc.Java_ClickElement_Representation_Option1,
+                0 => JavaResources.Java_ClickElement_Representation_Option0,
+                _ => JavaResources.Java_ClickElement_Representation_Option1,
             };
         }
     }
