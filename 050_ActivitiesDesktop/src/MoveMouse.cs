@@ -107,7 +107,7 @@ namespace Activities.Desktop
                       : FlaUI.Core.Input.MouseButton.Right;
                     // The speed setting is global to the Mouse class, so the previous value is
                     // kept to be put back afterwards and not leak into later activities.
-                    double bkPixelsPerMillisecond = Mouse.MovePixelsPerMillisecond;
+                    double previousPixelsPerMillisecond = Mouse.MovePixelsPerMillisecond;
 
                     try
                     {
@@ -126,7 +126,7 @@ namespace Activities.Desktop
                         // Released in finally so a cancelled or failed move never leaves the
                         // button held down, then the saved speed is restored.
                         Mouse.Up(button);
-                        Mouse.MovePixelsPerMillisecond = bkPixelsPerMillisecond;
+                        Mouse.MovePixelsPerMillisecond = previousPixelsPerMillisecond;
                     }
                 }
                 else
