@@ -90,13 +90,13 @@ namespace Activities.Desktop
             if (optionID == 0 || optionID == 2)
             {
                 var provider = new WindowsDesktopProvider();
-                var now = DateTime.Now;
+                var startTime = DateTime.Now;
                 if (SearchTimeout > 0)
                 {
                     // Repeats the search until an element is found or SearchTimeout seconds pass,
                     // checking for pause or cancel on each pass; SearchTimeout = 4 gives 4 *
                     // DurationOfSecond milliseconds.
-                    while (element == null && DateTime.Now.Subtract(now).TotalMilliseconds < SearchTimeout * DurationOfSecond)
+                    while (element == null && DateTime.Now.Subtract(startTime).TotalMilliseconds < SearchTimeout * DurationOfSecond)
                     {
                         CheckPauseOrCancel();
                         element = GetElement(provider, XPath, TimeToSearchElement);
@@ -172,11 +172,11 @@ namespace Activities.Desktop
             if (optionID == 0 || optionID == 2)
             {
                 var provider = new WindowsDesktopProviderMSAA();
-                var now = DateTime.Now;
+                var startTime = DateTime.Now;
 
                 if (SearchTimeout > 0)
                 {
-                    while (element == null && DateTime.Now.Subtract(now).TotalMilliseconds < SearchTimeout * DurationOfSecond)
+                    while (element == null && DateTime.Now.Subtract(startTime).TotalMilliseconds < SearchTimeout * DurationOfSecond)
                     {
                         CheckPauseOrCancel();
                         element = GetElement(provider, XPath, TimeToSearchElement);
