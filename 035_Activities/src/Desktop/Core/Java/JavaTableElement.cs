@@ -111,8 +111,7 @@ public class JavaTableElement : JavaElement
             var dataRow = dataTable.NewRow();
             for (int j = 0; j < cellValues[i].Length; j++)
             {
-                var cellValue = cellValues[i][j];
-                dataRow[j] = cellValue;
+                dataRow[j] = cellValues[i][j];
             }
             dataTable.Rows.Add(dataRow);
         }
