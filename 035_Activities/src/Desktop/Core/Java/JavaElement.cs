@@ -348,11 +348,9 @@ namespace Activities.Desktop.Core.Java
 
         public ISerializableIdentifier<JavaElement> GetIdentifier()
         {
-            string xpath = GetXPathToElement();
-
             return new JavaElementXPathIdentifier
             {
-                XPath = xpath
+                XPath = GetXPathToElement()
             };
         }
 

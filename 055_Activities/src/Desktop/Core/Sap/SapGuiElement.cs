@@ -67,10 +67,9 @@ namespace Activities.Desktop.Core.Sap
 
         public virtual ISerializableIdentifier<SapGuiElement> GetIdentifier()
         {
-            var xpath = GetXPathToElement();
             return new SapGuiElementXPathIdentifier
             {
-                XPath = xpath,
+                XPath = GetXPathToElement(),
             };
         }
 
