@@ -60,7 +60,7 @@ namespace Activities.Desktop.Core.Java
                 using var readyEvent = new ManualResetEventSlim(false);
                 // Being a background thread, it does not keep the process alive when the
                 // application exits.
-                var di = new Thread(() =>
+                var dispatcherThread = new Thread(() =>
                 {
                     dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                     // Signalled before Run blocks, so the static constructor can continue once the
@@ -72,8 +72,8 @@ namespace Activities.Desktop.Core.Java
                     IsBackground = true, Name = "Java Access Bridge Thread"
                 };
 
-                di.SetApartmentState(ApartmentState.STA);
-                di.Start();
+                dispatcherThread.SetApartmentState(ApartmentState.STA);
+                dispatcherThread.Start();
 
                 // Waits until the thread has captured its Dispatcher; calling Invoke before that
                 // would fail because the variable would still be null.
