@@ -236,11 +236,10 @@ namespace Activities.Desktop.Core.Java
             {
                 // A path with a single node cannot be anchored, so it becomes a descendant search
                 // with //.
-                var xPath = path.Count == 1
+                return path.Count == 1
                     ? "//" + GetXPathPart(element.Node)
                     : "/" + string.Join('/',
                         path.Where(node => node is not AccessibleJvm).Select(GetXPathPart));
-                return xPath;
             }
             finally
             {
@@ -294,8 +293,7 @@ namespace Activities.Desktop.Core.Java
                     var nav = root.SelectSingleNode(xpath);
                     if (nav is not null)
                     {
-                        var element = new JavaElement(nav.UnderlyingObject as AccessibleNode);
-                        return element;
+                        return new JavaElement(nav.UnderlyingObject as AccessibleNode);
                     }
                 }
                 return null;
