@@ -309,23 +309,23 @@ namespace Activities.Desktop.Core.Java
 
         public override bool MoveTo(XPathNavigator other)
         {
-            if (!(other is AccessibleNodeXPathNavigator driverNavigator))
+            if (!(other is AccessibleNodeXPathNavigator otherNavigator))
             {
                 return false;
             }
 
-            if (!_rootElement.Equals(driverNavigator._rootElement))
+            if (!_rootElement.Equals(otherNavigator._rootElement))
             {
                 return false;
             }
 
-            _currentElement = driverNavigator._currentElement;
-            _attributeIndex = driverNavigator._attributeIndex;
+            _currentElement = otherNavigator._currentElement;
+            _attributeIndex = otherNavigator._attributeIndex;
 
             _parents.Clear();
             // Stack enumeration runs top to bottom, so the items are reversed before pushing to
             // keep the same order as the source.
-            foreach (AccessibleNode parentElement in driverNavigator._parents.Reverse())
+            foreach (AccessibleNode parentElement in otherNavigator._parents.Reverse())
             {
                 _parents.Push(parentElement);
             }
@@ -340,17 +340,17 @@ namespace Activities.Desktop.Core.Java
 
         public override bool IsSamePosition(XPathNavigator other)
         {
-            if (!(other is AccessibleNodeXPathNavigator driverNavigator))
+            if (!(other is AccessibleNodeXPathNavigator otherNavigator))
             {
                 return false;
             }
 
-            if (!_rootElement.Equals(driverNavigator._rootElement))
+            if (!_rootElement.Equals(otherNavigator._rootElement))
             {
                 return false;
             }
 
-            return _currentElement.Equals(driverNavigator._currentElement) && _attributeIndex == driverNavigator._attributeIndex;
+            return _currentElement.Equals(otherNavigator._currentElement) && _attributeIndex == otherNavigator._attributeIndex;
         }
 
         #endregion
