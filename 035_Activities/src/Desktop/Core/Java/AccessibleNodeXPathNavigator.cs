@@ -368,8 +368,8 @@ namespace Activities.Desktop.Core.Java
                     // Only JVM and window nodes have an id. Other elements yield null.
                     return _currentElement switch
                     {
-                        AccessibleJvm _jvm => _jvm.JvmId.ToString(),
-                        AccessibleWindow _window => _window.Hwnd.ToString(),
+                        AccessibleJvm jvm => jvm.JvmId.ToString(),
+                        AccessibleWindow window => window.Hwnd.ToString(),
                         _ => null
                     };
                 case (int)ElementAttributes.name:
