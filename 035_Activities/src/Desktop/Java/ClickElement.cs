@@ -52,7 +52,7 @@ namespace Activities.Desktop.Java
             UIElement currentElement;
             if (optionID == 0)
             {
-                JavaElement foundElement = TimeoutHelper
+                currentElement = TimeoutHelper
                     .DoWithTimeoutAsync(() =>
                     {
                         // Checked on every retry, so pausing or stopping the robot stops the
@@ -60,8 +60,6 @@ namespace Activities.Desktop.Java
                         CheckPauseOrCancel();
                         return new JavaProvider().GetElementByXPathAsync(XPath, CancellationToken);
                     }, x => x is not null, TimeSpan.FromSeconds(SearchTimeout)).Result.Item2;
-                
-                currentElement = foundElement;
 
             }
             else
