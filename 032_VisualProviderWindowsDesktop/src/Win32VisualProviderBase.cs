@@ -42,15 +42,15 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
     {
         var element = await SelectElement(null, options, cancellationToken);
         if (element is null) return null;
-        var container = XPathSettings.TryParse(element.GetXPath(), out _);
-        var index = FindContainerElement(container, out var elementName);
+        var elementXPath = XPathSettings.TryParse(element.GetXPath(), out _);
+        var index = FindContainerElement(elementXPath, out var elementName);
         if (index == -1) throw new InvalidOperationException();
         // An index of n maps to the (n-1)-th entry of EnumerateParents, since that sequence starts
         // at the parent; the container must support the grid pattern to be parsed.
-        var re = (index == 0 ? (IVisualElement)element : ((IVisualElement)element).EnumerateParents().ElementAt(index - 1)) as IVisualElementGridPatternProperty;
-        if (re is null) throw new InvalidOperationException();
-        Enum.TryParse(elementName, out StructElements elem);
-        return elem.GetClassForEnumValue().Parse(re, PostProcessXPath);
+        var gridElement = (index == 0 ? (IVisualElement)element : ((IVisualElement)element).EnumerateParents().ElementAt(index - 1)) as IVisualElementGridPatternProperty;
+        if (gridElement is null) throw new InvalidOperationException();
+        Enum.TryParse(elementName, out StructElements structElement);
+        return structElement.GetClassForEnumValue().Parse(gridElement, PostProcessXPath);
     }
 
     public XPathSettings ConvertElementDataToXPath(VisualElementData data)
@@ -60,7 +60,7 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
         var xpathSettings = XPathSettings.TryParse(data.XPath, out _);
         if (xpathSettings is not null)
         {
-            if (data is UIElementData o) xpathSettings.SetScreenShotBase64(o.ScreenShotBase64);
+            if (data is UIElementData uiElementData) xpathSettings.SetScreenShotBase64(uiElementData.ScreenShotBase64);
             PostProcessXPath(xpathSettings);
             return xpathSettings;
         }
