@@ -47,7 +47,7 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
         if (index == -1) throw new InvalidOperationException();
         // An index of n maps to the (n-1)-th entry of EnumerateParents, since that sequence starts
         // at the parent; the container must support the grid pattern to be parsed.
-        var gridElement = (index == 0 ? (IVisualElement)element : ((IVisualElement)element).EnumerateParents().ElementAt(index - 1)) as IVisualElementGridPatternProperty;
+        var gridElement = (index == 0 ? element : element.EnumerateParents().ElementAt(index - 1)) as IVisualElementGridPatternProperty;
         if (gridElement is null) throw new InvalidOperationException();
         Enum.TryParse(elementName, out StructElements structElement);
         return structElement.GetClassForEnumValue().Parse(gridElement, PostProcessXPath);
@@ -143,7 +143,7 @@ public abstract class Win32VisualProviderBase<T> : IVisualProviderCoordinates, I
         var lastHoveredElementAncestors = new AncestorsForTracker<T>(() =>
                                                                                  cancellationToken.IsCancellationRequested || lastHoveredElement is null
                                                                                      ? new List<T>()
-                                                                                     : ((IVisualElement)lastHoveredElement).EnumerateParents().OfType<T>().Prepend(lastHoveredElement).ToList());
+                                                                                     : lastHoveredElement.EnumerateParents().OfType<T>().Prepend(lastHoveredElement).ToList());
         // Global hooks see input for every application; they are disposed in the finally block so
         // they never outlive the selection.
         IKeyboardMouseEvents hookEvents = Hook.GlobalEvents();
