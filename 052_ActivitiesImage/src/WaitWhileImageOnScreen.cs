@@ -52,11 +52,11 @@ namespace Activities.Image
             // Timeout is in seconds, so the default 30 waits half a minute; 0 cancels before the
             // first scan can finish.
             using (var timeoutCancelTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(Timeout)))
-            using (var commonToken = CancellationTokenSource.CreateLinkedTokenSource(timeoutCancelTokenSource.Token, CancellationToken))
+            using (var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(timeoutCancelTokenSource.Token, CancellationToken))
             {
                 // The scan runs on a pool thread so that either the timeout or the run's own token
                 // can end it through the linked token.
-                var task = Task.Run(() => WaitImageOnScreen(optionID, commonToken.Token));
+                var task = Task.Run(() => WaitImageOnScreen(optionID, linkedTokenSource.Token));
 
                 try
                 {
