@@ -208,7 +208,7 @@ namespace Activities.Desktop.Sap
             // deadline 30 seconds from now.
             var endTime = EndTime;
             var tasks = new List<Task<DesktopUIElementUIA3?>>();
-            foreach (var xpathToProj in xpaths)
+            foreach (var xpath in xpaths)
             {
                 var task = Task.Run(async () =>
                 {
@@ -217,7 +217,7 @@ namespace Activities.Desktop.Sap
                     {
                         try
                         {
-                            uiElement = await desktopProvider.GetElementByXPathAsync(xpathToProj!, CancellationToken).ConfigureAwait(false);
+                            uiElement = await desktopProvider.GetElementByXPathAsync(xpath!, CancellationToken).ConfigureAwait(false);
                         }
                         catch { }
                         if (uiElement != null)
