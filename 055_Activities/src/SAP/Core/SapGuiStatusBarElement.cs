@@ -30,8 +30,8 @@ namespace Activities.SAP.Core
         public string[] GetMessageData()
         {
             List<string> message = new List<string>();
-            var indx = 8;
-            for (int i = 0; i < indx; i++)
+            var parameterCount = 8;
+            for (int i = 0; i < parameterCount; i++)
             {
                 if (!string.IsNullOrEmpty(_guiStatusbar.get_MessageParameter(i)))
                 {
