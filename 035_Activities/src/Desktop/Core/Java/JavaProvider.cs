@@ -60,7 +60,7 @@ namespace Activities.Desktop.Core.Java
                 using var readyEvent = new ManualResetEventSlim(false);
                 // Being a background thread, it does not keep the process alive when the
                 // application exits.
-                var di = new Thread(() =>
+                var dispatcherThread = new Thread(() =>
                 {
                     dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                     // Signalled before Run blocks, so the static constructor can continue once the
@@ -72,8 +72,8 @@ namespace Activities.Desktop.Core.Java
                     IsBackground = true, Name = "Java Access Bridge Thread"
                 };
 
-                di.SetApartmentState(ApartmentState.STA);
-                di.Start();
+                dispatcherThread.SetApartmentState(ApartmentState.STA);
+                dispatcherThread.Start();
 
                 // Waits until the thread has captured its Dispatcher; calling Invoke before that
                 // would fail because the variable would still be null.
@@ -236,11 +236,10 @@ namespace Activities.Desktop.Core.Java
             {
                 // A path with a single node cannot be anchored, so it becomes a descendant search
                 // with //.
-                var xPath = path.Count == 1
+                return path.Count == 1
                     ? "//" + GetXPathPart(element.Node)
                     : "/" + string.Join('/',
                         path.Where(node => node is not AccessibleJvm).Select(GetXPathPart));
-                return xPath;
             }
             finally
             {
@@ -294,8 +293,7 @@ namespace Activities.Desktop.Core.Java
                     var nav = root.SelectSingleNode(xpath);
                     if (nav is not null)
                     {
-                        var element = new JavaElement(nav.UnderlyingObject as AccessibleNode);
-                        return element;
+                        return new JavaElement(nav.UnderlyingObject as AccessibleNode);
                     }
                 }
                 return null;

@@ -22,7 +22,7 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
     /// list is also captured once.
     /// </summary>
     public SapGuiGridElement(GuiGridView gridView)
-        : base((GuiVComponent)gridView)
+        : base(gridView)
     {
         _gridView = gridView ?? throw new ArgumentNullException(nameof(gridView));
         Rows = ParseVisibleGridView();
@@ -177,7 +177,7 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
                 }
                 catch
                 {
-                    // DOTNET-21663 Grid component contain column number more then actual grid columns
+                    // Grid component contain column number more then actual grid columns
                     if (rowPos >= rowCount)
                     {
                         break;
@@ -229,11 +229,11 @@ public class SapGuiGridElement : SapGuiVComponentElement, IToolbar
         var list = new List<GuiShellToolbarButton>();
         for (int index = 0; index < ToolbarButtonCount; ++index)
         {
-            string sapId = _gridView.GetToolbarButtonTooltip(index);
+            string tooltip = _gridView.GetToolbarButtonTooltip(index);
 
-            if (!string.IsNullOrEmpty(sapId))
+            if (!string.IsNullOrEmpty(tooltip))
             {
-                list.Add(new GuiShellToolbarButton(sapId, _gridView.GetToolbarButtonId(index)));
+                list.Add(new GuiShellToolbarButton(tooltip, _gridView.GetToolbarButtonId(index)));
             }
         }
 
