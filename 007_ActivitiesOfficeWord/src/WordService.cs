@@ -160,12 +160,12 @@ internal sealed class WordService : IDisposable
     public List<DataTable> GetTables()
     {
         var doc = OpenDocument(FilePath);
-        var cJTables = new List<DataTable>();
+        var tables = new List<DataTable>();
         foreach (Table table in doc.Tables)
         {
-            cJTables.Add(ReadWordTableInDataTable(table));
+            tables.Add(ReadWordTableInDataTable(table));
         }
-        return cJTables;
+        return tables;
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ internal sealed class WordService : IDisposable
         var dataTable = new DataTable();
         var cells = table.Range.Cells;
         // One-based cursor into the flat cell list of the whole table, shared across all rows.
-        var cellsEven = 1;
+        var cellIndex = 1;
 
         for (var x = 1; x <= table.Columns.Count; x++)
         {
@@ -191,10 +191,10 @@ internal sealed class WordService : IDisposable
                 // Merged cells leave fewer Word cells than rows times columns, so the flat cell
                 // cursor only advances when its column index matches; unmatched positions get an
                 // empty string.
-                if (cells.Count >= cellsEven && j == cells[cellsEven].ColumnIndex)
+                if (cells.Count >= cellIndex && j == cells[cellIndex].ColumnIndex)
                 {
-                    dtRow[j - 1] = GetCellValueWithMarker(cells[cellsEven].Range);
-                    cellsEven++;
+                    dtRow[j - 1] = GetCellValueWithMarker(cells[cellIndex].Range);
+                    cellIndex++;
                 }
                 else
                 {
@@ -263,9 +263,9 @@ internal sealed class WordService : IDisposable
 
         if (diffRows > 0)
         {
-            var temp = wordTable.Rows[1];
+            var template = wordTable.Rows[1];
             for (var i = 0; i < diffRows; i++)
-                wordTable.Rows.Add(temp);
+                wordTable.Rows.Add(template);
         }
         else if (diffRows < 0)
         {
@@ -277,9 +277,9 @@ internal sealed class WordService : IDisposable
 
         if (diffColumns > 0)
         {
-            var temp = wordTable.Columns[1];
+            var template = wordTable.Columns[1];
             for (var i = 0; i < diffColumns; i++)
-                wordTable.Columns.Add(temp);
+                wordTable.Columns.Add(template);
             // Added columns widen the table, so widths are spread evenly again; deleting columns
             // leaves widths as they are.
             wordTable.Columns.DistributeWidth();
