@@ -30,14 +30,14 @@ namespace Activities.Office.Word
         {
             // The source must exist before Word starts, so a missing file gives a
             // FileNotFoundException with the path.
-            var _fileInfo = new FileInfo(WordFilePath);
+            var fileInfo = new FileInfo(WordFilePath);
 
-            if (!_fileInfo.Exists)
+            if (!fileInfo.Exists)
                 throw new FileNotFoundException(string.Format(Resources.FileNotFoundException, WordFilePath), WordFilePath);
 
             if (!RpaFeatureManager.IsEnabled(Features.WordInisdeConnectorProcess))
             {
-                OldWordMethod(_fileInfo);
+                OldWordMethod(fileInfo);
             }
             else
             {
@@ -45,7 +45,7 @@ namespace Activities.Office.Word
                 // ends. The target path is resolved the same way as in the old path.
                 RunWithInnerTimeout(() =>
                 {
-                    using var service = new WordService(new FilePath(_fileInfo.FullName));
+                    using var service = new WordService(new FilePath(fileInfo.FullName));
                     service.OpenWord(false);
                 
                     var saveToFileInfo = new FileInfo(CreatePathToSave(NewName));
