@@ -6,28 +6,28 @@ namespace Activities.Office.InteropExcel
     using Helpers;
     using Properties;
     using PropertyException = VALVINOR.PropertyException;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.DeleteOrRenameRange_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.DeleteOrRenameRange_Description), typeof(Properties.Resources))]
-    [LocalizableOptionList(typeof(Properties.Resources), new[] { nameof(Word.DeleteOrRenameRange_Option0), nameof(Word.DeleteOrRenameRange_Option1) })]
+    [LocalizableScreenName(nameof(ActivityRes.DeleteOrRenameRange_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.DeleteOrRenameRange_Description), typeof(Properties.Resources))]
+    [LocalizableOptionList(typeof(Properties.Resources), new[] { nameof(ActivityRes.DeleteOrRenameRange_Option0), nameof(ActivityRes.DeleteOrRenameRange_Option1) })]
     [LocalizableOptionsDescriptions(typeof(Properties.Resources), new[]
     {
-        nameof(Word.DeleteOrRenameRange_Option0_Description),
-        nameof(Word.DeleteOrRenameRange_Option1_Description)
+        nameof(ActivityRes.DeleteOrRenameRange_Option0_Description),
+        nameof(ActivityRes.DeleteOrRenameRange_Option1_Description)
     })]
-    [LocalizablePath(nameof(Word.InteropExcelRangesActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelRangesActivity_Path), typeof(Properties.Resources))]
     [Image(typeof(DeleteOrRenameRange), "Activities.Office.InteropExcel.Icons.range.svg")]
     [PathIndex(60, 30, 80, 80)]
     public class DeleteOrRenameRange : AbstractExcel
     {
-        [LocalizableScreenName(nameof(Word.DeleteOrRenameRange_RangeName_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.DeleteOrRenameRange_RangeName_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.DeleteOrRenameRange_RangeName_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.DeleteOrRenameRange_RangeName_Description), typeof(Properties.Resources))]
         [IsRequired]
         public string RangeName { get; set; }
 
-        [LocalizableScreenName(nameof(Word.DeleteOrRenameRange_NewName_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.DeleteOrRenameRange_NewName_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.DeleteOrRenameRange_NewName_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.DeleteOrRenameRange_NewName_Description), typeof(Properties.Resources))]
         [Options(1)]
         [IsRequired]
         public string NewName { get; set; }
@@ -39,7 +39,7 @@ namespace Activities.Office.InteropExcel
             // NewName is only checked for option 1; for option 0 it is passed on as whatever it
             // holds, often null.
             if (optionID.HasValue && optionID.Value == 1 && string.IsNullOrEmpty(NewName))
-                throw new ArgumentNullException(Word.DeleteOrRenameRange_Exception_NewNameIsNull);
+                throw new ArgumentNullException(ActivityRes.DeleteOrRenameRange_Exception_NewNameIsNull);
 
             // NewName is passed unconditionally, so the helper alone decides between delete and
             // rename from the values it receives.
@@ -56,10 +56,10 @@ namespace Activities.Office.InteropExcel
                 switch (optionID.Value)
                 {
                     case 0:
-                        resultStr = Word.DeleteOrRenameRange_Representation_Option0;
+                        resultStr = ActivityRes.DeleteOrRenameRange_Representation_Option0;
                         break;
                     case 1:
-                        resultStr = Word.DeleteOrRenameRange_Representation_Option1;
+                        resultStr = ActivityRes.DeleteOrRenameRange_Representation_Option1;
                         break;
                     default:
                         resultStr = string.Empty;

@@ -8,23 +8,23 @@ namespace Activities.Office.InteropExcel
     using VALVINOR.Core.CustomProperty;
     using Helpers;
     using Properties;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.DeleteRow_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.DeleteRow_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Word.DeleteRow_Representation), typeof(Word))]
-    [LocalizablePath(nameof(Word.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(ActivityRes.DeleteRow_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.DeleteRow_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(ActivityRes.DeleteRow_Representation), typeof(ActivityRes))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
     [PathIndex(60, 30, 70, 30)]
     [Deprecated(true)]
     public class DeleteRow : ExcelWithList
     {
-        [LocalizableScreenName(nameof(Word.DeleteRow_NumberRow_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.DeleteRow_NumberRow_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.DeleteRow_NumberRow_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.DeleteRow_NumberRow_Description), typeof(Properties.Resources))]
         [IsRequired]
         public int NumberRow { get; set; } = 1;
 
-        [LocalizableScreenName(nameof(Word.DeleteRow_CountRow_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.DeleteRow_CountRow_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.DeleteRow_CountRow_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.DeleteRow_CountRow_Description), typeof(Properties.Resources))]
         public int CountRow { get; set; } = 1;
 
         public override void Execute(int? optionID)

@@ -8,17 +8,17 @@ namespace Activities.Office.InteropExcel
     using Helpers;
     using Properties;
     using PropertyException = VALVINOR.PropertyException;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.DistinctTable_ScreenName), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Word.DistinctTable_Representation), typeof(Word))]
-    [LocalizableDescription(nameof(Word.DistinctTable_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(ActivityRes.DistinctTable_ScreenName), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(ActivityRes.DistinctTable_Representation), typeof(ActivityRes))]
+    [LocalizableDescription(nameof(ActivityRes.DistinctTable_Description), typeof(Properties.Resources))]
     [Image(typeof(DistinctTable), "Activities.Office.InteropExcel.Icons.distinct_table.svg")]
     [PathIndex(60, 30, 90)]
     public class DistinctTable : ExcelWithList
     {
-        [LocalizableScreenName(nameof(Word.DistinctTable_Column_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.DistinctTable_Column_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.DistinctTable_Column_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.DistinctTable_Column_Description), typeof(Properties.Resources))]
         [IsRequired]
         public string Column { get; set; }
 

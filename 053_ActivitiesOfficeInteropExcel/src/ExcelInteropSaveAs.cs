@@ -5,22 +5,22 @@ namespace Activities.Office.InteropExcel
     using Microsoft.Office.Interop.Excel;
     using System.IO;
     using Properties;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.InteropExcelSaveAs_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.InteropExcelSaveAs_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Word.InteropExcelSaveAs_Representation), typeof(Word))]
+    [LocalizableScreenName(nameof(ActivityRes.InteropExcelSaveAs_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.InteropExcelSaveAs_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(ActivityRes.InteropExcelSaveAs_Representation), typeof(ActivityRes))]
     [Image(typeof(ExcelInteropSaveAs), "Activities.Office.InteropExcel.Icons.save_as.svg")]
     [PathIndex(60, 50, 50)]
     public class ExcelInteropSaveAs : AbstractExcel
     {
-        [LocalizableScreenName(nameof(Word.InteropExcelSaveAs_NewFilePath_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.InteropExcelSaveAs_NewFilePath_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.InteropExcelSaveAs_NewFilePath_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.InteropExcelSaveAs_NewFilePath_Description), typeof(Properties.Resources))]
         [IsFilePathChooser]
         public string NewFilePath { get; set; }
 
-        [LocalizableScreenName(nameof(Word.InteropExcelSaveAs_SaveFormat_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.InteropExcelSaveAs_SaveFormat_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.InteropExcelSaveAs_SaveFormat_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.InteropExcelSaveAs_SaveFormat_Description), typeof(Properties.Resources))]
         public ExcelInteropSaveFormat SaveFormat { get; set; }
 
         public override void Execute(int? optionID)

@@ -10,12 +10,12 @@ namespace Activities.Office.InteropExcel
     using System.Collections.Generic;
     using ExcelCellProperties;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
     [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_GetSheetsNames_ScreenName), typeof(ExcelCellPropRes))]
     [LocalizableDescription(nameof(ExcelCellPropRes.Excel_GetSheetsNames_Description), typeof(ExcelCellPropRes))]
     [LocalizableRepresentation(nameof(ExcelCellPropRes.Excel_GetSheetsNames_Representation), typeof(ExcelCellPropRes))]
-    [LocalizablePath(nameof(Word.InteropExcelSheetActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelSheetActivity_Path), typeof(Properties.Resources))]
     [Image(typeof(GetNameSheets), "Activities.Office.InteropExcel.Icons.get_name_sheets.svg")]
     [PathIndex(60, 30, 20, 10)]
     public class GetNameSheets : AbstractExcel

@@ -11,23 +11,23 @@ namespace Activities.Office.InteropExcel
     using System;
     using PropertyException = VALVINOR.PropertyException;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.InsertColumn_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.InsertColumn_Description), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(ActivityRes.InsertColumn_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.InsertColumn_Description), typeof(Properties.Resources))]
     [LocalizableOptionList(typeof(Properties.Resources), new[]
     {
-        nameof(Word.InsertColumn_Option0),
-        nameof(Word.InsertColumn_Option1),
-        nameof(Word.InsertColumn_Option2)
+        nameof(ActivityRes.InsertColumn_Option0),
+        nameof(ActivityRes.InsertColumn_Option1),
+        nameof(ActivityRes.InsertColumn_Option2)
     })]
     [LocalizableOptionsDescriptions(typeof(Properties.Resources), new[]
     {
-        nameof(Word.InsertColumn_Option0_Description),
-        nameof(Word.InsertColumn_Option1_Description),
-        nameof(Word.InsertColumn_Option2_Description)
+        nameof(ActivityRes.InsertColumn_Option0_Description),
+        nameof(ActivityRes.InsertColumn_Option1_Description),
+        nameof(ActivityRes.InsertColumn_Option2_Description)
     })]
-    [LocalizablePath(nameof(Word.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
     [Image(typeof(InsertColumn), "Activities.Office.InteropExcel.Icons.insert_column.svg")]
     [PathIndex(60, 30, 70, 20)]
     public class InsertColumn : ExcelWithList
@@ -38,20 +38,20 @@ namespace Activities.Office.InteropExcel
         [IsRequired]
         public int NumberColumn { get; set; } = 1;
 
-        [LocalizableScreenName(nameof(Word.Excel_ColumnName_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.Excel_ColumnName_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.Excel_ColumnName_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.Excel_ColumnName_Description), typeof(Properties.Resources))]
         [Options(1)]
         [IsRequired]
         public string ColumnName { get; set; }
 
-        [LocalizableScreenName(nameof(Word.Excel_ColumnValue_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.Excel_ColumnValue_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.Excel_ColumnValue_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.Excel_ColumnValue_Description), typeof(Properties.Resources))]
         [Options(2)]
         [IsRequired]
         public string ColumnValue { get; set; }
 
-        [LocalizableScreenName(nameof(Word.Excel_CountColumn_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.InsertColumn_CountColumns_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.Excel_CountColumn_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.InsertColumn_CountColumns_Description), typeof(Properties.Resources))]
         public int CountColumns { get; set; } = 1;
 
         // Matches any Latin letter anywhere, so "1A" passes while "12" is rejected; a full
@@ -110,11 +110,11 @@ namespace Activities.Office.InteropExcel
                 switch (optionID.Value)
                 {
                     case 0:
-                        return Word.InsertColumn_Representation;
+                        return ActivityRes.InsertColumn_Representation;
                     case 1:
-                        return Word.InsertColumn_Representation_Option1;
+                        return ActivityRes.InsertColumn_Representation_Option1;
                     case 2:
-                        return Word.InsertColumn_Representation_Option2;
+                        return ActivityRes.InsertColumn_Representation_Option2;
                 }
             }
 

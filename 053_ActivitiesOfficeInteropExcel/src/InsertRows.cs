@@ -4,23 +4,23 @@ namespace Activities.Office.InteropExcel
     using VALVINOR.Core.Attributes;
     using Helpers;
     using Properties;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
-    [LocalizableScreenName(nameof(Word.InsertRows_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.InsertRows_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Word.InsertRows_Representation), typeof(Word))]
-    [LocalizablePath(nameof(Word.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(ActivityRes.InsertRows_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.InsertRows_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(ActivityRes.InsertRows_Representation), typeof(ActivityRes))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelRowsColumnsActivity_Path), typeof(Properties.Resources))]
     [PathIndex(60, 30, 70, 10)]
     [Deprecated(true)]
     public class InsertRows : ExcelWithList
     {
-        [LocalizableScreenName(nameof(Word.InsertRows_NumberRow_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.InsertRows_NumberRow_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.InsertRows_NumberRow_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.InsertRows_NumberRow_Description), typeof(Properties.Resources))]
         [IsRequired]
         public int NumberRow { get; set; } = 1;
 
-        [LocalizableScreenName(nameof(Word.InsertRows_CountRow_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.InsertRows_CountRow_Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.InsertRows_CountRow_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.InsertRows_CountRow_Description), typeof(Properties.Resources))]
         public int CountRow { get; set; } = 1;
 
         public override void Execute(int? optionID)

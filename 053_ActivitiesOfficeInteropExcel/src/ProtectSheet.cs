@@ -10,13 +10,13 @@ namespace Activities.Office.InteropExcel
     using Properties;
     using PropertyException = VALVINOR.PropertyException;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
 
-    [LocalizableScreenName(nameof(Word.ProtectSheet_ScreenName), typeof(Properties.Resources))]
-    [LocalizableDescription(nameof(Word.ProtectSheet_Description), typeof(Properties.Resources))]
-    [LocalizableRepresentation(nameof(Word.ProtectSheet_Representation), typeof(Word))]
-    [LocalizablePath(nameof(Word.InteropExcelSheetActivity_Path), typeof(Properties.Resources))]
+    [LocalizableScreenName(nameof(ActivityRes.ProtectSheet_ScreenName), typeof(Properties.Resources))]
+    [LocalizableDescription(nameof(ActivityRes.ProtectSheet_Description), typeof(Properties.Resources))]
+    [LocalizableRepresentation(nameof(ActivityRes.ProtectSheet_Representation), typeof(ActivityRes))]
+    [LocalizablePath(nameof(ActivityRes.InteropExcelSheetActivity_Path), typeof(Properties.Resources))]
     [Image(typeof(ProtectSheet), "Activities.Office.InteropExcel.Icons.protect_sheet.svg")]
     [PathIndex(60, 30, 20, 70)]
     public class ProtectSheet : ExcelWithList
@@ -26,8 +26,8 @@ namespace Activities.Office.InteropExcel
         [IsRequired]
         public string Password { get; set; }
 
-        [LocalizableScreenName(nameof(Word.ProtectionOptions_pOpt_ScreenName), typeof(Properties.Resources))]
-        [LocalizableDescription(nameof(Word.ProtectionOptions_pOpt__Description), typeof(Properties.Resources))]
+        [LocalizableScreenName(nameof(ActivityRes.ProtectionOptions_pOpt_ScreenName), typeof(Properties.Resources))]
+        [LocalizableDescription(nameof(ActivityRes.ProtectionOptions_pOpt__Description), typeof(Properties.Resources))]
         [IsMultipleEnumOptionsPicker]
         public SheetProtectionOptionsEnum ProtectionOptions { get; set; }
 

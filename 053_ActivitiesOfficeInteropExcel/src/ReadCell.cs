@@ -10,11 +10,11 @@ namespace Activities.Office.InteropExcel
     using Properties;
     using PropertyException = VALVINOR.PropertyException;
     using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
-    using Word = Properties.Resources;
+    using ActivityRes = Properties.Resources;
 
     [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_ReadCell_ScreenName), typeof(ExcelCellPropRes))]
     [LocalizableDescription(nameof(ExcelCellPropRes.Excel_ReadCell_Description), typeof(ExcelCellPropRes))]
-    [LocalizableRepresentation(nameof(Word.ReadCell_Representation), typeof(Word))]
+    [LocalizableRepresentation(nameof(ActivityRes.ReadCell_Representation), typeof(ActivityRes))]
     [Image(typeof(ReadCell), "Activities.Office.InteropExcel.Icons.read_cell.svg")]
     [PathIndex(60, 30, 50)]
     public class ReadCell : ExcelWithList
