@@ -66,7 +66,7 @@ namespace ExcelCellProperties
                 // 65 is ASCII for 'A'
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
 
-                columnNumber = (int)((columnNumber - modulo) / _englishAlphabetLettersCount);
+                columnNumber = (columnNumber - modulo) / _englishAlphabetLettersCount;
             }
 
             return columnName;
