@@ -4,7 +4,7 @@ using VALVINOR.Core.CustomProperty;
 using VALVINOR.Core.Interfaces;
 using NPOIExcel = NPOI.SS.UserModel;
 using ActivityResources = Activities.Office.Excel.Properties.Resources;
-using SForExcelResources = ExcelCellProperties.Properties.Resources;
+using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
 using Microsoft.Win32;
 using System.Security.Cryptography;
 
@@ -25,7 +25,7 @@ namespace Activities.Office.Excel
         [LocalizableDescription(nameof(ActivityResources.Excel_Address_Description), typeof(ActivityResources))]
         [IsRequired(true)]
         [Options(new int[] { 0 })]
-        public ExcelCellSelector Address { get; set; } = SForExcelResources.Excel_Sample_Cell;
+        public ExcelCellSelector Address { get; set; } = ExcelCellPropRes.Excel_Sample_Cell;
 
         [LocalizableScreenName(nameof(ActivityResources.ExcelReadComment_Author_ScreenName), typeof(ActivityResources))]
         [LocalizableDescription(nameof(ActivityResources.ExcelReadComment_Author_Description), typeof(ActivityResources))]
@@ -37,14 +37,14 @@ namespace Activities.Office.Excel
         [IsOut(true, false)]
         public string CommentText { get; set; }
 
-        [LocalizableScreenName(nameof(SForExcelResources.Excel_RowNumber_ScreenName), typeof(SForExcelResources))]
-        [LocalizableDescription(nameof(SForExcelResources.Excel_RowNumber_Description), typeof(SForExcelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_RowNumber_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_RowNumber_Description), typeof(ExcelCellPropRes))]
         [IsRequired(true)]
         [Options(new int[] { 1 })]
         public int RowNumber { get; set; } = 1;
 
-        [LocalizableScreenName(nameof(SForExcelResources.Excel_ColNumber_ScreenName), typeof(SForExcelResources))]
-        [LocalizableDescription(nameof(SForExcelResources.Excel_ColNumber_Description), typeof(SForExcelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_ColNumber_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_ColNumber_Description), typeof(ExcelCellPropRes))]
         [IsRequired(true)]
         [Options(new int[] { 1 })]
         public int ColNumber { get; set; } = 1;

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NPOIExcel = NPOI.SS.UserModel;
-using SForExelResources = ExcelCellProperties.Properties.Resources;
+using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
 using ExcelCellProperties;
 
 [assembly: CLSCompliant(false)]
@@ -15,36 +15,36 @@ namespace Activities.Office.Excel
     /// Option 0 returns the formatting of one cell in CellStyles. Option 1 returns a dictionary of
     /// cell formatting for a whole range in CellsStyles.
     /// </summary>
-    [LocalizableScreenName(nameof(SForExelResources.Excel_ReadFormat_ScreenName), typeof(SForExelResources))]
-    [LocalizableDescription(nameof(SForExelResources.Excel_ReadFormat_Description), typeof(SForExelResources))]
-    [LocalizableOptionList(typeof(SForExelResources), new[] { nameof(SForExelResources.Excel_ReadFormat_Option0), nameof(SForExelResources.Excel_ReadFormat_Option1) })]
-    [LocalizableOptionsDescriptions(typeof(SForExelResources), new[] { nameof(SForExelResources.Excel_ReadFormat_OptionDescription0), nameof(SForExelResources.Excel_ReadFormat_OptionDescription1) })]
+    [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_ReadFormat_ScreenName), typeof(ExcelCellPropRes))]
+    [LocalizableDescription(nameof(ExcelCellPropRes.Excel_ReadFormat_Description), typeof(ExcelCellPropRes))]
+    [LocalizableOptionList(typeof(ExcelCellPropRes), new[] { nameof(ExcelCellPropRes.Excel_ReadFormat_Option0), nameof(ExcelCellPropRes.Excel_ReadFormat_Option1) })]
+    [LocalizableOptionsDescriptions(typeof(ExcelCellPropRes), new[] { nameof(ExcelCellPropRes.Excel_ReadFormat_OptionDescription0), nameof(ExcelCellPropRes.Excel_ReadFormat_OptionDescription1) })]
     [PathIndex(new int[] { 60, 20, 50 })]
     public class ReadFormat : ExcelActivityWithListBase
     {
-        [LocalizableScreenName(nameof(SForExelResources.Excel_CellProperties_ScreenName), typeof(SForExelResources))]
-        [LocalizableDescription(nameof(SForExelResources.Excel_ReadCellProperties_Description), typeof(SForExelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_CellProperties_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_ReadCellProperties_Description), typeof(ExcelCellPropRes))]
         [Options(new int[] { 0 })]
         [IsOut(true, false)]
         public CellProperties CellStyles { get; set; }
 
-        [LocalizableScreenName(nameof(SForExelResources.Excel_CellsStyles_ScreenName), typeof(SForExelResources))]
-        [LocalizableDescription(nameof(SForExelResources.Excel_CellsStyles_Description), typeof(SForExelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_CellsStyles_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_CellsStyles_Description), typeof(ExcelCellPropRes))]
         [Options(new int[] { 1 })]
         [IsOut(true, false)]
         public Dictionary<string, CellProperties> CellsStyles { get; set; }
 
-        [LocalizableScreenName(nameof(SForExelResources.Excel_Cell_ScreenName), typeof(SForExelResources))]
-        [LocalizableDescription(nameof(SForExelResources.Excel_Cell_Description), typeof(SForExelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_Cell_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_Cell_Description), typeof(ExcelCellPropRes))]
         [IsRequired(true)]
         [Options(new int[] { 0 })]
-        public ExcelCellSelector Cell { get; set; } = SForExelResources.Excel_Sample_Cell;
+        public ExcelCellSelector Cell { get; set; } = ExcelCellPropRes.Excel_Sample_Cell;
 
-        [LocalizableScreenName(nameof(SForExelResources.Excel_Range_ScreenName), typeof(SForExelResources))]
-        [LocalizableDescription(nameof(SForExelResources.Excel_Range_Description), typeof(SForExelResources))]
+        [LocalizableScreenName(nameof(ExcelCellPropRes.Excel_Range_ScreenName), typeof(ExcelCellPropRes))]
+        [LocalizableDescription(nameof(ExcelCellPropRes.Excel_Range_Description), typeof(ExcelCellPropRes))]
         [IsRequired(true)]
         [Options(new int[] { 1 })]
-        public ExcelCellRangeSelector Range { get; set; } = SForExelResources.Excel_Sample_Range;
+        public ExcelCellRangeSelector Range { get; set; } = ExcelCellPropRes.Excel_Sample_Range;
 
         public override void Execute(int? optionID)
         {
@@ -58,7 +58,7 @@ namespace Activities.Office.Excel
                 // before any style is read.
                 if (((object)Cell).ToString().Contains(":"))
                 {
-                    throw new ArgumentException(SForExelResources.Excel_ReadFormat_ErrorCellNotRange);
+                    throw new ArgumentException(ExcelCellPropRes.Excel_ReadFormat_ErrorCellNotRange);
                 }
                 this.CellStyles = ExcelHelper.GetCellStyle(wb, SheetName, Cell);
             }
@@ -71,8 +71,8 @@ namespace Activities.Office.Excel
             switch (optionID)
             {
                 case null:
-                case 0: return SForExelResources.Excel_ReadFormat_Representation_Option0;
-                case 1: return SForExelResources.Excel_ReadFormat_Representation_Option1;
+                case 0: return ExcelCellPropRes.Excel_ReadFormat_Representation_Option0;
+                case 1: return ExcelCellPropRes.Excel_ReadFormat_Representation_Option1;
                 default: return string.Empty;
             }
         }
