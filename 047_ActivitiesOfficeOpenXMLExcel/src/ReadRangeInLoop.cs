@@ -187,9 +187,9 @@ namespace Activities.Office.OpenXMLExcel
         {
             Properties = _defaultProperties.GetOrAdd(type, t =>
             {
-                var dtaProps = t.GetProperties();
-                var props = new List<Property>(dtaProps.Length);
-                foreach (var declaredProperty in dtaProps)
+                var declaredProperties = t.GetProperties();
+                var props = new List<Property>(declaredProperties.Length);
+                foreach (var declaredProperty in declaredProperties)
                 {
                     if (declaredProperty.CanRead && declaredProperty.CanWrite && declaredProperty.SetMethod.IsPublic && declaredProperty.GetMethod.IsPublic)
                     {
