@@ -177,7 +177,7 @@ namespace Activities.Office.OpenXMLExcel.Helpers
         /// </summary>
         private static string CellToString(IXLCell cell)
         {
-            var data = cell.Value.Type switch
+            return cell.Value.Type switch
             {
                 XLDataType.Blank => cell.Value.GetBlank().ToString(),
                 XLDataType.Boolean => cell.Value.GetBoolean().ToString(),
@@ -188,7 +188,6 @@ namespace Activities.Office.OpenXMLExcel.Helpers
                 XLDataType.TimeSpan => cell.Value.GetTimeSpan().ToString(),
                 _ => cell.Value.ToString(),
             };
-            return data;
         }
         #endregion Private Methods
     }
