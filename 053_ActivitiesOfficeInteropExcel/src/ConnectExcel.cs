@@ -72,7 +72,7 @@ namespace Activities.Office.InteropExcel
 
             // Visible, ReadOnly and the resolved password are all fixed when the file is opened;
             // changing them later has no effect on this workbook.
-            ExcelVariable = new SerializableApplication(ExcelHelper.Creating(Visible, fileInfo, ReadOnly, password));
+            ExcelVariable = new SerializableApplication(ExcelHelper.OpenExcel(Visible, fileInfo, ReadOnly, password));
         }
 
         #endregion

@@ -28,7 +28,7 @@ namespace Activities.Office.InteropExcel.Helpers
         #region Workbook and sheets
 
         /// <summary> Starts Excel and opens the file; a missing file is created as a new workbook. </summary>
-        internal static Application Creating(bool visible, FileInfo fileInfo, bool readOnly, string password)
+        internal static Application OpenExcel(bool visible, FileInfo fileInfo, bool readOnly, string password)
         {
             var excel = new Application { Visible = visible, DisplayAlerts = false };
             if (fileInfo.Exists)
