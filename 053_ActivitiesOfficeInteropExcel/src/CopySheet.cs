@@ -58,7 +58,7 @@ namespace Activities.Office.InteropExcel
             CodeContracts.Requires(ExcelVariable != null);
             CodeContracts.Requires(NewSheetName != null);
 
-            if ((int?)optionID == (int)CopySheetType.OneSheet)
+            if (optionID == (int)CopySheetType.OneSheet)
             {
                 ExcelHelper.CopySheet(ExcelVariable.GetInteropWorkbook().Application, NameList, NewSheetName);
             }

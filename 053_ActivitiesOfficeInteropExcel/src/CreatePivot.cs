@@ -30,7 +30,7 @@ namespace Activities.Office.InteropExcel
         [LocalizableScreenName("Excel_Range_ScreenName", typeof(ExcelCellProperties.Properties.Resources))]
         [LocalizableDescription("Excel_Range_Description", typeof(ExcelCellProperties.Properties.Resources))]
         [IsRequired]
-        public ExcelCellRangeSelector Range { get; set; } = (ExcelCellRangeSelector)ExcelCellProperties.Properties.Resources.Excel_Sample_Range;
+        public ExcelCellRangeSelector Range { get; set; } = ExcelCellProperties.Properties.Resources.Excel_Sample_Range;
 
         [LocalizableScreenName("CreatePivot_TableName_ScreenName", typeof(Resources))]
         [LocalizableDescription("CreatePivot_TableName_Description", typeof(Resources))]
