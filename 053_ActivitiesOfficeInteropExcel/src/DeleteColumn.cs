@@ -24,7 +24,7 @@ namespace Activities.Office.InteropExcel
         /// Matches if the text has at least one Latin letter anywhere; it does not require the
         /// whole name to be letters.
         /// </summary>
-        private static readonly Regex _latinSymbolsGeneratedRegex = new(@"[a-zA-Z]", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static readonly Regex _latinLetterRegex = new(@"[a-zA-Z]", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         #region Properties
 
@@ -74,7 +74,7 @@ namespace Activities.Office.InteropExcel
                 CodeContracts.Requires(ColumnName != null);
                 // A name with no letters at all, for example "12", is rejected before the workbook
                 // is touched.
-                if (!_latinSymbolsGeneratedRegex.IsMatch(ColumnName))
+                if (!_latinLetterRegex.IsMatch(ColumnName))
                 {
                     // The message and parameter name are passed in swapped positions for this
                     // constructor.

@@ -56,7 +56,7 @@ namespace Activities.Office.InteropExcel
 
         // Matches any Latin letter anywhere, so "1A" passes while "12" is rejected; a full
         // column-name check is left to the helper.
-        private static readonly Regex _latinSymbolsGeneratedRegex = new Regex("[a-zA-Z]",
+        private static readonly Regex _latinLetterRegex = new Regex("[a-zA-Z]",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public override void Execute(int? optionID)
@@ -78,7 +78,7 @@ namespace Activities.Office.InteropExcel
 
                 // A name with no letter at all, e.g. "5", would be confused with a numeric
                 // position and is refused.
-                if (!_latinSymbolsGeneratedRegex.IsMatch(ColumnName))
+                if (!_latinLetterRegex.IsMatch(ColumnName))
                 {
                     // Argument order puts the property name in the message and the entered value
                     // in ParamName.
