@@ -56,7 +56,7 @@ namespace Activities.Office.Excel
             {
                 // A colon means the selector holds a range, not a single cell, so it is rejected
                 // before any style is read.
-                if (((object)Cell).ToString().Contains(":"))
+                if (Cell.ToString().Contains(":"))
                 {
                     throw new ArgumentException(ExcelCellPropRes.Excel_ReadFormat_ErrorCellNotRange);
                 }
