@@ -1,4 +1,4 @@
-using ActivityRes = ExcelCellProperties.Properties.Resources;
+using ExcelCellPropRes = ExcelCellProperties.Properties.Resources;
 using InteropRes = Activities.Office.InteropExcel.Properties.Resources;
 using System;
 using System.Collections.Generic;
@@ -15,39 +15,39 @@ namespace Activities.Office.InteropExcel
     /// Reads formatting either of one cell (option 0, result in CellStyles) or of every cell in a
     /// range (option 1, result in CellsStyles keyed per cell).
     /// </summary>
-    [LocalizableScreenName("Excel_ReadFormat_ScreenName", typeof(ActivityRes))]
-    [LocalizableDescription("Excel_ReadFormat_Description", typeof(ActivityRes))]
+    [LocalizableScreenName("Excel_ReadFormat_ScreenName", typeof(ExcelCellPropRes))]
+    [LocalizableDescription("Excel_ReadFormat_Description", typeof(ExcelCellPropRes))]
     [Image(typeof(ReadFormat), "Activities.Office.InteropExcel.Icons.read_format.svg")]
-    [LocalizableOptionList(typeof(ActivityRes), "Excel_ReadFormat_Option0", "Excel_ReadFormat_Option1")]
-    [LocalizableOptionsDescriptions(typeof(ActivityRes), "Excel_ReadFormat_OptionDescription0", "Excel_ReadFormat_OptionDescription1")]
+    [LocalizableOptionList(typeof(ExcelCellPropRes), "Excel_ReadFormat_Option0", "Excel_ReadFormat_Option1")]
+    [LocalizableOptionsDescriptions(typeof(ExcelCellPropRes), "Excel_ReadFormat_OptionDescription0", "Excel_ReadFormat_OptionDescription1")]
     [PathIndex(60, 30, 30)]
     public class ReadFormat : Abstracts.ExcelWithList
     {
         #region Properties
 
-        [LocalizableScreenName("Excel_Cell_ScreenName", typeof(ActivityRes))]
-        [LocalizableDescription("Excel_Cell_Description", typeof(ActivityRes))]
+        [LocalizableScreenName("Excel_Cell_ScreenName", typeof(ExcelCellPropRes))]
+        [LocalizableDescription("Excel_Cell_Description", typeof(ExcelCellPropRes))]
         [IsRequired(true)]
         [Options(0)]
-        public ExcelCellSelector Cell { get; set; } = ActivityRes.Excel_Sample_Cell;
+        public ExcelCellSelector Cell { get; set; } = ExcelCellPropRes.Excel_Sample_Cell;
 
 
-        [LocalizableScreenName("Excel_CellProperties_ScreenName", typeof(ActivityRes))]
-        [LocalizableDescription("Excel_ReadCellProperties_Description", typeof(ActivityRes))]
+        [LocalizableScreenName("Excel_CellProperties_ScreenName", typeof(ExcelCellPropRes))]
+        [LocalizableDescription("Excel_ReadCellProperties_Description", typeof(ExcelCellPropRes))]
         [IsOut(true)]
         [Options(0)]
         public CellProperties CellStyles { get; set; }
                                                                 
 
-        [LocalizableScreenName("Excel_Range_ScreenName", typeof(ActivityRes))]
-        [LocalizableDescription("Excel_Range_Description", typeof(ActivityRes))]
+        [LocalizableScreenName("Excel_Range_ScreenName", typeof(ExcelCellPropRes))]
+        [LocalizableDescription("Excel_Range_Description", typeof(ExcelCellPropRes))]
         [Options(1)]
         [IsRequired(true)]
-        public ExcelCellRangeSelector Range { get; set; } = ActivityRes.Excel_Sample_Range;
+        public ExcelCellRangeSelector Range { get; set; } = ExcelCellPropRes.Excel_Sample_Range;
                                                                 
 
-        [LocalizableScreenName("Excel_CellsStyles_ScreenName", typeof(ActivityRes))]
-        [LocalizableDescription("Excel_CellsStyles_Description", typeof(ActivityRes))]
+        [LocalizableScreenName("Excel_CellsStyles_ScreenName", typeof(ExcelCellPropRes))]
+        [LocalizableDescription("Excel_CellsStyles_Description", typeof(ExcelCellPropRes))]
         [IsOut(true)]
         [Options(1)]
         public Dictionary<string, CellProperties> CellsStyles { get; set; }
@@ -70,7 +70,7 @@ namespace Activities.Office.InteropExcel
                 // single cell, so it is rejected before touching the workbook.
                 if (Cell.ToString().Contains(':'))
                 {
-                    throw new ArgumentException(ActivityRes.Excel_ReadFormat_ErrorCellNotRange);
+                    throw new ArgumentException(ExcelCellPropRes.Excel_ReadFormat_ErrorCellNotRange);
                 }
 
                 CellStyles = ExcelHelper.GetCellStyle(ExcelVariable.GetInteropWorkbook(), NameList, Cell);
