@@ -108,11 +108,11 @@ namespace Activities.Office.InteropExcel
                 throw new ArgumentOutOfRangeException(nameof(Range), Range, ActivityRes.ReadRangeInLoop_Exception_RangeOutOfRange);
             }
 
-            var sheetRangeOffset = ExcelHelper.GetExcelRange(interopExcel, NameList);
+            var sheetExtent = ExcelHelper.GetExcelRange(interopExcel, NameList);
 
             // Intersecting with the sheet extent stops the loop from walking empty rows beyond the
             // data.
-            _targetReducedRange = targetRange.Intersect(sheetRangeOffset);
+            _targetReducedRange = targetRange.Intersect(sheetExtent);
 
             // With headers the first row is kept for column names, so data starts one row lower;
             // Reset repeats this rule and both must stay in step.
