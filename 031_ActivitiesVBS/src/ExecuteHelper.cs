@@ -115,7 +115,7 @@ public static partial class ExecuteHelper
             case '\'':
                 // The script side replaces line breaks with the {{{vbcrlf}}} marker so one value
                 // stays on one echoed line; this restores them.
-                return valueString.Trim('\'').Replace("{{{vbcrlf}}}", Environment.NewLine);
+                return valueString.Trim('\'').Replace(VBSTemplates.NewLineKey, Environment.NewLine);
             case FlagKey when valueString == FlagFalse:
                 return false;
             case FlagKey:

@@ -207,7 +207,7 @@ public sealed partial class VBScript
             {
                 // Each key is echoed as "name=value" in the form DecodeOutput expects: quoted
                 // text, !1 or !0 for flags, [..] for arrays, and CStr for the rest.
-                outputLines.AppendLine("if TypeName({outputKey}) = \"String\" then\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + \"'\" + clearString6135a23e581({outputKey}) + \"'\"\r\nelseif TypeName({outputKey}) = \"Variant()\" then\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + returnArrayf271472da({outputKey})\r\nelseIf TypeName({outputKey}) = \"Boolean\" then\r\n    if {outputKey} then\r\n\t    WScript.Echo \"{outputKey}\" + \"=!1\"\r\n    else\r\n\t    WScript.Echo \"{outputKey}\" + \"=!0\"\r\n    end if\r\nelse\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + CStr({outputKey})\r\nend if\r\n\r\nWscript.Echo \"{Error=\" & CStr(Err.Number) & \"}\"".Replace("{outputKey}", element));
+                outputLines.AppendLine("if TypeName({outputKey}) = \"String\" then\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + \"'\" + clearString6135a23e581({outputKey}) + \"'\"\r\nelseif TypeName({outputKey}) = \"Variant()\" then\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + returnArrayf271472da({outputKey})\r\nelseIf TypeName({outputKey}) = \"Boolean\" then\r\n    if {outputKey} then\r\n\t    WScript.Echo \"{outputKey}\" + \"=!1\"\r\n    else\r\n\t    WScript.Echo \"{outputKey}\" + \"=!0\"\r\n    end if\r\nelse\r\n\tWScript.Echo \"{outputKey}\" + \"=\" + CStr({outputKey})\r\nend if\r\n\r\nWscript.Echo \"{Error=\" & CStr(Err.Number) & \"}\"".Replace(VBSTemplates.OutputKey, element));
             }
 
             _blocks.Add(new VBScriptBlock() { BlockNumber = NumberOutputBlock, Text = outputLines.ToString() });
