@@ -99,7 +99,7 @@ public sealed partial class VBScript
         if (line.Trim().StartsWith(ScriptDefineVariableKeyword, StringComparison.InvariantCultureIgnoreCase))
         {
             // Parenthesised parts are removed so that "dim arr(5)" registers the name "arr".
-            var variables = GetVariables(line).Select(x => SelectorSelectRegexGenerate().Replace(x, string.Empty));
+            var variables = GetVariables(line).Select(x => ParenthesizedPartRegex().Replace(x, string.Empty));
 
             foreach (var variable in variables)
             {
@@ -309,7 +309,7 @@ public sealed partial class VBScript
             {
                 // The other names on the same dim line are kept; names are compared whole, without
                 // their parenthesised bounds.
-                var blockVariables = GetVariables(block.Text).Where(x => SelectorSelectRegexGenerate().Replace(x, string.Empty).Trim() != variable).ToList();
+                var blockVariables = GetVariables(block.Text).Where(x => ParenthesizedPartRegex().Replace(x, string.Empty).Trim() != variable).ToList();
                 string clearBlock = string.Empty;
 
                 if (blockVariables.Count > 0)
@@ -363,5 +363,5 @@ public sealed partial class VBScript
     }
 
     [GeneratedRegex("(?=\\().*(?<=\\))", RegexOptions.IgnoreCase | RegexOptions.Compiled)]
-    private static partial Regex SelectorSelectRegexGenerate();
+    private static partial Regex ParenthesizedPartRegex();
 }
