@@ -67,7 +67,7 @@ internal sealed class ImageSharpPdfImage : IPdfImage
     {
         // Each value returned here selects the pixel layout used to read the raw bytes; any value
         // outside the switch throws.
-        var depth = PdfHelper.BytesPerPixel(bytes, width, height);
+        var depth = PdfHelper.BitsPerPixel(bytes, width, height);
 
         Image image = depth switch
         {

@@ -256,7 +256,7 @@ namespace Activities.PDF.Core
                 }
             }
 
-            int bits = PdfHelper.BytesPerPixel(bytes, width, height);
+            int bits = PdfHelper.BitsPerPixel(bytes, width, height);
 
             return RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
                 ? SystemDrawingPdfImage.Load(bytes, width, height, bits)

@@ -4,7 +4,7 @@ namespace Activities.PDF.Core
 {
     class PdfHelper
     {
-        internal static int BytesPerPixel(ReadOnlySpan<byte> bytes, int width, int height)
+        internal static int BitsPerPixel(ReadOnlySpan<byte> bytes, int width, int height)
         {
             return (bytes.Length * 8) / (width * height);
         }
