@@ -112,7 +112,7 @@ namespace Activities.PDF.Core
             // Convert pages
             for (var i = 0; i < images.Length; i++)
             {
-                var image = doc.Render(i, (float)(options.TargetDpi), (float)options.TargetDpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi);
+                var image = doc.Render(i, options.TargetDpi, options.TargetDpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi);
 
                 images[i] = new SystemDrawingPdfImage(image);
             }
@@ -128,7 +128,7 @@ namespace Activities.PDF.Core
             if (pageIndex >= doc.PageCount)
                 throw new ArgumentOutOfRangeException(string.Format(Resources.Pdf_PageIndex_OutOfPagesIndexArray_Exception, pageIndex));
 
-            var image = doc.Render(pageIndex, (float)(options.TargetDpi), (float)options.TargetDpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi);
+            var image = doc.Render(pageIndex, options.TargetDpi, options.TargetDpi, PdfiumViewer.PdfRenderFlags.CorrectFromDpi);
 
             return new SystemDrawingPdfImage(image);
         }
