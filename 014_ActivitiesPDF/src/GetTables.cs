@@ -93,7 +93,7 @@ namespace Activities.PDF
             {
                 if (UseFirstRowAsColumn)
                 {
-                    Result = this.ConvertPdfTablesToDataTablesWithFirstColumnAsHeader(resultTables);
+                    Result = this.ConvertPdfTablesToDataTablesWithFirstRowAsHeader(resultTables);
                     return;
                 }
                 Result = this.ConvertPdfTablesToDataTables(resultTables);
@@ -123,7 +123,7 @@ namespace Activities.PDF
         /// Tables with fewer than two rows are skipped, because they have no data row to put under
         /// a header row.
         /// </summary>
-        private List<DataTable> ConvertPdfTablesToDataTablesWithFirstColumnAsHeader(IEnumerable<Table> tables)
+        private List<DataTable> ConvertPdfTablesToDataTablesWithFirstRowAsHeader(IEnumerable<Table> tables)
         {
             var result = new List<DataTable>();
             // This counter suffixes repeated header names, so a second "Name" becomes "Name1"; it
