@@ -150,8 +150,8 @@ namespace Activities.PDF
             {
                 // This runs in finally so the rendered images are deleted even when rendering or
                 // OCR throws.
-                var tempDir = Directory.GetFiles(tempPath, "*EVVIVIO PageImage*.png");
-                foreach (var file in tempDir)
+                var imageFiles = Directory.GetFiles(tempPath, "*EVVIVIO PageImage*.png");
+                foreach (var file in imageFiles)
                 {
                     {
                         File.Delete(file);
