@@ -88,8 +88,8 @@ namespace Activities.PDF
             {
                 // Page files are numbered from 1, so the first page is saved as "EVVIVIO
                 // PageImage1.png".
-                var dir = _fileSystem.Path.Combine(PathTo, $"EVVIVIO PageImage{x + 1}.png");
-                SaveImage(images[x], dir);
+                var filePath = _fileSystem.Path.Combine(PathTo, $"EVVIVIO PageImage{x + 1}.png");
+                SaveImage(images[x], filePath);
             }
         }
 
@@ -97,9 +97,9 @@ namespace Activities.PDF
         {
             // Uses a fixed name without a number, so each single-page run overwrites the previous
             // image in the same folder.
-            var dir = _fileSystem.Path.Combine(PathTo, $"EVVIVIO PageImage.png");
+            var filePath = _fileSystem.Path.Combine(PathTo, $"EVVIVIO PageImage.png");
             var image = document.ConvertPageToImages(options, pageIndex);
-            SaveImage(image, dir);
+            SaveImage(image, filePath);
         }
 
         private Task StartActionAsync(Action action, TimeSpan timeout)

@@ -62,8 +62,8 @@ namespace Activities.PDF
                 using var img = images[x];
                 // The format value doubles as the file extension. With the default this gives
                 // "EvvivioImage1.jpeg".
-                var dir = _fileSystem.Path.Combine(PathTo, $"EvvivioImage{x + 1}.{FormatOutPut}");
-                using var stream = _fileSystem.File.Create(dir);
+                var filePath = _fileSystem.Path.Combine(PathTo, $"EvvivioImage{x + 1}.{FormatOutPut}");
+                using var stream = _fileSystem.File.Create(filePath);
                 images[x].Save(stream, FormatOutPut);
             }
         }
