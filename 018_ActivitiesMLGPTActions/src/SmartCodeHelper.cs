@@ -205,10 +205,9 @@ namespace Activities.ML.GPT.Actions
         private static string GetUsingContext()
         {
             var usings = string.Join(Environment.NewLine, Coder.DefaultNamespaces);
-            var result = "\r\n" + 
+            return "\r\n" + 
                 "You have this namespaces (usings):" + "\r\n" +
                 usings;
-            return result;
         }
     }
 }
