@@ -113,7 +113,7 @@ namespace Activities.ML.GPT.Actions
             var sbCode = new StringBuilder();
 
             var startSigns = new string[] { "```csharp", "```cs" };
-            var endSigns = "```";
+            var endSign = "```";
 
             bool isStarted = false;
             foreach (var line in lines)
@@ -131,7 +131,7 @@ namespace Activities.ML.GPT.Actions
                         return string.Empty;
                     }
                 }
-                if (endSigns.Equals(trimmedLine))
+                if (endSign.Equals(trimmedLine))
                 {
                     if (isStarted)
                     {
