@@ -216,7 +216,7 @@ namespace Activities.AIChat
             // Execute before this is called.
             return ChatManager.Status switch
             {
-                ChatManagerStatus.WaitFunctionResult => ControlAction.Branch<OnFunctionCall>((object)_selectedFunctionWithArguments),
+                ChatManagerStatus.WaitFunctionResult => ControlAction.Branch<OnFunctionCall>(_selectedFunctionWithArguments),
                 ChatManagerStatus.Base => ControlAction.Next,
                 ChatManagerStatus.CapturedFunctionResult => throw new InvalidOperationException($"{nameof(ChatManagerStatus.CapturedFunctionResult)} state is not supported in this context."),
                 _ => throw new ArgumentOutOfRangeException(nameof(ChatManager.Status), "Unexpected status value.")
