@@ -206,8 +206,7 @@ namespace Activities.AIChat
                 return null;
             }
 
-            var matchedFunction = finalFunctions.FirstOrDefault(x => x.Name.Equals(selectedFunction.Function));
-            return matchedFunction;
+            return finalFunctions.FirstOrDefault(x => x.Name.Equals(selectedFunction.Function));
         }
 
         public override ControlAction Next()
