@@ -65,14 +65,14 @@ namespace Activities.AIChat
             // With no arguments configured, the function is defined with an empty argument list.
             if (Arguments != null)
             {
-                foreach (ArgumentItem temp in Arguments)
+                foreach (ArgumentItem argumentItem in Arguments)
                 {
                     functionArguments.Add(new FunctionArgument()
                     {
-                        Name = temp.ArgumentName,
-                        Type = temp.Type,
-                        Description = temp.Description,
-                        IsRequired = temp.IsRequired
+                        Name = argumentItem.ArgumentName,
+                        Type = argumentItem.Type,
+                        Description = argumentItem.Description,
+                        IsRequired = argumentItem.IsRequired
                     });
                 }
             }
