@@ -37,17 +37,17 @@ internal class GetValuesExecutor : IQueryExecutor
 
         if (!string.IsNullOrEmpty(_sheetName))
         {
-            foreach (XElement nodes in node.GetTableNodes(manager))
+            foreach (XElement tableNode in node.GetTableNodes(manager))
             {
                 // The sheet is matched by its name attribute, whatever the namespace, and the
                 // comparison is case-sensitive.
-                if (string.Equals(nodes.Attributes()
+                if (string.Equals(tableNode.Attributes()
                                        .Where(x => x.Name.LocalName == "name")
                                        .FirstOrDefault()?.Value, _sheetName))
                 {
                     // Cells from every table with a matching name are added, so duplicate sheet
                     // names would merge their cells into one list.
-                    result.AddRange(nodes.GetSheet());
+                    result.AddRange(tableNode.GetSheet());
                 }
             }
         }
@@ -55,9 +55,9 @@ internal class GetValuesExecutor : IQueryExecutor
         {
             // With no sheet name, cells from all sheets go into one list, where their row and
             // column indexes can repeat across sheets.
-            foreach (XElement nodes in node.GetTableNodes(manager))
+            foreach (XElement tableNode in node.GetTableNodes(manager))
             {
-                result.AddRange(nodes.GetSheet());
+                result.AddRange(tableNode.GetSheet());
             }
         }
 
