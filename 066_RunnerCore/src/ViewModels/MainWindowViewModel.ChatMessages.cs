@@ -81,7 +81,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task OpenSettingsAsync()
     {
         var mainWindow = Locator.Current.GetService<Windows.Views.MainWindow>();
@@ -190,7 +190,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             }
         }
     }
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     /// <summary>
     /// Opens the master edit dialog for a copy made from the runner contact; nothing opens if the
     /// copy or the window cannot be obtained.
@@ -212,7 +212,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task OpenEvvivioMasterProjectsWindow()
     {
         var window = Locator.Current.GetService<EvvivioMasterProjectsWindow>();
@@ -230,7 +230,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task ChooseLocalEvvivioProjectImpl()
     {
         var connection = Locator.Current.GetRequiredService<ChoosingProjectService>();
@@ -411,7 +411,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             }
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task ShowCommandsPanelAsync()
     {
         // The panel is made visible before it is filled, and on hiding it is cleared before it is
@@ -421,7 +421,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task HideCommandsPanelAsync()
     {
         await _commandsPanelManipulator.UpdateCommandsPanelOnHidingAsync();

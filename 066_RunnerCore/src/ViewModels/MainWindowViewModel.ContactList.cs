@@ -292,7 +292,7 @@ public partial class MainWindowViewModel
     }
 
     // The three checks the history-command guard in the constructor asks, in the same places the
-    // message-box guard (.5) asks IsHelloMessage, IsLicenseErrorMessage and IsEmptyHistoryMessage.
+    // message-box guard (PropertiesAndChatCommands piece) asks IsHelloMessage, IsLicenseErrorMessage and IsEmptyHistoryMessage.
     private bool IsCurrentEnvironment() => IsHelloMessage();
 
     private bool IsSelectedTaskIGN() => IsLicenseErrorMessage();

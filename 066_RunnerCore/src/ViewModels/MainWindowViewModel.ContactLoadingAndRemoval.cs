@@ -38,7 +38,7 @@ namespace Runner.Core.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 {
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task EditMasterTaskContactAsync(MasterTaskContactViewModel masterTaskContactViewModel)
     {
         var editedMasterTaskContact = await _naptAddMasterTaskContactPage.Step1ViewModel
@@ -52,7 +52,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task EditLocalTaskContactAsync(LocalTaskContactViewModel localTaskContactViewModel)
     {
         var editedLocalTaskContact = await _naptLocalTaskContactPage.Step1ViewModel
@@ -112,7 +112,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         return taskContactViewModel;
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task LoadCustomContactsAsync()
     {
         await ContactService.TryCreateCustomContactsFolder();
@@ -145,7 +145,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task EditMasterTaskImpactContactAsync(MasterTaskImpactContactViewModel masterTaskImpactContactViewModel)
     {
         var editedMasterTaskImpactContact = await _naptAddMasterTaskImpactContactPage.Step1ViewModel
@@ -354,7 +354,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
 
     #region move
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task MoveContactWithPriorityAsync(ContactViewModel contactViewModel)
     {
         await new Func<Task>(async () =>
@@ -618,7 +618,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         return await RemoveViewModelContactDialogAsync(message, contact.DisplayName, contact.ContactIcon);
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task<DialogResult> CallContactRemovalDialogMessageBox(string message, string contactDisplayName, byte[] image)
     {
         var removeContactDialogViewModel =
@@ -632,7 +632,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task<DialogResult> CallContactRemovalDialogMessageBoxWithOption(string message,
                                                                                   string contactDisplayName,
                                                                                   byte[] image,
@@ -649,7 +649,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     }
 #endif
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task ClearChatHistoryAsync(string contactDisplayName)
     {
         if (string.IsNullOrEmpty(contactDisplayName))
@@ -684,7 +684,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (.7/.8/.9) is built
+#if RUNNER_FOREIGN_WINDOW_DESIGN // foreign window/page design; the Interaction-based line (Dialogs, ContactEditingAndCommandExecution, MasterTasksSettingsAndContactMove pieces) is built
     private async Task ExecuteChatActionCommand(IChatCommandArgs chatCommandArgs)
     {
         switch(chatCommandArgs.ChatAction)

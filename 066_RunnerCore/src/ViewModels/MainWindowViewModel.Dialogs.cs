@@ -108,7 +108,7 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         }
     }
 
-#if RUNNER_FOREIGN_WINDOW_DESIGN // repeats .8 EditConnectionsContacts in another design (child view models, UpdateMasterTaskContactAsync)
+#if RUNNER_FOREIGN_WINDOW_DESIGN // repeats EditConnectionsContacts (ContactEditingAndCommandExecution piece) in another design (child view models, UpdateMasterTaskContactAsync)
     /// <summary>
     /// Конфигурация контакта с подключением.
     /// </summary>
