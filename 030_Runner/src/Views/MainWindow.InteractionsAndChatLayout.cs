@@ -26,7 +26,7 @@ namespace Runner.Views
     public partial class MainWindow
         : ReactiveWindow<MainWindowViewModel>
     {        
-        // The four edit handlers open the Edit*ContactView windows with their Edit*ViewModels (as in MainWindow.5):
+        // The four edit handlers open the Edit*ContactView windows with their Edit*ViewModels (as in MainWindow.OpeningAndScaling):
         // the ConnectionView/MasterTaskView/MasterTaskImpactView/LocalTaskView variant these methods first named
         // exists nowhere, and the contact fields it copied are not on the contact classes.
         private System.IObservable<System.Reactive.Unit>
