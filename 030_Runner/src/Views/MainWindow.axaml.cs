@@ -119,7 +119,7 @@ namespace Runner.Views
             SetContextMenuUnfocusEvents();
             HideAllListButtons();
             SetCommandsBurgerIcon();
-            this.WhenActivated(rm);
+            this.WhenActivated(BindOnActivation);
         }
 
         /// <summary>

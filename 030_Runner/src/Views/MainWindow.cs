@@ -28,7 +28,7 @@ namespace Runner.Views
         /// Sets up every binding, subscription and interaction for one activation of the window;
         /// whatever is added to d is released together when the window deactivates.
         /// </summary>
-        private void rm(CompositeDisposable d)
+        private void BindOnActivation(CompositeDisposable d)
         {
             // Pressing on the custom title bar starts a window drag.
             AppTitleBar
