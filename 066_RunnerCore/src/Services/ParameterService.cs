@@ -541,8 +541,7 @@ namespace Runner.Core.Services
             using (var zip = new FileArchive(zipStream, false))
             {
                 zip.ExtractToDirectory(path, false);
-                var projectPath = GetProjectFilePath(path);
-                return projectPath;
+                return GetProjectFilePath(path);
             }
         }
 

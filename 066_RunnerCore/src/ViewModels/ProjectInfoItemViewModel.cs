@@ -176,8 +176,7 @@ public class ProjectInfoItemViewModel : ViewModelBase, IActivatableViewModel
 		HttpResponseMessage projectAsync = await _runnerConnectionsService.MasterConnector.MasterApi.GetProjectAsync(Convert.ToInt32(_projectInfoItem.Id));
 		projectAsync.EnsureSuccessStatusCode();
 		string _Response = await projectAsync.Content.ReadAsStringAsync();
-		 ProjectInfo projectInfo = JsonConvert.DeserializeObject<ProjectInfo>(_Response);
-		return projectInfo;
+		return JsonConvert.DeserializeObject<ProjectInfo>(_Response);
 	}
 
 	private void UpdateVersionOnView(ProjectInfo pi)

@@ -275,8 +275,7 @@ namespace Runner.Core.History.Files
             {
                 historyItems.Add(HistoryItemsConverter.ConvertStringToHistoryItem(message));
             }
-            var messages = HistoryItemsConverter.ConvertHistoryItemsToMessages(historyItems);
-            return messages;
+            return HistoryItemsConverter.ConvertHistoryItemsToMessages(historyItems);
         }
 
         /// <summary>
@@ -456,8 +455,7 @@ namespace Runner.Core.History.Files
 
         private string GetLaunchLogPath(Guid launchId, string historyFolder, string messageDate)
         {
-            var logPath = Path.Combine(historyFolder, $"{launchId}_{LaunchHistoryPreffix}{messageDate}{ChatHistoryExtension}");
-            return logPath;
+            return Path.Combine(historyFolder, $"{launchId}_{LaunchHistoryPreffix}{messageDate}{ChatHistoryExtension}");
         }
 
         private List<string> GetLogLines(string[] fileLines)
