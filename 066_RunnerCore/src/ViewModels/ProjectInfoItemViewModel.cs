@@ -103,12 +103,12 @@ public class ProjectInfoItemViewModel : ViewModelBase, IActivatableViewModel
 			DownloadStatus = ProjectDownloadStatus.Download;
 			// Parentheses are trimmed from both ends of the version, so "(12)" is requested as
 			// "12".
-			HttpResponseMessage projectAsync = await _runnerConnectionsService.MasterConnector.MasterApi.DownloadProjectAsync(_projectInfoItem.Id, _projectInfoItem.ActualVersion.Trim(')', '('));
-			projectAsync.EnsureSuccessStatusCode();
-			string _Response = await projectAsync.Content.ReadAsStringAsync();
+			HttpResponseMessage response = await _runnerConnectionsService.MasterConnector.MasterApi.DownloadProjectAsync(_projectInfoItem.Id, _projectInfoItem.ActualVersion.Trim(')', '('));
+			response.EnsureSuccessStatusCode();
+			string responseJson = await response.Content.ReadAsStringAsync();
 			// A response that deserializes to null sets DownloadError without changing the info
 			// text and without raising the change event.
-			projectFileInfo = JsonConvert.DeserializeObject<ProjectFileInfo>(_Response);
+			projectFileInfo = JsonConvert.DeserializeObject<ProjectFileInfo>(responseJson);
 			if (projectFileInfo == null)
 			{
 				DownloadStatus = ProjectDownloadStatus.DownloadError;
@@ -157,10 +157,10 @@ public class ProjectInfoItemViewModel : ViewModelBase, IActivatableViewModel
 	/// </summary>
 	private async Task<bool> CheckActualVersion(ProjectDownloadStatus previousStatus)
 	{
-		HttpResponseMessage projectAsync = await _runnerConnectionsService.MasterConnector.MasterApi.GetProjectAsync(Convert.ToInt32(_projectInfoItem.Id));
-		projectAsync.EnsureSuccessStatusCode();
-		string _Response = await projectAsync.Content.ReadAsStringAsync();
-		ProjectInfo projectInfo = JsonConvert.DeserializeObject<ProjectInfo>(_Response);
+		HttpResponseMessage response = await _runnerConnectionsService.MasterConnector.MasterApi.GetProjectAsync(Convert.ToInt32(_projectInfoItem.Id));
+		response.EnsureSuccessStatusCode();
+		string responseJson = await response.Content.ReadAsStringAsync();
+		ProjectInfo projectInfo = JsonConvert.DeserializeObject<ProjectInfo>(responseJson);
 		// Prefers the version flagged as actual; otherwise uses the active version id, and First
 		// throws if neither matches.
 		VALVINOR.Master.Projects.IProjectVersionInfo actualProject = projectInfo.ProjectVersions.FirstOrDefault((VALVINOR.Master.Projects.IProjectVersionInfo x) => x.IsActual);
@@ -173,10 +173,10 @@ public class ProjectInfoItemViewModel : ViewModelBase, IActivatableViewModel
 
 	private async Task<ProjectInfo> GetProjectInfo()
 	{
-		HttpResponseMessage projectAsync = await _runnerConnectionsService.MasterConnector.MasterApi.GetProjectAsync(Convert.ToInt32(_projectInfoItem.Id));
-		projectAsync.EnsureSuccessStatusCode();
-		string _Response = await projectAsync.Content.ReadAsStringAsync();
-		return JsonConvert.DeserializeObject<ProjectInfo>(_Response);
+		HttpResponseMessage response = await _runnerConnectionsService.MasterConnector.MasterApi.GetProjectAsync(Convert.ToInt32(_projectInfoItem.Id));
+		response.EnsureSuccessStatusCode();
+		string responseJson = await response.Content.ReadAsStringAsync();
+		return JsonConvert.DeserializeObject<ProjectInfo>(responseJson);
 	}
 
 	private void UpdateVersionOnView(ProjectInfo pi)
