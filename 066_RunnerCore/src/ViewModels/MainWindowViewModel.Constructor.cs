@@ -126,16 +126,16 @@ namespace Runner.Core.ViewModels
                     }
                     if (SelectedContactViewModel is RunnerContactViewModel)
                     {
-                        // For a runner contact, two messages disable the commands only in the
-                        // current environment. Three messages disable them only when the
-                        // environment is current and IsSelectedTaskIGN holds. Any other count
-                        // falls through to the checks below.
+                        // For a runner contact, two messages disable the commands only when
+                        // message 1 is the greeting. Three messages disable them only when
+                        // message 1 is the greeting and message 2 is the license error. Any other
+                        // count falls through to the checks below.
                         switch (count)
                         {
                             case 2:
-                                return !IsCurrentEnvironment();
+                                return !IsHelloMessage();
                             case 3:
-                                return !(IsCurrentEnvironment() && IsSelectedTaskIGN());
+                                return !(IsHelloMessage() && IsLicenseErrorMessage());
                         }
                     }
                     if (SelectedContactViewModel is TaskContactViewModel taskContactViewModel)
@@ -155,9 +155,9 @@ namespace Runner.Core.ViewModels
                         }
                     }
 
-                    // A single message on a local contact disables the commands. Every other case
-                    // that reaches this point enables them.
-                    return !(count == 1 && IsLocalContactSelected());
+                    // A chat whose only message is the runner's empty-history notice disables the
+                    // commands. Every other case that reaches this point enables them.
+                    return !(count == 1 && IsEmptyHistoryMessage());
                 }
                 );
 

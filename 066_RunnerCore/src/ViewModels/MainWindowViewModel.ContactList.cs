@@ -290,12 +290,4 @@ public partial class MainWindowViewModel
         var licenseService = Locator.Current.GetService<ILicenseService>();
         return licenseService != null ? licenseService.HaveLocalLicense || licenseService.MasterConnected : Robot?.HaveLocalLicense == true;
     }
-
-    // The three checks the history-command guard in the constructor asks, in the same places the
-    // message-box guard (PropertiesAndChatCommands piece) asks IsHelloMessage, IsLicenseErrorMessage and IsEmptyHistoryMessage.
-    private bool IsCurrentEnvironment() => IsHelloMessage();
-
-    private bool IsSelectedTaskIGN() => IsLicenseErrorMessage();
-
-    private bool IsLocalContactSelected() => IsEmptyHistoryMessage();
 }
