@@ -137,7 +137,7 @@ namespace Runner.Controls
                     // The countdown is measured from the message's own DateTime, not from when the
                     // balloon appears. For example, a message with Timeout 30 that is shown 10
                     // seconds late starts at 20.
-                    DateTime finishDateTime = simpleMessage.DateTime.AddSeconds((double)simpleMessage.Timeout);
+                    DateTime finishDateTime = simpleMessage.DateTime.AddSeconds(simpleMessage.Timeout);
 
                     int countSecond;
                     

@@ -227,7 +227,7 @@ namespace Runner.Core.ViewModels
         {
             // Capture the Guid before any move. Moving items can disturb the selection, so the
             // selection is restored by Guid afterwards.
-            var selectedContactGuid = (SelectedContactViewModel as ContactViewModel).ContactGuid;
+            var selectedContactGuid = SelectedContactViewModel.ContactGuid;
             var isFinded = false;
             int selectedIndex = _contactList.Items.IndexOf(contactViewModel);
             SortPriority sortPriority = SortPriorityConverter.GetSortPriority(contactViewModel);
