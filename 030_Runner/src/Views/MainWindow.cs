@@ -60,7 +60,7 @@ namespace Runner.Views
                 .WhenAnyValue(x => x.Text)
                 .Where(x => x != null)
                 .DistinctUntilChanged()
-                .Throttle(TimeSpan.FromMilliseconds(500), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(SearchRefreshDelay), RxApp.MainThreadScheduler)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(x => ViewModel!.ContactsSearchString = x)
                 .DisposeWith(d);
@@ -69,7 +69,7 @@ namespace Runner.Views
             // adds another one and the handler then runs once per subscription.
             this
                 .WhenAnyValue(x => x.ViewModel!.SelectedContactViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .Subscribe(x =>
                 {
@@ -79,7 +79,7 @@ namespace Runner.Views
             // Like the selected-contact subscription, this one is not disposed with d.
             this
                 .WhenAnyValue(x => x.ViewModel!.ActiveChatViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .Subscribe(x =>
                 {
@@ -249,7 +249,7 @@ namespace Runner.Views
             // command arguments only for the last contact; a null selection leaves the previous
             // arguments in place.
             this.WhenAnyValue(x => x.ViewModel!.SelectedContactViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .DistinctUntilChanged()
                 .Subscribe(x => ViewModel!.BuildCommandsArgs(x));
