@@ -37,10 +37,10 @@ namespace Runner.Core.ViewModels
                     var nextCustomContactData = new CustomContactInitData();
                     // Only the first stored record with the same StoredUniqueObjectName is used.
                     // With no match, the contact gets a fresh CustomContactInitData.
-                    var ts = customContactDatas.Where(x => x.StoredUniqueObjectName.Equals(nextCustomContact.StoredUniqueObjectName))?.ToList();
-                    if (ts != null && ts.Count > 0)
+                    var matchingInitData = customContactDatas.Where(x => x.StoredUniqueObjectName.Equals(nextCustomContact.StoredUniqueObjectName))?.ToList();
+                    if (matchingInitData != null && matchingInitData.Count > 0)
                     {
-                        nextCustomContactData = ts[0];
+                        nextCustomContactData = matchingInitData[0];
                     }
 
                     nextCustomContact.SetInitData(nextCustomContactData);
