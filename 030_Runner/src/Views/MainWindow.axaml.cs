@@ -129,18 +129,18 @@ namespace Runner.Views
         /// </summary>
         private async void WindowClosedHandler(object sender, RoutedEventArgs e)
         {
-            var ls = Locator.Current.GetService<ILicenseService>();
-            if (ls != null && ViewModel != null)
+            var licenseService = Locator.Current.GetService<ILicenseService>();
+            if (licenseService != null && ViewModel != null)
             {
                 foreach (var c in ViewModel.Contacts)
                 {
                     // Only task contacts that hold a non-empty master licence are released; all
                     // other contacts are skipped.
-                    if (c.Contact is Core.Contacts.Tasks.ITaskContact _c && !string.IsNullOrEmpty(_c.MasterLicense))
+                    if (c.Contact is Core.Contacts.Tasks.ITaskContact taskContact && !string.IsNullOrEmpty(taskContact.MasterLicense))
                     {
                         try
                         {
-                            await ls.ReleaseLicense(_c);
+                            await licenseService.ReleaseLicense(taskContact);
                         }
                         catch
                         {

@@ -272,7 +272,7 @@ namespace Runner.Views
             // Delete acts only when the selected item is a contact that allows deletion; the
             // command receives the contact's display name, not the contact object, so the view
             // model has to resolve the contact from that name.
-            var ks = this
+            var deletedContactNames = this
                     .GetObservable(InputElement.KeyDownEvent)
                     .Where(e => e.Key == Key.Delete)
                     .Select(_ => (ContactViewModel)contactItemsControl.SelectedItem)
@@ -280,7 +280,7 @@ namespace Runner.Views
                     .Select(contact => contact.DisplayName)
                 ;
 
-            ks.InvokeCommand(this, v => v.ViewModel!.RemoveContactReactiveCommand)
+            deletedContactNames.InvokeCommand(this, v => v.ViewModel!.RemoveContactReactiveCommand)
                 .DisposeWith(d);
         }
     }

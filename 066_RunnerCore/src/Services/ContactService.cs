@@ -1081,8 +1081,8 @@ public class ContactService : IContactService
         {
             if (CheckContactSettingsFilename(directoryInfo, PathBuilder.MasterTaskImpactSettingsFilename))
             {
-                var f = Path.Combine(directoryInfo.FullName, PathBuilder.MasterTaskImpactSettingsFilename);
-                var deserialized = await LoadMasterTaskImpactContactAsync(f);
+                var impactSettingsFile = Path.Combine(directoryInfo.FullName, PathBuilder.MasterTaskImpactSettingsFilename);
+                var deserialized = await LoadMasterTaskImpactContactAsync(impactSettingsFile);
 
                 if (deserialized is { })
                 {

@@ -218,9 +218,9 @@ public class MessageWithHiddenContentViewModel : MessageViewModel
 
         try
         {
-            var heLogs = await service.LoadRobotLaunchLogsAsync(Message.LaunchId, Message.DateTime, _taskContact!.Contact);
+            var launchLogs = await service.LoadRobotLaunchLogsAsync(Message.LaunchId, Message.DateTime, _taskContact!.Contact);
 
-            foreach (var content in heLogs)
+            foreach (var content in launchLogs)
             {
                 container!.HiddenContent.Add(content);
             }
