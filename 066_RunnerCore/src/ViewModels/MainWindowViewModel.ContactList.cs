@@ -263,7 +263,7 @@ public partial class MainWindowViewModel
         await _masterManager.UpdateMasterTaskImpactContacts();
     }
 
-    private Task HideMasterTaskImpactContactsAsync() => RemoveMasterTaskImpactContactsFromListSync();
+    private Task HideMasterTaskImpactContactsAsync() => RemoveForeignMasterTaskImpactContactsFromListAsync();
 
     /// <summary>
     /// Takes an impact contact and its chat out of the lists; its stored settings stay.

@@ -43,7 +43,7 @@ namespace Runner.Core.ViewModels
 {
     public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     {
-        private async Task RemoveMasterTaskImpactContactsFromListSync()
+        private async Task RemoveForeignMasterTaskImpactContactsFromListAsync()
         {
             // Take a snapshot of the impact contacts first, because removing them inside the loop
             // changes Contacts and would break a live enumeration.
