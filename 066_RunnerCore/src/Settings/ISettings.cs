@@ -11,7 +11,7 @@ public interface ISettings
     /// <summary>
     /// Overwrites any previously saved settings.
     /// </summary>
-    public Task WriteSettingsAsync(SettingsModel settingsViewModel);
+    public Task WriteSettingsAsync(SettingsModel settingsModel);
 
     /// <summary>
     /// Returns a default model rather than null when nothing usable is stored.

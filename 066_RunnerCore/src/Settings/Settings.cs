@@ -29,9 +29,9 @@ public class Settings : ISettings
 
     public Settings() : this(new FileSystem()) { }
 
-    public async Task WriteSettingsAsync(SettingsModel settingsViewModel)
+    public async Task WriteSettingsAsync(SettingsModel settingsModel)
     {
-        var json = JsonConvert.SerializeObject(settingsViewModel);
+        var json = JsonConvert.SerializeObject(settingsModel);
 
         await Locker.WaitAsync();
         FileSystem.Directory.CreateDirectory(FileSystem.Path.GetDirectoryName(_pathToFileSettings)!);
