@@ -174,8 +174,8 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		if (ViewModel == null)
 			return;
 		_unreadMessageService?.SetUnreadCount(ViewModel, 0);
-		var lastMessageToAddAnalytic = GetSnapshotMessageModels().Where(x => x.Message.UnreadData.GetUnread(ViewModel.ContactGuid)).Select(x => x.Message).ToList();
-		foreach (var message in lastMessageToAddAnalytic)
+		var unreadMessages = GetSnapshotMessageModels().Where(x => x.Message.UnreadData.GetUnread(ViewModel.ContactGuid)).Select(x => x.Message).ToList();
+		foreach (var message in unreadMessages)
 			message.UnreadData.SetUnread(ViewModel.ContactGuid, false);
 	}
 
@@ -297,14 +297,14 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		if (unreadMessageModel == null)
 			return (0, 0);
 		var container = Messages.ContainerFromItem(unreadMessageModel) as ListBoxItem;
-		int hyperLinkRelatedModel = 0;
+		int hyperlinkHeight = 0;
 		if (unreadMessageModel.HasHyperlink)
 		{
-			hyperLinkRelatedModel = HyperlinkBlockHeight;
+			hyperlinkHeight = HyperlinkBlockHeight;
 		}
 		if (container != null)
 		{
-			return (container.Bounds.Top, container.Bounds.Height + hyperLinkRelatedModel);
+			return (container.Bounds.Top, container.Bounds.Height + hyperlinkHeight);
 		}
 		return (0, 0);
 	}
