@@ -209,7 +209,7 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		}
 		if (!AnimationExtensions.IsAnimationRunning)
 		{
-			AutoScrollToLastUserMessage();
+			AutoScrollToLastContactMessage();
 			AutoScrollToEnd();
 		}
 	}
@@ -346,14 +346,14 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		}
 	}
 
-	private void AutoScrollToLastUserMessage()
+	private void AutoScrollToLastContactMessage()
 	{
 		if (ViewModel == null)
 			return;
-		var userModel = GetSnapshotMessageModels().Where(x => x.Message.SenderType != MessageSenderType.User).OrderByDescending(x => x.Message.DateTime).FirstOrDefault();
-		if (userModel != null && userModel.SenderType == MessageSenderType.Contact)
+		var lastNonUserMessage = GetSnapshotMessageModels().Where(x => x.Message.SenderType != MessageSenderType.User).OrderByDescending(x => x.Message.DateTime).FirstOrDefault();
+		if (lastNonUserMessage != null && lastNonUserMessage.SenderType == MessageSenderType.Contact)
 		{
-			var container = Messages.ContainerFromItem(userModel) as ListBoxItem;
+			var container = Messages.ContainerFromItem(lastNonUserMessage) as ListBoxItem;
 			if (container != null)
 			{
 				var offsetToSet = container.Bounds.Top;
