@@ -522,24 +522,24 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
             // Child impact contacts are found by matching MasterConnectionGuid to the connection's
             // guid. Each child is removed from storage, the contact list and the chat list before
             // the connection itself.
-            var accessContacts = await ContactService.LoadRecentMasterTaskImpactContactsAsync(
+            var impactContacts = await ContactService.LoadRecentMasterTaskImpactContactsAsync(
                 Contacts.Select(x => x.Contact).ToList());
 
-            var connectionContactAccesses = accessContacts
+            var connectionImpactContacts = impactContacts
                 .Where(x => x.MasterConnectionGuid.Equals(connectionContact.ContactGuid));
 
-            foreach (var nextFilteredChild in connectionContactAccesses)
+            foreach (var nextFilteredChild in connectionImpactContacts)
             {
                 await ContactService.RemoveContactAsync(nextFilteredChild);
 
-                var taskAccessViewModel =
+                var impactViewModel =
                     _contactList.Items.FirstOrDefault(x => x.Contact.Guid.Equals(nextFilteredChild.Guid));
-                if (taskAccessViewModel != null)
-                    _contactList.Remove(taskAccessViewModel);
+                if (impactViewModel != null)
+                    _contactList.Remove(impactViewModel);
 
-                var taskChatViewModel = _chatViewModels.FirstOrDefault(x => x.ContactGuid.Equals(nextFilteredChild.Guid));
-                if (taskChatViewModel != null)
-                    _chatViewModels.Remove(taskChatViewModel);
+                var impactChatViewModel = _chatViewModels.FirstOrDefault(x => x.ContactGuid.Equals(nextFilteredChild.Guid));
+                if (impactChatViewModel != null)
+                    _chatViewModels.Remove(impactChatViewModel);
 
                 RunnerLogger.Info(string.Format(Resources.MainWindowViewModel_RemoveConnectionContactAsync_Message,
                     nextFilteredChild.DisplayStyle.DisplayName));
