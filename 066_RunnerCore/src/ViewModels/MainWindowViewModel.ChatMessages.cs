@@ -283,10 +283,10 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         if (_parameterService is not null &&
             _parameterService.ProjectHasParameter(SelectedContactViewModel.Contact.Paths?.ContactPath))
         {
-            ParametersViewModel? service = Locator.Current.GetService<ParametersViewModel>();
-            if (service is not null)
+            ParametersViewModel? parametersViewModel = Locator.Current.GetService<ParametersViewModel>();
+            if (parametersViewModel is not null)
             {
-                await service.UpdateParametersAsync(SelectedContactViewModel.Contact);
+                await parametersViewModel.UpdateParametersAsync(SelectedContactViewModel.Contact);
                 var paramProj = await _parameterService.LoadParametersAsync(SelectedContactViewModel.Contact.Paths?.ContactPath);
                 if (paramProj is not null)
                 {

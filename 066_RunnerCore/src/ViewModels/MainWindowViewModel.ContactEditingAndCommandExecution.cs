@@ -184,13 +184,13 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         if (command is StartTaskCommand && contact is TaskContactViewModel { HasParameters: true } &&
             contact is not null && _parameterService is not null)
         {
-            var getParameters = await _parameterService.LoadParametersAsync(contact.Contact.Paths.ContactPath);
+            var projectParameters = await _parameterService.LoadParametersAsync(contact.Contact.Paths.ContactPath);
 
             // A startup parameter set opens the properties window first, and the command still
             // runs afterwards.
-            if (getParameters is { IsStartup: true, HasError: false })
+            if (projectParameters is { IsStartup: true, HasError: false })
                 await contact.ShowPropertiesWindowCommand.Execute();
-            else if (getParameters is { HasError: true })
+            else if (projectParameters is { HasError: true })
             {
                 // Invalid parameters stop the command: the user is told, and the commands panel
                 // and its icon are closed.
