@@ -21,7 +21,9 @@ using Splat;
 namespace Runner.Core.ViewModels;
 
 /// <summary>
-/// The members the constructor and the other pieces of this class call that no piece holds.
+/// The contact list: loading all contacts, adding a contact with its chat at its sorted place, the
+/// edit and search commands, the switch of the current contact, the impact contacts a Master lists,
+/// the licence check and the recall of sent messages in the input.
 /// </summary>
 public partial class MainWindowViewModel
 {
