@@ -174,8 +174,8 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		if (ViewModel == null)
 			return;
 		_unreadMessageService?.SetUnreadCount(ViewModel, 0);
-		var lastMessageToAddAnalytic = GetSnapshotMessageModels().Where(x => x.Message.UnreadData.GetUnread(ViewModel.ContactGuid)).Select(x => x.Message).ToList();
-		foreach (var message in lastMessageToAddAnalytic)
+		var unreadMessages = GetSnapshotMessageModels().Where(x => x.Message.UnreadData.GetUnread(ViewModel.ContactGuid)).Select(x => x.Message).ToList();
+		foreach (var message in unreadMessages)
 			message.UnreadData.SetUnread(ViewModel.ContactGuid, false);
 	}
 
@@ -209,7 +209,7 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		}
 		if (!AnimationExtensions.IsAnimationRunning)
 		{
-			AutoScrollToLastUserMessage();
+			AutoScrollToLastContactMessage();
 			AutoScrollToEnd();
 		}
 	}
@@ -297,14 +297,14 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		if (unreadMessageModel == null)
 			return (0, 0);
 		var container = Messages.ContainerFromItem(unreadMessageModel) as ListBoxItem;
-		int hyperLinkRelatedModel = 0;
+		int hyperlinkHeight = 0;
 		if (unreadMessageModel.HasHyperlink)
 		{
-			hyperLinkRelatedModel = HyperlinkBlockHeight;
+			hyperlinkHeight = HyperlinkBlockHeight;
 		}
 		if (container != null)
 		{
-			return (container.Bounds.Top, container.Bounds.Height + hyperLinkRelatedModel);
+			return (container.Bounds.Top, container.Bounds.Height + hyperlinkHeight);
 		}
 		return (0, 0);
 	}
@@ -346,14 +346,14 @@ public partial class ChatView : ReactiveUserControl<ChatViewModel>
 		}
 	}
 
-	private void AutoScrollToLastUserMessage()
+	private void AutoScrollToLastContactMessage()
 	{
 		if (ViewModel == null)
 			return;
-		var userModel = GetSnapshotMessageModels().Where(x => x.Message.SenderType != MessageSenderType.User).OrderByDescending(x => x.Message.DateTime).FirstOrDefault();
-		if (userModel != null && userModel.SenderType == MessageSenderType.Contact)
+		var lastNonUserMessage = GetSnapshotMessageModels().Where(x => x.Message.SenderType != MessageSenderType.User).OrderByDescending(x => x.Message.DateTime).FirstOrDefault();
+		if (lastNonUserMessage != null && lastNonUserMessage.SenderType == MessageSenderType.Contact)
 		{
-			var container = Messages.ContainerFromItem(userModel) as ListBoxItem;
+			var container = Messages.ContainerFromItem(lastNonUserMessage) as ListBoxItem;
 			if (container != null)
 			{
 				var offsetToSet = container.Bounds.Top;

@@ -28,7 +28,7 @@ namespace Runner.Views
         /// Sets up every binding, subscription and interaction for one activation of the window;
         /// whatever is added to d is released together when the window deactivates.
         /// </summary>
-        private void rm(CompositeDisposable d)
+        private void BindOnActivation(CompositeDisposable d)
         {
             // Pressing on the custom title bar starts a window drag.
             AppTitleBar
@@ -60,7 +60,7 @@ namespace Runner.Views
                 .WhenAnyValue(x => x.Text)
                 .Where(x => x != null)
                 .DistinctUntilChanged()
-                .Throttle(TimeSpan.FromMilliseconds(500), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(SearchRefreshDelay), RxApp.MainThreadScheduler)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(x => ViewModel!.ContactsSearchString = x)
                 .DisposeWith(d);
@@ -69,7 +69,7 @@ namespace Runner.Views
             // adds another one and the handler then runs once per subscription.
             this
                 .WhenAnyValue(x => x.ViewModel!.SelectedContactViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .Subscribe(x =>
                 {
@@ -79,7 +79,7 @@ namespace Runner.Views
             // Like the selected-contact subscription, this one is not disposed with d.
             this
                 .WhenAnyValue(x => x.ViewModel!.ActiveChatViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .Subscribe(x =>
                 {
@@ -249,7 +249,7 @@ namespace Runner.Views
             // command arguments only for the last contact; a null selection leaves the previous
             // arguments in place.
             this.WhenAnyValue(x => x.ViewModel!.SelectedContactViewModel)
-                .Throttle(TimeSpan.FromMilliseconds(200), RxApp.MainThreadScheduler)
+                .Throttle(TimeSpan.FromMilliseconds(ContactSwitchDelay), RxApp.MainThreadScheduler)
                 .WhereNotNull()
                 .DistinctUntilChanged()
                 .Subscribe(x => ViewModel!.BuildCommandsArgs(x));
@@ -272,7 +272,7 @@ namespace Runner.Views
             // Delete acts only when the selected item is a contact that allows deletion; the
             // command receives the contact's display name, not the contact object, so the view
             // model has to resolve the contact from that name.
-            var ks = this
+            var deletedContactNames = this
                     .GetObservable(InputElement.KeyDownEvent)
                     .Where(e => e.Key == Key.Delete)
                     .Select(_ => (ContactViewModel)contactItemsControl.SelectedItem)
@@ -280,7 +280,7 @@ namespace Runner.Views
                     .Select(contact => contact.DisplayName)
                 ;
 
-            ks.InvokeCommand(this, v => v.ViewModel!.RemoveContactReactiveCommand)
+            deletedContactNames.InvokeCommand(this, v => v.ViewModel!.RemoveContactReactiveCommand)
                 .DisposeWith(d);
         }
     }

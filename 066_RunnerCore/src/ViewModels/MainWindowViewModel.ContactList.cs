@@ -21,7 +21,9 @@ using Splat;
 namespace Runner.Core.ViewModels;
 
 /// <summary>
-/// The members the constructor and the other pieces of this class call that no piece holds.
+/// The contact list: loading all contacts, adding a contact with its chat at its sorted place, the
+/// edit and search commands, the switch of the current contact, the impact contacts a Master lists,
+/// the licence check and the recall of sent messages in the input.
 /// </summary>
 public partial class MainWindowViewModel
 {
@@ -263,7 +265,7 @@ public partial class MainWindowViewModel
         await _masterManager.UpdateMasterTaskImpactContacts();
     }
 
-    private Task HideMasterTaskImpactContactsAsync() => RemoveMasterTaskImpactContactsFromListSync();
+    private Task HideMasterTaskImpactContactsAsync() => RemoveForeignMasterTaskImpactContactsFromListAsync();
 
     /// <summary>
     /// Takes an impact contact and its chat out of the lists; its stored settings stay.
@@ -290,12 +292,4 @@ public partial class MainWindowViewModel
         var licenseService = Locator.Current.GetService<ILicenseService>();
         return licenseService != null ? licenseService.HaveLocalLicense || licenseService.MasterConnected : Robot?.HaveLocalLicense == true;
     }
-
-    // The three checks the history-command guard in the constructor asks, in the same places the
-    // message-box guard (.5) asks IsHelloMessage, IsLicenseErrorMessage and IsEmptyHistoryMessage.
-    private bool IsCurrentEnvironment() => IsHelloMessage();
-
-    private bool IsSelectedTaskIGN() => IsLicenseErrorMessage();
-
-    private bool IsLocalContactSelected() => IsEmptyHistoryMessage();
 }

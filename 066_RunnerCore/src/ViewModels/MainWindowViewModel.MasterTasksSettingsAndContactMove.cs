@@ -43,7 +43,7 @@ namespace Runner.Core.ViewModels
 {
     public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
     {
-        private async Task RemoveMasterTaskImpactContactsFromListSync()
+        private async Task RemoveForeignMasterTaskImpactContactsFromListAsync()
         {
             // Take a snapshot of the impact contacts first, because removing them inside the loop
             // changes Contacts and would break a live enumeration.
@@ -227,7 +227,7 @@ namespace Runner.Core.ViewModels
         {
             // Capture the Guid before any move. Moving items can disturb the selection, so the
             // selection is restored by Guid afterwards.
-            var selectedContactGuid = (SelectedContactViewModel as ContactViewModel).ContactGuid;
+            var selectedContactGuid = SelectedContactViewModel.ContactGuid;
             var isFinded = false;
             int selectedIndex = _contactList.Items.IndexOf(contactViewModel);
             SortPriority sortPriority = SortPriorityConverter.GetSortPriority(contactViewModel);
