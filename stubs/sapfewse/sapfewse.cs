@@ -55,11 +55,6 @@ namespace sapfewse
         GuiComponentCollection FindAllByNameEx(string Name, int Type);
     }
 
-    public interface ISapVContainerTarget
-    {
-        GuiComponentCollection Children { get; }
-    }
-
     public interface GuiComponentCollection : IEnumerable
     {
         int Count { get; }
@@ -84,16 +79,8 @@ namespace sapfewse
 
 namespace sapfewse
 {
-    public interface ISapControlTarget : GuiVComponent { }
-    public interface ISapButtonTarget { void Press(); }
-    public interface ISapCheckBoxTarget { bool Selected { get; set; } }
-    public interface ISapRadioButtonTarget { bool Selected { get; } void Select(); }
-    public interface ISapTabTarget { void Select(); }
-    public interface ISapShell { int Handle { get; } }
-    public interface ISapStatusbarTarget { int Handle { get; } }
-    public interface ISapWindowTarget { int Handle { get; } }
 
-    public interface GuiShell : GuiVContainer { string SubType { get; } }
+    public interface GuiShell : GuiVContainer { string SubType { get; } int Handle { get; } }
 
     public interface GuiTree : GuiShell
     {
@@ -196,6 +183,7 @@ namespace sapfewse
         string MessageId { get; }
         string MessageNumber { get; }
         string get_MessageParameter(int Index);
+        int Handle { get; }
     }
 
     public interface GuiSession : GuiContainer
@@ -225,9 +213,9 @@ namespace sapfewse
 
     public interface GuiTab : GuiVContainer { void Select(); }
     public interface GuiTabStrip : GuiVContainer { GuiTab SelectedTab { get; } }
-    public interface GuiRadioButton : GuiVComponent { }
-    public interface GuiCheckBox : GuiVComponent { }
-    public interface GuiButton : GuiVComponent { }
+    public interface GuiRadioButton : GuiVComponent { bool Selected { get; } void Select(); }
+    public interface GuiCheckBox : GuiVComponent { bool Selected { get; set; } }
+    public interface GuiButton : GuiVComponent { void Press(); }
     public interface GuiBox : GuiVComponent { }
     public interface GuiConnection : GuiContainer { GuiComponentCollection Sessions { get; } }
     public interface GuiApplication : GuiContainer { GuiComponentCollection Connections { get; } }

@@ -30,8 +30,8 @@ namespace Activities.Desktop.Core.Sap
         /// </summary>
         public override nint NWHandle => _element switch
         {
-            GuiShell guiShell => new IntPtr(((ISapShell)guiShell).Handle),
-            GuiStatusbar guiStatusbar => new IntPtr(((ISapStatusbarTarget)guiStatusbar).Handle),
+            GuiShell guiShell => new IntPtr(guiShell.Handle),
+            GuiStatusbar guiStatusbar => new IntPtr(guiStatusbar.Handle),
             GuiFrameWindow guiFrameWindow => new IntPtr(guiFrameWindow.Handle),
             _ => IntPtr.Zero
         };
@@ -60,16 +60,16 @@ namespace Activities.Desktop.Core.Sap
             switch (_element)
             {
                 case GuiButton guiButton when clickType == MouseClickType.LeftClick:
-                    ((ISapButtonTarget)guiButton).Press();
+                    guiButton.Press();
                     break;
 
                 case GuiRadioButton guiRadioButton when clickType == MouseClickType.LeftClick:
-                    ((ISapRadioButtonTarget)guiRadioButton).Select();
+                    guiRadioButton.Select();
                     break;
 
                 // A check box is toggled, not set, so clicking twice restores its previous state.
                 case GuiCheckBox guiCheckBox when clickType == MouseClickType.LeftClick:
-                    ((ISapCheckBoxTarget)guiCheckBox).Selected = !((ISapCheckBoxTarget)guiCheckBox).Selected;
+                    guiCheckBox.Selected = !guiCheckBox.Selected;
                     break;
 
                 case GuiTab guiTab when clickType == MouseClickType.LeftClick:
@@ -125,8 +125,8 @@ namespace Activities.Desktop.Core.Sap
         /// </summary>
         public override string GetText() => _element switch
         {
-            GuiCheckBox guiCheckBox => ((ISapCheckBoxTarget)guiCheckBox).Selected.ToString(),
-            GuiRadioButton guiRadioButton => ((ISapRadioButtonTarget)guiRadioButton).Selected.ToString(),
+            GuiCheckBox guiCheckBox => guiCheckBox.Selected.ToString(),
+            GuiRadioButton guiRadioButton => guiRadioButton.Selected.ToString(),
             _ => _element.Text
         };
 
