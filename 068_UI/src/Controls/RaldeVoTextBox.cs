@@ -45,7 +45,7 @@ namespace UI.Controls
         {
             get => (bool)GetValue(KeepWatermarkOnGotFocusProperty);
             set => SetValue(KeepWatermarkOnGotFocusProperty, value);
-        } // This is a workaround for TIOS-5733
+        }
 
         public static readonly DependencyProperty PasswordProperty = DependencyProperty.Register(nameof(Password), typeof(string), typeof(RaldeVoTextBox), new FrameworkPropertyMetadata(string.Empty, PasswordPropertyChanged, CoerceText));
 
