@@ -33,8 +33,7 @@ public sealed class CitrixElementPicker<TProvider> : IElementPicker
         var elements = await _provider.GetElementsByXPathAsync(xpath, cancellationToken).ConfigureAwait(false);
         if (elements.Count == 0)
         {
-            var result = new HighlightResult { ElementCount = 0 };
-            return result;
+            return new HighlightResult { ElementCount = 0 };
         }
 
         foreach (var element in elements)
@@ -45,12 +44,11 @@ public sealed class CitrixElementPicker<TProvider> : IElementPicker
         // Waits out the highlight so the call completes only after it ends; cancelling the token
         // throws here even though the highlights were already started.
         await Task.Delay(duration, cancellationToken).ConfigureAwait(false);
-        var highlightResult = new HighlightResult
+        return new HighlightResult
         {
             ElementCount = elements.Count,
             ScreenshotBase64 = null
         };
-        return highlightResult;
     }
 
 

@@ -36,8 +36,7 @@ public sealed class WebBrowserElementPicker : IElementPicker
 
         if (elements.Count == 0)
         {
-            var result = new HighlightResult { ElementCount = 0 };
-            return result;
+            return new HighlightResult { ElementCount = 0 };
         }
 
         // Fractional milliseconds are dropped, so 1.5 ms of duration becomes 1.
@@ -61,14 +60,12 @@ public sealed class WebBrowserElementPicker : IElementPicker
         // throw and no count is returned.
         await Task.WhenAll(tasks).ConfigureAwait(false);        
 
-        var highlightResult = new HighlightResult
+        return new HighlightResult
         {
             ElementCount = elements.Count,
             // Already complete after WhenAll, so this only reads the result.
             ScreenshotBase64 = await screenshotTask.ConfigureAwait(false)
         };
-
-        return highlightResult;
     }
 
     public async Task<ElementInformation> PickElementAsync(ElementPickOptions options, CancellationToken cancellationToken = default)
