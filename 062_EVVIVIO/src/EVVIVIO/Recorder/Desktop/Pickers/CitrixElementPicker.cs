@@ -75,15 +75,15 @@ public sealed class CitrixElementPicker<TProvider> : IElementPicker
     {
         // Throws if no node is enabled, since the name comes only from the last enabled node.
         var lastNode = xPathSettings.Nodes.Last(node => node.IsEnabled);
-        string? fallbackName = null;
+        string? name = null;
         string? fallbackAutomationId = null;
         // Name wins over AutomationId: finding Name stops the scan, while an AutomationId found
         // first is kept only as a fallback.
         foreach (var attribute in lastNode.Attributes)
         {
-            if (fallbackName == null && attribute.Name == nameof(CitrixVisualElementData.Name))
+            if (name == null && attribute.Name == nameof(CitrixVisualElementData.Name))
             {
-                fallbackName = attribute.Value;
+                name = attribute.Value;
                 break;
             }
 
@@ -95,7 +95,7 @@ public sealed class CitrixElementPicker<TProvider> : IElementPicker
         }
 
         // Falls back to the node name when the last enabled node has neither attribute.
-        return fallbackName ?? fallbackAutomationId ?? lastNode.Name;
+        return name ?? fallbackAutomationId ?? lastNode.Name;
     }
 
     public async Task<int> CountMatchingElementsAsync(string xpath, CancellationToken cancellationToken = default)
