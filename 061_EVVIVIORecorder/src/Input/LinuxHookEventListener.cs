@@ -62,18 +62,18 @@ namespace EVVIVIO.Recorder.Input
         private sealed class KeyboardEvent
             : IKeyboardEvent
         {
-            private readonly KeyPressEventArgs _eventCode;
+            private readonly KeyPressEventArgs _args;
 
             internal KeyboardEvent(KeyPressEventArgs args)
             {
-                _eventCode = args;
+                _args = args;
             }
 
             /// <summary>
             /// Only these three keys are mapped. Any other code reports NONE, so consumers can tell
             /// apart only Ctrl and Esc.
             /// </summary>
-            public EmulatedKeyCode KeyCode => _eventCode.Code switch
+            public EmulatedKeyCode KeyCode => _args.Code switch
             {
                 EventCode.LeftCtrl => EmulatedKeyCode.CONTROL,
                 EventCode.RightCtrl => EmulatedKeyCode.RCONTROL,
