@@ -18,16 +18,16 @@ namespace EVVIVIO.Recorder.Input
         /// </summary>
         public LinuxHookEventListener()
         {
-            var aggHandler = new AggregateInputReader();
+            var inputReader = new AggregateInputReader();
             // Listening starts as soon as the object is constructed, whether or not anything
             // subscribes.
-            aggHandler.StartListenEventsFiles();
+            inputReader.StartListenEventsFiles();
 
             // Publish and RefCount share one OnKeyDown handler between the keyboard and mouse
             // streams. The handler is attached on the first subscription and detached when the
             // last one ends.
             var keysPressAndMouse = Observable
-                .FromEvent<KeyPressEventArgs>(h => aggHandler.OnKeyDown += h, h => aggHandler.OnKeyDown -= h)
+                .FromEvent<KeyPressEventArgs>(h => inputReader.OnKeyDown += h, h => inputReader.OnKeyDown -= h)
                 .Publish()
                 .RefCount();
             // The reader reports mouse buttons as key presses, so IsMouseKey splits them into the
@@ -37,7 +37,7 @@ namespace EVVIVIO.Recorder.Input
 
             // Mouse button releases are dropped here, and no mouse-up stream exists.
             KeyboardKeyUp = Observable
-                .FromEvent<KeyPressEventArgs>(h => aggHandler.OnKeyUp += h, h => aggHandler.OnKeyUp -= h)
+                .FromEvent<KeyPressEventArgs>(h => inputReader.OnKeyUp += h, h => inputReader.OnKeyUp -= h)
                 .Where(e => !e.IsMouseKey)
                 .Select(args => new KeyboardEvent(args))
                 .Publish()
