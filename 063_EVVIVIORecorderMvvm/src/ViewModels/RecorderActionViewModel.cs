@@ -75,11 +75,11 @@ public class RecorderActionViewModel : ActivatableViewModel
         // CommandsEnabled.
         UpCommand = ReactiveCommand.Create(
             () => { },
-            canExecute: this.WhenAnyValue(x => x.IsFirst, selector: commandsEnabled => commandsEnabled is not true));
+            canExecute: this.WhenAnyValue(x => x.IsFirst, selector: isFirst => isFirst is not true));
 
         DownCommand = ReactiveCommand.Create(
             () => { },
-            canExecute: this.WhenAnyValue(x => x.IsLast, selector: commandsEnabled => commandsEnabled is not true));
+            canExecute: this.WhenAnyValue(x => x.IsLast, selector: isLast => isLast is not true));
 
         this.WhenActivated(Activate);
     }
