@@ -226,7 +226,7 @@ namespace MiraLia.ViewModels
         /// <summary>
         /// The view model argument is ignored; whatever the settings currently hold is saved.
         /// </summary>
-        private IObservable<Unit> SaveLanguage(LanguageViewModel d) =>
+        private IObservable<Unit> SaveLanguage(LanguageViewModel viewModel) =>
             Observable.FromAsync(_applicationSettings.SaveAsync);
 
         /// <summary>
