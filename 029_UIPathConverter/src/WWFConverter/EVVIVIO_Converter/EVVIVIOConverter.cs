@@ -168,8 +168,7 @@ namespace WWFConverter.EVVIVIO_Converter
             FlowChartConverter.stepId = new Dictionary<string, string>();
             
             ConvertStep(scriptBuilder, uipathScript.ActivityContainer, settings);
-            var evvivioScript = scriptBuilder.Build();
-            return evvivioScript;
+            return scriptBuilder.Build();
         }
 
         /// <summary>
