@@ -449,13 +449,13 @@ namespace WWFConverter.EVVIVIO_Converter
         /// <param name="uipathScript">UIPath скрипт</param>
         static void SetNewTypesToNotDetectedTypesInScript(UIPathScript uipathScript, ConverterSettings settings)
         {
-            foreach (var ndt in settings.ParsingResult.NotDetectedTypes)
+            foreach (var notDetectedType in settings.ParsingResult.NotDetectedTypes)
             {
                 // Every undetected argument in the whole parse result is updated, not only those
                 // in this script.
-                foreach (var variable in settings.ParsingResult.AllArguments.Where(x => !x.IsTypeDetected && x.XAMLTypeName == ndt.ClassName))
+                foreach (var variable in settings.ParsingResult.AllArguments.Where(x => !x.IsTypeDetected && x.XAMLTypeName == notDetectedType.ClassName))
                 {
-                    variable.TypeToReplace = ndt.Type;
+                    variable.TypeToReplace = notDetectedType.Type;
                 }
             }
         }
