@@ -504,65 +504,65 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             }
             else condition = '"' + decision.Condition + '"';
 
-            int cc = scriptBuilder.GetCount();
+            int currentStepCounter = scriptBuilder.GetCount();
             scriptBuilder.If(condition).SetName(decision.Name);
             // The If step is recorded at the count taken before it was added, so branches that
             // loop back to this decision jump to the If itself.
-            stepId.TryAdd(decision.Id, scriptBuilder.GetIdstebByCount(cc));
+            stepId.TryAdd(decision.Id, scriptBuilder.GetIdstebByCount(currentStepCounter));
 
 
-            foreach (var trueA in decision.TrueChildren)
+            foreach (var trueNode in decision.TrueChildren)
             {
-                if (stepId.ContainsKey(trueA.Id))
+                if (stepId.ContainsKey(trueNode.Id))
                 {
                     // After a jump no further nodes of this branch are emitted, since control has
                     // moved elsewhere.
-                    scriptBuilder.Do(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[trueA.Id]));
+                    scriptBuilder.Do(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[trueNode.Id]));
                     break;
                 }
 
                 scriptBuilder.Do(x =>
                 {
-                    if (trueA is UIPathFlowStep trueStep)
+                    if (trueNode is UIPathFlowStep trueStep)
                     {
                         int counter = x.GetCount();
 
                         EVVIVIOConverter.ConvertStep(x, trueStep.ActivityContainer, settings);
                         stepId.TryAdd(trueStep.Id,x.GetIdstebByCount(counter));
                     }
-                    else if (trueA is UIPathFlowDecision trueDecision)
+                    else if (trueNode is UIPathFlowDecision trueDecision)
                     {
                         CreateFlowDecision(x, trueDecision, activityContainer, settings);
                     }
-                    else if (trueA is UIPathFlowSwitch trueSwitch)
+                    else if (trueNode is UIPathFlowSwitch trueSwitch)
                     {
                         CreateFlowSwitch(x, trueSwitch, activityContainer, settings);
                     }
                 });
             }
 
-            foreach (var falseA in decision.FalseChildren)
+            foreach (var falseNode in decision.FalseChildren)
             {
-                if (stepId.ContainsKey(falseA.Id))
+                if (stepId.ContainsKey(falseNode.Id))
                 {
-                    scriptBuilder.ElseDo(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[falseA.Id]));
+                    scriptBuilder.ElseDo(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[falseNode.Id]));
                     break;
                 }
 
                 scriptBuilder.ElseDo(x =>
                 {
-                    if (falseA is UIPathFlowStep falseStep)
+                    if (falseNode is UIPathFlowStep falseStep)
                     {
 
                         int counter = x.GetCount();
                         EVVIVIOConverter.ConvertStep(x, falseStep.ActivityContainer, settings);
                         stepId.TryAdd(falseStep.Id, x.GetIdstebByCount(counter));
                     }
-                    else if (falseA is UIPathFlowDecision falseDecision)
+                    else if (falseNode is UIPathFlowDecision falseDecision)
                     {
                         CreateFlowDecision(x, falseDecision, activityContainer, settings);
                     }
-                    else if (falseA is UIPathFlowSwitch falseSwitch)
+                    else if (falseNode is UIPathFlowSwitch falseSwitch)
                     {
                         CreateFlowSwitch(x, falseSwitch, activityContainer, settings);
                     }
@@ -580,24 +580,24 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 expression = flowSwitch.Expression.Remove(flowSwitch.Expression.Length - 1, 1).Remove(0, 1);
             }
             else expression = flowSwitch.Expression;
-            int cc = scriptBuilder.GetCount();
+            int currentStepCounter = scriptBuilder.GetCount();
 
-            stepId.TryAdd(flowSwitch.Id, scriptBuilder.GetIdstebByCount(cc));
+            stepId.TryAdd(flowSwitch.Id, scriptBuilder.GetIdstebByCount(currentStepCounter));
 
             // The "default" variant becomes the final else. The first other key becomes the If,
             // and the remaining keys become ElseIf branches in dictionary order.
             var children = flowSwitch.ChildrenNodes.Where(x => x.Key != "default").ToDictionary(x=>x.Key,x=>x.Value);
             var defaultNodes = flowSwitch.ChildrenNodes.FirstOrDefault(x => x.Key == "default");
-            var FirstNodes = children.FirstOrDefault();
-            children = children.Where(x => x.Key!=FirstNodes.Key).ToDictionary(x => x.Key, x => x.Value);
+            var firstVariant = children.FirstOrDefault();
+            children = children.Where(x => x.Key!=firstVariant.Key).ToDictionary(x => x.Key, x => x.Value);
             string first ="";
             // A missing or empty first key is compared with the literal null. This also covers a
             // switch whose only variant is "default".
-            if (String.IsNullOrEmpty(FirstNodes.Key))
+            if (String.IsNullOrEmpty(firstVariant.Key))
             {
                 first = "null";
             }
-            else first = FirstNodes.Key;
+            else first = firstVariant.Key;
 
             scriptBuilder.If($"{expression}=={first}").SetName(flowSwitch.Name);
             if (defaultNodes.Value!=null)
@@ -632,11 +632,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 });
             }
             
-            if (FirstNodes.Value!=null)
+            if (firstVariant.Value!=null)
             {
                 scriptBuilder.Do(x =>
                 {
-                    foreach (var node in FirstNodes.Value)
+                    foreach (var node in firstVariant.Value)
                     {
                         if (stepId.ContainsKey(node.Id))
                         {
