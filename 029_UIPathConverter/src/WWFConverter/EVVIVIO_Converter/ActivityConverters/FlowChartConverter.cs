@@ -433,40 +433,40 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             if (innerLines.Count == 0)
                 return;
             // Finds the merge point of the switch: the first node of the first variant's line that
-            // also appears in every other variant's line. With a single variant, dict is empty,
-            // the inner loop never runs and laststep stays null.
+            // also appears in every other variant's line. With a single variant, otherLines is empty,
+            // the inner loop never runs and mergeStep stays null.
             var keyValue = innerLines.First();
             var repeatStep = keyValue.Value;
-            var dict = innerLines.Where(x => x.Key != innerLines.First().Key).ToDictionary(x => x.Key, x => x.Value);
-            string laststep = null;
+            var otherLines = innerLines.Where(x => x.Key != innerLines.First().Key).ToDictionary(x => x.Key, x => x.Value);
+            string mergeStep = null;
             foreach (var step in repeatStep)
             {
                 
-                foreach (var key in dict.Keys)
+                foreach (var key in otherLines.Keys)
                 {
                     if (!innerLines[key].Contains(step))
                     {
-                        laststep = null;
+                        mergeStep = null;
                         break;
                     }
-                    laststep = step;
+                    mergeStep = step;
                 }
-                if (laststep != null)
+                if (mergeStep != null)
                     break;
             }
-            if (laststep != null)
+            if (mergeStep != null)
             {
                 foreach (var key in innerLines.Keys)
                 {
-                    var index = innerLines[key].IndexOf(laststep);
+                    var index = innerLines[key].IndexOf(mergeStep);
                     // If the merge node was already prepared, it stays as the last entry of each
                     // line so a GoToStep to it is emitted. Otherwise every line is cut just before
                     // it. For example, a:[X,M,N] and b:[Y,M,N] become [X] and [Y] with NextStep M,
                     // or [X,M] and [Y,M] if M is in usedId.
-                    if (usedId.Contains(laststep))
+                    if (usedId.Contains(mergeStep))
                         index++;
                     innerLines[key].RemoveRange(index, innerLines[key].Count - index);
-                    flowSwitch.NextStep = laststep;
+                    flowSwitch.NextStep = mergeStep;
                 }
                 
             }
@@ -698,29 +698,29 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             
         }
         /// <summary>
-        /// Merges secondD into a copy of firstD. The copy holds the same list objects as firstD, so
-        /// values appended for shared keys also appear in firstD's lists.
+        /// Merges second into a copy of first. The copy holds the same list objects as first, so
+        /// values appended for shared keys also appear in first's lists.
         /// </summary>
-        private static Dictionary<string,List<string>> UnionDict(Dictionary<string,List<string>> firstD,Dictionary<string,List<string>> secondD)
+        private static Dictionary<string,List<string>> UnionDict(Dictionary<string,List<string>> first,Dictionary<string,List<string>> second)
         {
             // ToDictionary copies only the key/list pairs, not the lists themselves.
-            var dictU = firstD.ToDictionary(x => x.Key, x => x.Value);
-            foreach (var item in secondD.Keys)
+            var union = first.ToDictionary(x => x.Key, x => x.Value);
+            foreach (var item in second.Keys)
             {
-                foreach (var value in secondD[item])
+                foreach (var value in second[item])
                 {
-                    if (dictU.ContainsKey(item))
+                    if (union.ContainsKey(item))
                     {
-                        dictU[item].Add(value);
+                        union[item].Add(value);
                     }
                     else
                     {
-                        dictU.Add(item, new List<string> { value });
+                        union.Add(item, new List<string> { value });
                     }
                 }
                 
             }
-            return dictU;
+            return union;
         }
     }
 }
