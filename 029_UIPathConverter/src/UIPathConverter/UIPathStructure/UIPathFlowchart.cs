@@ -265,7 +265,7 @@ namespace UIPathConverter.UIPathStructure
             else if (flowStepNode.Name == "FlowSwitch")
             {
                 
-                var flowDecision = new WWFConverter.UIPathStructure.UIPathFlowSwitch
+                var flowSwitch = new WWFConverter.UIPathStructure.UIPathFlowSwitch
                 {
                     Id = flowStepIdAttribute.Value,
                     Name = flowStepNode.Attributes["DisplayName"]?.Value ?? ""
@@ -275,7 +275,7 @@ namespace UIPathConverter.UIPathStructure
                 var expressionAttribute = flowStepNode.Attributes["Expression"];
                 if (expressionAttribute != null)
                 {
-                    flowDecision.Expression = expressionAttribute.Value;
+                    flowSwitch.Expression = expressionAttribute.Value;
                 }
                 else
                 {
@@ -286,18 +286,18 @@ namespace UIPathConverter.UIPathStructure
                         // becomes the switch expression.
                         expressionElement = expressionElement.SelectSingleNode("mva:VisualBasicValue", namespaceManager);
                         // <FlowSwitch.Expression><mva:VisualBasicValue x:TypeArguments="x:String" ExpressionText="callerName" AddFocusedElementScopeProperty="False">
-                        flowDecision.Expression = expressionElement.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText")?.Value;
+                        flowSwitch.Expression = expressionElement.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText")?.Value;
                     }
                 }
 
                 logger?.Info("FLOWSWITCH" + Environment.NewLine +
-                            "  ID: " + (flowDecision.Id ?? " < empty > ") + Environment.NewLine +
-                            "  Name: " + (flowDecision.Name ?? " < empty > ") + Environment.NewLine +
-                            "  Expression: " + (flowDecision.Expression ?? " < empty > "));
+                            "  ID: " + (flowSwitch.Id ?? " < empty > ") + Environment.NewLine +
+                            "  Name: " + (flowSwitch.Name ?? " < empty > ") + Environment.NewLine +
+                            "  Expression: " + (flowSwitch.Expression ?? " < empty > "));
 
                 if (expressionLanguage == ExpressionLanguage.VisualBasic)
                 {
-                    flowDecision.Expression = await VisualBasicToCSharpExpressionTranslator.TranslateExpressionAsync(flowDecision.Expression);
+                    flowSwitch.Expression = await VisualBasicToCSharpExpressionTranslator.TranslateExpressionAsync(flowSwitch.Expression);
                 }
 
 
@@ -314,12 +314,12 @@ namespace UIPathConverter.UIPathStructure
                             // <FlowSwitch Expression="Cast10(row(&quot;Field&quot;), captchaField)">
                             //<FlowSwitch.Default>
                             //    < FlowStep Next = "{x:Reference __ReferenceID43}" sap:VirtualizedContainerService.HintSize = "954,121" sap2010:WorkflowViewState.IdRef = "FlowStep_3" x:Name = "clickButton" >
-                            flowDecision.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                            flowSwitch.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
                         }
                     }
                     else
                     {
-                        flowDecision.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                        flowSwitch.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
                     }
                 }
 
@@ -333,10 +333,10 @@ namespace UIPathConverter.UIPathStructure
                 foreach (var variantNode in variantNodes)
                 {
                     var key = variantNode.Attributes["x:Key"].Value;
-                    flowDecision.Variants.Add(isString ? "@\"" + key.Replace("\"", "\"\"") + "\"" : key, variantNode.Attributes["x:Name"].Value);
+                    flowSwitch.Variants.Add(isString ? "@\"" + key.Replace("\"", "\"\"") + "\"" : key, variantNode.Attributes["x:Name"].Value);
                 }
 
-                FlowNodes.Add(flowDecision);
+                FlowNodes.Add(flowSwitch);
             }
         }
         /// <summary>
