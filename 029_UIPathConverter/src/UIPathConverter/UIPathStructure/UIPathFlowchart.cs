@@ -214,18 +214,18 @@ namespace UIPathConverter.UIPathStructure
                 }
 
 
-                var trueId = flowStepNode.SelectSingleNode("a:FlowDecision.True", namespaceManager);
-                if (trueId != null)
+                var trueElement = flowStepNode.SelectSingleNode("a:FlowDecision.True", namespaceManager);
+                if (trueElement != null)
                 {
 
 
-                    if (trueId.FirstChild.Name == "x:Reference")
+                    if (trueElement.FirstChild.Name == "x:Reference")
                     {
-                        flowDecision.TrueNodeId = trueId.FirstChild.InnerText;
+                        flowDecision.TrueNodeId = trueElement.FirstChild.InnerText;
                     }
                     else
                     {
-                        flowDecision.TrueNodeId = trueId.FirstChild.Attributes["x:Name"].Value;
+                        flowDecision.TrueNodeId = trueElement.FirstChild.Attributes["x:Name"].Value;
                     }
                 }
 
@@ -239,16 +239,16 @@ namespace UIPathConverter.UIPathStructure
                                                           .FirstOrDefault();
                 }
 
-                var falseId = flowStepNode.SelectSingleNode("a:FlowDecision.False", namespaceManager);
-                if (falseId != null)
+                var falseElement = flowStepNode.SelectSingleNode("a:FlowDecision.False", namespaceManager);
+                if (falseElement != null)
                 {
-                    if (falseId.FirstChild.Name == "x:Reference")
+                    if (falseElement.FirstChild.Name == "x:Reference")
                     {
-                        flowDecision.FalseNodeId = falseId.FirstChild.InnerText;
+                        flowDecision.FalseNodeId = falseElement.FirstChild.InnerText;
                     }
                     else
                     {
-                        flowDecision.FalseNodeId = falseId.FirstChild.Attributes["x:Name"].Value;
+                        flowDecision.FalseNodeId = falseElement.FirstChild.Attributes["x:Name"].Value;
                     }
                 }
 
@@ -301,25 +301,25 @@ namespace UIPathConverter.UIPathStructure
                 }
 
 
-                var defaultId = flowStepNode.SelectSingleNode("a:FlowSwitch.Default", namespaceManager);
-                if (defaultId != null)
+                var defaultElement = flowStepNode.SelectSingleNode("a:FlowSwitch.Default", namespaceManager);
+                if (defaultElement != null)
                 {
                     // A Default element without attributes holds an inline FlowStep, whose x:Name
                     // is taken instead.
-                    if (defaultId.Attributes.Count == 0)
+                    if (defaultElement.Attributes.Count == 0)
                     {
-                        defaultId = defaultId.SelectSingleNode("a:FlowStep", namespaceManager);
-                        if (defaultId != null)
+                        defaultElement = defaultElement.SelectSingleNode("a:FlowStep", namespaceManager);
+                        if (defaultElement != null)
                         {
                             // <FlowSwitch Expression="Cast10(row(&quot;Field&quot;), captchaField)">
                             //<FlowSwitch.Default>
                             //    < FlowStep Next = "{x:Reference __ReferenceID43}" sap:VirtualizedContainerService.HintSize = "954,121" sap2010:WorkflowViewState.IdRef = "FlowStep_3" x:Name = "clickButton" >
-                            flowSwitch.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                            flowSwitch.Variants.Add("default", defaultElement.Attributes["x:Name"].Value);
                         }
                     }
                     else
                     {
-                        flowSwitch.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                        flowSwitch.Variants.Add("default", defaultElement.Attributes["x:Name"].Value);
                     }
                 }
 
