@@ -60,14 +60,14 @@ namespace UIPathConverter.UIPathStructure
 
             // The descendant search also matches flow nodes inside nested flowcharts; the loops
             // below remove every node that a nested flowchart also contains.
-            var FlowCharts = flowchartNode.SelectNodes(".//a:Flowchart", namespaceManager);
+            var nestedFlowcharts = flowchartNode.SelectNodes(".//a:Flowchart", namespaceManager);
             // Equals on XmlNode compares references, so only the same node instance is removed,
             // never a lookalike.
             var listofflowNodes = flowchartNode.SelectNodes(".//a:FlowStep", namespaceManager).Cast<XmlNode>().ToList();
-            foreach(XmlNode flowchartinternal in FlowCharts)
+            foreach(XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowStep", namespaceManager);
-                listofflowNodes = listofflowNodes.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowStep", namespaceManager);
+                listofflowNodes = listofflowNodes.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
             }
             // Checknode skips nodes without x:Name and ids already present, so a node seen twice
             // is added once.
@@ -79,10 +79,10 @@ namespace UIPathConverter.UIPathStructure
                 }
             }
             var listofflowdecision = flowchartNode.SelectNodes(".//a:FlowDecision", namespaceManager).Cast<XmlNode>().ToList();
-            foreach (XmlNode flowchartinternal in FlowCharts)
+            foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowDecision", namespaceManager);
-                listofflowdecision = listofflowdecision.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowDecision", namespaceManager);
+                listofflowdecision = listofflowdecision.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowdecision)
             {
@@ -93,10 +93,10 @@ namespace UIPathConverter.UIPathStructure
             }
 
             var listofflowswitch = flowchartNode.SelectNodes(".//a:FlowSwitch", namespaceManager).Cast<XmlNode>().ToList();
-            foreach (XmlNode flowchartinternal in FlowCharts)
+            foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowSwitch", namespaceManager);
-                listofflowswitch = listofflowswitch.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowSwitch", namespaceManager);
+                listofflowswitch = listofflowswitch.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowswitch)
             {
