@@ -67,7 +67,7 @@ namespace UIPathConverter.UIPathStructure
             foreach(XmlNode nestedFlowchart in nestedFlowcharts)
             {
                 var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowStep", namespaceManager);
-                listofflowNodes = listofflowNodes.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
+                listofflowNodes = listofflowNodes.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
             }
             // Checknode skips nodes without x:Name and ids already present, so a node seen twice
             // is added once.
@@ -82,7 +82,7 @@ namespace UIPathConverter.UIPathStructure
             foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
                 var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowDecision", namespaceManager);
-                listofflowdecision = listofflowdecision.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                listofflowdecision = listofflowdecision.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowdecision)
             {
@@ -96,7 +96,7 @@ namespace UIPathConverter.UIPathStructure
             foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
                 var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowSwitch", namespaceManager);
-                listofflowswitch = listofflowswitch.Cast<XmlNode>().Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                listofflowswitch = listofflowswitch.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowswitch)
             {
