@@ -64,7 +64,7 @@ namespace UIPathConverter.UIPathStructure
             // Copies each attribute of the sequence element into the Parameters of the first
             // child, when that child is a UIPathActivity. Keys the child already has are kept, so
             // the child's own values take precedence.
-            foreach (XmlAttribute attr2 in sequenceNode.Attributes)
+            foreach (XmlAttribute sequenceAttribute in sequenceNode.Attributes)
             {
                 if (innerActivities.Count > 0)
                 {
@@ -72,8 +72,8 @@ namespace UIPathConverter.UIPathStructure
                     {
                         if ((innerActivities[0] as UIPathActivity) != null)
                         {
-                            if (!((innerActivities[0] as UIPathActivity)?.Parameters.ContainsKey(attr2.Name)).GetValueOrDefault())
-                                (innerActivities[0] as UIPathActivity)?.Parameters.Add(attr2.Name, attr2.Value);
+                            if (!((innerActivities[0] as UIPathActivity)?.Parameters.ContainsKey(sequenceAttribute.Name)).GetValueOrDefault())
+                                (innerActivities[0] as UIPathActivity)?.Parameters.Add(sequenceAttribute.Name, sequenceAttribute.Value);
                         }
                     }
                 }
