@@ -52,7 +52,7 @@ namespace UIPathConverter.UIPathStat
             generalStats[Resources.CountProjectSteps] = countSteps.ToString() ?? "";
             // Example: 30 convertible of 40 steps gives "75%". With zero steps the result is
             // "NaN".
-            generalStats[Resources.CanConvertation] = ((double)countStepsToTranslate / (double)countSteps).ToString("P0") + " " + Resources.FromProject;
+            generalStats[Resources.CanConvertation] = ((double)countStepsToTranslate / countSteps).ToString("P0") + " " + Resources.FromProject;
 
             List<NotDetectedActivity> temp = new List<NotDetectedActivity>();
 
