@@ -203,7 +203,7 @@ namespace UIPathConverter.UIPathStructure
                 .ToList();
             // Example: 15 supported of 20 steps gives "75% (15 ... 20)". With zero steps the ratio
             // is NaN, which formats as "NaN", not as an exception.
-            generalStats[Properties.Resources.CanConvert] = $"{((double)typesAreSupported.Count() / (double)allSteps.Count).ToString("P0")} ({typesAreSupported.Count()} {Properties.Resources.StepFrom} {allSteps.Count})";
+            generalStats[Properties.Resources.CanConvert] = $"{((double)typesAreSupported.Count() / allSteps.Count).ToString("P0")} ({typesAreSupported.Count()} {Properties.Resources.StepFrom} {allSteps.Count})";
 
             return generalStats;
         }
@@ -227,7 +227,7 @@ namespace UIPathConverter.UIPathStructure
             // When comments are excluded, a ui:CommentOut activity is skipped together with
             // everything nested in it.
             if (!addCommentStape && container is UIPathActivity activity
-                && (container as UIPathActivity).Name == "ui:CommentOut") return;
+                && activity.Name == "ui:CommentOut") return;
 
             allSteps.Add(container);
 
