@@ -79,14 +79,14 @@ namespace UIPathConverter.UIPathStructure
             namespaceManager.AddNamespace("ui", "http://schemas.uipath.com/workflow/activities");
             namespaceManager.AddNamespace("mva", "clr-namespace:Microsoft.VisualBasic.Activities;assembly=System.Activities");
 
-            foreach (XmlNode implForImplementationNode in xmlDoc.DocumentElement.SelectNodes("a:TextExpression.NamespacesForImplementation/*/*", namespaceManager))
+            foreach (XmlNode namespaceNode in xmlDoc.DocumentElement.SelectNodes("a:TextExpression.NamespacesForImplementation/*/*", namespaceManager))
             {
-                script.NamespacesForImplementation.Add(implForImplementationNode.InnerText);
+                script.NamespacesForImplementation.Add(namespaceNode.InnerText);
             }
 
-            foreach (XmlNode implForImplementationNode in xmlDoc.DocumentElement.SelectNodes("a:TextExpression.ReferencesForImplementation/*/*", namespaceManager))
+            foreach (XmlNode referenceNode in xmlDoc.DocumentElement.SelectNodes("a:TextExpression.ReferencesForImplementation/*/*", namespaceManager))
             {
-                script.ReferencesForImplementation.Add(implForImplementationNode.InnerText);
+                script.ReferencesForImplementation.Add(referenceNode.InnerText);
             }
 
             var arguments = xmlDoc.DocumentElement.SelectNodes("x:Members/x:Property", namespaceManager);
@@ -198,12 +198,12 @@ namespace UIPathConverter.UIPathStructure
                     [Properties.Resources.StepCount] = allSteps.Count.ToString(),
             };
 
-            var typesAreSupported = allSteps
+            var supportedSteps = allSteps
                 .Where(container => container is not UIPathActivity activity || ActivityConverter.AvailableConverters.Any(x => x.UIPathKeyword == activity.Name))
                 .ToList();
             // Example: 15 supported of 20 steps gives "75% (15 ... 20)". With zero steps the ratio
             // is NaN, which formats as "NaN", not as an exception.
-            generalStats[Properties.Resources.CanConvert] = $"{((double)typesAreSupported.Count() / allSteps.Count).ToString("P0")} ({typesAreSupported.Count()} {Properties.Resources.StepFrom} {allSteps.Count})";
+            generalStats[Properties.Resources.CanConvert] = $"{((double)supportedSteps.Count() / allSteps.Count).ToString("P0")} ({supportedSteps.Count()} {Properties.Resources.StepFrom} {allSteps.Count})";
 
             return generalStats;
         }
