@@ -90,7 +90,7 @@ namespace WWFConverter.UIPathStructure
 
             foreach (var state in allState)
             {
-                await stateMachine.ParsingStateAsync((XmlNode)state, namespaceManager, parsingResult);
+                await stateMachine.ParsingStateAsync(state, namespaceManager, parsingResult);
             }
 
             return stateMachine;
