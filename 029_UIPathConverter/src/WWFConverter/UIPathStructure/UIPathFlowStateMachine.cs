@@ -96,10 +96,10 @@ namespace WWFConverter.UIPathStructure
             return stateMachine;
         }
 
-        private async Task ParsingStateAsync(XmlNode State, XmlNamespaceManager namespaceManager, AbstractParsingResult parsingResult)
+        private async Task ParsingStateAsync(XmlNode stateNode, XmlNamespaceManager namespaceManager, AbstractParsingResult parsingResult)
         {
             // States without an x:Name are skipped entirely and are not added to FlowStates.
-            if (State.Attributes["x:Name"] == null)
+            if (stateNode.Attributes["x:Name"] == null)
             {
                 return;
             }
@@ -109,21 +109,21 @@ namespace WWFConverter.UIPathStructure
 
             var flowState = new UIPathFlowState()
             {
-                Name = State.Attributes["DisplayName"]?.Value ?? "",
-                Id = State.Attributes["x:Name"]?.Value ?? "",
-                AnnotationText = State.Attributes["sap2010:Annotation.AnnotationText"]?.Value ?? ""
+                Name = stateNode.Attributes["DisplayName"]?.Value ?? "",
+                Id = stateNode.Attributes["x:Name"]?.Value ?? "",
+                AnnotationText = stateNode.Attributes["sap2010:Annotation.AnnotationText"]?.Value ?? ""
             };
 
             // Transitions are taken from any direct child element of the state, for example a
             // State.Transitions collection.
-            XmlNodeList transitionElements = State.SelectNodes("./*/a:Transition", namespaceManager);
+            XmlNodeList transitionElements = stateNode.SelectNodes("./*/a:Transition", namespaceManager);
 
             logger?.Info("STATE" + Environment.NewLine
                                     + "  ID: " + (flowState.Id ?? " < empty > ") + Environment.NewLine
                                     + "  DisplayName: " + (flowState.Name ?? " < empty > ") + Environment.NewLine
                                     + $"  Transitions: {transitionElements.Count}");
 
-            XmlNode? entryActivities = State.SelectSingleNode("a:State.Entry", namespaceManager);
+            XmlNode? entryActivities = stateNode.SelectSingleNode("a:State.Entry", namespaceManager);
             if (entryActivities != null)
             {
                 // An entry activity that carries its own InitialState attribute is parsed only if
@@ -147,13 +147,13 @@ namespace WWFConverter.UIPathStructure
 
             foreach (object transition in transitionElements)
             {
-                var xmltrans = transition as XmlNode;
+                var transitionNode = transition as XmlNode;
                 var stateTransition = new UIPathTransition()
                 {
-                    Name = xmltrans.Attributes["DisplayName"]?.Value ?? ""
+                    Name = transitionNode.Attributes["DisplayName"]?.Value ?? ""
                 };
 
-                XmlNode condition = xmltrans.SelectSingleNode("a:Transition.Condition", namespaceManager);
+                XmlNode condition = transitionNode.SelectSingleNode("a:Transition.Condition", namespaceManager);
                 if (condition != null)
                 {
                     // An empty text condition means the expression is held as a VisualBasicValue
@@ -163,10 +163,10 @@ namespace WWFConverter.UIPathStructure
                         condition = condition.SelectSingleNode("mva:VisualBasicValue", namespaceManager);
                         if (condition != null)
                         {
-                            var vValue = condition.Attributes.Cast<XmlNode>().Where(x => x.Name == "ExpressionText").FirstOrDefault();
-                            if (vValue != null)
+                            var expressionTextAttribute = condition.Attributes.Cast<XmlNode>().Where(x => x.Name == "ExpressionText").FirstOrDefault();
+                            if (expressionTextAttribute != null)
                             {
-                                stateTransition.Condition = vValue.Value;
+                                stateTransition.Condition = expressionTextAttribute.Value;
                             }
 
                         }
@@ -198,7 +198,7 @@ namespace WWFConverter.UIPathStructure
                     stateTransition.Condition = await VisualBasicToCSharpExpressionTranslator.TranslateExpressionAsync(stateTransition.Condition);
                 }
 
-                XmlNode transitionActionContainer = xmltrans.SelectSingleNode("a:Transition.Action", namespaceManager);
+                XmlNode transitionActionContainer = transitionNode.SelectSingleNode("a:Transition.Action", namespaceManager);
                 if (transitionActionContainer != null)
                 {
                     stateTransition.ActivityContainerAction = await UIPathActivityContainer.ParseActivityAsync(
@@ -208,13 +208,13 @@ namespace WWFConverter.UIPathStructure
                 // The target is read from the To attribute or, failing that, from a Transition.To
                 // child. The child is either an inline State, in which case its x:Name is used, or
                 // a reference whose text is taken as is.
-                if (xmltrans.Attributes["To"] != null)
+                if (transitionNode.Attributes["To"] != null)
                 {
-                    stateTransition.TargetStateId = xmltrans.Attributes["To"].Value;
+                    stateTransition.TargetStateId = transitionNode.Attributes["To"].Value;
                 }
                 else
                 {
-                    XmlNode? transitionToStateNode = xmltrans.SelectSingleNode("a:Transition.To", namespaceManager);
+                    XmlNode? transitionToStateNode = transitionNode.SelectSingleNode("a:Transition.To", namespaceManager);
                     if (transitionToStateNode.ChildNodes.Cast<XmlNode>().Any(x => x.Name == "State"))
                     {
                         stateTransition.TargetStateId = transitionToStateNode.FirstChild.Attributes["x:Name"].Value;
