@@ -54,16 +54,16 @@ namespace UIPathConverter.UIPathStat
             // "NaN".
             generalStats[Resources.CanConvertation] = ((double)countStepsToTranslate / countSteps).ToString("P0") + " " + Resources.FromProject;
 
-            List<NotDetectedActivity> temp = new List<NotDetectedActivity>();
+            List<NotDetectedActivity> allNotDetectedActivities = new List<NotDetectedActivity>();
 
             foreach (var scriptStats in ScriptStats)
             {
-                temp.AddRange(scriptStats.NotDetectedActivities);
+                allNotDetectedActivities.AddRange(scriptStats.NotDetectedActivities);
             }
 
             // Merges the per-script lists into one entry per activity name, summing their counts
             // and sorting by count from highest to lowest.
-            NotDetectedActivities = temp
+            NotDetectedActivities = allNotDetectedActivities
                 .GroupBy(x => x.ActivityName)
                 .Select(x => new NotDetectedActivity()
                 {
