@@ -667,10 +667,10 @@ internal sealed class ArrowPathBuilder
         var firstPoint = new Vector2(MathF.Ceiling(firstNode.Position.X), MathF.Ceiling(firstNode.Position.Y));
         var lastPoint = new Vector2(MathF.Ceiling(lastNode.Position.X), MathF.Ceiling(lastNode.Position.Y));
 
-        var path2Start = new Vector2(MathF.Ceiling(_startPosition.X), MathF.Ceiling(_startPosition.Y));
-        var path2End = new Vector2(MathF.Ceiling(_endPosition.X), MathF.Ceiling(_endPosition.Y));
+        var startPoint = new Vector2(MathF.Ceiling(_startPosition.X), MathF.Ceiling(_startPosition.Y));
+        var endPoint = new Vector2(MathF.Ceiling(_endPosition.X), MathF.Ceiling(_endPosition.Y));
 
-        return firstPoint == path2Start && lastPoint == path2End;
+        return firstPoint == startPoint && lastPoint == endPoint;
     }
 
     private void TrimArrowPath(IList<Vector2> arrowPath)
