@@ -527,9 +527,9 @@ internal sealed class ArrowPathBuilder
         out float forwardSpeed,
         out float backwardSpeed)
     {
-        var vector2A = new Vector2(node.Position.X, node.Position.Y);
-        var vector2B = new Vector2(prevNode.Position.X, prevNode.Position.Y);
-        var dist = Vector2.Distance(vector2A, vector2B);
+        var nodePoint = new Vector2(node.Position.X, node.Position.Y);
+        var prevNodePoint = new Vector2(prevNode.Position.X, prevNode.Position.Y);
+        var dist = Vector2.Distance(nodePoint, prevNodePoint);
 
         forwardSpeed = dist;
         backwardSpeed = dist;
