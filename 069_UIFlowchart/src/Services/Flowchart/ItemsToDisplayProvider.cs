@@ -65,11 +65,11 @@ public sealed class ItemsToDisplayProvider : IDataObjectsProvider
     private void UpdateViewportBounds()
     {
         // While a node is dragging, the viewport is widened to twice the width and height so that
-        // nearby nodes are already shown. Despite its name, widthScale also scales the height.
-        var widthScale = 1;
+        // nearby nodes are already shown.
+        var viewportScale = 1;
         if (_flowchart.IsAnyNodeDragging)
         {
-            widthScale = 2;
+            viewportScale = 2;
         }
         
         // Converts screen offsets to canvas units, clamped at 0. For example, offset 300, margin
@@ -82,8 +82,8 @@ public sealed class ItemsToDisplayProvider : IDataObjectsProvider
         
         // The margin is added only once to the width, even though the left edge was already pulled
         // back by one margin. The right-hand margin is therefore effectively zero.
-        var width = (ViewportWidth * widthScale + ViewportMargins) / ZoomLevel;
-        var height = (ViewportHeight * widthScale + ViewportMargins) / ZoomLevel;
+        var width = (ViewportWidth * viewportScale + ViewportMargins) / ZoomLevel;
+        var height = (ViewportHeight * viewportScale + ViewportMargins) / ZoomLevel;
 
         _viewportBounds = new RectangleBounds(left, top, width, height);
     }
