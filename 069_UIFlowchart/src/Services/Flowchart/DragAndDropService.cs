@@ -218,7 +218,7 @@ internal class DragAndDropService
     {
         return Containers
             .Where(c => !nodesBeingDragged.Contains(c) && 
-                        nodesBeingDragged.OfType<ContainerNodeViewModel>().All(ntd => !ntd.NestedChildNodes.Contains(c)) &&
+                        nodesBeingDragged.OfType<ContainerNodeViewModel>().All(draggedContainer => !draggedContainer.NestedChildNodes.Contains(c)) &&
                         c.BoundsContains(posOnCanvas))
             .OrderBy(x => x.ZIndex)
             .LastOrDefault();
@@ -228,7 +228,7 @@ internal class DragAndDropService
     {
         return Containers
             .Where(c => !nodesBeingDragged.Contains(c) && 
-                        nodesBeingDragged.OfType<ContainerNodeViewModel>().All(ntd => !ntd.NestedChildNodes.Contains(c)) &&
+                        nodesBeingDragged.OfType<ContainerNodeViewModel>().All(draggedContainer => !draggedContainer.NestedChildNodes.Contains(c)) &&
                         c.IsMouseWithinBounds)
             .OrderBy(x => x.ZIndex)
             .LastOrDefault();
