@@ -134,10 +134,10 @@ namespace UI.Flowchart.Services.StepNodes.Container
 
             _childNodesSource.Add(node);
 
-            var x2AfterDrop = node.X;
-            var y2AfterDrop = node.Y;
-            var dx = x2AfterDrop - xBeforeDrop;
-            var dy = y2AfterDrop - yBeforeDrop;
+            var xAfterDrop = node.X;
+            var yAfterDrop = node.Y;
+            var dx = xAfterDrop - xBeforeDrop;
+            var dy = yAfterDrop - yBeforeDrop;
 
             node.NodeDragService.ShiftChildItems(dx, dy);
 
