@@ -256,12 +256,12 @@ public sealed class ArrowViewModel : FlowchartItemViewModel
     {
         // The sender is always one of this arrow's own connectors, which are the only ones
         // subscribed.
-        var nodeConnector = (ArrowConnectorViewModel)sender;
+        var arrowConnector = (ArrowConnectorViewModel)sender;
 
         // Recalculate arrow path only when detached connector was moved
         // When node with attached node is moved default SourceNodeConnector will be changed
         // and connector bounds will be also changed
-        if (nodeConnector.AttachedNode is null && e.IsPositionChanged)
+        if (arrowConnector.AttachedNode is null && e.IsPositionChanged)
             RecalculateArrowPath();
     }
 
