@@ -38,11 +38,11 @@ public sealed class ConditionalGoToNodeViewModel : SingleNodeViewModel
 		_nodeConnectors.Add(base.RightMiddleNodeConnector);
 	}
 
-	private protected override void CreateScriptModifiers(List<INodeConnectorScriptModifier> _scriptModifiers)
+	private protected override void CreateScriptModifiers(List<INodeConnectorScriptModifier> scriptModifiers)
 	{
 		// The base modifiers are added first. The condition-true modifier is appended after them,
 		// so it follows them in the list.
-		base.CreateScriptModifiers(_scriptModifiers);
-		_scriptModifiers.Add(new GoToConditionTrueConnectorScriptModifier(this));
+		base.CreateScriptModifiers(scriptModifiers);
+		scriptModifiers.Add(new GoToConditionTrueConnectorScriptModifier(this));
 	}
 }
