@@ -565,16 +565,16 @@ public class ContainerNodeViewModel : NodeViewModel
         {
             // Hidden children are ignored. If none are displayed, width and height stay 0 and the
             // clamps below set the minimum size.
-            IEnumerable<NodeViewModel> childNodesSelect = ChildNodes.Where(n => n.Display);
+            IEnumerable<NodeViewModel> displayedChildNodes = ChildNodes.Where(n => n.Display);
 
-            if (childNodesSelect.Any())
+            if (displayedChildNodes.Any())
             {
                 // Определяем ширину, складывающуюся из позиции самого дальнего во всех направлениях дочернего узла
                 // и внутреннего отступа контейнера.
-                newWidth = childNodesSelect.Max(n => n.X + n.Width) - X + XPadding;
+                newWidth = displayedChildNodes.Max(n => n.X + n.Width) - X + XPadding;
 
                 // Определяем высоту контент части контейнера аналогично.
-                newHeight = childNodesSelect.Max(n => n.Y + n.Height) - Y + YPadding;
+                newHeight = displayedChildNodes.Max(n => n.Y + n.Height) - Y + YPadding;
             }
         }
 
