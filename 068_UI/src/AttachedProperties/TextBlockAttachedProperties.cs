@@ -33,7 +33,7 @@ namespace UI.AttachedProperties
 
             // When the flag is on, the handler is detached on Unloaded. When it is off, the
             // descriptor subscription lasts as long as the descriptor holds it.
-            if (((IFeatureManager<Features>)RpaFeatureManager.Default).IsEnabled(Features.TextBlockBaselineAlignmentAttachedPropertyLeaksListeners))
+            if (RpaFeatureManager.Default.IsEnabled(Features.TextBlockBaselineAlignmentAttachedPropertyLeaksListeners))
                 PropertyChangedWithUnsubscribe(e, textBlock);
             else
                 PropertyChangedWithoutUnsubscribe(e, textBlock);
