@@ -451,7 +451,7 @@ namespace UI.Controls
             {
                 var item = multiSelectTreeView.HoveredItem;
 
-                if (item is not null && item.DataContext is ExecutableStep isEnabled && isEnabled.EnableStatus)
+                if (item is not null && item.DataContext is ExecutableStep step && step.EnableStatus)
                 {
                     multiSelectTreeView.DeHoverAll();
                     item.IsHovered = true;
