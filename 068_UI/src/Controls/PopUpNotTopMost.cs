@@ -243,7 +243,7 @@ public class PopUpNotTopMost : Popup
         Point targetPointToScreen = PlacementTarget.PointToScreen(new Point(0,0));
         
         // Updated DPI according to monitor on which current PlacementTarget is located
-        DpiScale changedDPI = VisualTreeHelper.GetDpi(PlacementTarget);
+        DpiScale dpiScale = VisualTreeHelper.GetDpi(PlacementTarget);
         
         // Bottom edge of the current monitor in screen coordinates
         double clientScreenHeight = GetCurrentScreenHeight();
@@ -263,7 +263,7 @@ public class PopUpNotTopMost : Popup
         }
         
         // If bottom point of the popupBox ends out of the visible screen region then set vertical offset to display popup in the top half
-        if (targetPointToScreen.Y + Child.RenderSize.Height * changedDPI.DpiScaleY + verticalOffset * changedDPI.DpiScaleY > clientScreenHeight)
+        if (targetPointToScreen.Y + Child.RenderSize.Height * dpiScale.DpiScaleY + verticalOffset * dpiScale.DpiScaleY > clientScreenHeight)
         {
             verticalOffset = _userSetVerticalOffset;
             forceBottomHalf = true;
