@@ -122,7 +122,7 @@ public sealed class ScriptToolbarExecutionPanel : Control
         RepositionBehavior = new RepositionBehavior
         {
             MinXOffset = double.NegativeInfinity,
-            AnimationKeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(500))
+            AnimationKeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(ScriptToolbar.AnimationDurationMillis))
         };
         Interaction.GetBehaviors(this).Add(RepositionBehavior);
     }

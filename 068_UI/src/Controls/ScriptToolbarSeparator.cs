@@ -26,7 +26,7 @@ public sealed class ScriptToolbarSeparator : Control
         RepositionBehavior = new RepositionBehavior
         {
             MinXOffset = double.NegativeInfinity,
-            AnimationKeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(500))
+            AnimationKeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(ScriptToolbar.AnimationDurationMillis))
         };
         Interaction.GetBehaviors(this).Add(RepositionBehavior);
     }
