@@ -339,8 +339,6 @@ public class ScrollDragZoomPanel : ContentControl
 
         var topLeft = element.TransformToAncestor(this).Transform(new Point(0, 0));
 
-        var boundingBox = new Rect(topLeft.X, topLeft.Y, element.ActualWidth, element.ActualHeight);
-
-        return boundingBox;
+        return new Rect(topLeft.X, topLeft.Y, element.ActualWidth, element.ActualHeight);
     }
 }
