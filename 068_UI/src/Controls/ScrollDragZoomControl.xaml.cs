@@ -191,8 +191,8 @@ namespace UI.Controls
             // offset once the new height is known. At offset 0 the view stays at the top.
             if (_scrollViewer.VerticalOffset > 0) //maintaining the verticalOffset(scroll down)
             {
-                var zO = ((_zoomOffset + (_scrollViewer.ViewportHeight / 2)) * Math.Abs(e.NewSize.Height / e.PreviousSize.Height)) - _scrollViewer.ViewportHeight / 2;
-                _scrollViewer.ScrollToVerticalOffset(zO);
+                var verticalOffset = ((_zoomOffset + (_scrollViewer.ViewportHeight / 2)) * Math.Abs(e.NewSize.Height / e.PreviousSize.Height)) - _scrollViewer.ViewportHeight / 2;
+                _scrollViewer.ScrollToVerticalOffset(verticalOffset);
             }
         }
     }
