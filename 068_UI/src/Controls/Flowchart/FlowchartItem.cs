@@ -35,7 +35,7 @@ class FlowchartItem<T> : Control, IFlowchartItem where T : FlowchartItemViewMode
         set => SetValue(IsDragOverProperty, value);
     }
 
-    public FlowchartItemViewModel CurrentViewModel => (FlowchartItemViewModel) ViewModel;
+    public FlowchartItemViewModel CurrentViewModel => ViewModel;
 
     public FlowchartItemViewModel PreviousViewModel => _previousViewModel;
     
@@ -72,7 +72,7 @@ class FlowchartItem<T> : Control, IFlowchartItem where T : FlowchartItemViewMode
         _virtualizationState        = VirtualizationState.Realized;
         // The outgoing view model is kept so callers can tell which data this control showed
         // before being reused.
-        _previousViewModel          = (FlowchartItemViewModel) ViewModel ?? _previousViewModel;
+        _previousViewModel          = ViewModel ?? _previousViewModel;
         DataContext                 = newViewModel; // The data context needs to be set before the OnRealized call(s)!
         ViewModel                   = (T) newViewModel;
         ViewModel.IsDisplayed       = true;
@@ -86,7 +86,7 @@ class FlowchartItem<T> : Control, IFlowchartItem where T : FlowchartItemViewMode
             return;
 
         _virtualizationState        = VirtualizationState.Virtualized;
-        _previousViewModel          = (FlowchartItemViewModel) ViewModel;
+        _previousViewModel          = ViewModel;
         
         // A control virtualized before ever being realized has no view model to detach from, but
         // its state still becomes Virtualized.
