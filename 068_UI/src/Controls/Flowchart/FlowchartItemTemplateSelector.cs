@@ -164,12 +164,12 @@ namespace UI.Controls.Flowchart
             if (!_cachedVMTypeToVisualMap.TryGetValue(flowchartItemVM.GetType(), out var freeVisualsForVMType))
                 return null;
             
-            var fi = freeVisualsForVMType.OfType<IFlowchartItem>().FirstOrDefault(fi => fi.PreviousViewModel == flowchartItemVM);
+            var cachedItem = freeVisualsForVMType.OfType<IFlowchartItem>().FirstOrDefault(x => x.PreviousViewModel == flowchartItemVM);
 
-            if (fi == null)
+            if (cachedItem == null)
                 return null;
 
-            var visual = (Visual) fi;
+            var visual = (Visual) cachedItem;
             freeVisualsForVMType.Remove(visual);
             
             return visual;
