@@ -348,8 +348,8 @@ namespace UI.Controls.Flowchart
 
             // The drop point is the node origin plus the cursor offset within the node. For
             // example, a node at (100, 40) clicked at (12, 8) drops at (112, 48).
-            System.Windows.Point d = e.GetPosition(this);
-            Observable.Return(new System.Numerics.Vector2(ViewModel.X + (float)d.X, ViewModel.Y + (float)d.Y))
+            System.Windows.Point cursorOffset = e.GetPosition(this);
+            Observable.Return(new System.Numerics.Vector2(ViewModel.X + (float)cursorOffset.X, ViewModel.Y + (float)cursorOffset.Y))
                 .InvokeCommand(this, x => x.ViewModel.DropCommand);
 
             ViewModel.IsDraggingOverContainer = false;
