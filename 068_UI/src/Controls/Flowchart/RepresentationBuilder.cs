@@ -40,7 +40,7 @@ internal abstract class RepresentationBuilder
 
         // The preview is at least 50x50 and at most 500 on each side, and never larger than the
         // bitmap itself.
-        Image imageControl = new()
+        return new Image
         {
             Source = image,
             MinHeight = 50,
@@ -48,7 +48,5 @@ internal abstract class RepresentationBuilder
             MaxHeight = Math.Min(image.Height, 500),
             MaxWidth = Math.Min(image.Width, 500)
         };
-
-        return imageControl;
     }
 }
