@@ -338,26 +338,26 @@ namespace UI.Controls.Flowchart.Virtualization
         {
             bool moreWork = true;
 
-            int workDoneLocal = quantum;
+            int batchSize = quantum;
 
             _throttlingWorkerWatch.Restart();
 
-            int realizedItems = handler(workDoneLocal);
+            int processedItems = handler(batchSize);
 
             _throttlingWorkerWatch.Stop();
 
             long durationLocal = _throttlingWorkerWatch.ElapsedMilliseconds;
 
-            if (realizedItems > 0 && durationLocal > 0)
+            if (processedItems > 0 && durationLocal > 0)
             {
                 // Scales the batch so the next one takes about 10 ms. For example, 20 items in 40
                 // ms gives 20*10/40 = 5, which is then raised to the minimum of 10.
-                long nextQuantum = realizedItems * IdealDurationMilliseconds / durationLocal;
+                long nextQuantum = processedItems * IdealDurationMilliseconds / durationLocal;
                 quantum = (int)Math.Max(MinimumQuantum, Math.Min(nextQuantum, int.MaxValue));
             }
 
             // A batch smaller than its quantum means the source ran out, so this phase is done.
-            if (realizedItems < workDoneLocal)
+            if (processedItems < batchSize)
             {
                 moreWork = false;
             }
