@@ -88,9 +88,9 @@ namespace UI.Controls.ScriptTreeView.GoToArrows.Models
         /// A null SourceTreeItem makes the comparison null &gt; 0, which is false, so an absent
         /// item counts as not a container.
         /// </summary>
-        public bool SourceTreeItemIsContainer => ((ItemsControl)SourceTreeItem)?.Items.Count > 0;
+        public bool SourceTreeItemIsContainer => SourceTreeItem?.Items.Count > 0;
 
-        public bool TargetTreeItemIsContainer => ((ItemsControl)TargetTreeItem)?.Items.Count > 0;
+        public bool TargetTreeItemIsContainer => TargetTreeItem?.Items.Count > 0;
 
         public int RouteIndex { get; set; } = 0;
 
