@@ -462,12 +462,12 @@ public sealed class ScriptTreeViewItem : MultiSelectTreeViewItem
             return;
         }
 
-        ItemContainerGenerator icg = parent.ItemContainerGenerator;
+        ItemContainerGenerator containerGenerator = parent.ItemContainerGenerator;
         ItemCollection items = parent.Items;
 
         // An item is the last child when its parent's container for the final item is this
         // instance.
-        IsLastChild = icg.ContainerFromItem(items[items.Count - 1]) == this;
+        IsLastChild = containerGenerator.ContainerFromItem(items[items.Count - 1]) == this;
 
         // With fewer than two items there is no earlier sibling whose flag could be out of date.
         if (parent.Items.Count < 2)
