@@ -104,7 +104,7 @@ namespace UI.Controls.TableEditor.Core.Services
                 Index = _tableModel.Rows.Count,
                 Height = DefaultRowHeight,
                 IsEmpty = isEmpty,
-                PreviousRow = _tableModel.Rows.FirstOrDefault(c => c.Index == _tableModel.Rows.Count - 1)
+                PreviousRow = _tableModel.Rows.FirstOrDefault(r => r.Index == _tableModel.Rows.Count - 1)
             };
 
             foreach (var column in _tableModel.Columns)
