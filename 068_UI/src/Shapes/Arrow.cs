@@ -425,8 +425,7 @@ namespace UI.Shapes
 			{
 				//Remove all the points excepting first and last if they are close enough in terms of Y-axis.
 				double startPointY = Points[0].Y;
-				var tempPoints = Points;
-				if (Math.Abs(startPointY - tempPoints[^1].Y) <= MinimalStartEndPointsYAxisDistance)
+				if (Math.Abs(startPointY - Points[^1].Y) <= MinimalStartEndPointsYAxisDistance)
 				{
 					while (Points.Count != 2)
 					{
