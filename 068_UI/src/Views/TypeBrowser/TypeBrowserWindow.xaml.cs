@@ -55,12 +55,12 @@ public partial class TypeBrowserWindow : ReactiveWindow<TypeBrowserViewModel>
     /// Opens a child browser for one generic argument, offset 40 pixels from the parent so stacked
     /// dialogs stay visible.
     /// </summary>
-    private void ViewModel_SelectGenericTypeRequested(TypeBrowserViewModel obj)
+    private void ViewModel_SelectGenericTypeRequested(TypeBrowserViewModel argumentViewModel)
     {
         var parent = this.GetWindow();
-        var nextNsDialog = new TypeBrowserWindow
+        var argumentDialog = new TypeBrowserWindow
         {
-            ViewModel = obj,
+            ViewModel = argumentViewModel,
             Owner = parent,
             WindowStartupLocation = WindowStartupLocation.Manual,
             Left = parent.Left + 40,
@@ -76,7 +76,7 @@ public partial class TypeBrowserWindow : ReactiveWindow<TypeBrowserViewModel>
             name = name.Substring(0, split);
         }
 
-        nextNsDialog.Title = string.Format(TypeBrowser_WindowTitle_GenericFormat, obj.GenericParameterName, name);
-        nextNsDialog.ShowDialog();
+        argumentDialog.Title = string.Format(TypeBrowser_WindowTitle_GenericFormat, argumentViewModel.GenericParameterName, name);
+        argumentDialog.ShowDialog();
     }
 }
