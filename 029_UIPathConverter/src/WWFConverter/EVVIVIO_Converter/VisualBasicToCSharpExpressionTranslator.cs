@@ -44,9 +44,9 @@ namespace WWFConverter.EVVIVIO_Converter
             {
                 // Note that this returns a New Dictionary expression, not a type name, so the line
                 // becomes Dim d As New Dictionary(Of K, V).
-                var g = System.Text.RegularExpressions.Regex.Match(argumentType, @"\(.+:(.*), .+:(.*)\)");
-                var firstType = g.Groups[1].Value;
-                var secondType = g.Groups[2].Value;
+                var match = System.Text.RegularExpressions.Regex.Match(argumentType, @"\(.+:(.*), .+:(.*)\)");
+                var firstType = match.Groups[1].Value;
+                var secondType = match.Groups[2].Value;
                 return $"New Dictionary(Of {firstType}, {secondType})";
             }
             if (argumentType.Contains(":"))
@@ -109,12 +109,12 @@ namespace WWFConverter.EVVIVIO_Converter
 
             // The pattern stops at the last semicolon on the matching line. If nothing matches,
             // the original text is returned unchanged, brackets included.
-            var m = System.Text.RegularExpressions.Regex.Match(csharpCode, @"vb_to_csharp_translation_result = (.*);");
-            if (m.Success)
+            var match = System.Text.RegularExpressions.Regex.Match(csharpCode, @"vb_to_csharp_translation_result = (.*);");
+            if (match.Success)
             {
                 if (isVariable)
-                    return "[" + m.Groups[1].Value + "]";
-                return m.Groups[1].Value;
+                    return "[" + match.Groups[1].Value + "]";
+                return match.Groups[1].Value;
             }
             return visualBasicExpression;
         }       
