@@ -214,16 +214,16 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         }
         /// <summary>
         /// Fills TrueChildren and FalseChildren with the nodes of each branch up to the point where
-        /// the branches meet or loop back. falseL and trueL hold the paths of enclosing branches.
+        /// the branches meet or loop back. enclosingFalsePath and enclosingTruePath hold the paths of enclosing branches.
         /// </summary>
-        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart nodes,List<string> falseL,List<string> trueL, ConverterSettings settings)
+        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart nodes,List<string> enclosingFalsePath,List<string> enclosingTruePath, ConverterSettings settings)
         {
             // Children are built only once per decision. Later calls, including recursive ones
             // from enclosing branches, return here and leave the stored children unchanged.
             if (decision.FalseChildren.Count > 0 || decision.TrueChildren.Count > 0)
                 return;
-            var fnodes = new List<string>();
-            var tnodes = new List<string>();
+            var falsePath = new List<string>();
+            var truePath = new List<string>();
 
             if (!String.IsNullOrWhiteSpace(decision.TrueNodeId))
             {
@@ -234,12 +234,12 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     // A branch stops at a node it has already seen, at a node on an enclosing
                     // branch, or at the decision itself. That stop node is still appended, so the
                     // emitter finds it in stepId and writes a GoToStep rather than looping.
-                    if (trueL.Contains(current.Id) || tnodes.Contains(current.Id) || current.Id == decision.Id)
+                    if (enclosingTruePath.Contains(current.Id) || truePath.Contains(current.Id) || current.Id == decision.Id)
                     {
-                        tnodes.Add(current.Id);
+                        truePath.Add(current.Id);
                         break;
                     }
-                    tnodes.Add(current.Id);
+                    truePath.Add(current.Id);
 
                     if (current is UIPathFlowStep step)
                     {
@@ -251,8 +251,8 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     else if (current is UIPathFlowDecision flowDecision)
                     {
                             // The nested decision receives copies made by Union/ToList. Its
-                            // truncations of trueL therefore do not change this decision's lists.
-                            CreateSequnces(flowDecision, nodes, falseL.Union(fnodes).ToList(), trueL.Union(tnodes).ToList(), settings);
+                            // truncations of enclosingTruePath therefore do not change this decision's lists.
+                            CreateSequnces(flowDecision, nodes, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
@@ -275,37 +275,37 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
                 while (true)
                 {
-                    if (falseL.Contains(current.Id) || fnodes.Contains(current.Id) || current.Id == decision.Id)
+                    if (enclosingFalsePath.Contains(current.Id) || falsePath.Contains(current.Id) || current.Id == decision.Id)
                     {
-                        fnodes.Add(current.Id);
+                        falsePath.Add(current.Id);
                         break;
                     }
-                    fnodes.Add(current.Id);
+                    falsePath.Add(current.Id);
 
                     if (current is UIPathFlowStep step)
                     {
                         
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        if (trueL.Contains(step.NextStepId))
+                        if (enclosingTruePath.Contains(step.NextStepId))
                         {
-                            var index = trueL.IndexOf(step.NextStepId);
+                            var index = enclosingTruePath.IndexOf(step.NextStepId);
                             // The false path has reached a node that is already on an enclosing
                             // true path. That node and everything after it are shared, so they are
                             // cut from that list and the node becomes this decision's NextStep.
                             // For example, true path [A,B,C] with the false path reaching B gives
                             // [A] and NextStep B.
-                            trueL.RemoveRange(index, trueL.Count - index);
+                            enclosingTruePath.RemoveRange(index, enclosingTruePath.Count - index);
                             decision.NextStep = step.NextStepId;
                             break;
                         }
-                        else if (tnodes.Contains(step.NextStepId))
+                        else if (truePath.Contains(step.NextStepId))
                         {
-                            var index = tnodes.IndexOf(step.NextStepId);
+                            var index = truePath.IndexOf(step.NextStepId);
                             // Same merge rule against this decision's own true path. True path
                             // [A,B,C] with the false path stepping into B leaves TrueChildren [A]
                             // and makes B the continuation after the if/else.
-                            tnodes.RemoveRange(index, tnodes.Count - index);
+                            truePath.RemoveRange(index, truePath.Count - index);
                             decision.NextStep = step.NextStepId;
                             break;
                         }
@@ -313,21 +313,21 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
-                        if (trueL.Contains(flowDecision.NextStep))
+                        if (enclosingTruePath.Contains(flowDecision.NextStep))
                         {
-                            var index = trueL.IndexOf(flowDecision.NextStep);
-                            trueL.RemoveRange(index, trueL.Count - index);
+                            var index = enclosingTruePath.IndexOf(flowDecision.NextStep);
+                            enclosingTruePath.RemoveRange(index, enclosingTruePath.Count - index);
                             decision.NextStep = flowDecision.NextStep;
                             break;
                         }
-                        else if (tnodes.Contains(flowDecision.NextStep))
+                        else if (truePath.Contains(flowDecision.NextStep))
                         {
-                            var index = tnodes.IndexOf(flowDecision.NextStep);
-                            tnodes.RemoveRange(index, tnodes.Count - index);
+                            var index = truePath.IndexOf(flowDecision.NextStep);
+                            truePath.RemoveRange(index, truePath.Count - index);
                             decision.NextStep = flowDecision.NextStep;
                             break;
                         }
-                        CreateSequnces(flowDecision, nodes, falseL.Union(fnodes).ToList(), trueL.Union(tnodes).ToList(), settings);
+                        CreateSequnces(flowDecision, nodes, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
@@ -348,11 +348,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             
 
 
-            foreach (var node in tnodes)
+            foreach (var node in truePath)
             {
                 decision.TrueChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
             }
-            foreach (var node in fnodes)
+            foreach (var node in falsePath)
             {
                 decision.FalseChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
             }
