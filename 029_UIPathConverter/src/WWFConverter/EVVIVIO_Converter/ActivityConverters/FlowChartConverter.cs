@@ -107,16 +107,16 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// Walks the graph from id depth-first, marks each node in usedId and builds branch and
         /// variant children before anything is emitted.
         /// </summary>
-        private static void PrepareFlowChart(UIPathFlowchart nodes,string id, ConverterSettings settings)
+        private static void PrepareFlowChart(UIPathFlowchart flowchart,string id, ConverterSettings settings)
         {
-            var currentNode = nodes.FlowNodes.First(x => x.Id == id);
+            var currentNode = flowchart.FlowNodes.First(x => x.Id == id);
             usedId.Add(currentNode.Id);
             if (currentNode is UIPathFlowStep flowStep)
             {
 
                 if (!String.IsNullOrEmpty(flowStep.NextStepId) && flowStep.NextStepId != flowStep.Id && !usedId.Contains(flowStep.NextStepId))
                 {
-                    PrepareFlowChart(nodes, flowStep.NextStepId, settings);
+                    PrepareFlowChart(flowchart, flowStep.NextStepId, settings);
                 }
 
 
@@ -132,7 +132,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 {
                     if (usedId.Contains(decision.TrueNodeId))
                     {
-                        var current = nodes.FlowNodes.First(x => x.Id == decision.TrueNodeId);
+                        var current = flowchart.FlowNodes.First(x => x.Id == decision.TrueNodeId);
                         decision.TrueChildren.Add(current);
                         decision.NextStep = decision.FalseNodeId;
                         return;
@@ -140,7 +140,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
                     if (usedId.Contains(decision.FalseNodeId))
                     {
-                        var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
+                        var current = flowchart.FlowNodes.First(x => x.Id == decision.FalseNodeId);
                         decision.FalseChildren.Add(current);
                         decision.NextStep = decision.TrueNodeId;
                         return;
@@ -148,16 +148,16 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
                    
 
-                    CreateSequnces(decision, nodes, new List<string>(), new List<string>(), settings);
+                    CreateSequnces(decision, flowchart, new List<string>(), new List<string>(), settings);
                     if (!String.IsNullOrEmpty(decision.TrueNodeId))
                     {
-                        PrepareFlowChart(nodes, decision.TrueNodeId, settings);
+                        PrepareFlowChart(flowchart, decision.TrueNodeId, settings);
                         
                     }
 
                     if (!String.IsNullOrEmpty(decision.FalseNodeId))
                     {
-                        PrepareFlowChart(nodes, decision.FalseNodeId, settings);
+                        PrepareFlowChart(flowchart, decision.FalseNodeId, settings);
                     }
                     // Branch nodes that preparation did not reach on the main path are removed
                     // from the flat node list. They are then emitted only inside their branch and
@@ -166,14 +166,14 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (decision.Id != node.Id && !usedId.Any(x=>x==node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                     foreach (var node in decision.FalseChildren)
                     {
                         if (decision.Id != node.Id && !usedId.Any(x => x == node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                 }
@@ -185,13 +185,13 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 // Variant lines are built only once per switch. A switch that already has children
                 // skips rebuilding but still recurses into each variant.
                 if (fSwitch.ChildrenNodes.Count == 0)
-                    CreateSequnces(fSwitch, nodes, new Dictionary<string, List<string>>(),settings);
+                    CreateSequnces(fSwitch, flowchart, new Dictionary<string, List<string>>(),settings);
 
 
                 foreach (var item in fSwitch.Variants.Keys)
                 {
 
-                    PrepareFlowChart(nodes, fSwitch.Variants[item], settings);
+                    PrepareFlowChart(flowchart, fSwitch.Variants[item], settings);
 
                 }
                 foreach (var item in fSwitch.ChildrenNodes.Keys)
@@ -200,7 +200,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (fSwitch.Id != node.Id && !usedId.Any(x => x == node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                 }
@@ -216,7 +216,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// Fills TrueChildren and FalseChildren with the nodes of each branch up to the point where
         /// the branches meet or loop back. enclosingFalsePath and enclosingTruePath hold the paths of enclosing branches.
         /// </summary>
-        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart nodes,List<string> enclosingFalsePath,List<string> enclosingTruePath, ConverterSettings settings)
+        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart flowchart,List<string> enclosingFalsePath,List<string> enclosingTruePath, ConverterSettings settings)
         {
             // Children are built only once per decision. Later calls, including recursive ones
             // from enclosing branches, return here and leave the stored children unchanged.
@@ -227,7 +227,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             if (!String.IsNullOrWhiteSpace(decision.TrueNodeId))
             {
-                var current = nodes.FlowNodes.First(x => x.Id == decision.TrueNodeId);
+                var current = flowchart.FlowNodes.First(x => x.Id == decision.TrueNodeId);
 
                 while (true)
                 {
@@ -245,25 +245,25 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
                         
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
                             // The nested decision receives copies made by Union/ToList. Its
                             // truncations of enclosingTruePath therefore do not change this decision's lists.
-                            CreateSequnces(flowDecision, nodes, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
+                            CreateSequnces(flowDecision, flowchart, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch flowSwitch)
                     {
-                        CreateSequnces(flowSwitch, nodes, new Dictionary<string,List<string>>(),settings);
+                        CreateSequnces(flowSwitch, flowchart, new Dictionary<string,List<string>>(),settings);
                         if (String.IsNullOrEmpty(flowSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
 
                     }
                 }
@@ -272,7 +272,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             if (!String.IsNullOrWhiteSpace(decision.FalseNodeId))
             {
-                var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
+                var current = flowchart.FlowNodes.First(x => x.Id == decision.FalseNodeId);
                 while (true)
                 {
                     if (enclosingFalsePath.Contains(current.Id) || falsePath.Contains(current.Id) || current.Id == decision.Id)
@@ -309,7 +309,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                             decision.NextStep = step.NextStepId;
                             break;
                         }
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
@@ -327,19 +327,19 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                             decision.NextStep = flowDecision.NextStep;
                             break;
                         }
-                        CreateSequnces(flowDecision, nodes, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
+                        CreateSequnces(flowDecision, flowchart, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch flowSwitch)
                     {
-                        CreateSequnces(flowSwitch, nodes, new Dictionary<string, List<string>>(), settings);
+                        CreateSequnces(flowSwitch, flowchart, new Dictionary<string, List<string>>(), settings);
                         if (String.IsNullOrEmpty(flowSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
                     }
 
                 }
@@ -350,11 +350,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             foreach (var node in truePath)
             {
-                decision.TrueChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
+                decision.TrueChildren.Add(flowchart.FlowNodes.First(x => x.Id == node));
             }
             foreach (var node in falsePath)
             {
-                decision.FalseChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
+                decision.FalseChildren.Add(flowchart.FlowNodes.First(x => x.Id == node));
             }
         }
 
@@ -363,7 +363,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// Builds one line of node ids per switch variant, cuts the lines at their common merge
         /// node and stores them as ChildrenNodes.
         /// </summary>
-        private static void CreateSequnces(UIPathFlowSwitch flowSwitch, UIPathFlowchart nodes, Dictionary<string, List<string>> lines, ConverterSettings settings)
+        private static void CreateSequnces(UIPathFlowSwitch flowSwitch, UIPathFlowchart flowchart, Dictionary<string, List<string>> lines, ConverterSettings settings)
         {
             if (flowSwitch.Variants.Count == 0)
                 return;
@@ -373,7 +373,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             foreach (var variant in flowSwitch.Variants.Keys)
             {
-                var current = nodes.FlowNodes.First(x => x.Id == flowSwitch.Variants[variant]);
+                var current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.Variants[variant]);
                 while (true)
                 {
                     if (current.Id == flowSwitch.Id)
@@ -406,25 +406,25 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
 
 
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
-                        CreateSequnces(flowDecision, nodes, new List<string>(), new List<string>(), settings);
+                        CreateSequnces(flowDecision, flowchart, new List<string>(), new List<string>(), settings);
 
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch innerSwitch)
                     {
-                        CreateSequnces(innerSwitch, nodes, UnionDict(innerLines, lines), settings);
+                        CreateSequnces(innerSwitch, flowchart, UnionDict(innerLines, lines), settings);
                         if (String.IsNullOrEmpty(innerSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == innerSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == innerSwitch.NextStep);
 
                     }
                 }
@@ -477,11 +477,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 {
                     if (flowSwitch.ChildrenNodes.ContainsKey(key))
                     {
-                        flowSwitch.ChildrenNodes[key].Add(nodes.FlowNodes.First(x => x.Id == value));
+                        flowSwitch.ChildrenNodes[key].Add(flowchart.FlowNodes.First(x => x.Id == value));
                     }
                     else
                     {
-                        flowSwitch.ChildrenNodes.Add(key, new List<UIPathFlowNode> { nodes.FlowNodes.First(x => x.Id == value) });
+                        flowSwitch.ChildrenNodes.Add(key, new List<UIPathFlowNode> { flowchart.FlowNodes.First(x => x.Id == value) });
                     }
                 }
                 
