@@ -180,25 +180,25 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             }
 
             
-            else if (currentNode is UIPathFlowSwitch fSwitch)
+            else if (currentNode is UIPathFlowSwitch flowSwitch)
             {
                 // Variant lines are built only once per switch. A switch that already has children
                 // skips rebuilding but still recurses into each variant.
-                if (fSwitch.ChildrenNodes.Count == 0)
-                    CreateSequnces(fSwitch, flowchart, new Dictionary<string, List<string>>(),settings);
+                if (flowSwitch.ChildrenNodes.Count == 0)
+                    CreateSequnces(flowSwitch, flowchart, new Dictionary<string, List<string>>(),settings);
 
 
-                foreach (var item in fSwitch.Variants.Keys)
+                foreach (var item in flowSwitch.Variants.Keys)
                 {
 
-                    PrepareFlowChart(flowchart, fSwitch.Variants[item], settings);
+                    PrepareFlowChart(flowchart, flowSwitch.Variants[item], settings);
 
                 }
-                foreach (var item in fSwitch.ChildrenNodes.Keys)
+                foreach (var item in flowSwitch.ChildrenNodes.Keys)
                 {
-                    foreach (var node in fSwitch.ChildrenNodes[item])
+                    foreach (var node in flowSwitch.ChildrenNodes[item])
                     {
-                        if (fSwitch.Id != node.Id && !usedId.Any(x => x == node.Id))
+                        if (flowSwitch.Id != node.Id && !usedId.Any(x => x == node.Id))
                         {
                             flowchart.FlowNodes.Remove(node);
                         }
