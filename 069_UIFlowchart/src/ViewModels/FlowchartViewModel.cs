@@ -366,12 +366,12 @@ namespace UI.Flowchart.ViewModels
             if (!Nodes.Any())
                 return;
 
-            const int offsetConst = 25;
+            const int nodeMargin = 25;
 
             // The offset is never positive. For example, a node at X = 10 gives 10 - 25 = -15,
             // while a node at X = 40 gives 0.
-            NodesCanvasLeftOffset = MathF.Min(Nodes.Where(n => n.Display).Min(n => n.X) - offsetConst, 0);
-            NodesCanvasTopOffset = MathF.Min(Nodes.Where(n => n.Display).Min(n => n.Y) - offsetConst, 0);
+            NodesCanvasLeftOffset = MathF.Min(Nodes.Where(n => n.Display).Min(n => n.X) - nodeMargin, 0);
+            NodesCanvasTopOffset = MathF.Min(Nodes.Where(n => n.Display).Min(n => n.Y) - nodeMargin, 0);
         }
 
         #endregion
