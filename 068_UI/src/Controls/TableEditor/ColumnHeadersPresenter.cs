@@ -16,7 +16,7 @@ namespace UI.Controls.TableEditor
 
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			Size mySize = new Size();
+			Size desiredSize = new Size();
 			foreach (object item in Children)
 			{
 				(item as UIElement)?.Measure(availableSize);
@@ -25,20 +25,20 @@ namespace UI.Controls.TableEditor
 			if (_table != null)
 			{
 				// Width is the sum of all column widths, not of the headers' desired widths.
-				mySize.Width = _table.Columns.Sum(c => c.Width);
-				mySize.Height = Children.Count > 0 ? Children[0].DesiredSize.Height : 0D;
+				desiredSize.Width = _table.Columns.Sum(c => c.Width);
+				desiredSize.Height = Children.Count > 0 ? Children[0].DesiredSize.Height : 0D;
 				// Update min height.
-				if (mySize.Height < MinHeight)
+				if (desiredSize.Height < MinHeight)
 				{
-					mySize.Height = MinHeight;
+					desiredSize.Height = MinHeight;
 				}
 				// MinHeight only ever grows, so the strip never shrinks back when a shorter header
 				// appears.
-				MinHeight = mySize.Height > MinHeight ? mySize.Height : MinHeight;
+				MinHeight = desiredSize.Height > MinHeight ? desiredSize.Height : MinHeight;
 			}
 
-			UpdateXOffsetConstraints(mySize);
-			return mySize;
+			UpdateXOffsetConstraints(desiredSize);
+			return desiredSize;
 		}
 
 		protected override Size ArrangeOverride(Size finalSize)
@@ -123,7 +123,7 @@ namespace UI.Controls.TableEditor
 			}
 		}
 
-		private void UpdateXOffsetConstraints(Size mySize)
+		private void UpdateXOffsetConstraints(Size desiredSize)
 		{
 			foreach (ColumnHeader child in Children)
 			{
@@ -131,7 +131,7 @@ namespace UI.Controls.TableEditor
 					continue;
 				// A header may slide from 0 to the strip width minus its own width; 300 wide with
 				// a 100 column gives 0 to 200.
-				double maxXOffsetValue = mySize.Width - child.ColumnModel.Width;
+				double maxXOffsetValue = desiredSize.Width - child.ColumnModel.Width;
 				child.RepositionBehavior.MinXOffset = 0D;
 				child.RepositionBehavior.MaxXOffset = maxXOffsetValue;
 			}

@@ -17,7 +17,7 @@ namespace UI.Controls.TableEditor
 
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			Size mySize = new Size();
+			Size desiredSize = new Size();
 			foreach (object item in Children)
 			{
 				(item as UIElement)?.Measure(availableSize);
@@ -25,13 +25,13 @@ namespace UI.Controls.TableEditor
 
 			if (_table != null)
 			{
-				mySize.Width = Children.Count > 0 ? Children[0].DesiredSize.Width : 0D;
+				desiredSize.Width = Children.Count > 0 ? Children[0].DesiredSize.Width : 0D;
 				// Height includes the empty row, which is why the drag bound subtracts it again.
-				mySize.Height = _table.Rows.Sum(r => r.Height);
+				desiredSize.Height = _table.Rows.Sum(r => r.Height);
 			}
 
-			UpdateYOffsetConstraints(mySize);
-			return mySize;
+			UpdateYOffsetConstraints(desiredSize);
+			return desiredSize;
 		}
 
 		protected override Size ArrangeOverride(Size finalSize)
@@ -115,7 +115,7 @@ namespace UI.Controls.TableEditor
 			}
 		}
 
-		private void UpdateYOffsetConstraints(Size mySize)
+		private void UpdateYOffsetConstraints(Size desiredSize)
 		{
 			// Dont include last empty row in last row offset calucations.
 			RowModel lastEmptyTableRow = _table?.Rows.FirstOrDefault(r => r.IsEmpty);
@@ -127,7 +127,7 @@ namespace UI.Controls.TableEditor
 
 				// With rows of 30, 30 and an empty 30, total 90, a 30 high header can move from 0
 				// to 30.
-				double maxYOffsetValue = mySize.Height - child.RowModel.Height;
+				double maxYOffsetValue = desiredSize.Height - child.RowModel.Height;
 				if (lastEmptyTableRow != null)
 					maxYOffsetValue -= lastEmptyTableRow.Height;
 
