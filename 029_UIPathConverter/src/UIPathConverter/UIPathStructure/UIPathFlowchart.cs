@@ -60,14 +60,14 @@ namespace UIPathConverter.UIPathStructure
 
             // The descendant search also matches flow nodes inside nested flowcharts; the loops
             // below remove every node that a nested flowchart also contains.
-            var FlowCharts = flowchartNode.SelectNodes(".//a:Flowchart", namespaceManager);
+            var nestedFlowcharts = flowchartNode.SelectNodes(".//a:Flowchart", namespaceManager);
             // Equals on XmlNode compares references, so only the same node instance is removed,
             // never a lookalike.
             var listofflowNodes = flowchartNode.SelectNodes(".//a:FlowStep", namespaceManager).Cast<XmlNode>().ToList();
-            foreach(XmlNode flowchartinternal in FlowCharts)
+            foreach(XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowStep", namespaceManager);
-                listofflowNodes = listofflowNodes.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowStep", namespaceManager);
+                listofflowNodes = listofflowNodes.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();               
             }
             // Checknode skips nodes without x:Name and ids already present, so a node seen twice
             // is added once.
@@ -79,10 +79,10 @@ namespace UIPathConverter.UIPathStructure
                 }
             }
             var listofflowdecision = flowchartNode.SelectNodes(".//a:FlowDecision", namespaceManager).Cast<XmlNode>().ToList();
-            foreach (XmlNode flowchartinternal in FlowCharts)
+            foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowDecision", namespaceManager);
-                listofflowdecision = listofflowdecision.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowDecision", namespaceManager);
+                listofflowdecision = listofflowdecision.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowdecision)
             {
@@ -93,10 +93,10 @@ namespace UIPathConverter.UIPathStructure
             }
 
             var listofflowswitch = flowchartNode.SelectNodes(".//a:FlowSwitch", namespaceManager).Cast<XmlNode>().ToList();
-            foreach (XmlNode flowchartinternal in FlowCharts)
+            foreach (XmlNode nestedFlowchart in nestedFlowcharts)
             {
-                var intenalflowstep = flowchartinternal.SelectNodes(".//a:FlowSwitch", namespaceManager);
-                listofflowswitch = listofflowswitch.Cast<XmlNode>().Where(x => !intenalflowstep.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
+                var nestedNodes = nestedFlowchart.SelectNodes(".//a:FlowSwitch", namespaceManager);
+                listofflowswitch = listofflowswitch.Where(x => !nestedNodes.Cast<XmlNode>().Any(z => z.Equals(x))).Select(x => x).ToList();
             }
             foreach (XmlNode flowStepNode in listofflowswitch)
             {
@@ -214,18 +214,18 @@ namespace UIPathConverter.UIPathStructure
                 }
 
 
-                var trueId = flowStepNode.SelectSingleNode("a:FlowDecision.True", namespaceManager);
-                if (trueId != null)
+                var trueElement = flowStepNode.SelectSingleNode("a:FlowDecision.True", namespaceManager);
+                if (trueElement != null)
                 {
 
 
-                    if (trueId.FirstChild.Name == "x:Reference")
+                    if (trueElement.FirstChild.Name == "x:Reference")
                     {
-                        flowDecision.TrueNodeId = trueId.FirstChild.InnerText;
+                        flowDecision.TrueNodeId = trueElement.FirstChild.InnerText;
                     }
                     else
                     {
-                        flowDecision.TrueNodeId = trueId.FirstChild.Attributes["x:Name"].Value;
+                        flowDecision.TrueNodeId = trueElement.FirstChild.Attributes["x:Name"].Value;
                     }
                 }
 
@@ -239,16 +239,16 @@ namespace UIPathConverter.UIPathStructure
                                                           .FirstOrDefault();
                 }
 
-                var falseId = flowStepNode.SelectSingleNode("a:FlowDecision.False", namespaceManager);
-                if (falseId != null)
+                var falseElement = flowStepNode.SelectSingleNode("a:FlowDecision.False", namespaceManager);
+                if (falseElement != null)
                 {
-                    if (falseId.FirstChild.Name == "x:Reference")
+                    if (falseElement.FirstChild.Name == "x:Reference")
                     {
-                        flowDecision.FalseNodeId = falseId.FirstChild.InnerText;
+                        flowDecision.FalseNodeId = falseElement.FirstChild.InnerText;
                     }
                     else
                     {
-                        flowDecision.FalseNodeId = falseId.FirstChild.Attributes["x:Name"].Value;
+                        flowDecision.FalseNodeId = falseElement.FirstChild.Attributes["x:Name"].Value;
                     }
                 }
 
@@ -265,7 +265,7 @@ namespace UIPathConverter.UIPathStructure
             else if (flowStepNode.Name == "FlowSwitch")
             {
                 
-                var flowDecision = new WWFConverter.UIPathStructure.UIPathFlowSwitch
+                var flowSwitch = new WWFConverter.UIPathStructure.UIPathFlowSwitch
                 {
                     Id = flowStepIdAttribute.Value,
                     Name = flowStepNode.Attributes["DisplayName"]?.Value ?? ""
@@ -275,7 +275,7 @@ namespace UIPathConverter.UIPathStructure
                 var expressionAttribute = flowStepNode.Attributes["Expression"];
                 if (expressionAttribute != null)
                 {
-                    flowDecision.Expression = expressionAttribute.Value;
+                    flowSwitch.Expression = expressionAttribute.Value;
                 }
                 else
                 {
@@ -286,40 +286,40 @@ namespace UIPathConverter.UIPathStructure
                         // becomes the switch expression.
                         expressionElement = expressionElement.SelectSingleNode("mva:VisualBasicValue", namespaceManager);
                         // <FlowSwitch.Expression><mva:VisualBasicValue x:TypeArguments="x:String" ExpressionText="callerName" AddFocusedElementScopeProperty="False">
-                        flowDecision.Expression = expressionElement.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText")?.Value;
+                        flowSwitch.Expression = expressionElement.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText")?.Value;
                     }
                 }
 
                 logger?.Info("FLOWSWITCH" + Environment.NewLine +
-                            "  ID: " + (flowDecision.Id ?? " < empty > ") + Environment.NewLine +
-                            "  Name: " + (flowDecision.Name ?? " < empty > ") + Environment.NewLine +
-                            "  Expression: " + (flowDecision.Expression ?? " < empty > "));
+                            "  ID: " + (flowSwitch.Id ?? " < empty > ") + Environment.NewLine +
+                            "  Name: " + (flowSwitch.Name ?? " < empty > ") + Environment.NewLine +
+                            "  Expression: " + (flowSwitch.Expression ?? " < empty > "));
 
                 if (expressionLanguage == ExpressionLanguage.VisualBasic)
                 {
-                    flowDecision.Expression = await VisualBasicToCSharpExpressionTranslator.TranslateExpressionAsync(flowDecision.Expression);
+                    flowSwitch.Expression = await VisualBasicToCSharpExpressionTranslator.TranslateExpressionAsync(flowSwitch.Expression);
                 }
 
 
-                var defaultId = flowStepNode.SelectSingleNode("a:FlowSwitch.Default", namespaceManager);
-                if (defaultId != null)
+                var defaultElement = flowStepNode.SelectSingleNode("a:FlowSwitch.Default", namespaceManager);
+                if (defaultElement != null)
                 {
                     // A Default element without attributes holds an inline FlowStep, whose x:Name
                     // is taken instead.
-                    if (defaultId.Attributes.Count == 0)
+                    if (defaultElement.Attributes.Count == 0)
                     {
-                        defaultId = defaultId.SelectSingleNode("a:FlowStep", namespaceManager);
-                        if (defaultId != null)
+                        defaultElement = defaultElement.SelectSingleNode("a:FlowStep", namespaceManager);
+                        if (defaultElement != null)
                         {
                             // <FlowSwitch Expression="Cast10(row(&quot;Field&quot;), captchaField)">
                             //<FlowSwitch.Default>
                             //    < FlowStep Next = "{x:Reference __ReferenceID43}" sap:VirtualizedContainerService.HintSize = "954,121" sap2010:WorkflowViewState.IdRef = "FlowStep_3" x:Name = "clickButton" >
-                            flowDecision.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                            flowSwitch.Variants.Add("default", defaultElement.Attributes["x:Name"].Value);
                         }
                     }
                     else
                     {
-                        flowDecision.Variants.Add("default", defaultId.Attributes["x:Name"].Value);
+                        flowSwitch.Variants.Add("default", defaultElement.Attributes["x:Name"].Value);
                     }
                 }
 
@@ -333,10 +333,10 @@ namespace UIPathConverter.UIPathStructure
                 foreach (var variantNode in variantNodes)
                 {
                     var key = variantNode.Attributes["x:Key"].Value;
-                    flowDecision.Variants.Add(isString ? "@\"" + key.Replace("\"", "\"\"") + "\"" : key, variantNode.Attributes["x:Name"].Value);
+                    flowSwitch.Variants.Add(isString ? "@\"" + key.Replace("\"", "\"\"") + "\"" : key, variantNode.Attributes["x:Name"].Value);
                 }
 
-                FlowNodes.Add(flowDecision);
+                FlowNodes.Add(flowSwitch);
             }
         }
         /// <summary>

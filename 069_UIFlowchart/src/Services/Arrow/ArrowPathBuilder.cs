@@ -527,9 +527,9 @@ internal sealed class ArrowPathBuilder
         out float forwardSpeed,
         out float backwardSpeed)
     {
-        var vector2A = new Vector2(node.Position.X, node.Position.Y);
-        var vector2B = new Vector2(prevNode.Position.X, prevNode.Position.Y);
-        var dist = Vector2.Distance(vector2A, vector2B);
+        var nodePoint = new Vector2(node.Position.X, node.Position.Y);
+        var prevNodePoint = new Vector2(prevNode.Position.X, prevNode.Position.Y);
+        var dist = Vector2.Distance(nodePoint, prevNodePoint);
 
         forwardSpeed = dist;
         backwardSpeed = dist;
@@ -667,10 +667,10 @@ internal sealed class ArrowPathBuilder
         var firstPoint = new Vector2(MathF.Ceiling(firstNode.Position.X), MathF.Ceiling(firstNode.Position.Y));
         var lastPoint = new Vector2(MathF.Ceiling(lastNode.Position.X), MathF.Ceiling(lastNode.Position.Y));
 
-        var path2Start = new Vector2(MathF.Ceiling(_startPosition.X), MathF.Ceiling(_startPosition.Y));
-        var path2End = new Vector2(MathF.Ceiling(_endPosition.X), MathF.Ceiling(_endPosition.Y));
+        var startPoint = new Vector2(MathF.Ceiling(_startPosition.X), MathF.Ceiling(_startPosition.Y));
+        var endPoint = new Vector2(MathF.Ceiling(_endPosition.X), MathF.Ceiling(_endPosition.Y));
 
-        return firstPoint == path2Start && lastPoint == path2End;
+        return firstPoint == startPoint && lastPoint == endPoint;
     }
 
     private void TrimArrowPath(IList<Vector2> arrowPath)

@@ -107,16 +107,16 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// Walks the graph from id depth-first, marks each node in usedId and builds branch and
         /// variant children before anything is emitted.
         /// </summary>
-        private static void PrepareFlowChart(UIPathFlowchart nodes,string id, ConverterSettings settings)
+        private static void PrepareFlowChart(UIPathFlowchart flowchart,string id, ConverterSettings settings)
         {
-            var currentNode = nodes.FlowNodes.First(x => x.Id == id);
+            var currentNode = flowchart.FlowNodes.First(x => x.Id == id);
             usedId.Add(currentNode.Id);
             if (currentNode is UIPathFlowStep flowStep)
             {
 
                 if (!String.IsNullOrEmpty(flowStep.NextStepId) && flowStep.NextStepId != flowStep.Id && !usedId.Contains(flowStep.NextStepId))
                 {
-                    PrepareFlowChart(nodes, flowStep.NextStepId, settings);
+                    PrepareFlowChart(flowchart, flowStep.NextStepId, settings);
                 }
 
 
@@ -132,7 +132,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 {
                     if (usedId.Contains(decision.TrueNodeId))
                     {
-                        var current = nodes.FlowNodes.First(x => x.Id == decision.TrueNodeId);
+                        var current = flowchart.FlowNodes.First(x => x.Id == decision.TrueNodeId);
                         decision.TrueChildren.Add(current);
                         decision.NextStep = decision.FalseNodeId;
                         return;
@@ -140,7 +140,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
                     if (usedId.Contains(decision.FalseNodeId))
                     {
-                        var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
+                        var current = flowchart.FlowNodes.First(x => x.Id == decision.FalseNodeId);
                         decision.FalseChildren.Add(current);
                         decision.NextStep = decision.TrueNodeId;
                         return;
@@ -148,16 +148,16 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
                    
 
-                    CreateSequnces(decision, nodes, new List<string>(), new List<string>(), settings);
+                    CreateSequnces(decision, flowchart, new List<string>(), new List<string>(), settings);
                     if (!String.IsNullOrEmpty(decision.TrueNodeId))
                     {
-                        PrepareFlowChart(nodes, decision.TrueNodeId, settings);
+                        PrepareFlowChart(flowchart, decision.TrueNodeId, settings);
                         
                     }
 
                     if (!String.IsNullOrEmpty(decision.FalseNodeId))
                     {
-                        PrepareFlowChart(nodes, decision.FalseNodeId, settings);
+                        PrepareFlowChart(flowchart, decision.FalseNodeId, settings);
                     }
                     // Branch nodes that preparation did not reach on the main path are removed
                     // from the flat node list. They are then emitted only inside their branch and
@@ -166,41 +166,41 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (decision.Id != node.Id && !usedId.Any(x=>x==node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                     foreach (var node in decision.FalseChildren)
                     {
                         if (decision.Id != node.Id && !usedId.Any(x => x == node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                 }
             }
 
             
-            else if (currentNode is UIPathFlowSwitch fSwitch)
+            else if (currentNode is UIPathFlowSwitch flowSwitch)
             {
                 // Variant lines are built only once per switch. A switch that already has children
                 // skips rebuilding but still recurses into each variant.
-                if (fSwitch.ChildrenNodes.Count == 0)
-                    CreateSequnces(fSwitch, nodes, new Dictionary<string, List<string>>(),settings);
+                if (flowSwitch.ChildrenNodes.Count == 0)
+                    CreateSequnces(flowSwitch, flowchart, new Dictionary<string, List<string>>(),settings);
 
 
-                foreach (var item in fSwitch.Variants.Keys)
+                foreach (var item in flowSwitch.Variants.Keys)
                 {
 
-                    PrepareFlowChart(nodes, fSwitch.Variants[item], settings);
+                    PrepareFlowChart(flowchart, flowSwitch.Variants[item], settings);
 
                 }
-                foreach (var item in fSwitch.ChildrenNodes.Keys)
+                foreach (var item in flowSwitch.ChildrenNodes.Keys)
                 {
-                    foreach (var node in fSwitch.ChildrenNodes[item])
+                    foreach (var node in flowSwitch.ChildrenNodes[item])
                     {
-                        if (fSwitch.Id != node.Id && !usedId.Any(x => x == node.Id))
+                        if (flowSwitch.Id != node.Id && !usedId.Any(x => x == node.Id))
                         {
-                            nodes.FlowNodes.Remove(node);
+                            flowchart.FlowNodes.Remove(node);
                         }
                     }
                 }
@@ -214,56 +214,56 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         }
         /// <summary>
         /// Fills TrueChildren and FalseChildren with the nodes of each branch up to the point where
-        /// the branches meet or loop back. falseL and trueL hold the paths of enclosing branches.
+        /// the branches meet or loop back. enclosingFalsePath and enclosingTruePath hold the paths of enclosing branches.
         /// </summary>
-        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart nodes,List<string> falseL,List<string> trueL, ConverterSettings settings)
+        private static void CreateSequnces(UIPathFlowDecision decision,UIPathFlowchart flowchart,List<string> enclosingFalsePath,List<string> enclosingTruePath, ConverterSettings settings)
         {
             // Children are built only once per decision. Later calls, including recursive ones
             // from enclosing branches, return here and leave the stored children unchanged.
             if (decision.FalseChildren.Count > 0 || decision.TrueChildren.Count > 0)
                 return;
-            var fnodes = new List<string>();
-            var tnodes = new List<string>();
+            var falsePath = new List<string>();
+            var truePath = new List<string>();
 
             if (!String.IsNullOrWhiteSpace(decision.TrueNodeId))
             {
-                var current = nodes.FlowNodes.First(x => x.Id == decision.TrueNodeId);
+                var current = flowchart.FlowNodes.First(x => x.Id == decision.TrueNodeId);
 
                 while (true)
                 {
                     // A branch stops at a node it has already seen, at a node on an enclosing
                     // branch, or at the decision itself. That stop node is still appended, so the
                     // emitter finds it in stepId and writes a GoToStep rather than looping.
-                    if (trueL.Contains(current.Id) || tnodes.Contains(current.Id) || current.Id == decision.Id)
+                    if (enclosingTruePath.Contains(current.Id) || truePath.Contains(current.Id) || current.Id == decision.Id)
                     {
-                        tnodes.Add(current.Id);
+                        truePath.Add(current.Id);
                         break;
                     }
-                    tnodes.Add(current.Id);
+                    truePath.Add(current.Id);
 
                     if (current is UIPathFlowStep step)
                     {
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
                         
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
                             // The nested decision receives copies made by Union/ToList. Its
-                            // truncations of trueL therefore do not change this decision's lists.
-                            CreateSequnces(flowDecision, nodes, falseL.Union(fnodes).ToList(), trueL.Union(tnodes).ToList(), settings);
+                            // truncations of enclosingTruePath therefore do not change this decision's lists.
+                            CreateSequnces(flowDecision, flowchart, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch flowSwitch)
                     {
-                        CreateSequnces(flowSwitch, nodes, new Dictionary<string,List<string>>(),settings);
+                        CreateSequnces(flowSwitch, flowchart, new Dictionary<string,List<string>>(),settings);
                         if (String.IsNullOrEmpty(flowSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
 
                     }
                 }
@@ -272,74 +272,74 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             if (!String.IsNullOrWhiteSpace(decision.FalseNodeId))
             {
-                var current = nodes.FlowNodes.First(x => x.Id == decision.FalseNodeId);
+                var current = flowchart.FlowNodes.First(x => x.Id == decision.FalseNodeId);
                 while (true)
                 {
-                    if (falseL.Contains(current.Id) || fnodes.Contains(current.Id) || current.Id == decision.Id)
+                    if (enclosingFalsePath.Contains(current.Id) || falsePath.Contains(current.Id) || current.Id == decision.Id)
                     {
-                        fnodes.Add(current.Id);
+                        falsePath.Add(current.Id);
                         break;
                     }
-                    fnodes.Add(current.Id);
+                    falsePath.Add(current.Id);
 
                     if (current is UIPathFlowStep step)
                     {
                         
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        if (trueL.Contains(step.NextStepId))
+                        if (enclosingTruePath.Contains(step.NextStepId))
                         {
-                            var index = trueL.IndexOf(step.NextStepId);
+                            var index = enclosingTruePath.IndexOf(step.NextStepId);
                             // The false path has reached a node that is already on an enclosing
                             // true path. That node and everything after it are shared, so they are
                             // cut from that list and the node becomes this decision's NextStep.
                             // For example, true path [A,B,C] with the false path reaching B gives
                             // [A] and NextStep B.
-                            trueL.RemoveRange(index, trueL.Count - index);
+                            enclosingTruePath.RemoveRange(index, enclosingTruePath.Count - index);
                             decision.NextStep = step.NextStepId;
                             break;
                         }
-                        else if (tnodes.Contains(step.NextStepId))
+                        else if (truePath.Contains(step.NextStepId))
                         {
-                            var index = tnodes.IndexOf(step.NextStepId);
+                            var index = truePath.IndexOf(step.NextStepId);
                             // Same merge rule against this decision's own true path. True path
                             // [A,B,C] with the false path stepping into B leaves TrueChildren [A]
                             // and makes B the continuation after the if/else.
-                            tnodes.RemoveRange(index, tnodes.Count - index);
+                            truePath.RemoveRange(index, truePath.Count - index);
                             decision.NextStep = step.NextStepId;
                             break;
                         }
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
-                        if (trueL.Contains(flowDecision.NextStep))
+                        if (enclosingTruePath.Contains(flowDecision.NextStep))
                         {
-                            var index = trueL.IndexOf(flowDecision.NextStep);
-                            trueL.RemoveRange(index, trueL.Count - index);
+                            var index = enclosingTruePath.IndexOf(flowDecision.NextStep);
+                            enclosingTruePath.RemoveRange(index, enclosingTruePath.Count - index);
                             decision.NextStep = flowDecision.NextStep;
                             break;
                         }
-                        else if (tnodes.Contains(flowDecision.NextStep))
+                        else if (truePath.Contains(flowDecision.NextStep))
                         {
-                            var index = tnodes.IndexOf(flowDecision.NextStep);
-                            tnodes.RemoveRange(index, tnodes.Count - index);
+                            var index = truePath.IndexOf(flowDecision.NextStep);
+                            truePath.RemoveRange(index, truePath.Count - index);
                             decision.NextStep = flowDecision.NextStep;
                             break;
                         }
-                        CreateSequnces(flowDecision, nodes, falseL.Union(fnodes).ToList(), trueL.Union(tnodes).ToList(), settings);
+                        CreateSequnces(flowDecision, flowchart, enclosingFalsePath.Union(falsePath).ToList(), enclosingTruePath.Union(truePath).ToList(), settings);
 
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch flowSwitch)
                     {
-                        CreateSequnces(flowSwitch, nodes, new Dictionary<string, List<string>>(), settings);
+                        CreateSequnces(flowSwitch, flowchart, new Dictionary<string, List<string>>(), settings);
                         if (String.IsNullOrEmpty(flowSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.NextStep);
                     }
 
                 }
@@ -348,13 +348,13 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             
 
 
-            foreach (var node in tnodes)
+            foreach (var node in truePath)
             {
-                decision.TrueChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
+                decision.TrueChildren.Add(flowchart.FlowNodes.First(x => x.Id == node));
             }
-            foreach (var node in fnodes)
+            foreach (var node in falsePath)
             {
-                decision.FalseChildren.Add(nodes.FlowNodes.First(x => x.Id == node));
+                decision.FalseChildren.Add(flowchart.FlowNodes.First(x => x.Id == node));
             }
         }
 
@@ -363,7 +363,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
         /// Builds one line of node ids per switch variant, cuts the lines at their common merge
         /// node and stores them as ChildrenNodes.
         /// </summary>
-        private static void CreateSequnces(UIPathFlowSwitch flowSwitch, UIPathFlowchart nodes, Dictionary<string, List<string>> lines, ConverterSettings settings)
+        private static void CreateSequnces(UIPathFlowSwitch flowSwitch, UIPathFlowchart flowchart, Dictionary<string, List<string>> lines, ConverterSettings settings)
         {
             if (flowSwitch.Variants.Count == 0)
                 return;
@@ -373,7 +373,7 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
 
             foreach (var variant in flowSwitch.Variants.Keys)
             {
-                var current = nodes.FlowNodes.First(x => x.Id == flowSwitch.Variants[variant]);
+                var current = flowchart.FlowNodes.First(x => x.Id == flowSwitch.Variants[variant]);
                 while (true)
                 {
                     if (current.Id == flowSwitch.Id)
@@ -406,25 +406,25 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                     {
                         if (String.IsNullOrEmpty(step.NextStepId))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == step.NextStepId);
+                        current = flowchart.FlowNodes.First(x => x.Id == step.NextStepId);
 
 
                     }
                     else if (current is UIPathFlowDecision flowDecision)
                     {
-                        CreateSequnces(flowDecision, nodes, new List<string>(), new List<string>(), settings);
+                        CreateSequnces(flowDecision, flowchart, new List<string>(), new List<string>(), settings);
 
 
                         if (String.IsNullOrEmpty(flowDecision.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == flowDecision.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == flowDecision.NextStep);
                     }
                     else if (current is UIPathFlowSwitch innerSwitch)
                     {
-                        CreateSequnces(innerSwitch, nodes, UnionDict(innerLines, lines), settings);
+                        CreateSequnces(innerSwitch, flowchart, UnionDict(innerLines, lines), settings);
                         if (String.IsNullOrEmpty(innerSwitch.NextStep))
                             break;
-                        current = nodes.FlowNodes.First(x => x.Id == innerSwitch.NextStep);
+                        current = flowchart.FlowNodes.First(x => x.Id == innerSwitch.NextStep);
 
                     }
                 }
@@ -433,40 +433,40 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             if (innerLines.Count == 0)
                 return;
             // Finds the merge point of the switch: the first node of the first variant's line that
-            // also appears in every other variant's line. With a single variant, dict is empty,
-            // the inner loop never runs and laststep stays null.
+            // also appears in every other variant's line. With a single variant, otherLines is empty,
+            // the inner loop never runs and mergeStep stays null.
             var keyValue = innerLines.First();
             var repeatStep = keyValue.Value;
-            var dict = innerLines.Where(x => x.Key != innerLines.First().Key).ToDictionary(x => x.Key, x => x.Value);
-            string laststep = null;
+            var otherLines = innerLines.Where(x => x.Key != innerLines.First().Key).ToDictionary(x => x.Key, x => x.Value);
+            string mergeStep = null;
             foreach (var step in repeatStep)
             {
                 
-                foreach (var key in dict.Keys)
+                foreach (var key in otherLines.Keys)
                 {
                     if (!innerLines[key].Contains(step))
                     {
-                        laststep = null;
+                        mergeStep = null;
                         break;
                     }
-                    laststep = step;
+                    mergeStep = step;
                 }
-                if (laststep != null)
+                if (mergeStep != null)
                     break;
             }
-            if (laststep != null)
+            if (mergeStep != null)
             {
                 foreach (var key in innerLines.Keys)
                 {
-                    var index = innerLines[key].IndexOf(laststep);
+                    var index = innerLines[key].IndexOf(mergeStep);
                     // If the merge node was already prepared, it stays as the last entry of each
                     // line so a GoToStep to it is emitted. Otherwise every line is cut just before
                     // it. For example, a:[X,M,N] and b:[Y,M,N] become [X] and [Y] with NextStep M,
                     // or [X,M] and [Y,M] if M is in usedId.
-                    if (usedId.Contains(laststep))
+                    if (usedId.Contains(mergeStep))
                         index++;
                     innerLines[key].RemoveRange(index, innerLines[key].Count - index);
-                    flowSwitch.NextStep = laststep;
+                    flowSwitch.NextStep = mergeStep;
                 }
                 
             }
@@ -477,11 +477,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 {
                     if (flowSwitch.ChildrenNodes.ContainsKey(key))
                     {
-                        flowSwitch.ChildrenNodes[key].Add(nodes.FlowNodes.First(x => x.Id == value));
+                        flowSwitch.ChildrenNodes[key].Add(flowchart.FlowNodes.First(x => x.Id == value));
                     }
                     else
                     {
-                        flowSwitch.ChildrenNodes.Add(key, new List<UIPathFlowNode> { nodes.FlowNodes.First(x => x.Id == value) });
+                        flowSwitch.ChildrenNodes.Add(key, new List<UIPathFlowNode> { flowchart.FlowNodes.First(x => x.Id == value) });
                     }
                 }
                 
@@ -504,65 +504,65 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             }
             else condition = '"' + decision.Condition + '"';
 
-            int cc = scriptBuilder.GetCount();
+            int currentStepCounter = scriptBuilder.GetCount();
             scriptBuilder.If(condition).SetName(decision.Name);
             // The If step is recorded at the count taken before it was added, so branches that
             // loop back to this decision jump to the If itself.
-            stepId.TryAdd(decision.Id, scriptBuilder.GetIdstebByCount(cc));
+            stepId.TryAdd(decision.Id, scriptBuilder.GetIdstebByCount(currentStepCounter));
 
 
-            foreach (var trueA in decision.TrueChildren)
+            foreach (var trueNode in decision.TrueChildren)
             {
-                if (stepId.ContainsKey(trueA.Id))
+                if (stepId.ContainsKey(trueNode.Id))
                 {
                     // After a jump no further nodes of this branch are emitted, since control has
                     // moved elsewhere.
-                    scriptBuilder.Do(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[trueA.Id]));
+                    scriptBuilder.Do(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[trueNode.Id]));
                     break;
                 }
 
                 scriptBuilder.Do(x =>
                 {
-                    if (trueA is UIPathFlowStep trueStep)
+                    if (trueNode is UIPathFlowStep trueStep)
                     {
                         int counter = x.GetCount();
 
                         EVVIVIOConverter.ConvertStep(x, trueStep.ActivityContainer, settings);
                         stepId.TryAdd(trueStep.Id,x.GetIdstebByCount(counter));
                     }
-                    else if (trueA is UIPathFlowDecision trueDecision)
+                    else if (trueNode is UIPathFlowDecision trueDecision)
                     {
                         CreateFlowDecision(x, trueDecision, activityContainer, settings);
                     }
-                    else if (trueA is UIPathFlowSwitch trueSwitch)
+                    else if (trueNode is UIPathFlowSwitch trueSwitch)
                     {
                         CreateFlowSwitch(x, trueSwitch, activityContainer, settings);
                     }
                 });
             }
 
-            foreach (var falseA in decision.FalseChildren)
+            foreach (var falseNode in decision.FalseChildren)
             {
-                if (stepId.ContainsKey(falseA.Id))
+                if (stepId.ContainsKey(falseNode.Id))
                 {
-                    scriptBuilder.ElseDo(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[falseA.Id]));
+                    scriptBuilder.ElseDo(z => z.WithStep<GoToStep>().WithPropertyValue("GUID", stepId[falseNode.Id]));
                     break;
                 }
 
                 scriptBuilder.ElseDo(x =>
                 {
-                    if (falseA is UIPathFlowStep falseStep)
+                    if (falseNode is UIPathFlowStep falseStep)
                     {
 
                         int counter = x.GetCount();
                         EVVIVIOConverter.ConvertStep(x, falseStep.ActivityContainer, settings);
                         stepId.TryAdd(falseStep.Id, x.GetIdstebByCount(counter));
                     }
-                    else if (falseA is UIPathFlowDecision falseDecision)
+                    else if (falseNode is UIPathFlowDecision falseDecision)
                     {
                         CreateFlowDecision(x, falseDecision, activityContainer, settings);
                     }
-                    else if (falseA is UIPathFlowSwitch falseSwitch)
+                    else if (falseNode is UIPathFlowSwitch falseSwitch)
                     {
                         CreateFlowSwitch(x, falseSwitch, activityContainer, settings);
                     }
@@ -580,24 +580,24 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 expression = flowSwitch.Expression.Remove(flowSwitch.Expression.Length - 1, 1).Remove(0, 1);
             }
             else expression = flowSwitch.Expression;
-            int cc = scriptBuilder.GetCount();
+            int currentStepCounter = scriptBuilder.GetCount();
 
-            stepId.TryAdd(flowSwitch.Id, scriptBuilder.GetIdstebByCount(cc));
+            stepId.TryAdd(flowSwitch.Id, scriptBuilder.GetIdstebByCount(currentStepCounter));
 
             // The "default" variant becomes the final else. The first other key becomes the If,
             // and the remaining keys become ElseIf branches in dictionary order.
             var children = flowSwitch.ChildrenNodes.Where(x => x.Key != "default").ToDictionary(x=>x.Key,x=>x.Value);
             var defaultNodes = flowSwitch.ChildrenNodes.FirstOrDefault(x => x.Key == "default");
-            var FirstNodes = children.FirstOrDefault();
-            children = children.Where(x => x.Key!=FirstNodes.Key).ToDictionary(x => x.Key, x => x.Value);
+            var firstVariant = children.FirstOrDefault();
+            children = children.Where(x => x.Key!=firstVariant.Key).ToDictionary(x => x.Key, x => x.Value);
             string first ="";
             // A missing or empty first key is compared with the literal null. This also covers a
             // switch whose only variant is "default".
-            if (String.IsNullOrEmpty(FirstNodes.Key))
+            if (String.IsNullOrEmpty(firstVariant.Key))
             {
                 first = "null";
             }
-            else first = FirstNodes.Key;
+            else first = firstVariant.Key;
 
             scriptBuilder.If($"{expression}=={first}").SetName(flowSwitch.Name);
             if (defaultNodes.Value!=null)
@@ -632,11 +632,11 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
                 });
             }
             
-            if (FirstNodes.Value!=null)
+            if (firstVariant.Value!=null)
             {
                 scriptBuilder.Do(x =>
                 {
-                    foreach (var node in FirstNodes.Value)
+                    foreach (var node in firstVariant.Value)
                     {
                         if (stepId.ContainsKey(node.Id))
                         {
@@ -698,29 +698,29 @@ namespace WWFConverter.EVVIVIO_Converter.ActivityConverters
             
         }
         /// <summary>
-        /// Merges secondD into a copy of firstD. The copy holds the same list objects as firstD, so
-        /// values appended for shared keys also appear in firstD's lists.
+        /// Merges second into a copy of first. The copy holds the same list objects as first, so
+        /// values appended for shared keys also appear in first's lists.
         /// </summary>
-        private static Dictionary<string,List<string>> UnionDict(Dictionary<string,List<string>> firstD,Dictionary<string,List<string>> secondD)
+        private static Dictionary<string,List<string>> UnionDict(Dictionary<string,List<string>> first,Dictionary<string,List<string>> second)
         {
             // ToDictionary copies only the key/list pairs, not the lists themselves.
-            var dictU = firstD.ToDictionary(x => x.Key, x => x.Value);
-            foreach (var item in secondD.Keys)
+            var union = first.ToDictionary(x => x.Key, x => x.Value);
+            foreach (var item in second.Keys)
             {
-                foreach (var value in secondD[item])
+                foreach (var value in second[item])
                 {
-                    if (dictU.ContainsKey(item))
+                    if (union.ContainsKey(item))
                     {
-                        dictU[item].Add(value);
+                        union[item].Add(value);
                     }
                     else
                     {
-                        dictU.Add(item, new List<string> { value });
+                        union.Add(item, new List<string> { value });
                     }
                 }
                 
             }
-            return dictU;
+            return union;
         }
     }
 }
