@@ -817,8 +817,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
             // Parent is set after Add, so Index and GlobalIndex handlers see the step already in
             // Childs.
             step.Parent = this;
-            var interval = new ManipulatedStep(step);
-            manipulatedSteps.Add(interval);
+            manipulatedSteps.Add(new ManipulatedStep(step));
         }
 
         var args = new AddStepsEventArgs { ManipulatedSteps = manipulatedSteps, IsGlobalEvent = withEvent };
@@ -900,8 +899,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
             step.Detach();
             Childs.Insert(index, step);
             step.Parent = this;
-            var interval = new ManipulatedStep(step);
-            manipulatedSteps.Add(interval);
+            manipulatedSteps.Add(new ManipulatedStep(step));
 
             // The next step goes right after the one just inserted, which keeps the array's order.
             index++;
