@@ -338,8 +338,7 @@ namespace VALVINOR.Logic.Savers
                 // UnresolvedStep, so that the rest of the script still loads.
                 try
                 {
-                    var parcedStr = ParceScript(serializer, str);
-                    result = Deserialize<Script>(serializer, (parcedStr));
+                    result = Deserialize<Script>(serializer, ParceScript(serializer, str));
                 }
                 catch (SerializationException ex)
                 {
@@ -549,7 +548,6 @@ namespace VALVINOR.Logic.Savers
                 GetFirstDescendantNodeByName(document, "Childs").Add(step);
                 using (var reader = XmlReader.Create(new StringReader(document.ToString())))
                 {
-                    var str = document.ToString();
                     serializer.ReadObject(reader);
                 }
             }
