@@ -514,14 +514,14 @@ namespace VALVINOR.Logic.Savers
             }
         }
 
-        private static void PrepareStepAsUnresolvedStep(XElement copyStep)
+        private static void PrepareStepAsUnresolvedStep(XElement step)
         {
             // Throws if the step has no type attribute or lacks either child element; the
             // exception is caught by TryRead's fallback.
-            copyStep.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
+            step.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
 
-            copyStep.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "_activityFullName").Value = "";
-            copyStep.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "PropertyValues").Value = "";
+            step.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "_activityFullName").Value = "";
+            step.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "PropertyValues").Value = "";
         }
 
         private static IEnumerable<XElement> GetChildrenAbstractStep(XElement element)
