@@ -243,107 +243,107 @@ namespace VALVINOR.Core
                 return attribute != null;
             }
 
-            if (TryGetCustomAttribute<IsLoop>(out var lo))
+            if (TryGetCustomAttribute<IsLoop>(out var isLoop))
             {
-                IsLoop = lo.Value;
+                IsLoop = isLoop.Value;
             }
 
-            if (TryGetCustomAttribute<IsManager>(out var man))
+            if (TryGetCustomAttribute<IsManager>(out var isManager))
             {
-                IsManager = man.Value;
+                IsManager = isManager.Value;
             }
 
-            if (TryGetCustomAttribute<ScreenName>(out var sd) && sd.Value is not null)
+            if (TryGetCustomAttribute<ScreenName>(out var screenName) && screenName.Value is not null)
             {
-                ScreenName = sd.Value;
+                ScreenName = screenName.Value;
             }
             else
             {
                 ScreenName = Name; 
             }
 
-            if (TryGetCustomAttribute<Description>(out var de))
+            if (TryGetCustomAttribute<Description>(out var description))
             {
-                Description = de.Value ?? string.Empty;
+                Description = description.Value ?? string.Empty;
             }
 
-            if (TryGetCustomAttribute<PathAttribute>(out var pa))
+            if (TryGetCustomAttribute<PathAttribute>(out var path))
             {
-                Path = pa.Value ?? string.Empty;
+                Path = path.Value ?? string.Empty;
             }
 
-            if (TryGetCustomAttribute<PathIndex>(out var pai))
+            if (TryGetCustomAttribute<PathIndex>(out var pathIndex))
             {
-                 PathIndex = pai.Value;
+                 PathIndex = pathIndex.Value;
             }
 
-            if (TryGetCustomAttribute<Tags>(out var tag))
+            if (TryGetCustomAttribute<Tags>(out var tags))
             {
-                Tags = tag.Value;
+                Tags = tags.Value;
             }
 
-            if (TryGetCustomAttribute<IsStepIDChooser>(out var chl))
+            if (TryGetCustomAttribute<IsStepIDChooser>(out var stepIdChooser))
             {
-                Path = pa?.Value ?? Path;
+                Path = path?.Value ?? Path;
             }
 
-            if (TryGetCustomAttribute<NotForUser>(out var nfu))
+            if (TryGetCustomAttribute<NotForUser>(out var notForUser))
             {
-                NotForUser = nfu.Value;
+                NotForUser = notForUser.Value;
             }
 
-            if(TryGetCustomAttribute<Deprecated>(out var depr))
+            if(TryGetCustomAttribute<Deprecated>(out var deprecated))
             {
-                Deprecated = depr.Value;
+                Deprecated = deprecated.Value;
             }
 
-            if (TryGetCustomAttribute<CanHasChilds>(out var chi))
+            if (TryGetCustomAttribute<CanHasChilds>(out var canHasChilds))
             {
-                CanHasChilds = chi.Value;
-                AllowedChildren = chi.Types;
+                CanHasChilds = canHasChilds.Value;
+                AllowedChildren = canHasChilds.Types;
             }
 
-            if (TryGetCustomAttribute<OnlyForParents>(out var pare))
+            if (TryGetCustomAttribute<OnlyForParents>(out var onlyForParents))
             {
-                AllowedParents = pare.Types;
+                AllowedParents = onlyForParents.Types;
             }
             
-            if (TryGetCustomAttribute<IsGptAssisted>(out var gptA))
+            if (TryGetCustomAttribute<IsGptAssisted>(out var gptAssisted))
             {
-                IsGptAssisted = gptA.Value;
+                IsGptAssisted = gptAssisted.Value;
             }
 
-            if (TryGetCustomAttribute<AllowedPrecedingSiblingsAttribute>(out var allPrSibl))
+            if (TryGetCustomAttribute<AllowedPrecedingSiblingsAttribute>(out var precedingSiblings))
             {
-                AllowedPrecedingSiblings = allPrSibl.Types;
+                AllowedPrecedingSiblings = precedingSiblings.Types;
             }
 
-            if (TryGetCustomAttribute<AllowedSubsequentSiblingsAttribute>(out var allSubSibl))
+            if (TryGetCustomAttribute<AllowedSubsequentSiblingsAttribute>(out var subsequentSiblings))
             {
-                AllowedSubsequentSiblings = allSubSibl.Types;
+                AllowedSubsequentSiblings = subsequentSiblings.Types;
             }
             
-            if (TryGetCustomAttribute<OptionList>(out var ol))
+            if (TryGetCustomAttribute<OptionList>(out var options))
             {
-                var optionList = ol.Value;
+                var optionList = options.Value;
                 if (optionList.Length > 0)
                 {
                      OptionList = Array.AsReadOnly(optionList);
                 }
             }
 
-            if (TryGetCustomAttribute<DefaultOptionAttribute>(out var dop))
+            if (TryGetCustomAttribute<DefaultOptionAttribute>(out var defaultOption))
             {
-                int i = dop.Value;
+                int i = defaultOption.Value;
                 if (i >= 0 && i < OptionList.Count)
                 {
                     DefaultOptionIndex = i;
                 }
             }
 
-            if (TryGetCustomAttribute<OptionsDescriptions>(out var opd))
+            if (TryGetCustomAttribute<OptionsDescriptions>(out var descriptions))
             {
-                var optionsDescriptions = opd.Value;
+                var optionsDescriptions = descriptions.Value;
                 if (optionsDescriptions.Length != 0)
                 {
                     OptionsDescriptions = Array.AsReadOnly(optionsDescriptions);
@@ -351,35 +351,35 @@ namespace VALVINOR.Core
             }
 
 
-            if (TryGetCustomAttribute<Childs>(out var opch))
-                Childs = opch.Value;
+            if (TryGetCustomAttribute<Childs>(out var childs))
+                Childs = childs.Value;
 
-            if (TryGetCustomAttribute<Representation>(out var rep))
-                _representation = rep.Value ?? "";
+            if (TryGetCustomAttribute<Representation>(out var representation))
+                _representation = representation.Value ?? "";
 
-            if (TryGetCustomAttribute<Icon>(out var ic))
-                Icon = ic.IconUri;
+            if (TryGetCustomAttribute<Icon>(out var icon))
+                Icon = icon.IconUri;
 
-            if (TryGetCustomAttribute<DisallowExceptionHandlingAttribute>(out var ha))
-                AllowsExceptionHandling = !ha.DisallowsHandling;
+            if (TryGetCustomAttribute<DisallowExceptionHandlingAttribute>(out var disallowExceptionHandling))
+                AllowsExceptionHandling = !disallowExceptionHandling.DisallowsHandling;
 
-            if (TryGetCustomAttribute<ImageAttribute>(out var im))
+            if (TryGetCustomAttribute<ImageAttribute>(out var image))
             {
-                ImageData = im.ImageData;
-                ImageKind = im.ImageKind;
+                ImageData = image.ImageData;
+                ImageKind = image.ImageKind;
             }
 
-            if (TryGetCustomAttribute<PageAddress>(out var pa1) && !string.IsNullOrWhiteSpace(pa1.Value))
-                PageAdress = pa1.Value;
+            if (TryGetCustomAttribute<PageAddress>(out var pageAddress) && !string.IsNullOrWhiteSpace(pageAddress.Value))
+                PageAdress = pageAddress.Value;
 
-            if (TryGetCustomAttribute<DisplayAsTreeAttribute>(out var dast))
-                IsDisplayedAsTree = dast.Value;
+            if (TryGetCustomAttribute<DisplayAsTreeAttribute>(out var displayAsTree))
+                IsDisplayedAsTree = displayAsTree.Value;
 
             if (TryGetCustomAttribute<PlatformCompatibilityAttribute>(out var platformCompatibility))
                 SupportedPlatforms = platformCompatibility.SupportedPlatforms;
 
-            if (TryGetCustomAttribute<HaveObjectsToCloseAttribute>(out var hto))
-                HaveObjectsToClose = hto.Value;
+            if (TryGetCustomAttribute<HaveObjectsToCloseAttribute>(out var haveObjectsToClose))
+                HaveObjectsToClose = haveObjectsToClose.Value;
         }
 
         internal void Refresh()
