@@ -385,12 +385,12 @@ namespace VALVINOR.Core
         internal void Refresh()
         {
             Type type = GetType();
-            Activity buffer = ActivityManager.List.Find(c => c.GetType() == type);
+            Activity prototype = ActivityManager.List.Find(c => c.GetType() == type);
             foreach (var property in type.GetProperties())
             {
                 if (property.CanRead && property.CanWrite && property.SetMethod.IsPublic && property.GetMethod.IsPublic)
                 {
-                    var value = property.GetValue(buffer);
+                    var value = property.GetValue(prototype);
                     property.SetValue(this, value);
                 }
             }
