@@ -40,9 +40,9 @@ namespace VALVINOR.Core.Base
             int count = (optionID == 0) ? Count * _partDurationMs : Count; 
             // The wait is split into whole seconds plus a remainder; 2500 ms gives two 1000 ms
             // parts and 500 ms.
-            var remainder = Math.DivRem(count, _partDurationMs, out int ost);
+            var wholeParts = Math.DivRem(count, _partDurationMs, out int remainder);
 
-            for (var i = 0; i < remainder; i++)
+            for (var i = 0; i < wholeParts; i++)
             {
                 Thread.Sleep(_partDurationMs);
                 // Pause and cancel are checked only after each whole second, not during the
@@ -50,9 +50,9 @@ namespace VALVINOR.Core.Base
                 CheckPauseOrCancel(); //чтобы можно было нажать паузу и возобновить работу во время сна шага
             }
 
-            if (ost > 0)
+            if (remainder > 0)
             {
-                Thread.Sleep(ost);
+                Thread.Sleep(remainder);
             }
         }
 
