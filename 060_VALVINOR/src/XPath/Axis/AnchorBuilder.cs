@@ -64,16 +64,16 @@ namespace VALVINOR.XPath.Axis
 			{
 				// if node is an ancestor of an anchor node we need to add
 				// ancestor axis
-				var node1 = CreateAncestorAxisNode(anchorNode, node);
+				var ancestorAxisNode = CreateAncestorAxisNode(anchorNode, node);
 
-				xpathSettings.AddNode(node1);
+				xpathSettings.AddNode(ancestorAxisNode);
 			}
 			else if (NodeHelper.IsSiblingOf(node, anchorNode, Comparer))
 			{
 				// if node and anchor node are siblings
-				var node1 = CreateSiblingAxisNode(anchorNode, node);
+				var siblingAxisNode = CreateSiblingAxisNode(anchorNode, node);
 
-				xpathSettings.AddNode(node1);
+				xpathSettings.AddNode(siblingAxisNode);
 			}
 			else
 			{
@@ -108,17 +108,17 @@ namespace VALVINOR.XPath.Axis
 					if (!Comparer.Equals(anchorNode,
 						    childOfAncestorFromAnchorNode))
 					{
-						var node1 = CreateAncestorAxisNode(anchorNode,
+						var ancestorAxisNode = CreateAncestorAxisNode(anchorNode,
 							childOfAncestorFromAnchorNode);
 
-						xpathSettings.AddNode(node1);
+						xpathSettings.AddNode(ancestorAxisNode);
 					}
 
 					// This step is added always, even when the two children are the same node;
 					// then the distance is 0 and the step uses preceding-sibling with position 0.
-					var node2 = CreateSiblingAxisNode(childOfAncestorFromAnchorNode,
+					var siblingAxisNode = CreateSiblingAxisNode(childOfAncestorFromAnchorNode,
 						childOfAncestorFromNode);
-					xpathSettings.AddNode(node2);
+					xpathSettings.AddNode(siblingAxisNode);
 
 					if (!Comparer.Equals(node, childOfAncestorFromNode))
 					{
