@@ -25,7 +25,7 @@ namespace VALVINOR.Logic.Params
         private Type _type = typeof(object);
         private ObservableCollection<string> _nameErrors = new ObservableCollection<string>();
         private ObservableCollection<string> _defaultValueErrors = new ObservableCollection<string>();
-        private string _parentReference;
+        private string _containerGuid;
 
         #endregion
 
@@ -135,14 +135,14 @@ namespace VALVINOR.Logic.Params
         {
             get
             {
-                return _parentReference;
+                return _containerGuid;
             }
             set
             {
-                if (string.Equals(_parentReference, value))
+                if (string.Equals(_containerGuid, value))
                     return;
 
-                _parentReference = value;
+                _containerGuid = value;
                 RaisePropertyChanged("ContainerGuid");
             }
         }
