@@ -163,8 +163,8 @@ namespace VALVINOR.Master
 		private static string DecryptPassword(byte[] data)
 		{
 			using var aesCryptoServiceProvider = Aes.Create();
-			using var encryptor = aesCryptoServiceProvider.CreateDecryptor(LicenseHandler.GenerateUIDBytes(), _initVectorLazy.Value);
-			var passwordBytes = Crypt(data, encryptor);
+			using var decryptor = aesCryptoServiceProvider.CreateDecryptor(LicenseHandler.GenerateUIDBytes(), _initVectorLazy.Value);
+			var passwordBytes = Crypt(data, decryptor);
 			return Encoding.UTF8.GetString(passwordBytes);
 		}
 
