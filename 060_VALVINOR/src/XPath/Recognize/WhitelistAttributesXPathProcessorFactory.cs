@@ -74,17 +74,17 @@ namespace VALVINOR.XPath.Recognize
 			{
 				// An "All" entry replaces the defaults for nodes with no entry of their own; for
 				// nodes with their own entry it is merged in.
-				_ruleForXPathNodes.ActiveAttributesOnNodes.TryGetValue(RuleForXPathNodes.AllNodeName, out var nodesForAll);
+				_ruleForXPathNodes.ActiveAttributesOnNodes.TryGetValue(RuleForXPathNodes.AllNodeName, out var attributesForAll);
 
 				if (_ruleForXPathNodes.ActiveAttributesOnNodes.TryGetValue(node.Name, out var nodeAttributes))
 				{
-					nodeAttributes = nodesForAll == null ? nodeAttributes : nodeAttributes.Concat(nodesForAll);
+					nodeAttributes = attributesForAll == null ? nodeAttributes : nodeAttributes.Concat(attributesForAll);
 
 					CheckByUserRule(nodeAttributes, node);
 				}
-				else if (nodesForAll != null)
+				else if (attributesForAll != null)
 				{
-					CheckByUserRule(nodesForAll, node);
+					CheckByUserRule(attributesForAll, node);
 				}
 				else
 				{
