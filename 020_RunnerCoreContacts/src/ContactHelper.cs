@@ -22,7 +22,7 @@ namespace Runner.Core.Contacts
 
         public static readonly Regex DuplicateSpacesRegex = DuplicateSpacesRegexGenerate();
 
-        public static readonly Regex TaskContactDisplayNameReplaceRegex = TaskContactDisplayNameRegexGenerateReplaceGenerator();
+        public static readonly Regex TaskContactDisplayNameReplaceRegex = TaskContactDisplayNameReplaceRegexGenerate();
 
         private const string ReplacementSymbol = "_";
 
@@ -186,6 +186,6 @@ namespace Runner.Core.Contacts
         [GeneratedRegex("( ){2,}", RegexOptions.Compiled)]
         private static partial Regex DuplicateSpacesRegexGenerate();
         [GeneratedRegex("[:;'\"!@#\\?\\$%\\^&\\*\\+=\\<\\>\\|\\\\\\/\\.]", RegexOptions.Compiled)]
-        private static partial Regex TaskContactDisplayNameRegexGenerateReplaceGenerator();
+        private static partial Regex TaskContactDisplayNameReplaceRegexGenerate();
     }
 }
