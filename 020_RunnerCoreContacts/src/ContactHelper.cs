@@ -80,8 +80,7 @@ namespace Runner.Core.Contacts
 
         private static string GetNameFromProjectName(string projectPath)
         {
-            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(FilterDisallowSymbols(FilterExtension(projectPath)));
-            return fileNameWithoutExtension;
+            return Path.GetFileNameWithoutExtension(FilterDisallowSymbols(FilterExtension(projectPath)));
         }
 
         private static string GetNameFromPath(string projectPath)
