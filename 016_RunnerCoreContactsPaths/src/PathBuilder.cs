@@ -174,8 +174,7 @@ namespace Runner.Core.Contacts.Paths
             }
 
             // remove the trailing separator we always add
-            var outlinedPath = sb.ToString().TrimEnd(Path.DirectorySeparatorChar);
-            return outlinedPath;
+            return sb.ToString().TrimEnd(Path.DirectorySeparatorChar);
         }
     }
 }
