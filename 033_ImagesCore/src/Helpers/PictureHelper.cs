@@ -21,9 +21,9 @@ internal sealed class PictureHelper : IDisposable
 
     internal static void MinMax<TColor>(Image<TColor, float> image, out double maxVal, out Point maxLoc) where TColor : struct, IColor
     {
-        image.MinMax(out double[] _, out double[] maxVal_, out Point[] _, out Point[] maxLoc_);
-        maxVal = maxVal_.FirstOrDefault();
-        maxLoc = maxLoc_.FirstOrDefault();
+        image.MinMax(out double[] _, out double[] maxValues, out Point[] _, out Point[] maxLocations);
+        maxVal = maxValues.FirstOrDefault();
+        maxLoc = maxLocations.FirstOrDefault();
     }
 
     internal static void MatchTemplate<TColor>(Image<TColor, byte> source, Image<TColor, byte> target, double scale,
@@ -39,15 +39,15 @@ internal sealed class PictureHelper : IDisposable
         maxLoc = Point.Empty;
         if (imageW > target.Cols && imageH > target.Rows)
         {
-            using (Image<TColor, byte> image = source.Resize(scale, _interpolationType))
+            using (Image<TColor, byte> resizedSource = source.Resize(scale, _interpolationType))
             {
-                using (Image<Gray, float> image2 = image.MatchTemplate(target, _method))
+                using (Image<Gray, float> scoreMap = resizedSource.MatchTemplate(target, _method))
                 {
                     // Factor that maps result coordinates back to the unscaled source, for example
                     // a 1000-wide source resized to 500 gives 2.
-                    targetScale = scale_Rev = (double)source.Cols / image.Cols;
+                    targetScale = scale_Rev = (double)source.Cols / resizedSource.Cols;
                     size = new Size((int)(target.Width * scale_Rev), (int)(target.Height * scale_Rev));
-                    MinMax(image2, out maxVal, out maxLoc);
+                    MinMax(scoreMap, out maxVal, out maxLoc);
                 }
             }
         }
@@ -74,11 +74,11 @@ internal sealed class PictureHelper : IDisposable
         // Downscaled passes are tried only for targets of at least 900 pixels and sources of at
         // least 1 048 576 pixels, where shrinking both still leaves enough detail.
         bool sizeMeetsOptimizationTerms = target.Width * target.Height >= 900 && (_source.Cols * _source.Rows) >= 1_048_576;
-        bool useBilinear = sizeMeetsOptimizationTerms && fastSearch;
+        bool useDownscaledPasses = sizeMeetsOptimizationTerms && fastSearch;
         Image<Gray, float>? result = null;
         // With optimization, steps 2, 1, 0 try scales 0.6, 0.8 and then full size, stopping at the
         // first step that reaches accuracy.
-        int startStep = useBilinear ? 2 : 0;
+        int startStep = useDownscaledPasses ? 2 : 0;
         double scaleStep = 0.2;
         double scaleR_Rev = 1d;
         double targetScale = 1d;
@@ -90,14 +90,14 @@ internal sealed class PictureHelper : IDisposable
         List<Rectangle> list = new();
         try
         {
-            using (var cast = target.ToImage<Gray, byte>())
+            using (var grayTarget = target.ToImage<Gray, byte>())
             {
                 for (int step = startStep; step >= 0 && maxVal < accuracy; step--)
                 {
                     if (step == 0)
                     {
                         result?.Dispose();
-                        result = _source.MatchTemplate(cast, _method);
+                        result = _source.MatchTemplate(grayTarget, _method);
                         size = target.Size;
                         scaleR_Rev = 1d;
                     }
@@ -106,11 +106,11 @@ internal sealed class PictureHelper : IDisposable
                         var scale = 1 - scaleStep * step;
                         using (var iSourceResized = _source.Resize(scale, _interpolationType))
                         {
-                            using (var tmpResized = cast.Resize(scale, _interpolationType))
+                            using (var resizedTarget = grayTarget.Resize(scale, _interpolationType))
                             {
                                 result?.Dispose();
-                                result = iSourceResized.MatchTemplate(tmpResized, _method);
-                                size = new Size(tmpResized.Width, tmpResized.Height);
+                                result = iSourceResized.MatchTemplate(resizedTarget, _method);
+                                size = new Size(resizedTarget.Width, resizedTarget.Height);
                                 scaleR_Rev = (double)_source.Cols / iSourceResized.Cols;
                             }
                         }
@@ -148,7 +148,7 @@ internal sealed class PictureHelper : IDisposable
                             {
                                 // These outputs replace the scores from earlier passes.
                                 offset = rect.Location;
-                                MatchTemplate(cropped, cast, scale, out size, out scaleR_Rev, out targetScale, out maxVal, out maxLoc);
+                                MatchTemplate(cropped, grayTarget, scale, out size, out scaleR_Rev, out targetScale, out maxVal, out maxLoc);
                                 if (maxVal >= accuracy)
                                     break;
                             }
