@@ -236,9 +236,7 @@ namespace Robot.Core
         {
             var parameters = new FinishedScriptParameters();
 
-            List<ComplexTaskParameters> context = managerContext.Select(s => new ComplexTaskParameters { Name = s?.Name, Value = s?.Value?.ToString() ?? "null", DataType = s?.Type?.ToString() ?? "object" }).ToList();
-
-            parameters.ScriptParameters = context;
+            parameters.ScriptParameters = managerContext.Select(s => new ComplexTaskParameters { Name = s?.Name, Value = s?.Value?.ToString() ?? "null", DataType = s?.Type?.ToString() ?? "object" }).ToList();
 
             return JsonConvert.SerializeObject(parameters);
         }
