@@ -48,8 +48,7 @@ namespace VALVINOR.Core.Base
             }
             else
             { 
-                int iterator = _isReversed ? -1 : 1;
-                _currentIndex += iterator;
+                _currentIndex += _isReversed ? -1 : 1;
             }
 
             Index = _currentIndex;
