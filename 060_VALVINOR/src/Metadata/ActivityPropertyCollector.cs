@@ -22,8 +22,7 @@ namespace VALVINOR.Metadata
 
 				if (propertyInfo != null)
 				{
-					var item = new ReflectionProperty(activity, propertyInfo);
-					properties.Add(item);
+					properties.Add(new ReflectionProperty(activity, propertyInfo));
 				}
 			}
 
