@@ -21,8 +21,7 @@ public static class DiagnosticsCollectionManager
 
     public static void CollectDiagnostics(string savePath)
     {
-        IFileSystem fileSystem = new FileSystem();
-        CollectDiagnostics(savePath, fileSystem);
+        CollectDiagnostics(savePath, new FileSystem());
     }
 
     public static void CollectDiagnostics(string savePath, IFileSystem fileSystem)
