@@ -66,16 +66,16 @@ namespace Robot.Core
             bool compressedFile = true,
             RobotStartedBy robotStartedBy = RobotStartedBy.Agent)
         {
-            var projectDirectory = string.Empty;
+            var entryFilePath = string.Empty;
 
             _isBusy = true;
 
             // A path that already contains the entry point name is taken as the script file
-            // itself. In every branch projectDirectory ends up holding the script file path, as
+            // itself. In every branch entryFilePath ends up holding the script file path, as
             // FileInfo below expects.
             if (pathToFile.Contains(entryPoint))
             {
-                projectDirectory = pathToFile;
+                entryFilePath = pathToFile;
             }
             else
             {
@@ -87,11 +87,11 @@ namespace Robot.Core
                             DataProvider.GetCompressedData(pathToFile, robotStartedBy),
                             entryPoint,
                             robotStartedBy,
-                            out projectDirectory);
+                            out entryFilePath);
                     }
                     else
                     {
-                        projectDirectory = DataProvider.GetEntryFilePath(pathToFile, entryPoint);
+                        entryFilePath = DataProvider.GetEntryFilePath(pathToFile, entryPoint);
                     }
                 }
                 catch (Exception ex)
@@ -107,17 +107,17 @@ namespace Robot.Core
             // activities are loaded from the same folder.
             if (Locator.Current.GetService<ILocalDependencyService>() is { } dependencyService)
             {
-                await dependencyService.DownloadAndInitializationFromProjectAsync(projectDirectory);
+                await dependencyService.DownloadAndInitializationFromProjectAsync(entryFilePath);
             }
 
-            VALVINOR.Core.ActivityManager.AddExtendedActivites(VALVINOR.Core.ExtendedActivitiesPathManager.GetAllExtendedActivitiesForPath(projectDirectory));
+            VALVINOR.Core.ActivityManager.AddExtendedActivites(VALVINOR.Core.ExtendedActivitiesPathManager.GetAllExtendedActivitiesForPath(entryFilePath));
 
             if (RpaFeatureManager.Default.IsEnabled(Features.UseAssemblyContext))
             {
                 VALVINOR.Core.ActivityManager.Reload(true);
             }
 
-            var fileInfo = new FileInfo(projectDirectory);
+            var fileInfo = new FileInfo(entryFilePath);
 
             Exception exception = null;
             var script = new FileSaver(fileInfo.FullName).ReadScript(out exception);
