@@ -22,7 +22,7 @@ namespace Runner.Core.Contacts
 
         public static readonly Regex DuplicateSpacesRegex = DuplicateSpacesRegexGenerate();
 
-        public static readonly Regex TaskContactDisplayNameReplaceRegex = TaskContactDisplayNameRegexGenerateReplaceGenerator();
+        public static readonly Regex TaskContactDisplayNameReplaceRegex = TaskContactDisplayNameReplaceRegexGenerate();
 
         private const string ReplacementSymbol = "_";
 
@@ -80,8 +80,7 @@ namespace Runner.Core.Contacts
 
         private static string GetNameFromProjectName(string projectPath)
         {
-            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(FilterDisallowSymbols(FilterExtension(projectPath)));
-            return fileNameWithoutExtension;
+            return Path.GetFileNameWithoutExtension(FilterDisallowSymbols(FilterExtension(projectPath)));
         }
 
         private static string GetNameFromPath(string projectPath)
@@ -186,6 +185,6 @@ namespace Runner.Core.Contacts
         [GeneratedRegex("( ){2,}", RegexOptions.Compiled)]
         private static partial Regex DuplicateSpacesRegexGenerate();
         [GeneratedRegex("[:;'\"!@#\\?\\$%\\^&\\*\\+=\\<\\>\\|\\\\\\/\\.]", RegexOptions.Compiled)]
-        private static partial Regex TaskContactDisplayNameRegexGenerateReplaceGenerator();
+        private static partial Regex TaskContactDisplayNameReplaceRegexGenerate();
     }
 }

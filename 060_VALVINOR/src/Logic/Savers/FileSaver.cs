@@ -338,8 +338,7 @@ namespace VALVINOR.Logic.Savers
                 // UnresolvedStep, so that the rest of the script still loads.
                 try
                 {
-                    var parcedStr = ParceScript(serializer, str);
-                    result = Deserialize<Script>(serializer, (parcedStr));
+                    result = Deserialize<Script>(serializer, ParceScript(serializer, str));
                 }
                 catch (SerializationException ex)
                 {
@@ -515,14 +514,14 @@ namespace VALVINOR.Logic.Savers
             }
         }
 
-        private static void PrepareStepAsUnresolvedStep(XElement copyStep)
+        private static void PrepareStepAsUnresolvedStep(XElement step)
         {
             // Throws if the step has no type attribute or lacks either child element; the
             // exception is caught by TryRead's fallback.
-            copyStep.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
+            step.Attributes().First(x => x.Name.LocalName == "type").Value = "UnresolvedStep";
 
-            copyStep.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "_activityFullName").Value = "";
-            copyStep.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "PropertyValues").Value = "";
+            step.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "_activityFullName").Value = "";
+            step.Nodes().OfType<XElement>().First(x => x.Name.LocalName == "PropertyValues").Value = "";
         }
 
         private static IEnumerable<XElement> GetChildrenAbstractStep(XElement element)
@@ -549,7 +548,6 @@ namespace VALVINOR.Logic.Savers
                 GetFirstDescendantNodeByName(document, "Childs").Add(step);
                 using (var reader = XmlReader.Create(new StringReader(document.ToString())))
                 {
-                    var str = document.ToString();
                     serializer.ReadObject(reader);
                 }
             }
