@@ -82,8 +82,8 @@ namespace Studio.Views.ProjectScreen
         private Window _currentWindow => Window.GetWindow(this) ?? Application.Current.MainWindow;
 
 #if PROJECTSCREENVIEW_OLD_CONSTRUCTOR
-        // An older version of the constructor; ProjectScreenView.5.xaml.cs holds the one that is built (with
-        // HandleActivation in ProjectScreenView.3.xaml.cs).
+        // An older version of the constructor; ProjectScreenView.Constructor.cs holds the one that is built (with
+        // HandleActivation in ProjectScreenView.Activation.cs).
         public ProjectScreenView()
         {
             _scriptDocumentViews = Locator.Current.GetRequiredService<IScriptDocumentViewCollection>();
