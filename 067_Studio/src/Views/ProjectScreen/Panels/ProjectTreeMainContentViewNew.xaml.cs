@@ -288,7 +288,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<DependencyManagerViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new DependencyManagerView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
@@ -301,7 +301,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<NugetManagerViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new NugetManagerView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
@@ -314,7 +314,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<RestorePackageViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new RestorePackageView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
