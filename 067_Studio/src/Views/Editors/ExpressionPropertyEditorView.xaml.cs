@@ -174,8 +174,7 @@ namespace Studio.Views.Editors
                             // Inserts at the editor's caret offset into the live editor text,
                             // so edits still inside the 700 ms throttle window are included and
                             // the offset matches the text it is applied to.
-                            var tmp = codeEditor.Document.Text;
-                            ViewModel.Expression = tmp
+                            ViewModel.Expression = codeEditor.Document.Text
                                 .Insert(
                                     codeEditor.CaretOffset,
                                     element.SettableValue);

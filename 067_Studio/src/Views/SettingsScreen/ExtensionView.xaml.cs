@@ -218,8 +218,7 @@ namespace Studio.Views.SettingsScreen
 
       // The converter resolves the pack URI against resources embedded in the Studio assembly.
       var conv = new ImageSourceConverter ();
-      var imgSource = conv.ConvertFromString ( path );
-      return imgSource as ImageSource;
+      return conv.ConvertFromString ( path ) as ImageSource;
     }
 
     /// <summary>

@@ -71,8 +71,7 @@ namespace Studio.Project.Controls.Editors
 		/// </summary>
 		private IObservable<Unit> GetActualClassifierHandler(IInteractionContext<Unit, object> interaction)
 		{
-			var sCIclassifier = this.editor.GetActualClassifier();
-			interaction.SetOutput(sCIclassifier);
+			interaction.SetOutput(this.editor.GetActualClassifier());
 
 			return Observable.Return(Unit.Default);
 		}

@@ -355,8 +355,7 @@ namespace Studio.Project.Controls.Editors
 							// includes a caret sitting right at either end of the name.
 							if (node.IntersectsWith(CaretOffset))
 							{
-								var valueText = item.Identifier.ValueText;
-								identifierString = valueText;
+								identifierString = item.Identifier.ValueText;
 								break;
 							}
 						}

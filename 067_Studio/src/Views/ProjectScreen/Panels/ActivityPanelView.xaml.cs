@@ -83,8 +83,7 @@ public partial class ActivityPanelView : ReactiveUserControl<ActivityPanelViewMo
                 .Select(x =>
                 {
                     // The Where above guarantees that this cast succeeds.
-                    var item = (x.OriginalSource as FrameworkElement)!.DataContext as ActivityTreeItemViewModel;
-                    return item!;
+                    return ((x.OriginalSource as FrameworkElement)!.DataContext as ActivityTreeItemViewModel)!;
                 })
                 .InvokeCommand(this, x => x.ViewModel.ActivityToAddInScript)
                 .DisposeWith(d);
@@ -95,8 +94,7 @@ public partial class ActivityPanelView : ReactiveUserControl<ActivityPanelViewMo
                 .Where(args => (args.OriginalSource as FrameworkElement)?.DataContext is ActivityTreeItemViewModel { Activity: not null })
                 .Select(x =>
                 {
-                    var item = (x.OriginalSource as FrameworkElement)!.DataContext as ActivityTreeItemViewModel;
-                    return item!;
+                    return ((x.OriginalSource as FrameworkElement)!.DataContext as ActivityTreeItemViewModel)!;
                 })
                 .InvokeCommand(this, x => x.ViewModel.ActivityToAddInScript)
                 .DisposeWith(d);

@@ -115,8 +115,7 @@ namespace Studio.Views.ProjectScreen.Tools.DependencyManager
     {
       // Tag holds the row's Name from the item template, so the button removes its own row
       // regardless of the current list selection.
-      string str = ((FrameworkElement) sender).Tag.ToString();
-      this.ViewModel.RemoveDependencyImpl(str);
+      this.ViewModel.RemoveDependencyImpl(((FrameworkElement) sender).Tag.ToString());
     }
   }
 }
