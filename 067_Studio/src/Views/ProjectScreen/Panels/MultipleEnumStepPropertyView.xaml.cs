@@ -37,8 +37,8 @@ namespace Studio.Views.ProjectScreen.Panels
                     .CombineLatest(type)
                     .Subscribe(tuple =>
                     {
-                        var (value, type1) = tuple;
-                        var values =  Enum.GetValues(type1);
+                        var (value, enumType) = tuple;
+                        var values =  Enum.GetValues(enumType);
 
                         foreach (var enumValue in values)
                         {

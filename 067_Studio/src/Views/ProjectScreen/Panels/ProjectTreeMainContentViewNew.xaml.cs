@@ -77,15 +77,15 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
                     {
                         // A right-click on empty space clears the selection, so the menu commands
                         // get no item.
-                        var item1 = projectTreeView.SelectedItem;
+                        var selectedItem = projectTreeView.SelectedItem;
                         // SelectedItem is usually the data item, not its TreeViewItem. The
                         // container is found by matching DataContext, and is null when nothing is
                         // selected.
-                        var item2 = item1 as TreeViewItem ?? (item1 == null
+                        var selectedContainer = selectedItem as TreeViewItem ?? (selectedItem == null
                             ? null
-                            : projectTreeView.FindVisualChild<TreeViewItem>(t => t.DataContext == item1));
-                        if (item2 is not null)
-                            item2.IsSelected = false;
+                            : projectTreeView.FindVisualChild<TreeViewItem>(t => t.DataContext == selectedItem));
+                        if (selectedContainer is not null)
+                            selectedContainer.IsSelected = false;
                     }
 
                     // Handling the preview press keeps the TreeView's own mouse handling from

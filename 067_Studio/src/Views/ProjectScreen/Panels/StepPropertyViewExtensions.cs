@@ -226,11 +226,11 @@ namespace Studio.Views.ProjectScreen.Panels
 				{
 					var window = view.GetWindow();
 
-					var window1 = new HotkeyReaderWindow()
+					var readerWindow = new HotkeyReaderWindow()
 					{
 						Owner = window,
 					};
-					window1.ShowDialog();
+					readerWindow.ShowDialog();
 
 					// The hotkey is read from a static member of the window type rather than from
 					// the instance, so it holds whatever the last reader window stored.
