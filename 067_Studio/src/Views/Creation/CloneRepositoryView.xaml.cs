@@ -17,9 +17,9 @@ public partial class CloneRepositoryView : ReactiveUserControl<CloneRepositoryVi
     public CloneRepositoryView()
     {
         InitializeComponent();
-        this.WhenActivated(cc);
+        this.WhenActivated(HandleActivation);
 
-        void cc(System.Reactive.Disposables.CompositeDisposable d)
+        void HandleActivation(System.Reactive.Disposables.CompositeDisposable d)
         {
             this.Bind(ViewModel!, vm => vm.RepositoryUrl, v => v.repositoryLocationTextBox.Text)
                 .DisposeWith(d);

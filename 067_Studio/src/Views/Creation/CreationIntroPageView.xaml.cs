@@ -13,12 +13,12 @@ namespace Studio.Views.Creation
         public CreationIntroPageView()
         {
             this.InitializeComponent();
-            // Activation waits until the view is loaded and has a ViewModel, so cdi never binds
+            // Activation waits until the view is loaded and has a ViewModel, so HandleActivation never binds
             // too early.
-            this.WhenActivated(cdi);
+            this.WhenActivated(HandleActivation);
         }
 
-        private void cdi(CompositeDisposable d)
+        private void HandleActivation(CompositeDisposable d)
         {
             // Bindings are created on each activation and disposed with d on deactivation, so a
             // re-shown view never keeps a stale or duplicate binding to its view model.

@@ -29,9 +29,9 @@ public partial class ActivitySuggestionView : ReactiveUserControl<Activity>
         InitializeComponent();
         // Bindings are created on each activation and disposed with d on deactivation, so they
         // never outlive the view's time on screen.
-        this.WhenActivated(cc);
+        this.WhenActivated(HandleActivation);
 
-        void cc(System.Reactive.Disposables.CompositeDisposable d)
+        void HandleActivation(System.Reactive.Disposables.CompositeDisposable d)
         {
             // The icon takes precedence over the raw image data; either changing re-evaluates the
             // choice, so the image follows whichever is set.

@@ -25,9 +25,9 @@ public partial class FileDropSuggestionsView : ReactiveUserControl<FileDropSugge
     {
         InitializeComponent();
         // All bindings live only while the view is active and are released through d.
-        this.WhenActivated(cc);
+        this.WhenActivated(HandleActivation);
 
-        void cc(System.Reactive.Disposables.CompositeDisposable d)
+        void HandleActivation(System.Reactive.Disposables.CompositeDisposable d)
         {
             // The file name is inserted into a localized format string, so wording and placement
             // come from the resource.

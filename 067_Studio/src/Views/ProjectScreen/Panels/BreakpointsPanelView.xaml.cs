@@ -16,7 +16,7 @@ public partial class BreakpointsPanelView : ReactiveUserControl<BreakpointsPanel
     public BreakpointsPanelView()
     {
         InitializeComponent();
-        this.WhenActivated(did);
+        this.WhenActivated(HandleActivation);
     }
 
     /// <summary>
@@ -41,7 +41,7 @@ public partial class BreakpointsPanelView : ReactiveUserControl<BreakpointsPanel
         Observable.Return(Unit.Default).InvokeCommand(viewModel.FocusOnStep);
     }
 
-    private void did(CompositeDisposable d)
+    private void HandleActivation(CompositeDisposable d)
     {
         this.OneWayBind(ViewModel, vm => vm.Breakpoints, v => v.BreakpointsGrid.ItemsSource)
             .DisposeWith(d);

@@ -20,10 +20,10 @@ public partial class ProjectTreePropertyContentViewNew : ReactiveUserControl<Pro
 
         // Bindings are made on each activation and disposed with the activation scope, so
         // deactivating the view releases them.
-        this.WhenActivated(dmp);
+        this.WhenActivated(HandleActivation);
     }
 
-    private void dmp(System.Reactive.Disposables.CompositeDisposable d)
+    private void HandleActivation(System.Reactive.Disposables.CompositeDisposable d)
     {
         this.OneWayBind(ViewModel, vm => vm.ProjectDirectory, v => v.ProjectDirectoryTextBox.Text).DisposeWith(d);
 
