@@ -92,11 +92,11 @@ public partial class UserVariablesPanelView : ReactiveUserControl<UserVariablesP
         // closes.
         return Observable.Start(() =>
         {
-            var _interaction = interaction.Input;
+            var renameViewModel = interaction.Input;
             var window = WindowHelper.CreateStyledDialog(this.GetWindow());
             window.Content = new RenameVariableView()
             {
-                ViewModel = _interaction
+                ViewModel = renameViewModel
             };
             window.SizeToContent = SizeToContent.Height;
             window.Width = 500;
