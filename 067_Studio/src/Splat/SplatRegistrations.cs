@@ -89,8 +89,7 @@ namespace Splat
         
         public static void SetupIOC()
         {
-            var Resolver = Locator.GetLocator();
-            SetupIOCInternal(Resolver);
+            SetupIOCInternal(Locator.GetLocator());
         }
 
         public static void SetupIOC(IDependencyResolver resolver)
