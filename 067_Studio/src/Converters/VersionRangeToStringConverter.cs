@@ -20,7 +20,7 @@ namespace Studio.Converters {
             if (range is not null) {
                 if (range.IsMinInclusive) {
                     str.Append(">= ");
-                    str.Append(((SemanticVersion)range.MinVersion).ToNormalizedString());
+                    str.Append(range.MinVersion.ToNormalizedString());
                 }
                 if (range.IsMaxInclusive) {
                     // The separator appears only when both inclusive bounds are printed.
@@ -28,7 +28,7 @@ namespace Studio.Converters {
                         str.Append(" && ");
                     }
                     str.Append("<= ");
-                    str.Append(((SemanticVersion)range.MaxVersion).ToNormalizedString());
+                    str.Append(range.MaxVersion.ToNormalizedString());
                 }
             }
             return $"({str})";

@@ -78,7 +78,7 @@ namespace Studio.ViewModels.ProjectScreen.Panels
 				.Select(document => document == null
 					? Observable.Return<AbstractStep?>(null)
 					: document.WhenAnyValue(d => d.NavigatedStep).Merge(VariablesPanelViewModel.Changes(document.EditableSteps)
-						.Where(_ => document.EditableSteps.Count == 1).Select(_ => (AbstractStep?)document.EditableSteps[0])))
+						.Where(_ => document.EditableSteps.Count == 1).Select(_ => document.EditableSteps[0])))
 				.Switch()
 				.ToProperty(this, x => x.Step);
 			this.WhenAnyValue(x => x.Step).Subscribe(_ => OnStepChanged());

@@ -66,7 +66,7 @@ namespace Studio.Views.ProjectScreen.Panels
                     ).DisposeWith(d);
                 
                 
-                ((ObservableCollection<object>)MultiSelectComboBox.SelectedItems)
+                MultiSelectComboBox.SelectedItems
                         .ToObservableChangeSet()
                         .ToCollection()
                         .CombineLatest(type, (items, enumType) =>

@@ -73,7 +73,7 @@ public partial class ExpressionButtonView
 
             // The spreadsheet range button is offered only when the feature flag is on and the
             // property type is one of the two cell selector types.
-            if (((IFeatureManager<Features>)RpaFeatureManager.Default).IsEnabled(Features.StudioApiEnhancement))
+            if (RpaFeatureManager.Default.IsEnabled(Features.StudioApiEnhancement))
             {
                 if (ViewModel!.StepPropertyValue.Property.Type == typeof(VALVINOR.Core.CustomProperty.ExcelCellRangeSelector)
                     || ViewModel!.StepPropertyValue.Property.Type == typeof(VALVINOR.Core.CustomProperty.ExcelCellSelector))

@@ -51,7 +51,7 @@ namespace Studio.Views.ProjectScreen.Panels.StepProperties.Properties.Item
                 // Writes the selection back as the bitwise OR of the ticked members; an empty
                 // selection stores 0.
                 d(
-                    ((ObservableCollection<object>)MultiSelectComboBox.SelectedItems)
+                    MultiSelectComboBox.SelectedItems
                         .ToObservableChangeSet()
                         .ToCollection()
                         .CombineLatest(type, (items, enumType) =>
