@@ -217,8 +217,7 @@ namespace Studio.Views.SettingsScreen
       }
 
       // The converter resolves the pack URI against resources embedded in the Studio assembly.
-      var conv = new ImageSourceConverter ();
-      return conv.ConvertFromString ( path ) as ImageSource;
+      return new ImageSourceConverter ().ConvertFromString ( path ) as ImageSource;
     }
 
     /// <summary>

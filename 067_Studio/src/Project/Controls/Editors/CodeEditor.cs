@@ -428,8 +428,7 @@ internal class CodeEditor : ICSharpCode.AvalonEdit.TextEditor
                     var span = identifierNameSyntax.Span;
                     if (span.IntersectsWith(CaretOffset))
                     {
-                        var identifierToken = identifierNameSyntax.Identifier;
-                        nameOfEntityToRename = identifierToken.ValueText;
+                        nameOfEntityToRename = identifierNameSyntax.Identifier.ValueText;
 
                         break;
                     }
