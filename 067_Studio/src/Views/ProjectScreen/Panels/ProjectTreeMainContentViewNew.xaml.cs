@@ -77,15 +77,15 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
                     {
                         // A right-click on empty space clears the selection, so the menu commands
                         // get no item.
-                        var item1 = projectTreeView.SelectedItem;
+                        var selectedItem = projectTreeView.SelectedItem;
                         // SelectedItem is usually the data item, not its TreeViewItem. The
                         // container is found by matching DataContext, and is null when nothing is
                         // selected.
-                        var item2 = item1 as TreeViewItem ?? (item1 == null
+                        var selectedContainer = selectedItem as TreeViewItem ?? (selectedItem == null
                             ? null
-                            : projectTreeView.FindVisualChild<TreeViewItem>(t => t.DataContext == item1));
-                        if (item2 is not null)
-                            item2.IsSelected = false;
+                            : projectTreeView.FindVisualChild<TreeViewItem>(t => t.DataContext == selectedItem));
+                        if (selectedContainer is not null)
+                            selectedContainer.IsSelected = false;
                     }
 
                     // Handling the preview press keeps the TreeView's own mouse handling from
@@ -288,7 +288,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<DependencyManagerViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new DependencyManagerView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
@@ -301,7 +301,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<NugetManagerViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new NugetManagerView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
@@ -314,7 +314,7 @@ public partial class ProjectTreeMainContentViewNew : ReactiveUserControl<Project
             var viewModel = Locator.Current.GetService<RestorePackageViewModel>();
             viewModel.SetRobotizationProject(context.Input.Project);
             var modalWindow = new RestorePackageView { ViewModel = viewModel, };
-            ((Window)modalWindow).ShowDialog();
+            modalWindow.ShowDialog();
             context.SetOutput(Unit.Default);
         }, RxApp.MainThreadScheduler);
     }
