@@ -182,19 +182,19 @@ namespace Agent.UI
                 // becomes available, and nothing while it is unavailable.
                 IObservable<ReactiveCommand<Unit, Unit>> connect = this.WhenAnyValue(v => v.ViewModel.Connect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(vw => vw.canExecute)
-                    .Select(vx => vx.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
                 IObservable<ReactiveCommand<Unit, Unit>> cancelConnect = this.WhenAnyValue(v => v.ViewModel.CancelConnect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(vy => vy.canExecute)
-                    .Select(vz => vz.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
 
                 IObservable<ReactiveCommand<Unit, Unit>> disconnect = this.WhenAnyValue(v => v.ViewModel.Disconnect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(wa => wa.canExecute)
-                    .Select(wb => wb.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
 
                 // This command can never execute, so the button stays disabled until a real
