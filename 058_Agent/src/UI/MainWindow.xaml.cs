@@ -255,7 +255,7 @@ namespace Agent.UI
                 return Observable.Empty<Unit>();
 
             Point position = this.PointToScreen(new Point(0, 0));
-            SettingsView aboutWindow = new()
+            SettingsView settingsWindow = new()
             {
                 Owner = this,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -271,13 +271,13 @@ namespace Agent.UI
                 ((SettingsView)sender).Closing -= OnClosing;
                 this.UnBlurEffect();
             }
-            aboutWindow.Closing += OnClosing;
+            settingsWindow.Closing += OnClosing;
             // Show is non-modal, so output is set right away rather than when settings close. The
             // main window stays dimmed until the settings window's Closing event fires.
             return Observable.Start(() =>
             {
                 this.BlurEffect();
-                aboutWindow.Show();
+                settingsWindow.Show();
                 interaction.SetOutput(Unit.Default);
             }, RxApp.MainThreadScheduler);
         }
