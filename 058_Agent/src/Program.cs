@@ -54,7 +54,7 @@ internal static class Program
     }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
-    private static int Run(RunOptions d, IConnectionSettings connectionSettings)
+    private static int Run(RunOptions options, IConnectionSettings connectionSettings)
     {
         return StartupApp(connectionSettings);
     }
@@ -75,15 +75,15 @@ internal static class Program
     {
         var app = new App(settings);
         app?.InitializeComponent();
-        var i = app?.Run();
+        var exitCode = app?.Run();
 
         // App.Run returns an int, so -1 is reached only if app is null.
-        if (i is null)
+        if (exitCode is null)
         {
             return -1;
         }
 
-        return i.Value;
+        return exitCode.Value;
     }
 
     private static int ShowMessageBox(
