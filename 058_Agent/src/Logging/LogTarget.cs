@@ -28,8 +28,8 @@ public sealed class LogTarget : TargetWithLayout
             _sourceList.Insert(0, logItem);
             if (_sourceList.Count > LogItemsLimiter)
             {
-                int exp = _sourceList.Count - LogItemsLimiter;
-                _sourceList.RemoveRange(_sourceList.Count - exp, exp);
+                int excess = _sourceList.Count - LogItemsLimiter;
+                _sourceList.RemoveRange(_sourceList.Count - excess, excess);
             }
         });
     }
