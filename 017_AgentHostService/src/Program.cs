@@ -43,11 +43,11 @@ internal class Program
                     .ClearProviders()
                     .AddNLog(new NLogLoggingConfiguration(context.Configuration.GetSection("NLog")));
             })
-            .UseWindowsService(af =>
+            .UseWindowsService(serviceOptions =>
             {
                 // This name must equal the one used to create the service in Install, or the host
                 // will not match its service registration.
-                af.ServiceName = EvvivioAgentHostServiceName;
+                serviceOptions.ServiceName = EvvivioAgentHostServiceName;
             })
             .ConfigureServices((context, services) =>
             {
