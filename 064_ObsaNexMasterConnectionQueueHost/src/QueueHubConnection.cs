@@ -49,7 +49,7 @@ public class QueueHubConnection : HubConnectionWrapper, IQueueHubConnection
     /// <summary>
     /// Stops before disposing so the hub connection closes in an orderly way; the flag is not used.
     /// </summary>
-    protected override async ValueTask DisposeAsync(bool y)
+    protected override async ValueTask DisposeAsync(bool disposing)
     {
         await Connection.StopAsync();
         await Connection.DisposeAsync();
