@@ -74,10 +74,10 @@ public sealed class PersistentInvoker
             // the order. The first failure returns false.
             while (!InvokeQueue.IsEmpty)
             {
-                if (!InvokeQueue.TryPeek(out var id))
+                if (!InvokeQueue.TryPeek(out var invokeParameters))
                     return false;
                 
-                await _connection.InvokeCoreAsync(id.Name, id.Parameters);
+                await _connection.InvokeCoreAsync(invokeParameters.Name, invokeParameters.Parameters);
                 InvokeQueue.TryDequeue(out _);
             }
 
