@@ -10,7 +10,7 @@ public class QueueApi
     /// <summary>
     /// A path that starts with a slash replaces any path already in BaseAddress.
     /// </summary>
-    private const string _queuesConfirmElemExtFormat = "/api/Queues/ConfirmQueueItemProcessFinishExt";
+    private const string _queuesConfirmElemExtUrl = "/api/Queues/ConfirmQueueItemProcessFinishExt";
     
     private HttpClient _httpClient;
 
@@ -25,7 +25,7 @@ public class QueueApi
     /// </summary>
     public async Task ConfirmQueueItemProcessFinishExtAsync(QueueItemConfirmApiInputData apiRequestData, CancellationToken cancellationToken)
     {
-        HttpResponseMessage response = await _httpClient.PostAsync(_queuesConfirmElemExtFormat,
+        HttpResponseMessage response = await _httpClient.PostAsync(_queuesConfirmElemExtUrl,
             JsonContent.Create(apiRequestData), cancellationToken);
         var responseData = await response.Content.ReadAsStringAsync();
         try
