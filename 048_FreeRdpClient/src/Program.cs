@@ -102,11 +102,11 @@ namespace FreeRdpClient
 				// The handle string is one end of an anonymous pipe inherited from the parent
 				// process; the parent must write the password before this read.
 				using var pipeClient = new AnonymousPipeClientStream(PipeDirection.In, this.PipeHandle);
-				using var sr = new BinaryReader(pipeClient);
+				using var reader = new BinaryReader(pipeClient);
 
 				// BinaryReader.ReadString expects a 7-bit encoded length prefix followed by UTF-8
 				// bytes, so the writer must use BinaryWriter.Write(string) or the same format.
-				return sr.ReadString();
+				return reader.ReadString();
 			}
 
 			throw new InvalidOperationException("Either password or pipe handle must be specified.");
