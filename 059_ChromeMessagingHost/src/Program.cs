@@ -55,7 +55,7 @@ internal class Program
         AppDomain.CurrentDomain.ProcessExit += CurrentDomain_ProcessExit;
         // Only Windows and Linux are supported. On any other platform this throws before logging
         // is configured, so nothing is logged.
-        IProcessFunctions pF = RuntimeInformation.IsOSPlatform( OSPlatform.Windows )
+        IProcessFunctions processFunctions = RuntimeInformation.IsOSPlatform( OSPlatform.Windows )
             ? new WindowsProcessFunctions()
             : RuntimeInformation.IsOSPlatform( OSPlatform.Linux )
                 ? new LinuxProcessFunctions()
@@ -82,7 +82,7 @@ internal class Program
                 return;
             }
             // Run inside the Native Messaging Host
-            Host nativeHost = Host.BuildHost( GetClientMessageReceiver(), pF, CurrentBrowser );
+            Host nativeHost = Host.BuildHost( GetClientMessageReceiver(), processFunctions, CurrentBrowser );
             await nativeHost.Listen();
         }
         catch ( Exception ex )
