@@ -41,9 +41,9 @@ internal abstract class ManifestJsonSerializer : IManifestSerializer
         // be dropped before writing. Names that are not present are skipped.
         JObject json = JObject.Parse( JsonConvert.SerializeObject( CreateManifest(  hostName, nativeHostFilePath,
                                                                                     description, allowedOrigins ) ) );
-        foreach ( string i in JsonPropertiesToIgnore )
+        foreach ( string propertyName in JsonPropertiesToIgnore )
         {
-            json.Property( i )?.Remove();
+            json.Property( propertyName )?.Remove();
         }
 
         // A null encoding and a size of -1 make StreamWriter use its defaults, which means UTF-8
