@@ -163,10 +163,10 @@ namespace WebMessagingHost.Services
                 if (message.MessageType == WebHostMessageType.WaitNewConnection)
                 {
                     byte[] milisecondstBytes = Convert.FromBase64String(message.Data);
-                    var milisecondsHelper = int.Parse(Encoding.UTF8.GetString(milisecondstBytes));
+                    var freezeMilliseconds = int.Parse(Encoding.UTF8.GetString(milisecondstBytes));
 
                     _router.SetAwaitingBind(message.InstanceId);
-                    _router.AddFreezeInstance(message.InstanceId, TimeSpan.FromMilliseconds(milisecondsHelper));
+                    _router.AddFreezeInstance(message.InstanceId, TimeSpan.FromMilliseconds(freezeMilliseconds));
 
                     await SendMessageAsync(message.InstanceId, new DataMessage(CompleteMessage));
                 }
