@@ -9,6 +9,6 @@ namespace PluginInstaller.Finder
     /// gives no match.
     /// </summary>
     [GeneratedRegex(@"(?<= sun\.boot\.library\.path = )(.*?)(?=\r\n)")]
-    private static partial Regex MyRegex();
+    private static partial Regex BootLibraryPathRegex();
   }
 }
