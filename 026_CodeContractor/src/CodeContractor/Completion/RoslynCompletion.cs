@@ -34,9 +34,9 @@ namespace CodeContractor.Completion
 			return container;
 		});
 
-		private static readonly Regex _regexParenthesisLazy = ParenthesisRegex();
+		private static readonly Regex _parenthesisRegex = ParenthesisRegex();
 
-		private static readonly Regex _regexMethodNameLazy = MethodNameRegex();
+		private static readonly Regex _methodNameRegex = MethodNameRegex();
 
 		private readonly IAssemblyLoadContextService _assemblyLoadContextService;
 
@@ -227,7 +227,7 @@ namespace CodeContractor.Completion
 			int removedlength;
 			do
 			{
-				string codeu = _regexParenthesisLazy.Replace(code, "");
+				string codeu = _parenthesisRegex.Replace(code, "");
 				removedlength = (code.Length - codeu.Length);
 				position -= removedlength;
 				code = codeu;
@@ -242,7 +242,7 @@ namespace CodeContractor.Completion
 		/// </summary>
 		private static string GetMethodName(string code)
 		{
-			var matches = _regexMethodNameLazy.Matches(code);
+			var matches = _methodNameRegex.Matches(code);
 
 			if(matches.Count > 0)
 			{
