@@ -76,10 +76,10 @@ namespace CodeContractor.Completion
 					_assemblyLoadContextService?.RefreshReferenceCache();
 				}
 
-				var c = _assemblyLoadContextService?.GetExecutableReferencesMetadata();
+				var references = _assemblyLoadContextService?.GetExecutableReferencesMetadata();
 				// Yields an empty list rather than null when the service returns nothing, so
 				// callers can always pass it to AddReferences.
-				return (IEnumerable<MetadataReference>?)c?.Select(x => x) ?? new List<MetadataReference>();
+				return (IEnumerable<MetadataReference>?)references?.Select(x => x) ?? new List<MetadataReference>();
 			}
 		}
 
@@ -227,10 +227,10 @@ namespace CodeContractor.Completion
 			int removedlength;
 			do
 			{
-				string codeu = _parenthesisRegex.Replace(code, "");
-				removedlength = (code.Length - codeu.Length);
+				string strippedCode = _parenthesisRegex.Replace(code, "");
+				removedlength = (code.Length - strippedCode.Length);
 				position -= removedlength;
-				code = codeu;
+				code = strippedCode;
 			}
 			while(removedlength > 0);
 			return code;
