@@ -102,12 +102,12 @@ namespace CodeContractor
             // compiled twice does not clash on load.
             var asmName = classType + "_" + Path.GetRandomFileName();
             var syntaxTree = CSharpSyntaxTree.ParseText(expression);
-            var assemblies = completion.MetadataReferences;
+            var references = completion.MetadataReferences;
 
             var compilation = CSharpCompilation.Create(
                 asmName,
                 new SyntaxTree[] { syntaxTree },
-                assemblies,
+                references,
                 _compilationOptions);
 
             return compilation.Emit(destinationStream);
