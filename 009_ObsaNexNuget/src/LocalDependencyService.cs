@@ -283,9 +283,9 @@ public class LocalDependencyService : ILocalDependencyService
         }
     }
 
-    private async Task<string> LoadPackageAsync(Stream packMemoruStream)
+    private async Task<string> LoadPackageAsync(Stream packageStream)
     {
-        var reader = new PackageArchiveReader(packMemoruStream);
+        var reader = new PackageArchiveReader(packageStream);
         var nugetSpecification = reader.NuspecReader;
         var id = nugetSpecification.GetId();
         var version = nugetSpecification.GetVersion();
@@ -358,9 +358,9 @@ public class LocalDependencyService : ILocalDependencyService
         return randomTmpFile;
     }
 
-    private string LoadPackage64(Stream packMemoruStream)
+    private string LoadPackage64(Stream packageStream)
     {
-        var reader = new PackageArchiveReader(packMemoruStream);
+        var reader = new PackageArchiveReader(packageStream);
         var nugetSpecification = reader.NuspecReader;
         var id = nugetSpecification.GetId();
         var version = nugetSpecification.GetVersion();
