@@ -72,7 +72,7 @@ public abstract class HubApiConnectionFactory
                 };
             });
 
-        if (((EVVIVIO.FeatureFlags.IFeatureManager<Features>)CodeContractor.FeatureManagement.RpaFeatureManager.Default).IsEnabled(Features.SignalR_DisableAutomaticReconnect))
+        if (CodeContractor.FeatureManagement.RpaFeatureManager.Default.IsEnabled(Features.SignalR_DisableAutomaticReconnect))
             builder = builder.WithAutomaticReconnect(Array.Empty<TimeSpan>());
         else
             builder = builder.WithAutomaticReconnect(DefaultRetryPolicy);
