@@ -79,7 +79,7 @@ namespace CodeContractor.Completion
 				var references = _assemblyLoadContextService?.GetExecutableReferencesMetadata();
 				// Yields an empty list rather than null when the service returns nothing, so
 				// callers can always pass it to AddReferences.
-				return (IEnumerable<MetadataReference>?)references?.Select(x => x) ?? new List<MetadataReference>();
+				return references?.Select(x => x) ?? new List<MetadataReference>();
 			}
 		}
 
@@ -390,7 +390,7 @@ namespace CodeContractor.Completion
 		{
 			// Open generic definition name, e.g. "System.Collections.Generic.List`1", resolved
 			// before its arguments.
-			var typename = ((INamespaceSymbol)typeSymbol.ContainingNamespace).ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat.WithGlobalNamespaceStyle(SymbolDisplayGlobalNamespaceStyle.Omitted)) + "." + typeSymbol.MetadataName;
+			var typename = typeSymbol.ContainingNamespace.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat.WithGlobalNamespaceStyle(SymbolDisplayGlobalNamespaceStyle.Omitted)) + "." + typeSymbol.MetadataName;
 			var generictype = GetType(typename);
 			var typeargs = new List<Type?>();
 
