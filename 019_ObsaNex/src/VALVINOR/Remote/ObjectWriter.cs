@@ -53,7 +53,7 @@ public class ObjectWriter : IObjectWriter
         if (CompressData)
         {
             MemoryStream compressedStream = new();
-            using (GZipStream gzip = new(compressedStream, CompressionLevel.Optimal, true))
+            using (GZipStream gzip = new(compressedStream, MessageCompressionLevel, true))
             {
                 await WriteDataAsync(gzip, cancellationToken, typeData, fullTypeData, objectData)
                     .ConfigureAwait(false);
