@@ -289,8 +289,7 @@ namespace ObsaNex.Helpers.Pipes.Managers
             await _readSemaphore.WaitAsync(cts.Token).ConfigureAwait(false);
             try
             {
-                var result = (IPipeMessage)await _streamManager.ReadAsync(stream, cts.Token).ConfigureAwait(false);
-                return result;
+                return (IPipeMessage)await _streamManager.ReadAsync(stream, cts.Token).ConfigureAwait(false);
             }
             finally
             {
