@@ -222,10 +222,8 @@ public class WebHostMessageService : IWebHostMessageService
                 _messageProcessingLock.Release();
                 lockReleased = true;
 
-                string sourceResponse = await SendAndAwaitPipeResponseAsync(message, cancellationToken)
+                return await SendAndAwaitPipeResponseAsync(message, cancellationToken)
                     .ConfigureAwait(false);
-
-                return sourceResponse;
             }
         }
         finally
@@ -313,14 +311,12 @@ public class WebHostMessageService : IWebHostMessageService
 
         // Reconnection retries every second. Timeouts and pings are turned off because replies are
         // awaited per message above.
-        IPipeManager webHostClient = new PipeManagerBuilder(PipeManagerMode.First)
+        return new PipeManagerBuilder(PipeManagerMode.First)
             .WithNames(communicationStreamName, transportStreamName)
             .WithoutTimeout()
             .WithoutPings()
             .WithReconnection(TimeSpan.FromSeconds(1), default)
             .Build();
-
-        return webHostClient;
     }
 
     private bool IsOperationInProgress()
