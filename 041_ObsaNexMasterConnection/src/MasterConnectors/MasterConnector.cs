@@ -191,8 +191,7 @@ public class MasterConnector
         _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _token?.RawData);
         try
         {
-            var version = await MasterApi.GetMasterVersionAsync().ConfigureAwait(false);
-            return version;
+            return await MasterApi.GetMasterVersionAsync().ConfigureAwait(false);
         }
         catch {}
         return string.Empty;
