@@ -105,8 +105,7 @@ public sealed class SeleniumGoogleChromeExtensionProvider: SeleniumExtensionProv
         using var client = new HttpClient();
         using var response = await client.GetAsync(DriverDownloadMirror.Resolve(url));
         response.EnsureSuccessStatusCode();
-        var content = await response.Content.ReadAsStringAsync();
-        return content;
+        return await response.Content.ReadAsStringAsync();
     }
 
     private string GetUrl(string version)
