@@ -287,8 +287,7 @@ public class Router : IRouter
     {
         using (_lock.GetWriteLock())
         {
-            var old = _routes[oldInstance];
-            _routes[newInstance] = old;
+            _routes[newInstance] = _routes[oldInstance];
             _routes.Remove(oldInstance);
         }
     }
