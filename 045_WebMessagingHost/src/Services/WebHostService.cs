@@ -543,8 +543,7 @@ namespace WebMessagingHost.Services
 
         private async Task SendErrorMessageAsync(string instanceId, string message)
         {
-            var errorMessageHelper = new DataMessage(JsonSerializer.Serialize(new { error = message }));
-            await SendMessageAsync(instanceId, errorMessageHelper);
+            await SendMessageAsync(instanceId, new DataMessage(JsonSerializer.Serialize(new { error = message })));
         }
 
         private async Task<ICollection<string>> HandleCommonFunctionsAsync(string instanceId, string jsonString, ICollection<string> socketIds)
