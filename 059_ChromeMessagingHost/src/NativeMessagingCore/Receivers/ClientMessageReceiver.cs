@@ -54,8 +54,7 @@ public abstract class ClientMessageReceiver : IClientMessageReceiver
 
         ArrayPool<byte> pool = ArrayPool<byte>.Shared;
         // Rent can return a larger array, so the span is cut to exactly the announced length.
-        int rentedLength = length;
-        byte[] rentedBuffer = pool.Rent( rentedLength );
+        byte[] rentedBuffer = pool.Rent( length );
 
         try
         {
@@ -63,9 +62,7 @@ public abstract class ClientMessageReceiver : IClientMessageReceiver
             ReadAll( stdin, buffer );
             // At end of stdin the zeroed length bytes give 0. That yields an empty string, which
             // deserializes to null, and callers treat null as a closed browser.
-            string str = _encoding.GetString(buffer);
-
-            string content = str;
+            string content = _encoding.GetString(buffer);
             return JsonConvert.DeserializeObject<JObject>( content );
 
         }
