@@ -27,7 +27,6 @@ public class JsonRpcClientMessageReceiver : ClientMessageReceiver
 
     public async Task<string> ExecuteFunctionAsync( string functionJson, CancellationToken cancellationToken )
     {
-        string rpcResponse;
         JObject data = JObject.Parse( functionJson );
         // A "ping" is answered locally without contacting the browser.
         if ( data[ "function" ]?.ToString() == "ping" ) return Utils.GetMessageFormat( "pong" ); // это вызовы servers.js pong приходит, если связь с браузером нативного хоста работает, у нас нет такой проверки
@@ -53,8 +52,6 @@ public class JsonRpcClientMessageReceiver : ClientMessageReceiver
         Logger.Debug( $"ChromeMessage is written" );
         Logger.Trace( $"ChromeMessage is: {chromeMessage}" );
         // The browser reply goes back to the client as compact JSON text.
-        rpcResponse = chromeMessage.ToString( Formatting.None, new JsonConverter[] { } );
-
-        return rpcResponse;
+        return chromeMessage.ToString( Formatting.None, new JsonConverter[] { } );
     }
 }
