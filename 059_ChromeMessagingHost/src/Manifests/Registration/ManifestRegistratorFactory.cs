@@ -42,7 +42,7 @@ namespace ChromeMessagingHost.Manifests.Registration
             // Each case needs both the browser and the OS to match. Unknown throws
             // InvalidOperationException on any OS. A known browser on an OS other than Windows or
             // Linux, for example macOS, falls through to PlatformNotSupportedException.
-            IManifestRegistrator registrator = _browser switch
+            return _browser switch
             {
                 Browser.Chrome when OperatingSystem.IsWindows() => new ChromeWindowsRegistryManifestRegistrator(manifestSerializer),
                 Browser.Chrome when OperatingSystem.IsLinux() => new ChromiumLinuxManifestRegistrator(manifestSerializer),
@@ -53,7 +53,6 @@ namespace ChromeMessagingHost.Manifests.Registration
                 Browser.Unknown => throw new InvalidOperationException(Resources.Registrator_Exception_BrowserUnknown),
                 _ => throw new PlatformNotSupportedException(),
             };
-            return registrator;
         }
     }
 }
