@@ -26,17 +26,15 @@ internal class Program
     /// </summary>
     private static readonly Lazy<Browser> _currentBrowserLazy = new( () =>
     {
-        Browser browser = Browser.Unknown;
         DirectoryInfo dir = new( AppContext.BaseDirectory );
         string currentBrowser = dir.Name.ToLowerInvariant();
-        browser = currentBrowser switch
+        return currentBrowser switch
         {
             "firefox" => Browser.Firefox,
             "chrome" => Browser.Chrome,
             "yandex" => Browser.Yandex,
             _ => Browser.Unknown,
         };
-        return browser;
     } );
 
     #endregion Private Static Fields
@@ -100,8 +98,7 @@ internal class Program
 
     private static IManifestRegistrator GetManifestRegistrator()
     {
-        ManifestRegistratorFactory mrf = new( new ManifestSerializerFactory(), CurrentBrowser );
-        return mrf.GetRegistrator();
+        return new ManifestRegistratorFactory( new ManifestSerializerFactory(), CurrentBrowser ).GetRegistrator();
     }
 
     private static IClientMessageReceiver GetClientMessageReceiver()
