@@ -127,13 +127,12 @@ namespace CodeContractor
                 // are dropped.
                 if (diag.IsWarningAsError || diag.Severity == DiagnosticSeverity.Error)
                 {
-                    CompilationError error = new CompilationError()
+                    yield return new CompilationError()
                     {
                         Text = diag.GetMessage(),
                         Line = diag.Location.GetLineSpan().StartLinePosition.Line,
                         Column = 0,
                     };
-                    yield return error;
                 }
             }
         }
