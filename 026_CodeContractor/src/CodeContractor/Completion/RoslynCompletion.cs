@@ -29,9 +29,7 @@ namespace CodeContractor.Completion
 
 			var parts = MefHostServices.DefaultAssemblies.SelectMany(x => x.GetTypes());
 			var configuration = new ContainerConfiguration().WithParts(parts);
-			var container = configuration.CreateContainer();
-
-			return container;
+			return configuration.CreateContainer();
 		});
 
 		private static readonly Regex _parenthesisRegex = ParenthesisRegex();
@@ -144,8 +142,7 @@ namespace CodeContractor.Completion
 
 				if (typeInfo.Type is INamedTypeSymbol namedTypeInfo)
 				{
-					var resultType = GetType(namedTypeInfo);
-					return resultType;
+					return GetType(namedTypeInfo);
 				}
 
 				return null;
