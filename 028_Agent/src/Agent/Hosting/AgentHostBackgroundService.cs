@@ -105,8 +105,7 @@ namespace Agent.Hosting
                 // sent.
                 await _connection.StartAsync(stoppingToken).ConfigureAwait(false);
                 await _connection.SendVersionAsync(CancellationToken.None);
-                ClientInfo ci = MachineInfo.CreateClientInfo();
-                await _connection.SendClientInfo(ci, stoppingToken).ConfigureAwait(false);
+                await _connection.SendClientInfo(MachineInfo.CreateClientInfo(), stoppingToken).ConfigureAwait(false);
 
                 _logger.LogInformation("Agent host started.");
 
