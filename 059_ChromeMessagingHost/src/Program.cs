@@ -26,17 +26,15 @@ internal class Program
     /// </summary>
     private static readonly Lazy<Browser> _currentBrowserLazy = new( () =>
     {
-        Browser browser = Browser.Unknown;
         DirectoryInfo dir = new( AppContext.BaseDirectory );
         string currentBrowser = dir.Name.ToLowerInvariant();
-        browser = currentBrowser switch
+        return currentBrowser switch
         {
             "firefox" => Browser.Firefox,
             "chrome" => Browser.Chrome,
             "yandex" => Browser.Yandex,
             _ => Browser.Unknown,
         };
-        return browser;
     } );
 
     #endregion Private Static Fields
@@ -55,7 +53,7 @@ internal class Program
         AppDomain.CurrentDomain.ProcessExit += CurrentDomain_ProcessExit;
         // Only Windows and Linux are supported. On any other platform this throws before logging
         // is configured, so nothing is logged.
-        IProcessFunctions pF = RuntimeInformation.IsOSPlatform( OSPlatform.Windows )
+        IProcessFunctions processFunctions = RuntimeInformation.IsOSPlatform( OSPlatform.Windows )
             ? new WindowsProcessFunctions()
             : RuntimeInformation.IsOSPlatform( OSPlatform.Linux )
                 ? new LinuxProcessFunctions()
@@ -82,7 +80,7 @@ internal class Program
                 return;
             }
             // Run inside the Native Messaging Host
-            Host nativeHost = Host.BuildHost( GetClientMessageReceiver(), pF, CurrentBrowser );
+            Host nativeHost = Host.BuildHost( GetClientMessageReceiver(), processFunctions, CurrentBrowser );
             await nativeHost.Listen();
         }
         catch ( Exception ex )
@@ -100,8 +98,7 @@ internal class Program
 
     private static IManifestRegistrator GetManifestRegistrator()
     {
-        ManifestRegistratorFactory mrf = new( new ManifestSerializerFactory(), CurrentBrowser );
-        return mrf.GetRegistrator();
+        return new ManifestRegistratorFactory( new ManifestSerializerFactory(), CurrentBrowser ).GetRegistrator();
     }
 
     private static IClientMessageReceiver GetClientMessageReceiver()

@@ -102,12 +102,12 @@ namespace CodeContractor
             // compiled twice does not clash on load.
             var asmName = classType + "_" + Path.GetRandomFileName();
             var syntaxTree = CSharpSyntaxTree.ParseText(expression);
-            var assemblies = completion.MetadataReferences;
+            var references = completion.MetadataReferences;
 
             var compilation = CSharpCompilation.Create(
                 asmName,
                 new SyntaxTree[] { syntaxTree },
-                assemblies,
+                references,
                 _compilationOptions);
 
             return compilation.Emit(destinationStream);
@@ -127,13 +127,12 @@ namespace CodeContractor
                 // are dropped.
                 if (diag.IsWarningAsError || diag.Severity == DiagnosticSeverity.Error)
                 {
-                    CompilationError error = new CompilationError()
+                    yield return new CompilationError()
                     {
                         Text = diag.GetMessage(),
                         Line = diag.Location.GetLineSpan().StartLinePosition.Line,
                         Column = 0,
                     };
-                    yield return error;
                 }
             }
         }

@@ -182,19 +182,19 @@ namespace Agent.UI
                 // becomes available, and nothing while it is unavailable.
                 IObservable<ReactiveCommand<Unit, Unit>> connect = this.WhenAnyValue(v => v.ViewModel.Connect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(vw => vw.canExecute)
-                    .Select(vx => vx.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
                 IObservable<ReactiveCommand<Unit, Unit>> cancelConnect = this.WhenAnyValue(v => v.ViewModel.CancelConnect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(vy => vy.canExecute)
-                    .Select(vz => vz.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
 
                 IObservable<ReactiveCommand<Unit, Unit>> disconnect = this.WhenAnyValue(v => v.ViewModel.Disconnect)
                     .SelectMany(command => command.CanExecute, (command, canExecute) => (command, canExecute))
-                    .Where(wa => wa.canExecute)
-                    .Select(wb => wb.command);
+                    .Where(pair => pair.canExecute)
+                    .Select(pair => pair.command);
 
 
                 // This command can never execute, so the button stays disabled until a real
@@ -255,7 +255,7 @@ namespace Agent.UI
                 return Observable.Empty<Unit>();
 
             Point position = this.PointToScreen(new Point(0, 0));
-            SettingsView aboutWindow = new()
+            SettingsView settingsWindow = new()
             {
                 Owner = this,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -271,13 +271,13 @@ namespace Agent.UI
                 ((SettingsView)sender).Closing -= OnClosing;
                 this.UnBlurEffect();
             }
-            aboutWindow.Closing += OnClosing;
+            settingsWindow.Closing += OnClosing;
             // Show is non-modal, so output is set right away rather than when settings close. The
             // main window stays dimmed until the settings window's Closing event fires.
             return Observable.Start(() =>
             {
                 this.BlurEffect();
-                aboutWindow.Show();
+                settingsWindow.Show();
                 interaction.SetOutput(Unit.Default);
             }, RxApp.MainThreadScheduler);
         }

@@ -29,14 +29,12 @@ namespace CodeContractor.Completion
 
 			var parts = MefHostServices.DefaultAssemblies.SelectMany(x => x.GetTypes());
 			var configuration = new ContainerConfiguration().WithParts(parts);
-			var container = configuration.CreateContainer();
-
-			return container;
+			return configuration.CreateContainer();
 		});
 
-		private static readonly Regex _regexParenthesisLazy = ParenthesisRegex();
+		private static readonly Regex _parenthesisRegex = ParenthesisRegex();
 
-		private static readonly Regex _regexMethodNameLazy = MethodNameRegex();
+		private static readonly Regex _methodNameRegex = MethodNameRegex();
 
 		private readonly IAssemblyLoadContextService _assemblyLoadContextService;
 
@@ -76,10 +74,10 @@ namespace CodeContractor.Completion
 					_assemblyLoadContextService?.RefreshReferenceCache();
 				}
 
-				var c = _assemblyLoadContextService?.GetExecutableReferencesMetadata();
+				var references = _assemblyLoadContextService?.GetExecutableReferencesMetadata();
 				// Yields an empty list rather than null when the service returns nothing, so
 				// callers can always pass it to AddReferences.
-				return (IEnumerable<MetadataReference>?)c?.Select(x => x) ?? new List<MetadataReference>();
+				return references?.Select(x => x) ?? new List<MetadataReference>();
 			}
 		}
 
@@ -144,8 +142,7 @@ namespace CodeContractor.Completion
 
 				if (typeInfo.Type is INamedTypeSymbol namedTypeInfo)
 				{
-					var resultType = GetType(namedTypeInfo);
-					return resultType;
+					return GetType(namedTypeInfo);
 				}
 
 				return null;
@@ -227,10 +224,10 @@ namespace CodeContractor.Completion
 			int removedlength;
 			do
 			{
-				string codeu = _regexParenthesisLazy.Replace(code, "");
-				removedlength = (code.Length - codeu.Length);
+				string strippedCode = _parenthesisRegex.Replace(code, "");
+				removedlength = (code.Length - strippedCode.Length);
 				position -= removedlength;
-				code = codeu;
+				code = strippedCode;
 			}
 			while(removedlength > 0);
 			return code;
@@ -242,7 +239,7 @@ namespace CodeContractor.Completion
 		/// </summary>
 		private static string GetMethodName(string code)
 		{
-			var matches = _regexMethodNameLazy.Matches(code);
+			var matches = _methodNameRegex.Matches(code);
 
 			if(matches.Count > 0)
 			{
@@ -390,7 +387,7 @@ namespace CodeContractor.Completion
 		{
 			// Open generic definition name, e.g. "System.Collections.Generic.List`1", resolved
 			// before its arguments.
-			var typename = ((INamespaceSymbol)typeSymbol.ContainingNamespace).ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat.WithGlobalNamespaceStyle(SymbolDisplayGlobalNamespaceStyle.Omitted)) + "." + typeSymbol.MetadataName;
+			var typename = typeSymbol.ContainingNamespace.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat.WithGlobalNamespaceStyle(SymbolDisplayGlobalNamespaceStyle.Omitted)) + "." + typeSymbol.MetadataName;
 			var generictype = GetType(typename);
 			var typeargs = new List<Type?>();
 
