@@ -70,7 +70,7 @@ public sealed class Connection1C
             dynamic row = table.Get(r);
             var values = new object[columns];
             for (int c = 0; c < columns; c++)
-                values[c] = (object)row.Get(c);
+                values[c] = row.Get(c);
             result.Rows.Add(values);
         }
 

@@ -41,9 +41,8 @@ public class ExecuteQuery : Activity1CExecutionBase
         {
             // Checked after connecting; a temporary connection is still closed below.
             CheckPauseOrCancel();
-            // ExecutedValues must be a Dictionary<string, object> or the cast throws; with no
-            // parameters configured, null is passed instead.
-            Result = connection.ExecuteQuery(QueryString, (Dictionary<string, object>)QueryProperties?.ExecutedValues);
+            // With no parameters configured, null is passed instead.
+            Result = connection.ExecuteQuery(QueryString, QueryProperties?.ExecutedValues);
         }
         finally
         {

@@ -98,7 +98,7 @@ namespace Converter.Tests
             Assert.Equal("\"Hello \" + in_Name", Expression(greet, "Value"));
             var check = steps.OfType<ExecutableStep>().Single(s => s.ActivityType == typeof(If));
             Assert.Equal("count != 0 && !string.IsNullOrEmpty(greeting)", Expression(check, "Condition"));
-            Assert.Equal("count % 2", Expression((ExecutableStep)check.Childs[0].Childs.OfType<ExecutableStep>().Single(), "Value"));
+            Assert.Equal("count % 2", Expression(check.Childs[0].Childs.OfType<ExecutableStep>().Single(), "Value"));
             Assert.Contains(steps.OfType<CommentStep>(), c => c.Text.Contains("NAME: ui:MessageBox"));
 
             var flow = new FileSaver(Path.Combine(target, "Sub", "Flow.evvivio")).ReadScript(out var flowError);

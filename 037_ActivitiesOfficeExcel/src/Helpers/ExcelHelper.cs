@@ -209,7 +209,7 @@ namespace Activities.Office.Excel.Helpers
             {
                 var row = sheet.GetRow(r);
                 table.Rows.Add(Enumerable.Range(firstColumn, lastColumn - firstColumn + 1)
-                    .Select(c => row?.GetCell(c) is ICell cell ? (getTypedValues ? GetTyped(cell) : GetText(cell)) : (object)DBNull.Value).ToArray());
+                    .Select(c => row?.GetCell(c) is ICell cell ? (getTypedValues ? GetTyped(cell) : GetText(cell)) : DBNull.Value).ToArray());
             }
             return table;
         }

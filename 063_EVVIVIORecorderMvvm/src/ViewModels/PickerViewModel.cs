@@ -49,7 +49,7 @@ public sealed class PickerViewModel : ActivatableViewModel, IPickerOrRecorderVie
 
 		// A command's failure is shown until the next command starts.
 		Observable.Merge(PickElementCommand.ThrownExceptions, HighlightCurrentElementCommand.ThrownExceptions, ReduceXPathCommand.ThrownExceptions)
-			.Select(exception => (string?)exception.Message)
+			.Select(exception => exception.Message)
 			.Merge(Observable.Merge(PickElementCommand.IsExecuting, HighlightCurrentElementCommand.IsExecuting, ReduceXPathCommand.IsExecuting)
 				.Where(isExecuting => isExecuting)
 				.Select(_ => (string?)null))

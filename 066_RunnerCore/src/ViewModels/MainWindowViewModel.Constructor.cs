@@ -383,7 +383,7 @@ namespace Runner.Core.ViewModels
                     })
                     .DisposeWith(d);
 
-                ((ReactiveCommand<Unit, Unit>)LoadAllContactsReactiveCommand).Execute().Subscribe();
+                LoadAllContactsReactiveCommand.Execute().Subscribe();
 
                 // Unread messages are saved to a file when the view is deactivated and the
                 // activation disposables are released.

@@ -143,7 +143,7 @@ namespace ReactiveUI.Fody
         }
 
         private static FieldReference FieldOf(FieldDefinition field, TypeReference self) =>
-            self is GenericInstanceType ? new FieldReference(field.Name, field.FieldType, self) : (FieldReference)field;
+            self is GenericInstanceType ? new FieldReference(field.Name, field.FieldType, self) : field;
 
         private static bool HasAttribute(IEnumerable<CustomAttribute> attributes, string fullName) =>
             attributes.Any(a => a.AttributeType.FullName == fullName);

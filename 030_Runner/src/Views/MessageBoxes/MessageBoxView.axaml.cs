@@ -45,7 +45,7 @@ public class MessageBoxView : ReactiveWindow<MessageBoxViewModel>
             // The handler is attached on each activation, so a view that is activated again gets a
             // second handler.
             cancelButton.Click += delegate {
-                ((MessageBox)ViewModel).DialogResult = DialogResult.Cancel;
+                ViewModel.DialogResult = DialogResult.Cancel;
                 Close();
             };
             this.OneWayBind(ViewModel, vm => vm.Text, v => v.textBody.Text)
@@ -62,7 +62,7 @@ public class MessageBoxView : ReactiveWindow<MessageBoxViewModel>
                     bytes => bytes != null).
                 DisposeWith(d);
             
-            messageBoxDecorator.AddButtonsToGrid(buttonGrid, ((MessageBox)ViewModel).ButtonEnum, ((MessageBox)ViewModel).ButtonStyles);
+            messageBoxDecorator.AddButtonsToGrid(buttonGrid, ViewModel.ButtonEnum, ViewModel.ButtonStyles);
             // The owner is looked up inside activation because it is only known once the window is
             // shown as a dialog; SetBlackout depends on this lookup.
             messageBoxDecorator.FindBlackoutBorder(Owner);
@@ -72,7 +72,7 @@ public class MessageBoxView : ReactiveWindow<MessageBoxViewModel>
             // as cancel; buttons that call Close() keep the result they set.
             Closing += delegate(object _, WindowClosingEventArgs eventsArgs) {
                 if (!eventsArgs.IsProgrammatic)
-                    ((MessageBox)ViewModel).DialogResult = DialogResult.Cancel;
+                    ViewModel.DialogResult = DialogResult.Cancel;
                 // Runs on every close path, so the owner's dimming is lifted however the dialog
                 // ends.
                 messageBoxDecorator.RemoveBlackout();
@@ -92,7 +92,7 @@ public class MessageBoxView : ReactiveWindow<MessageBoxViewModel>
 
     private void OnCancelButtonClick(object d, Avalonia.Interactivity.RoutedEventArgs __)
     {
-        ((MessageBox)ViewModel).DialogResult = DialogResult.Cancel;
+        ViewModel.DialogResult = DialogResult.Cancel;
         Close();
     }
 }

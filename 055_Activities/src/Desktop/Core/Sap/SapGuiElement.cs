@@ -60,7 +60,7 @@ namespace Activities.Desktop.Core.Sap
             {
                 dpi = Dpi.Current;
             }
-            double scale = (double)Dpi.Default / dpi;
+            double scale = Dpi.Default / dpi;
 
             return rect.Scale(scale);
         }
