@@ -15,7 +15,7 @@ namespace Activities.PDF
 
         public void RenderText(TextRenderInfo renderInfo)
         {
-            if (_last != null && Math.Abs(renderInfo.BaselineY - _last.BaselineY) > 1)
+            if (_last != null && Math.Abs(renderInfo.GetBaseline().GetStartPoint()[Vector.I2] - _last.GetBaseline().GetStartPoint()[Vector.I2]) > 1)
             {
                 _result.Append('\n');
             }

@@ -1,6 +1,7 @@
-// Stands for iTextSharp.text.pdf.parser (iTextSharp 5): PdfTextExtractor and its text extraction
-// strategies. The page is copied out of the iTextSharp.LGPLv2.Core reader and its letters are
-// read with PdfPig, then handed to the strategy one by one as iText's render listener gets them.
+// Stands for iTextSharp.text.pdf.parser (iTextSharp 5): PdfTextExtractor, its text extraction
+// strategies and TextRenderInfo with its baseline (LineSegment, Vector). The page is copied out of
+// the iTextSharp.LGPLv2.Core reader and its letters are read with PdfPig, then handed to the
+// strategy one by one as iText's render listener gets them.
 using System.Text;
 
 namespace iTextSharp.text.pdf.parser
@@ -8,23 +9,50 @@ namespace iTextSharp.text.pdf.parser
     /// <summary>One piece of text shown on the page, with its baseline.</summary>
     public sealed class TextRenderInfo
     {
+        private readonly string _text;
+        private readonly LineSegment _baseline;
+        private readonly double _singleSpaceWidth;
+
         public TextRenderInfo(string text, double startX, double endX, double baselineY, double singleSpaceWidth)
         {
-            Text = text;
-            StartX = startX;
-            EndX = endX;
-            BaselineY = baselineY;
-            SingleSpaceWidth = singleSpaceWidth;
+            _text = text;
+            _baseline = new LineSegment(new Vector(startX, baselineY, 1), new Vector(endX, baselineY, 1));
+            _singleSpaceWidth = singleSpaceWidth;
         }
 
-        public string Text { get; }
-        public double StartX { get; }
-        public double EndX { get; }
-        public double BaselineY { get; }
-        public double SingleSpaceWidth { get; }
+        public string GetText() => _text;
+        public LineSegment GetBaseline() => _baseline;
+        public double GetSingleSpaceWidth() => _singleSpaceWidth;
+    }
 
-        public string GetText() => Text;
-        public double GetSingleSpaceWidth() => SingleSpaceWidth;
+    /// <summary>A line on the page from one point to another.</summary>
+    public class LineSegment
+    {
+        private readonly Vector _startPoint;
+        private readonly Vector _endPoint;
+
+        public LineSegment(Vector startPoint, Vector endPoint)
+        {
+            _startPoint = startPoint;
+            _endPoint = endPoint;
+        }
+
+        public Vector GetStartPoint() => _startPoint;
+        public Vector GetEndPoint() => _endPoint;
+    }
+
+    /// <summary>A point on the page: [I1] is x, [I2] is y, [I3] is z (1 for points). iText keeps floats; here they stay doubles.</summary>
+    public class Vector
+    {
+        public const int I1 = 0;
+        public const int I2 = 1;
+        public const int I3 = 2;
+
+        private readonly double[] _values;
+
+        public Vector(double x, double y, double z) => _values = new[] { x, y, z };
+
+        public double this[int index] => _values[index];
     }
 
     public interface ITextExtractionStrategy
@@ -47,18 +75,18 @@ namespace iTextSharp.text.pdf.parser
         {
             if (_last != null)
             {
-                if (Math.Abs(renderInfo.BaselineY - _last.BaselineY) > 1)
+                if (Math.Abs(renderInfo.GetBaseline().GetStartPoint()[Vector.I2] - _last.GetBaseline().GetStartPoint()[Vector.I2]) > 1)
                 {
                     _result.Append('\n');
                 }
-                else if (renderInfo.StartX - _last.EndX > renderInfo.GetSingleSpaceWidth() / 2
-                         && !renderInfo.Text.StartsWith(' ') && !_last.Text.EndsWith(' '))
+                else if (renderInfo.GetBaseline().GetStartPoint()[Vector.I1] - _last.GetBaseline().GetEndPoint()[Vector.I1] > renderInfo.GetSingleSpaceWidth() / 2
+                         && !renderInfo.GetText().StartsWith(' ') && !_last.GetText().EndsWith(' '))
                 {
                     _result.Append(' ');
                 }
             }
 
-            _result.Append(renderInfo.Text);
+            _result.Append(renderInfo.GetText());
             _last = renderInfo;
         }
 
@@ -77,7 +105,7 @@ namespace iTextSharp.text.pdf.parser
         public virtual string GetResultantText()
         {
             var simple = new SimpleTextExtractionStrategy();
-            foreach (var chunk in _chunks.OrderByDescending(c => Math.Round(c.BaselineY)).ThenBy(c => c.StartX))
+            foreach (var chunk in _chunks.OrderByDescending(c => Math.Round(c.GetBaseline().GetStartPoint()[Vector.I2])).ThenBy(c => c.GetBaseline().GetStartPoint()[Vector.I1]))
             {
                 simple.RenderText(chunk);
             }
