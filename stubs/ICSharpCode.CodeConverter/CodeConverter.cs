@@ -1,4 +1,4 @@
-// Stands in for ICSharpCode.CodeConverter (CodeWithOptions, DefaultReferences, CodeConverter.ConvertAsync,
+// Stands in for ICSharpCode.CodeConverter (CodeWithOptions, Common.DefaultReferences, CodeConverter.ConvertAsync,
 // ConversionResult.ConvertedCode), which is not served. Only Visual Basic to C# is done, on Roslyn's VB parser
 // and semantic model (VisualBasicToCSharp.cs).
 using Microsoft.CodeAnalysis;
@@ -36,18 +36,6 @@ namespace ICSharpCode.CodeConverter
             References = references;
             return this;
         }
-    }
-
-    public static class DefaultReferences
-    {
-        private static readonly Lazy<IReadOnlyCollection<PortableExecutableReference>> _runtime = new(() =>
-            ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES") ?? "")
-                .Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries)
-                .Select(path => MetadataReference.CreateFromFile(path))
-                .ToArray());
-
-        /// <summary> The framework assemblies of the running runtime (the original ships netstandard2.0 ones). </summary>
-        public static IReadOnlyCollection<PortableExecutableReference> NetStandard2 => _runtime.Value;
     }
 
     public class ConversionResult

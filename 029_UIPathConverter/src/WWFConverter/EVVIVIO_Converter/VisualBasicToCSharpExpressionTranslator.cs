@@ -104,7 +104,7 @@ namespace WWFConverter.EVVIVIO_Converter
             var vbNetToCSharpConversion = new ICSharpCode.CodeConverter.CodeWithOptions(codeBuilder.ToString());
             vbNetToCSharpConversion.SetFromLanguage("Visual Basic", 14);
             vbNetToCSharpConversion.SetToLanguage("C#", 6);
-            vbNetToCSharpConversion.WithTypeReferences(ICSharpCode.CodeConverter.DefaultReferences.NetStandard2);
+            vbNetToCSharpConversion.WithTypeReferences(ICSharpCode.CodeConverter.Common.DefaultReferences.NetStandard2);
             var csharpCode = (await ICSharpCode.CodeConverter.CodeConverter.ConvertAsync(vbNetToCSharpConversion)).ConvertedCode;
 
             // The pattern stops at the last semicolon on the matching line. If nothing matches,
