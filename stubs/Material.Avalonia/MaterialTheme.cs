@@ -7,15 +7,23 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Media;
 using Avalonia.Styling;
 using Avalonia.Themes.Fluent;
+using Material.Colors;
+using Material.Styles.Themes.Base;
 
-namespace Material.Styles.Themes
+namespace Material.Styles.Themes.Base
 {
     public enum BaseThemeMode { Inherit, Light, Dark }
+}
 
+namespace Material.Colors
+{
     public enum PrimaryColor { Indigo }
 
     public enum SecondaryColor { Indigo }
+}
 
+namespace Material.Styles.Themes
+{
     public class MaterialTheme : Avalonia.Styling.Styles
     {
         private static readonly Dictionary<string, Color> Colors = new() { ["Indigo"] = Color.Parse("#3F51B5") };
