@@ -3,7 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Splat.Microsoft.Extensions.DependencyInjection;
 
-public static class ContainerExtensions
+public static class SplatMicrosoftExtensions
 {
     /// <summary>Points Splat's Locator at a resolver that registers into <paramref name="services"/>.</summary>
     public static void UseMicrosoftDependencyResolver(this IServiceCollection services)
