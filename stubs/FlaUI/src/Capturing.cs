@@ -25,15 +25,15 @@ public static class Capture
 
 public class CaptureImage : IDisposable
 {
-    public CaptureImage(Bitmap bitmap, Rectangle bounds)
+    public CaptureImage(Bitmap bitmap, Rectangle desktopBounds)
     {
         Bitmap = bitmap;
-        Bounds = bounds;
+        DesktopBounds = desktopBounds;
     }
 
     public Bitmap Bitmap { get; }
 
-    public Rectangle Bounds { get; }
+    public Rectangle DesktopBounds { get; }
 
     /// <summary>
     /// Saves in the format the extension names (png, jpg, bmp, gif, tif); any other as png.
