@@ -103,50 +103,50 @@ namespace Robot.Core
                 }
             }
 
-            // Dependencies are fetched only when the service is registered, and before extended
-            // activities are loaded from the same folder.
-            if (Locator.Current.GetService<ILocalDependencyService>() is { } dependencyService)
-            {
-                await dependencyService.DownloadAndInitializationFromProjectAsync(entryFilePath);
-            }
-
-            VALVINOR.Core.ActivityManager.AddExtendedActivites(VALVINOR.Core.ExtendedActivitiesPathManager.GetAllExtendedActivitiesForPath(entryFilePath));
-
-            if (RpaFeatureManager.Default.IsEnabled(Features.UseAssemblyContext))
-            {
-                VALVINOR.Core.ActivityManager.Reload(true);
-            }
-
-            var fileInfo = new FileInfo(entryFilePath);
-
-            Exception exception = null;
-            var script = new FileSaver(fileInfo.FullName).ReadScript(out exception);
-            if (script == null)
-            {
-                _isBusy = false;
-                throw new Exception($"Robot can't read script file: {exception.Message}");
-            }
-            if (!string.IsNullOrWhiteSpace(parameters))
-            {
-                FillScriptParams(script, parameters);
-            }
-
-            _exManager.Directory = fileInfo.DirectoryName;
-            // Handlers are added on every start. Finish, either exception or stop removes them, so
-            // they do not stack across runs.
-            _exManager.OnRuntimeException += ExManager_OnRuntimeException;
-            _exManager.OnScriptException += ExManager_OnScriptException;
-            _exManager.OnFinish += ExManager_OnFinish;
-            _exManager.OnLog += ExManager_OnLog;
-
-            _exManager.SetCompetitiveLicense(_competitiveLicense);
-            // The run goes to the thread pool. The start event fires right after scheduling, not
-            // when the script actually begins; the run's cancellation exists by then, so a stop
-            // that comes at once still cancels it.
-            var exTask = _exManager.StartAsync(script, null, null, isDetailLog: isDetailLog);
-            OnStartEvent(null);
             try
             {
+                // Dependencies are fetched only when the service is registered, and before extended
+                // activities are loaded from the same folder.
+                if (Locator.Current.GetService<ILocalDependencyService>() is { } dependencyService)
+                {
+                    await dependencyService.DownloadAndInitializationFromProjectAsync(entryFilePath);
+                }
+
+                VALVINOR.Core.ActivityManager.AddExtendedActivites(VALVINOR.Core.ExtendedActivitiesPathManager.GetAllExtendedActivitiesForPath(entryFilePath));
+
+                if (RpaFeatureManager.Default.IsEnabled(Features.UseAssemblyContext))
+                {
+                    VALVINOR.Core.ActivityManager.Reload(true);
+                }
+
+                var fileInfo = new FileInfo(entryFilePath);
+
+                Exception exception = null;
+                var script = new FileSaver(fileInfo.FullName).ReadScript(out exception);
+                if (script == null)
+                {
+                    _isBusy = false;
+                    throw new Exception($"Robot can't read script file: {exception.Message}");
+                }
+                if (!string.IsNullOrWhiteSpace(parameters))
+                {
+                    FillScriptParams(script, parameters);
+                }
+
+                _exManager.Directory = fileInfo.DirectoryName;
+                // Handlers are added on every start. Finish, either exception or stop removes them, so
+                // they do not stack across runs.
+                _exManager.OnRuntimeException += ExManager_OnRuntimeException;
+                _exManager.OnScriptException += ExManager_OnScriptException;
+                _exManager.OnFinish += ExManager_OnFinish;
+                _exManager.OnLog += ExManager_OnLog;
+
+                _exManager.SetCompetitiveLicense(_competitiveLicense);
+                // The run goes to the thread pool. The start event fires right after scheduling, not
+                // when the script actually begins; the run's cancellation exists by then, so a stop
+                // that comes at once still cancels it.
+                var exTask = _exManager.StartAsync(script, null, null, isDetailLog: isDetailLog);
+                OnStartEvent(null);
                 await exTask.ConfigureAwait(false);
             }
             catch (Exception)
@@ -155,8 +155,8 @@ namespace Robot.Core
             }
             finally
             {
-                // Runs whether the script completes or throws, so the next start gets a clear busy
-                // flag and a fresh activity set.
+                // Runs whether the preparation or the script completes or throws, so the next start
+                // gets a clear busy flag and a fresh activity set.
                 _isBusy = false;
                 VALVINOR.Core.ActivityManager.RemoveAllExtendedActivity();
             }

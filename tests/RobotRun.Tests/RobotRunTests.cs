@@ -139,6 +139,21 @@ public sealed class RobotRunTests : IDisposable
     }
 
     [Fact]
+    public async Task ParameterThatFailsToParseLeavesTheRobotFreeForTheNextStart()
+    {
+        var project = WriteProject(("Main.evvivio", new ScriptBuilder()
+            .WithScriptParameterExpression<int>("count", "2")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "\"count \" + count").Build()));
+        var entryPoint = EntryPointExtractor.ExtractEntryPoint(project, false, RobotStartedBy.Runner);
+
+        await Assert.ThrowsAsync<FormatException>(() => _robot.StartAsync(project, entryPoint, "{\"count\": \"two\"}", false, false, RobotStartedBy.Runner));
+
+        Assert.False(_robot.IsBusy);
+        await _robot.StartAsync(project, entryPoint, "{\"count\": 3}", false, false, RobotStartedBy.Runner);
+        Assert.Equal(new[] { "count 3" }, _log);
+    }
+
+    [Fact]
     public async Task ProjectWhoseScriptFileIsMissingReportsTheMissingPath()
     {
         var project = WriteProject(("Main.evvivio", new ScriptBuilder().Sleep(0).Build()));
