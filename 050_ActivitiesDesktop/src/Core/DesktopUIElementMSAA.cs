@@ -382,26 +382,26 @@ namespace Activities.Desktop.Core
 
         public override void Scroll(ScrollDirection scrollDirection, double scrollPercent)
         {
-            // Down and Up are negated before dispatch; Down and Right go to HorizontalScroll, Up
-            // and Left to VerticalScroll.
+            // Left and Up are negated before dispatch; Left and Right go to HorizontalScroll, Up
+            // and Down to VerticalScroll.
             var scrollDown = scrollDirection == ScrollDirection.Down;
             var scrollRight = scrollDirection == ScrollDirection.Right;
             var scrollUp = scrollDirection == ScrollDirection.Up;
             var scrollLeft = scrollDirection == ScrollDirection.Left;
 
             //value between 0..1
-            if (scrollDown || scrollUp)
+            if (scrollLeft || scrollUp)
             {
                 scrollPercent *= -1;
             }
 
-            if (scrollDown || scrollRight)
+            if (scrollLeft || scrollRight)
             {
                 _element!.HorizontalScroll(scrollPercent);
                 return;
             }
 
-            if (scrollUp || scrollLeft)
+            if (scrollUp || scrollDown)
             {
                 _element!.VerticalScroll(scrollPercent);
             }
