@@ -70,10 +70,10 @@ namespace Activities.SAP
 
         protected async Task HighliteOnDebugAsync(UIElement element)
         {
-            // Highlighting only happens in an active Run-mode run with highlighting enabled; any
+            // Highlighting only happens in an active Debug-mode run with highlighting enabled; any
             // other state skips the drawing and the delay.
             if (RunModeGetter.IsRun &&
-                RunModeGetter.RunMode == RunMode.Execute &&
+                RunModeGetter.RunMode == RunMode.Debug &&
                 DebugHighliteInfo != null &&
                 DebugHighliteInfo.EnableHighliteOnDebug)
             {
