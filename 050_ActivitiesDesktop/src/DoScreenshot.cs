@@ -139,9 +139,9 @@ namespace Activities.Desktop
                                     throw new InvalidOperationException(Activities.Desktop.Properties.Resources.DoScreenshot_ElementException);
                                 }
 
-                                // Highlighting happens only in a real Execute run with debug
+                                // Highlighting happens only in a real Debug run with debug
                                 // highlighting enabled. The returned value is not needed.
-                                if (RunModeGetter.IsRun && RunModeGetter.RunMode == VALVINOR.Engine.RunMode.Execute && DebugHighliteInfo != null && DebugHighliteInfo.EnableHighliteOnDebug)
+                                if (RunModeGetter.IsRun && RunModeGetter.RunMode == VALVINOR.Engine.RunMode.Debug && DebugHighliteInfo != null && DebugHighliteInfo.EnableHighliteOnDebug)
                                 {
                                     _ = captureElement.DrawHighlight(true, System.Drawing.Color.DarkOrange, TimeSpan.FromMilliseconds(DebugHighliteInfo.HighlitingMilleconds));
                                 }
