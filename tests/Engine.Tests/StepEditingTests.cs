@@ -277,4 +277,17 @@ public sealed class StepEditingTests : IDisposable
         Assert.Null(exception);
         Assert.Equal(new[] { "a", "b", "c", "d" }, await Run(script));
     }
+
+    [Fact]
+    public async Task OptionSetOnAStepWithNoneSelectedIsKeptAndTheScriptRuns()
+    {
+        var a = Log("a");
+        var script = ScriptOf(a);
+
+        // ScriptBuilder.WithOption on a step whose activity lists no options.
+        a.SetOption(0);
+
+        Assert.Equal(0, a.SelectedOptionId);
+        Assert.Equal(new[] { "a" }, await Run(script));
+    }
 }

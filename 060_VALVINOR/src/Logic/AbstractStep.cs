@@ -744,8 +744,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
     /// <param name="optionId">ID опции в StepOptions</param>
     public void SetOption(int optionId, bool withEvent = true)
     {
-        // The event reads oldSelectedOptionId.Value, so calling this while no option is selected
-        // throws InvalidOperationException after the new id has already been stored.
+        // With no option selected before, the event gives -1 as the old option.
         var oldSelectedOptionId = SelectedOptionId;
         SelectedOptionId = optionId;
         RaisePropertyChanged("Representation");
@@ -758,7 +757,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
         var optionArgs = new OptionChangeEventArgs
         {
             Step = this,
-            OldOptionValue = oldSelectedOptionId.Value,
+            OldOptionValue = oldSelectedOptionId ?? -1,
             NewOptionValue = optionId,
             IsGlobalEvent = withEvent
         };
