@@ -132,7 +132,7 @@ namespace Studio.Project.Controls.Editors
                         }
                         else
                         {
-                            file.WriteLine(string.Join(';', row.ItemArray));
+                            file.WriteLine(string.Join(',', row.ItemArray.Select(x => x.ToString().IndexOfAny(new[] { '\n', '\r', ',', '"' }) >= 0 ? $"\"{x.ToString().Replace("\"", "\"\"")}\"" : x.ToString())));
                         }
                     }
                 }
