@@ -1,6 +1,7 @@
 using CodeContractor.FeatureManagement;
 using ObsaNex.Helpers.Pipes.Managers;
 using ObsaNex.Helpers.Pipes.Managers.Builders;
+using ObsaNex.Helpers.Pipes.Messages;
 using ObsaNex.Helpers.Pipes.Messages.DataContract;
 using ObsaNex.Helpers.Pipes.Options;
 using ObsaNex.Helpers.Pipes.Services;
@@ -87,5 +88,19 @@ public sealed class WebHostMessageServiceTests
                 File.Delete(socket);
             }
         }
+    }
+
+    [Fact]
+    public async Task StreamManagerReadsOnlyItsKnownMessageTypes()
+    {
+        var manager = new DataContractStreamManager(PipeManager.DefaultTypes);
+        using var stream = new MemoryStream();
+        // As PipeManager writes: every message under its IPipeMessage root type.
+        await manager.Writer.WriteObjectAsync(stream, new WebHostMessage("ping"), typeof(IPipeMessage));
+        await manager.Writer.WriteObjectAsync(stream, 42, typeof(int));
+        stream.Position = 0;
+
+        Assert.Equal("ping", Assert.IsType<WebHostMessage>(await manager.ReadAsync(stream)).Message);
+        await Assert.ThrowsAsync<InvalidDataException>(() => manager.ReadAsync(stream));
     }
 }

@@ -55,11 +55,19 @@ internal sealed class MemoryReader
 public class ObjectReader : IObjectReader
 {
     public ObjectReader(IObjectSerializer serializer)
+        : this(serializer, null)
+    {
+    }
+
+    /// <param name="allowedTypes">The only message types read; null reads any type the message names.</param>
+    public ObjectReader(IObjectSerializer serializer, IEnumerable<Type>? allowedTypes)
     {
         Serializer = serializer ?? throw new ArgumentNullException(nameof(serializer));
+        AllowedTypes = allowedTypes?.ToArray();
     }
 
     protected IObjectSerializer Serializer { get; }
+    protected Type[]? AllowedTypes { get; }
     protected static Encoding Encoding => Encoding.UTF8;
 
     public async Task<object?> ReadObjectAsync(Stream stream, CancellationToken cancellationToken = default)
@@ -107,6 +115,11 @@ public class ObjectReader : IObjectReader
             if (type == null)
             {
                 throw new Exception($"Couldn't get type with name '{typeName}'.");
+            }
+
+            if (AllowedTypes != null && !AllowedTypes.Contains(type))
+            {
+                throw new InvalidDataException($"Type '{typeName}' is not an allowed message type.");
             }
 
             return Serializer.DeserializeFromBytes(objectData.Span, type);

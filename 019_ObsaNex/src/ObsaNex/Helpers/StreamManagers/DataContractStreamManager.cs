@@ -16,7 +16,7 @@ public sealed class DataContractStreamManager : ITypedStreamManager
     {
         KnownTypes = knownTypes.ToArray();
         Serializer = new DataContractObjectSerializer(KnownTypes);
-        Reader = new ObjectReader(Serializer);
+        Reader = new ObjectReader(Serializer, KnownTypes);
         Writer = new ObjectWriter(Serializer);
     }
 
