@@ -69,9 +69,10 @@ public static class NativeNamedPipe
         {
             var pipe = new NamedPipeServerStream(pipeName, pipeDirection, maxInstances, NativePipeTransmissionMode
                 , pipeOptions);
-            var oldMode = File.GetUnixFileMode("/tmp/CoreFxPipe_" + pipeName);
+            var socketPath = Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + pipeName);
+            var oldMode = File.GetUnixFileMode(socketPath);
             var mode = oldMode | UnixFileMode.OtherWrite | UnixFileMode.OtherRead | UnixFileMode.StickyBit;
-            File.SetUnixFileMode("/tmp/CoreFxPipe_" + pipeName, mode);
+            File.SetUnixFileMode(socketPath, mode);
 
             return pipe;
         }
