@@ -1,5 +1,10 @@
+using System.Text.Json;
 using Activities.Web;
+using Activities.Web.Core.CoreBrowsers;
 using Activities.Web.Enums;
+using CodeContractor.JsonServices;
+using ObsaNex.Helpers.Pipes.Services;
+using Splat;
 using VALVINOR;
 using VALVINOR.Core.Base;
 using Web.Core;
@@ -8,7 +13,8 @@ namespace WebActivities.Tests;
 
 /// <summary>
 /// Element calls the extension runs as statements: ElementMemberCall's Member option and the
-/// scrolling before ClickElement's real-mouse click, in a Chromium window on the X display.
+/// scrolling before ClickElement's real-mouse click, in a Chromium window on the X display; and the
+/// request ChromiumCoreElement sends for its child elements, answered as the extension answers.
 /// </summary>
 public sealed class ElementCallTests : IDisposable
 {
@@ -68,5 +74,51 @@ public sealed class ElementCallTests : IDisposable
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "far" }, run.Log);
+    }
+
+    [Fact]
+    public void CoreElementAsksTheExtensionForItsChildElements()
+    {
+        var host = new ExtensionReplies();
+        Locator.CurrentMutable.RegisterConstant<IWebHostMessageService>(host);
+        try
+        {
+            var children = new ChromiumCoreElement(null!, 1, 7).GetChildElements();
+
+            Assert.Equal(2, children.Count);
+            Assert.Equal(new[] { "element_getChildElements" }, host.Functions);
+        }
+        finally
+        {
+            Locator.CurrentMutable.UnregisterCurrent<IWebHostMessageService>();
+        }
+    }
+
+    /// <summary>The extension's replies to element requests: two child ids, "complete" for an option chosen.</summary>
+    private sealed class ExtensionReplies : IWebHostMessageService
+    {
+        public List<string> Functions { get; } = new();
+
+        public string DefaultSpinner => "";
+
+        public Task<string> SendMessageAndWaitSourceAsync(object message, CancellationToken cancellationToken = default)
+        {
+            using var request = JsonDocument.Parse((string)message);
+            var function = request.RootElement.GetProperty("function").GetString()!;
+            Functions.Add(function);
+            return Task.FromResult(function == "element_getChildElements"
+                ? """{"message":{"frameId":0,"response":[11,12]}}"""
+                : """{"message":{"frameId":0,"response":"complete"}}""");
+        }
+
+        public Task ConnectToWebHostAsync() => Task.CompletedTask;
+
+        public Task<JsonObject> SendMessageAndWaitAsync(object message, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+
+        public string GetInstanceId() => "test";
+
+        public void ManualReset() { }
+
+        public void SetErrorConnection() { }
     }
 }

@@ -208,7 +208,7 @@ namespace Activities.Web.Core.CoreBrowsers
             var childrens = new List<WebElement>();
             using var defaultCancel = this.CreateDefaultCancellationTokenSource();
 
-            var elementEvent = new HostExchangeData.ElementSelectOptionFunction(this._webHostMessageService.GetInstanceId(), _tabId)
+            var elementEvent = new HostExchangeData.ElementGetChildElementsFunction(this._webHostMessageService.GetInstanceId(), _tabId)
             {
                 ElementId = this._elementId,
                 FrameId = this._frameId
