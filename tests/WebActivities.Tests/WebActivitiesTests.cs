@@ -1,5 +1,9 @@
 using System.Data;
+using System.IO.Pipes;
+using System.Text.Json;
 using Activities.Web;
+using StreamJsonRpc;
+using Web.Core.Browsers.Chromium;
 using VALVINOR.Core.Base;
 using VALVINOR;
 using Web.Core;
@@ -11,7 +15,8 @@ namespace WebActivities.Tests;
 
 /// <summary>
 /// Scripts with the web activities run through the robot executor against Debian's Chromium, which
-/// 057 starts and reaches through 059 and the EVVIVIO extension.
+/// 057 starts and reaches through 059 and the EVVIVIO extension; and the element picker's requests on a
+/// browser pipe.
 /// </summary>
 public sealed class WebActivitiesTests : IDisposable
 {
@@ -132,5 +137,36 @@ public sealed class WebActivitiesTests : IDisposable
 
         Assert.Empty(run.Log);
         Assert.StartsWith("Element with given selector not found.: ", Assert.Single(run.Errors));
+    }
+
+    [Fact]
+    public async Task PickerStartedByTheRecorderSaysSoInItsStartRequest()
+    {
+        // A pipe as 059 serves it for Chrome: chromeMessagingPipe_ and the user's name (\, - and . as _).
+        var user = Environment.UserName.Replace("\\", "_").Replace("-", "_").Replace(".", "_");
+        await using var pipe = new NamedPipeServerStream($"chromeMessagingPipe_{user}_picker", PipeDirection.InOut);
+        var host = new PipeRequests();
+
+        using var selector = ChromiumEventCatcher.StartSelector(true, BrowserType.Chrome);
+        await pipe.WaitForConnectionAsync().WaitAsync(TimeSpan.FromSeconds(10));
+        using var rpc = JsonRpc.Attach(pipe, host);
+        using var start = JsonDocument.Parse(await host.Start.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        selector.Stop();
+
+        Assert.Equal("True", start.RootElement.GetProperty("calledFromRecorder").GetString());
+    }
+
+    /// <summary>059's side of a picker's pipe: keeps the start request, and answers as the extension does.</summary>
+    private sealed class PipeRequests
+    {
+        public TaskCompletionSource<string> Start { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public Task<string> ExecuteFunctionAsync(string functionJson)
+        {
+            using var request = JsonDocument.Parse(functionJson);
+            var function = request.RootElement.GetProperty("function").GetString();
+            if (function == "startEventCatcher") Start.TrySetResult(functionJson);
+            return Task.FromResult(function == "checkForEvent" ? """{"message":"event not fired"}""" : """{"message":"complete"}""");
+        }
     }
 }

@@ -115,7 +115,7 @@ internal sealed class JsonRpcElementSelector : IElementSelector, IDisposable
         try
         {
             await host.ExecuteFunctionAsync(
-                new StartEventCatcherFunction(pipeName, timeoutMs: 1000)
+                new StartEventCatcherFunction(pipeName, timeoutMs: 1000) { CalledFromRecorder = calledFromRecorder }
                     .ToJsonString(),
                 cancellationToken);
 
