@@ -133,7 +133,7 @@ namespace Activities.PDF
         /// <summary>
         /// Matches the digits between "Union" and ".pdf", such as "7" in Union7.pdf.
         /// </summary>
-        [GeneratedRegex(@"(?<=Union)\d*(?=\.pdf)")]
+        [GeneratedRegex(@"(?<=Union)\d+(?=\.pdf)")]
         private static partial Regex GetUnionFileNameRegex();
         private string UnionPath(string path)
         {

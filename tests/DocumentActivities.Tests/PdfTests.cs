@@ -84,6 +84,24 @@ public class PdfTests
     }
 
     [Fact]
+    public async Task UnionIntoAFolderHoldingUnionPdfWithoutDigitsSavesUnion0()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        File.Copy(WritePdf("Old"), System.IO.Path.Combine(folder, "Union.pdf"));
+        var builder = new ScriptBuilder()
+            .WithScriptVariables("all", typeof(string))
+            .WithStep<UnionAllPDF>()
+                .WithPropertyValue(nameof(UnionAllPDF.FirstPath), WritePdf("First"))
+                .WithPropertyValue(nameof(UnionAllPDF.SecondPath), WritePdf("Second"))
+                .WithPropertyValue(nameof(UnionAllPDF.ResultPath), folder);
+
+        var run = await RobotRun.RunAsync(ReadPage(builder, System.IO.Path.Combine(folder, "Union0.pdf"), 0, "all").Build());
+
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal($"First{Environment.NewLine}Second{Environment.NewLine}", run.Variables["all"]);
+    }
+
+    [Fact]
     public async Task GetImagesSavesEachImageOfThePageOnce()
     {
         var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".pdf");
