@@ -255,6 +255,30 @@ namespace Converter.Tests
         }
 
         [Fact]
+        public async Task FlowSwitchWithCSharpValueExpressionTakesItsBranch()
+        {
+            var run = await ConvertAndRunAsync(@"
+  <Flowchart>
+    <Flowchart.Variables>
+      <Variable x:TypeArguments=""x:String"" Name=""s"" Default=""b"" />
+      <Variable x:TypeArguments=""x:Int32"" Name=""hit"" Default=""0"" />
+    </Flowchart.Variables>
+    <Flowchart.StartNode><x:Reference>__ReferenceID0</x:Reference></Flowchart.StartNode>
+    <FlowSwitch x:TypeArguments=""x:String"" x:Name=""__ReferenceID0"">
+      <FlowSwitch.Expression><mca:CSharpValue x:TypeArguments=""x:String"">s</mca:CSharpValue></FlowSwitch.Expression>
+      <FlowStep x:Key=""a"" x:Name=""__ReferenceID1""><Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[hit]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[1]</InArgument></Assign.Value></Assign></FlowStep>
+      <FlowStep x:Key=""b"" x:Name=""__ReferenceID2""><Assign><Assign.To><OutArgument x:TypeArguments=""x:Int32"">[hit]</OutArgument></Assign.To>
+        <Assign.Value><InArgument x:TypeArguments=""x:Int32"">[2]</InArgument></Assign.Value></Assign></FlowStep>
+    </FlowSwitch>
+  </Flowchart>
+</Activity>", false, @" xmlns:mca=""clr-namespace:Microsoft.CSharp.Activities;assembly=System.Activities""");
+
+            Assert.True(run.Errors.Count == 0, run.ToString());
+            Assert.Equal("2", run.Variables["hit"]);
+        }
+
+        [Fact]
         public async Task IfWithLiteralConditionAttributeTakesItsBranch()
         {
             var run = await ConvertAndRunAsync(@"
@@ -282,7 +306,7 @@ namespace Converter.Tests
             Assert.Equal(Path.Combine(_root, "project.json"), error.FileName);
         }
 
-        /// <summary>Converts a one-file project as 040 does and runs its main script as a robot; argumentDefaults are root attributes such as Main.in_X="1".</summary>
+        /// <summary>Converts a one-file project as 040 does and runs its main script as a robot; argumentDefaults are root attributes such as Main.in_X="1" or an xmlns declaration.</summary>
         private async Task<RobotRun> ConvertAndRunAsync(string mainXaml, bool addComments, string argumentDefaults = "")
         {
             File.WriteAllText(Path.Combine(_root, "project.json"), @"{""name"":""Run"",""description"":"""",""schemaVersion"":""4.0"",""main"":""Main.xaml""}");

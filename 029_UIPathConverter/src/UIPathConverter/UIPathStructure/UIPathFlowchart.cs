@@ -282,11 +282,11 @@ namespace UIPathConverter.UIPathStructure
                     var expressionElement = flowStepNode.SelectSingleNode("a:FlowSwitch.Expression", namespaceManager);
                     if (expressionElement != null && expressionElement.HasChildNodes)
                     {
-                        // Only an mva:VisualBasicValue child is read here; its ExpressionText
-                        // becomes the switch expression.
-                        expressionElement = expressionElement.SelectSingleNode("mva:VisualBasicValue", namespaceManager);
+                        // The mva:VisualBasicValue child is read, otherwise the first child (a C#
+                        // value or a Literal): its ExpressionText, a Literal's Value, else its text.
+                        expressionElement = expressionElement.SelectSingleNode("mva:VisualBasicValue", namespaceManager) ?? expressionElement.FirstChild;
                         // <FlowSwitch.Expression><mva:VisualBasicValue x:TypeArguments="x:String" ExpressionText="callerName" AddFocusedElementScopeProperty="False">
-                        flowSwitch.Expression = expressionElement.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText")?.Value;
+                        flowSwitch.Expression = expressionElement.Attributes?.Cast<XmlAttribute>().FirstOrDefault(x => x.Name == "ExpressionText" || x.Name == "Value")?.Value ?? expressionElement.InnerText;
                     }
                 }
 
