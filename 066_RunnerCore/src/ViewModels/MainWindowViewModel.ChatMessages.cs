@@ -220,8 +220,8 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
         {
             // Both lookups finish before the view model is built, which needs the contacts and the
             // active connection up front.
-            var contactViewModels = await GetEvvivioMasterContactsAsync().ConfigureAwait(false);
-            var currentConnection = await GetActiveMasterConnection().ConfigureAwait(false);
+            var contactViewModels = await GetEvvivioMasterContactsAsync();
+            var currentConnection = await GetActiveMasterConnection();
             var viewModel = new EvvivioMasterProjectsWindowViewModel(contactViewModels,
                 SelectedProjectChoosingOptions, EvvivioMasterUriPath, currentConnection);
             window.DataContext = viewModel;
