@@ -112,7 +112,10 @@ public sealed class ConverterApplicationSettings : IConverterApplicationSettings
             currentCulture = currentCulture.Parent;
         }
         
-        return LanguageFromCulture(currentCulture) ?? Language.English;
+        // Spanish is kept under the identifier of es-ES_tradnl alone, so every other Spanish
+        // culture is matched by its neutral culture.
+        return LanguageFromCulture(currentCulture)
+               ?? (currentCulture.Name == "es" ? Language.Espanol : Language.English);
 
         static Language? LanguageFromCulture(CultureInfo cultureInfo)
         {
