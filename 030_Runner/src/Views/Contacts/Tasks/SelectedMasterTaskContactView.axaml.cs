@@ -95,9 +95,8 @@ namespace Runner.Views.Contacts.Tasks
                         value => new Bitmap(new MemoryStream(value)))
                     .DisposeWith(d);
                 
-                // The same Canvas resource instance is handed out on every call, so two views
-                // showing one status would each try to parent it; an Avalonia control can have
-                // only one visual parent.
+                // The same Canvas resource instance is handed out on every call; each view loads
+                // its own resources, so two views showing one status parent different canvases.
                 this.OneWayBind(ViewModel,
                     vm => vm.TaskStatus,
                     v => v.contactStatusIcon.Child,
