@@ -290,4 +290,18 @@ public sealed class StepEditingTests : IDisposable
         Assert.Equal(0, a.SelectedOptionId);
         Assert.Equal(new[] { "a" }, await Run(script));
     }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void StepInsertedAtItsOwnPositionKeepsItsPlace(int position)
+    {
+        var steps = new[] { Log("a"), Log("b"), Log("c") };
+        var script = ScriptOf(steps);
+
+        // A drop right before the step itself: the index is the step's own, counted before it leaves.
+        script.Logic.Insert(position, steps[position]);
+
+        Assert.Equal(steps, script.Logic.Childs);
+    }
 }

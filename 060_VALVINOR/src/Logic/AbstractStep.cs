@@ -886,11 +886,11 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
 
         foreach (var step in steps)
         {
-            // Detaching a step that already sits at or before the target index shifts later items
+            // Detaching a step that already sits before the target index shifts later items
             // left, so the target is moved back one. For example, moving the child at position 1
             // to index 3 lands at position 2 after removal, which keeps it before the item that
             // was at 3.
-            if (Childs.Contains(step) && step.Index <= index)
+            if (Childs.Contains(step) && step.Index < index)
             {
                 index--;
             }
