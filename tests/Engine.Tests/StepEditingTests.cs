@@ -304,4 +304,21 @@ public sealed class StepEditingTests : IDisposable
 
         Assert.Equal(steps, script.Logic.Childs);
     }
+
+    [Fact]
+    public void DefaultValueAddedOnLoadNotifiesOnceAndNotAfterDispose()
+    {
+        // Only Text differs from its default, so Level is left out of the saved step and rebuilt on load.
+        var loaded = Deserialize(Serialize(new[] { Log("a") }), newIds: false).Single();
+        var level = loaded.PropertyValues.Single(v => v.PropertyName == nameof(WriteLog.Level));
+        var notified = 0;
+        loaded.PropertyChanged += (_, e) => notified += e.PropertyName == "Representation" ? 1 : 0;
+
+        level.Value = LogLevel.Warn;
+        Assert.Equal(1, notified);
+
+        loaded.Dispose();
+        level.Value = LogLevel.Error;
+        Assert.Equal(1, notified);
+    }
 }

@@ -1189,10 +1189,9 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
         // Инициализация, которая не сериализуется
         _collectionEvents = new Dictionary<StepPropertyValue, INotifyCollectionChanged>();
         // Assigning a new collection replaces the one created by the field initializer, so the
-        // CollectionChanged handler is attached on the next line, after the assignment, never
-        // before.
+        // CollectionChanged handler is attached to it last, after SubscribeToPropertyValues:
+        // values the rebuild adds are then subscribed once, not also by the Add handler.
         PropertyValues = new ObservableCollection<StepPropertyValue>(SerializingValues);
-        PropertyValues.CollectionChanged += OnPropertyValues_CollectionChanged;
         Childs.CollectionChanged += HandleChildCollectionChanged;
         IsExpanded = true;
 
@@ -1200,6 +1199,7 @@ public abstract partial class AbstractStep : PropertyChangedCatcher, IDisposable
         RebuildPropertyValues();
         ResetPropertyValueVisibility();
         SubscribeToPropertyValues();
+        PropertyValues.CollectionChanged += OnPropertyValues_CollectionChanged;
     }
 
     [OnSerializing]
