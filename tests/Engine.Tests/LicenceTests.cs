@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using QLicense;
 using VALVINOR.Engine;
@@ -56,5 +57,22 @@ public class LicenceTests
         Assert.True(MasterCredentialManager.TryLoadCredentials(out var loaded));
         Assert.Equal("robot", loaded.UserName);
         Assert.Equal("s3cret-pass", loaded.RawPassword);
+    }
+
+    [Fact]
+    public void RemovingTheLastSavedCredentialLeavesNoneToLoad()
+    {
+        var saved = new List<SavedMasterCredentials>
+        {
+            new() { NameOfCredentials = "office", Credentials = new MasterCredentials { ServerAddress = "http://127.0.0.1:5000", UserName = "robot", RawPassword = "s3cret-pass" } }
+        };
+        MasterCredentialManager.Save(saved);
+        Assert.Single(MasterCredentialManager.Load());
+
+        // RemoveCredentials in the Master connection panel: the now empty list is saved.
+        saved.Clear();
+        MasterCredentialManager.Save(saved);
+
+        Assert.Empty(MasterCredentialManager.Load());
     }
 }

@@ -63,17 +63,17 @@ namespace VALVINOR.Master
 
 		public static void Save(IEnumerable<SavedMasterCredentials> credentialsCollection)
 		{
-			if (!credentialsCollection.Any())
-			{
-				return;
-			}
-
 			lock (_jsonCredentialsCollectionFilePathLazy)
 			{
 				if (File.Exists(_jsonCredentialsCollectionFilePathLazy.Value))
 				{
 					File.Delete(_jsonCredentialsCollectionFilePathLazy.Value);
 				}
+			}
+
+			if (!credentialsCollection.Any())
+			{
+				return;
 			}
 
 			foreach (var credential in credentialsCollection.Where(x => !string.IsNullOrEmpty(x.Credentials.RawPassword)).ToArray())
