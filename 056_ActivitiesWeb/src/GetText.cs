@@ -47,15 +47,14 @@ namespace Activities.Web
                     Task.Delay(DebugHighliteInfo.HighlitingMilleconds, CancellationToken).Wait();
                 }
 
-                // The InnerText choice calls GetText and the other choice calls GetInnerText; the
-                // mapping is crossed, so keep both branches in sync with WebTextType.
+                // The InnerText choice calls GetInnerText and the Text choice calls GetText.
                 if (TextType == WebTextType.InnerText)
                 {
-                    Value = element.GetText();
+                    Value = element.GetInnerText();
                 }
                 else
                 {
-                    Value = element.GetInnerText();
+                    Value = element.GetText();
                 }
             }
             else

@@ -7,6 +7,7 @@ using Web.Core.Browsers.Chromium;
 using VALVINOR.Core.Base;
 using VALVINOR;
 using Web.Core;
+using Web.Core.Enums;
 
 // Every test's Chromium serves 059 on the user's one pipe name, so the test classes run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -83,6 +84,44 @@ public sealed class WebActivitiesTests : IDisposable
 
         Assert.True(run.Errors.Count == 0, run.ToString());
         Assert.Equal(new[] { "Hello, Alice|Alice|Orders 4", "Item;Qty;Apple;3;Pear;5;2" }, run.Log);
+    }
+
+    [Fact]
+    public async Task GetTextWithTextReadsTheInputsValueAndWithInnerTextItsInnerText()
+    {
+        var script = new ScriptBuilder()
+            .WithScriptVariables("browser", typeof(WebBrowser))
+            .WithScriptVariables("text", typeof(string))
+            .WithScriptVariables("inner", typeof(string))
+            .WithStep<LaunchChrome>().WithOption(0)
+                .WithPropertyValue(nameof(LaunchChrome.URL), _chromium.Url)
+                .WithPropertyExpression(nameof(LaunchChrome.Browser), "browser")
+            .WithStep<SendKeysInElement>().WithOption(0)
+                .WithPropertyExpression(nameof(SendKeysInElement.Browser), "browser")
+                .WithPropertyValue(nameof(SendKeysInElement.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(SendKeysInElement.SearchString), "//input[@id='name']")
+                .WithPropertyValue(nameof(SendKeysInElement.Keys), "Alice")
+            .WithStep<GetText>().WithOption(0)
+                .WithPropertyExpression(nameof(GetText.Browser), "browser")
+                .WithPropertyValue(nameof(GetText.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(GetText.SearchString), "//input[@id='name']")
+                .WithPropertyValue(nameof(GetText.TextType), WebTextType.Text)
+                .WithPropertyExpression(nameof(GetText.Value), "text")
+            .WithStep<GetText>().WithOption(0)
+                .WithPropertyExpression(nameof(GetText.Browser), "browser")
+                .WithPropertyValue(nameof(GetText.SearchBy), ElementSearchBy.XPath)
+                .WithPropertyValue(nameof(GetText.SearchString), "//input[@id='name']")
+                .WithPropertyValue(nameof(GetText.TextType), WebTextType.InnerText)
+                .WithPropertyExpression(nameof(GetText.Value), "inner")
+            .WithStep<WriteLog>().WithPropertyExpression(nameof(WriteLog.Text), "text + \"|[\" + inner + \"]\"")
+            .WithStep<CloseBrowser>().WithOption(0).WithPropertyExpression(nameof(CloseBrowser.Browser), "browser")
+            .Build();
+
+        var run = await RobotRun.RunAsync(script);
+
+        // An input has no inner text; its typed text is its value.
+        Assert.True(run.Errors.Count == 0, run.ToString());
+        Assert.Equal(new[] { "Alice|[]" }, run.Log);
     }
 
     [Fact]
