@@ -100,5 +100,12 @@ namespace Activities.SAP.Core
             });
         }
 
+        /// <summary>
+        /// Releases nothing: the tree's COM object is shared with the tree, its nodes and their cells.
+        /// </summary>
+        public override void Dispose()
+        {
+        }
+
     }
 }

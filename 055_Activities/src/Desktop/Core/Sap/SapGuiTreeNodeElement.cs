@@ -93,6 +93,13 @@ namespace Activities.Desktop.Core.Sap
             });
         }
 
+        /// <summary>
+        /// Releases nothing: the tree's COM object is shared with the tree and its other nodes.
+        /// </summary>
+        public override void Dispose()
+        {
+        }
+
         public override List<UIElement> GetChildElements()
         {
             List<UIElement> uIElements = new List<UIElement>();
