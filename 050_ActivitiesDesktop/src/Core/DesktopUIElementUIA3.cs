@@ -75,7 +75,7 @@ namespace Activities.Desktop.Core
                     throw new InvalidOperationException(Resources.Error_CantClickElement, e);
                 }
 
-                // The down, up and down-and-up cases need an explicit point rather than an element
+                // The middle-click, down and up cases need an explicit point rather than an element
                 // click.
                 var clickablePoint = _element.GetClickablePoint();
                 // The disposable returned here scopes unblocked input to the switch, so every
