@@ -457,4 +457,18 @@ public sealed class RunnerMoreJobsTests
         using var zip = ZipFile.OpenRead(archive);
         Assert.Contains(zip.Entries, e => e.FullName == "Process.log" && e.Length > 0);
     }
+
+    /// <summary>
+    /// Text in the settings window's messages count that is no number, or a number past int,
+    /// gives the bounded count the view model names instead of throwing.
+    /// </summary>
+    [Theory]
+    [InlineData("abc", 20)]
+    [InlineData("99999999999", 200)]
+    public void MessagesCountThatIsNoNumberOrTooLargeGivesItsBound(string typed, int count)
+    {
+        var window = new SettingsViewModel { MessagesPortion = typed };
+
+        Assert.Equal(count, window.GetModel.MessagesPortion);
+    }
 }

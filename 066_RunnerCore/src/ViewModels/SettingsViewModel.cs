@@ -94,16 +94,16 @@ namespace Runner.Core.ViewModels
 
         /// <summary>
         /// Clamps to 20..200: empty gives 20, "500" gives 200, "50" stays 50. Non-numeric text
-        /// makes Convert.ToInt32 throw.
+        /// gives 20 like empty, and a number past int still clamps.
         /// </summary>
         public int GetMessagePortion()
         {
-            int messagesCount = string.IsNullOrEmpty(MessagesPortion) ? 0 : Convert.ToInt32(MessagesPortion);
+            System.Numerics.BigInteger.TryParse(MessagesPortion, System.Globalization.NumberStyles.Integer, null, out var messagesCount);
             if (messagesCount < MessagesCountMin)
                 return MessagesCountMin;
             if (messagesCount > MessagesCountMax)
                 return MessagesCountMax;
-            return messagesCount;
+            return (int)messagesCount;
         }
 
         private async Task UnloadLogsAsync()
