@@ -471,4 +471,28 @@ public sealed class RunnerMoreJobsTests
 
         Assert.Equal(count, window.GetModel.MessagesPortion);
     }
+
+    /// <summary>
+    /// A settings file left empty or holding a JSON null reads as the default settings.
+    /// </summary>
+    [Theory]
+    [InlineData("")]
+    [InlineData("null")]
+    public async Task EmptyOrNullSettingsFileReadsAsDefaultSettings(string stored)
+    {
+        var path = Path.Combine(PathBuilder.DefalutRunnerFolderPath, "RunnerSettings.json");
+        var kept = File.Exists(path) ? await File.ReadAllTextAsync(path) : null;
+        Directory.CreateDirectory(PathBuilder.DefalutRunnerFolderPath);
+        await File.WriteAllTextAsync(path, stored);
+        try
+        {
+            var settings = await new Settings().ReadSettingsAsync();
+
+            Assert.Equal(new SettingsModel().MessagesPortion, settings?.MessagesPortion);
+        }
+        finally
+        {
+            if (kept is null) File.Delete(path); else await File.WriteAllTextAsync(path, kept);
+        }
+    }
 }

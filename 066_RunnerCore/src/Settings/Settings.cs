@@ -53,7 +53,7 @@ public class Settings : ISettings
             // Malformed JSON falls back to defaults instead of throwing to the caller.
             try
             {
-                return JsonConvert.DeserializeObject<SettingsModel>(json);
+                return JsonConvert.DeserializeObject<SettingsModel>(json) ?? new SettingsModel();
             }
             catch
             {
