@@ -517,10 +517,6 @@ public partial class MainWindowViewModel : ViewModelBase, IActivatableViewModel
                 contactTask.IsVisibleMessageBoxButton = true;
 
                 await _messagesManager.MakeAndSendActivityMessageBoxTimeoutMessage(runnerMessage.Timeout, launchId);
-                // For a runner-sourced launch, SendDefaultMessage is called again below with a
-                // timeout callback, and non-runner launches get a second plain call in the else
-                // branch.
-                activityServer.SendDefaultMessage(runnerMessage.Timeout, null);
 
                 if (isRunner)
                 {
