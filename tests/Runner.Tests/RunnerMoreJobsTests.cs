@@ -457,4 +457,42 @@ public sealed class RunnerMoreJobsTests
         using var zip = ZipFile.OpenRead(archive);
         Assert.Contains(zip.Entries, e => e.FullName == "Process.log" && e.Length > 0);
     }
+
+    /// <summary>
+    /// Text in the settings window's messages count that is no number, or a number past int,
+    /// gives the bounded count the view model names instead of throwing.
+    /// </summary>
+    [Theory]
+    [InlineData("abc", 20)]
+    [InlineData("99999999999", 200)]
+    public void MessagesCountThatIsNoNumberOrTooLargeGivesItsBound(string typed, int count)
+    {
+        var window = new SettingsViewModel { MessagesPortion = typed };
+
+        Assert.Equal(count, window.GetModel.MessagesPortion);
+    }
+
+    /// <summary>
+    /// A settings file left empty or holding a JSON null reads as the default settings.
+    /// </summary>
+    [Theory]
+    [InlineData("")]
+    [InlineData("null")]
+    public async Task EmptyOrNullSettingsFileReadsAsDefaultSettings(string stored)
+    {
+        var path = Path.Combine(PathBuilder.DefalutRunnerFolderPath, "RunnerSettings.json");
+        var kept = File.Exists(path) ? await File.ReadAllTextAsync(path) : null;
+        Directory.CreateDirectory(PathBuilder.DefalutRunnerFolderPath);
+        await File.WriteAllTextAsync(path, stored);
+        try
+        {
+            var settings = await new Settings().ReadSettingsAsync();
+
+            Assert.Equal(new SettingsModel().MessagesPortion, settings?.MessagesPortion);
+        }
+        finally
+        {
+            if (kept is null) File.Delete(path); else await File.WriteAllTextAsync(path, kept);
+        }
+    }
 }
