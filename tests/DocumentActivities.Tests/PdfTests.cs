@@ -134,6 +134,37 @@ public class PdfTests
     }
 
     [Fact]
+    public void ImagesByFlateDecodeSkipsAnImageStoredWithoutAFilter()
+    {
+        using var written = new MemoryStream();
+        var document = new Document();
+        PdfWriter.GetInstance(document, written);
+        document.Open();
+        // Two raw RGB images, which the PDF holds Flate-compressed.
+        foreach (var rgb in new byte[][] { [255, 0, 0], [0, 0, 255] })
+        {
+            document.Add(Image.GetInstance(2, 2, 3, 8, Enumerable.Repeat(rgb, 4).SelectMany(b => b).ToArray()));
+        }
+        document.Close();
+        using var stream = new MemoryStream();
+        var reader = new PdfReader(written.ToArray());
+        var stamper = new PdfStamper(reader, stream);
+        // The first image is stored again as its raw pixels: its stream has no /Filter entry.
+        var image = Enumerable.Range(0, reader.XrefSize).Select(reader.GetPdfObject)
+            .OfType<PrStream>().First(s => PdfName.Image.Equals(s.Get(PdfName.Subtype)));
+        image.SetData(PdfReader.GetStreamBytes(image), false);
+        stamper.Close();
+        var pdfDocumentType = typeof(GetImages).Assembly.GetType("Activities.PDF.Core.PdfDocument")!;
+        var pdf = Activator.CreateInstance(pdfDocumentType, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, [stream.ToArray()], null);
+
+        var images = (System.Collections.IList)pdfDocumentType
+            .GetMethod("GetImagesbyFlateDecode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
+            .Invoke(pdf, null)!;
+
+        Assert.Single(images);
+    }
+
+    [Fact]
     public async Task PageIndexPastTheEndIsReported()
     {
         var run = await RobotRun.RunAsync(ReadPage(new ScriptBuilder().WithScriptVariables("page", typeof(string)), WritePdf("Only page"), 2, "page").Build());

@@ -282,7 +282,7 @@ namespace Activities.PDF.Core
                 if (!stream.Contains(iTextSharp.text.pdf.PdfName.Subtype) || stream.Get(iTextSharp.text.pdf.PdfName.Subtype).ToString() != "/Image")
                     continue;
 
-                var filter = stream.Get(iTextSharp.text.pdf.PdfName.Filter).ToString();
+                var filter = stream.Get(iTextSharp.text.pdf.PdfName.Filter)?.ToString();
                 var width = stream.Get(iTextSharp.text.pdf.PdfName.Width).ToString();
                 var height = stream.Get(iTextSharp.text.pdf.PdfName.Height).ToString();
 
