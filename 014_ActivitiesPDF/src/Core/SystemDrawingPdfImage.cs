@@ -90,6 +90,14 @@ namespace Activities.PDF.Core
         private static Bitmap CreateBitmap(byte[] decodedBytes, int width, int height, int bits, PixelFormat pixelFormat)
         {
             var result = new Bitmap(width, height, pixelFormat);
+            if (pixelFormat == PixelFormat.Format8bppIndexed)
+            {
+                // 8-bit samples are gray levels, but a new indexed bitmap starts with a halftone palette.
+                var palette = result.Palette;
+                for (var i = 0; i < palette.Entries.Length; i++)
+                    palette.Entries[i] = Color.FromArgb(i, i, i);
+                result.Palette = palette;
+            }
 
             var bitmapData = result.LockBits(
                 new Rectangle(0, 0, result.Width, result.Height),
