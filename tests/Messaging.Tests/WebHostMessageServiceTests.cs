@@ -1,4 +1,5 @@
 using CodeContractor.FeatureManagement;
+using ObsaNex.Helpers.Pipes.Exceptions;
 using ObsaNex.Helpers.Pipes.Managers;
 using ObsaNex.Helpers.Pipes.Managers.Builders;
 using ObsaNex.Helpers.Pipes.Messages;
@@ -83,6 +84,28 @@ public sealed class WebHostMessageServiceTests
         finally
         {
             cts.Cancel();
+            foreach (string socket in Directory.GetFiles(Path.GetTempPath(), $"CoreFxPipe_*{instanceId}"))
+            {
+                File.Delete(socket);
+            }
+        }
+    }
+
+    [Fact]
+    public async Task SendBeforeConnectingReportsTheFailedWrite()
+    {
+        string instanceId = Guid.NewGuid().ToString("N");
+        var (first, second) = PipeNameHelper.GetPipeNames(instanceId);
+        var client = (PipeManager)new PipeManagerBuilder(PipeManagerMode.First).WithNames(first, second).WithoutTimeout().WithoutPings().Build();
+        try
+        {
+            // Nothing is connected, so the write fails.
+            await Assert.ThrowsAsync<PipeSendException>(() => client.SendAsync(new DataMessage("lost")));
+            Assert.Throws<PipeSendException>(() => client.Send("lost"));
+        }
+        finally
+        {
+            client.Dispose();
             foreach (string socket in Directory.GetFiles(Path.GetTempPath(), $"CoreFxPipe_*{instanceId}"))
             {
                 File.Delete(socket);

@@ -538,8 +538,7 @@ namespace ObsaNex.Helpers.Pipes.Managers
             }
             try
             {
-                // Blocks the caller until the write finishes. Errors other than IOException are
-                // only logged in SendAsync, so they never reach this catch.
+                // Blocks the caller until the write finishes; a failed write reaches this catch.
                 SendAsync(dataMessage).Wait();
 
             }
@@ -565,6 +564,7 @@ namespace ObsaNex.Helpers.Pipes.Managers
             catch (Exception e)
             {
                 _logger?.LogError(e, "Error while send");
+                throw new PipeSendException("Error while send", e);
             }
         }
 
