@@ -36,14 +36,14 @@ namespace Web.Core.Browsers.Chromium
         }
 
         /// <summary>
-        /// Blocks on .Result with a default (zero) timeout; failures arrive wrapped in
+        /// Blocks on .Result with the default request timeout (15 s); failures arrive wrapped in
         /// AggregateException.
         /// </summary>
         [Obsolete("Use AttachByTabHeaderAsync")]
-        public static ChromeBrowser AttachByTabHeader(string tabHeader) => AttachByTabHeaderAsync(tabHeader, default, default).Result;
+        public static ChromeBrowser AttachByTabHeader(string tabHeader) => AttachByTabHeaderAsync(tabHeader, TimeSpan.FromMilliseconds(ChromiumMessagingClient.DefaultTimeout), default).Result;
 
         [Obsolete("Use AttachByTabUrlAsync")]
-        public static ChromeBrowser AttachByTabUrl(string tabUrl, bool exactMatch) => AttachByTabUrlAsync(tabUrl, exactMatch, default, default).Result;
+        public static ChromeBrowser AttachByTabUrl(string tabUrl, bool exactMatch) => AttachByTabUrlAsync(tabUrl, exactMatch, TimeSpan.FromMilliseconds(ChromiumMessagingClient.DefaultTimeout), default).Result;
 
         /// <summary>
         /// Synchronous lookup of the currently active tab over the default pipe.

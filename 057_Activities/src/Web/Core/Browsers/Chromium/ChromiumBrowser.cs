@@ -224,13 +224,13 @@ public abstract class ChromiumBrowser : WebBrowser, IIdentifiable<ChromiumBrowse
 	[Obsolete("Use GetTabIdByHeaderAsync")]
 	protected static (int TabId, string PipeName) GetTabIdByHeader(string defaultPipeName, string browserName, string tabHeader)
 	{
-		return GetTabIdByHeaderAsync(defaultPipeName, browserName, tabHeader, default(TimeSpan), default(CancellationToken)).Result;
+		return GetTabIdByHeaderAsync(defaultPipeName, browserName, tabHeader, TimeSpan.FromMilliseconds(DefaultTimeout), default(CancellationToken)).Result;
 	}
 
 	[Obsolete("Use GetTabIdByUrlAsync")]
 	protected static (int TabId, string PipeName) GetTabIdByUrl(string defaultPipeName, string browserName, string tabUrl, bool exactMatch)
 	{
-		return GetTabIdByUrlAsync(defaultPipeName, browserName, tabUrl, exactMatch, default(TimeSpan), default(CancellationToken)).Result;
+		return GetTabIdByUrlAsync(defaultPipeName, browserName, tabUrl, exactMatch, TimeSpan.FromMilliseconds(DefaultTimeout), default(CancellationToken)).Result;
 	}
 
 	/// <summary>

@@ -43,11 +43,11 @@ public class FirefoxBrowser : ChromiumBrowser
     }
     [Obsolete("Use AttachByTabHeaderAsync")]
     [SuppressMessage("Usage", "VSTHRD002:Потенциально опасное синхронное блокирование задачи.", Justification = "<Ожидание>")]
-    public static FirefoxBrowser AttachByTabHeader(string tabHeader) => AttachByTabHeaderAsync(tabHeader, default, default).Result;
+    public static FirefoxBrowser AttachByTabHeader(string tabHeader) => AttachByTabHeaderAsync(tabHeader, TimeSpan.FromMilliseconds(ChromiumMessagingClient.DefaultTimeout), default).Result;
 
     [Obsolete("Use AttachByTabUrlAsync")]
     [SuppressMessage("Usage", "VSTHRD002:Потенциально опасное синхронное блокирование задачи.", Justification = "<Ожидание>")]
-    internal static FirefoxBrowser AttachByTabUrl(string tabUrl, bool exactMatch) => AttachByTabUrlAsync(tabUrl, exactMatch, default, default).Result;
+    internal static FirefoxBrowser AttachByTabUrl(string tabUrl, bool exactMatch) => AttachByTabUrlAsync(tabUrl, exactMatch, TimeSpan.FromMilliseconds(ChromiumMessagingClient.DefaultTimeout), default).Result;
 
     /// <summary>
     /// Attach to browser with active tab

@@ -1,0 +1,84 @@
+using System.IO.Pipes;
+using StreamJsonRpc;
+using Web.Core.Browsers.Chromium;
+
+namespace WebActivities.Tests;
+
+/// <summary>
+/// Tab lookups and the event catcher against the extension's side played here: 059's pipe (JSON-RPC,
+/// as on Linux) and the web host's message service, answering as the extension does. The Chromium
+/// gives the private pipe folder and the chromium wrapper on PATH.
+/// </summary>
+public sealed class HostLookupTests : IDisposable
+{
+    /// <summary>059's pipe for Chrome: chromeMessagingPipe_ and the user's name (\, - and . as _).</summary>
+    private static readonly string PipeName = "chromeMessagingPipe_" + Environment.UserName.Replace("\\", "_").Replace("-", "_").Replace(".", "_");
+
+    private readonly Chromium _chromium = new("<!DOCTYPE html><html><head><title>Orders</title></head></html>");
+    private readonly CancellationTokenSource _stop = new();
+
+    public void Dispose()
+    {
+        _stop.Cancel();
+        _chromium.Dispose();
+    }
+
+    [Fact]
+    public void ObsoleteTabLookupsAskAgainWhenTheHostFailsTheFirstRequest()
+    {
+        // The host fails the first request of each lookup, as before its browser side is there.
+        var failed = 0;
+        Serve(PipeName + "_10", _ => Interlocked.Exchange(ref failed, 1) == 0 ? throw new InvalidOperationException("not ready") : """{"message":42}""");
+        (int, string) Lookup(Func<(int, string)> lookup)
+        {
+            failed = 0;
+            return lookup();
+        }
+
+#pragma warning disable CS0618
+        Assert.Equal((42, PipeName + "_10"), Lookup(() => Lookups.ByUrl("127.0.0.1")));
+        Assert.Equal((42, PipeName + "_10"), Lookup(() => Lookups.ByHeader("Orders")));
+        Assert.Equal((42, PipeName + "_10"), Lookup(() => ChromeBrowser.AttachByTabUrl("127.0.0.1", false) is var b ? (b.TabId, b.CurrentPipeName) : default));
+        Assert.Equal((42, PipeName + "_10"), Lookup(() => ChromeBrowser.AttachByTabHeader("Orders") is var b ? (b.TabId, b.CurrentPipeName) : default));
+#pragma warning restore CS0618
+    }
+
+    /// <summary>059's side of a pipe from now on: every connection (a ping or a request) answered by reply.</summary>
+    private void Serve(string pipe, Func<string, string> reply)
+    {
+        var target = new PipeReplies(reply);
+        NamedPipeServerStream Listen() => new(pipe, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        var next = Listen();
+        _ = Task.Run(async () =>
+        {
+            for (; ; next = Listen())
+            {
+                try
+                {
+                    await next.WaitForConnectionAsync(_stop.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    await next.DisposeAsync();
+                    return;
+                }
+                JsonRpc.Attach(next, target);
+            }
+        });
+    }
+
+    private sealed class PipeReplies(Func<string, string> reply)
+    {
+        public Task<string> ExecuteFunctionAsync(string functionJson) => Task.FromResult(reply(functionJson));
+    }
+
+    /// <summary>The protected lookups of the Chromium browsers on 059's Chrome pipes.</summary>
+    private sealed class Lookups : ChromeBrowser
+    {
+#pragma warning disable CS0618
+        public static (int, string) ByUrl(string url) => GetTabIdByUrl(PipeName, "Chrome", url, false);
+
+        public static (int, string) ByHeader(string header) => GetTabIdByHeader(PipeName, "Chrome", header);
+#pragma warning restore CS0618
+    }
+}
