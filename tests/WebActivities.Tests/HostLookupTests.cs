@@ -1,5 +1,11 @@
 using System.IO.Pipes;
+using System.Text.Json;
+using Activities.Web.Core.CoreBrowsers;
+using CodeContractor.JsonServices;
+using ObsaNex.Helpers.Pipes.Services;
+using Splat;
 using StreamJsonRpc;
+using Web.Core;
 using Web.Core.Browsers.Chromium;
 
 namespace WebActivities.Tests;
@@ -13,6 +19,9 @@ public sealed class HostLookupTests : IDisposable
 {
     /// <summary>059's pipe for Chrome: chromeMessagingPipe_ and the user's name (\, - and . as _).</summary>
     private static readonly string PipeName = "chromeMessagingPipe_" + Environment.UserName.Replace("\\", "_").Replace("-", "_").Replace(".", "_");
+
+    /// <summary>The one web host the core browsers keep (they take it once per process).</summary>
+    private static readonly WebHostReplies WebHost = new();
 
     private readonly Chromium _chromium = new("<!DOCTYPE html><html><head><title>Orders</title></head></html>");
     private readonly CancellationTokenSource _stop = new();
@@ -43,6 +52,15 @@ public sealed class HostLookupTests : IDisposable
 #pragma warning restore CS0618
     }
 
+    [Fact]
+    public async Task CoreAttachByHeaderFailsWhenNoTabHasThatHeader()
+    {
+        await WithWebHost("""{"message":-1}""", async () =>
+            await Assert.ThrowsAsync<AttachToTabUrlException>(() => ChromeCoreBrowser.AttachByTabHeaderAsync<ChromeCoreBrowser>("Absent", TimeSpan.FromSeconds(1))));
+
+        Assert.Equal(new[] { "getTabIdByTabHeader Absent" }, WebHost.Requests);
+    }
+
     /// <summary>059's side of a pipe from now on: every connection (a ping or a request) answered by reply.</summary>
     private void Serve(string pipe, Func<string, string> reply)
     {
@@ -67,6 +85,21 @@ public sealed class HostLookupTests : IDisposable
         });
     }
 
+    private static async Task WithWebHost(string reply, Func<Task> test)
+    {
+        WebHost.Reply = reply;
+        WebHost.Requests.Clear();
+        Locator.CurrentMutable.RegisterConstant<IWebHostMessageService>(WebHost);
+        try
+        {
+            await test();
+        }
+        finally
+        {
+            Locator.CurrentMutable.UnregisterCurrent<IWebHostMessageService>();
+        }
+    }
+
     private sealed class PipeReplies(Func<string, string> reply)
     {
         public Task<string> ExecuteFunctionAsync(string functionJson) => Task.FromResult(reply(functionJson));
@@ -80,5 +113,35 @@ public sealed class HostLookupTests : IDisposable
 
         public static (int, string) ByHeader(string header) => GetTabIdByHeader(PipeName, "Chrome", header);
 #pragma warning restore CS0618
+    }
+
+    /// <summary>The web host: one reply to every message; keeps each request's function and tab header or address.</summary>
+    private sealed class WebHostReplies : IWebHostMessageService
+    {
+        public string Reply { get; set; } = "{}";
+
+        public List<string> Requests { get; } = new();
+
+        public string DefaultSpinner => "";
+
+        public Task<JsonObject> SendMessageAndWaitAsync(object message, CancellationToken cancellationToken = default) =>
+            SendMessageAndWaitSourceAsync(message, cancellationToken).ContinueWith(reply => new JsonObject(reply.Result));
+
+        public Task<string> SendMessageAndWaitSourceAsync(object message, CancellationToken cancellationToken = default)
+        {
+            using var request = JsonDocument.Parse((string)message);
+            var root = request.RootElement;
+            var tab = root.TryGetProperty("tabHeader", out var header) ? header : root.TryGetProperty("tabUrl", out var url) ? url : default;
+            Requests.Add($"{root.GetProperty("function").GetString()} {(tab.ValueKind == JsonValueKind.String ? tab.GetString() : "")}".Trim());
+            return Task.FromResult(Reply);
+        }
+
+        public Task ConnectToWebHostAsync() => Task.CompletedTask;
+
+        public string GetInstanceId() => "test";
+
+        public void ManualReset() { }
+
+        public void SetErrorConnection() { }
     }
 }

@@ -75,6 +75,10 @@ public class ChromeCoreBrowser : CoreBrowser {
 				// browser is built for tab 0.
 				searchTabMsg["message"].TryGetInt32(out var tabId);
 
+				// A negative tab id means no tab has that header, so attaching fails as by url.
+				if (tabId < 0)
+						throw new global::Web.Core.AttachToTabUrlException();
+
 				if (typeof(T) == typeof(ChromeCoreBrowser)) {
 						return (T)(object)await CoreBrowserBuilder.Instance.UseChrome().SetTabId(tabId).BuildAsync();
 				}
