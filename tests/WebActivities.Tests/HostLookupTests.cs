@@ -61,6 +61,21 @@ public sealed class HostLookupTests : IDisposable
         Assert.Equal(new[] { "getTabIdByTabHeader Absent" }, WebHost.Requests);
     }
 
+    [Fact]
+    public async Task CoreBuilderWithTabHeaderOrAddressAttachesToThatTab()
+    {
+        await WithWebHost("""{"message":42}""", async () =>
+        {
+            var byHeader = await CoreBrowserBuilder.Instance.UseYandex().SetTabHeader("Orders").SetTimeout(1000).BuildAsync();
+            var byUrl = await CoreBrowserBuilder.Instance.UseYandex().SetTabUrl("127.0.0.1").SetTimeout(1000).BuildAsync();
+
+            Assert.Equal(42, Assert.IsType<YandexCoreBrowser>(byHeader).TabId);
+            Assert.Equal(42, Assert.IsType<YandexCoreBrowser>(byUrl).TabId);
+        });
+
+        Assert.Equal(new[] { "getTabIdByTabHeader Orders", "getTabIdByTabUrl 127.0.0.1" }, WebHost.Requests);
+    }
+
     /// <summary>059's side of a pipe from now on: every connection (a ping or a request) answered by reply.</summary>
     private void Serve(string pipe, Func<string, string> reply)
     {

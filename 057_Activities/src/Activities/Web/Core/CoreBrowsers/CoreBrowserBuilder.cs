@@ -121,6 +121,13 @@ namespace Activities.Web.Core.CoreBrowsers
                 throw new NotImplementedException("Selected browser not supported.");
             }
 
+            // A tab header or address without a TabId is looked up first, so the builder attaches
+            // to that tab (by partial address match) within the timeout (15 s when unset).
+            if (!_options.TabId.HasValue && !string.IsNullOrEmpty(_options.TabHeader))
+                _options.TabId = (await ChromeCoreBrowser.AttachByTabHeaderAsync<ChromeCoreBrowser>(_options.TabHeader, TimeSpan.FromMilliseconds(_options.Timeout ?? 15000), _options.CancellationToken)).TabId;
+            else if (!_options.TabId.HasValue && !string.IsNullOrEmpty(_options.TabUrl))
+                _options.TabId = (await ChromeCoreBrowser.AttachByTabUrlAsync<ChromeCoreBrowser>(_options.TabUrl, false, TimeSpan.FromMilliseconds(_options.Timeout ?? 15000), _options.CancellationToken)).TabId;
+
             // With a TabId the builder attaches instead of launching: no process is started, no
             // Url is opened, and the browser is marked ready at once.
             if (!_options.TabId.HasValue)
