@@ -2,6 +2,9 @@ using System.IO.Pipes;
 using System.Text.Json;
 using Activities.Web.Core.CoreBrowsers;
 using CodeContractor.JsonServices;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
 using ObsaNex.Helpers.Pipes.Services;
 using Splat;
 using StreamJsonRpc;
@@ -74,6 +77,35 @@ public sealed class HostLookupTests : IDisposable
         });
 
         Assert.Equal(new[] { "getTabIdByTabHeader Orders", "getTabIdByTabUrl 127.0.0.1" }, WebHost.Requests);
+    }
+
+    [Fact]
+    public void EventCatcherLogsTheStatusThatEndsItsPipeLoopOrItsStop()
+    {
+        var logged = new MemoryTarget { Layout = "${message}|${exception:format=message}" };
+        var config = new LoggingConfiguration();
+        config.AddRuleForAllLevels(logged);
+        var before = LogManager.Configuration;
+        LogManager.Configuration = config;
+        try
+        {
+            Serve(PipeName + "_events", _ => """{"message":"Extension not ready"}""");
+
+            ChromiumEventCatcher.Start(false, BrowserType.Chrome, _stop.Token);
+            Assert.True(SpinWait.SpinUntil(() => logged.Logs.Count == 1, 10000), "nothing logged after Start");
+            ChromiumEventCatcher.Stop(BrowserType.Chrome);
+            Assert.True(SpinWait.SpinUntil(() => logged.Logs.Count == 2, 10000), "nothing logged after Stop");
+
+            Assert.Equal(new[]
+            {
+                $"Event catching on {PipeName}_events stopped.|Extension not ready",
+                $"Stopping event catching on {PipeName}_events failed.|Extension not ready"
+            }, logged.Logs);
+        }
+        finally
+        {
+            LogManager.Configuration = before;
+        }
     }
 
     /// <summary>059's side of a pipe from now on: every connection (a ping or a request) answered by reply.</summary>

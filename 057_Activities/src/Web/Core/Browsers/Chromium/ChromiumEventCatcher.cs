@@ -4,6 +4,7 @@ using Activities.Web.Core.EventCatcher;
 using Activities.Web.Core.HostExchangeData;
 using CodeContractor.FeatureManagement;
 using EVVIVIO.FeatureFlags;
+using NLog;
 
 namespace Web.Core.Browsers.Chromium;
 
@@ -56,9 +57,9 @@ public static class ChromiumEventCatcher
 
         foreach (var pipeName in new ChromiumPipesEnumerable(browserType))
         {
-            // One background loop per pipe; tasks are not kept, so their exceptions are never
-            // observed here.
-            _ = Task.Run(() => Start(pipeName, ct), ct);
+            // One background loop per pipe; tasks are not kept, so a fault that ends a loop is
+            // only logged.
+            _ = Task.Run(() => Start(pipeName, ct), ct).ContinueWith(t => LogManager.GetCurrentClassLogger().Error(t.Exception.GetBaseException(), $"Event catching on {pipeName} stopped."), TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 
@@ -117,7 +118,7 @@ public static class ChromiumEventCatcher
     {
         foreach (var pipeName in new ChromiumPipesEnumerable(browserType))
         {
-            _ = Task.Run(() => Stop(pipeName));
+            _ = Task.Run(() => Stop(pipeName)).ContinueWith(t => LogManager.GetCurrentClassLogger().Error(t.Exception.GetBaseException(), $"Stopping event catching on {pipeName} failed."), TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 
