@@ -192,7 +192,7 @@ namespace Runner.Core.History.Files
                 }
                 else
                 {
-                    // Offsets the separator count below, because the carried fragment is not yet a
+                    // Lets one more line be read, because the carried fragment is not yet a
                     // complete message.
                     currentMessageIndex--;
                     fileText = RemoveTextBeforeSeparator(text);
@@ -200,7 +200,9 @@ namespace Runner.Core.History.Files
                     tasks.Add(CreateTaskConvertTextToMessges(messages, text));
                 }
 
-                currentMessageIndex += Regex.Matches(text, Separator).Count;
+                // linesToRead counts lines, and a record may span several, so the lines read are
+                // counted. Each read then ends where CalculateLinesCount ended, at a record's first line.
+                currentMessageIndex += lines.Length;
                 contact.HistoryLoadingInfo.LastItemIndex += lines.Length;
             }
 

@@ -1,0 +1,67 @@
+using Runner.Core.Contacts.Runner;
+using Runner.Core.History.Files;
+using Runner.Core.Models.Messages;
+using Runner.Core.Models.Messages.MessageModels;
+using Runner.Core.Models.Messages.MessagesManagement;
+using Xunit;
+
+namespace Runner.Tests;
+
+/// <summary>
+/// Chat history in day files, as the Runner uses it: messages are written as they come, and the
+/// chat loads the history back in portions, newest first.
+/// </summary>
+public sealed class HistoryTests
+{
+    private static RunnerContact NewContact() =>
+        new() { Paths = { HistoryFolder = Directory.CreateTempSubdirectory("runner-history").FullName } };
+
+    private static IMessage Text(string text, int minute) =>
+        new SimpleMessage(MessageSenderType.Robot, text, DateTime.Today.AddMinutes(minute), Guid.NewGuid());
+
+    /// <summary>
+    /// Loads portions until one comes back empty; the portions are put together oldest first.
+    /// </summary>
+    private static async Task<List<IMessage>> LoadAllPortions(HistoryInFiles history, RunnerContact contact)
+    {
+        var portions = new List<List<IMessage>>();
+        for (var i = 0; i < 20; i++)
+        {
+            var portion = await history.LoadMessageHistoryAsync(contact);
+            if (portion.Count == 0)
+                break;
+            portions.Insert(0, portion);
+        }
+        return portions.SelectMany(p => p).ToList();
+    }
+
+    /// <summary>
+    /// Each message spans several lines of the file, so the line count read back for a portion of
+    /// two messages is larger than two records.
+    /// </summary>
+    [Theory]
+    [InlineData(2)]
+    [InlineData(3)]
+    public async Task MultiLineMessagesComeBackWholeOnceAndInOrderAcrossPortions(int linesPerMessage)
+    {
+        var history = new HistoryInFiles { MessagesPortion = 2 };
+        var writer = NewContact();
+        var written = Enumerable.Range(1, 5)
+            .Select(i => Text(string.Join("\n", Enumerable.Range(1, linesPerMessage).Select(l => $"line {l} of message {i}")), i))
+            .ToList();
+        foreach (var message in written)
+            await history.WriteMessage(writer, message);
+
+        var reader = NewContact();
+        reader.Paths.HistoryFolder = writer.Paths.HistoryFolder;
+        var loaded = await LoadAllPortions(history, reader);
+
+        Assert.Equal(written.Select(m => m.Id), loaded.Select(m => m.Id));
+        for (var i = 0; i < loaded.Count; i++)
+        {
+            var text = Assert.Single(loaded[i].AllContent).Data;
+            Assert.All(Enumerable.Range(1, linesPerMessage), l => Assert.Contains($"line {l} of message {i + 1}", text));
+            Assert.DoesNotContain($"of message {i}", text.Replace($"of message {i + 1}", ""));
+        }
+    }
+}
