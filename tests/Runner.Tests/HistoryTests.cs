@@ -64,4 +64,48 @@ public sealed class HistoryTests
             Assert.DoesNotContain($"of message {i}", text.Replace($"of message {i + 1}", ""));
         }
     }
+
+    /// <summary>
+    /// The chat shows the two newest of four messages; a new message then comes while the paging
+    /// position is in an older day's file, and the next portion holds the two older messages.
+    /// </summary>
+    [Fact]
+    public async Task MessageWrittenWhilePagingInAnOlderDayKeepsTheNextPortion()
+    {
+        var history = new HistoryInFiles { MessagesPortion = 2 };
+        var contact = NewContact();
+        var older = Enumerable.Range(1, 4).Select(i => Text($"message {i}", i - 1440)).ToList();
+        foreach (var message in older)
+            await history.WriteMessage(contact, message);
+        var folder = contact.Paths.HistoryFolder;
+        File.Move(Path.Combine(folder, $"ChatHistory_{DateTime.Today:dd.MM.yyyy}.txt"),
+            Path.Combine(folder, $"ChatHistory_{DateTime.Today.AddDays(-1):dd.MM.yyyy}.txt"));
+        contact = NewContact();
+        contact.Paths.HistoryFolder = folder;
+
+        Assert.Equal(older.Skip(2).Select(m => m.Id), (await history.LoadMessageHistoryAsync(contact)).Select(m => m.Id));
+        await history.WriteMessage(contact, Text("message 5", 1));
+
+        Assert.Equal(older.Take(2).Select(m => m.Id), (await history.LoadMessageHistoryAsync(contact)).Select(m => m.Id));
+    }
+
+    /// <summary>
+    /// As above in the same day's file, with a new message of three lines.
+    /// </summary>
+    [Fact]
+    public async Task MultiLineMessageWrittenWhilePagingKeepsTheNextPortion()
+    {
+        var history = new HistoryInFiles { MessagesPortion = 2 };
+        var contact = NewContact();
+        var older = Enumerable.Range(1, 4).Select(i => Text($"message {i}", i)).ToList();
+        foreach (var message in older)
+            await history.WriteMessage(contact, message);
+        var reader = NewContact();
+        reader.Paths.HistoryFolder = contact.Paths.HistoryFolder;
+
+        Assert.Equal(older.Skip(2).Select(m => m.Id), (await history.LoadMessageHistoryAsync(reader)).Select(m => m.Id));
+        await history.WriteMessage(reader, Text("message 5\nsecond line\nthird line", 10));
+
+        Assert.Equal(older.Take(2).Select(m => m.Id), (await history.LoadMessageHistoryAsync(reader)).Select(m => m.Id));
+    }
 }

@@ -497,10 +497,15 @@ namespace Runner.Core.History.Files
                 _lastReceivedRobotLogsMessage = robotLogsMessage;
             }
             var historyItems = HistoryItemsConverter.ConvertMessageToHistoryItems(message);
-            // New lines are appended at the end that backward reads skip from, so the skip offset
-            // grows by one per written item. Otherwise the next portion would repeat messages.
-            contact.HistoryLoadingInfo.LastItemIndex += historyItems.Count;
-            await WriteHistoryItems(historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
+            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
+            // New lines are appended at the end that backward reads skip from, so while paging is in
+            // this file (or not started) the skip offset grows by the lines written. Otherwise the
+            // next portion would repeat messages.
+            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
+            {
+                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
+            }
+            await WriteHistoryItems(historyItems, pathToFile);
         }
 
         public async Task WriteContent(IContact contact, IContent content)
@@ -508,8 +513,12 @@ namespace Runner.Core.History.Files
             // Content is tied to the last robot logs message this instance received, which may
             // still be null.
             var historyItems = HistoryItemsConverter.ConvertContentToHistoryItems(_lastReceivedRobotLogsMessage, content);
-            contact.HistoryLoadingInfo.LastItemIndex += historyItems.Count;
-            await WriteHistoryItems(historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
+            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
+            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
+            {
+                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
+            }
+            await WriteHistoryItems(historyItems, pathToFile);
         }
 
         public async Task WriteRobotLogContent(IContact contact, IContent content)
