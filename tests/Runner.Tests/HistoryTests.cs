@@ -1,6 +1,8 @@
 using Runner.Core.Contacts.Runner;
+using Runner.Core.Contacts.Tasks;
 using Runner.Core.History.Files;
 using Runner.Core.Models.Messages;
+using Runner.Core.Models.Messages.Content;
 using Runner.Core.Models.Messages.MessageModels;
 using Runner.Core.Models.Messages.MessagesManagement;
 using Xunit;
@@ -107,5 +109,33 @@ public sealed class HistoryTests
         await history.WriteMessage(reader, Text("message 5\nsecond line\nthird line", 10));
 
         Assert.Equal(older.Take(2).Select(m => m.Id), (await history.LoadMessageHistoryAsync(reader)).Select(m => m.Id));
+    }
+
+    [Fact]
+    public async Task MultiLineMessageKeepsItsLineBreaksWhenLoaded()
+    {
+        var history = new HistoryInFiles { MessagesPortion = 1 };
+        var contact = NewContact();
+        await history.WriteMessage(contact, Text("first line\nsecond line", 1));
+        var reader = NewContact();
+        reader.Paths.HistoryFolder = contact.Paths.HistoryFolder;
+
+        var loaded = Assert.Single(await history.LoadMessageHistoryAsync(reader));
+
+        Assert.Equal(new[] { "first line", "second line" }, Assert.Single(loaded.AllContent).Data.Split(Environment.NewLine));
+    }
+
+    [Fact]
+    public async Task MultiLineRobotLogKeepsItsLineBreaksWhenLoaded()
+    {
+        var history = new HistoryInFiles();
+        var task = new LocalTaskContact { Paths = { HistoryFolder = Directory.CreateTempSubdirectory("runner-history").FullName } };
+        var logs = new RobotLogsMessage("Run", "Expand", "Collapse", DateTime.Now, Guid.NewGuid(), Guid.NewGuid());
+        await history.WriteMessage(task, logs);
+        await history.WriteRobotLogContent(task, new TextContent("first line\nsecond line"));
+
+        var loaded = Assert.Single(await history.LoadRobotLaunchLogsAsync(logs.LaunchId, logs.DateTime, task));
+
+        Assert.Equal(new[] { "first line", "second line" }, loaded.Data.Trim().Split(Environment.NewLine));
     }
 }

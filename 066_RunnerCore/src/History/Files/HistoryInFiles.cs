@@ -156,7 +156,7 @@ namespace Runner.Core.History.Files
                 contact.HistoryLoadingInfo.LastHistorySourceName = allHistoryFiles[lastHistoryIndex].FileName;
                 var lines = ReadPartByFile(contact.HistoryLoadingInfo.LastHistorySourceName, linesToRead - currentMessageIndex, contact.HistoryLoadingInfo.LastItemIndex);
 
-                var text = string.Join("", lines.Reverse());
+                var text = string.Join(Environment.NewLine, lines.Reverse());
 
                 // An empty read means the current file is used up. Any partial record carried over
                 // is flushed, and the loop moves to the previous day with the skip count reset.
@@ -466,8 +466,8 @@ namespace Runner.Core.History.Files
             var stringBuilder = new StringBuilder();
             for (int i = 0; i < fileLines.Length; i++)
             {
-                // Lines not ending in Separator are joined with no newline until a terminating
-                // line completes the record.
+                // Lines not ending in Separator are joined, each followed by a newline, until a
+                // terminating line completes the record.
                 if (fileLines[i].EndsWith(Separator))
                 {
                     if (stringBuilder.Length > 0)
@@ -483,7 +483,7 @@ namespace Runner.Core.History.Files
                 }
                 else
                 {
-                    stringBuilder.Append(fileLines[i]);
+                    stringBuilder.AppendLine(fileLines[i]);
                 }
             }
 
