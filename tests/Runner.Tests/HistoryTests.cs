@@ -126,6 +126,17 @@ public sealed class HistoryTests
     }
 
     [Fact]
+    public async Task LastMessageDateIsFoundWhenTheLastMessageSpansSeveralLines()
+    {
+        var history = new HistoryInFiles();
+        var contact = NewContact();
+        await history.WriteMessage(contact, Text("one line", 1));
+        await history.WriteMessage(contact, Text("first line\nsecond line", 2));
+
+        Assert.Equal(DateTime.Today.AddMinutes(2), history.GetLastMessageDate(contact));
+    }
+
+    [Fact]
     public async Task MultiLineRobotLogKeepsItsLineBreaksWhenLoaded()
     {
         var history = new HistoryInFiles();

@@ -102,7 +102,9 @@ namespace Runner.Core.History.Files
             }
 
             var lastFile = filesInHistory.OrderByDescending(x => x.Date).First();
-            var fileText = ReadPartByFile(lastFile.FileName, 1, 0, false).LastOrDefault();
+            // The newest line with a message id is the first line of the last record, which may
+            // span several lines.
+            var fileText = ReadPartByFile(lastFile.FileName, int.MaxValue, 0, false).FirstOrDefault(x => TryExtractMessageId(x, out _));
             if (fileText != null) {
                 var lastMessage = CollectMessages(fileText).FirstOrDefault();
                 if (lastMessage != null)
