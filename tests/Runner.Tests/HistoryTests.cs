@@ -149,4 +149,26 @@ public sealed class HistoryTests
 
         Assert.Equal(new[] { "first line", "second line" }, loaded.Data.Trim().Split(Environment.NewLine));
     }
+
+    /// <summary>
+    /// A robot failure is written as several items of one message; here its exception text spans
+    /// two lines, and the message is the one a portion of one ends at.
+    /// </summary>
+    [Fact]
+    public async Task MessageOfSeveralItemsWithAMultiLineItemIsLoadedInOnePortion()
+    {
+        var history = new HistoryInFiles { MessagesPortion = 1 };
+        var contact = NewContact();
+        var first = Text("before the failure", 1);
+        var failure = new RobotExceptionMessage("The robot failed", "Error:\nfile not found", "at Main()", DateTime.Today.AddMinutes(2), Guid.NewGuid());
+        await history.WriteMessage(contact, first);
+        await history.WriteMessage(contact, failure);
+        var reader = NewContact();
+        reader.Paths.HistoryFolder = contact.Paths.HistoryFolder;
+
+        var loaded = Assert.Single(await history.LoadMessageHistoryAsync(reader));
+        Assert.Equal(failure.Id, loaded.Id);
+        Assert.Contains(loaded.AllContent, c => c.Data == "The robot failed");
+        Assert.Equal(first.Id, Assert.Single(await history.LoadMessageHistoryAsync(reader)).Id);
+    }
 }

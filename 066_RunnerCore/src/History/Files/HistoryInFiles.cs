@@ -387,7 +387,9 @@ namespace Runner.Core.History.Files
             }
 
             // Continues past the portion while following lines carry the same id as the last
-            // counted message, so the whole message is included.
+            // counted message, so the whole message is included. Lines without an id belong to the
+            // record whose first line comes next, and are counted only if that line has the id.
+            int linesWithoutId = 0;
             do
             {
                 try
@@ -401,12 +403,16 @@ namespace Runner.Core.History.Files
 
                 if (!TryExtractMessageId(line, out nextMessageId))
                 {
-                    break;
+                    linesWithoutId++;
+                    linesToSkip++;
+                    nextMessageId = lastMessageId;
+                    continue;
                 }
 
                 if (lastMessageId == nextMessageId)
                 {
-                    linesCount++;
+                    linesCount += linesWithoutId + 1;
+                    linesWithoutId = 0;
                     linesToSkip++;
                 }
             } while (lastMessageId == nextMessageId);
