@@ -102,7 +102,9 @@ namespace Runner.Core.History.Files
             }
 
             var lastFile = filesInHistory.OrderByDescending(x => x.Date).First();
-            var fileText = ReadPartByFile(lastFile.FileName, 1, 0, false).LastOrDefault();
+            // The newest line with a message id is the first line of the last record, which may
+            // span several lines.
+            var fileText = ReadPartByFile(lastFile.FileName, int.MaxValue, 0, false).FirstOrDefault(x => TryExtractMessageId(x, out _));
             if (fileText != null) {
                 var lastMessage = CollectMessages(fileText).FirstOrDefault();
                 if (lastMessage != null)
@@ -156,7 +158,7 @@ namespace Runner.Core.History.Files
                 contact.HistoryLoadingInfo.LastHistorySourceName = allHistoryFiles[lastHistoryIndex].FileName;
                 var lines = ReadPartByFile(contact.HistoryLoadingInfo.LastHistorySourceName, linesToRead - currentMessageIndex, contact.HistoryLoadingInfo.LastItemIndex);
 
-                var text = string.Join("", lines.Reverse());
+                var text = string.Join(Environment.NewLine, lines.Reverse());
 
                 // An empty read means the current file is used up. Any partial record carried over
                 // is flushed, and the loop moves to the previous day with the skip count reset.
@@ -192,7 +194,7 @@ namespace Runner.Core.History.Files
                 }
                 else
                 {
-                    // Offsets the separator count below, because the carried fragment is not yet a
+                    // Lets one more line be read, because the carried fragment is not yet a
                     // complete message.
                     currentMessageIndex--;
                     fileText = RemoveTextBeforeSeparator(text);
@@ -200,7 +202,9 @@ namespace Runner.Core.History.Files
                     tasks.Add(CreateTaskConvertTextToMessges(messages, text));
                 }
 
-                currentMessageIndex += Regex.Matches(text, Separator).Count;
+                // linesToRead counts lines, and a record may span several, so the lines read are
+                // counted. Each read then ends where CalculateLinesCount ended, at a record's first line.
+                currentMessageIndex += lines.Length;
                 contact.HistoryLoadingInfo.LastItemIndex += lines.Length;
             }
 
@@ -383,7 +387,9 @@ namespace Runner.Core.History.Files
             }
 
             // Continues past the portion while following lines carry the same id as the last
-            // counted message, so the whole message is included.
+            // counted message, so the whole message is included. Lines without an id belong to the
+            // record whose first line comes next, and are counted only if that line has the id.
+            int linesWithoutId = 0;
             do
             {
                 try
@@ -397,12 +403,16 @@ namespace Runner.Core.History.Files
 
                 if (!TryExtractMessageId(line, out nextMessageId))
                 {
-                    break;
+                    linesWithoutId++;
+                    linesToSkip++;
+                    nextMessageId = lastMessageId;
+                    continue;
                 }
 
                 if (lastMessageId == nextMessageId)
                 {
-                    linesCount++;
+                    linesCount += linesWithoutId + 1;
+                    linesWithoutId = 0;
                     linesToSkip++;
                 }
             } while (lastMessageId == nextMessageId);
@@ -464,8 +474,8 @@ namespace Runner.Core.History.Files
             var stringBuilder = new StringBuilder();
             for (int i = 0; i < fileLines.Length; i++)
             {
-                // Lines not ending in Separator are joined with no newline until a terminating
-                // line completes the record.
+                // Lines not ending in Separator are joined, each followed by a newline, until a
+                // terminating line completes the record.
                 if (fileLines[i].EndsWith(Separator))
                 {
                     if (stringBuilder.Length > 0)
@@ -481,7 +491,7 @@ namespace Runner.Core.History.Files
                 }
                 else
                 {
-                    stringBuilder.Append(fileLines[i]);
+                    stringBuilder.AppendLine(fileLines[i]);
                 }
             }
 
@@ -495,10 +505,15 @@ namespace Runner.Core.History.Files
                 _lastReceivedRobotLogsMessage = robotLogsMessage;
             }
             var historyItems = HistoryItemsConverter.ConvertMessageToHistoryItems(message);
-            // New lines are appended at the end that backward reads skip from, so the skip offset
-            // grows by one per written item. Otherwise the next portion would repeat messages.
-            contact.HistoryLoadingInfo.LastItemIndex += historyItems.Count;
-            await WriteHistoryItems(historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
+            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
+            // New lines are appended at the end that backward reads skip from, so while paging is in
+            // this file (or not started) the skip offset grows by the lines written. Otherwise the
+            // next portion would repeat messages.
+            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
+            {
+                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
+            }
+            await WriteHistoryItems(historyItems, pathToFile);
         }
 
         public async Task WriteContent(IContact contact, IContent content)
@@ -506,8 +521,12 @@ namespace Runner.Core.History.Files
             // Content is tied to the last robot logs message this instance received, which may
             // still be null.
             var historyItems = HistoryItemsConverter.ConvertContentToHistoryItems(_lastReceivedRobotLogsMessage, content);
-            contact.HistoryLoadingInfo.LastItemIndex += historyItems.Count;
-            await WriteHistoryItems(historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
+            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
+            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
+            {
+                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
+            }
+            await WriteHistoryItems(historyItems, pathToFile);
         }
 
         public async Task WriteRobotLogContent(IContact contact, IContent content)
