@@ -505,15 +505,7 @@ namespace Runner.Core.History.Files
                 _lastReceivedRobotLogsMessage = robotLogsMessage;
             }
             var historyItems = HistoryItemsConverter.ConvertMessageToHistoryItems(message);
-            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
-            // New lines are appended at the end that backward reads skip from, so while paging is in
-            // this file (or not started) the skip offset grows by the lines written. Otherwise the
-            // next portion would repeat messages.
-            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
-            {
-                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
-            }
-            await WriteHistoryItems(historyItems, pathToFile);
+            await WriteHistoryItems(contact, historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
         }
 
         public async Task WriteContent(IContact contact, IContent content)
@@ -521,12 +513,7 @@ namespace Runner.Core.History.Files
             // Content is tied to the last robot logs message this instance received, which may
             // still be null.
             var historyItems = HistoryItemsConverter.ConvertContentToHistoryItems(_lastReceivedRobotLogsMessage, content);
-            var pathToFile = GetPathToHistoryFile(contact, ChatHistoryPreffix);
-            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
-            {
-                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
-            }
-            await WriteHistoryItems(historyItems, pathToFile);
+            await WriteHistoryItems(contact, historyItems, GetPathToHistoryFile(contact, ChatHistoryPreffix));
         }
 
         public async Task WriteRobotLogContent(IContact contact, IContent content)
@@ -540,8 +527,15 @@ namespace Runner.Core.History.Files
         }
 
 
-        private async Task WriteHistoryItems(List<HistoryItem> historyItems, string pathToFile)
+        private async Task WriteHistoryItems(IContact contact, List<HistoryItem> historyItems, string pathToFile)
         {
+            // New lines are appended at the end that backward reads skip from, so while paging is in
+            // this file (or not started) the skip offset grows by the lines written. Otherwise the
+            // next portion would repeat messages.
+            if (string.IsNullOrEmpty(contact.HistoryLoadingInfo.LastHistorySourceName) || contact.HistoryLoadingInfo.LastHistorySourceName == pathToFile)
+            {
+                contact.HistoryLoadingInfo.LastItemIndex += historyItems.Sum(x => Regex.Matches(HistoryItemsConverter.ConvertHistoryItemToString(x, Separator), "\r\n|\r|\n").Count);
+            }
             foreach (var item in historyItems)
             {
                 await WriteToFile(pathToFile, item);
