@@ -1,8 +1,6 @@
-using System.Text.Json;
 using Activities.Web;
 using Activities.Web.Core.CoreBrowsers;
 using Activities.Web.Enums;
-using CodeContractor.JsonServices;
 using ObsaNex.Helpers.Pipes.Services;
 using Splat;
 using VALVINOR;
@@ -79,46 +77,24 @@ public sealed class ElementCallTests : IDisposable
     [Fact]
     public void CoreElementAsksTheExtensionForItsChildElements()
     {
-        var host = new ExtensionReplies();
+        // The extension's replies to element requests: two child ids, "complete" for an option chosen.
+        var host = new WebHostReplies
+        {
+            Reply = function => function == "element_getChildElements"
+                ? """{"message":{"frameId":0,"response":[11,12]}}"""
+                : """{"message":{"frameId":0,"response":"complete"}}"""
+        };
         Locator.CurrentMutable.RegisterConstant<IWebHostMessageService>(host);
         try
         {
             var children = new ChromiumCoreElement(null!, 1, 7).GetChildElements();
 
             Assert.Equal(2, children.Count);
-            Assert.Equal(new[] { "element_getChildElements" }, host.Functions);
+            Assert.Equal(new[] { "element_getChildElements" }, host.Requests);
         }
         finally
         {
             Locator.CurrentMutable.UnregisterCurrent<IWebHostMessageService>();
         }
-    }
-
-    /// <summary>The extension's replies to element requests: two child ids, "complete" for an option chosen.</summary>
-    private sealed class ExtensionReplies : IWebHostMessageService
-    {
-        public List<string> Functions { get; } = new();
-
-        public string DefaultSpinner => "";
-
-        public Task<string> SendMessageAndWaitSourceAsync(object message, CancellationToken cancellationToken = default)
-        {
-            using var request = JsonDocument.Parse((string)message);
-            var function = request.RootElement.GetProperty("function").GetString()!;
-            Functions.Add(function);
-            return Task.FromResult(function == "element_getChildElements"
-                ? """{"message":{"frameId":0,"response":[11,12]}}"""
-                : """{"message":{"frameId":0,"response":"complete"}}""");
-        }
-
-        public Task ConnectToWebHostAsync() => Task.CompletedTask;
-
-        public Task<JsonObject> SendMessageAndWaitAsync(object message, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-
-        public string GetInstanceId() => "test";
-
-        public void ManualReset() { }
-
-        public void SetErrorConnection() { }
     }
 }

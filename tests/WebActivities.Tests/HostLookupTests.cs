@@ -1,7 +1,5 @@
 using System.IO.Pipes;
-using System.Text.Json;
 using Activities.Web.Core.CoreBrowsers;
-using CodeContractor.JsonServices;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
@@ -134,7 +132,7 @@ public sealed class HostLookupTests : IDisposable
 
     private static async Task WithWebHost(string reply, Func<Task> test)
     {
-        WebHost.Reply = reply;
+        WebHost.Reply = _ => reply;
         WebHost.Requests.Clear();
         Locator.CurrentMutable.RegisterConstant<IWebHostMessageService>(WebHost);
         try
@@ -160,35 +158,5 @@ public sealed class HostLookupTests : IDisposable
 
         public static (int, string) ByHeader(string header) => GetTabIdByHeader(PipeName, "Chrome", header);
 #pragma warning restore CS0618
-    }
-
-    /// <summary>The web host: one reply to every message; keeps each request's function and tab header or address.</summary>
-    private sealed class WebHostReplies : IWebHostMessageService
-    {
-        public string Reply { get; set; } = "{}";
-
-        public List<string> Requests { get; } = new();
-
-        public string DefaultSpinner => "";
-
-        public Task<JsonObject> SendMessageAndWaitAsync(object message, CancellationToken cancellationToken = default) =>
-            SendMessageAndWaitSourceAsync(message, cancellationToken).ContinueWith(reply => new JsonObject(reply.Result));
-
-        public Task<string> SendMessageAndWaitSourceAsync(object message, CancellationToken cancellationToken = default)
-        {
-            using var request = JsonDocument.Parse((string)message);
-            var root = request.RootElement;
-            var tab = root.TryGetProperty("tabHeader", out var header) ? header : root.TryGetProperty("tabUrl", out var url) ? url : default;
-            Requests.Add($"{root.GetProperty("function").GetString()} {(tab.ValueKind == JsonValueKind.String ? tab.GetString() : "")}".Trim());
-            return Task.FromResult(Reply);
-        }
-
-        public Task ConnectToWebHostAsync() => Task.CompletedTask;
-
-        public string GetInstanceId() => "test";
-
-        public void ManualReset() { }
-
-        public void SetErrorConnection() { }
     }
 }
